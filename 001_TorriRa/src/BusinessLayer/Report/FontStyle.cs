@@ -1,0 +1,7 @@
+namespace TorriRa.BusinessLayer.Report
+{
+    /// <summary>
+    /// Font slant style.
+    /// </summary>
+    public enum FontStyle{Normal, Italic}
+}

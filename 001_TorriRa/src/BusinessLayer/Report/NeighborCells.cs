@@ -1,0 +1,7 @@
+namespace TorriRa.BusinessLayer.Report
+{
+    /// <summary>
+    /// Adjacent cell directions used when navigating a table.
+    /// </summary>
+    public enum NeighborCells { Top, Bottom, Left, Right }
+}

@@ -1,0 +1,3 @@
+namespace TorriRa.BusinessLayer.Report
+{
+}

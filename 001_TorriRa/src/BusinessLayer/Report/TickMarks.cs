@@ -1,0 +1,7 @@
+namespace TorriRa.BusinessLayer.Report
+{
+    /// <summary>
+    /// Where axis tick marks are drawn.
+    /// </summary>
+    public enum TickMarks { None, Inside, Outside, Cross }
+}

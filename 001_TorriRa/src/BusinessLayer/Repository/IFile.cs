@@ -1,0 +1,11 @@
+namespace TorriRa.BusinessLayer.Repository
+{
+    /// <summary>
+    /// A file attached to a repository object.
+    /// </summary>
+    public interface IFile
+    {
+        string Name { get; }
+        string Url { get; }
+    }
+}

@@ -1,0 +1,23 @@
+namespace TorriRa.BusinessLayer.Repository
+{
+    /// <summary>
+    /// The XmlInclude attributes let XmlSerializer handle both concrete implementations.
+    /// </summary>
+    [System.Xml.Serialization.XmlInclude(typeof(PropertyTemplate))]
+    [System.Xml.Serialization.XmlInclude(typeof(Property))]
+    public interface IMetaDataProperty
+    {
+        /// <summary>
+        /// Whether the property is user defined rather than built in.
+        /// </summary>
+        bool CustomProperty { get; }
+        bool CustomValues { get; }
+        string Description { get; }
+        string Name { get; }
+        /// <summary>
+        /// Values holds all values; Value holds the single current one.
+        /// </summary>
+        IMetaDataValues Values { get; }
+        IMetaDataValue Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorriRa.BusinessLayer.Repository
+{
+    public interface ISecurity
+    {
+        IPrincipalCollection Principals { get; }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace TorriRa.RDL
+{
+	/// <summary>
+	/// Class that holds aggregate last function.
+	/// </summary>
+	[Serializable]
+	internal sealed class FunctionAggrLast : FunctionAggr
+	{
+		/// <summary>
+		/// TypeCode is not overridden here, so the result type comes from the base class.
+		/// </summary>
+		public FunctionAggrLast(IInternalExpression expression, object scp) : 
+			base(expression, scp)
+		{
+		}
+		
+		internal override string DisplayText()
+		{
+			return "Last";
+		}
+
+		public override string WriteSource()
+		{
+			string nameScope = string.Empty;
+			if (Scope != null)
+			{
+				nameScope = GetScopeAsString();
+				// A scope of Nothing, in any case, stays unquoted; other names are quoted.
+				if (nameScope.ToLower() != "nothing")
+					nameScope = "\"" + nameScope + "\"";
+				return "Last(" + this._Expr.WriteSource() + ", " + nameScope + ")";
+			}
+			else
+				return "Last(" + this._Expr.WriteSource() + ")";
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+
+namespace TorriRa.RDL
+{
+	/// <summary>
+	/// Class that holds aggregate Max function.
+	/// </summary>
+	[Serializable]
+	internal sealed class FunctionAggrMax : FunctionAggr
+	{
+		/// <summary>
+		/// TypeCode is not overridden here, so the result type comes from the base class.
+		/// </summary>
+		public FunctionAggrMax(IInternalExpression expression, object scp) : 
+			base(expression, scp)
+		{
+		}
+		
+		internal override string DisplayText()
+		{
+			return "Max";
+		}
+
+		public override string WriteSource()
+		{
+
+			string nameScope = string.Empty;
+			if (Scope != null)
+			{
+				nameScope = GetScopeAsString();
+				// A scope of Nothing, in any case, stays unquoted; other names are quoted.
+				if (nameScope.ToLower() != "nothing")
+					nameScope = "\"" + nameScope + "\"";
+				return "Max(" + this._Expr.WriteSource() + ", " + nameScope + ")";
+			}
+			else
+				return "Max(" + this._Expr.WriteSource() + ")";
+		}
+	}
+}

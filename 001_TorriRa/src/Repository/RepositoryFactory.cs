@@ -1,0 +1,74 @@
+using System;
+using System.ServiceModel;
+using System.Data.SqlClient;
+using System.IO;
+
+using CommonRes = TorriRa.BusinessLayer.Resources;
+using TorriRa.BusinessLayer;
+using TorriRa.BusinessLayer.ClassFactory;
+using TorriRa.BusinessLayer.Repository;
+using TorriRa.BusinessLayer.Security;
+
+
+namespace TorriRa.Repository
+{
+    public sealed class RepositoryFactory
+    {
+        public static IRepository GetInstance()
+        {
+            IRepository rep;
+            try
+            {
+                rep = Nested.instance;
+            }
+            catch (TypeInitializationException ex)
+            {
+                throw new RepositoryException(ex, "Repository.Error.Initialization");
+            }
+            rep.Create(true);
+            return rep;
+        }
+
+        internal static Repository GetInstanceInternal()
+        {
+            IRepository rep;
+            try
+            {
+                rep = Nested.instance;
+            }
+            catch (TypeInitializationException ex)
+            {
+                throw new RepositoryException(ex, "Repository.Error.Initialization");
+            }
+            rep.Create(true);
+            return rep as Repository;
+        }
+
+        internal static Repository GetLocalDBInstance()
+        {
+            IRepository rep;
+            try
+            {
+                rep = Nested.localDBInstance;
+            }
+            catch (TypeInitializationException ex)
+            {
+                throw new RepositoryException(ex, "Repository.Error.Initialization");
+            }
+            rep.Create(false);
+            return rep as Repository;
+        }
+
+        private class Nested
+        {
+            static internal readonly Repository instance;
+            static internal readonly Repository localDBInstance;
+
+            static Nested()
+            {
+                instance = new Repository();
+                localDBInstance = new Repository();
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+using TorriRa.RDL;
+using TorriRa.CommonResources.Logging;
+using TorriRa.CommonResources;
+using TorriRa.BusinessLayer.Shell;
+
+namespace TorriRa.UI.CreateNewReportPages
+{
+    /// <summary>
+    /// Interface for those create new report page that have the report definition ready to be returned when Next button is clicked
+    /// </summary>
+    internal interface INewReportPage
+    {
+        /// <summary>
+        /// Retrieves the selected report from the create new report page.
+        /// </summary>
+        /// <exception cref="NullReferenceException">If no report template is selected.</exception>
+        Report GetSelectedReport();
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace TorriRa.UI
+{
+	/// <summary>
+	/// generic comparer for use with the sort function of List<T>
+	/// </summary>
+	public sealed class GenericComparer<T> : IComparer<T>
+	{
+		#region SortOrder enumeration
+
+		public enum SortOrder
+		{
+			Ascending,
+			Descending
+		}
+
+		#endregion
+
+		private string _sortColumn;
+		private SortOrder _sortingOrder;
+
+		public GenericComparer(string sortColumn, SortOrder sortingOrder)
+		{
+			_sortColumn = sortColumn;
+			_sortingOrder = sortingOrder;
+		}
+
+		#region Properties
+
+		public string SortColumn
+		{
+			get { return _sortColumn; }
+		}
+
+		public SortOrder SortingOrder { get { return _sortingOrder; } }
+
+		#endregion
+
+		#region IComparer<T> Members
+
+		/// <summary>
+		/// Looks the property up by name on every call, so a name missing from T fails on the first
+		/// compare, as do values that are not IComparable.
+		/// </summary>
+		public int Compare(T x, T y)
+		{
+			PropertyInfo propertyInfo = typeof(T).GetProperty(_sortColumn);
+			IComparable obj1 = (IComparable)propertyInfo.GetValue(x, null);
+			IComparable obj2 = (IComparable)propertyInfo.GetValue(y, null);
+			if (_sortingOrder == SortOrder.Ascending)
+			{
+				// A null value in x fails here; a null in y is left to CompareTo.
+				return obj1.CompareTo(obj2);
+			}
+			else
+			{
+				// Descending order swaps the operands instead of negating the result.
+				return obj2.CompareTo(obj1);
+			}
+		}
+
+		#endregion
+	}
+}

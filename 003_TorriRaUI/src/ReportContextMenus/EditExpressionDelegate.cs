@@ -1,0 +1,6 @@
+using TorriRa.RDL;
+
+namespace TorriRa.UI.ReportContextMenus
+{
+    internal delegate void EditExpressionDelegate(Expression rdlExp);
+}

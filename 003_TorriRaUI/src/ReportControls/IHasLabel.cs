@@ -1,0 +1,11 @@
+namespace TorriRa.UI.ReportControls
+{
+    public interface IHasLabel
+    {
+        string Label
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TorriRa.UI.ReportControls
+{
+    public interface IHasText
+    {
+        string Text
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TorriRa.UI.ReportControls
+{
+    public interface ISelectedItemCollection<T> : TorriRa.ReportsCore.Collections.IObservableList<T> where T : class
+    {
+        /// <summary>
+        /// Replaces the whole selection with this one item.
+        /// </summary>
+        void SetTo(T item);
+    }
+}

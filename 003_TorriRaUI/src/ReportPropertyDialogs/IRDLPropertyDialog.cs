@@ -1,0 +1,7 @@
+namespace TorriRa.UI.ReportPropertyDialogs
+{
+    public interface IRDLPropertyDialog
+    {
+        void ShowPropDialog();
+    }
+}

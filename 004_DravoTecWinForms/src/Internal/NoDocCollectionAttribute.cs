@@ -1,0 +1,19 @@
+using System;
+using System.Security.Permissions;
+using System.Drawing.Imaging;
+using System.Drawing.Text;
+using System.Drawing.Printing;
+using System.Drawing.Drawing2D;
+using System.Resources;
+using System.Security;
+using Microsoft.Win32;
+namespace DravoTec.WinForms.Internal
+{
+    /// <summary>
+    /// Marker attribute for properties; it has no members.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class NoDocCollectionAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,293 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms.Adornments
+{
+	/// <summary>
+	/// Paints a border from two image layers: the trailing layer is always drawn with the shared
+	/// attributes, and the leading layer is drawn over it, unmodified, only where it has an image.
+	/// </summary>
+	internal sealed class ImageAdornmentPainter : BorderRenderer
+	{
+		private FileBorderSource source;
+		internal ImageLayer leadingLayer;
+		internal ImageLayer trailingLayer;
+		internal PainterFlags painterFlags;
+
+		public ImageAdornmentPainter(FileBorderSource i) : base(i)
+		{
+			this.source = i;
+			this.leadingLayer = this.source.bg;
+			this.trailingLayer = this.source.bh;
+			this.painterFlags = this.source.Flags;
+			if ((this.painterFlags & PainterFlags.InternalRectObj) != 0)
+				this.a(this.source.BorderType);
+		}
+
+		// =============================================================
+
+		public override void Draw(IGraphicsEx gx, BorderSection ofs, ref System.Drawing.Rectangle r)
+		{
+			// The leading frame may have no image, but the trailing frame is drawn
+			// unconditionally, so its image must be present for every section asked for.
+			ImageFrame leading = this.leadingLayer.bk(ofs);
+			ImageFrame trailing = this.trailingLayer.bk(ofs);
+
+			gx.DrawImage((System.Drawing.Image)trailing.b, r, trailing.a.X, trailing.a.Y, trailing.a.Width, trailing.a.Height, GraphicsUnit.Pixel, bm);
+
+			if (leading.b != null)
+				gx.DrawImage((System.Drawing.Image)leading.b, r, leading.a.X, leading.a.Y, leading.a.Width, leading.a.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+		}
+
+		public override void DrawTiled(IGraphicsEx gx, BorderSection ofs, ref System.Drawing.Rectangle r, int orientation, bool horizontal)
+		{
+			ImageFrame leading = this.leadingLayer.bk(ofs);
+			ImageFrame trailing = this.trailingLayer.bk(ofs);
+
+			System.Drawing.Rectangle leadRect = leading.a;
+			System.Drawing.Rectangle trailRect = trailing.a;
+
+			int nTrailX = trailRect.X;
+			int nTrailY = trailRect.Y;
+			int nTrailW = trailRect.Width;
+			int nTrailH = trailRect.Height;
+
+			int nLeadX = leadRect.X;
+			int nLeadY = leadRect.Y;
+			int nLeadW = leadRect.Width;
+			int nLeadH = leadRect.Height;
+
+			bool bTileTrailing = false;
+
+			// With MaskScale set and a nonzero orientation, the trailing image is tiled below
+			// rather than stretched; otherwise it is stretched here once.
+			if ((this.painterFlags & PainterFlags.MaskScale) != 0 && orientation != 0)
+				bTileTrailing = true;
+			else if (!horizontal)
+				gx.DrawImage((System.Drawing.Image)trailing.b, r, nTrailX, nTrailY + 1, nTrailW, nTrailH - 2, GraphicsUnit.Pixel, bm);
+			else
+				gx.DrawImage((System.Drawing.Image)trailing.b, r, nTrailX + 1, nTrailY, nTrailW - 2, nTrailH, GraphicsUnit.Pixel, bm);
+
+			// Orientation zero means stretch only: the leading image is stretched the same way and
+			// no tiling follows.
+			if (orientation == 0)
+			{
+				if (leading.b == null)
+					return;
+
+				if (!horizontal)
+					gx.DrawImage((System.Drawing.Image)leading.b, r, nLeadX, nLeadY + 1, nLeadW, nLeadH - 2, GraphicsUnit.Pixel, (ImageAttributes)null);
+				else
+					gx.DrawImage((System.Drawing.Image)leading.b, r, nLeadX + 1, nLeadY, nLeadW - 2, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+
+				return;
+			}
+
+			// The tile size comes from the leading frame even when the trailing image is being
+			// tiled, so both layers are assumed to share frame dimensions.
+			System.Drawing.Rectangle rcDest = new System.Drawing.Rectangle(r.Left, r.Top, leadRect.Width, leadRect.Height);
+			int nLimit;
+
+			if (horizontal)
+			{
+				if (bTileTrailing)
+				{
+					// Whole tiles are drawn while one still fits; for r from 0 to 25 with a
+					// 10-pixel tile, tiles land at 0 and 10, and the remaining 5 pixels are drawn
+					// as a clipped tile.
+					nLimit = r.Right - nTrailW;
+					while (rcDest.X <= nLimit)
+					{
+						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, bm);
+						rcDest.X += nTrailW;
+					}
+
+					if (rcDest.X < r.Right)
+					{
+						rcDest.Width = r.Right - rcDest.X;
+						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, rcDest.Width, nTrailH, GraphicsUnit.Pixel, bm);
+					}
+
+					// The destination is reset so the leading pass starts again at the panel's
+					// left edge.
+					rcDest = new System.Drawing.Rectangle(r.Left, r.Top, leadRect.Width, leadRect.Height);
+				}
+
+				if (leading.b == null)
+					return;
+
+				nLimit = r.Right - nLeadW;
+				while (rcDest.X <= nLimit)
+				{
+					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, nLeadX, nLeadY, nLeadW, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					rcDest.X += nLeadW;
+				}
+
+				if (rcDest.X < r.Right)
+				{
+					rcDest.Width = r.Right - rcDest.X;
+					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, nLeadX, nLeadY, rcDest.Width, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+				}
+			}
+			else
+			{
+				if (bTileTrailing)
+				{
+					nLimit = r.Bottom - nTrailH;
+					while (rcDest.Y <= nLimit)
+					{
+						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, bm);
+						rcDest.Y += nTrailH;
+					}
+
+					if (rcDest.Y < r.Bottom)
+					{
+						rcDest.Height = r.Bottom - rcDest.Y;
+						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, nTrailW, rcDest.Height, GraphicsUnit.Pixel, bm);
+					}
+
+					rcDest = new System.Drawing.Rectangle(r.Left, r.Top, leadRect.Width, leadRect.Height);
+				}
+
+				if (leading.b == null)
+					return;
+
+				nLimit = r.Bottom - nLeadH;
+				while (rcDest.Y <= nLimit)
+				{
+					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, leadRect.X, leadRect.Y, leadRect.Width, leadRect.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+					rcDest.Y += nLeadH;
+				}
+
+				if (rcDest.Y < r.Bottom)
+				{
+					rcDest.Height = r.Bottom - rcDest.Y;
+					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, leadRect.X, leadRect.Y, nLeadW, rcDest.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+				}
+			}
+		}
+
+		// =================================================================
+		private void DrawCorner(IGraphicsEx gx, BorderSection frameofs, Point ptPt, ImageAttributes ClrAttr)
+		{
+			ImageFrame adSrc = this.trailingLayer.bk(frameofs);
+			System.Drawing.Rectangle rcSrc = adSrc.a;
+
+			// For right or bottom corners the anchor is the outer point, so the corner image is
+			// shifted back by its own size to end exactly at that point.
+			if ((frameofs & BorderSection.g) != 0)
+				ptPt.X -= rcSrc.Width;
+
+			if ((frameofs & BorderSection.c) != 0)
+				ptPt.Y -= rcSrc.Height;
+
+			System.Drawing.Rectangle rcDest = new System.Drawing.Rectangle(ptPt, rcSrc.Size);
+
+			gx.DrawImage((System.Drawing.Image)adSrc.b, rcDest, rcSrc.X, rcSrc.Y, rcSrc.Width, rcSrc.Height, GraphicsUnit.Pixel, ClrAttr);
+		} //DrawCorner
+
+		public override void PaintCorners(ref PaintInfo pi, ref System.Drawing.Rectangle r)
+		{
+			// All four corners share one colour-mapping attributes object, which is disposed once
+			// they are drawn.
+			ImageAttributes ClrAttr = BorderRenderer.a(pi.adornmentInfo.clrExternal);
+			IGraphicsEx gx = pi.gx;
+
+			DrawCorner(gx, BorderSection.a7, new Point(0, 0), ClrAttr);
+			DrawCorner(gx, BorderSection.a8, new Point(r.Right, 0), ClrAttr);
+			DrawCorner(gx, BorderSection.a9, new Point(0, r.Bottom), ClrAttr);
+			DrawCorner(gx, BorderSection.ba, new Point(r.Right, r.Bottom), ClrAttr);
+
+			ClrAttr.Dispose();
+		} //PaintCorners
+
+		public override bool ShrinkContentRect(ref System.Drawing.Rectangle rcObj, bool bInside, AdornmentPainter painter)
+		{
+			// If the base class has already adjusted the rectangle, the image frame measurement is
+			// skipped.
+			if (base.ShrinkContentRect(ref rcObj, bInside, painter))
+				return true;
+
+			System.Drawing.Size szT = this.GetCornerSize(BorderSection.a);
+			System.Drawing.Size szB = this.GetCornerSize(BorderSection.c);
+			System.Drawing.Size szL = this.GetCornerSize(BorderSection.e);
+			System.Drawing.Size szR = this.GetCornerSize(BorderSection.g);
+
+			// The content rectangle loses the top and bottom thickness vertically and the left and
+			// right thickness horizontally; a 20-pixel top and 5-pixel bottom take 25 off the
+			// height.
+			rcObj.Y += szT.Height;
+			rcObj.Height -= szT.Height + szB.Height;
+			rcObj.X += szL.Width;
+			rcObj.Width -= szL.Width + szR.Width;
+
+			return true;
+		} //ShrinkContentRect
+
+		public override System.Drawing.Size GetCornerSize(BorderSection ofs)
+		{
+			// When the leading layer's bk() is true, sizes are taken from the trailing layer
+			// instead.
+			ImageLayer layer = this.leadingLayer.bk() ? this.trailingLayer : this.leadingLayer;
+
+			if ((int)ofs != 0)
+			{
+				ImageFrame frame = layer.bk(ofs);
+				if (frame.b == null)
+					return this.trailingLayer.bk(ofs).a.Size;
+
+				return layer.bk(ofs).a.Size;
+			}
+
+			BorderSection firstOfs;
+			BorderSection secondOfs;
+
+			if ((int)ofs > 512)
+			{
+				if (ofs == BorderSection.c)
+				{
+					firstOfs = BorderSection.aq;
+					secondOfs = BorderSection.@as;
+				}
+				else if (ofs == BorderSection.e)
+				{
+					firstOfs = BorderSection.al;
+					secondOfs = BorderSection.aq;
+				}
+				else if (ofs == BorderSection.g)
+				{
+					firstOfs = BorderSection.an;
+					secondOfs = BorderSection.@as;
+				}
+				else
+					return new System.Drawing.Size(0, 0);
+			}
+			else
+			{
+				if (ofs == BorderSection.a)
+				{
+					firstOfs = BorderSection.al;
+					secondOfs = BorderSection.an;
+				}
+				else if (ofs == BorderSection.b)
+				{
+					firstOfs = BorderSection.ao;
+					secondOfs = BorderSection.ap;
+				}
+				else
+					return new System.Drawing.Size(0, 0);
+			}
+
+			System.Drawing.Size szFirst = layer.bk(firstOfs).a.Size;
+			System.Drawing.Size szSecond = layer.bk(secondOfs).a.Size;
+
+			// An edge's thickness is the larger of its two adjacent corner images, taken per
+			// dimension, so corners of different sizes do not cut into the content.
+			return new System.Drawing.Size(Math.Max(szFirst.Width, szSecond.Width),
+				Math.Max(szFirst.Height, szSecond.Height));
+		}
+	}
+}
