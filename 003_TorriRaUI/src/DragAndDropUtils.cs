@@ -484,7 +484,7 @@ namespace TorriRa.UI
                 System.Drawing.SizeF strSize = new System.Drawing.SizeF();
                 if (field is Field)
                 {
-                    expressionString = RDLUtils.GetDefaultFieldExpression(
+                    expressionString = RDLUtil.GetDefaultFieldExpression(
                                             (Field)field,
                                             regionCtrl.ReportItemCollection);
                     strSize = CommonTools.MeasureString(expressionString);

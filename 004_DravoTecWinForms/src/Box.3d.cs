@@ -142,15 +142,15 @@ namespace DravoTec.WinForms {
 
     public static void DrawWatermark( IGraphicsEx gx, Chart chart, float opacity ) {
 			// Draw water mark
-			if ( zl == null )
-				zl = (Image)Chart.b( "Watermark.png", true );
+			if ( watermark == null )
+				watermark = (Image)Chart.GetInvariantResource( "Watermark.png", true );
 
-      if ( zl != null ) {
+      if ( watermark != null ) {
         IAmbient ambient = chart;
         ScaleInfoBase scaleInfo = ambient.ScaleInfo;
 
         Rectangle r = scaleInfo.m_rcChart;
-        DrawingHelpers.DrawImageLayout( gx, ref r, zl, DrawingHelpers.ImageLayout2.Tile, chart.PlotAreaColor, opacity );
+        DrawingHelpers.DrawImageLayout( gx, ref r, watermark, DrawingHelpers.ImageLayout2.Tile, chart.PlotAreaColor, opacity );
 
         Version version = DrawingHelpers.GetAssemblyVersion();
         string hello = string.Format( ambient.Culture, "DravoTec {0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision );
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms {
 
       if (!realTime || retObject != null)
         return retObject;
-      return new PointTrackObject(dataSeries, m_currentSeries, m_currentPoint, (m_flags & PaintMarkFlags.InBetween) == 0, zj);
+      return new PointTrackObject(dataSeries, m_currentSeries, m_currentPoint, (m_flags & PaintMarkFlags.InBetween) == 0, trackContext);
     }
   }
 }

@@ -34,10 +34,10 @@ namespace DravoTec.WinForms
 
 		private void InitializeComponent()
 		{
-			this.BackColor = this.rz.Get(this);
+			this.BackColor = this.backColorAmbient.Get(this);
 			this.SetStyle(ControlStyles.UserPaint | ControlStyles.Opaque | ControlStyles.Selectable| ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
 			ChartSurface drawControl_new = new DravoTec.WinForms.ChartSurface(this);
-			this.uj = drawControl_new;
+			this.chartStateTracker = drawControl_new;
 			this.Controls.Add(drawControl_new);
 		}
 
@@ -142,7 +142,7 @@ namespace DravoTec.WinForms
 		{
 			// Forces a resize pass when the layout has no size yet, so sizes are set before the
 			// base handler raises HandleCreated.
-			if (!this.th.HasSize)
+			if (!this.frame.HasSize)
 			{
 				this.OnResize(e);
 			}
@@ -154,14 +154,14 @@ namespace DravoTec.WinForms
 			base.OnVisibleChanged(e);
 			// The base call comes first, so VisibleChanged is still raised when bar notification
 			// is suppressed.
-			if ((this.sf & ChartStateFlags.SuppressVisibleEvents) != 0)
+			if ((this.stateFlags & ChartStateFlags.SuppressVisibleEvents) != 0)
 			{
 				return;
 			}
-			this.th.SendBarEvent(DravoTec.WinForms.Internal.BarEvent.ParentVisible, this.Visible);
+			this.frame.SendBarEvent(DravoTec.WinForms.Internal.BarEvent.ParentVisible, this.Visible);
 			// Becoming visible with a pending children repaint switches to interactive mode
 			// without installing bars, which also clears that pending flag.
-			if (this.Visible && (this.sp.m_pendingUpdates & RepaintChildren) != 0)
+			if (this.Visible && (this.scaleInfo.m_pendingUpdates & RepaintChildren) != 0)
 			{
 				this.SwitchToInteractiveMode(false);
 			}
@@ -180,12 +180,12 @@ namespace DravoTec.WinForms
 		{
 			// Counts nested BeginInit/EndInit pairs; the counter must return to its starting value
 			// once each pair closes.
-			this.ui++;
+			this.designerInitState++;
 		}
 
 		void System.ComponentModel.ISupportInitialize.EndInit()
 		{
-			this.ui--;
+			this.designerInitState--;
 		}
 
 		public override Font Font
@@ -193,9 +193,9 @@ namespace DravoTec.WinForms
 			get
 			{
 				// A font held in te takes precedence over the inherited control font.
-				if (this.te != null)
+				if (this.font != null)
 				{
-					return this.te;
+					return this.font;
 				}
 				return base.Font;
 			}
@@ -250,28 +250,28 @@ namespace DravoTec.WinForms
 		{
 			// Font is serialized only while the CustomFont flag is set; ResetFont clears that
 			// flag.
-			return (this.sf & ChartStateFlags.CustomFont) != 0;
+			return (this.stateFlags & ChartStateFlags.CustomFont) != 0;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void ResetFont()
 		{
-			DrawingHelpers.DisposeFont(ref this.te, true);
-			this.sf &= ~ChartStateFlags.CustomFont;
+			DrawingHelpers.DisposeFont(ref this.font, true);
+			this.stateFlags &= ~ChartStateFlags.CustomFont;
 			this.ProcessRepaint(RepaintChildren);
 		}
 
 		internal void RecreateHandle(bool keepDrawControl)
 		{
-			if (this.th != null)
+			if (this.frame != null)
 			{
                 // When the draw control is not kept, it is added back as a child after the bars
                 // are deleted.
-                this.th.DeleteAll(keepDrawControl, this.uj);
+                this.frame.DeleteAll(keepDrawControl, this.chartStateTracker);
 			}
 			if (!keepDrawControl)
 			{
-				this.Controls.Add(this.uj);
+				this.Controls.Add(this.chartStateTracker);
 			}
 		}
 
@@ -281,7 +281,7 @@ namespace DravoTec.WinForms
 			// the adjusted flags.
 			this.AlterCustomDCFlags( ref repaintFlags );
 
-			if ((this.sf & ChartStateFlags.SuspendRepaint) != 0)
+			if ((this.stateFlags & ChartStateFlags.SuspendRepaint) != 0)
 			{
 				return;
 			}
@@ -294,57 +294,57 @@ namespace DravoTec.WinForms
 			if ((repaintFlags & RepaintSize) != 0)
 			{
 				int sizeArgument = plotArea ? 1 : 0;
-				if (this.uj != null && plotArea)
+				if (this.chartStateTracker != null && plotArea)
 				{
-					this.uj.Invalidate(true);
+					this.chartStateTracker.Invalidate(true);
 				}
 				// The legend box is told of a size change when all bars, the legend or the plot
 				// are flagged. The data grid uses the same rule with its own flag in place of the
 				// legend's.
-				if (((repaintFlags & (RepaintAllBars | RepaintLegendBox | RepaintPlot)) != 0) && this.tf != null)
+				if (((repaintFlags & (RepaintAllBars | RepaintLegendBox | RepaintPlot)) != 0) && this.legendBox != null)
 				{
-					((DravoTec.WinForms.Internal.IDockableBar)this.tf).BarEvent(DravoTec.WinForms.Internal.BarEvent.SizeChanged, sizeArgument);
+					((DravoTec.WinForms.Internal.IDockableBar)this.legendBox).BarEvent(DravoTec.WinForms.Internal.BarEvent.SizeChanged, sizeArgument);
 				}
-				if (((repaintFlags & (RepaintAllBars | RepaintDataGrid | RepaintPlot)) != 0) && this.tg != null)
+				if (((repaintFlags & (RepaintAllBars | RepaintDataGrid | RepaintPlot)) != 0) && this.dataGrid != null)
 				{
-					((DravoTec.WinForms.Internal.IDockableBar)this.tg).BarEvent(DravoTec.WinForms.Internal.BarEvent.SizeChanged, sizeArgument);
+					((DravoTec.WinForms.Internal.IDockableBar)this.dataGrid).BarEvent(DravoTec.WinForms.Internal.BarEvent.SizeChanged, sizeArgument);
 				}
 			}
 			else
 			{
 				// With IgnoreInvalDraw set, a plot repaint leaves the drawing surface alone unless
 				// the size also changed.
-				if (plotArea && this.uj != null && (this.sp.m_flags & DravoTec.WinForms.Internal.ScaleFlags.IgnoreInvalDraw) == 0)
+				if (plotArea && this.chartStateTracker != null && (this.scaleInfo.m_flags & DravoTec.WinForms.Internal.ScaleFlags.IgnoreInvalDraw) == 0)
 				{
-					this.uj.Invalidate();
+					this.chartStateTracker.Invalidate();
 				}
 
 				// When the plot and all bars are flagged together, one broadcast Repaint replaces
 				// the individual bar repaints.
 				if (plotArea && (repaintFlags & RepaintAllBars) != 0)
 				{
-					if (this.th != null)
+					if (this.frame != null)
 					{
-						this.th.SendBarEvent(DravoTec.WinForms.Internal.BarEvent.Repaint, null);
+						this.frame.SendBarEvent(DravoTec.WinForms.Internal.BarEvent.Repaint, null);
 					}
 				}
 				else
 				{
-					if (((repaintFlags & RepaintLegendBox) != 0) && this.tf != null)
+					if (((repaintFlags & RepaintLegendBox) != 0) && this.legendBox != null)
 					{
-						this.tf.Repaint();
+						this.legendBox.Repaint();
 					}
-					if (((repaintFlags & RepaintDataGrid) != 0) && this.tg != null)
+					if (((repaintFlags & RepaintDataGrid) != 0) && this.dataGrid != null)
 					{
-						this.tg.Repaint();
+						this.dataGrid.Repaint();
 					}
-					if (((repaintFlags & RepaintToolBar) != 0) && this.tj != null)
+					if (((repaintFlags & RepaintToolBar) != 0) && this.primaryToolBar != null)
 					{
-						this.tj.Repaint();
+						this.primaryToolBar.Repaint();
 					}
-					if (((repaintFlags & RepaintSecondaryToolBar) != 0) && this.tk != null)
+					if (((repaintFlags & RepaintSecondaryToolBar) != 0) && this.bottomToolBar != null)
 					{
-						this.tk.Repaint();
+						this.bottomToolBar.Repaint();
 					}
 				}
 
@@ -370,9 +370,9 @@ namespace DravoTec.WinForms
 		private void UpdateDoubleBuffer()
 		{
 			bool doubleBuffer;
-			if ((this.rv & ChartStyles.DoubleBuffer) != 0)
+			if ((this.chartStyles & ChartStyles.DoubleBuffer) != 0)
 			{
-				DravoTec.WinForms.Internal.IAdornment adorn = this.th.Border;
+				DravoTec.WinForms.Internal.IAdornment adorn = this.frame.Border;
 				// Buffering the control itself needs the DoubleBuffer style and a border that is
 				// either absent or has the transparent flag (0x10).
 				doubleBuffer = (adorn == null) || (((int)adorn.Flags & AdornmentFlagTransparent) != 0);
@@ -390,11 +390,11 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private void UpdateDoubleBufferAndCaching()
 		{
-			bool doubleBuffer = ((this.rv & ChartStyles.DoubleBuffer) != 0);
+			bool doubleBuffer = ((this.chartStyles & ChartStyles.DoubleBuffer) != 0);
 			// The surface is buffered only when DoubleBuffer is on and CacheImage is off.
-			this.uj.SetControlStyle(ControlStyles.OptimizedDoubleBuffer, doubleBuffer && !this.HasChartStyle(ChartStyles.CacheImage));
+			this.chartStateTracker.SetControlStyle(ControlStyles.OptimizedDoubleBuffer, doubleBuffer && !this.HasChartStyle(ChartStyles.CacheImage));
 
-			this.th.SendBarEvent(DravoTec.WinForms.Internal.BarEvent.SetDoubleBuffer, doubleBuffer);
+			this.frame.SendBarEvent(DravoTec.WinForms.Internal.BarEvent.SetDoubleBuffer, doubleBuffer);
 
 			// must fall back on the other style
 			this.UpdateDoubleBuffer();
@@ -414,11 +414,11 @@ namespace DravoTec.WinForms
         /// <param name="installBars">Install bars or not</param>
         private void SwitchToInteractiveMode( bool installBars )
         {
-            this.sp.RefreshScale();
-            this.sp.m_pendingUpdates &= ~(RepaintChildren | PendingLayout);
+            this.scaleInfo.RefreshScale();
+            this.scaleInfo.m_pendingUpdates &= ~(RepaintChildren | PendingLayout);
 
             DravoTec.WinForms.Internal.LayoutFlag layoutFlag = DravoTec.WinForms.Internal.LayoutFlag.Interactive;
-            if ( this.sl.IsRuntimeLocked() )
+            if ( this.license.IsRuntimeLocked() )
             {
                 layoutFlag |= DravoTec.WinForms.Internal.LayoutFlag.IgnoreBars;
             }
@@ -427,14 +427,14 @@ namespace DravoTec.WinForms
                 layoutFlag |= DravoTec.WinForms.Internal.LayoutFlag.FullLayout;
             }
 
-            this.th.RecalcLayout(null, layoutFlag);
+            this.frame.RecalcLayout(null, layoutFlag);
         }
 
 		private Rectangle DrawControlRectangle
 		{
 			get
 			{
-				return this.uj.ClientRectangle;
+				return this.chartStateTracker.ClientRectangle;
 			}
 		}
 
@@ -472,7 +472,7 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				return this.uj;
+				return this.chartStateTracker;
 			}
 		}
 
@@ -519,12 +519,12 @@ namespace DravoTec.WinForms
 				// reflects the latest check.
 				System.Security.Permissions.SecurityPermission perm = new System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode);
 				perm.Demand();
-				this.sf |= ChartStateFlags.CustomDownload;
+				this.stateFlags |= ChartStateFlags.CustomDownload;
 				return true;
 			}
 			catch (System.Security.SecurityException)
 			{
-				this.sf &= ~ChartStateFlags.CustomDownload;
+				this.stateFlags &= ~ChartStateFlags.CustomDownload;
 				return false;
 			}
 		}
@@ -601,25 +601,25 @@ namespace DravoTec.WinForms
 
 		internal void HighlightObject( DravoTec.WinForms.Internal.IUIObject hit )
 		{
-			DravoTec.WinForms.Internal.Highlight.IHighlightManager highlightMgrFloat = this.sy;
+			DravoTec.WinForms.Internal.Highlight.IHighlightManager highlightMgrFloat = this.highlightAttributes;
             highlightMgrFloat.ShowHighlightedObject( hit, MouseButtons.Right );
-			// ul records that this call took a lock, so UpdateHighlight releases only a lock that
+			// highlightLocked records that this call took a lock, so UpdateHighlight releases only a lock that
 			// was actually taken.
-			this.ul = true;
+			this.highlightLocked = true;
 			highlightMgrFloat.Lock(1);
-			this.tl.userCommandPending = true;
+			this.commandUi.userCommandPending = true;
 		}
 
         internal void UpdateHighlight( bool showLabel )
         {
-			if (!this.ul)
+			if (!this.highlightLocked)
 			{
 				return;
 			}
-			// Clearing ul before unlocking means a second call does nothing rather than unlocking
+			// Clearing highlightLocked before unlocking means a second call does nothing rather than unlocking
 			// twice.
-			this.ul = false;
-			DravoTec.WinForms.Internal.Highlight.IHighlightManager highlightMgrFloat = this.sy;
+			this.highlightLocked = false;
+			DravoTec.WinForms.Internal.Highlight.IHighlightManager highlightMgrFloat = this.highlightAttributes;
 			highlightMgrFloat.Lock(-1);
 			if (showLabel)
 			{
@@ -689,7 +689,7 @@ namespace DravoTec.WinForms
 
 		void DravoTec.WinForms.Internal.IAmbientDisplay.ShowContextMenu(System.Drawing.Point position, DravoTec.WinForms.Internal.IUIObject hit, bool showOnlyCustomizableItems)
 		{
-            this.uj.ShowContextMenu(position, hit, showOnlyCustomizableItems);
+            this.chartStateTracker.ShowContextMenu(position, hit, showOnlyCustomizableItems);
 		}
 
 		#endregion
@@ -707,17 +707,17 @@ namespace DravoTec.WinForms
 
         void DravoTec.WinForms.Internal.IDataAmbient.InvalidatePoint( int seriesIndex, DravoTec.WinForms.Internal.GalleryProp propGallery, bool drawData, bool useDeclareExts, int item )
         {
-            this.uj.InvalidateMarkers(seriesIndex, propGallery, drawData, useDeclareExts, item);
+            this.chartStateTracker.InvalidateMarkers(seriesIndex, propGallery, drawData, useDeclareExts, item);
             // The data grid is repainted only when it is visible.
-            if (DravoTec.WinForms.Internal.CommandHelper.IsBarVisible(this.tg))
+            if (DravoTec.WinForms.Internal.CommandHelper.IsBarVisible(this.dataGrid))
             {
-                this.tg.Repaint();
+                this.dataGrid.Repaint();
             }
         }
 
         void DravoTec.WinForms.Internal.IDataAmbient.ScrollPlotArea(int direction, bool repaint, bool installBars)
         {
-            this.uj.InvalidateRegion(direction, repaint, installBars);
+            this.chartStateTracker.InvalidateRegion(direction, repaint, installBars);
         }
 
         #endregion

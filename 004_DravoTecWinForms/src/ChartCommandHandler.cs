@@ -167,13 +167,13 @@ namespace DravoTec.WinForms
 			{
 				bool bEnabled;
 				command = commands.GetCommandFromIndex(25); // Font
-				command.Enabled = chart.a(AllowChanges.Fonts);
+				command.Enabled = chart.IsChangeAllowed(AllowChanges.Fonts);
 
-				bEnabled = chart.a(AllowChanges.Clipboard);
+				bEnabled = chart.IsChangeAllowed(AllowChanges.Clipboard);
 				command = commands.GetCommandFromIndex(17);  // Copy
 				command.Enabled = bEnabled;
 
-				bEnabled = chart.a(AllowChanges.Print);
+				bEnabled = chart.IsChangeAllowed(AllowChanges.Print);
 
 				command = commands.GetCommandFromIndex(2);  // Print commands
 				command.Enabled = bEnabled;
@@ -241,7 +241,7 @@ namespace DravoTec.WinForms
 
 				// Title editing is disabled when the first title is rich text. With no titles it
 				// stays enabled, and EditTitle then adds one.
-				command.Enabled = chart.a(AllowChanges.Titles) && (chart.Titles.Count == 0 || !chart.Titles[0].RichText);
+				command.Enabled = chart.IsChangeAllowed(AllowChanges.Titles) && (chart.Titles.Count == 0 || !chart.Titles[0].RichText);
 
 				command = commands.GetCommandFromIndex(97);
 				((ICommand)command).State = CommandStates.Clear | CommandStates.Invalidate;
@@ -281,10 +281,10 @@ namespace DravoTec.WinForms
 				bool bView3D = chart.View3D.Enabled;
 				command = commands.GetCommandFromIndex(5);
 				command.Checked = bView3D;
-				command.Enabled = ((ambient.GlobalAttributes.typeProp & GalleryProp.No3D) == 0) && chart.a(AllowChanges.View3D);
+				command.Enabled = ((ambient.GlobalAttributes.typeProp & GalleryProp.No3D) == 0) && chart.IsChangeAllowed(AllowChanges.View3D);
 
 				bool enabled = false;
-				if (bView3D && chart.a(AllowChanges.Rotate))
+				if (bView3D && chart.IsChangeAllowed(AllowChanges.Rotate))
 					enabled = ((ambient.GlobalAttributes.typeProp & (GalleryProp.No3D | GalleryProp.No3DView)) != 0) ? false : true;
 
 				command = commands.GetCommandFromIndex(81);
@@ -424,10 +424,10 @@ namespace DravoTec.WinForms
 					break;
 				case CommandId.Gallery:
 					if (cea.nNotify == CommandEventNotify.ComboBoxNotify)
-						chart.a(-1, idParm);
+						chart.ChangeGallery(-1, idParm);
 					break;
 				case CommandId.Line:
-					chart.a(-1, 29481 + idParm);
+					chart.ChangeGallery(-1, 29481 + idParm);
 					break;
 				case CommandId.PaletteSelector:
 					palettes = ((DravoTec.WinForms.Internal.IContainerX)chart).PaletteNames;
@@ -594,7 +594,7 @@ namespace DravoTec.WinForms
 					}
 					catch (System.Drawing.Printing.InvalidPrinterException ipe)
 					{
-						chart.b(ipe.Message, null);
+						chart.ShowErrorMessage(ipe.Message, null);
 					}
 					return;
 				case CommandId.ExportBitmap:
@@ -667,7 +667,7 @@ namespace DravoTec.WinForms
 					}
 					catch (System.Drawing.Printing.InvalidPrinterException ipe)
 					{
-						chart.b(ipe.Message, null);
+						chart.ShowErrorMessage(ipe.Message, null);
 					}
 					return;
 				case CommandId.Font:
@@ -681,7 +681,7 @@ namespace DravoTec.WinForms
 					}
 					catch (System.Drawing.Printing.InvalidPrinterException ipe)
 					{
-						chart.b(ipe.Message, null);
+						chart.ShowErrorMessage(ipe.Message, null);
 					}
 					return;
 				case CommandId.Rotate:
@@ -706,7 +706,7 @@ namespace DravoTec.WinForms
 
 		internal void ShowPermissionError(Exception e)
 		{
-			chart.b(ambient.GetStringFromTable("NoPermission"), null);
+			chart.ShowErrorMessage(ambient.GetStringFromTable("NoPermission"), null);
 		}
 
 		internal void OnDrawItem(object sender, DrawItemCmdEventArgs e)
@@ -813,7 +813,7 @@ namespace DravoTec.WinForms
 				}
 				catch (System.Exception e)
 				{
-					chart.b(ambient.GetStringFromTable("ErrRead"), e.Message);
+					chart.ShowErrorMessage(ambient.GetStringFromTable("ErrRead"), e.Message);
 				}
 				finally
 				{
@@ -843,7 +843,7 @@ namespace DravoTec.WinForms
 				}
 				catch (System.Exception e)
 				{
-					chart.b(ambient.GetStringFromTable("ErrWrite"), e.Message);
+					chart.ShowErrorMessage(ambient.GetStringFromTable("ErrWrite"), e.Message);
 				}
 				finally
 				{

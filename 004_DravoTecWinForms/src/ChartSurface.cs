@@ -110,7 +110,7 @@ namespace DravoTec.WinForms
             this.RequestRepaint();
         }
 
-        string IToolTipSource.a(Point point)
+        string IToolTipSource.GetToolTipText(Point point)
         {
             // While a mouse extension handles moves, no tooltip text is supplied.
             if (extensionHandled)
@@ -124,7 +124,7 @@ namespace DravoTec.WinForms
             return args.Text;
         }
 
-        bool IToolTipSource.a()
+        bool IToolTipSource.IsToolTipEnabled()
         {
             // Tooltips are suppressed while a drag is being tracked.
             return chart.ToolTips && tracker == null;
@@ -179,7 +179,7 @@ namespace DravoTec.WinForms
             {
                 return;
             }
-            bool useCache = chart.b(ChartStyles.CacheImage);
+            bool useCache = chart.HasChartStyle(ChartStyles.CacheImage);
             IGraphicsEx graphics;
             if (useCache)
             {
@@ -483,7 +483,7 @@ namespace DravoTec.WinForms
             {
                 highlightManager.OnMouseMove(e.X, e.Y, this);
             }
-            if (chart.a(AllowChanges.ResizePanes))
+            if (chart.IsChangeAllowed(AllowChanges.ResizePanes))
             {
                 // The cursor is restored before searching again, so leaving a splitter does not
                 // keep the split cursor.
@@ -514,10 +514,10 @@ namespace DravoTec.WinForms
             if (link != null)
             {
                 SetHandCursor();
-                chart.a(link);
+                chart.AttachHyperlink(link);
                 return;
             }
-            chart.a((ILink) null);
+            chart.AttachHyperlink((ILink) null);
             RestoreCursor();
         }
 
@@ -564,7 +564,7 @@ namespace DravoTec.WinForms
         int IUIObject.GetCommandMenu()
         {
             ICommand command = ambient.GetCommand(CommandId.EditTitle);
-            if (chart.a(AllowChanges.Titles))
+            if (chart.IsChangeAllowed(AllowChanges.Titles))
             {
                 if (chart.Titles.Count > 0)
                 {
@@ -1055,9 +1055,9 @@ namespace DravoTec.WinForms
         {
             AxisPageBase[] pages = new AxisPageBase[3];
             chart.EnsureStringsResources();
-            pages[0] = new ChartSettingsPanel(chart.b("UI.GeneralPage", typeof (ResourceSetOptimized)));
-            pages[1] = new SeriesPropertyPage(chart.b("UI.SeriesPage", typeof (ResourceSetOptimized)));
-            pages[2] = new AxisSettingsPage(chart.b("UI.AxisPage", typeof (ResourceSetOptimized)));
+            pages[0] = new ChartSettingsPanel(chart.LoadResourceSet("UI.GeneralPage", typeof (ResourceSetOptimized)));
+            pages[1] = new SeriesPropertyPage(chart.LoadResourceSet("UI.SeriesPage", typeof (ResourceSetOptimized)));
+            pages[2] = new AxisSettingsPage(chart.LoadResourceSet("UI.AxisPage", typeof (ResourceSetOptimized)));
             return pages;
         }
 

@@ -8,7 +8,7 @@ namespace DravoTec.WinForms
 	/// <summary>
 	/// Base implicit class for collection classes that require calculation of maximum label width, such as <see cref="LegendLabelCollection"/>, <see cref="LegendKeyCollection"/>, or <see cref="Axis.Labels"/>.
 	/// </summary>
-	public abstract class LabelAwareCollection: RequiresAmbientCollection, IRequiresAmbient, IPersistable, ILabelCollection, LabelStore
+	public abstract class LabelAwareCollection: RequiresAmbientCollection, IRequiresAmbient, IPersistable, ILabelCollection, IAttributesCollection
 	{
 		bool sizeValid;
 		bool countValid;
@@ -302,7 +302,7 @@ namespace DravoTec.WinForms
 			}
 			Ambient.Repaint((RepaintFlags)repaintFlags);
 		}
-		void LabelStore.a(int index, string text)
+		void IAttributesCollection.SetName(int index, string text)
 		{
 			UpdateText(index, text);
 		}
@@ -318,7 +318,7 @@ namespace DravoTec.WinForms
 			ILabelStoreHost aware = item as ILabelStoreHost;
 			// The item is attached to this collection before its text is recorded, and it must
 			// implement ILabelStoreHost or the cast yields null.
-			aware.a(this);
+			aware.SetOwner(this);
 			UpdateText(index, aware.Text);
 		}
 		///	<summary>

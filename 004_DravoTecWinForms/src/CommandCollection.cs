@@ -73,9 +73,9 @@ namespace DravoTec.WinForms {
 			}
 			// The stream and the reader are set together in Init and Merge, so checking the reader
 			// is enough to close both.
-			if (resources.c != null) {
-				resources.c.Close();
-				resources.b.Close();
+			if (resources.reader != null) {
+				resources.reader.Close();
+				resources.stream.Close();
 			}
 		}
 
@@ -129,7 +129,7 @@ namespace DravoTec.WinForms {
 		}
 
 		private Image GetResourceImage(string resName) {
-			return (Image) resources.a.GetObject(resName);
+			return (Image) resources.resourceSet.GetObject(resName);
 		}
 
 		private void InitImage() {
@@ -191,9 +191,9 @@ namespace DravoTec.WinForms {
 		}
 
 		void ICommandCollection.Init(ResourceSet r, int imageSize, int first, int last, int reserved, ILinkHost linkHost) {
-			ResourceSet save = resources.a;
-			resources.a = r;
-			object blob = resources.a.GetObject("Commands");
+			ResourceSet save = resources.resourceSet;
+			resources.resourceSet = r;
+			object blob = resources.resourceSet.GetObject("Commands");
 			string blobs = blob as string;
 			byte [] blobb;
 			// The command table can be stored as a base64 string or as raw bytes.
@@ -201,8 +201,8 @@ namespace DravoTec.WinForms {
 				blobb = Convert.FromBase64String(blobs);
 			else
 				blobb = (byte[]) blob;
-			resources.b = new MemoryStream(blobb, false);
-			resources.c = new BinaryReader(resources.b);
+			resources.stream = new MemoryStream(blobb, false);
+			resources.reader = new BinaryReader(resources.stream);
 			// When resources were already loaded and first is -1, this is only a change of
 			// language. The texts of the existing base commands are reloaded, keyed by slot number
 			// written in the invariant culture, and the counts and IDs stay unchanged.
@@ -214,7 +214,7 @@ namespace DravoTec.WinForms {
 				}
 				return;
 			}
-			baseCount = resources.c.ReadInt32();
+			baseCount = resources.reader.ReadInt32();
 			if (count == 0)
 				count = baseCount;
 			firstId = first;
@@ -237,18 +237,18 @@ namespace DravoTec.WinForms {
 			((ICommandCollection) this).DelayedInit(true);
 			// The add-on table is read through the same resource fields, so the current ones are
 			// saved here and restored after the new commands are built.
-			ResourceSet save = resources.a;
-			MemoryStream saves = resources.b;
-			BinaryReader savec = resources.c;
-			resources.a = r;
-			object blob = resources.a.GetObject("Commands");
+			ResourceSet save = resources.resourceSet;
+			MemoryStream saves = resources.stream;
+			BinaryReader savec = resources.reader;
+			resources.resourceSet = r;
+			object blob = resources.resourceSet.GetObject("Commands");
 			byte [] blobb;
 			if (blob is string) {
 				blobb = Convert.FromBase64String((string) blob);
 			} else
 				blobb = (byte[]) blob;
-			resources.b = new MemoryStream(blobb, false);
-			resources.c = new BinaryReader(resources.b);
+			resources.stream = new MemoryStream(blobb, false);
+			resources.reader = new BinaryReader(resources.stream);
 			Image img = GetResourceImage("Image");
 			// New icons go after the existing ones. offset is the first icon slot of the add-on.
 			int offset = AppendImage(img);
@@ -260,16 +260,16 @@ namespace DravoTec.WinForms {
 				Command ch = new Command(this, ref resources, count, cm, commandCnt, offset);
 				commands[count++] = ch;
 			}
-			resources.b.Close();
-			resources.c.Close();
-			resources.a = save;
-			resources.b = saves;
-			resources.c = savec;
+			resources.stream.Close();
+			resources.reader.Close();
+			resources.resourceSet = save;
+			resources.stream = saves;
+			resources.reader = savec;
 			// Selector links are set up only after the original resources are back in place.
 			for (int cm = 0; cm < added; cm++) {
 				Command ch = commands[commandPos + cm];
 				if ((ch.Style & CommandStyles.Selector) != 0)
-					ch.SubCommands.c(commandPos + cm);
+					ch.LinkSubCommands(commandPos + cm);
 			}
 			return commandCnt;
 		}
@@ -732,7 +732,7 @@ namespace DravoTec.WinForms {
 			if (commands == null || count == commands.Length)
 				Resize(count + 10);
 			commands[count] = command;
-			command.a(this, count);
+			command.Attach(this, count);
 			count++;
 		}
 

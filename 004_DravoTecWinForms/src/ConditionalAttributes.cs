@@ -15,7 +15,7 @@ namespace DravoTec.WinForms {
     /// <para>The conditional attributes class encapsulates both overall conditional attribute's properties, and an <see cref="Condition"/> conditional expression for each conditional attribute that you add.</para>
     /// </remarks>
     [TypeConverter(typeof(InstanceDescriptorConverter))]
-    public class ConditionalAttributes : PointAttributes, IPersistable, IConditionOwner, ILegendItem, IRequiresIndex, IOwnerAware {
+    public class ConditionalAttributes : PointAttributes, IPersistable, IConditionOwner, ILegendItem, IRequiresIndex, ILabelStoreHost {
         private IAttributesCollection m_conditionalAttributesCollection;
         /// <summary>
         /// -1 means the attributes apply to every series.

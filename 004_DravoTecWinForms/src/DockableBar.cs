@@ -288,11 +288,11 @@ namespace DravoTec.WinForms {
 
 		#region IToolTipSource Members
 
-		bool IToolTipSource.ShowPopup() {
+		bool IToolTipSource.IsToolTipEnabled() {
 			return false;
 		}
 
-		string IToolTipSource.PopupText(Point point) {
+		string IToolTipSource.GetToolTipText(Point point) {
 			return null;
 		}
 

@@ -216,7 +216,7 @@ namespace DravoTec.WinForms
 		protected internal override Object GetAttribute(AttributeCode attributeCode, bool fallback)
 		{
 			if (fallback)
-				return a( attributeCode, -1, -1, this);
+				return GetInheritedAttribute( attributeCode, -1, -1, this);
 			return attributes.GetAttribute(attributeCode);
 		}
 
@@ -240,7 +240,7 @@ namespace DravoTec.WinForms
 				{
 					msg = string.Format( Ambient.Culture, Ambient.GetStringFromTable( "ChangeGlobalProp"), attributeCode);
 					caption = Ambient.GetStringFromTable( "Warning");
-					if (MessageBox.Show( msg, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, chart.be()) != DialogResult.Yes)
+					if (MessageBox.Show( msg, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, chart.GetMessageBoxOptions()) != DialogResult.Yes)
 					{
 						// Declining leaves every series value untouched and reports that nothing
 						// was set.
@@ -352,7 +352,7 @@ namespace DravoTec.WinForms
 
 				case Gallery.Lines:
 				case Gallery.Step:
-					galleryType = new Line();
+					galleryType = new Galleries.Line();
 					break;
 
 				case Gallery.Pareto:
@@ -456,7 +456,7 @@ namespace DravoTec.WinForms
 				// Walk back from the target series over the neighbours that still show the old
 				// gallery, at most oldNumSeries - 1 steps and never past series 0, so that first
 				// is the start of the old multi-series group.
-				for (i = 1; i < oldNumSeries && i <= series && chart.g( series - i).Gallery == oldGallery; i++)
+				for (i = 1; i < oldNumSeries && i <= series && chart.GetSeriesAttributes( series - i).Gallery == oldGallery; i++)
 					first--;
 				if (first + numSeries > dataSeries)
 					return false;
@@ -476,21 +476,21 @@ namespace DravoTec.WinForms
 					current = first;
 					for (i = 0; i < numSeries; i++)
 					{
-						if (chart.g( current).Gallery != oldGallery)
+						if (chart.GetSeriesAttributes( current).Gallery != oldGallery)
 							return false;
 						current++;
 					}
 				}
 				for (i = 0; i < numSeries; i++)
 				{
-					chart.g( first).SetGallery( gallery, index, galleryType, galleryTypeEx);
+					chart.GetSeriesAttributes( first).SetGallery( gallery, index, galleryType, galleryTypeEx);
 					first++;
 				}
 				// Series that belonged to the old group but are not covered by the new groups fall
 				// back to Lines with no gallery object.
 				for (; i < oldNumSeries; i++)
 				{
-					chart.g( first).SetGallery( Gallery.Lines, 1, null, null);
+					chart.GetSeriesAttributes( first).SetGallery( Gallery.Lines, 1, null, null);
 					first++;
 				}
 			}
@@ -601,7 +601,7 @@ namespace DravoTec.WinForms
 					// The scale orientation is refreshed at once, because ComputeHorizontal also
 					// depends on the gallery.
 					Ambient.ScaleInfo.m_bHorizontal = ComputeHorizontal();
-					this.a(HorizontalRepaint);
+					Invalidate(HorizontalRepaint);
 				}
 			}
 		}
@@ -625,7 +625,7 @@ namespace DravoTec.WinForms
 				if (attributes.stacked != value)
 				{
 					SetAttribute( AttributeCode.Stacked, value);
-					this.a(StackedRepaint);
+					Invalidate(StackedRepaint);
 				}
 			}
 		}
@@ -674,7 +674,7 @@ namespace DravoTec.WinForms
 			{
 				attributes.SetFlag( AttributesFlags.EachBar, value);
 				Ambient.ReloadLegendBox();
-				this.a(MultipleColorsRepaint);
+				Invalidate(MultipleColorsRepaint);
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System.Drawing.Printing;
+using Margins = System.Drawing.Printing.Margins;
 using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms

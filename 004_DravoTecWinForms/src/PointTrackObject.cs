@@ -99,7 +99,7 @@ namespace DravoTec.WinForms
                 }
             }
 
-            return ((PointAttributes)chart.AllSeries).a(attribute, this.nSeriesNum, this.nPointNum, this);
+            return ((PointAttributes)chart.AllSeries).GetInheritedAttribute(attribute, this.nSeriesNum, this.nPointNum, this);
         }
 
         /// <summary>
@@ -127,9 +127,9 @@ namespace DravoTec.WinForms
 
             if (attribute == AttributeCode.Color)
             {
-                // Colour goes per point when AllSeries.r() holds. Otherwise it goes per series, as
+                // Colour goes per point for multiple colors or a one-series gallery. Otherwise it goes per series, as
                 // do all other attributes.
-                if (chart.AllSeries.r())
+                if (chart.AllSeries.MultipleColors || (chart.AllSeries.TypeProp & GalleryProp.OneSeries) != 0)
                     chart.Points[this.nPointNum].Color = (Color)newValue;
                 else
                     chart.Series[this.nSeriesNum].Color = (Color)newValue;
@@ -173,7 +173,7 @@ namespace DravoTec.WinForms
                     chart.Series[this.nSeriesNum].BringToFront();
                     break;
                 case CommandId.Line:
-                    chart.a(this.nSeriesNum, 29481 + e.nID2);
+                    chart.ChangeGallery(this.nSeriesNum, 29481 + e.nID2);
                     break;
                 case CommandId.Color:
                     // Only the RGB comes from the palette; the existing alpha is kept, so a
@@ -196,7 +196,7 @@ namespace DravoTec.WinForms
                     // Applied only on an actual click, not on other notifications for the same
                     // command.
                     if (e.nNotify == CommandEventNotify.Click)
-                        chart.a(this.nSeriesNum, e.nID2);
+                        chart.ChangeGallery(this.nSeriesNum, e.nID2);
                     break;
                 case CommandId.Font:
                     Font rawFont = (Font)this.GetAttribute(AttributeCode.PointLabels_Font);
@@ -246,7 +246,7 @@ namespace DravoTec.WinForms
             {
                 case UIString.ToolTipText:
                     if ((nSeriesNum >= 0) && (nPointNum >= 0))
-                        return chart.a(chart.ToolTipFormat, hitType, nSeriesNum, nPointNum, GetInfoStringFlag.Title);
+                        return chart.GetInfoString(chart.ToolTipFormat, hitType, nSeriesNum, nPointNum, GetInfoStringFlag.Title);
                     else
                         return (null);
                 case UIString.ItemName:
@@ -428,10 +428,10 @@ namespace DravoTec.WinForms
             Pane pane = null;
             ScaleInfoBase sd = this.ambient.ScaleInfo;
 
-            // Single-series galleries, or charts whose series count is within AllSeries.i(),
+            // Single-series galleries, or charts whose series count is within the series the gallery requires,
             // highlight by point across all series, immediately.
             if ((sd.m_dwTypeProp & GalleryProp.OneSeries) != 0
-                || sd.m_seriesCount <= this.chart.AllSeries.i())
+                || sd.m_seriesCount <= this.chart.AllSeries.RequiredSeries)
             {
                 e.Mode = HighlightModes.Immediate;
                 series = -1;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Printing;
+using Margins = System.Drawing.Printing.Margins;
 using System.Security.Permissions;
 using DravoTec.WinForms.Internal;
 namespace DravoTec.WinForms

@@ -16,7 +16,7 @@ namespace DravoTec.WinForms {
 	/// <para>In the following example a generic series called <c>Series[0]</c> gets its vertical values from <c>AxesY[1]</c> defined in <c>Chart</c>. This way both this series and the underlying <c>AxisY[1]</c> can be manipulated in code.</para>
 	/// </example>
 	[TypeConverter(typeof(InstanceDescriptorConverter))]
-	public class SeriesAttributes: PointAttributes, IRequiresIndex, IRequiresAmbient, IOwnerAware, IDisposable, ILegendBoxItem, IPersistable {
+	public class SeriesAttributes: PointAttributes, IRequiresIndex, IRequiresAmbient, ILabelStoreHost, IDisposable, ILegendBoxItem, IPersistable {
 		IAttributesCollection owner;
 		new IGalleryType galleryType;
 		new IGalleryTypeEx galleryTypeEx;
@@ -114,7 +114,7 @@ namespace DravoTec.WinForms {
 		}
 
 		void
-		IOwnerAware.a(IAttributesCollection owner) {
+		IOwnerAware.SetOwner(IAttributesCollection owner) {
 			this.owner = owner;
 		}
 
@@ -160,7 +160,7 @@ namespace DravoTec.WinForms {
 				// Text changes are passed to the owning collection so its per-series text stays in
 				// step. Without an owner the text is only stored here.
 				if (null != owner)
-					owner.a(Series, (string) attributeValue);
+					owner.SetName(Series, (string) attributeValue);
 				break;
 			}
 			return base.SetAttribute(attributeCode, attributeValue);
@@ -182,7 +182,7 @@ namespace DravoTec.WinForms {
 				break;
 			case AttributeCode.Text:
 				if (null != owner)
-					owner.a(Series, string.Empty);
+					owner.SetName(Series, string.Empty);
 				break;
 			}
 			return base.RemoveAttribute(attributeCode);

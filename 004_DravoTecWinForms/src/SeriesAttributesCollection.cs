@@ -65,7 +65,7 @@ namespace DravoTec.WinForms
 			base.PrepareItemBeforeAdding(item, n);
 			if (item is SeriesAttributes)
 			{
-				((SeriesAttributes)item).p();
+				((SeriesAttributes)item).RegisterMultiFlags();
 			}
 		}
 

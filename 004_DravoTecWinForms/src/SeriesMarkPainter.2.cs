@@ -161,7 +161,7 @@ namespace DravoTec.WinForms
 					offsetBorder=0;
 				else
 					offsetBorder=m_attributesThis.markerSize+1;
-				pointLabelPainter.PointLabel(label, text, org, offsetBorder, m_labelFont, labelBackBrush, labelBorderPen);
+				pointLabelPainter.AddLabel(label, text, org, offsetBorder, m_labelFont, labelBackBrush, labelBorderPen);
 				return;
 			}
 

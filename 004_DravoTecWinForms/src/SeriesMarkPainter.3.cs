@@ -107,7 +107,7 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				textColor = this.a(Internal.ElementColor.Grid, Color.Empty);
+				textColor = this.GetElementColor(Internal.ElementColor.Grid, Color.Empty);
 			}
 
 			DravoTec.WinForms.Internal.DrawText drawText = new DravoTec.WinForms.Internal.DrawText(textColor, StringAlignment.Center, StringAlignment.Center);
@@ -334,7 +334,7 @@ namespace DravoTec.WinForms
             // alike.
             if (m_attributesThis.pointLabels.format != null)
 			{
-				return dataSeries.a(m_attributesThis.pointLabels.format, DravoTec.WinForms.Adornments.HitType.LabelText, m_currentSeries, m_currentPoint, 0);
+				return dataSeries.a(m_attributesThis.pointLabels.format, DravoTec.WinForms.HitType.LabelText, m_currentSeries, m_currentPoint, 0);
 			}
 			else
 			{
@@ -472,8 +472,8 @@ namespace DravoTec.WinForms
 		{
 			if (clusterInfos != null)
 			{
-				clusterInfos[lastPane].a = m_nSide;
-				clusterInfos[lastPane].b = m_nCluster;
+				clusterInfos[lastPane].side = m_nSide;
+				clusterInfos[lastPane].cluster = m_nCluster;
 
 				int pane = m_axisY.Pane.Index;
 				// Moving to a new pane restarts the stacks and loads that pane's depth, cluster
@@ -488,8 +488,8 @@ namespace DravoTec.WinForms
 					m_nSideBySide = Math.Max(
 										 m_scaleInfo.m_paneInfo[pane].sideBySide, 
 										 1);
-					m_nSide = clusterInfos[pane].a;
-					m_nCluster = clusterInfos[pane].b;
+					m_nSide = clusterInfos[pane].side;
+					m_nCluster = clusterInfos[pane].cluster;
 					m_minYPix = m_scaleInfo.m_minYPix + m_scaleInfo.m_ySign*paneOffsets[pane].OffsetFromMin;
 					m_maxYPix = m_scaleInfo.m_maxYPix - m_scaleInfo.m_ySign*paneOffsets[pane].OffsetFromMax;
 					m_rcThisPane = m_scaleInfo.m_paneInfo[pane].bounds;

@@ -214,7 +214,7 @@ namespace DravoTec.WinForms
 			{
 				// Brushes are disposed only when no shared label resources exist, since shared
 				// ones are not owned by this painter.
-				if (labelBackBrush != null && sharedLabelResources == null)
+				if (labelBackBrush != null && pointLabelPainter == null)
 				{
 					labelBackBrush.Dispose();
 					labelBackBrush = null;
@@ -226,7 +226,7 @@ namespace DravoTec.WinForms
 			if ((labelBorderPen == null && !m_attributesThis.pointLabels.borderColor.IsEmpty)
 				|| (multiMaskCombined & (MultiFlag.PointLabelBorderColor | MultiFlag.PointLabelBorderWidth)) != 0)
 			{
-				if (labelBorderPen != null && sharedLabelResources == null)
+				if (labelBorderPen != null && pointLabelPainter == null)
 					labelBorderPen.Dispose();
 				if (!m_attributesThis.pointLabels.backColor.IsEmpty)
 					labelBorderPen = DrawingHelpers.CreatePen(m_attributesThis.pointLabels.borderColor, (float)m_attributesThis.pointLabels.borderWidth);

@@ -41,7 +41,7 @@ namespace DravoTec.WinForms
 						}
 					}
 
-					SeriesAttributes sa = yp.g(m_currentSeries);
+					SeriesAttributes sa = dataSeries.GetSeriesAttributes(m_currentSeries);
 					bool bThisVisible = sa.Visible;
 					Gallery gal = sa.Gallery;
 
@@ -80,7 +80,7 @@ namespace DravoTec.WinForms
 					bool bSeriesVisible;
 					do {
 						m_currentSeries += m_seriesSign;
-						bSeriesVisible = yo.IsSeriesVisible(m_currentSeries);
+						bSeriesVisible = m_chart.IsSeriesVisible(m_currentSeries);
 					} while (m_currentSeries != m_lastSeries &&
 						(IsMulti(MultiFlag.Visible) || yr != null) &&
 						!bSeriesVisible);
@@ -101,10 +101,10 @@ namespace DravoTec.WinForms
 			if (--m_nThisCluster != 0)
 				return;
 
-			SeriesAttributes saPrev = yp.g(nPrevSeries);
+			SeriesAttributes saPrev = dataSeries.GetSeriesAttributes(nPrevSeries);
 			Gallery galleryPrev = saPrev.Gallery;
 			GalleryProp typePropPrev = saPrev.TypeProp;
-			SeriesAttributes saThis = yp.g(m_currentSeries);
+			SeriesAttributes saThis = dataSeries.GetSeriesAttributes(m_currentSeries);
 			Gallery galleryThis = saThis.Gallery;
 			GalleryProp typePropThis = saThis.TypeProp;
 
@@ -182,8 +182,8 @@ namespace DravoTec.WinForms
 				PaintPoints(out nSeries, out nPoint);
 				EndLoop(nSeries, nPoint);
 			}
-			if (zk!=null) {
-				zk.a(m_gx, m_bConnected);
+			if (pointLabelPainter!=null) {
+				pointLabelPainter.Draw(m_gx, m_bConnected);
 			}
 			// Restores the clip that was active before painting started.
 			m_gx.Clip = m_regionFull;
@@ -300,7 +300,7 @@ namespace DravoTec.WinForms
 			if (bShowMarker) {
 				Point ptPre = m_engine3D.Project(ref m_p3DMarker);
 				PaintMarkerEventArgs pmEvArg = new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, ptPre);
-				yp.OnPrePaintMarker(pmEvArg);
+				dataSeries.OnPrePaintMarker(pmEvArg);
 				// A handler that sets Handled stops the default marker from being painted. The
 				// label and the post-paint event still run.
 				if (pmEvArg.Handled)
@@ -321,7 +321,7 @@ namespace DravoTec.WinForms
 				PaintCurrentPointLabel(ptModel, false);
 
 			if (bShowMarker)
-				yp.OnPaintMarker(new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, ptModel));
+				dataSeries.OnPaintMarker(new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, ptModel));
 		}
 
 		private void PaintGallery(out int nSeries, out int nPoint)

@@ -536,7 +536,7 @@ namespace TorriRa.P2P {
                 return;
             }
             onReceiveQuery(query.MessageOwner, query.QueryIdentifier,
-                isBroadcastQuery ? BusinessLayer.Repository.QueryType.FederatedQuery : BusinessLayer.Repository.QueryType.Query,
+                isBroadcastQuery ? BusinessLayer.Repository.QueryType.Federated : BusinessLayer.Repository.QueryType.Target,
                 query.QueryType, query.Query, query.QueryParameters);
         }
         #endregion
@@ -897,7 +897,7 @@ namespace TorriRa.P2P {
                                 retry = true;
                                 numTries++;
                                 _CommunicationPort = TorriRa.Sdk.Properties.Settings.Default.PeerPortStart;
-                                _CommunicationPort += (short)((defaultPortSeed + numTries) % Math.Max(Properties.Settings.Default.PeerPortRange, 1));
+                                _CommunicationPort += (short)((defaultPortSeed + numTries) % Math.Max((int)Properties.Settings.Default.PeerPortRange, 1));
                             }
                         } else {
                             throw;

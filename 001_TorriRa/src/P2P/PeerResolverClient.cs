@@ -118,7 +118,7 @@ namespace TorriRa.P2P
 
         public override ReadOnlyCollection<PeerNodeAddress> Resolve(string meshId, int maxAddresses, TimeSpan timeout)
         {
-            PeerNodeAddress[] addresses = null;
+            System.Collections.Generic.IList<PeerNodeAddress> addresses = null;
 
             using (ChannelFactory<IPeerResolverChannel> myBindingFactory = new ChannelFactory<IPeerResolverChannel>(this._Binding, this._ResolverAddress))
             {

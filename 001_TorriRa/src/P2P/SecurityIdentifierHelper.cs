@@ -121,7 +121,7 @@ namespace TorriRa.P2P
 
             // The structure is copied out, but its pointers still refer to LSA memory, so
             // pDomainInfo must stay allocated until the SID is converted.
-            POLICY_ACCOUNT_DOMAIN_INFO DomainInfo = Utils.PInvokePtrToStructureHelper<POLICY_ACCOUNT_DOMAIN_INFO>(pDomainInfo);
+            POLICY_ACCOUNT_DOMAIN_INFO DomainInfo = Sdk.Utils.PInvokePtrToStructureHelper<POLICY_ACCOUNT_DOMAIN_INFO>(pDomainInfo);
 
             IntPtr pMachineDomainSID = DomainInfo.DomainSid;
             IntPtr pStrSid = IntPtr.Zero;

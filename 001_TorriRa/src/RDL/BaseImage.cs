@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Xml;
 using System.IO;
 using System.Drawing.Imaging;
-using ItemType = TorriRa.BusinessLayer.Report.ItemType;
-using Property = TorriRa.BusinessLayer.Report.Property;
 using TorriRa.BusinessLayer.Report;
 
 namespace TorriRa.RDL
@@ -180,7 +178,7 @@ namespace TorriRa.RDL
         /// </summary>
         /// <param name="image"></param>
         /// <returns></returns>
-        static internal ImageFormat GetMimeType(Image image)
+        static internal ImageFormat GetMimeType(System.Drawing.Image image)
         {
             if (image.RawFormat.Guid == ImageFormat.Bmp.Guid)
             {
@@ -204,7 +202,7 @@ namespace TorriRa.RDL
             }
         }
 
-        void InitializeEmbeddedImage(Image image)
+        void InitializeEmbeddedImage(System.Drawing.Image image)
         {
             // Get the image data
             MemoryStream memStream = new MemoryStream();
@@ -346,7 +344,7 @@ namespace TorriRa.RDL
             // validation is skipped for it; expressions, other sources and empty names are
             // validated.
             if (this.Source != ImageSource.Embedded ||
-                this._Value.SubType != ValueSubType.Value ||
+                this._Value.SubType != ExpressionSubType.Text ||
                 String.IsNullOrEmpty(this._Value.Source))
             {
                 if (_Value != null) Value.Validate(true);

@@ -1,7 +1,5 @@
 using System.Xml;
 
-using DOMConstants = TorriRa.RDL.DOMConstants;
-using DOMUtil = TorriRa.RDL.DOMUtil;
 using Models = TorriRa.BusinessLayer.Report;
 using TorriRa.Logging;
 

@@ -4,7 +4,6 @@ using System;
 using System.Xml;
 using System.Windows.Forms;
 
-using TorriRa.Format;
 using TorriRa.BusinessLayer.Report;
 
 #endregion

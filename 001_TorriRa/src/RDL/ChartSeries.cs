@@ -53,7 +53,7 @@ namespace TorriRa.RDL
             get
             {
                 int index = ((ChartData)base.ParentElement).IndexOf(this);
-                ChartSeries cs = ((Chart)base.ParentElement.ParentElement).StaticSeries[index];
+                StaticMember cs = ((Chart)base.ParentElement.ParentElement).StaticSeries[index];
                 return cs.Label.GetDisplayText();
             }
         }

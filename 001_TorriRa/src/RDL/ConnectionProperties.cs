@@ -49,9 +49,9 @@ namespace TorriRa.RDL
                 {
                     case "DataProvider":
                         DataProvider = RDLUtil.ConvertToDataProvider(xNodeLoop.InnerText);
-                        // Only Unknown and OLEDB are accepted. Any other provider throws, and its
+                        // Only SQL and OLEDB are accepted. Any other provider throws, and its
                         // name is carried in the inner exception.
-                        if (DataProvider != DataProviderType.Unknown && DataProvider != DataProviderType.OLEDB)
+                        if (DataProvider != DataProviderType.SQL && DataProvider != DataProviderType.OLEDB)
                         {
                             throw new Exception("DataProvider is not supported", new Exception(DataProvider.ToString()));
                         }

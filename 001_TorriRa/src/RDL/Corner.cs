@@ -3,7 +3,6 @@ using System.Xml.Schema;
 using System.ComponentModel;
 using System.Xml;
 using TorriRa.Exceptions;
-using TorriRa.CommonBase;
 using TorriRa.BusinessLayer.Report;
 
 namespace TorriRa.RDL

@@ -194,7 +194,7 @@ namespace TorriRa.RDL
         override internal object Clone(IReportLink parentLink)
         {
             DEBUGConstraint();
-            DataLabel src = new DataLabel(this.Report.ReportForClone, (ReportLink)parentLink);
+            DataLabel src = new DataLabel(Report.ReportForClone, (ReportLink)parentLink);
             if (_Style != null)
                 src._Style = (Style)_Style.Clone(src);
             if (_Value != null)

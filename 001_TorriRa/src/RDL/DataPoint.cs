@@ -215,7 +215,7 @@ namespace TorriRa.RDL
             {
                 rdlWriter.WriteElementString("DataElementName", RDLUtil.ToString(this.DataElementName));
             }
-            if (this.DataElementOutput != DataElementOutputNormal.Auto)
+            if (this.DataElementOutput != DataElementOutputNormal.Output)
             {
                 rdlWriter.WriteElementString("DataElementOutput", RDLUtil.ToString((object)this.DataElementOutput));
             }
@@ -247,7 +247,7 @@ namespace TorriRa.RDL
 
             // The copy belongs to ReportForClone; UpdateOwner is what moves it into a target
             // report later.
-            DataPoint newDataPoint = new DataPoint(this.Report.ReportForClone, parentLink);
+            DataPoint newDataPoint = new DataPoint(Report.ReportForClone, parentLink);
 
             // The constructor's empty DataValues is replaced by a deep copy of this one.
             newDataPoint._DataValues = (DataValues) _DataValues.Clone(newDataPoint);

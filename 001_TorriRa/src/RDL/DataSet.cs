@@ -26,22 +26,22 @@ namespace TorriRa.RDL
 		private string _Name;
 		private Fields _Fields;
 		private Query _Query;
-		private AutoBool  _CaseSensitivity = AutoBool.None;
+		private AutoBool  _CaseSensitivity = AutoBool.Auto;
 		private string _Collation;
-		private AutoBool  _AccentSensitivity = AutoBool.None;
-		private AutoBool  _KanatypeSensitivity = AutoBool.None;
-		private AutoBool  _WidthSensitivity = AutoBool.None;
+		private AutoBool  _AccentSensitivity = AutoBool.Auto;
+		private AutoBool  _KanatypeSensitivity = AutoBool.Auto;
+		private AutoBool  _WidthSensitivity = AutoBool.Auto;
 		private Filters _Filters;
         private Guid _ObjectId;
         private string _MetaDataString;
         private IMetaDataProperties _MetaData;
  		private System.Data.DataSet _msDataSet=null;
-        private DataRow _msDataRow = null;
+        private System.Data.DataRow _msDataRow = null;
         private readonly GetDataDelegate _gettingDataHandler;
         private GetCustomDataDelegate _customGettingDataHandler=null;
         private string _DisplayName;
 
-        public DataRow DataRow { get { return _msDataRow; } set { _msDataRow=value; } }
+        public System.Data.DataRow DataRow { get { return _msDataRow; } set { _msDataRow=value; } }
 
         private Dictionary<string, List<object>> _paramValues;
 
@@ -459,15 +459,15 @@ namespace TorriRa.RDL
 		protected override void WritePropertyRDL(XmlTextWriter rdlWriter)
 		{
 			rdlWriter.WriteAttributeString("Name",Name);
-			if (CaseSensitivity != AutoBool.None)
+			if (CaseSensitivity != AutoBool.Auto)
 				rdlWriter.WriteElementString("CaseSensitivity",CaseSensitivity.ToString());
 			if (Collation != null)
 				rdlWriter.WriteElementString("Collation",Collation.ToString());
-			if (AccentSensitivity != AutoBool.None)
+			if (AccentSensitivity != AutoBool.Auto)
 				rdlWriter.WriteElementString("AccentSensitivity",AccentSensitivity.ToString());
-			if (KanatypeSensitivity != AutoBool.None)
+			if (KanatypeSensitivity != AutoBool.Auto)
 				rdlWriter.WriteElementString("KanatypeSensitivity",KanatypeSensitivity.ToString());
-			if (WidthSensitivity != AutoBool.None)
+			if (WidthSensitivity != AutoBool.Auto)
 				rdlWriter.WriteElementString("WidthSensitivity",WidthSensitivity.ToString());
 
             if (this.ObjectId != Guid.Empty)
@@ -1026,7 +1026,7 @@ namespace TorriRa.RDL
                 {
                     switch (((Textbox)item).Value.SubType)
                     {
-                        case PubExpressionSubType.Unknown:
+                        case ExpressionSubType.Text:
                             break;
                     }
                 }

@@ -191,13 +191,13 @@ namespace TorriRa.RDL
 
 		private System.Drawing.Imaging.ImageFormat GetMimeType()
 		{
-			Image myImage = null;
+			System.Drawing.Image myImage = null;
 
 			try
 			{
 				byte[] bytes = Convert.FromBase64String(_ImageData);
 				MemoryStream ms = new MemoryStream(bytes, 0, bytes.Length);			
-				myImage = Image.FromStream(ms);			
+				myImage = System.Drawing.Image.FromStream(ms);			
 			}
 			catch(Exception e) 
 			{

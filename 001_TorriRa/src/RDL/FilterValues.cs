@@ -1,6 +1,5 @@
 using log4net;
 using TorriRa.BusinessLayer.Report;
-using TorriRa.BusinessLayer.Report.Extensions;
 using System.Xml;
 
 namespace TorriRa.RDL

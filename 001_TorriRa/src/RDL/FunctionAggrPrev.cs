@@ -19,6 +19,14 @@ namespace TorriRa.RDL
 		}
 
 		/// <summary>
+		/// The value of the expression in the row before the current one; Nothing in the first row.
+		/// </summary>
+		public override object Evaluate()
+		{
+			return Aggregate("Previous", ScopeValues(true));
+		}
+
+		/// <summary>
 		/// The source form carries only the expression; no scope is written.
 		/// </summary>
 		public override string WriteSource()

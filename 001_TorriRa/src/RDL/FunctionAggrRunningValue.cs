@@ -27,6 +27,14 @@ namespace TorriRa.RDL
 			return _TypeCode;
 		}
 
+		/// <summary>
+		/// The named aggregate over the rows of the scope up to the current row.
+		/// </summary>
+		public override object Evaluate()
+		{
+			return Aggregate(_AggrName, ScopeValues(true));
+		}
+
 		public override string WriteSource()
 		{
 			string nameScope = string.Empty;

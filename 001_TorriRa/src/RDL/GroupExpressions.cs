@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TorriRa.BusinessLayer.Report;
-using TorriRa.BusinessLayer.Report.Extensions;
 using System.Xml;
 
 namespace TorriRa.RDL

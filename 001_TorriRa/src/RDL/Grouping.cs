@@ -46,9 +46,9 @@ namespace TorriRa.RDL
 			
 			// With NameNeedResolving set, DisplayName is passed through name resolution instead of
 			// being renamed from null. The flag is cleared again right after.
-			this.Report.NameNeedResolving = true;
+			Report.NameNeedResolving = true;
 			this.DisplayName = _Name;
-			this.Report.NameNeedResolving = false;
+			Report.NameNeedResolving = false;
 
 			_ParentDataRegion = RDLUtil.InnerMostDataRegion(ParentElement);
 			if (_ParentDataRegion != null)

@@ -182,7 +182,7 @@ namespace TorriRa.RDL
 
             if (DataInstanceName != "Item")
                 rdlWriter.WriteElementString("DataInstanceName", DataInstanceName);
-            if (DataInstanceElementOutput != DataElementOutputNormal.Auto)
+            if (DataInstanceElementOutput != DataElementOutputNormal.Output)
                 rdlWriter.WriteElementString("DataInstanceElementOutput", RDLUtil.ToString(this._DataInstanceElementOutput));
         }
 

@@ -7,7 +7,6 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 #endif
 
-using Brimerix.Common;
 using TorriRa.BusinessLayer.Report;
 using Common = TorriRa.Common;
 
@@ -678,7 +677,7 @@ namespace TorriRa.RDL
             						
 			base.WritePropertyRDL(rdlWriter);
 			
-            if (this._LayoutDirection != TorriRa.BusinessLayer.Report.Direction.LTR)
+            if (this._LayoutDirection != TorriRa.BusinessLayer.Report.Direction.LeftToRight)
             {
                 rdlWriter.WriteElementString("LayoutDirection", RDLUtil.ConvertToString(this.LayoutDirection));
             }
@@ -1433,7 +1432,7 @@ namespace TorriRa.RDL
         {
             this.DEBUGConstraint();
 
-            Matrix clone = new Matrix(this.Report.ReportForClone, parentLink);
+            Matrix clone = new Matrix(Report.ReportForClone, parentLink);
             clone = (Matrix)base.Clone(clone, parentLink);
             if (this._Corner != null)
                 clone._Corner = (Corner) this._Corner.Clone(clone);

@@ -23,7 +23,7 @@ namespace TorriRa.RDL
         {
             // The copy is built against the clone target report. The cast throws if parentLink is
             // not a ReportLink.
-            MinorGridLines gl = new MinorGridLines(this.Report.ReportForClone, (ReportLink)parentLink);
+            MinorGridLines gl = new MinorGridLines(Report.ReportForClone, (ReportLink)parentLink);
             // The base copies the shared grid line settings into the new object.
             gl = (MinorGridLines)base.Clone(gl, parentLink);
             return gl;

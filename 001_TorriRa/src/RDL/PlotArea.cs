@@ -79,7 +79,7 @@ namespace TorriRa.RDL
 		internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink)
 		{
 			this.DEBUGConstraint();
-			PlotArea pa = new PlotArea(this.Report.ReportForClone, (ReportLink)parentLink);
+			PlotArea pa = new PlotArea(Report.ReportForClone, (ReportLink)parentLink);
 
 			// Passing the clone as parent makes the copied Style belong to the new PlotArea rather
 			// than to this one.

@@ -10,20 +10,19 @@ namespace TorriRa.RDL
 	public class RDLColor
 	{
 		#region Properties
-		private System.Windows.Media.Color _Color;
 		/// <summary>
 		/// Setting either color form keeps the other form and Value in step; Value drops alpha, for
-		/// example opaque red gives "#ff0000".
+		/// example opaque red gives "#ff0000". The color is held as a System.Drawing color, so
+		/// the WPF form is only needed by callers that ask for it.
 		/// </summary>
 		public System.Windows.Media.Color MediaColor
 		{
 			get
 			{
-				return _Color;
+				return System.Windows.Media.Color.FromArgb(_DrawingColor.A, _DrawingColor.R, _DrawingColor.G, _DrawingColor.B);
 			}
 			set
 			{
-				_Color = value;
                 _DrawingColor = System.Drawing.Color.FromArgb((int)value.A, (int)value.R, (int)value.G, (int)value.B);
 				_Value = String.Format("#{0:x6}", _DrawingColor.ToArgb() & 0x00FFFFFF);
 			}
@@ -39,7 +38,6 @@ namespace TorriRa.RDL
 			set
 			{
 				_DrawingColor = value;
-				_Color = System.Windows.Media.Color.FromArgb(value.A, value.R, value.G, value.B);
 				_Value = String.Format("#{0:x6}", _DrawingColor.ToArgb() & 0x00FFFFFF);
 			}
 		}
@@ -73,29 +71,22 @@ namespace TorriRa.RDL
 			}
 			if (color.StartsWith("="))
 			{
-				_Color = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFFFFF");
+				_DrawingColor = System.Drawing.Color.White;
 			}
 			else
 			{
 				try
 				{
-					_Color = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color);
-					_DrawingColor = System.Drawing.Color.FromArgb(_Color.A, _Color.R, _Color.G, _Color.B);
-
+					// "#AARRGGBB" carries alpha; names, "#RRGGBB" and "#RGB" are HTML color syntax.
+					if (color.StartsWith("#") && color.Length == 9)
+						_DrawingColor = System.Drawing.Color.FromArgb(int.Parse(color.Substring(1), System.Globalization.NumberStyles.HexNumber));
+					else
+						_DrawingColor = System.Drawing.ColorTranslator.FromHtml(color);
 				}
 				catch (Exception)
 				{
-					// If the WPF parser fails, HTML color syntax is tried; if both fail, the color
-					// falls back to white.
-					try
-					{
-						_DrawingColor = System.Drawing.ColorTranslator.FromHtml(color);
-						_Color = System.Windows.Media.Color.FromArgb(_DrawingColor.A, _DrawingColor.R, _DrawingColor.G, _DrawingColor.B);
-					}
-					catch (Exception)
-					{
-						_Color = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFFFFF");
-					}					
+					// If the color cannot be read, it falls back to white.
+					_DrawingColor = System.Drawing.Color.White;
 				}
 			}
 			// Value keeps the original text, not the normalized hex form.
@@ -108,13 +99,13 @@ namespace TorriRa.RDL
 			{
 				return (this == null && obj == null);
 			}
-			// Equality compares only the media color, so "Red" and "#FFFF0000" are equal.
-			return ((RDLColor)this)._Color.ToString() == ((RDLColor)obj)._Color.ToString();
+			// Equality compares only the ARGB value, so "Red" and "#FFFF0000" are equal.
+			return ((RDLColor)this)._DrawingColor.ToArgb() == ((RDLColor)obj)._DrawingColor.ToArgb();
 		}
 
 		public override int GetHashCode()
 		{
-			return _Color.GetHashCode();
+			return _DrawingColor.ToArgb();
 		}
 	}
 }

@@ -693,7 +693,7 @@ namespace TorriRa.RDL
                         firstPart, secondPart);
                 }
             }
-            else if (subType == ExpressionSubType.None)
+            else if (subType == ExpressionSubType.Text)
             {
                 return source;
             }

@@ -8,7 +8,7 @@ using System.Xml;
 namespace TorriRa.RDL
 {
     [Serializable] 
-    public sealed class Rectangle : ReportItem, TorriRa.BusinessLayer.Report.IHasReportItems, System.ICloneable, TorriRa.BusinessLayer.Report.IRdlBase
+    public sealed class Rectangle : ReportItem, TorriRa.BusinessLayer.Report.IHasReportItems, IRdlGrouping, System.ICloneable, TorriRa.BusinessLayer.Report.IRdlBase
     {
         #region Rectangle Specific
         private ReportItems _ReportItems;
@@ -156,7 +156,7 @@ namespace TorriRa.RDL
         internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink)
         {
             DEBUGConstraint();
-            Rectangle dst = new Rectangle(this.Report.ReportForClone, parentLink);  // need a new ReportItem
+            Rectangle dst = new Rectangle(Report.ReportForClone, parentLink);  // need a new ReportItem
             dst = (Rectangle) base.Clone(dst, parentLink);
             if (this.ReportItems != null)
                 dst._ReportItems = (ReportItems)this._ReportItems.Clone(dst);

@@ -17,7 +17,6 @@ using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.Logging;
-using TorriRa.Reporting.VSTS;
 using TorriRa.SemanticEngine;
 using System.Reflection.Emit;
 #pragma warning disable 1591

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using log4net;
-using TorriRa.Resources;
 using TorriRa.BusinessLayer.Report;
 
 namespace TorriRa.RDL

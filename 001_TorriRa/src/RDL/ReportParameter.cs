@@ -16,7 +16,7 @@ namespace TorriRa.RDL
     /// required.
     /// </summary>
     [Serializable]
-    public sealed class ReportParameter : ReportLink
+    public sealed class ReportParameter : ReportLink, IPersistible
     {
         private string _Name;
         private DataType? _DataType;
@@ -113,19 +113,19 @@ namespace TorriRa.RDL
                         break;
                     // The plain tag name and the namespaced tag name are both accepted.
                     case "ObjectId":
-                    case "teldarel:ObjectId":
+                    case "nds:ObjectId":
                         // The Guid constructor throws a FormatException when the text is not a
                         // well-formed GUID.
                         _ObjectId = new Guid(node.InnerText.Trim());
                         break;
                     case "MetaData":
-                    case "teldarel:MetaData":
+                    case "nds:MetaData":
                         // Only the raw text is kept here. The MetaData object is built from it on
                         // first access.
                         _MetaDataString = node.InnerText.Trim();
                         break;
                     case "DisplayName":
-                    case "teldarel:DisplayName":
+                    case "nds:DisplayName":
                         // Goes through the setter, so the value is made unique against sibling
                         // parameters when a parent exists.
                         DisplayName = node.InnerText.Trim();
@@ -481,20 +481,20 @@ namespace TorriRa.RDL
                 rdlWriter.WriteElementString("AllowBlank", RDLUtil.ToString(_AllowBlank));
             if (_Prompt != null)
                 rdlWriter.WriteElementString("Prompt", Prompt);
-            if(_UsedInQuery != UsedInQuery.None)
+            if(_UsedInQuery != UsedInQuery.Auto)
                 rdlWriter.WriteElementString("UsedInQuery", RDLUtil.ToString(_UsedInQuery));
             if (_MultiValue)
                 rdlWriter.WriteElementString("MultiValue", RDLUtil.ToString(_MultiValue));
 
             if (_ObjectId != Guid.Empty)
-                rdlWriter.WriteElementString(OwnerReport.TELDARELNamespace + "ObjectId", RDLUtil.ToString(_ObjectId));
+                rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "ObjectId", RDLUtil.ToString(_ObjectId));
             // MetaData is written only after the MetaData property has built the object. Until
             // then the raw text that was read is not written.
             if (_MetaData != null)
-                rdlWriter.WriteElementString(OwnerReport.TELDARELNamespace + "MetaData", _MetaData.Xml);
+                rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", _MetaData.Xml);
 
             // Always written, even when it equals Name.
-            rdlWriter.WriteElementString(OwnerReport.TELDARELNamespace + "DisplayName", _DisplayName);
+            rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "DisplayName", _DisplayName);
 
         }
 

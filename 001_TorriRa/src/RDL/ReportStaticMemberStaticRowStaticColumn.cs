@@ -143,7 +143,7 @@ namespace TorriRa.RDL
         {
             get { return (_Label == null) ? false : true; }
         }
-        public TorriRa.BusinessLayer.Report.Expression Label
+        public TorriRa.RDL.Expression Label
         {
             get
             {   //Label is thoretically required, but default to empty otherwise
@@ -152,7 +152,7 @@ namespace TorriRa.RDL
                     // Assigning through the setter, not the field, hooks the Source change
                     // handler, so a label made on first read still raises "Label" changes on this
                     // member.
-                    Label = new TorriRa.BusinessLayer.Report.Expression(OwnerReport, this, "", ExpressionType.Variant);
+                    Label = new TorriRa.RDL.Expression(OwnerReport, this, "", ExpressionType.Variant);
                 }
                 return _Label;
             }

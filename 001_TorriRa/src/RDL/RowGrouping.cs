@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using TorriRa.BusinessLayer.Report;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.BusinessLayer.RDL;
 
 namespace TorriRa.RDL
 {

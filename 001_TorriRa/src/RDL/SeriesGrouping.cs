@@ -90,7 +90,7 @@ namespace TorriRa.RDL
 		internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink)
 		{
 			// Get a new SeriesGrouping class that has the same report reference.
-			SeriesGrouping clone = new SeriesGrouping(this.Report.ReportForClone, parentLink);
+			SeriesGrouping clone = new SeriesGrouping(Report.ReportForClone, parentLink);
 
 			// Clone the rest of the members within the calling method so this can be
 			// used accross inheritted calls with the same logic.

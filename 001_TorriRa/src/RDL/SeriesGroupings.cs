@@ -3,7 +3,6 @@ using System.Xml;
 
 using TorriRa.BusinessLayer.Report;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.BusinessLayer.RDL;
 
 using TorriRa.Sdk;
 

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Xml;
 
 using TorriRa.BusinessLayer.Report;
-using TorriRa.BusinessLayer.RDL;
 using TorriRa.BusinessLayer.Repository;
 
 namespace TorriRa.RDL
@@ -94,7 +93,7 @@ namespace TorriRa.RDL
         {
             // Always written, even when the source is empty.
             rdlWriter.WriteElementString("SortExpression", _SortExpression.Source);
-            if (Direction != DirectionSortBy.None)
+            if (Direction != DirectionSortBy.Ascending)
                 rdlWriter.WriteElementString("Direction", RDLUtil.ToString(Direction));
         }
 

@@ -2502,7 +2502,7 @@ namespace TorriRa.RDL
 
                 if (_Direction == null)
 
-                    Direction = new Expression<BusinessLayer.Report.Direction>(OwnerReport, this, BusinessLayer.Report.Direction.LTR.ToString());
+                    Direction = new Expression<BusinessLayer.Report.Direction>(OwnerReport, this, RDLUtil.ConvertToString(BusinessLayer.Report.Direction.LeftToRight));
 
                 return _Direction;
 
@@ -2811,7 +2811,7 @@ namespace TorriRa.RDL
 
                 (!LineHeightEnabled || LineHeight.Value.Points == 10) &&
 
-                (_DirectionEnabled == false || _Direction == null || _Direction.Source == BusinessLayer.Report.Direction.LTR.ToString()) &&
+                (_DirectionEnabled == false || _Direction == null || _Direction.Source == RDLUtil.ConvertToString(BusinessLayer.Report.Direction.LeftToRight)) &&
 
                 (_WritingModeEnabled == false || _WritingMode == null || _WritingMode.Source == "lr-tb") &&
 
@@ -2819,7 +2819,7 @@ namespace TorriRa.RDL
 
                 (_UnicodeBidirectionalEnabled == false || _UnicodeBidirectional == null || UnicodeBidirectional.Value == BusinessLayer.Report.UnicodeBidirectional.Normal) &&
 
-                (_CalendarEnabled == false || _Calendar == null || Calendar.Value == BusinessLayer.Report.CalendarType.Default) &&
+                (_CalendarEnabled == false || _Calendar == null || Calendar.Value == BusinessLayer.Report.CalendarType.Gregorian) &&
 
                 (_NumeralLanguageEnabled == false || _NumeralLanguage == null || _NumeralLanguage.Source == "English") &&
 
@@ -3194,7 +3194,7 @@ namespace TorriRa.RDL
 
             // Direction is compared by parsed value, but the original source text is what gets
             // written.
-            if (_DirectionEnabled && _Direction != null && _Direction.Value!=BusinessLayer.Report.Direction.LTR)
+            if (_DirectionEnabled && _Direction != null && _Direction.Value!=BusinessLayer.Report.Direction.LeftToRight)
 
                 rdlWriter.WriteElementString("Direction", _Direction.Source);
 
@@ -3210,7 +3210,7 @@ namespace TorriRa.RDL
 
                 rdlWriter.WriteElementString("UnicodeBiDi", _UnicodeBidirectional.Source);
 
-            if (_CalendarEnabled && Calendar.Value!=BusinessLayer.Report.CalendarType.Default)
+            if (_CalendarEnabled && Calendar.Value!=BusinessLayer.Report.CalendarType.Gregorian)
 
                 rdlWriter.WriteElementString("Calendar", _Calendar.Source);
 

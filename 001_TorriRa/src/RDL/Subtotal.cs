@@ -212,7 +212,7 @@ namespace TorriRa.RDL
         protected override void WritePropertyRDL(XmlTextWriter rdlWriter)
         {
             // Only write out position if it's not the default.
-            if (Position != SubtotalPosition.Default)
+            if (Position != SubtotalPosition.After)
                 rdlWriter.WriteElementString("Position", RDLUtil.ToString(this.Position));
             // An empty string is still written; only null omits the element.
             if (this.DataElementName != null)

@@ -498,6 +498,59 @@ namespace TorriRa.RDL
 		}
 
 		/// <summary>
+		/// The top row as shown: the first of header, group header, details, group footer and
+		/// footer rows; null for a table without rows.
+		/// </summary>
+		public TableRow GetFirstRow()
+		{
+			List<TableRow> rows = GetRowsInDisplayOrder();
+			return rows.Count > 0 ? rows[0] : null;
+		}
+
+		/// <summary>
+		/// The bottom row as shown; null for a table without rows.
+		/// </summary>
+		public TableRow GetLastRow()
+		{
+			List<TableRow> rows = GetRowsInDisplayOrder();
+			return rows.Count > 0 ? rows[rows.Count - 1] : null;
+		}
+
+		public TableColumn GetFirstColumn()
+		{
+			return _TableColumns != null && _TableColumns.Count > 0 ? _TableColumns[0] : null;
+		}
+
+		public TableColumn GetLastColumn()
+		{
+			return _TableColumns != null && _TableColumns.Count > 0 ? _TableColumns[_TableColumns.Count - 1] : null;
+		}
+
+		/// <summary>
+		/// Header rows, group headers from the outer group in, details, group footers from the
+		/// inner group out, then footer rows.
+		/// </summary>
+		private List<TableRow> GetRowsInDisplayOrder()
+		{
+			List<TableRow> rows = new List<TableRow>();
+			if (_Header != null)
+				rows.AddRange(_Header.TableRows);
+			if (_TableGroups != null)
+				for (int i = 0; i < _TableGroups.Count; i++)
+					if (_TableGroups[i].HasHeader)
+						rows.AddRange(_TableGroups[i].Header.TableRows);
+			if (_Details != null)
+				rows.AddRange(_Details.TableRows);
+			if (_TableGroups != null)
+				for (int i = _TableGroups.Count - 1; i >= 0; i--)
+					if (_TableGroups[i].HasFooter)
+						rows.AddRange(_TableGroups[i].Footer.TableRows);
+			if (_Footer != null)
+				rows.AddRange(_Footer.TableRows);
+			return rows;
+		}
+
+		/// <summary>
 		/// Keeps the table height equal to the sum of its row heights as rows are added or removed.
 		/// The unit is taken from the row, so the sizes are added in that unit.
 		/// </summary>
@@ -1329,7 +1382,7 @@ namespace TorriRa.RDL
 			if (DetailDataCollectionName != null)
 				rdlWriter.WriteElementString("DetailDataCollectionName", DetailDataCollectionName);
 
-			if (DetailDataElementOutput != DataElementOutputNormal.Auto)
+			if (DetailDataElementOutput != DataElementOutputNormal.Output)
 				rdlWriter.WriteElementString("DetailDataElementOutput", RDLUtil.ToString(DetailDataElementOutput));
 		}
 

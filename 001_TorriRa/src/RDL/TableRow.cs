@@ -5,8 +5,6 @@ using System.Reflection;
 using System.Diagnostics;
 using System.Collections;
 using TorriRa.Sdk;
-using TorriRa.Sdk.Report;
-using TorriRa.Sdk.Report.Forms;
 using TorriRa.BusinessLayer.Report;
 using IReportLink = TorriRa.BusinessLayer.Report.IReportLink;
 
@@ -357,8 +355,8 @@ namespace TorriRa.RDL
                                 {
                                     //add value to textbox and store it into stack.
                                     if (isTextbox && t.ReportItem.GetType().Name == "Textbox" && ((Textbox)t.ReportItem).Value.Source != null
-                                        && ((Textbox)_TableCells[startIndex].ReportItem).Value.InternalExpression is Sdk.Constant
-                                        && ((Textbox)t.ReportItem).Value.InternalExpression is Sdk.Constant)
+                                        && ((Textbox)_TableCells[startIndex].ReportItem).Value.InternalExpression is RDL.Constant
+                                        && ((Textbox)t.ReportItem).Value.InternalExpression is RDL.Constant)
                                     {
                                         ((Textbox)_TableCells[startIndex].ReportItem).Value.SetSourceAndValidate(((Textbox)_TableCells[startIndex].ReportItem).Value.Source + " " + ((Textbox)t.ReportItem).Value.Source);
 

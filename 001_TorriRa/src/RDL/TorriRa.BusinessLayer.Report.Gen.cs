@@ -99,17 +99,17 @@ namespace TorriRa.RDL
 			else
 			if (this.ExpectedType == ExpressionType.Font)
 			{
-				retValue = new RDLSize(this.OwnerReport, sizeString, this.Style.FontSizeMax, this.Style.FontSizeMin, this.Style.UnitType);
+				retValue = new RDLSize(this.OwnerReport, sizeString, Style.FontSizeMax, Style.FontSizeMin, Style.UnitType);
 			}
 			else
 			if (this.ExpectedType == ExpressionType.Padding)
 			{
-				retValue = new RDLSize(this.OwnerReport, sizeString, this.Style.PaddingMax, this.Style.PaddingMin, this.Style.UnitType);
+				retValue = new RDLSize(this.OwnerReport, sizeString, Style.PaddingMax, Style.PaddingMin, Style.UnitType);
 			}
 			else
 			if (this.ExpectedType == ExpressionType.LineHeight)
 			{
-				retValue = new RDLSize(this.OwnerReport, sizeString, this.Style.LineHeightMax, this.Style.LineHeightMin, this.Style.UnitType);
+				retValue = new RDLSize(this.OwnerReport, sizeString, Style.LineHeightMax, Style.LineHeightMin, Style.UnitType);
 			}
 			
 			return retValue;

@@ -1,6 +1,5 @@
 using System.Xml;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.Dataview;
 using TorriRa.Logging;
 using TorriRa.P2P;
 using TorriRa.RDLReportEngine.DataAccess;
@@ -13,4 +12,20 @@ namespace TorriRa.Repository
     /// receiver reads it and disposes of it.
     /// </summary>
     internal delegate void MetaQueryCallback(MetaQueryAsyncState userState, XmlReader results);
+
+    /// <summary>
+    /// Query whose results are the FOR XML output of the repository, read as XML.
+    /// </summary>
+    internal class MetaQuery : Query, IMetaQuery
+    {
+        public MetaQuery(Peer peer, string queryString)
+            : base(peer, queryString, QueryResultType.Meta)
+        {
+        }
+
+        public XmlReader Execute()
+        {
+            return ExecuteSync().MetaResults;
+        }
+    }
 }

@@ -5,7 +5,6 @@ using TorriRa.P2P;
 using System.ServiceModel;
 using System.Xml;
 using System.IO;
-using TorriRa.CommonResources.Misc;
 using System.Data.SqlClient;
 using System.Threading;
 using System.Runtime.Serialization.Formatters.Binary;

@@ -10,7 +10,6 @@ using TorriRa.Collaboration;
 using TorriRa.Logging;
 using TorriRa.P2P;
 using TorriRa.RDLReportEngine.DataAccess;
-using TorriRa.SoftwarePlatform;
 
 namespace TorriRa.Repository
 {

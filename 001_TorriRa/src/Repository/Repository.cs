@@ -4,14 +4,10 @@ using System.Xml;
 using System.Data.SqlClient;
 using TorriRa.P2P;
 using TorriRa.BusinessLayer;
-using TorriRa.Diagnostics;
-using TorriRa.Xml;
-using TorriRa.Resources;
 using System.IO;
 using System.Security.Principal;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
-using TorriRa.Storage;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.Logging;
 

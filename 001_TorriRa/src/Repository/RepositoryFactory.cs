@@ -3,11 +3,8 @@ using System.ServiceModel;
 using System.Data.SqlClient;
 using System.IO;
 
-using CommonRes = TorriRa.BusinessLayer.Resources;
 using TorriRa.BusinessLayer;
-using TorriRa.BusinessLayer.ClassFactory;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.BusinessLayer.Security;
 
 
 namespace TorriRa.Repository
@@ -16,7 +13,7 @@ namespace TorriRa.Repository
     {
         public static IRepository GetInstance()
         {
-            IRepository rep;
+            Repository rep;
             try
             {
                 rep = Nested.instance;
@@ -31,7 +28,7 @@ namespace TorriRa.Repository
 
         internal static Repository GetInstanceInternal()
         {
-            IRepository rep;
+            Repository rep;
             try
             {
                 rep = Nested.instance;
@@ -46,7 +43,7 @@ namespace TorriRa.Repository
 
         internal static Repository GetLocalDBInstance()
         {
-            IRepository rep;
+            Repository rep;
             try
             {
                 rep = Nested.localDBInstance;

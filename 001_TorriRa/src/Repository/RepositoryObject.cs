@@ -11,7 +11,6 @@ using System.Security;
 
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.CommonResources;
 using TorriRa.Logging;
 
 namespace TorriRa.Repository
@@ -174,7 +173,7 @@ namespace TorriRa.Repository
 
         public IRepositoryObject Copy(CopyOptions opts)
         {
-            if (opts != CopyOptions.MetadataOnly)
+            if (opts != CopyOptions.NewVersion)
                 throw new ArgumentOutOfRangeException("opts");
 
             RepositoryObject obj = (RepositoryObject)this._parentObjs.AddNew();

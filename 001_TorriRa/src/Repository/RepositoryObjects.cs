@@ -11,11 +11,9 @@ using Microsoft.VisualBasic.ApplicationServices;
 
 using log4net;
 
-using CommonRes = TorriRa.BusinessLayer.Resources;
 
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.BusinessLayer.Security;
 using TorriRa.Logging;
 using System.Runtime.Serialization.Formatters.Binary;
 

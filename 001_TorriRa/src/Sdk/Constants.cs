@@ -24,6 +24,12 @@ namespace TorriRa.Sdk
 		/// </summary>
 		public static readonly double GridSplitterThicknessInInches = 0.05;
 
+		/// <summary>
+		/// Deployment licence key handed to the chart library. No key ships with this source, so
+		/// the chart library's own licence check stays in force.
+		/// </summary>
+		public static readonly string ChartDeploymentLicenseKey = string.Empty;
+
 		#region Table defaults
 		/// <summary>
 		/// Defaults used when creating tables

@@ -85,6 +85,43 @@ namespace TorriRa.Sdk
             DumpStringToFile(fileName, str);
         }
 
+        /// <summary>
+        /// The DbType that matches the runtime type of a parameter value; null, DBNull and types
+        /// without a match give DbType.Object.
+        /// </summary>
+        internal static System.Data.DbType GetMatchingDbType(object value)
+        {
+            if (value == null || value is DBNull)
+                return System.Data.DbType.Object;
+            if (value is byte[])
+                return System.Data.DbType.Binary;
+            if (value is Guid)
+                return System.Data.DbType.Guid;
+            if (value is TimeSpan)
+                return System.Data.DbType.Time;
+            if (value is DateTimeOffset)
+                return System.Data.DbType.DateTimeOffset;
+            switch (Type.GetTypeCode(value.GetType()))
+            {
+                case TypeCode.Boolean: return System.Data.DbType.Boolean;
+                case TypeCode.Byte: return System.Data.DbType.Byte;
+                case TypeCode.SByte: return System.Data.DbType.SByte;
+                case TypeCode.Int16: return System.Data.DbType.Int16;
+                case TypeCode.UInt16: return System.Data.DbType.UInt16;
+                case TypeCode.Int32: return System.Data.DbType.Int32;
+                case TypeCode.UInt32: return System.Data.DbType.UInt32;
+                case TypeCode.Int64: return System.Data.DbType.Int64;
+                case TypeCode.UInt64: return System.Data.DbType.UInt64;
+                case TypeCode.Single: return System.Data.DbType.Single;
+                case TypeCode.Double: return System.Data.DbType.Double;
+                case TypeCode.Decimal: return System.Data.DbType.Decimal;
+                case TypeCode.DateTime: return System.Data.DbType.DateTime;
+                case TypeCode.Char: return System.Data.DbType.StringFixedLength;
+                case TypeCode.String: return System.Data.DbType.String;
+                default: return System.Data.DbType.Object;
+            }
+        }
+
         // Converts a byte array into a hexadecimal string.
         // This method is similar to System.Transactions.TransactionInterop.ConvertToHexadecimalString.
         internal static String ConvertToHexadecimalString(byte[] bytes)

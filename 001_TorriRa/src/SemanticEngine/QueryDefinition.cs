@@ -110,7 +110,7 @@ namespace TorriRa.SemanticEngine
             crossOuterApply += " CROSS APPLY " +
               "Metadata.nodes('metadata/properties/property[";
 
-            foreach (IMetaDataField field in SearchFields)
+            foreach (IMetaDataField @field in SearchFields)
             {
               if (!String.IsNullOrEmpty(crossOuterApplyValue))
               {
@@ -118,7 +118,7 @@ namespace TorriRa.SemanticEngine
               }
               // Names are doubled-quote escaped for both the XPath string and the SQL literal.
               // Example: fields A and B give property[@name="A" or @name="B"].
-              String searchFieldName = (field.Name ?? String.Empty).Replace("\"", "\"\"").Replace("'", "''");
+              String searchFieldName = (@field.Name ?? String.Empty).Replace("\"", "\"\"").Replace("'", "''");
               crossOuterApplyValue += "@name=\"" + searchFieldName + "\"";
             }
 
@@ -281,13 +281,13 @@ namespace TorriRa.SemanticEngine
         }
 
         // go through the selected fields to find out which fields are used
-        foreach (String field in Fields)
+        foreach (String @field in Fields)
         {
-          QueryField usedField = this._repositoryFields[field] as QueryField;
+          QueryField usedField = this._repositoryFields[@field] as QueryField;
           if (usedField.FieldType != QueryField.QueryFieldType.DatabaseField &&
-            !usedFields.Contains(field))
+            !usedFields.Contains(@field))
           {
-            usedFields.Add(field);
+            usedFields.Add(@field);
           }
         }
 

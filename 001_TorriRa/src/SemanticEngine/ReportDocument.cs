@@ -6,6 +6,8 @@ using TorriRa.BusinessLayer.Repository;
 using TorriRa.Repository;
 using TorriRa.RDL;
 using System.Collections;
+using Parameter = TorriRa.RDL.Parameter;
+using Action = TorriRa.RDL.Action;
 
 namespace TorriRa.SemanticEngine
 {
@@ -74,12 +76,12 @@ namespace TorriRa.SemanticEngine
                 if (repoElement.RepositoryObject.OwnerRepository.Equals(_repository.RepositoryId))
                 {
                     repoElement.RepositoryObject.InMyLibrary = true;
-                    repoElement.Save(saveType == SaveType.Share);
+                    repoElement.Save(saveType == SaveType.SaveForSharing);
                     repoElement.SaveToMyLibrary();
                 }
                 else
                 {
-                    repoElement.Save(saveType == SaveType.Share);
+                    repoElement.Save(saveType == SaveType.SaveForSharing);
                 }
             }
         }
@@ -617,7 +619,7 @@ namespace TorriRa.SemanticEngine
         {
             // An embedded image whose value is a plain name depends on the EmbeddedImage of that
             // name; any other image value is scanned as an ordinary expression.
-            if (rdlImage.Source == ImageSource.Embedded && rdlImage.Value.SubType == ExpressionSubType.Value && !String.IsNullOrEmpty(rdlImage.Value.Source))
+            if (rdlImage.Source == ImageSource.Embedded && rdlImage.Value.SubType == ExpressionSubType.Text && !String.IsNullOrEmpty(rdlImage.Value.Source))
             {
                 CreateDependencyByName(rdlImage.Value.Source, ReportElementType.EmbeddedImage, dependencies);
             }

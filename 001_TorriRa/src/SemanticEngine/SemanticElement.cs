@@ -27,7 +27,7 @@ namespace TorriRa.SemanticEngine
             if (this.RepositoryObject.Type == "RDL.Report")
             {
                 ReportDocument doc = new ReportDocument(this);
-                doc.Save(SaveType.Share);
+                doc.Save(SaveType.SaveForSharing);
             }
             else
                 this.Save(true);
@@ -432,7 +432,7 @@ namespace TorriRa.SemanticEngine
                                 {
                                     // could reuse it, if (1) sharing and semantically, it's a match and (2) state is different from neither saving nor named
                                     if (repoObject.State == RepositoryObjectState.Published ||
-                                        _saveType != SaveType.Share)
+                                        _saveType != SaveType.SaveForSharing)
                                     {
                                         _reusedObject = true;
                                     }
@@ -480,7 +480,7 @@ namespace TorriRa.SemanticEngine
                     }
                     else
                     {
-                        ((Rdl.ReportLink)_rdlObject).WriteSemanticRdl(xmlWriter);
+                        ((Rdl.ReportLink)_rdlObject).WriteRdl(xmlWriter);
                     }
 
                     stringWriter.Flush();
@@ -517,7 +517,7 @@ namespace TorriRa.SemanticEngine
                     // then it's a match but *DO NOT REUSE IT* since we're saving as whatever the user entered
                     IRepositoryObject psElement = qr.LatestObject.RepositoryObject;
                     if (psElement.State == RepositoryObjectState.Published ||
-                        _saveType != SaveType.Share)
+                        _saveType != SaveType.SaveForSharing)
                     {
                         return psElement;
                     }

@@ -1116,7 +1116,7 @@ namespace TorriRa.SemanticEngine
                     foreach (ObjectDependency objectDependency in expression.ObjectDependencyList)
                     {
                         //fields are only allowed in calculation to receive semantic id, rest are not supported yet
-                        if (objectDependency.Type != ReportElementType.Field && objectDependency.Type != ReportElementType.Parameter) return false;
+                        if (objectDependency.Type != ReportElementType.Field && objectDependency.Type != ReportElementType.ReportParameter) return false;
                     }
                 }
             }

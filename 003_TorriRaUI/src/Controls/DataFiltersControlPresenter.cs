@@ -94,7 +94,7 @@ namespace TorriRa.UI.Controls
         private void _view_RequestingFieldFilter(
             object sender, RequestingFieldFilterEventArgs args)
         {
-            string filterExpression = RDLUtils.GetDefaultFieldExpression(args.FieldToFilter, null);
+            string filterExpression = RDLUtil.GetDefaultFieldExpression(args.FieldToFilter, null);
             _cmdMgr.DoCommand(new AddFilterCommand(_filters, filterExpression,
                                                    FilterOperator.Equal,
                                                    string.Empty));

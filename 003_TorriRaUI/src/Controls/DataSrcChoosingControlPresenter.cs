@@ -12,7 +12,7 @@ using TorriRa.BusinessLayer;
 using TorriRa.RDL;
 using TorriRa.RDL.DataProvider;
 using TorriRa.Sdk;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.SemanticEngine;
 using TorriRa.UI.ReportPropertyDialogs;
 using TorriRa.Logging;

@@ -14,7 +14,7 @@ using TorriRa.UI.ReportControls;
 using TorriRa.UI.Adorners;
 using TorriRa.UI.ReportItems.TypeControls;
 using TorriRa.UI.ReportControls.TypeControls;
-using TorriRa.UI.Constants;
+using static TorriRa.UI.Constants;
 using System.Windows.Markup;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;

@@ -8,7 +8,7 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.UI.Templates;
 using TorriRa.Logging;
 using TorriRa.RDL;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.Sdk.Commands;
 using TorriRa.Common;
 using TorriRa.UI.WizardPanes;
@@ -284,7 +284,7 @@ namespace TorriRa.UI.Controls
         private void View_AddRowLabel(IMatrixEditorControl sender, Field dataField)
         {
             // Get the new label text
-            string fieldExpr = RDLUtils.GetDefaultFieldExpression(dataField, this._RdlMatrix.RowGroupings);
+            string fieldExpr = RDLUtil.GetDefaultFieldExpression(dataField, this._RdlMatrix.RowGroupings);
             // Make sure the label is no more that a specific width
             string size = MatrixDefaults.ColumnSize;
             int outerMostEmptyTextboxGroupIdx = -1;
@@ -346,7 +346,7 @@ namespace TorriRa.UI.Controls
         private void View_AddColumnLabel(IMatrixEditorControl sender, Field dataField)
         {
             // Get the new label text
-            string fieldExpr = RDLUtils.GetDefaultFieldExpression(dataField, this._RdlMatrix.ColumnGroupings);
+            string fieldExpr = RDLUtil.GetDefaultFieldExpression(dataField, this._RdlMatrix.ColumnGroupings);
             // Make sure the label is no more that a specific width
             string size = MatrixDefaults.RowSize;
             int outerMostEmptyTextboxGroupIdx = -1;
@@ -402,7 +402,7 @@ namespace TorriRa.UI.Controls
 
         private void View_AddReportFilter(IMatrixEditorControl sender, Field dataField)
         {
-            string reportFilter = RDLUtils.GetDefaultFieldExpression(dataField, ((DataRegion)this._RdlMatrix).Filters);
+            string reportFilter = RDLUtil.GetDefaultFieldExpression(dataField, ((DataRegion)this._RdlMatrix).Filters);
             IUndoableCommand reportFilterCmd = new AddFilterCommand(((DataRegion)this._RdlMatrix).Filters, reportFilter, FilterOperator.Equal, "MyFilterValue");
             this._CmdMgr.DoCommand(reportFilterCmd);
         }

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using TorriRa.Sdk;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 

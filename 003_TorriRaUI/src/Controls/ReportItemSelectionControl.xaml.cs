@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Input;
 using TorriRa.Utils;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.ValueConverters;
 using TorriRa.Common;
 

@@ -5,7 +5,7 @@ using TorriRa.UI.ReportPropertyDialogs;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Sdk;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.Logging;
 using TorriRa.Chart.Base;
 using TorriRa.RDL;

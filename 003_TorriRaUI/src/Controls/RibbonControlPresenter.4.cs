@@ -8,7 +8,7 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.Sdk.Designer;
 using TorriRa.Sdk.Designer.Commands;
 using TorriRa.UI.ReportCommands;

@@ -11,7 +11,7 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.Common;
 using TorriRa.Logging;
 using TorriRa.RDL;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.Pages.ChartAxisPropertiesPages;
 using TorriRa.UI.Pages.ChartDataLabelPropertiesPages;
 using TorriRa.UI.Pages.ChartLegendPropertiesPages;

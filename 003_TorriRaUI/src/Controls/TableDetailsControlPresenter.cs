@@ -15,7 +15,7 @@ using TorriRa.Logging;
 using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.Appearance;
 using TorriRa.UI.Templates;
 using TorriRa.UI.ValueConverters;
@@ -377,7 +377,7 @@ namespace TorriRa.UI.Controls
 			{
 				foreach (Field field1 in this._view._availableFieldsListView.SelectedItems)
 				{
-					string expression = RDLUtils.GetDefaultFieldExpression(field1, _rdlTable.Details);
+					string expression = RDLUtil.GetDefaultFieldExpression(field1, _rdlTable.Details);
 					this.AddExpressionToTableColumn(expression, _targetRow);
 					// The last column is read because the expression lands either in the single
 					// default cell or in a newly appended last column.

@@ -14,7 +14,7 @@ using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
 using TorriRa.Common;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.Templates;
 using TorriRa.UI.WizardPanes;
 using TorriRa.UI.Appearance;
@@ -187,7 +187,7 @@ namespace TorriRa.UI.Controls
                 return false;
             }
 
-            string dataFieldStr = RDLUtils.GetFieldRdlString(field);
+            string dataFieldStr = RDLUtil.GetFieldRdlString(field);
 
             foreach (TableGroup group in _RdlTable.TableGroups)
             {
@@ -225,7 +225,7 @@ namespace TorriRa.UI.Controls
             {
                 foreach (Field field in _ctrl.AvailableFieldsListView.SelectedItems)
                 {
-                    string dataFieldStr = RDLUtils.GetFieldRdlString(field);
+                    string dataFieldStr = RDLUtil.GetFieldRdlString(field);
 
                     CustomItemUpdateCallback<TorriRa.RDL.TableGroup> cb =
                         delegate(TorriRa.RDL.TableGroup tgroup)

@@ -21,7 +21,7 @@ using TorriRa.RDL;
 using TorriRa.UI.ReportContextMenus;
 using TorriRa.Common;
 using TorriRa.Logging;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 
 // Chart Engine usings
 using DravoTec.WinForms;
@@ -576,7 +576,7 @@ namespace TorriRa.UI.ReportControls
         static ChartControl()
         {
 
-            DravoTec.WinForms.Chart.SetLicenseString(TorriRa.Sdk.Constants.Constants.ChartDeploymentLicenseKey);
+            DravoTec.WinForms.Chart.SetLicenseString(TorriRa.Sdk.Constants.ChartDeploymentLicenseKey);
 
             ReportItemHelper.UpdateFrameworkPropertyMetadata(ReportItemHelper.TopProperty,
                 typeof(ChartControl),

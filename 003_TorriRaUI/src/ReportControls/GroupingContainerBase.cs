@@ -5,7 +5,7 @@ using System.Windows.Shapes;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.Adorners;
 using TorriRa.UI.ReportContextMenus;
 using Style = TorriRa.RDL.Style;

@@ -1,6 +1,6 @@
 namespace TorriRa.UI.ReportControls
 {
-    public interface ISelectedItemCollection<T> : TorriRa.ReportsCore.Collections.IObservableList<T> where T : class
+    public interface ISelectedItemCollection<T> : IObservableList<T> where T : class
     {
         /// <summary>
         /// Replaces the whole selection with this one item.

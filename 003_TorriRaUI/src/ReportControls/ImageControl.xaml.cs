@@ -8,7 +8,7 @@ namespace TorriRa.UI.ReportControls
     using TorriRa.BusinessLayer.Report;
     using TorriRa.Core;
     using TorriRa.RDL;
-    using TorriRa.Sdk.Constants;
+    using static TorriRa.Sdk.Constants;
     using TorriRa.UI.Adorners;
     using TorriRa.UI.ReportContextMenus;
 

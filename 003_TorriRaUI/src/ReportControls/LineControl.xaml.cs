@@ -11,7 +11,7 @@ using TorriRa.BusinessLayer.Commands;
 using TorriRa.Logging;
 using TorriRa.RDL;
 using TorriRa.Sdk;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.Adorners;
 using TorriRa.UI.Dialogs.DialogFactories;
 using TorriRa.UI.ReportControls.ReportItemUpdater;

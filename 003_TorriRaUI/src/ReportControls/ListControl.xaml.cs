@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.ReportContextMenus;
 
 

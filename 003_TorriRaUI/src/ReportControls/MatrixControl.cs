@@ -12,7 +12,7 @@ using TorriRa.Common;
 
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 
 using TorriRa.UI.Common;
 using TorriRa.UI.Adorners;

@@ -9,7 +9,7 @@ using TorriRa.RDL;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Sdk;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.Sdk.Commands;
 
 using TorriRa.Common;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using TorriRa.RDL;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.ReportContextMenus;
 
 namespace TorriRa.UI.ReportControls

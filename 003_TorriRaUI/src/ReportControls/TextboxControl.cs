@@ -13,9 +13,9 @@ using TorriRa.Common;
 using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.Adorners;
-using TorriRa.UI.UIEngine;
+using static TorriRa.UI.UIEngine;
 using TorriRa.UI.ValueConverters;
 using TorriRa.UI.ReportContextMenus;
 
@@ -308,7 +308,7 @@ namespace TorriRa.UI.ReportControls
 
                 // Typing is allowed only when this item is selected alone; selecting several items
                 // forces Selection mode.
-                if (value && SelectionManager.GetCurrentSelectionMode() == SelectionManager.SelectionMode.SelectSingle)
+                if (value && SelectionManager.GetCurrentSelectionMode() == SelectionManager.Mode.SingleSelection)
                 {
                     TextboxOperationMode = TextboxOperationModeType.TextInput;
                 }
@@ -688,7 +688,7 @@ namespace TorriRa.UI.ReportControls
                     // The baseline is taken before the command so that undo returns to the text
                     // shown before the drop.
                     _OldString = RdlTextBox.Value.ToString();
-                    var cmd = TextChangeCommand.CreateNonAggregatingCommand(_RDLTextBox, RDLUtils.GetDefaultFieldExpression(field, RdlTextBox));
+                    var cmd = TextChangeCommand.CreateNonAggregatingCommand(_RDLTextBox, RDLUtil.GetDefaultFieldExpression(field, RdlTextBox));
 
                     if (cmd != null)
                     {

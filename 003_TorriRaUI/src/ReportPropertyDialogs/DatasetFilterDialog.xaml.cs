@@ -6,7 +6,7 @@ using System.Windows.Input;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 using TorriRa.UI.Appearance;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 
 
 namespace TorriRa.UI.ReportPropertyDialogs

@@ -12,7 +12,7 @@ using TorriRa.UI.Controls;
 using TorriRa.UI.Appearance;
 
 using TorriRa.Common;
-using UIEngine = TorriRa.UI.Templates.UIEngine;
+using UIEngine = TorriRa.UI.UIEngine;
 
 
 namespace TorriRa.UI.ReportPropertyDialogs

@@ -8,7 +8,7 @@ using TorriRa.BusinessLayer;
 using TorriRa.Common;
 using TorriRa.BusinessLayer.Commands;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.ReportControls;
 using TorriRa.RDL;
 

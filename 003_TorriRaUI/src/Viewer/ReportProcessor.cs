@@ -551,7 +551,7 @@ namespace TorriRa.UI.Viewer
                     }
                     // A nullable parameter with no defaults gets the null marker as its default.
                     if (vp.Nullable && vp.defaultValues.Count == 0)
-                        vp.defaultValues.Add(TorriRa.Common.Constants.NullValueString);
+                        vp.defaultValues.Add(Constants.NullValueString);
                 }
 
                 // Only parameters that have a prompt and are not hidden are shown. The user's

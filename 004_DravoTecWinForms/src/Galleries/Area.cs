@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Galleries
 			switch (galleryAttribute)
 			{			
 				case GalleryAttribute.Highlight:
-					return Chart.a(Gallery.Lines, objValue);
+					return Chart.GetPointAttributes(Gallery.Lines, objValue);
 			}
 			return null;
 		}

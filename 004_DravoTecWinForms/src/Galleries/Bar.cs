@@ -71,7 +71,7 @@ namespace DravoTec.WinForms.Galleries {
                     break;
 
                 case GalleryAttribute.Highlight:
-					return Chart.GetSeriesHighlighter( Gallery.Bar, parameter );
+					return Chart.GetPointAttributes( Gallery.Bar, parameter );
 
                 case GalleryAttribute.NumSeriesPaint:
                     break;

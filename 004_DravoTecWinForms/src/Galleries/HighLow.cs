@@ -95,7 +95,7 @@ namespace DravoTec.WinForms.Galleries {
 					return System.Math.Min(ret, A_3.m_scaleInfo.m_seriesCount - 1);
 				}
 				case GalleryAttribute.Highlight: {
-					return Chart.GetGalleryHighlight(Gallery.Bar, A_2);
+					return Chart.GetPointAttributes(Gallery.Bar, A_2);
 				}
 				case GalleryAttribute.DesignObject: {
 					return new HighLowRandomDesign(A_0, this.hiLowClose4Series);

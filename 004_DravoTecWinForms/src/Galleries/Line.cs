@@ -56,7 +56,7 @@ namespace DravoTec.WinForms.Galleries {
 		/// <summary>(Internal) Queries the gallery object for special/optional properties</summary>
 		object IGalleryType.GetAttr(int A_0,GalleryAttribute A_1,object A_2,PaintMarkBase A_3) {
 			switch(A_1) {
-				case GalleryAttribute.Highlight:		return Chart.GetGalleryHighlight( Gallery.Lines, A_2 );
+				case GalleryAttribute.Highlight:		return Chart.GetPointAttributes( Gallery.Lines, A_2 );
 
 				case GalleryAttribute.DesignString:
 					m_designName = A_2 as string;

@@ -82,7 +82,7 @@ namespace DravoTec.WinForms.Galleries
 					Reset();
 					break;
                 case Internal.GalleryAttribute.Highlight:
-                    return Chart.GetGalleryHighlight(Gallery.Lines, p);
+                    return Chart.GetPointAttributes(Gallery.Lines, p);
 			}
 			return null;
 		}

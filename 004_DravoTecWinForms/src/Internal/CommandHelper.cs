@@ -26,14 +26,14 @@ namespace DravoTec.WinForms.Internal
             if (CommandCollection.CmdUI == null)
             {
                 // The shared command UI object is created once and reused by every chart.
-                CommandCollection.CmdUI = new ar();
+                CommandCollection.CmdUI = new ContextMenuCommandUI();
             }
         }
 
         internal static void InitializeCommands(Chart chart, bool state, bool skipExtensions)
         {
             EnsureCommandUI();
-            ResourceSet resources = chart.b("Tools.Commands", null);
+            ResourceSet resources = chart.LoadResourceSet("Tools.Commands", null);
             chart.i(state);
             CommandCollection commands = chart.Commands;
             ((ICommandCollection)commands).Init(resources, 0x10, 0x7300, 0x75ff, 0x7500, chart);

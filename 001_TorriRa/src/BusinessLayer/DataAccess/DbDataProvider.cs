@@ -85,7 +85,7 @@ namespace TorriRa.BusinessLayer.DataAccess
 
         public abstract DataTable GetProviderSources();
 
-        public abstract string GetProvider( DataRow providerSource );
+        public abstract string GetProvider( System.Data.DataRow providerSource );
 
         public abstract string GetProviderSourceDescription( string provider );
 

@@ -1,10 +1,9 @@
 namespace TorriRa.BusinessLayer.Repository
 {
     /// <summary>
-    /// The XmlInclude attributes let XmlSerializer handle both concrete implementations.
+    /// The XmlInclude attribute lets XmlSerializer handle the concrete implementation.
     /// </summary>
-    [System.Xml.Serialization.XmlInclude(typeof(PropertyTemplate))]
-    [System.Xml.Serialization.XmlInclude(typeof(Property))]
+    [System.Xml.Serialization.XmlInclude(typeof(TorriRa.SemanticEngine.MetaDataProperty))]
     public interface IMetaDataProperty
     {
         /// <summary>

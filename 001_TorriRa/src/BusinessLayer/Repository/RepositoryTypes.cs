@@ -21,7 +21,11 @@ namespace TorriRa.BusinessLayer.Repository
     {
         Local,
         Target,
-        Federated
+        Federated,
+        /// <summary>
+        /// The core's own reads of the local repository, made with the full-rights connection.
+        /// </summary>
+        Internal
     }
 
     /// <summary>

@@ -471,7 +471,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 param.Value = pp.Value;
                 // The DbType is derived from the runtime value, so a null value gets whatever type
                 // that helper picks for null.
-                param.DbType = Utils.GetMatchingDbType(pp.Value);
+                param.DbType = Sdk.Utils.GetMatchingDbType(pp.Value);
                 cmd.Parameters.Add(param);
                 if (LOGGER.IsDebugEnabled)
                 {

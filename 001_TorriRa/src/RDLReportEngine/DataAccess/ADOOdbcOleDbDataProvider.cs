@@ -14,6 +14,7 @@ using TorriRa.BusinessLayer.DataAccess.Schema;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 using TorriRa.RDL.DataAccess;
 using TorriRa.RDL;
+using DataRow = System.Data.DataRow;
 using TorriRa.Logging;
 
 namespace TorriRa.RDLReportEngine.DataAccess

@@ -8,6 +8,7 @@ using TorriRa.BusinessLayer.DataAccess;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Logging;
 using TorriRa.RDL;
+using DataRow = System.Data.DataRow;
 using TorriRa.RDL.DataAccess;
 using TorriRa.Sdk.Properties;
 

@@ -12,6 +12,8 @@ namespace TorriRa.RDLReportEngine.DataAccess
     using TorriRa.BusinessLayer.DataAccess.Schema;
     using TorriRa.Logging;
     using TorriRa.RDL;
+    using DataSet = System.Data.DataSet;
+    using DataRow = System.Data.DataRow;
     using TorriRa.RDL.DataAccess;
 
     /// <summary>

@@ -7,7 +7,6 @@ using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess;
 using TorriRa.BusinessLayer.DataAccess.Schema;
 using TorriRa.BusinessLayer.DataAccess.Sql;
-using TorriRa.BusinessLayer.Resources;
 using TorriRa.Logging;
 using TorriRa.RDL.DataAccess;
 

@@ -32,6 +32,42 @@ namespace TorriRa.RDLReportEngine.DataAccess {
        string clause = this._sqlStmt.Substring(selectIndex, fromIndex-selectIndex).Trim();
        return clause;
     }
+
+    public override string GetFromClause() {
+      return GetClause(SqlKeywords.From, SqlKeywords.Where, SqlKeywords.GroupBy, SqlKeywords.OrderBy);
+    }
+
+    public override string GetWhereClause() {
+      return GetClause(SqlKeywords.Where, SqlKeywords.GroupBy, SqlKeywords.OrderBy);
+    }
+
+    public override string GetGroupByClause() {
+      return GetClause(SqlKeywords.GroupBy, SqlKeywords.OrderBy);
+    }
+
+    public override string GetOrderByClause() {
+      return GetClause(SqlKeywords.OrderBy);
+    }
+
+    /// <summary>
+    /// Returns the text after the first occurrence of keyword up to the first of the later
+    /// clause keywords that follows it, matched case-insensitively; empty when the statement has
+    /// no such clause. E.g. "SELECT a FROM t WHERE x = 1" gives "t" for FROM.
+    /// </summary>
+    private string GetClause(string keyword, params string[] laterKeywords) {
+      string lower = this._sqlStmt.ToLower();
+      int start = lower.IndexOf(keyword.ToLower());
+      if (start < 0)
+        return string.Empty;
+      start += keyword.Length;
+      int end = lower.Length;
+      foreach (string later in laterKeywords) {
+        int index = lower.IndexOf(later.ToLower(), start);
+        if (index >= 0 && index < end)
+          end = index;
+      }
+      return this._sqlStmt.Substring(start, end - start).Trim();
+    }
   }
 
   public sealed class SqlKeywords {

@@ -12,6 +12,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
     using TorriRa.BusinessLayer.Report;
     using TorriRa.Logging;
     using TorriRa.RDL;
+    using DataRow = System.Data.DataRow;
 
     internal sealed class SqlServerDataProvider : DbDataProviderBaseImpl
     {

@@ -8,6 +8,8 @@ namespace TorriRa.RDLReportEngine.DataAccess
     using System.Globalization;
     using TorriRa.BusinessLayer.DataAccess;
     using TorriRa.RDL;
+    using DataSet = System.Data.DataSet;
+    using DataRow = System.Data.DataRow;
     using TorriRa.RDL.DataAccess;
 
     /// <summary>

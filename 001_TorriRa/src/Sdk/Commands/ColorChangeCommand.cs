@@ -1,8 +1,6 @@
 using System;
 using TorriRa.BusinessLayer;
-using TorriRa.BusinessLayer.Variants;
 using TorriRa.BusinessLayer.Report;
-using TorriRa.ExceptionManagement;
 using TorriRa.Logging;
 
 namespace TorriRa.Sdk.Commands

@@ -52,7 +52,7 @@ namespace TorriRa.Sdk.Commands
             {
                RecursiveResizeChildren(topAsOneItemContainer, newWidthRatio, newHeightRatio, compCmdForResizeTree);
             }
-            else if ((topAsOnlyOneItemContainer = resizeItem as RDLOneItemContainer) != null)
+            else if ((topAsOnlyOneItemContainer = (resizeItem as ReportLink) as RDLOneItemContainer) != null)
             {
                RecursiveResize(topAsOnlyOneItemContainer.ReportItem, newWidthRatio, newHeightRatio, compCmdForResizeTree);
             }
@@ -95,7 +95,7 @@ namespace TorriRa.Sdk.Commands
          {
             RecursiveResizeChildren(container, newWidthRatio, newHeightRatio, compositeCmd);
          }
-         else if ((containerOfOne = reportItem as RDLOneItemContainer) != null)
+         else if ((containerOfOne = (reportItem as ReportLink) as RDLOneItemContainer) != null)
          {
             RecursiveResize(containerOfOne.ReportItem, newWidthRatio, newHeightRatio, compositeCmd);
          }

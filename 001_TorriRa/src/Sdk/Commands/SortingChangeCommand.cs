@@ -5,7 +5,6 @@
 using System;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
-using TorriRa.ExceptionManagement;
 using TorriRa.RDL;
 
 namespace TorriRa.Sdk.Commands

@@ -85,7 +85,7 @@ namespace TorriRa.Sdk.Commands
     protected override TableRow CreateAndInsertRow(Table rdlTable, string size, int targetIndex)
     {
       // The table's AddRow creates the row and places it in the header section at targetIndex.
-      return rdlTable.AddRow(Report.TableSection.Header, targetIndex, size);
+      return rdlTable.AddRow(TableSection.Header, targetIndex, size);
     }
 
     protected override void InsertRow(Table rdlTable, TableRow rdlRow, int targetIndex)
@@ -109,7 +109,7 @@ namespace TorriRa.Sdk.Commands
 
     protected override TableRow CreateAndInsertRow(Table rdlTable, string size, int targetIndex)
     {
-      return rdlTable.AddRow(Report.TableSection.Details, targetIndex, size);
+      return rdlTable.AddRow(TableSection.Details, targetIndex, size);
     }
 
     protected override void InsertRow(Table rdlTable, TableRow rdlRow, int targetIndex)
@@ -131,7 +131,7 @@ namespace TorriRa.Sdk.Commands
 
     protected override TableRow CreateAndInsertRow(Table rdlTable, string size, int targetIndex)
     {
-      return rdlTable.AddRow(Report.TableSection.Footer, targetIndex, size);
+      return rdlTable.AddRow(TableSection.Footer, targetIndex, size);
     }
 
     protected override void InsertRow(Table rdlTable, TableRow rdlRow, int targetIndex)

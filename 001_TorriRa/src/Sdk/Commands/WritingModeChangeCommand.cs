@@ -1,7 +1,5 @@
 using TorriRa.BusinessLayer;
-using TorriRa.BusinessLayer.Variants;
 using TorriRa.BusinessLayer.Report;
-using TorriRa.ExceptionManagement;
 using TorriRa.Logging;
 
 namespace TorriRa.Sdk.Commands

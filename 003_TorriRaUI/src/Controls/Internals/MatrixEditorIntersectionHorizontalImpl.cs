@@ -9,7 +9,7 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 
 namespace TorriRa.UI.Controls.Internals
 {

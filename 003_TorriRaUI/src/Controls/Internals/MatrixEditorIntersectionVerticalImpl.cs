@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 using TorriRa.RDL;
 using TorriRa.BusinessLayer;
 using TorriRa.Sdk;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.Sdk.Commands;
 using TorriRa.BusinessLayer.Report;
 

@@ -6,7 +6,7 @@ using System;
 using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
 #endregion
@@ -191,7 +191,7 @@ namespace TorriRa.UI.Controls.Internals
 			{
 				// Intersection cells take a field expression built for the text box, while static
 				// group headers below take the plain field name.
-				IUndoableCommand cmd = TextChangeCommand.CreateCommand(textbox, RDLUtils.GetDefaultFieldExpression(dataField, textbox));
+				IUndoableCommand cmd = TextChangeCommand.CreateCommand(textbox, RDLUtil.GetDefaultFieldExpression(dataField, textbox));
 				// A null command means no change is made, so nothing is pushed to the command
 				// manager.
 				if (cmd != null)

@@ -10,7 +10,7 @@ using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.UI.InteractionLogic.SizingImpl;
 using TorriRa.UI.ValueConverters;
 

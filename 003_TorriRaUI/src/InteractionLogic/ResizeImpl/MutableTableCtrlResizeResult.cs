@@ -9,7 +9,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl {
     using TorriRa.RDL;
     using TorriRa.Sdk;
     using TorriRa.Sdk.Commands;
-    using TorriRa.Sdk.Constants;
+    using static TorriRa.Sdk.Constants;
     using TorriRa.UI.ReportControls;
     using TorriRa.UI.ValueConverters;
 

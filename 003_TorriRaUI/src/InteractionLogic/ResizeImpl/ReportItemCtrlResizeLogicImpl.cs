@@ -3,7 +3,7 @@ using System.Windows;
 using System.Diagnostics;
 using System.Windows.Controls;
 using TorriRa.UI.ReportControls;
-using TorriRa.Sdk.Constants;
+using static TorriRa.Sdk.Constants;
 using TorriRa.Common;
 using TorriRa.Sdk;
 using TorriRa.UI.ValueConverters;

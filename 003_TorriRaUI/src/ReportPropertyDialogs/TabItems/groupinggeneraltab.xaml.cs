@@ -158,7 +158,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                         string fieldRef;
                         foreach (Field f in set.Fields)
                         {
-                            fieldRef = RDLUtils.GetFieldRdlString(f);
+                            fieldRef = RDLUtil.GetFieldRdlString(f);
                             // If no field's reference string matches, nothing is selected.
                             if (string.Equals(fieldRef, _groupingOwner.Grouping.Parent.Source, System.StringComparison.CurrentCulture))
                             {
@@ -224,7 +224,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                         // The footer total is built only for a detail cell whose value is a single
                         // numeric field reference. Expressions and non-numeric fields get no
                         // entry.
-                        Field rdlOriginal = RDLUtils.GetReferencedField(itemTextblock.Value);
+                        Field rdlOriginal = RDLUtil.GetReferencedField(itemTextblock.Value);
 
                         if (CommonTools.IsNumericField(rdlOriginal))
                         {
@@ -244,7 +244,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                             }
 
                             if (!dontAutoAggr)
-                                _footerExpressions[current] = RDLUtils.GetDefaultFieldExpression(
+                                _footerExpressions[current] = RDLUtil.GetDefaultFieldExpression(
                                     rdlOriginal, _footerTextboxes[current]);
                         }
                     }
@@ -266,7 +266,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
             if (f == null)
                 initialValue = _parentGroupList.SelectedItem.ToString();
             else
-                initialValue = RDLUtils.GetFieldRdlString(f);
+                initialValue = RDLUtil.GetFieldRdlString(f);
 
             ExpressionEditorControl expEd = new ExpressionEditorControl(initialValue,
                 new CategoryList(_groupingOwner.OwnerReport.DataSets, _groupingOwner.OwnerReport.ReportParameters),
@@ -295,7 +295,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                         // If the new text is exactly a field's reference string, it is not added,
                         // because the field is already listed.
                         foreach (Field field in set.Fields)
-                            if (string.Equals(RDLUtils.GetFieldRdlString(field), newGroupExpr,
+                            if (string.Equals(RDLUtil.GetFieldRdlString(field), newGroupExpr,
                                               System.StringComparison.CurrentCulture))
                                 return;
                     }
@@ -427,7 +427,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                 var parentGroupField = _parentGroupList.SelectedItem as Field;
                 if (parentGroupField != null)
                 {
-                    commands.Add(new UpdateExpressionCommand(_groupingOwner.Grouping.Parent, RDLUtils.GetFieldRdlString(parentGroupField)));
+                    commands.Add(new UpdateExpressionCommand(_groupingOwner.Grouping.Parent, RDLUtil.GetFieldRdlString(parentGroupField)));
                 }
             }
             #endregion

@@ -31,7 +31,7 @@ namespace DravoTec.WinForms.Internal.Highlight
                 // The call fills seriesFrom and seriesTo, and indexStart is their sum, so the
                 // matched series run from seriesFrom up to indexStart - 1. indexStart stays 0 when
                 // series is -1.
-                chart.a(series, out seriesFrom, out seriesTo);
+                chart.GetSeriesGroup(series, out seriesFrom, out seriesTo);
                 this.lower = seriesFrom;
                 this.indexStart = seriesFrom + seriesTo;
             }
@@ -221,7 +221,7 @@ namespace DravoTec.WinForms.Internal.Highlight
                 case HighlightType.Attributes:
                     return DravoTec.WinForms.HighlightState.Normal; // always normal
 
-                case DravoTec.WinForms.HighlightType.CustomGridLine:
+                case HighlightType.CustomGridLine:
                     DravoTec.WinForms.CustomGridLine gridLine = (DravoTec.WinForms.CustomGridLine)item;
                     // Same series rule as axis sections: a match on lower highlights, -3 stays
                     // normal, any other value dims.

@@ -261,14 +261,14 @@ internal sealed class AxisSettingsPage : AxisPageBase
         ShowScale();
         upDownDecimals.Enabled = !isDateTime;
         upDownDecimals.Value = labelsFormat.Decimals;
-        checkLog.Enabled = chart.a(AllowChanges.LogarithmicScale);
+        checkLog.Enabled = chart.IsChangeAllowed(AllowChanges.LogarithmicScale);
         checkLog.CheckState = ((axis.LogBase == 0.0) ? CheckState.Unchecked : ((axis.LogBase == 10.0) ? CheckState.Checked : CheckState.Indeterminate));
         // A third state is offered only when the axis already has a base other than 0 or 10.
         checkLog.ThreeState = checkLog.CheckState == CheckState.Indeterminate;
         int labelAngle = axis.LabelAngle;
         comboLabelAngle.SelectedIndex = ((labelAngle != 90) ? ((labelAngle == 0) ? 0 : 2) : 1);
-        textStep.Enabled = chart.a(AllowChanges.AxisStep);
-        bool flag = chart.a(AllowChanges.AxisScale);
+        textStep.Enabled = chart.IsChangeAllowed(AllowChanges.AxisStep);
+        bool flag = chart.IsChangeAllowed(AllowChanges.AxisScale);
         textMin.Enabled = flag;
         textMax.Enabled = flag;
         UpdateInterlacedState();

@@ -32,7 +32,7 @@ namespace TorriRa.BusinessLayer.AddIn.Development
         /// <summary>
         /// For add-ins created directly in code with the report already available.
         /// </summary>
-        protected AddInAssembly(Report report)
+        protected AddInAssembly(TorriRa.RDL.Report report)
         {
             _report = report;
         }
@@ -51,8 +51,8 @@ namespace TorriRa.BusinessLayer.AddIn.Development
         /// No setter is shown; the host is described as filling this through reflection, so the
         /// field name matters to that code.
         /// </summary>
-        private Report _report;
-        public Report Report
+        private TorriRa.RDL.Report _report;
+        public TorriRa.RDL.Report Report
         {
             get { return _report; }
         }

@@ -1,0 +1,10 @@
+namespace TorriRa.BusinessLayer.Report
+{
+    /// <summary>
+    /// Direction of a background gradient.
+    /// </summary>
+    public enum BackgroundGradientType
+    {
+        None, LeftRight, TopBottom, Center, DiagonalLeft, DiagonalRight, HorizontalCenter, VerticalCenter, PassThroughCenter
+    };
+}

@@ -1,0 +1,46 @@
+using System;
+
+namespace TorriRa.RDL
+{
+	/// <summary>
+	/// Class that holds the AndAlso function. The right side is evaluated only when the left side is true.
+	/// </summary>
+	[Serializable]
+	internal sealed class FunctionLogicAndAlso : FunctionBinary
+	{
+		public FunctionLogicAndAlso(
+			IInternalExpression lhs, IInternalExpression rhs)
+		{
+			Lhs = lhs;
+			Rhs = rhs;
+		}
+
+		public override TypeCode TypeCode()
+		{
+			return System.TypeCode.Boolean;
+		}
+
+		public override string BinaryOperator()
+		{
+			return " AndAlso ";
+		}
+
+		public override Object Evaluate()
+		{
+			return EvaluateBoolean();
+		}
+
+		public override bool EvaluateBoolean()
+		{
+			return Lhs.EvaluateBoolean() && Rhs.EvaluateBoolean();
+		}
+
+		public override int PriorityCode
+		{
+			get
+			{
+				return 11;
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms.Adornments
+{
+	public enum ImageRetriever
+	{
+		Callback = 0,
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace DravoTec.WinForms.Adornments
+{
+	public enum SimpleBorderType
+	{
+		None = 0,
+		Color = 1,
+		Dark = 2,
+		Light = 3,
+		SunkenOuter = 4,
+		SunkenInner = 5,
+		RaisedOuter = 6,
+		RaisedInner = 7,
+		Raised = 8,
+		Etched = 9,
+		Bump = 10,
+		Sunken = 11,
+	}
+}

@@ -1,0 +1,10 @@
+namespace DravoTec.WinForms
+{
+	using System;
+	using System.Drawing;
+	using DravoTec.WinForms.Internal;
+
+	public abstract class AxisSectionBase
+	{
+	}
+}

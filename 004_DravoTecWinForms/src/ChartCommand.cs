@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	public enum ChartCommand
+	{
+		None = 0,
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms
+{
+	public delegate void CustomPaintEventHandler(object sender, CustomPaintEventArgs e);
+}

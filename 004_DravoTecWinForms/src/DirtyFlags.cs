@@ -1,0 +1,11 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	[Flags]
+	public enum DirtyFlags
+	{
+		Layout = 1,
+		DockChanged = 2,
+	}
+}

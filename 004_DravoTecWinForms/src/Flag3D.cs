@@ -1,0 +1,12 @@
+using System;
+
+namespace DravoTec.WinForms
+{
+	public enum Flag3D
+	{
+		None = 0,
+		CubeExactBorder = 1,
+		Horizontal = 2,
+		InternalBorder = 3,
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms
+{
+	public interface IDataArray
+	{
+	}
+}

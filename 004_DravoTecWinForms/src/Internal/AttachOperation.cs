@@ -1,0 +1,10 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public enum AttachOperation
+	{
+		PhysicalToLogical = 0,
+		LogicalToPhysical = 1,
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace DravoTec.WinForms.Internal.Highlight
+{
+	public delegate void HighlightingEventHandler(object sender, HighlightingEventArgs e);
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface IConditionOwner
+	{
+		void OnConditionChanged();
+	}
+}

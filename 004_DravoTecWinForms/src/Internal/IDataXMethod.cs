@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public enum IDataXMethod
+	{
+		DataChanged = 0,
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Drawing;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface IFrameAmbient
+	{
+		bool IsSerializing { get; }
+		void GetMargins(ref Size borderOut, ref Size borderExternal);
+		void UpdateMargin(RepaintFlags invalidateArea);
+	}
+}

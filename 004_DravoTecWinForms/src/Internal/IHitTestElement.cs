@@ -1,0 +1,10 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface IHitTestElement
+	{
+		object ContextData { get; }
+		HitType HitType { get; }
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface ILegendBoxItemCollection
+	{
+	}
+}

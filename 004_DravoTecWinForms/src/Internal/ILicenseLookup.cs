@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface ILicenseLookup
+	{
+		string GetSerialNumber(Type type, string regValue, ref LicenseFlags error);
+	}
+}

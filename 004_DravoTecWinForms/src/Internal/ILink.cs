@@ -1,0 +1,10 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface ILink
+	{
+		string FinalUrl { get; }
+		bool IsEmpty { get; }
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface IOwnerAware
+	{
+		void SetOwner(IAttributesCollection collect);
+		void a(IAttributesCollection owner);
+	}
+}

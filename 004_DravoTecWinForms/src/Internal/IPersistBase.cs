@@ -1,0 +1,24 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface IPersistBase
+	{
+		EventHandler CreateObjectDelegate { get; set; }
+		CultureInfo Culture { get; set; }
+		int FileContents { get; set; }
+		int FileVersion { get; set; }
+		PersFlags Flags { get; set; }
+		bool Serialize(string name, ref int value, int defaultValue);
+		bool Serialize(string name, ref short value, short defaultValue);
+		bool Serialize(string name, ref double value, double defaultValue);
+		bool Serialize(string name, ref float value, float defaultValue);
+		bool Serialize(string name, ref Color value);
+		bool Serialize(string name, ref Point value);
+		bool Serialize(string name, ref Image value);
+		bool Serialize(string name, ref Font value);
+		Enum Serialize(string name, Enum value, Enum defaultValue);
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	public interface IScrollBarContainer
+	{
+		void UpdateScrollPosition(EmbeddedScrollBar sb);
+	}
+}

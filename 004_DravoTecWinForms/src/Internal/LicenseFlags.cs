@@ -1,0 +1,50 @@
+using System;
+
+namespace DravoTec.WinForms.Internal
+{
+	[Flags]
+	public enum LicenseFlags
+	{
+		f = 1,
+		Runtime = 2,
+		h = 2,
+		g = 4,
+		CannotLocalize = 8,
+		m = 8,
+		Invalid = 0x10,
+		l = 0x10,
+		Security = 0x20,
+		n = 0x20,
+		Unknown = 0x40,
+		o = 0x40,
+		EmptyKey = 0x80,
+		p = 0x80,
+		ReadError = 0x100,
+		q = 0x100,
+		Web = 0x200,
+		t = 0x200,
+		StrictMachine = 0x400,
+		aa = 0x400,
+		Expired2 = 0x800,
+		ao = 0x800,
+		Invalid2 = 0x1000,
+		CallerVerified = 0x2000,
+		CallerRestricted = 0x4000,
+		InvalidFormat = 0x8000,
+		BadSignature = 0x10000,
+		CryptoUnavailable = 0x20000,
+		VerificationFailed = 0x40000,
+		InvalidLicense = 0x80000,
+		j = 0x100000,
+		w = 0x200000,
+		v = 0x400000,
+		u = 0x800000,
+		b = 0x1000000,
+		i = 0x2000000,
+		c = 0x4000000,
+		d = 0x8000000,
+		k = 0x10000000,
+		r = 0x20000000,
+		e = 0x40000000,
+	}
+}

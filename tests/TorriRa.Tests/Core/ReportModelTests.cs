@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Xml;
+using TorriRa.BusinessLayer;
+using TorriRa.RDL;
+using TorriRa.Sdk.Commands;
+using Xunit;
+
+namespace TorriRa.Tests.Core
+{
+    /// <summary>
+    /// The RDL object model as the designer uses it: a report read from a file, written back as
+    /// RDL, and edited through undoable commands.
+    /// </summary>
+    public class ReportModelTests
+    {
+        private static readonly string SimpleRdl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "Simple.rdl");
+
+        private static string WriteRdl(Report report)
+        {
+            StringWriter text = new StringWriter();
+            XmlTextWriter writer = new XmlTextWriter(text);
+            report.WriteRdl(writer);
+            writer.Flush();
+            return text.ToString();
+        }
+
+        [Fact]
+        public void LoadedReportIsWrittenBackWithItsItemsAndDataSets()
+        {
+            Report loaded = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            string rdl = WriteRdl(loaded);
+            Report reread = SDK.CreateReport(rdl, "Simple");
+
+            Assert.Equal(new[] { "Title", "Frame" }, new[] { reread.Body.ReportItems[0].Name, reread.Body.ReportItems[1].Name });
+            Textbox total = (Textbox)((Rectangle)reread.Body.ReportItems[1]).ReportItems[0];
+            Assert.Equal("=Fields!Amount.Value", total.Value.Source);
+            Assert.Equal("Title", total.Visibility.ToggleItem);
+            Assert.Same(reread, total.OwnerReport);
+            Assert.Equal("Orders", reread.DataSets[0].Name);
+            Assert.Equal(2, reread.DataSets[0].Fields.Count);
+            Assert.Equal(2, reread.ReportParameters[0].ValidValues.ParameterValues.Count);
+            // Elements of a declared foreign namespace survive; empty optional elements are not written.
+            Assert.Contains("rd:TypeName", rdl);
+            Assert.DoesNotContain("<Visibility />", rdl);
+        }
+
+        [Fact]
+        public void InsertedTextboxIsUndoneAndRedone()
+        {
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            CommandManager commands = new CommandManager();
+
+            commands.DoCommand(ReportItemCommandFactory.Instance.CreateAddTextboxCommand(report.Body, "hello", 1, 1, 0.25, 2));
+            Textbox added = (Textbox)report.Body.ReportItems[2];
+            Assert.Equal("hello", added.Value.Source);
+            Assert.Same(report.Body.ReportItems, added.ParentElement);
+
+            commands.Undo();
+            Assert.Equal(2, report.Body.ReportItems.Count);
+            Assert.DoesNotContain(added, report.Body.ReportItems);
+
+            commands.Redo();
+            Assert.Equal(3, report.Body.ReportItems.Count);
+            Assert.Contains("hello", WriteRdl(report));
+        }
+
+        [Fact]
+        public void ItemInsertedUnderATakenNameIsRenamedAndAdopted()
+        {
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            Textbox textbox = (Textbox)ReportItemFactory.CreateReportItem(BusinessLayer.Report.ReportItemType.TextBox);
+            textbox.Name = "Title";
+
+            report.Body.ReportItems.Add(textbox);
+
+            Assert.Equal("Title1", textbox.Name);
+            Assert.Same(report, textbox.OwnerReport);
+            Assert.Same(report.Body.ReportItems, textbox.ParentElement);
+        }
+
+        [Fact]
+        public void ValidValuesHoldEitherADataSetOrLiteralValues()
+        {
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            ReportParameter region = report.ReportParameters[0];
+
+            region.AddValidValuesDataSetReference("Orders", "OrderId", null);
+
+            Assert.Null(region.ValidValues.ParameterValues);
+            Assert.Equal("Orders", region.ValidValues.DataSetReference.DataSetName);
+        }
+
+        [Fact]
+        public void FileThatIsNoReportIsRefused()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "no report");
+            try
+            {
+                Assert.Throws<RDLException>(() => SDK.CreateReportFromFilename(path, "Broken"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
