@@ -207,10 +207,10 @@ namespace TorriRa.UI
             _type = type;
         }
         /// <summary>
-        /// With no type given, Type starts out as RdlObjectType.Unknown.
+        /// With no type given, Type starts out as RdlObjectType.None.
         /// </summary>
         public ReportItemTypeEventArgs()
-            : this(Sdk.Constants.RdlObjectType.Unknown)
+            : this(Sdk.Constants.RdlObjectType.None)
         {
         }
 

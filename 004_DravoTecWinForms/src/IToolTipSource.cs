@@ -6,11 +6,7 @@ namespace DravoTec.WinForms
 {
 	public interface IToolTipSource
 	{
-		string GetToolTipText(Point position);
+		string GetToolTipText(Point point);
 		bool IsToolTipEnabled();
-		string PopupText(Point point);
-		bool ShowPopup();
-		string a(Point point);
-		bool a();
 	}
 }

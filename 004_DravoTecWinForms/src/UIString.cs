@@ -9,8 +9,8 @@ namespace DravoTec.WinForms
 		Id = 2,
 		ObjectName = 3,
 		AccDescription = 4,
-		ToolTipText = 5,
-		ItemName = 6,
+		ItemName = 5,
+		ToolTipText = 6,
 		PostBack = 7,
 		ToolTip = 8,
 	}

@@ -194,7 +194,7 @@ namespace TorriRa.RDL
             string namePrefix = Strip(elementName, out suffixInt);
 
             // check first free number
-            if (suffixInt > 0 && suffixInt < this._FirstFreeNumber[namePrefix])
+            if (suffixInt > 0 && this._FirstFreeNumber.ContainsKey(namePrefix) && suffixInt < this._FirstFreeNumber[namePrefix])
                 this._FirstFreeNumber[namePrefix] = suffixInt;
 
             this._Names.Remove(elementName);

@@ -203,7 +203,8 @@ namespace TorriRa.RDL
         }
 
         /// <summary>
-        /// Finds the persistible element under this one whose Name or ObjectId is key.
+        /// Finds the persistible element under this one whose primary key, its ObjectId (Guid key)
+        /// or Name, is key.
         /// </summary>
         internal virtual IPersistible FindBy(object key)
         {
@@ -212,8 +213,7 @@ namespace TorriRa.RDL
                 return null;
             if (key is Guid)
                 return persistible.ObjectId.Equals(key) ? persistible : null;
-            string name = key.ToString();
-            return (persistible.Name == name || persistible.DisplayName == name) ? persistible : null;
+            return persistible.Name == key.ToString() ? persistible : null;
         }
 
         /// <summary>

@@ -132,7 +132,10 @@ namespace TorriRa.RDL
         {
             ValidValues v = new ValidValues(Report.ReportForClone, (ReportLink)parentLink);
             if (_DataSetReference != null)
-                v._DataSetReference = (DataSetReference)_DataSetReference.Clone(v);
+            {
+                v._DataSetReference = new DataSetReference(Report.ReportForClone, v, _DataSetReference.DataSetName, _DataSetReference.ValueField);
+                v._DataSetReference.LabelField = _DataSetReference.LabelField;
+            }
             if (_ParameterValues != null)
                 v._ParameterValues = (ParameterValues)_ParameterValues.Clone(v);
             return base.Clone(v);

@@ -445,7 +445,47 @@ namespace TorriRa.Sdk
             /// <summary>
             /// Indicates nothing.
             /// </summary>
-            None
+            None,
+
+            /// <summary>
+            /// Indicates the report itself.
+            /// </summary>
+            Report,
+
+            /// <summary>
+            /// Indicates the report body.
+            /// </summary>
+            Body,
+
+            /// <summary>
+            /// Indicates an object of type <see cref="Subreport"/>.
+            /// </summary>
+            Subreport,
+
+            /// <summary>
+            /// Indicates a cell of a table.
+            /// </summary>
+            TableCell,
+
+            /// <summary>
+            /// Indicates a report parameter that can be picked in the designer.
+            /// </summary>
+            SelectableParameter,
+
+            /// <summary>
+            /// Indicates the designer control of a report item, whatever its kind.
+            /// </summary>
+            ReportItemControl,
+
+            /// <summary>
+            /// Indicates the designer control of a table, as opposed to the RDL table.
+            /// </summary>
+            TableControl,
+
+            /// <summary>
+            /// Indicates the designer control of a matrix, as opposed to the RDL matrix.
+            /// </summary>
+            MatrixControl
         }
         #endregion RdlObjectType
 

@@ -140,7 +140,7 @@ namespace TorriRa.UI.Controls
 				case RdlObjectType.Table:
 					titleAddedPart = CommonResources.GetString("UIControl.ReportItemSelectionControl.RdlObject.Table");
 					break;
-				case RdlObjectType.Textbox:
+				case RdlObjectType.TextBox:
 					titleAddedPart = CommonResources.GetString("UIControl.ReportItemSelectionControl.RdlObject.Textbox");
 					break;
 			}

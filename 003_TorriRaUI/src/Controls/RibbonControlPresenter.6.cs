@@ -383,10 +383,10 @@ namespace TorriRa.UI.Controls
             }
             else
             {
-                if (type != Constants.RdlObjectType.Unknown)
+                if (type != Constants.RdlObjectType.None)
                 {
                     _ribbonControl.SelectedReportItemType = type;
-                    _ribbonControl.SelectedHostItemType = Constants.RdlObjectType.Unknown;
+                    _ribbonControl.SelectedHostItemType = Constants.RdlObjectType.None;
 
                     BindSelectedItem(element);
                     
@@ -398,8 +398,8 @@ namespace TorriRa.UI.Controls
                     UnbindSelectedHost();
                     UnbindSelectedItem();
 
-                    _ribbonControl.SelectedReportItemType = Constants.RdlObjectType.Unknown;
-                    _ribbonControl.SelectedHostItemType = Constants.RdlObjectType.Unknown;
+                    _ribbonControl.SelectedReportItemType = Constants.RdlObjectType.None;
+                    _ribbonControl.SelectedHostItemType = Constants.RdlObjectType.None;
                 }
             }
         }
@@ -414,7 +414,7 @@ namespace TorriRa.UI.Controls
             if (element == null)
             {
                 UnbindSelectedItem();
-                _ribbonControl.SelectedReportItemType = Constants.RdlObjectType.Unknown;
+                _ribbonControl.SelectedReportItemType = Constants.RdlObjectType.None;
             }
             else
             {
@@ -646,7 +646,7 @@ namespace TorriRa.UI.Controls
 
         private Constants.RdlObjectType DetermineObjectSelectedType(FrameworkElement element)
         {
-            Constants.RdlObjectType returnType = Constants.RdlObjectType.Unknown;
+            Constants.RdlObjectType returnType = Constants.RdlObjectType.None;
 
             if (element != null)
             {
@@ -685,10 +685,10 @@ namespace TorriRa.UI.Controls
                         returnType = Constants.RdlObjectType.Table;
                         break;
                     case "TextboxControl":
-                        returnType = Constants.RdlObjectType.Textbox;
+                        returnType = Constants.RdlObjectType.TextBox;
                         break;
                     default:
-                        returnType = Constants.RdlObjectType.Unknown;
+                        returnType = Constants.RdlObjectType.None;
                         break;
                 }
             }

@@ -75,7 +75,7 @@ namespace TorriRa.UI.ReportControls
             {
                 // Dataset elements that depend on a dataset are rejected, because the page header
                 // and footer cannot host data visualization.
-                if (UIEngine.IsRdlObjectType(element.RepositoryObject.Type, Constants.RdlObjectType.Dataset) &&
+                if (UIEngine.IsRdlObjectType(element.RepositoryObject.Type, Constants.RdlObjectType.DataSet) &&
                     SemanticEngine.SemanticTools.HasDependencyOnDataset(element)) { return false; }
                 return true;
             }

@@ -415,7 +415,7 @@ namespace TorriRa.UI.Temporary
         /// </summary>
         private ReportItemTypeEventArgs HostArgs()
         {
-            return new ReportItemTypeEventArgs(SelectedHostItemType != Constants.RdlObjectType.Unknown ? SelectedHostItemType : SelectedReportItemType);
+            return new ReportItemTypeEventArgs(SelectedHostItemType != Constants.RdlObjectType.None ? SelectedHostItemType : SelectedReportItemType);
         }
 
         private ReportItemTypeEventArgs TypeArgs()

@@ -11,6 +11,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
 using Microsoft.Reporting.WinForms;
+using ReportParameter = Microsoft.Reporting.WinForms.ReportParameter;
 using TorriRa.Collections.ObjectModel;
 using TorriRa.Logging;
 using TorriRa.XML;

@@ -5,5 +5,10 @@ namespace DravoTec.WinForms.Adornments
 {
 	public interface IStreamReader
 	{
+		bool BeginSection(string name);
+		void EndSection();
+		int TakeInt32();
+		string TakeString();
+		string TakeString(string defaultValue, string file, string extension, ImageRetriever retriever);
 	}
 }

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IAdornment
+	public interface IAdornment : IDisposable
 	{
 		Color Color { get; set; }
 		AdornmentFlags Flags { get; }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 
 namespace DravoTec.WinForms.Internal
 {
@@ -13,5 +14,20 @@ namespace DravoTec.WinForms.Internal
 		void RemoveSeriesAttributes(int all);
 		void SetFocus();
 		void UpdateScaleInfo(IGraphicsEx g, bool reset, Rectangle rg);
+		CultureInfo Culture { get; set; }
+		void Repaint(RepaintFlags flags);
+		bool ShowPropertiesDialog(object context, int pageNumber);
+		bool DesignMode { get; }
+		ICommand GetCommand(CommandId id);
+		Color GetDefaultSeriesColor(int index);
+		Color GetPaletteColor(int index);
+		void GetSeriesAxes(int series, out Axis axisX, out Axis axisY);
+		string GetStringFromTable(string key);
+		GlobalAttributes GlobalAttributes { get; }
+		HighlightAttributes HighlightManager { get; }
+		bool IsSeriesVisible(int series);
+		void PrepareGraphics(IGraphicsEx gx);
+		void ReplaceAxis(Axis oldAxis, Axis newAxis);
+		ScaleInfoBase ScaleInfo { get; }
 	}
 }

@@ -4,5 +4,6 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface IAttributesCollection
 	{
+		void SetName(int index, string text);
 	}
 }

@@ -35,5 +35,6 @@ namespace DravoTec.WinForms.Internal
 		int ReserveCommands(int count);
 		void ResetReserved();
 		void ShowCommandMenu(ICommand cmd, int top, object container, Point loc, CommandEventHandler handler, CommandMenuFlags flags, IUIObject uiObject);
+		Font Font { get; set; }
 	}
 }

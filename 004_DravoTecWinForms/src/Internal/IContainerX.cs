@@ -4,7 +4,7 @@ using System.IO;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IContainerX
+	public interface IContainerX : ILinkHost
 	{
 		ContainerFlags Flags { get; }
 		IFrame Frame { get; }

@@ -16,5 +16,12 @@ namespace DravoTec.WinForms.Internal
 		bool IsHidden(int seriesIndex, int pointIndex);
 		void ResumeUpdate();
 		void SuspendUpdate();
+		bool InterpolateHidden { get; set; }
+		int Points { get; set; }
+		int Series { get; set; }
+		IDataArray X { get; }
+		IDataArray Y { get; }
+		IDataArray YFrom { get; set; }
+		double this[int series, int point] { get; set; }
 	}
 }

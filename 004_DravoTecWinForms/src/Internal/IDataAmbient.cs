@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IDataAmbient
+	public interface IDataAmbient : IAmbient
 	{
 		ISite Site { get; }
 		void AdjustAxesScale();
@@ -20,5 +20,6 @@ namespace DravoTec.WinForms.Internal
 		void ResetAxesScale();
 		void ScrollPlotArea(int direction, bool repaint, bool installBars);
 		void SetData(DataValues data);
+		bool IsSeriesStacked(int series);
 	}
 }

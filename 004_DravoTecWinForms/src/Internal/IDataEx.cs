@@ -2,7 +2,7 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IDataEx
+	public interface IDataEx : IData
 	{
 		IDataEx CompactedData { get; }
 		void AdjustSize(IDataArrayEx array, int seriesIndex, int pointIndex);
@@ -10,5 +10,8 @@ namespace DravoTec.WinForms.Internal
 		void RandomIfNeeded(RandomFlags requested);
 		void ReorderSeries(int[] order);
 		void ShiftData(int count);
+		void Clear();
+		bool CommitChanges();
+		void RecalculateScale();
 	}
 }

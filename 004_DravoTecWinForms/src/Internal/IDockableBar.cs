@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IDockableBar
+	public interface IDockableBar : IHitTest
 	{
 		object Control { get; }
 		int ExternalGap { get; }
@@ -13,5 +13,8 @@ namespace DravoTec.WinForms.Internal
 		bool Paint(PaintBar eBar, ref PaintInfo paintData);
 		bool PaintTest(PaintBar eBar);
 		void RecalcLayout(BarLayoutEventArgs e);
+		DockArea Dock { get; set; }
+		bool Visible { get; set; }
+		int ZOrder { get; set; }
 	}
 }

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IFrameAmbient
+	public interface IFrameAmbient : IAmbientDisplay
 	{
 		bool IsSerializing { get; }
 		void GetMargins(ref Size borderOut, ref Size borderExternal);

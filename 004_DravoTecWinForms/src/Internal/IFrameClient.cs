@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IFrameClient
+	public interface IFrameClient : IFrameAmbient
 	{
 		void GetAdornmentInfo(ref AdornmentInfo info);
 		void LayoutClient(BarLayoutEventArgs args, LayoutClientState state);

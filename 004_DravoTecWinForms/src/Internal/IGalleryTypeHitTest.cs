@@ -4,5 +4,6 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface IGalleryTypeHitTest
 	{
+		bool HitTest(int subGallery, PaintMarkBase paint, int x, int y, out object hit);
 	}
 }

@@ -2,7 +2,8 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface ILabelStoreHost
+	public interface ILabelStoreHost : IOwnerAware
 	{
+		string Text { get; set; }
 	}
 }

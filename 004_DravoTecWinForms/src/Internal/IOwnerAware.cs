@@ -4,7 +4,6 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface IOwnerAware
 	{
-		void SetOwner(IAttributesCollection collect);
-		void a(IAttributesCollection owner);
+		void SetOwner(IAttributesCollection owner);
 	}
 }

@@ -20,5 +20,9 @@ namespace DravoTec.WinForms.Internal
 		bool Serialize(string name, ref Image value);
 		bool Serialize(string name, ref Font value);
 		Enum Serialize(string name, Enum value, Enum defaultValue);
+		bool CanSerialize(string name);
+		void CloseElement();
+		bool OpenElement(string aElement);
+		bool Start(object root, string name, PersFlags flags);
 	}
 }

@@ -3,7 +3,7 @@ using DravoTec.WinForms.Internal.UI;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IPropertyPageProvider
+	internal interface IPropertyPageProvider
 	{
 		AxisPageBase[] a(ControlFactory factory);
 	}

@@ -4,5 +4,12 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface ISubCommandList
 	{
+		int Count { get; }
+		int this[int index] { get; }
+		int IndexOf(int id);
+		void Insert(int index, int id);
+		void RemoveAt(int index);
+		void AddRange(int[] ids);
+		int SelectedIndex { get; set; }
 	}
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IUIObject
+	public interface IUIObject : IHitTestElement
 	{
 		int GetCommandMenu();
 		string GetString(UIString key);

@@ -2,7 +2,7 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IUIObjectTrack
+	public interface IUIObjectTrack : IUIObject
 	{
 		UITrackDirection BeginMouseTrack(int x, int y);
 		void EndMouseTrack(int x, int y);

@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Adornments
 
 		public AdornmentElementDrawer(IStreamReader i)
 		{
-			this.element = (AdornmentElement)i.a();
+			this.element = (AdornmentElement)i.TakeInt32();
 			this.padding = AdornmentPainter.ReadRectangle(i);
 		}
 
