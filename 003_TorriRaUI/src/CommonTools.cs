@@ -18,6 +18,8 @@ using TorriRa.UI.ReportControls;
 using System.Windows;
 using Color = System.Drawing.Color;
 using PaintEventArgs = System.Windows.Forms.PaintEventArgs;
+using Rectangle = System.Drawing.Rectangle;
+using ImageSource = System.Windows.Media.ImageSource;
 
 namespace TorriRa.UI {
     public class CommonTools {

@@ -11,31 +11,31 @@ namespace DravoTec.WinForms
     public abstract partial class Axis : AxisSectionBase
     {
         /// <summary>
-        /// Serialized only while AutoScale is off and py differs from double.MaxValue.
+        /// Serialized only while AutoScale is off and Min differs from double.MaxValue.
         /// </summary>
-        [EditorBrowsable(EditorBrowsableState.Never)] public bool ShouldSerializeMin() { return ((px & AxisStyles.AutoScale) == 0) && (py != double.MaxValue); }
-        [EditorBrowsable(EditorBrowsableState.Never)] public bool ShouldSerializeMax() { return ((px & AxisStyles.AutoScale) == 0) && (pz != Double.MinValue); }
+        [EditorBrowsable(EditorBrowsableState.Never)] public bool ShouldSerializeMin() { return ((axisStyles & AxisStyles.AutoScale) == 0) && (baseValue != double.MaxValue); }
+        [EditorBrowsable(EditorBrowsableState.Never)] public bool ShouldSerializeMax() { return ((axisStyles & AxisStyles.AutoScale) == 0) && (defaultMax != Double.MinValue); }
 
         /// <summary>
         /// Sets the value of Min and Max automatically.
         /// </summary>
         public void AdjustScale()
         {
-            px |= AxisStyles.AutoScale;
-            // While py is still double.MaxValue there is nothing to adjust, but the AutoScale flag
+            axisStyles |= AxisStyles.AutoScale;
+            // While Min is still double.MaxValue there is nothing to adjust, but the AutoScale flag
             // set above stays on.
-            if (py == double.MaxValue)
+            if (baseValue == double.MaxValue)
                 return;
-            // qh.a always gets the pair with py <= pz; swapping back afterwards keeps a reversed
-            // order (py > pz) as it was.
-            bool swapped = py > pz;
+            // AdjustRange always gets the pair with Min <= Max; swapping back afterwards keeps a
+            // reversed order (Min > Max) as it was.
+            bool swapped = baseValue > defaultMax;
             if (swapped)
-                DrawingHelpers.SwapDoubles(ref py, ref pz);
-            e(Ambient.ScaleInfo);
-            qh.a(ref py, ref pz);
+                DrawingHelpers.SwapDoubles(ref baseValue, ref defaultMax);
+            CreateLabelFormatter(Ambient.ScaleInfo);
+            labelFormatter.AdjustRange(ref baseValue, ref defaultMax);
             if (swapped)
-                DrawingHelpers.SwapDoubles(ref py, ref pz);
-            Repaint(pw | Internal.RepaintFlags.Range);
+                DrawingHelpers.SwapDoubles(ref baseValue, ref defaultMax);
+            Repaint(repaintFlags | Internal.RepaintFlags.Range);
         }
 
         protected internal virtual Internal.AxisFlags Flags
@@ -63,7 +63,7 @@ namespace DravoTec.WinForms
             bool firstAxis = IsFirstAxis();
             // Serialized only when off the default: the first axis defaults to Near, any other
             // axis to a position other than Near.
-            return firstAxis == (ps != AxisPosition.Near);
+            return firstAxis == (position != AxisPosition.Near);
         }
 
         private enum LabelTier
@@ -73,6 +73,10 @@ namespace DravoTec.WinForms
             Scaling = 2,
             Repainting = 3,
             Done = 4,
+            Horizontal = 0,
+            TwoLevels = 1,
+            Angled = 2,
+            Vertical = 3,
         }
    }
 }

@@ -248,7 +248,7 @@ namespace DravoTec.WinForms {
 			ICommand command = Ambient.GetCommand(CommandId.EditTitle);
 			command.Enabled = this.title == null || !this.title.RichText;
 			Ambient.GetCommand(CommandId.AxisGrid).Checked = this.Grids.Major.Visible;
-			Ambient.GetCommand(CommandId.Axis2Levels).Checked = this.a(AxisStyles.Show2Levels);
+			Ambient.GetCommand(CommandId.Axis2Levels).Checked = this.HasStyle(AxisStyles.Show2Levels);
 			Ambient.GetCommand(CommandId.AxisVertical).Checked = this.labelAngle == (short)90;
 			Ambient.GetCommand(CommandId.AxisInterlaced).Checked = this.Grids.Interlaced;
 			command = Ambient.GetCommand(CommandId.ContextMenuAxis);

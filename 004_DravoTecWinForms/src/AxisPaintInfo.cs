@@ -7,7 +7,7 @@ namespace DravoTec.WinForms
 	/// Layout of one axis while it is painted: its side and direction, the gaps, ticks and wall
 	/// around its line, the label sizes and the state carried from label to label.
 	/// </summary>
-	internal struct AxisPaintInfo
+	public struct AxisPaintInfo
 	{
 		public IGraphicsEx gx;
 		public bool is3D;

@@ -2,24 +2,27 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	/// <summary>
+	/// Chart state; the low 16 bits are persisted, the high bits only live at run time.
+	/// </summary>
 	[Flags]
 	public enum ChartStateFlags
 	{
-		Default = 0,
-		CurrentVersion = 1,
-		ExtensionsDetached = 2,
+		Default = 1,
+		CustomFont = 2,
 		PersonalizationApplied = 4,
-		Persisting = 8,
-		Disposing = 0x10,
-		Releasing = 0x20,
-		CustomFont = 0x40,
-		Serializing = 0x80,
-		r = 0x100,
-		q = 0x200,
-		SuppressVisibleEvents = 0x400,
-		SuspendRepaint = 0x800,
-		CustomDownload = 0x1000,
-		Events = 0x2000,
-		Urls = 0x4000,
+		Urls = 8,
+		CustomDownload = 0x10,
+		CurrentVersion = 0x20,
+		q = 0x40,
+		r = 0x80,
+		Events = 0x10000,
+		Disposing = 0x20000,
+		Releasing = 0x40000,
+		Serializing = 0x80000,
+		Persisting = 0x100000,
+		SuspendRepaint = 0x200000,
+		SuppressVisibleEvents = 0x400000,
+		ExtensionsDetached = 0x800000,
 	}
 }

@@ -405,7 +405,7 @@ namespace DravoTec.WinForms
 			item.Attributes.Apply(paint.m_attributesThis);
 			text = paint.m_attributesThis.text;
 			legendItem = item;
-			if (paint.m_modeHighlight != Highlight.CreationMode.None)
+			if (paint.m_modeHighlight != HighlightModes.None)
 			{
 				HighlightState temp = paint.m_highlightManager.GetState(Highlight.HighlightType.Attributes, item.Attributes);
 				paint.ApplyHighlight(temp);

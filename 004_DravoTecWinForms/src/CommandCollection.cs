@@ -80,7 +80,7 @@ namespace DravoTec.WinForms {
 		}
 
 		void IPersistable.Serialize(bool write, IPersistBase io) {
-			if ((io.Flags & ObjFlags.NoSubObjects) != 0)
+			if ((io.Flags & PersFlags.NoSubObjects) != 0)
 				return;
 			// Commands are written only when some change set Resolved or OutOfRange, and the image
 			// only when ImageChanged is set.

@@ -2789,7 +2789,7 @@ namespace DravoTec.WinForms
 		/// that fails, about series and point one by one to fill info. The grid scrolls the target
 		/// into view if needed, and otherwise repaints just the cells involved.
 		/// </summary>
-		void IDataGridHost.Highlight(object sender, HighlightEventArgs e)
+		void IDataGridHost.OnHighlightChange(object sender, HighlightEventArgs e)
 		{
 			HighlightModes mode = e.Mode;
 

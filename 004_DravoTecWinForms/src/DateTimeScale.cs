@@ -351,5 +351,46 @@ namespace DravoTec.WinForms
 			}
 			return date.ToString(date1, culture);
 		}
+			#region CompactionCalculator
+		bool CompactionCalculator.IsActive()
+		{
+			return HasDataValues();
+		}
+
+		void CompactionCalculator.AdjustRange(ref double min, ref double max)
+		{
+			AdjustDateRange(ref min, ref max);
+		}
+
+		void CompactionCalculator.AdjustStep(double range, ref double step, ref double minor)
+		{
+			ComputeDateTicks(range, ref step, ref minor);
+		}
+
+		double CompactionCalculator.CalculateStep(double min, double max, double step, ref bool first)
+		{
+			return GetDateLabelPosition(min, max, step, ref first);
+		}
+
+		double CompactionCalculator.NextStep(double value, double max, out bool hasData, out bool showLabel, ref double next)
+		{
+			return GetDateTickPosition(value, max, out hasData, out showLabel, ref next);
+		}
+
+		string CompactionCalculator.FormatValue(double value, ValueFormat format)
+		{
+			return FormatDateLabel(value, format);
+		}
+
+		double CompactionCalculator.GetStep(double min, double max, double step, ref bool first)
+		{
+			return GetDateLabelPosition(min, max, step, ref first);
+		}
+
+		double CompactionCalculator.GetStep(double value, double max, out bool hasData, out bool showLabel, ref double next)
+		{
+			return GetDateTickPosition(value, max, out hasData, out showLabel, ref next);
+		}
+		#endregion
 	}
 }

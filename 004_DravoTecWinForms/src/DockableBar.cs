@@ -84,7 +84,7 @@ namespace DravoTec.WinForms {
 
 				// Designer loads re-apply the saved extents through AmbientSetWidthActive, which
 				// also turns AutoSize off; a value of -1 means no size was saved and is skipped.
-				if ((persistence.Flags & ObjFlags.Designer) != 0) {
+				if ((persistence.Flags & PersFlags.Designer) != 0) {
 					if (width >= 0)
 						AmbientSetWidthActive(width, true);
 					if (height >= 0)
@@ -416,7 +416,7 @@ namespace DravoTec.WinForms {
 			// AutoSize is serialized before Width and Height because, for designer persistence,
 			// its value decides whether the sizes are written or reset.
 			persistence.Serialize("AutoSize", ref autoSize, true);
-			overrideAutoSize = ((persistence.Flags & ObjFlags.Designer) != 0);
+			overrideAutoSize = ((persistence.Flags & PersFlags.Designer) != 0);
 			// When the designer loads an autosized bar, the sizes are reset to -1 so stale values
 			// cannot override the automatic fit.
 			if (overrideAutoSize && !saving && autoSize) {

@@ -2,30 +2,32 @@ using System;
 
 namespace DravoTec.WinForms
 {
-	[Flags]
+	/// <summary>
+	/// Built-in chart types, 1 to 20 (GlobalAttributes keeps one gallery object per value); HighLow is the same three-series type as HighLowClose.
+	/// </summary>
 	public enum Gallery
 	{
 		None = 0,
-		Scatter = 1,
-		Lines = 2,
-		Area = 4,
-		Bubble = 8,
-		Candlestick = 0x10,
-		HighLowClose = 0x20,
-		OpenHighLowClose = 0x40,
-		Contour = 0x80,
-		Surface = 0x100,
-		Curve = 0x200,
-		CurveArea = 0x400,
-		Doughnut = 0x800,
-		Pie = 0x1000,
-		Step = 0x2000,
-		Pareto = 0x4000,
-		Pyramid = 0x8000,
-		Radar = 0x10000,
-		Gantt = 0x20000,
-		Bar = 0x40000,
-		Cube = 0x80000,
-		HighLow = 0x100000,
+		Lines = 1,
+		Bar = 2,
+		Area = 3,
+		Scatter = 4,
+		Pie = 5,
+		Curve = 6,
+		Pareto = 7,
+		Step = 8,
+		HighLow = 9,
+		HighLowClose = 9,
+		Surface = 10,
+		Radar = 11,
+		Cube = 12,
+		Doughnut = 13,
+		Pyramid = 14,
+		Bubble = 15,
+		OpenHighLowClose = 16,
+		Candlestick = 17,
+		Contour = 18,
+		CurveArea = 19,
+		Gantt = 20,
 	}
 }

@@ -4,11 +4,10 @@ namespace DravoTec.WinForms
 {
 	public enum HighlightState
 	{
-		None = 0,
-		Normal = 1,
-		Highlighted = 2,
-		Dimmed = 3,
-		Never = 4,
-		Always = 5,
+		Normal = 0,
+		Highlighted = 1,
+		Dimmed = 2,
+		Never = 3,
+		Always = 4,
 	}
 }

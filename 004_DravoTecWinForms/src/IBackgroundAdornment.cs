@@ -3,7 +3,7 @@ using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms
 {
-	public interface IBackgroundAdornment
+	public interface IBackgroundAdornment : IAdornment
 	{
 	}
 }

@@ -75,7 +75,7 @@ namespace DravoTec.WinForms {
 			// With the copy flag set, Reload and PostBack are written as named flags; any other
 			// stream stores the whole flag word unnamed, so the two formats are not
 			// interchangeable.
-			if ((stream.Flags & ObjFlags.Copy) != 0) {
+			if ((stream.Flags & PersFlags.Copy) != 0) {
 				uint linkOptions = (uint)flags;
 				linkOptions = DrawingHelpers.SerializeFlags(stream, "Reload", linkOptions, (uint)LinkFlags.Reload2, false, true);
 				// PostBack is stored in the Unused1 bit; its default is true only when the

@@ -202,6 +202,47 @@ namespace DravoTec.WinForms
 			}
 			return decim;
 		}
+			#region CompactionCalculator
+		bool CompactionCalculator.IsActive()
+		{
+			return HasDataValues();
+		}
+
+		void CompactionCalculator.AdjustRange(ref double min, ref double max)
+		{
+			AdjustLogRange(ref min, ref max);
+		}
+
+		void CompactionCalculator.AdjustStep(double range, ref double step, ref double minor)
+		{
+			ComputeLogTicks(range, ref step, ref minor);
+		}
+
+		double CompactionCalculator.CalculateStep(double min, double max, double step, ref bool first)
+		{
+			return GetLogLabelPosition(min, max, step, ref first);
+		}
+
+		double CompactionCalculator.NextStep(double value, double max, out bool hasData, out bool showLabel, ref double next)
+		{
+			return GetLogTickPosition(value, max, out hasData, out showLabel, ref next);
+		}
+
+		string CompactionCalculator.FormatValue(double value, ValueFormat format)
+		{
+			return FormatLogLabel(value, format);
+		}
+
+		double CompactionCalculator.GetStep(double min, double max, double step, ref bool first)
+		{
+			return GetLogLabelPosition(min, max, step, ref first);
+		}
+
+		double CompactionCalculator.GetStep(double value, double max, out bool hasData, out bool showLabel, ref double next)
+		{
+			return GetLogTickPosition(value, max, out hasData, out showLabel, ref next);
+		}
+		#endregion
 	}
 
 }

@@ -2,23 +2,26 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	/// <summary>
+	/// Marker shapes; 1 to 11 are the shapes given to series in turn.
+	/// </summary>
 	public enum MarkerShape
 	{
 		None = 0,
 		Rect = 1,
-		Marble = 2,
-		Picture = 3,
-		Circle = 4,
-		Triangle = 5,
-		Diamond = 6,
-		HorizontalLine = 7,
-		VerticalLine = 8,
-		Cross = 9,
-		X = 10,
-		InvertedTriangle = 11,
-		Many = 12,
+		Circle = 2,
+		Triangle = 3,
+		Diamond = 4,
+		Marble = 5,
+		Cross = 6,
+		X = 7,
+		InvertedTriangle = 8,
+		HorizontalLine = 9,
+		VerticalLine = 10,
+		Star5 = 11,
+		Square = 12,
 		Ellipse = 13,
-		Star5 = 14,
-		Square = 15,
+		Many = 14,
+		Picture = 15,
 	}
 }

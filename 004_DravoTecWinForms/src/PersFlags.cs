@@ -2,13 +2,19 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	/// <summary>
+	/// Options of a persistence pass; bit 1 keeps global attributes and bit 2 is template mode (see Chart).
+	/// </summary>
 	[Flags]
 	public enum PersFlags
 	{
 		None = 0,
-		ShowParentProperties = 4,
-		ShowReadOnlyProps = 8,
-		ShowRequiresVersions = 0x10,
-		AssemblyQualified = 0x20,
+		AssemblyQualified = 4,
+		ShowParentProperties = 8,
+		ShowReadOnlyProps = 0x10,
+		ShowRequiresVersions = 0x20,
+		NoSubObjects = 0x40,
+		Designer = 0x80,
+		Copy = 0x100,
 	}
 }

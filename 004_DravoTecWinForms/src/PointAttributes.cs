@@ -268,6 +268,16 @@ namespace DravoTec.WinForms
 		}
 
 		#region IUIObject
+		HitType IHitTestElement.HitType
+		{
+			get { return HitType.Series; }
+		}
+
+		object IHitTestElement.ContextData
+		{
+			get { return series; }
+		}
+
 		int IUIObject.GetCommandMenu()
 		{
 			return -1;

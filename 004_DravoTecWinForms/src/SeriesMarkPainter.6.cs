@@ -43,7 +43,7 @@ namespace DravoTec.WinForms {
 				}
 			}
 			// The highlight state is refreshed only while highlighting is active.
-			if(m_modeHighlight!=HighlightState.None) {
+			if(m_modeHighlight!=Internal.Highlight.HighlightModes.None) {
 				m_highlightInfo.ConnectedMarkers=m_bConnectedMarkers;
 			}
 		}

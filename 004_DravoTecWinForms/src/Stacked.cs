@@ -2,12 +2,11 @@ using System;
 
 namespace DravoTec.WinForms
 {
-	[Flags]
 	public enum Stacked
 	{
+		No = 0,
 		None = 0,
-		No = 1,
-		Normal = 2,
-		Stacked100 = 4,
+		Normal = 1,
+		Stacked100 = 2,
 	}
 }

@@ -5,8 +5,8 @@ namespace DravoTec.WinForms
 	public enum TickMark
 	{
 		None = 0,
-		Inside = 1,
-		Outside = 2,
+		Outside = 1,
+		Inside = 2,
 		Cross = 3,
 	}
 }

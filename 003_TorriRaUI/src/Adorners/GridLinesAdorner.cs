@@ -10,6 +10,7 @@ using System.Diagnostics;
 using TorriRa.UI.InteractionLogic;
 using TorriRa.RDL;
 using TorriRa.Logging;
+using Visibility = System.Windows.Visibility;
 
 
 namespace TorriRa.UI.Adorners

@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using TorriRa.WPFToolKit.Custom;
 using TorriRa.RDL;
 using TorriRa.BusinessLayer;
 using TorriRa.UI.ValueConverters;

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Controls;
 
-using TorriRa.UI.FilesAndWizards;
-using TorriRa.UI.Dialogs;
 
 namespace TorriRa.UI.Appearance {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Text;
 using TorriRa.Logging;
 using ND = TorriRa;
 using TorriRa.BusinessLayer;
-using TorriRa.UI.BusinessLayer;
 using BL = TorriRa.BusinessLayer;
 using TorriRa.Sdk.Commands;
 using TorriRa.Sdk;

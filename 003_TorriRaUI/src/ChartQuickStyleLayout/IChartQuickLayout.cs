@@ -4,7 +4,6 @@ namespace TorriRa.UI.ChartQuickStyleLayout {
 	using BusinessLayer.Report;
 	using Logging;
 	using RDL;
-	using RDLDataTypes		= RDL.RDLDataTypes;
 	using Sdk;
 	using Sdk.Commands;
 

@@ -17,12 +17,10 @@ namespace TorriRa.UI.Controls {
 	using BusRepository		= TorriRa.BusinessLayer.Repository;	// just a short form to use the busines common repository
 	using TorriRa.RDL;
 	using TorriRa.UI.InteractionLogic;
-	using RDLConstants		= TorriRa.RDL.Constants;
 	using System.Linq;
 	using System.Security.Policy;
 	using TorriRa.Sdk;
 	using TorriRa.Sdk.Commands;
-	using TorriRa.BusinessLayer.Interfaces;
 
 	#region Delegates - prompt control event handlers
 	/// <summary>

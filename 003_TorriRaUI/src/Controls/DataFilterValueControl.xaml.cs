@@ -10,6 +10,9 @@ using System.Collections;
 using System.Windows.Data;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
+using Border = System.Windows.Controls.Border;
+using Expression = TorriRa.RDL.Expression;
+using TorriRa.UI.ValueConverters;
 
 namespace TorriRa.UI.Controls
 {
@@ -326,7 +329,7 @@ namespace TorriRa.UI.Controls
 
             // A prompted value can't be edited here. The inverted flag disables the picker, and
             // the same binding turns off IsEditable on a combo box.
-            Binding lockValuesEnabledBinding = new Binding(Value0IsPromptingProperty.Name) { Converter = InverseBoolConverter.Instance, Source = this };
+            Binding lockValuesEnabledBinding = new Binding(Value0IsPromptingProperty.Name) { Converter = ValueConverters.InverseBoolConverter.Instance, Source = this };
             el.SetBinding(FrameworkElement.IsEnabledProperty, lockValuesEnabledBinding);
             Selector itemsCtrl = sender as Selector;
             if (itemsCtrl != null)
@@ -335,7 +338,7 @@ namespace TorriRa.UI.Controls
                 HandleValuePickerLoad(itemsCtrl, 0);
                 itemsCtrl.SelectionChanged += HandleSingleValueSelectionChanged;
 
-                Popup parentPopup = itemsCtrl.FindFirstAncestor<Popup>();
+                Popup parentPopup = CommonTools.FindFirstAncestor<Popup>(itemsCtrl);
                 if (parentPopup != null)
                 {
           
@@ -388,7 +391,7 @@ namespace TorriRa.UI.Controls
             FrameworkElement el = (FrameworkElement)sender;
 
             // Same rule as the first value, driven by Value1IsPrompting.
-            Binding lockValuesEnabledBinding = new Binding(Value1IsPromptingProperty.Name) { Converter = InverseBoolConverter.Instance, Source = this };
+            Binding lockValuesEnabledBinding = new Binding(Value1IsPromptingProperty.Name) { Converter = ValueConverters.InverseBoolConverter.Instance, Source = this };
             el.SetBinding(FrameworkElement.IsEnabledProperty, lockValuesEnabledBinding);
             el.PreviewMouseDown += element_PreviewMouseDown;
 
@@ -488,7 +491,7 @@ namespace TorriRa.UI.Controls
 
         private void HandleClosePopupClicked(object sender, RoutedEventArgs e)
         {
-            Popup parentPopup = ((Button)sender).FindFirstAncestor<Popup>();
+            Popup parentPopup = CommonTools.FindFirstAncestor<Popup>((Button)sender);
       
             CommitPopupChanges(parentPopup);
         }

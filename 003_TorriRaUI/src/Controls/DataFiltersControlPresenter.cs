@@ -18,6 +18,7 @@ using TorriRa.Sdk.Commands;
 using TorriRa.UI.Templates;
 using TorriRa.UI.ValueConverters;
 using TorriRa.UI.WizardPanes;
+using Expression = TorriRa.RDL.Expression;
 
 namespace TorriRa.UI.Controls
 {

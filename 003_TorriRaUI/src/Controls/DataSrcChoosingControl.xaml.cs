@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using TorriRa.RDL;
 using TorriRa.UI.Properties;
 using TorriRa.UI.Appearance;
-using TorriRa.BusinessLayer.Query;
 using TorriRa.BusinessLayer.Report;
 
 namespace TorriRa.UI.Controls

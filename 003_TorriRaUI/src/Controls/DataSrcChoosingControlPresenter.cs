@@ -10,7 +10,6 @@ using System.Windows.Input;
 using TorriRa.BusinessLayer;
 
 using TorriRa.RDL;
-using TorriRa.RDL.DataProvider;
 using TorriRa.Sdk;
 using static TorriRa.Sdk.Constants;
 using TorriRa.SemanticEngine;

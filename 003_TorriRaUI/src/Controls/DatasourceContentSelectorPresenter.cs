@@ -20,10 +20,12 @@ using TorriRa.Common;
 using TorriRa.UI.Appearance;
 using TorriRa.UI.Controls.Internals;
 using TorriRa.UI.Controls.Primatives;
-using TorriRa.UI.Dialogs;
 using TorriRa.UI.Templates;
 using TorriRa.UI.WizardPanes.QueryBuilder;
 using TorriRa.RDL;
+using DataRow = System.Data.DataRow;
+using Table = TorriRa.BusinessLayer.DataAccess.Sql.Table;
+using Parameter = TorriRa.BusinessLayer.DataAccess.Sql.Parameter;
 
 namespace TorriRa.UI.Controls
 {

@@ -22,7 +22,6 @@ using System.Windows.Documents;
 
 using TorriRa.BusinessLayer;
 using TorriRa.UI.Controls;
-using TorriRa.UI.Resources;
 using TorriRa.UI.ValueConverters;
 using TorriRa.UI.ReportControls;
 using TorriRa.UI.ReportControls.Primatives;
@@ -34,7 +33,6 @@ using Sdk = TorriRa.Sdk;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.BusinessLayer.DataAccess;
-using TorriRa.BusinessLayer.Utilities;
 using TorriRa.Common;
 using TorriRa.SemanticEngine;
 
@@ -45,7 +43,6 @@ using TorriRa.BusinessLayer.AddIn;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 
-using TorriRa.UI.Utilities;
 using TorriRa.UI.InteractionLogic;
 using System.Xml.XPath;
 using TorriRa.Sdk.Commands;

@@ -16,11 +16,9 @@ namespace TorriRa.UI.Controls {
 	using BusRepository		= TorriRa.BusinessLayer.Repository;	// just a short form to use the busines common repository
 	using TorriRa.RDL;
 	using TorriRa.UI.InteractionLogic;
-	using RDLConstants		= TorriRa.RDL.Constants;
 	using System.Security.Policy;
-	using TorriRa.Sdk.Commands.Parameters;
 	using TorriRa.Sdk.Commands;
-	using TorriRa.BusinessLayer.Interfaces;
+	using Visibility = System.Windows.Visibility;
 
 	/// <summary>
 	/// Defines the needed interface for the Field Browser Control.

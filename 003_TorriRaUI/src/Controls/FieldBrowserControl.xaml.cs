@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using TorriRa.RDL;
+using Visibility = System.Windows.Visibility;
 
 namespace TorriRa.UI.Controls {
 	/// <summary>

@@ -8,6 +8,8 @@ using TorriRa.RDL;
 using TorriRa.BusinessLayer;
 using TorriRa.Sdk.Commands;
 using TorriRa.Common;
+using Visibility = System.Windows.Visibility;
+using Style = System.Windows.Style;
 
 
 namespace TorriRa.UI.Controls

@@ -1,4 +1,3 @@
-using TorriRa.ReportViews.Reports;
 using TorriRa.RDL;
 
 namespace TorriRa.UI.Controls {

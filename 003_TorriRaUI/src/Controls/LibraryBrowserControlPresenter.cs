@@ -8,16 +8,9 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.Common;
-using TorriRa.Framework.Utils;
-using TorriRa.Framework.Utils.Logging;
 using TorriRa.Logging;
-using TorriRa.Properties;
 using TorriRa.Repository;
 using TorriRa.SemanticEngine;
-using TorriRa.SemanticEngine.SemanticEngineImpl;
-using TorriRa.SemanticEngine.XmlSerializationImpl;
-using TorriRa.MetaDataEngine;
-using TorriRa.UI.SemanticEngineImpl;
 using SDK = TorriRa.BusinessLayer.SDK;
 
 namespace TorriRa.UI.Controls

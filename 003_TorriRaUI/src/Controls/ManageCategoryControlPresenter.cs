@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.BusinessLayer.SDK;
 using TorriRa.Common;
 using TorriRa.UI.Templates;
 

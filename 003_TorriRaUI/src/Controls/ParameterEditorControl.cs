@@ -12,6 +12,7 @@ namespace TorriRa.UI.Controls
     using TorriRa;
     using Common = TorriRa.Common;
     using RDL = TorriRa.RDL;
+    using TorriRa.UI.ValueConverters;
 
     /// <summary>
     /// Interaction logic for ParameterEditorControl.xaml

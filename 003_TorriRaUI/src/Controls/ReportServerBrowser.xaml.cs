@@ -16,6 +16,7 @@ using TorriRa.Logging;
 using TorriRa.Sdk.ReportService2005;
 using System.Web.Services.Protocols;
 using DataSource = TorriRa.Sdk.ReportService2005.DataSource;
+using Visibility = System.Windows.Visibility;
 
 
 namespace TorriRa.UI.Controls

@@ -7,7 +7,6 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.Sdk;
 using static TorriRa.Sdk.Constants;
 using TorriRa.Logging;
-using TorriRa.Chart.Base;
 using TorriRa.RDL;
 using TorriRa.Repository;
 using TorriRa.Common;

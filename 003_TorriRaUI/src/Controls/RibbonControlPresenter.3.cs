@@ -9,8 +9,6 @@ using System.IO;
 
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
-using TorriRa.ContactService;
-using TorriRa.CommonResources;
 using TorriRa.Logging;
 using TorriRa.Utils;
 using TorriRa.UI.WizardPanes;
@@ -21,8 +19,6 @@ using TorriRa.SemanticEngine;
 using TorriRa.RDL;
 using TorriRa.RDL.DataAccess;
 using TorriRa.Repository;
-using TorriRa.Reporting;
-using TorriRa.Reporting.Rendering;
 using TorriRa.AddIns;
 using TorriRa.Utils.Zip;
 using TorriRa.UI.ReportPropertyDialogs;

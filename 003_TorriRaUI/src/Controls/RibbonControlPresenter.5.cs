@@ -4,7 +4,6 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
-using TorriRa.Sdk.Utilities;
 using TorriRa.UI.ReportControls;
 using TorriRa.UI.InteractionLogic;
 using System.Windows;

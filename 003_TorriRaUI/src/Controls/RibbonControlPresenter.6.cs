@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using System.Windows.Markup;
 using System.Windows.Media;
 using TorriRa.BusinessLayer;
-using TorriRa.BusinessLayer.EditableObjects;
-using TorriRa.ReportCommands;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
 using TorriRa.RDL;

@@ -11,7 +11,6 @@ using TorriRa.UI.ReportControls;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Sdk;
 using TorriRa.UI.ValueConverters;
-using TorriRa.Sdk.Report;
 using TorriRa.Sdk.Commands;
 using System.Collections.Generic;
 using System.Windows;
@@ -159,9 +158,9 @@ namespace TorriRa.UI.Controls
                         _ribbonControl.ShrinkToTextChecked = t.CanShrink;
                         break;
                     case "SubType":
-                        // Format buttons apply only to textboxes whose value has a sub type. None
+                        // Format buttons apply only to textboxes whose value is not plain text. Text
                         // disables them.
-                        if (t.SubType == ExpressionSubType.None)
+                        if (t.SubType == ExpressionSubType.Text)
                         {
                             _ribbonControl.DisableTextboxFormatButtons();
                         }
@@ -259,7 +258,7 @@ namespace TorriRa.UI.Controls
                         _ribbonControl.ShrinkToTextChecked = t.RdlTextBox.CanShrink;
                         _ribbonControl.WrapTextChecked = t.RdlTextBox.CanGrow;
 
-                        if (t.RdlTextBox.SubType != ExpressionSubType.None)
+                        if (t.RdlTextBox.SubType != ExpressionSubType.Text)
                         {
                             _ribbonControl.EnableTextboxFormatButtons();
                         }
@@ -510,9 +509,9 @@ namespace TorriRa.UI.Controls
             if (reportItem is Textbox)
             {
                 ExpressionSubType subType = ((Textbox)reportItem).Value.SubType;
-                // Only a plain value or a header may be renamed. Any other expression sub type
-                // locks the label.
-                enabled = (subType == ExpressionSubType.None || subType == ExpressionSubType.Header);
+                // Only plain text or a calculation may be renamed; the other sub types name
+                // the textbox after what it shows.
+                enabled = (subType == ExpressionSubType.Text || subType == ExpressionSubType.Calculation);
             }
 
             return enabled;

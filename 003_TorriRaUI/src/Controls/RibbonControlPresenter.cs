@@ -1,22 +1,11 @@
 using ReportRDL = TorriRa.RDL.Report;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess;
-using TorriRa.BusinessLayer.Loader;
-using TorriRa.BusinessLayer.Properties;
 using TorriRa.BusinessLayer.Report;
-using TorriRa.BusinessLayer.Provider.Report;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.BusinessLayer.Source;
-using TorriRa.DataLayer;
-using TorriRa.DataLayer.ReportServer;
-using TorriRa.DataLayer.Sql;
-using TorriRa.Preferences;
 using TorriRa.RDL;
-using TorriRa.UI.Dialogs;
 using TorriRa.UI.Controls;
 using TorriRa.UI.Properties;
-using TorriRa.WinFormsUI.Controls;
-using TorriRa.UI.Library;
 using System.Windows;
 
 namespace TorriRa.UI.Controls

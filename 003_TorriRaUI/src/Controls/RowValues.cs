@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.Common;
+using Expression = TorriRa.RDL.Expression;
 
 namespace TorriRa.UI.Controls
 {

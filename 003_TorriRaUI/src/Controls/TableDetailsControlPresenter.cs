@@ -455,7 +455,7 @@ namespace TorriRa.UI.Controls
 						if (this._rdlTable.TableColumns.Count == 1)
 						{
 							//	textbox exists at this point
-							cmd = TextChangeCommand.CreateCommand((Textbox)tableCell.ReportItem, string.Empty, ExpressionSubType.None);
+							cmd = TextChangeCommand.CreateCommand((Textbox)tableCell.ReportItem, string.Empty, ExpressionSubType.Text);
 							if (cmd != null)
 							{
 								this._cmdMgr.DoCommand(cmd);

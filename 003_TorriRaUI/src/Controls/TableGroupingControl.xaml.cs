@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using TorriRa.UI;
-using TorriRa.CommonResources.Extensions;
 
 namespace TorriRa.UI.Controls
 {

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 
-using TorriRa.Common.Diagnostics;
 using TorriRa.UI.Controls.Primatives;
 using TorriRa.UI.Appearance;
 using TorriRa.UI.Controls.Internals;
-using TorriRa.UI.Resources;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 using TorriRa.Logging;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Data;
 using System.Windows;
 using TorriRa.RDL;
-using TorriRa.Common.Resources;
 using TorriRa.Logging;
 using TorriRa.BusinessLayer;
 using System.Windows.Controls;

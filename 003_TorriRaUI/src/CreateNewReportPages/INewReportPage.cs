@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
 using TorriRa.RDL;
-using TorriRa.CommonResources.Logging;
-using TorriRa.CommonResources;
-using TorriRa.BusinessLayer.Shell;
 
 namespace TorriRa.UI.CreateNewReportPages
 {

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using TorriRa.BusinessLayer.AddIn;
 using TorriRa.RDL;
+using Image = System.Windows.Controls.Image;
 
 
 namespace TorriRa.UI.CreateNewReportPages

@@ -6,22 +6,18 @@ using TorriRa.BusinessLayer;
 using TorriRa.UI.Controls;
 using TorriRa.UI.ReportControls;
 using TorriRa.UI.ReportControls.Primatives;
-using TorriRa.UI.ReportPages;
-using TorriRa.UI.ReportUI;
 using TorriRa.UI.Templates;
 using TorriRa.UI.ValueConverters;
-using TorriRa.USP.TorriRa;
 using TorriRa.Common;
 using System.Windows;
 using TorriRa.RDL;
 using TorriRa.UI.Properties;
-using TorriRa.UI.Windows;
-using TorriRa.Sdk.Plugins;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Sdk.Commands;
 
 using System.Windows.Data;
 using System.Drawing.Imaging;
+using Image = System.Windows.Controls.Image;
 
 
 
@@ -456,7 +452,7 @@ namespace TorriRa.UI.ReportContextMenus
                     // value from before the edit.
                     tbControl.OldText = tbControl.Text;
 
-                    var textChangeCommand = TextChangeCommand.CreateCommand(tbControl.RdlTextBox, expressionEditor.ExpressionString, ExpressionSubType.Value);
+                    var textChangeCommand = TextChangeCommand.CreateCommand(tbControl.RdlTextBox, expressionEditor.ExpressionString, ExpressionSubType.Calculation);
 
                     // The text change and the rename go into one composite command, so a single
                     // undo reverts both.

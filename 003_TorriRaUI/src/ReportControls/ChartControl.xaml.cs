@@ -15,7 +15,6 @@ using System.Windows.Media.Imaging;
 using System.Resources;
 using System.Runtime.InteropServices;
 using TorriRa.BusinessLayer;
-using TorriRa.BusinessLayer.Report.ReportDefinition;
 using TorriRa.UI.Adorners;
 using TorriRa.RDL;
 using TorriRa.UI.ReportContextMenus;
@@ -37,7 +36,7 @@ using Title = DravoTec.WinForms.Title;
 using Style = TorriRa.RDL.Style;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using TorriRa.BusinessLayer.DynamicQuery;
+using Visibility = System.Windows.Visibility;
 
 namespace TorriRa.UI.ReportControls
 {

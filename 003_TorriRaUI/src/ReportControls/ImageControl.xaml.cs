@@ -6,7 +6,6 @@ namespace TorriRa.UI.ReportControls
     using System.Windows.Input;
     using TorriRa.BusinessLayer;
     using TorriRa.BusinessLayer.Report;
-    using TorriRa.Core;
     using TorriRa.RDL;
     using static TorriRa.Sdk.Constants;
     using TorriRa.UI.Adorners;

@@ -14,7 +14,6 @@ using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
 using static TorriRa.Sdk.Constants;
 
-using TorriRa.UI.Common;
 using TorriRa.UI.Adorners;
 using TorriRa.UI.ReportContextMenus;
 using TorriRa.UI.ReportControls.Primatives;

@@ -13,7 +13,6 @@ using static TorriRa.Sdk.Constants;
 using TorriRa.Sdk.Commands;
 
 using TorriRa.Common;
-using TorriRa.UI.Common;
 using TorriRa.UI.Adorners;
 using TorriRa.UI.ValueConverters;
 using TorriRa.UI.ReportControls.Primatives;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 
 using TorriRa.UI.ReportControls.Primatives;
-using TorriRa.UI.Common;
 using System.Collections.Specialized;
 using TorriRa.UI.ValueConverters;
 using TorriRa.RDL;

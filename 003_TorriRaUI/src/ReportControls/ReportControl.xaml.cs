@@ -12,7 +12,6 @@ using System.Windows.Interop;
 using System.Windows.Documents;
 using WinForm = System.Windows.Forms;
 using System.ComponentModel;
-using TorriRa.UI.PropertyClasses;
 
 using TorriRa.Logging;
 using TorriRa.Common;
@@ -21,7 +20,6 @@ using TorriRa.BusinessLayer.DataAccess;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.UI.Templates;
-using TorriRa.UI.Commands;
 using TorriRa.UI.Controls;
 using TorriRa.UI.Adorners;
 using TorriRa.UI.ReportPropertyDialogs;

@@ -19,6 +19,7 @@ using Line = TorriRa.RDL.Line;
 using Rectangle = TorriRa.RDL.Rectangle;
 using Table = TorriRa.RDL.Table;
 using Matrix = TorriRa.RDL.Matrix;
+using List = TorriRa.RDL.List;
 
 namespace TorriRa.UI.ReportControls
 {

@@ -12,8 +12,6 @@ using TorriRa.RDL;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
 using TorriRa.UI.Adorners;
-using TorriRa.UI.ExpressionEditor;
-using TorriRa.UI.PropertySheet;
 using TorriRa.Logging;
 
 namespace TorriRa.UI.ReportControls

@@ -10,7 +10,6 @@ using TorriRa.UI.ValueConverters;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Logging;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.BusinessLayer.RDL;
 using TorriRa.BusinessLayer;
 
 namespace TorriRa.UI.ReportControls

@@ -615,7 +615,7 @@ namespace TorriRa.UI.ReportControls
         protected override void OnLostFocus(RoutedEventArgs e)
         {
             // Expressions are checked again when editing ends, not on each keystroke.
-            if (RdlTextBox.SubType == ExpressionSubType.Expression)
+            if (RdlTextBox.SubType == ExpressionSubType.Calculation)
             {
                 RdlTextBox.Value.SetSourceAndValidate(RdlTextBox.Value.Source);
             }

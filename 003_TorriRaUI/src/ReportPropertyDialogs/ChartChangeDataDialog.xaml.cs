@@ -15,7 +15,6 @@ using TorriRa.Sdk.Commands;
 using TorriRa.UI.ReportControls;
 using TorriRa.UI.GroupingSortingAdaptors;
 using TorriRa.UI.Appearance;
-using TorriRa.Reports;
 using TorriRa.Common;
 using System.Threading;
 namespace TorriRa.UI.ReportPropertyDialogs

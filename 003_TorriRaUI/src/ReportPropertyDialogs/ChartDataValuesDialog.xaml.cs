@@ -19,6 +19,8 @@ using TorriRa.UI.ReportControls;
 using TorriRa.UI.ReportContextMenus;
 using TorriRa.UI.ValueConverters;
 using TorriRa.UI.Controls;
+using Expression = TorriRa.RDL.Expression;
+using Style = System.Windows.Style;
 
 namespace TorriRa.UI.ReportPropertyDialogs
 {

@@ -17,6 +17,7 @@ using TorriRa.BusinessLayer;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
 using TorriRa.BusinessLayer.Report;
+using Visibility = System.Windows.Visibility;
 
 namespace TorriRa.UI.ReportPropertyDialogs
 {

@@ -20,6 +20,8 @@ namespace TorriRa.UI.ReportPropertyDialogs
     using TorriRa.UI.Controls;
     using TorriRa.UI.Templates;
     using TorriRa.UI.Appearance;
+    using DataRow = System.Data.DataRow;
+    using Visibility = System.Windows.Visibility;
 
 /// <summary>
 /// Interaction logic for DataSourceDialog.xaml

@@ -25,7 +25,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
         {
             switch (expression.SubType)
             {
-                case ExpressionSubType.DataField:
+                case ExpressionSubType.Field:
                     this._displayName = expression.GetDisplayText();
                     break;
                 default:

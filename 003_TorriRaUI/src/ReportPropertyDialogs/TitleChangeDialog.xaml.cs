@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 using TorriRa.BusinessLayer;
 using TorriRa.Common;
-using TorriRa.BusinessLayer.Commands;
 using TorriRa.Sdk.Commands;
 using static TorriRa.Sdk.Constants;
 using TorriRa.UI.ReportControls;

@@ -7,6 +7,8 @@ using System.Windows.Data;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.UI.Controls;
+using Expression = TorriRa.RDL.Expression;
+using Visibility = System.Windows.Visibility;
 
 namespace TorriRa.UI.ValueConverters
 {

@@ -515,21 +515,12 @@ namespace TorriRa.UI.ValueConverters
                 string msgFmt;
                 string typeName;
                 var subType = (ExpressionSubType)value;
-                //If the expression type is Default ,than we are configuring the 'expression' property of the Textbox
-                //else we are configuring the Convert.<EXRPESSIONTYPE> property
+                //Every sub type configures the 'expression' property of the Textbox
                 switch (subType)
                 {
-                    case ExpressionSubType.Default:
+                    case ExpressionSubType.Calculation:
                         msgFmt = global::TorriRa.Common.CommonResources.GetString("Designer.Textbox.EditFormat");
                         typeName = ReportItemHelper.GetLocalizedSubtypeName(subType);
-                        break;
-                    case ExpressionSubType.DateTime:
-                    case ExpressionSubType.Decimal:
-                    case ExpressionSubType.Float:
-                    case ExpressionSubType.Integer:
-                    case ExpressionSubType.String:
-                        msgFmt = global::TorriRa.Common.CommonResources.GetString("Designer.Textbox.ConversionFormat");
-                        typeName = ReportItemHelper.GetLocalizedSubtypeName(ExpressionSubType.Default);
                         break;
                     default:
                         msgFmt = global::TorriRa.Common.CommonResources.GetString("Designer.Textbox.EditFormat");

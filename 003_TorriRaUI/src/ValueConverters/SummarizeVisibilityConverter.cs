@@ -7,8 +7,8 @@ using TorriRa.BusinessLayer.Report;
 namespace TorriRa.UI.ValueConverters
 {
     /// <summary>
-    /// The Summarize menu is shown only for values that can be summarized: fields, summaries
-    /// and running values.
+    /// The Summarize menu is shown only for values that can be summarized: fields and
+    /// summaries (a running value is a summary too).
     /// </summary>
     public sealed class SummarizeVisibilityConverter : IValueConverter
     {
@@ -21,8 +21,7 @@ namespace TorriRa.UI.ValueConverters
                 switch ((ExpressionSubType)value)
                 {
                     case ExpressionSubType.Field:
-                    case ExpressionSubType.Summary:
-                    case ExpressionSubType.RunningValue:
+                    case ExpressionSubType.SummaryField:
                         return Visibility.Visible;
                 }
             }

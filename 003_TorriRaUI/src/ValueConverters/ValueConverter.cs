@@ -16,6 +16,7 @@ using TorriRa.Common;
 using TorriRa.UI.WizardPanes.QueryBuilder;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 using TorriRa.UI.Properties;
+using Expression = TorriRa.RDL.Expression;
 
 namespace TorriRa.UI.ValueConverters
 {
@@ -257,7 +258,7 @@ namespace TorriRa.UI.ValueConverters
 
                 switch (ea)
                 {
-                    case ExpressionSubType.Summary:
+                    case ExpressionSubType.SummaryField:
                         return CommonResources.GetString("Designer.Textbox.ChangeTheSummary");
                     case ExpressionSubType.Field:
                         return CommonResources.GetString("Designer.Textbox.ConvertToSummary");
@@ -294,8 +295,7 @@ namespace TorriRa.UI.ValueConverters
             switch ((ExpressionSubType)et)
             {
                 case ExpressionSubType.Field:
-                case ExpressionSubType.Summary:
-                case ExpressionSubType.RunningValue:
+                case ExpressionSubType.SummaryField:
                     List<string> list = expr.AggregateFunctionsList;
                     IList<MenuItem> menuItemList = new List<MenuItem>(list.Count);
                     foreach (string agg in list)

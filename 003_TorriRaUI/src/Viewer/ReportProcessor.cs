@@ -9,6 +9,7 @@ using TorriRa.RDL.DataAccess;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.Common;
 using DataSet = TorriRa.RDL.DataSet;
+using DataRow = System.Data.DataRow;
 
 namespace TorriRa.UI.Viewer
 {

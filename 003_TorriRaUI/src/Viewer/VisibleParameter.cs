@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using TorriRa.BusinessLayer;
 using TorriRa.RDL;
-using TorriRa.RDL.Serialize;
 using System.Globalization;
 using DataType = TorriRa.BusinessLayer.Report.DataType;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using TorriRa.Common;
 using TorriRa.UI.Controls;
 using System.Media;
-using TorriRa.UI.Controls.ReportParts;
 using TorriRa.UI.WizardPanes;
 
 namespace TorriRa.UI.WizardPanes 

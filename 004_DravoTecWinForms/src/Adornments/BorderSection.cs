@@ -2,21 +2,23 @@ using System;
 
 namespace DravoTec.WinForms.Adornments
 {
+	[Flags]
 	public enum BorderSection
 	{
-		g = 0,
-		c = 1,
-		a7 = 2,
-		a8 = 3,
-		a9 = 4,
-		ba = 5,
-		a = 6,
-		e = 7,
-		aq = 8,
-		al = 9,
-		an = 10,
-		b = 11,
-		ao = 12,
-		ap = 13,
+		g = 1,
+		c = 2,
+		a7 = 4,
+		a8 = 8,
+		a9 = 0x10,
+		ba = 0x20,
+		a = 0x40,
+		e = 0x80,
+		aq = 0x100,
+		al = 0x200,
+		an = 0x400,
+		b = 0x800,
+		ao = 0x1000,
+		ap = 0x2000,
+		@as = 0x8000,
 	}
 }

@@ -3,7 +3,7 @@ using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms.Adornments
 {
-	public interface IBorderAdornment
+	public interface IBorderAdornment : IAdornment
 	{
 	}
 }

@@ -80,7 +80,7 @@ namespace DravoTec.WinForms.Galleries {
 			if(A_1.m_bPaint) {
 				// A clipped point still draws here when the attributes are not plain Lines,
 				// because plain Lines clip their segments straight.
-				if(A_1.m_clippedFlags == PoinInfoClippedFlags.None || A_1.m_attributesThis.gallery != Gallery.Lines) {
+				if(A_1.m_clippedFlags == Outside.None || A_1.m_attributesThis.gallery != Gallery.Lines) {
 					Paint(A_1, x, y, m_tmpLastX, m_tmpLastY);
 				}
 			}
@@ -111,14 +111,14 @@ namespace DravoTec.WinForms.Galleries {
 			if(A_1>=A_3) {
 				// The horizontal run belongs to the previous point, so it is skipped when that
 				// point was clipped and it takes the previous point's UI object.
-				if(A_0.m_clippedFlagsLast == PoinInfoClippedFlags.None)
+				if(A_0.m_clippedFlagsLast == Outside.None)
 					DrawSegment(A_0, A_1, A_4, A_3, A_4, A_0.m_previousPoint);
 				if(A_4 != A_2)
 					DrawSegment(A_0, A_1, A_2, A_1, A_4, A_0.m_currentPoint);
 			} else {
 				if(A_4 != A_2)
 					DrawSegment(A_0, A_3, A_2, A_3, A_4, A_0.m_currentPoint);
-				if(A_0.m_clippedFlagsLast == PoinInfoClippedFlags.None)
+				if(A_0.m_clippedFlagsLast == Outside.None)
 					DrawSegment(A_0, A_1, A_2, A_3, A_2, A_0.m_previousPoint);
 			}
 		}
@@ -173,7 +173,7 @@ namespace DravoTec.WinForms.Galleries {
 					A_0.SelectPoint(A_0.m_currentSeries, A_0.m_previousPoint, false)) {
 					A_0.CreateGDIObjects(false);
 				}
-				if(!A_0.m_hiddenLast && A_0.m_clippedFlagsLast == PoinInfoClippedFlags.None) {
+				if(!A_0.m_hiddenLast && A_0.m_clippedFlagsLast == Outside.None) {
 					if(A_5 && A_0.m_nOriginalMarkerShape != MarkerShape.None) {
 						A_0.SelectSeriesPointUIObject(A_0.m_currentSeries, A_0.m_previousPoint);
 						A_0.DrawMarker(A_1, A_2, A_0.m_p3DMarker.z);
@@ -195,7 +195,7 @@ namespace DravoTec.WinForms.Galleries {
 			if(A_0.SelectPoint(A_0.m_currentSeries, A_0.m_currentPoint, false)) {
 				A_0.CreateGDIObjects(true);
 			}
-			if(A_0.m_hidden || A_0.m_clippedFlags != PoinInfoClippedFlags.None)
+			if(A_0.m_hidden || A_0.m_clippedFlags != Outside.None)
 				return;
 			if(A_5 && A_0.m_attributesThis.markerShape != MarkerShape.None) {
 				A_0.SelectSeriesPointUIObject(A_0.m_currentSeries, A_0.m_lastPoint);

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IAmbient
+	public interface IAmbient : IAmbientDisplay
 	{
 		bool HasEvent { get; }
 		ILegendItemCollection[] LegendBoxItems { get; }
@@ -21,7 +21,7 @@ namespace DravoTec.WinForms.Internal
 		ICommand GetCommand(CommandId id);
 		Color GetDefaultSeriesColor(int index);
 		Color GetPaletteColor(int index);
-		void GetSeriesAxes(int series, out Axis axisX, out Axis axisY);
+		void GetSeriesAxes(int series, out AxisX axisX, out AxisY axisY);
 		string GetStringFromTable(string key);
 		GlobalAttributes GlobalAttributes { get; }
 		HighlightAttributes HighlightManager { get; }

@@ -21,7 +21,7 @@ namespace DravoTec.WinForms.Internal
 		int Series { get; set; }
 		IDataArray X { get; }
 		IDataArray Y { get; }
-		IDataArray YFrom { get; set; }
+		IDataArray YFrom { get; }
 		double this[int series, int point] { get; set; }
 	}
 }

@@ -5,7 +5,6 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface IDataGridHost
 	{
-		void Highlight(object sender, HighlightEventArgs e);
-		void OnHighlightChange(object sender, HighlightEventArgs highlight);
+		void OnHighlightChange(object sender, HighlightEventArgs e);
 	}
 }

@@ -13,7 +13,7 @@ namespace DravoTec.WinForms.Internal
 		void DeleteAll(bool disposing, object controlMain);
 		void DoPaint(IGraphicsEx gx, ref Rectangle r, PaintBar paintBar, LayoutFlag layoutPaint);
 		void EndPaint(IGraphicsEx gx, LayoutFlag layoutReset);
-		bool FullBorder { get; set; }
+		bool FullBorder { get; }
 		IAdornment GetAdornmentInfo(ref AdornmentInfo info);
 		bool HasSize { get; set; }
 		int IgnoreLayout { get; set; }

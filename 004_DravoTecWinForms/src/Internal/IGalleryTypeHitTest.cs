@@ -4,6 +4,6 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface IGalleryTypeHitTest
 	{
-		bool HitTest(int subGallery, PaintMarkBase paint, int x, int y, out object hit);
+		bool HitTest(int subGallery, PaintMarkBase paint, int x, int y, out IUIObject hit);
 	}
 }

@@ -7,7 +7,7 @@ namespace DravoTec.WinForms.Internal
 {
 	public interface IGraphicsEx : IDisposable
 	{
-		GraphicsExCaps Caps { get; set; }
+		GraphicsExCaps Caps { get; }
 		Region Clip { get; set; }
 		object CurrentObject { get; set; }
 		void DrawCurve(Pen pen, Point[] points, int offset, int numberOfSegments, float tension);
@@ -41,7 +41,7 @@ namespace DravoTec.WinForms.Internal
 		void FillRectangle(Brush brush, int x, int y, int width, int height);
 		void FillRectangle(Brush brush, RectangleF rect);
 		float GetFontHeight(Font font);
-		Graphics Graphics { get; set; }
+		Graphics Graphics { get; }
 		SizeF MeasureString(string text, Font font);
 		SizeF MeasureString(string text, Font font, int width);
 		void RenderCommand(int id, IUIObject obj, int x, int y);

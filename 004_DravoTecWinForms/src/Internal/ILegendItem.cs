@@ -2,7 +2,7 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface ILegendItem
+	public interface ILegendItem : ILegendBoxItem
 	{
 		PointAttributes Attributes { get; }
 	}

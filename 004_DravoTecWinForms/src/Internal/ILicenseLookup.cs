@@ -5,6 +5,5 @@ namespace DravoTec.WinForms.Internal
 	public interface ILicenseLookup
 	{
 		string GetSerialNumber(Type type, string regValue, ref LicenseFlags error);
-		string GetLicenseKey(Type type, string licenseName, ref LicenseFlags status);
 	}
 }

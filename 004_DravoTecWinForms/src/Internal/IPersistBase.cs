@@ -24,5 +24,8 @@ namespace DravoTec.WinForms.Internal
 		void CloseElement();
 		bool OpenElement(string aElement);
 		bool Start(object root, string name, PersFlags flags);
+		bool Serialize(string name, ref bool value, bool defaultValue);
+		bool Serialize(string name, ref string value);
+		object Serialize(string name, object value, string typeName, ObjFlags objFlags);
 	}
 }

@@ -204,7 +204,7 @@ namespace DravoTec.WinForms.Internal
 		internal static string ResolveLicenseKeyFromProvider(Type type, ILicenseLookup info, out string lineText, ref LicenseFlags status, string licenseName)
 		{
 			bool alternate;
-			string thisKey = info.GetLicenseKey(type, licenseName, ref status);
+			string thisKey = info.GetSerialNumber(type, licenseName, ref status);
 			if (thisKey == null) 
 			{
 				lineText = null;

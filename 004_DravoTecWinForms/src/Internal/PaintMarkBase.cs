@@ -124,7 +124,7 @@ namespace DravoTec.WinForms.Internal
 		public DrawText m_udtLabels;
 		public DrawText m_udtLabelsInvert;
 
-		public HighlightState m_modeHighlight;
+		public HighlightModes m_modeHighlight;
 		public HighlightState m_highlightState;
 		public IHighlightManager m_highlightManager;
 

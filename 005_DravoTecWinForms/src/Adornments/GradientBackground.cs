@@ -10,7 +10,7 @@ using DravoTec.WinForms.Internal;
 
 namespace DravoTec.WinForms.Adornments
 {
-    [global::System.ComponentModel.TypeConverter(typeof(global::DravoTec.WinForms.Adornments.InstanceDescriptorConverter))]
+    [global::System.ComponentModel.TypeConverter(typeof(global::DravoTec.WinForms.Internal.InstanceDescriptorConverter))]
     public class GradientBackground : MarshalByRefObject, IAdornment, IPersistable, IBackgroundAdornment
     {
         /// <summary>

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess.Sql;
-using TorriRa.BusinessLayer.SDK;
 using TorriRa.Common;
 using TorriRa.UI.Templates;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using TorriRa.UI.Templates;
 using System.Collections;
-using TorriRa.UI.Utils;
 
 namespace TorriRa.UI.Controls.Primatives
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using TorriRa.BusinessLayer;
-using TorriRa.UI.Utils;
 using TorriRa.Logging;
 
 namespace TorriRa.UI.Controls.Primatives

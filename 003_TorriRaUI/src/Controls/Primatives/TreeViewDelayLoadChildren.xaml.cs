@@ -71,6 +71,12 @@ namespace TorriRa.UI.Controls.Primatives {
 			}			
 
 			InitializeComponent();
+			// The XAML has no x:Class, so its styles get their handlers here: Expanded on each
+			// node, Loaded and IsCheckedChanged on each node's checkable header.
+			((System.Windows.Markup.IStyleConnector)this).Connect(2, (Style)this.Resources[typeof(TreeViewItem)]);
+			Style checkableStyle = (Style)this.Resources[typeof(CheckableControl)];
+			checkableStyle.Setters.Add(new EventSetter(FrameworkElement.LoadedEvent, new RoutedEventHandler(ItemCheckboxLoaded)));
+			checkableStyle.Setters.Add(new EventSetter(CheckableControl.IsCheckedChangedEvent, new IsCheckedChangedHandler(ItemCheckboxChecked)));
 			_loadChildrenCallback = loadItemChildrenCallback;
 			_getItemInfoCallback = getItemInfoCallback;
 			// Only the root generator is hooked here; each node's own generator is hooked the

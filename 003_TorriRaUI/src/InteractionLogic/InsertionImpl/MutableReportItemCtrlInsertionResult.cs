@@ -11,7 +11,6 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
 using static TorriRa.Sdk.Constants;
-using TorriRa.UI.InteractionLogic.SizingImpl;
 using TorriRa.UI.ValueConverters;
 
 namespace TorriRa.UI.InteractionLogic.InsertionImpl

@@ -14,6 +14,7 @@ using TorriRa.UI.ReportCommands;
 using TorriRa.UI.ReportControls;
 using TorriRa.UI.Templates;
 using System;
+using Visibility = System.Windows.Visibility;
 
 namespace TorriRa.UI.Pages.ChartAxisPropertiesPages
 {

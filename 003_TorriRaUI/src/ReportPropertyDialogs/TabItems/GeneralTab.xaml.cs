@@ -12,6 +12,7 @@ using TorriRa.UI.ReportControls;
 
 using TorriRa.Common;
 using TorriRa.Sdk.Commands;
+using Visibility = System.Windows.Visibility;
 
 namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 {

@@ -7,9 +7,9 @@ using System.Xml.Schema;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.Common;
 using TorriRa.RDL;
-using TorriRa.Sdk.Designer.Util;
 using TorriRa.UI.Controls;
 using TorriRa.UI.Templates;
+using Style = System.Windows.Style;
 
 namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 {

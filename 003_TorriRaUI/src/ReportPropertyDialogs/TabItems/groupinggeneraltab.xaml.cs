@@ -11,15 +11,17 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 	using System.ComponentModel;
 	using System.Collections.Generic;
 	using System.Windows.Markup;
-	using TorriRa.SDK;
 	using TorriRa.BusinessLayer;
 	using TorriRa.BusinessLayer.Report;
 	using TorriRa.RDL;
 	using TorriRa.Sdk.Commands;
 	using TorriRa.UI.Appearance;
 	using TorriRa.UI.Controls;
-	using TorriRa.UI.Converters;
-	using TorriRa.RDLExpression.Parser;
+	using Expression = TorriRa.RDL.Expression;
+	using Table = TorriRa.RDL.Table;
+	using TableRow = TorriRa.RDL.TableRow;
+	using TableCell = TorriRa.RDL.TableCell;
+	using Visibility = System.Windows.Visibility;
 
 	/// <summary>
 	/// Interaction logic for GroupingGeneralTab.xaml

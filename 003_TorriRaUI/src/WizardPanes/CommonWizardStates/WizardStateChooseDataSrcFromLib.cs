@@ -7,8 +7,6 @@ using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.RDL;
 using TorriRa.UI.Controls;
-using TorriRa.UI.Controls.MatrixUI;
-using TorriRa.UI.Controls.ReportSemanticUI;
 namespace TorriRa.UI.WizardPanes.CommonWizardStates
 {
     #region WizardStateChooseDataSrcFromLib

@@ -12,6 +12,7 @@ using TorriRa.Common;
 using System.Windows.Controls;
 using System.Windows;
 using TorriRa.UI.WizardPanes.DatasetWizard;
+using Parameter = TorriRa.BusinessLayer.DataAccess.Sql.Parameter;
 
 namespace TorriRa.UI.WizardPanes.DatasetWizard
 {

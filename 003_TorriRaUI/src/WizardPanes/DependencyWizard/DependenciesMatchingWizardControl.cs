@@ -10,7 +10,6 @@ using TorriRa.Common;
 using TorriRa.UI.WizardPanes.DependencyWizard;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Repository;
-using TorriRa.SemanticEngine.MatchingStrategies;
 using TorriRa.UI.Controls;
 
 namespace TorriRa.UI.WizardPanes.DependencyWizard

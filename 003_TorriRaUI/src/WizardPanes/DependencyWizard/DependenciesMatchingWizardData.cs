@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using TorriRa.BusinessLayer;
-using TorriRa.BusinessLayer.Account;
-using TorriRa.BusinessLayer.Analysis;
-using TorriRa.BusinessLayer.Provisioning;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.SemanticEngine;
-using TorriRa.ClientProxy.WebSite;
 using TorriRa.UI.Controls;
 
 namespace TorriRa.UI.WizardPanes.DependencyWizard

@@ -8,7 +8,6 @@ using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
 using TorriRa.SemanticEngine;
 using TorriRa.UI.Controls;
-using TorriRa.UI.Commands;
 using TorriRa.Common;
 
 namespace TorriRa.UI.WizardPanes.DependencyWizard

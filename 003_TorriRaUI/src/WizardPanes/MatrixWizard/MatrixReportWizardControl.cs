@@ -6,12 +6,8 @@ using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.RDL;
 using TorriRa.SemanticEngine;
-using TorriRa.SemanticEngine.ImportExport;
 using TorriRa.UI.WizardPanes.CommonWizardStates;
 using TorriRa.UI.Controls;
-using TorriRa.UI.Controls.ReportParts;
-using TorriRa.UI.Controls.MatrixUI;
-using TorriRa.UI.Controls.ReportSemanticUI;
 using TorriRa.UI.WizardPanes;
 
 

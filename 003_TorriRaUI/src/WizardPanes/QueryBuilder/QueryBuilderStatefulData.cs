@@ -2,9 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 
-using TorriRa.UI.WizardData;
 using TorriRa.RDL;
-using TorriRa.RDL.Serialization;
 using TorriRa.Logging;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess;

@@ -1,6 +1,4 @@
 using System.Windows;
-using TorriRa.UI.Windows.Interfaces;
-using TorriRa.UI.WizardPanes.QueryBuilder.Interfaces;
 
 namespace TorriRa.UI.WizardPanes.QueryBuilder
 {

@@ -1,8 +1,6 @@
 using System;
 using TorriRa.Logging;
 using TorriRa.RDL;
-using TorriRa.UI.ReportWizards;
-using TorriRa.UI.ReportWizards.TabularReportWizard;
 using TorriRa.UI.WizardPanes.CommonWizardStates;
 using TorriRa.Utils;
 using TorriRa.BusinessLayer;

@@ -1,12 +1,8 @@
 using System;
 using System.Windows;
 using TorriRa.Logging;
-using TorriRa.NineBoxed;
-using TorriRa.NineBoxed.Command;
 using TorriRa.RDL;
 using TorriRa.UI.ReportControls;
-using TorriRa.UI.ReportWizards;
-using TorriRa.UI.ReportWizards.TabularReportWizard;
 using TorriRa.UI.WizardPanes.CommonWizardStates;
 using TorriRa.Utils;
 using TorriRa.BusinessLayer;

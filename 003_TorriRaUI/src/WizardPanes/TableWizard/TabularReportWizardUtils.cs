@@ -84,7 +84,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard {
 
 			// The text is a report expression, so the report name is filled in when the report is
 			// rendered, not stored as fixed text.
-			ExecuteCmd( TextChangeCommand.CreateCommand( textbox, "=Globals!ReportName", ExpressionSubType.ReportExpression ) );
+			ExecuteCmd( TextChangeCommand.CreateCommand( textbox, "=Globals!ReportName", ExpressionSubType.Global ) );
 		}
 
 		/// <summary>
@@ -99,7 +99,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard {
 			ExecuteCmd( ReportItemCommandFactory.Instance.CreateResizeCommand( textbox, null, rdlReport.Width.Inches ) );
 			ExecuteCmd( ReportItemCommandFactory.Instance.CreateMoveCommand( textbox, 0, 0 ) );
 
-			ExecuteCmd( TextChangeCommand.CreateCommand( textbox, "=Globals!PageNumber", ExpressionSubType.ReportExpression ) );
+			ExecuteCmd( TextChangeCommand.CreateCommand( textbox, "=Globals!PageNumber", ExpressionSubType.Global ) );
 		}
 
 		/// <summary>

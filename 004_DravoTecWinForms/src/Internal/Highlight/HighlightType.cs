@@ -8,11 +8,11 @@ namespace DravoTec.WinForms.Internal.Highlight
 		Series = 1,
 		Point = 2,
 		Pane = 3,
-		Axis = 4,
-		AxisValue = 5,
-		Attributes = 6,
-		AxisSection = 7,
-		AxisSectionText = 8,
-		CustomGridLine = 9,
+		CustomGridLine = 4,
+		AxisSection = 5,
+		AxisSectionText = 6,
+		Axis = 7,
+		AxisValue = 8,
+		Attributes = 9,
 	}
 }

@@ -1,8 +1,0 @@
-using System;
-
-namespace DravoTec.WinForms
-{
-	public enum CellStyle
-	{
-	}
-}
