@@ -724,14 +724,15 @@ namespace TorriRa.RDLReportEngine.DataAccess
             DbDataProvider dbFactory = null;
             foreach (DataRow dr in getDataProviders().Rows)
             {
-                DBProviderInfo dbProviderInfo = new DBProviderInfo(dr);
                 // The first factory whose invariant name contains the configured provider text
                 // wins, ignoring case. The loop stops there even if that provider is not handled,
-                // so the result may be null.
-                if (dbProviderInfo.InvariantName.IndexOf(
+                // so the result may be null. Only that factory is loaded, so a registered one that
+                // cannot load (OleDb under Mono) does not stop the others.
+                if (((string)dr["InvariantName"]).IndexOf(
                     RDLUtil.ConvertToString(
                     ds.CurrentConnectionProperties.DataProvider), StringComparison.OrdinalIgnoreCase) >= 0)
                 {
+                    DBProviderInfo dbProviderInfo = new DBProviderInfo(dr);
                     switch (dbProviderInfo.InvariantName)
                     {
                         case "System.Data.SqlClient":

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 
 namespace TorriRa.RDLReportEngine.DataAccess {
@@ -22,13 +23,13 @@ namespace TorriRa.RDLReportEngine.DataAccess {
 
     /// <summary>
     /// Returns the text between the first "select" and the first "from", both matched
-    /// case-insensitively; e.g. "SELECT a, b FROM t" gives "a, b".
+    /// case-insensitively as whole words; e.g. "SELECT a, b FROM t" gives "a, b".
     /// </summary>
     public override string GetSelectListClause() {
       string lower = this._sqlStmt.ToLower();
-      int selectIndex = lower.IndexOf(SELECT);
+      int selectIndex = IndexOfKeyword(lower, SELECT, 0);
       selectIndex += SELECT.Length;
-      int fromIndex = lower.IndexOf(FROM);
+      int fromIndex = IndexOfKeyword(lower, FROM, selectIndex);
        string clause = this._sqlStmt.Substring(selectIndex, fromIndex-selectIndex).Trim();
        return clause;
     }
@@ -56,17 +57,26 @@ namespace TorriRa.RDLReportEngine.DataAccess {
     /// </summary>
     private string GetClause(string keyword, params string[] laterKeywords) {
       string lower = this._sqlStmt.ToLower();
-      int start = lower.IndexOf(keyword.ToLower());
+      int start = IndexOfKeyword(lower, keyword.ToLower(), 0);
       if (start < 0)
         return string.Empty;
       start += keyword.Length;
       int end = lower.Length;
       foreach (string later in laterKeywords) {
-        int index = lower.IndexOf(later.ToLower(), start);
+        int index = IndexOfKeyword(lower, later.ToLower(), start);
         if (index >= 0 && index < end)
           end = index;
       }
       return this._sqlStmt.Substring(start, end - start).Trim();
+    }
+
+    /// <summary>
+    /// Index of keyword as a whole word from start on, outside [bracketed] names, or -1; so a
+    /// column such as ValidFrom or [From] does not end the select list.
+    /// </summary>
+    private static int IndexOfKeyword(string lower, string keyword, int start) {
+      Match match = new Regex(@"\b" + Regex.Escape(keyword) + @"\b(?![^\[]*\])").Match(lower, start);
+      return match.Success ? match.Index : -1;
     }
   }
 
