@@ -314,7 +314,7 @@ namespace TorriRa.UI {
         internal static TitlePosition ConvertRdlTextAlignToTitlePosition(TextAlign textAlign) {
             switch (textAlign) {
                 case TextAlign.Right:
-                    return TitlePosition.Right;
+                    return TitlePosition.Far;
                 case TextAlign.Center:
                     return TitlePosition.Center;
                 // General and any unmapped alignment display as Left. The reverse mapping
@@ -322,17 +322,17 @@ namespace TorriRa.UI {
                 case TextAlign.General:
                 case TextAlign.Left:
                 default:
-                    return TitlePosition.Left;
+                    return TitlePosition.Near;
             }
         }
 
         internal static TextAlign ConvertRdlTitlePositionToTextAlign(TitlePosition textAlign) {
             switch (textAlign) {
-                case TitlePosition.Left:
+                case TitlePosition.Near:
                     return TextAlign.Left;
                 case TitlePosition.Center:
                     return TextAlign.Center;
-                case TitlePosition.Right:
+                case TitlePosition.Far:
                     return TextAlign.Right;
                 default:
                     return TextAlign.General;

@@ -8,7 +8,7 @@ namespace TorriRa.UI
     /// Provides the needed interface for IReportItemControl for use with DragInitiatorLogic and its injectable
     /// implementation DragCandidateInstantiationOnDragImplementation.
     /// </summary>
-    public interface IDraggableReportItemControl : IRdlReportItemControl {
+    public interface IDraggableReportItemControl : IRdlReportItemControl, IRdlReportChildControl {
         /// <summary>
         /// Returns the drop preview adorner for a control.  This is typically an adorner that moves along with the mouse with a static snapshot image
         /// of the control on it.

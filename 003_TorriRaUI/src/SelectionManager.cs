@@ -177,6 +177,19 @@ namespace TorriRa.UI
             ElementIsHit(element, Mode.SingleSelection);
         }
 
+        /// <summary>
+        /// A hosted child given as a UIElement; every report item control is a FrameworkElement.
+        /// </summary>
+        public void ElementIsHit(UIElement element)
+        {
+            ElementIsHit(element as FrameworkElement);
+        }
+
+        public void ElementIsHit(UIElement element, Mode mode)
+        {
+            ElementIsHit(element as FrameworkElement, mode);
+        }
+
         public void ElementIsHit(FrameworkElement element)
         {
             ElementIsHit(element, GetCurrentSelectionMode());

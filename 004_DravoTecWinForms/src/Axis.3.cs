@@ -495,7 +495,7 @@ namespace DravoTec.WinForms
             if (labels == null)
             {
                 // Callers never receive null. They get an empty collection instead.
-                labels = LabelFactory.CreateEmpty();
+                labels = new LabelCollection(Ambient);
             }
             return labels;
         }

@@ -4,8 +4,8 @@ namespace DravoTec.WinForms
 {
 	public enum AxisPosition
 	{
-		Far = 0,
-		Near = 1,
+		Near = 0,
+		Far = 1,
 		Normal = 2,
 		Before = 3,
 	}

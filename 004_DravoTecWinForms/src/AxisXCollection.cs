@@ -38,7 +38,7 @@ namespace DravoTec.WinForms
             foreach (Axis axis in this)
             {
                 // Every axis gets the same page size and zero offsets.
-                axis.a(info, g, pdwidth, pdheight, 0, 0);
+                axis.DrawRelative(info, g, pdwidth, pdheight, 0, 0);
             }
         }
 

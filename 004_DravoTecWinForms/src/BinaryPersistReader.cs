@@ -56,12 +56,12 @@ namespace DravoTec.WinForms
 			this.writer = new BinaryWriter(stream);
 			this.idGenerator = new ObjectIDGenerator();
 			// Assembly names are always written qualified.
-			this.r |= PersFlags.AssemblyQualified;
+			this.Flags |= PersFlags.AssemblyQualified;
 		}
 
 		private string GetAssemblyName(Assembly assembly)
 		{
-			return AssemblyNames.a(assembly, (this.r & PersFlags.AssemblyQualified) != 0);
+			return AssemblyNames.GetAssemblyName(assembly, (this.Flags & PersFlags.AssemblyQualified) != 0);
 		}
 
 		public bool Serialize(string name, ref bool value, bool defaultValue)
@@ -196,11 +196,11 @@ namespace DravoTec.WinForms
 			// Int-backed enums take 4 bytes, every other underlying type 8 bytes.
 			if (Enum.GetUnderlyingType(value.GetType()) == typeof(int))
 			{
-				this.writer.Write(Convert.ToInt32(value, this.u));
+				this.writer.Write(Convert.ToInt32(value, this.Culture));
 			}
 			else
 			{
-				this.writer.Write(Convert.ToInt64(value, this.u));
+				this.writer.Write(Convert.ToInt64(value, this.Culture));
 			}
 			return value;
 		}

@@ -53,7 +53,7 @@ namespace DravoTec.WinForms {
       if (!IsFlag(AttributesFlags.Cluster) || m_scaleInfo.m_nDepth <= 1)
         return null;
       ILabelCollection labels = null;
-      if (this.dataSeries.bm())
+      if (this.dataSeries.HasSeriesAttributes)
         labels = this.dataSeries.Series;
       // Series names are left off the wall when the legend box already shows them.
       if (labels == null || labels.Count == 0 || IsLegendVisible())
@@ -89,7 +89,7 @@ namespace DravoTec.WinForms {
       int length = m_scaleInfo.m_data.Series;
 
       for (int i = 0; i < length; i++) {
-        if (!dataSeries.g(i).Visible)
+        if (!dataSeries.GetSeriesAttributes(i).Visible)
 					continue;
         string s = labels[i];
 
@@ -234,7 +234,7 @@ namespace DravoTec.WinForms {
     public IUIObject HitTest(int xPos, int yPos, Rectangle bounds, out HitType hitType) {
       hitType = HitType.Chart;
 
-      if (!this.l())
+      if (!this.HasLayout())
         return null;
 
       Point pt = new Point(xPos, yPos);
@@ -253,7 +253,7 @@ namespace DravoTec.WinForms {
 
       IUIObject located = null;
 
-      if (this.d(true)) {
+      if (this.BeginPaint(true)) {
         // Borders are drawn at least 3 pixels wide and all in black so thin outlines are still
         // found by the pixel check.
         m_penBorder = DrawingHelpers.CreatePen(Color.Black, (float)Math.Max(3, (int)baseAttributes.border.width));
@@ -271,7 +271,7 @@ namespace DravoTec.WinForms {
 
       // This runs even when nothing was drawn, so the detect state is always reset after the hit
       // test.
-      this.y();
+      this.EndPaint();
       return located;
     }
 
@@ -311,7 +311,7 @@ namespace DravoTec.WinForms {
           // The loop walks to the cell's visible series, stepping by the number of series each
           // gallery needs.
           for (int i = 0; x < seriesCount; ) {
-            SeriesAttributes attributes = dataSeries.g(x);
+            SeriesAttributes attributes = dataSeries.GetSeriesAttributes(x);
 
             if (attributes.Visible) {
               if (i >= seriesToDisplay)

@@ -347,7 +347,7 @@ namespace DravoTec.WinForms
 						pointAttributes = chartLayout.PointAttributes;
 						// The labels are swapped rather than assigned. Calling the same swap on
 						// the way in and on the way out puts each label set back where it was.
-						this.AxisX.SwapLabels(ref chartLayout.Labels, ref chartLayout.OtherLabels);
+						this.AxisX.ExchangeLabelCollections(ref chartLayout.Labels, ref chartLayout.OtherLabels);
 					}
 					chartLayout = null;
 				} else 
@@ -360,7 +360,7 @@ namespace DravoTec.WinForms
 					chartLayout.Flags = globalAttributes.MultiMask;
 					chartLayout.SeriesAttributes = Series;
 					chartLayout.PointAttributes = Points;
-					this.AxisX.SwapLabels(ref chartLayout.Labels, ref chartLayout.OtherLabels);
+					this.AxisX.ExchangeLabelCollections(ref chartLayout.Labels, ref chartLayout.OtherLabels);
 					series = null;
 					pointAttributes = null;
 					globalAttributes.MultiMask = 0;

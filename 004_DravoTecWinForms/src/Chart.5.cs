@@ -120,7 +120,7 @@ namespace DravoTec.WinForms
                 // Series settings are applied before point settings, so a point's own values
                 // override its series.
                 this.Series.a(series, attributesBase);
-                this.Points.a(series, point, attributesBase);
+                this.Points.LoadAttributes(series, point, attributesBase);
                 if (this.sq != null)
                 {
                     this.sq.a(attributesBase);
@@ -276,7 +276,7 @@ namespace DravoTec.WinForms
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public bool ShouldSerializeSeries() => 
-            (this.bm() && ((this.InternalFlag & ChartStateFlags.q) == 0));
+            (this.HasSeriesAttributes && ((this.InternalFlag & ChartStateFlags.q) == 0));
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public bool ShouldSerializePoint()

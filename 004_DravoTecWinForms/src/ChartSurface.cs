@@ -136,7 +136,7 @@ namespace DravoTec.WinForms
             // simply not shown.
             try
             {
-                toolTips.b(text);
+                toolTips.Show(text);
             }
             catch (SecurityException)
             {
@@ -147,7 +147,7 @@ namespace DravoTec.WinForms
         {
             try
             {
-                toolTips.c();
+                toolTips.Hide();
             }
             catch (SecurityException)
             {
@@ -158,7 +158,7 @@ namespace DravoTec.WinForms
         {
             try
             {
-                toolTips.a(text);
+                toolTips.Update(text);
             }
             catch (SecurityException)
             {
@@ -350,7 +350,7 @@ namespace DravoTec.WinForms
             if (chart.ShouldSerializeExtensions())
             {
                 ExtensionCollection extensions = chart.Extensions;
-                if (extensions.a(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseDown, e))
+                if (extensions.Dispatch(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseDown, e))
                 {
                     return;
                 }
@@ -409,7 +409,7 @@ namespace DravoTec.WinForms
             if (chart.ShouldSerializeExtensions())
             {
                 ExtensionCollection extensions = chart.Extensions;
-                if (extensions.a(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseUp, e))
+                if (extensions.Dispatch(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseUp, e))
                 {
                     return;
                 }
@@ -455,7 +455,7 @@ namespace DravoTec.WinForms
             if (chart.ShouldSerializeExtensions())
             {
                 ExtensionCollection extensions = chart.Extensions;
-                if (extensions.a(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseMove, e))
+                if (extensions.Dispatch(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseMove, e))
                 {
                     extensionHandled = true;
                     return;
@@ -475,7 +475,7 @@ namespace DravoTec.WinForms
             }
             // While a tooltip is busy, highlighting, splitter and link handling are skipped for
             // this move.
-            if (toolTips.d())
+            if (toolTips.IsShowing)
             {
                 return;
             }
@@ -947,7 +947,7 @@ namespace DravoTec.WinForms
         protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
-            toolTips.a(this, this);
+            toolTips.Enter(this, this);
             highlightManager.OnMouseEnter(this);
             chart.OnMouseEnter(e);
         }
@@ -958,7 +958,7 @@ namespace DravoTec.WinForms
             // During a drag, tooltips and highlighting are kept when the mouse leaves the surface.
             if (tracker == null)
             {
-                toolTips.a();
+                toolTips.Leave();
                 highlightManager.OnMouseLeave(this);
             }
             chart.OnMouseLeave(e);
@@ -990,7 +990,7 @@ namespace DravoTec.WinForms
 
         protected override void OnHandleDestroyed(EventArgs e)
         {
-            toolTips.a(e);
+            toolTips.HandleDestroyed(e);
             if (creditBubble != null)
             {
                 creditBubble.Dispose();

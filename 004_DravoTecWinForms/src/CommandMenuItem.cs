@@ -17,9 +17,9 @@ namespace DravoTec.WinForms{
 				nID = -1;
 				Enabled = false;
 				return;
-			}else if ((cm.mptd & CommandStyles.VirtualList) != 0){
+			}else if ((cm.Style & CommandStyles.VirtualList) != 0){
 				nID = nCommandID;
-				mCmd = cm.mcmd;
+				mCmd = cm.Command;
 				return;
 			}else if (cmd != null){
 				nID = nCommandID;
@@ -33,7 +33,7 @@ namespace DravoTec.WinForms{
 			// Nested sub-commands are built recursively with the parent context's handlers and UI
 			// object.
 			if ((subcommands = mCmd.SubCommands) != null && subcommands.Count > 0)
-				BuildMenu(cmdCollection, mCmd, this, cm.mvoid, cm.mnIndicies, cm.mmcevh, cm.mobj);
+				BuildMenu(cmdCollection, mCmd, this, cm.Handler, cm.IsExternal, cm.ExtraHandler, cm.UIObject);
 		}
 
 		internal static void BuildMenu(ICommandCollection cmdCollection, ICommand mCmd, Menu mn, CommandEventHandler voidClickHandler, bool bIndices, CommandEventHandler mmcevh, IUIObject uiObj){
@@ -41,18 +41,18 @@ namespace DravoTec.WinForms{
 
 			CommandMenuContext cm = new CommandMenuContext(cmdCollection, mCmd, voidClickHandler, bIndices, mmcevh, uiObj);
 			int nOffset = 0;
-			ISubCommandList iscl = cm.mcmd.SubCommands;
+			ISubCommandList iscl = cm.Command.SubCommands;
 			int nLen = iscl.Count;
-			bool bTrans = ((cm.mptd & CommandStyles.Transposed) != 0);
+			bool bTrans = ((cm.Style & CommandStyles.Transposed) != 0);
 			int nRows, nCols;
 			bool bBreaks;
 
-			if ((cm.mptd & CommandStyles.PreferImage) == 0){
+			if ((cm.Style & CommandStyles.PreferImage) == 0){
 				bBreaks = false;
 				nRows = nLen;
 				nCols = 1;
 			}else{
-				CommandsEventArgs cea = new CommandsEventArgs(cm.mcmd.ID, -1);
+				CommandsEventArgs cea = new CommandsEventArgs(cm.Command.ID, -1);
 				cea.nNotify = CommandEventNotify.MenuSize;
 				if (mmcevh != null)
 					mmcevh(null, cea);
@@ -79,11 +79,11 @@ namespace DravoTec.WinForms{
 				int nSub = bTrans ? n * nCols + n2 : i;
 				// Slots past the last sub-command become disabled placeholder items with ID -1, so
 				// a grid larger than the list still keeps every column the same height.
-				int nItem = (nSub <= nLen) ? iscl[nSub] : -1;
+				int nItem = (nSub < nLen) ? iscl[nSub] : -1;
 
 				Command cmd;
 				int nCmd;
-				if (nItem == -1 || (cm.mptd & CommandStyles.VirtualList) != 0){
+				if (nItem == -1 || (cm.Style & CommandStyles.VirtualList) != 0){
 					cmd = null;
 					nCmd = nItem;
 				}else{
@@ -118,19 +118,19 @@ namespace DravoTec.WinForms{
 		}
 
 		protected override void OnDrawItem(DrawItemEventArgs e){
-			CommandPaintFlags paintFlags = mcm.mcpf;
+			CommandPaintFlags paintFlags = mcm.PaintFlags;
 			if (m_nOffset != 0){
 				paintFlags |= CommandPaintFlags.IndentText;
 			}
-			mcm.mparent.Painter.OnDrawItem(mcm.mparent, DrawingHelpers.CreateDrawItemArgs(e, null, nID), paintFlags, mCmd, nID);
+			mcm.Collection.Painter.OnDrawItem(mcm.Collection, DrawingHelpers.CreateDrawItemArgs(e, null, nID), paintFlags, mCmd, nID);
 		}
 
 		void GetCmd(out ICommand cm, out int nIDForSure){
 			// When the context builds for one command, every item is measured as that command with
 			// the context's ID instead of its own.
-			if (mcm.mbBuildCmd){
-				cm = mcm.mcmd;
-				nIDForSure = mcm.mnID;
+			if (mcm.IsOwnerDraw){
+				cm = mcm.Command;
+				nIDForSure = mcm.Id;
 			}else{
 				cm = mCmd;
 				nIDForSure = this.nID;
@@ -138,7 +138,7 @@ namespace DravoTec.WinForms{
 		}
 
 		protected override void OnMeasureItem(MeasureItemEventArgs e){		
-			CommandPaintFlags paintFlags = mcm.mcpf;
+			CommandPaintFlags paintFlags = mcm.PaintFlags;
 			if (m_nOffset != 0){
 				paintFlags |= CommandPaintFlags.IndentText;
 			}
@@ -147,7 +147,7 @@ namespace DravoTec.WinForms{
 			GetCmd(out cm, out nIDForSure);
 
 			MeasureItemCmdEventArgs mice = DrawingHelpers.CreateMeasureItemArgs(e, null, nIDForSure, e.Index);
-			mcm.mparent.Painter.OnMeasureItem(mcm.mparent, mice, paintFlags, cm, nIDForSure);
+			mcm.Collection.Painter.OnMeasureItem(mcm.Collection, mice, paintFlags, cm, nIDForSure);
 		
 			e.ItemWidth = mice.ItemWidth;
 			e.ItemHeight = mice.ItemHeight;
@@ -161,16 +161,16 @@ namespace DravoTec.WinForms{
 
 			// Virtual list positions are passed on negated, so the receiver can tell a position
 			// from a command index.
-			if ((mcm.mptd & CommandStyles.VirtualList) != 0)
+			if ((mcm.Style & CommandStyles.VirtualList) != 0)
 				mi = -nID;
 
-			if (mcm.mvoid != null){
+			if (mcm.Handler != null){
 				// In index mode the event reports the sub-command result under the parent ID when
 				// the command has sub-commands, and otherwise the pushed result with its index
 				// flag; the source control is taken from the owning context menu.
-				if (mcm.mnIndicies){
+				if (mcm.IsExternal){
 					int fIsIndex;
-					int nResult = mcm.mparent.ProcessPush(this, mi, mCmd, out fIsIndex);
+					int nResult = mcm.Collection.ProcessPush(this, mi, mCmd, out fIsIndex);
 					ISubCommandList iscl = mCmd.SubCommands;
 					if (iscl != null && iscl.Count != 0){
 						cea = new CommandsEventArgs(mCmd.ID, nResult);
@@ -182,13 +182,13 @@ namespace DravoTec.WinForms{
 					cea = new CommandsEventArgs(null, mCmd.ID, nID, -1, -1);
 					tso = null;
 				}
-				cea.uiObject = mcm.mobj;
-				mcm.mvoid(tso, cea);
+				cea.uiObject = mcm.UIObject;
+				mcm.Handler(tso, cea);
 				return;
 			}
 
 			// Without a click handler, the command is pushed straight to the collection.
-			mcm.mparent.PushCommand(null, mi, mCmd, true, mcm.mobj);
+			mcm.Collection.PushCommand(null, mi, mCmd, true, mcm.UIObject);
 		}
 
 	}

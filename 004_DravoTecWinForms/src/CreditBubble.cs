@@ -59,7 +59,7 @@ namespace DravoTec.WinForms
 			random = new Random();
 			this.Reset();
 			timer = new TickTimer(new EventHandler(this.OnTick), interval);
-			timer.a();			
+			timer.Start();
 		}
 		
 
@@ -151,7 +151,7 @@ namespace DravoTec.WinForms
 
 			// The first tick fires after the construction interval (1 for children); every later
 			// tick runs at 80 ms.
-			timer.set_Interval(80);
+			timer.Interval = 80;
 		}
 
 		public void Draw(Graphics graphics)
@@ -182,7 +182,7 @@ namespace DravoTec.WinForms
 
 		public void Dispose()
 		{			
-			timer.a(1, true);
+			timer.Stop();
 			if(child != null)
 			{
 				child.Dispose();

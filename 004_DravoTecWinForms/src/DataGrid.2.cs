@@ -33,7 +33,7 @@ namespace DravoTec.WinForms
             internal DrawText textPainter;
             internal DrawText alternateTextPainter;
             internal HighlightType highlightType;
-            internal p highlightAttributes;
+            internal CellStyle highlightAttributes;
 
             /// <summary>
             /// The text painters start as null and must be assigned before PaintHighlight is called
@@ -63,12 +63,12 @@ namespace DravoTec.WinForms
                 this.highlightAttributes = null;
                 if ((mode & HighlightModes.On) != 0)
                 {
-                    this.highlightAttributes = new p(grid.highlightAttributes.HighlightManager);
-                    this.highlightAttributes.c = this.font;
+                    this.highlightAttributes = new CellStyle(grid.highlightAttributes.HighlightManager);
+                    this.highlightAttributes.Font = this.font;
 
                     // This registers the new attributes with the grid. Shutdown must run once
                     // painting ends so the matching release call happens.
-                    grid.highlightAttributes.a(this.highlightAttributes);
+                    grid.highlightAttributes.ApplyStyle(this.highlightAttributes);
                 }
 
                 this.pointInfo = new SeriesPointInfo();
@@ -88,14 +88,14 @@ namespace DravoTec.WinForms
                     this.pointInfo.Series = series;
                     this.pointInfo.Point = point;
 
-                    state = this.highlightAttributes.f.GetState(this.highlightType, this.pointInfo);
+                    state = this.highlightAttributes.HighlightManager.GetState(this.highlightType, this.pointInfo);
 
                     if (state == HighlightState.Highlighted)
                     {
                         styled = true;
                         DataGrid.PaintStyledCell(this.graphics, series, point, bounds, ref this.font, ref this.textColor, this.highlightAttributes);
                     }
-                    else if (state == HighlightState.Dimmed && this.highlightAttributes.g)
+                    else if (state == HighlightState.Dimmed && this.highlightAttributes.DimText)
                     {
                         styled = true;
                         dimmed = true;
@@ -211,7 +211,7 @@ namespace DravoTec.WinForms
             {
                 if (this.highlightAttributes != null)
                 {
-                    this.highlightAttributes.a();
+                    this.highlightAttributes.Release();
                 }
 
                 this.DisposeOwnedObjects();

@@ -2295,12 +2295,12 @@ namespace DravoTec.WinForms
 
 			if (CanScrollColumns())
 			{
-				columnAxis.EnsureScrollBar(this, this.contentRect.Width, EmbeddedScrollBar.Flags.Horizontal | EmbeddedScrollBar.Flags.Visible);
+				columnAxis.EnsureScrollBar(this, this.contentRect.Width, EmbeddedScrollBar.Flags.Horz);
 			}
 
 			if (CanScrollRows())
 			{
-				rowAxis.EnsureScrollBar(this, this.contentRect.Height, EmbeddedScrollBar.Flags.Visible | EmbeddedScrollBar.Flags.Vertical);
+				rowAxis.EnsureScrollBar(this, this.contentRect.Height, EmbeddedScrollBar.Flags.Top2Bottom);
 			}
 		}
 

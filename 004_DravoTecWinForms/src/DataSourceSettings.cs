@@ -243,7 +243,7 @@ namespace DravoTec.WinForms
 			chart.EndUpdate();
 		}
 
-		private void DoLoadData()
+		internal void DoLoadData()
 		{
 			IDataEx data = ((IDualData)chart).RawData;
 			IDataAmbient dataAmb = chart;

@@ -398,7 +398,7 @@ namespace DravoTec.WinForms
 			// Galleries above the built-in range come from the chart extensions, which also supply
 			// the index to activate.
 			if ((int) gallery > LastBuiltInGallery)
-				galleryType = chart.Extensions.a( (int) gallery, out index);
+				galleryType = chart.Extensions.ResolveGallery( (int) gallery, out index);
 			else
 				index = (int) gallery;
 			dataSeries = 1;

@@ -8,5 +8,6 @@ namespace DravoTec.WinForms
 		double this[int series, int point] { get; set; }
 		bool HasData { get; }
 		bool Shared { get; set; }
+		double this[int index] { get; set; }
 	}
 }

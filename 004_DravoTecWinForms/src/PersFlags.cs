@@ -16,5 +16,6 @@ namespace DravoTec.WinForms
 		NoSubObjects = 0x40,
 		Designer = 0x80,
 		Copy = 0x100,
+		Bool = 0x200,
 	}
 }

@@ -110,6 +110,14 @@ namespace DravoTec.WinForms
             this.ReleaseStack();
         }
 
+        protected System.Globalization.CultureInfo Culture
+        {
+            get
+            {
+                return this.culture;
+            }
+        }
+
         protected string GetElementText()
         {
             return this.elementText;
@@ -481,7 +489,7 @@ namespace DravoTec.WinForms
                 itemType = itemProperty.PropertyType;
             }
 
-            AssemblyNames.a( target );
+            AssemblyNames.ClearItems( target );
 
             IEnumerator enumerator = GetChildren().GetEnumerator();
 
@@ -496,7 +504,7 @@ namespace DravoTec.WinForms
                     object element = ExtractObject( child );
                     object item = null;
 
-                    if( itemType != null && AssemblyNames.a( itemType ) )
+                    if( itemType != null && AssemblyNames.Serializable( itemType ) )
                     {
                         TypeConverter converter = TypeDescriptor.GetConverter( itemType );
                         string text = ReadText( null );
@@ -505,12 +513,12 @@ namespace DravoTec.WinForms
                     else
                     {
                         if( itemType != null )
-                            item = AssemblyNames.a( itemType, createObjectDelegate, ownerAssembly );
+                            item = AssemblyNames.CreateObject( itemType, createObjectDelegate, ownerAssembly );
                         item = SerializeObject( null, item, null, itemFlags );
                     }
 
                     if( item != null )
-                        AssemblyNames.a( target, item );
+                        AssemblyNames.AddItem( target, item );
 
                     ReleaseObject( element );
                 }
@@ -565,7 +573,7 @@ namespace DravoTec.WinForms
 					indices.Add( index );
 
 					object item = null;
-					if( AssemblyNames.a( elementType ) )
+					if( AssemblyNames.Serializable( elementType ) )
 					{
 					    TypeConverter converter = TypeDescriptor.GetConverter( elementType );
 					    string text = ReadText( null );
@@ -576,7 +584,7 @@ namespace DravoTec.WinForms
 					    if( index < array.Length )
 					        item = array.GetValue( index );
 					    if( item == null )
-					        item = AssemblyNames.a( elementType, createObjectDelegate, ownerAssembly );
+					        item = AssemblyNames.CreateObject( elementType, createObjectDelegate, ownerAssembly );
 					    item = SerializeObject( null, item, null, ( ObjFlags )16 );
 					}
 
@@ -661,7 +669,7 @@ namespace DravoTec.WinForms
                 if( typeName != null && assemblyName != null )
                 {
                     assemblyStack.Push( currentAssembly );
-                    currentAssembly = AssemblyNames.a( assemblyName, ( ( int )persistFlags & 4 ) != 0 );
+                    currentAssembly = AssemblyNames.LoadAssembly( assemblyName, ( ( int )persistFlags & 4 ) != 0 );
                     assemblyPushed = true;
 
                     if( value != null && value.GetType().FullName != typeName )
@@ -679,10 +687,10 @@ namespace DravoTec.WinForms
 
             if( lookup )
             {
-                t = AssemblyNames.a( currentAssembly, typeName );
+                t = AssemblyNames.GetType( currentAssembly, typeName );
                 if( t != null )
                 {
-                    value = AssemblyNames.a( t, createObjectDelegate, ownerAssembly );
+                    value = AssemblyNames.CreateObject( t, createObjectDelegate, ownerAssembly );
                     process = value != null;
                 }
             }

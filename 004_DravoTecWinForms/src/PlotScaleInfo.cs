@@ -12,6 +12,10 @@ namespace DravoTec.WinForms
 	/// </summary>
 	sealed internal class PlotScaleInfo: ScaleInfoBase
 	{
+		Chart chart;
+		/// <summary>Margins around the plot area, in logical units, worked out by the layout.</summary>
+		RECT plotMargins;
+
 		/// <summary>
 		/// PlotScaleInfo class constructor.
 		/// </summary>
@@ -19,7 +23,7 @@ namespace DravoTec.WinForms
 		internal PlotScaleInfo (Chart chart)
 			: base() 
 		{
-			aam = chart;
+			chart = chart;
 			m_nLogX = m_nLogY = 0;
 			m_nScrollPos = 0;
 			m_xyDist = 0;
@@ -28,7 +32,7 @@ namespace DravoTec.WinForms
 			m_pendingUpdates = DravoTec.WinForms.Internal.RepaintFlags.PlotAreaLeft | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaTop
 				| DravoTec.WinForms.Internal.RepaintFlags.PlotAreaRight | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaBottom
 				| DravoTec.WinForms.Internal.RepaintFlags.InitScale | DravoTec.WinForms.Internal.RepaintFlags.Layout;
-			m_engine3D = new Engine3D(aam.View3D);
+			m_engine3D = new Engine3D(chart.View3D);
 
 			// LogDivisor is filled from the screen DPI only while it is still zero.
 			if (LogDivisor == 0)
@@ -57,12 +61,12 @@ namespace DravoTec.WinForms
 			SeriesMarkPainter tx;
 
 			m_pendingUpdates &= ~DravoTec.WinForms.Internal.RepaintFlags.InitScale;
-			GlobalAttributes ga = aam.AllSeries;
+			GlobalAttributes ga = chart.AllSeries;
 			m_dwTypeProp = ga.TypeProp;
 			m_attributesFlags = ga.Attributes.flags;
 			m_bUseXData = this.UseXData;
-			m_chartAllowChanges = aam.AllowChanges;
-			m_wallWidth = aam.View3D.BoxThickness;
+			m_chartAllowChanges = chart.AllowChanges;
+			m_wallWidth = chart.View3D.BoxThickness;
 			m_seriesCount = m_data.Series;
 			m_pointCount = m_data.Points;
 			this.UpdateVolumeAttributes();
@@ -71,8 +75,8 @@ namespace DravoTec.WinForms
 			this.ApplyExtensions(gx, ref rect, fCanHide);
 
 			PaneCollection panes;
-			if ((m_dwTypeProp & GalleryProp.Axis) != 0 && aam.ShouldSerializePanes())
-				panes = aam.Panes;
+			if ((m_dwTypeProp & GalleryProp.Axis) != 0 && chart.ShouldSerializePanes())
+				panes = chart.Panes;
 			else
 				panes = null;
 
@@ -94,9 +98,9 @@ namespace DravoTec.WinForms
 				bool fDisposeGx = false;
 				m_nNumMark = m_pointCount;
 				m_visibleSeriesCount = m_seriesCount;
-				tx = new SeriesMarkPainter(aam, false, false);
+				tx = new SeriesMarkPainter(chart, false, false);
 				tx.m_gx = gx;
-				tx.d(false);
+				tx.BeginPaint(false);
 				m_rotatedView = tx.m_rotatedView;
 				this.ComputeViewSigns(tx);
 				this.ComputeChartRectangle(tx);
@@ -106,14 +110,14 @@ namespace DravoTec.WinForms
 				// up: one pixel slot per point across the chart width, and no wall or pane layout.
 				if (!m_data.Y.HasData || (m_dwTypeProp & GalleryProp.Axis) == 0)
 				{
-					aam.AxisX.i(this);
-					aam.AxisX.b(this, 0, true);
-					aam.AxisY.i(this);
-					aam.AxisY.b(this, 0, true);
+					chart.AxisX.ApplyAutoScale(this);
+					chart.AxisX.Recalculate(this, 0, true);
+					chart.AxisY.ApplyAutoScale(this);
+					chart.AxisY.Recalculate(this, 0, true);
 					if (m_pointCount != 0)
 						m_xyDist = DrawingHelpers.Identity(m_rcChart.Width / m_pointCount);
 					m_engine3D.Resize(ref m_rcControl, 0, DrawingHelpers.MultiplyDivide(m_rcChart.Width, tx.m_nDepthVal, 100), m_nDepth);
-					tx.y();
+					tx.EndPaint();
 					return false;
 				}
 
@@ -136,16 +140,16 @@ namespace DravoTec.WinForms
 				if (m_bHorizontal)
 					DrawingHelpers.SwapInts(ref chartWidth, ref chartHeight);
 
-				bool autoScroll = aam.AxisX.AutoScroll;
-				if (aam.AxisX.CalculateScrollFromMinMax && !m_bUseXData)
+				bool autoScroll = chart.AxisX.AutoScroll;
+				if (chart.AxisX.CalculateScrollFromMinMax && !m_bUseXData)
 				{
 					double viewMin, viewMax;
-					aam.AxisX.GetScrollView(out viewMin, out viewMax);
+					chart.AxisX.GetScaledRange(out viewMin, out viewMax, true);
 					m_nNumMark = Math.Abs((int)(viewMax - viewMin));
 				}
 				else if (autoScroll && !m_bUseXData)
 				{
-					double pixelsPerUnit = this.LogicalToPhysical(aam.AxisX.PixelsPerUnit);
+					double pixelsPerUnit = this.LogicalToPhysical(chart.AxisX.PixelsPerUnit);
 					// Converts pixels-per-unit to a visible point count, removing the slots taken
 					// by the 3D perspective, and clamps it to 1..m_pointCount. Example: a 600 px
 					// width at 20 px per unit with no perspective shows 30 marks.
@@ -187,20 +191,20 @@ namespace DravoTec.WinForms
 				if (gx == null)
 				{
 					fDisposeGx = true;
-					gx = DrawingHelpers.CreateGraphicsEx(aam);
+					gx = DrawingHelpers.CreateGraphicsEx(chart);
 					tx.m_gx = gx;
 				}
 
-				tx.u();
-				aam.AxesX.a(this, gx, chartWidth - 1, chartHeight - 1);
-				aam.Panes.LayoutPanes(this, gx, chartWidth - 1, chartHeight - 1);
+				tx.SelectView3D();
+				chart.AxesX.LayoutAxes(this, gx, chartWidth - 1, chartHeight - 1);
+				chart.Panes.LayoutPanes(this, gx, chartWidth - 1, chartHeight - 1);
 
 				// With auto scroll, the axis layout can change the scroll range, so the visible
 				// mark count is recomputed from the final min and max.
 				if (!m_bUseXData && autoScroll)
 				{
 					double scrollMin, scrollMax;
-					aam.AxisX.a(out scrollMin, out scrollMax, true);
+					chart.AxisX.GetScaledRange(out scrollMin, out scrollMax, true);
 					m_nNumMark = Math.Abs((int)(scrollMax - scrollMin));
 				}
 
@@ -222,7 +226,7 @@ namespace DravoTec.WinForms
 					this.ComputeDrawOrder(tx, m_firstSeries, m_lastSeries);
 					if (ga.GalleryTypeEx != null && ga.GalleryTypeEx.ScaleResize(ga.GalleryIndex, gx, ref rect, fCanHide))
 					{
-						tx.y();
+						tx.EndPaint();
 						continue;
 					}
 				}
@@ -230,7 +234,7 @@ namespace DravoTec.WinForms
 				if (fDisposeGx)
 					((IDisposable)gx).Dispose();
 
-				tx.y();
+				tx.EndPaint();
 				return false;
 			}
 		}
@@ -250,7 +254,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private void ComputeSeriesLayout(SeriesMarkPainter tx)
 		{
-			GlobalAttributes ga = aam.AllSeries;
+			GlobalAttributes ga = chart.AllSeries;
 			m_multiStacked = tx.IsMulti(MultiFlag.Stacked);
 			m_bHorizontal = ga.ComputeHorizontal();
 			int firstSeries = 0;
@@ -277,7 +281,7 @@ namespace DravoTec.WinForms
 				// consumes as a group are counted as a single entry.
 				for (int i = 0; i < m_seriesCount; i += requiredSeries)
 				{
-					SeriesAttributes sa = aam.g(i);
+					SeriesAttributes sa = chart.GetSeriesAttributes(i);
 					Gallery gallery = sa.Gallery;
 					GalleryProp typeProp = sa.TypeProp;
 					requiredSeries = sa.RequiredSeries;
@@ -295,7 +299,7 @@ namespace DravoTec.WinForms
 
 						for (int j = i + 1; j < end; j++)
 						{
-							if (aam.g(j).Gallery != gallery)
+							if (chart.g(j).Gallery != gallery)
 							{
 								fValid = false;
 								break;
@@ -316,7 +320,7 @@ namespace DravoTec.WinForms
 					// Consecutive stacked series of the same gallery share one depth row and one
 					// side-by-side slot. Only unstacked series, or a change of gallery, open a new
 					// one.
-					bool stacked = aam.g(i).Stacked && (typeProp & GalleryProp.Stacked) != 0;
+					bool stacked = chart.GetSeriesAttributes(i).Stacked && (typeProp & GalleryProp.Stacked) != 0;
 					if (!stacked || gallery != prevGallery)
 					{
 						if (tx.IsFlag(AttributesFlags.Cluster))
@@ -333,12 +337,12 @@ namespace DravoTec.WinForms
 					// count becomes the global value.
 					if (m_paneInfo != null)
 					{
-						AxisY axisY = aam.g(i).AxisY;
+						AxisY axisY = chart.GetSeriesAttributes(i).AxisY;
 						int paneIndex = axisY.Pane.Index;
 						m_paneInfo[paneIndex].count++;
 						m_paneInfo[paneIndex].depth += depth;
 						m_paneInfo[paneIndex].sideBySide += sideBySide;
-						m_paneInfo[paneIndex].bounds = axisY.Pane.b(this);
+						m_paneInfo[paneIndex].bounds = axisY.Pane.GetClientArea(this);
 						depth = 0;
 						sideBySide = 0;
 					}
@@ -405,7 +409,7 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				tx.y();
+				tx.EndPaint();
 				m_flags |= ScaleFlags.InvalidGallery;
 			}
 		}
@@ -501,7 +505,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private void ComputeEvenSpacing(SeriesMarkPainter tx, int width)
 		{
-			if (aam.RealTime.FastScroll)
+			if (chart.RealTime.FastScroll)
 				m_flags |= ScaleFlags.EvenSpacing;
 			else
 				m_flags &= ~ScaleFlags.EvenSpacing;
@@ -513,18 +517,18 @@ namespace DravoTec.WinForms
 			// m_nNumMark * m_xyDist, so no remainder is left. The far edge moves instead of the
 			// near one when the axis is inverted.
 			m_xyDist = DrawingHelpers.Identity((width - 1) / m_nNumMark);
-			aam.AxisX.ah();
+			chart.AxisX.RoundStep();
 
 			if (m_bHorizontal)
 			{
-				if (aam.AxisX.Inverted)
+				if (chart.AxisX.Inverted)
 					m_rcChart.top = m_rcChart.bottom - m_nNumMark * m_xyDist;
 				else
 					m_rcChart.bottom = m_rcChart.top + m_nNumMark * m_xyDist;
 			}
 			else
 			{
-				if (aam.AxisX.Inverted)
+				if (chart.AxisX.Inverted)
 					m_rcChart.left = m_rcChart.right - m_nNumMark * m_xyDist;
 				else
 					m_rcChart.right = m_rcChart.left + m_nNumMark * m_xyDist;
@@ -539,7 +543,7 @@ namespace DravoTec.WinForms
 		/// <returns>The raw data.</returns>
 		internal IDataEx BindData()
 		{
-			IDualData idual = this.aam;
+			IDualData idual = this.chart;
 
 			IDataEx raw = idual.RawData;
 			m_dataRaw = raw;
@@ -582,10 +586,10 @@ namespace DravoTec.WinForms
 
 			// The margins are in logical units and are converted to pixels before being taken off
 			// the control rectangle.
-			m_rcChart.left = m_rcControl.left + LogicalToPhysical(aan.left);
-			m_rcChart.top = m_rcControl.top + LogicalToPhysical(aan.top);
-			m_rcChart.right = m_rcControl.right - LogicalToPhysical(aan.right);
-			m_rcChart.bottom = m_rcControl.bottom - LogicalToPhysical(aan.bottom);
+			m_rcChart.left = m_rcControl.left + LogicalToPhysical(plotMargins.left);
+			m_rcChart.top = m_rcControl.top + LogicalToPhysical(plotMargins.top);
+			m_rcChart.right = m_rcControl.right - LogicalToPhysical(plotMargins.right);
+			m_rcChart.bottom = m_rcControl.bottom - LogicalToPhysical(plotMargins.bottom);
 		}
 
 		/// <summary>
@@ -607,7 +611,7 @@ namespace DravoTec.WinForms
 			else
 			{
 				m_pendingUpdates &= ~DravoTec.WinForms.Internal.RepaintFlags.RandomValues;
-				aam.DataSourceSettings.e();
+				chart.DataSourceSettings.DoLoadData();
 				fChanged = true;
 			}
 
@@ -624,14 +628,14 @@ namespace DravoTec.WinForms
 		{
 			// The settings load at most once, since the AutoLoaded flag blocks repeats, and never
 			// in design mode. PersLoading is set only for the duration of Load.
-			if ((aam.IsDesignMode == false)
-				&& ((m_flags&ScaleFlags.AutoLoaded) == 0 && aam.Personalize.AutoLoad))
+			if ((chart.IsDesignMode == false)
+				&& ((m_flags&ScaleFlags.AutoLoaded) == 0 && chart.Personalize.AutoLoad))
 			{
-				if (aam.Personalize.AutoLoad)
+				if (chart.Personalize.AutoLoad)
 				{
-					this.aam.Personalize.SetAsDefault();
+					this.chart.Personalize.SetAsDefault();
 					this.m_flags |= (ScaleFlags.AutoLoaded | ScaleFlags.PersLoading);
-					this.aam.Personalize.Load();
+					this.chart.Personalize.Load();
 					this.m_flags &= ~ScaleFlags.PersLoading;
 					return true;
 				}
@@ -644,15 +648,15 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private bool ApplyExtensions(DravoTec.WinForms.Internal.IGraphicsEx gx, ref Rectangle rectangle, bool fCanHide)
 		{
-			if (!aam.ShouldSerializeExtensions ())
+			if (!chart.ShouldSerializeExtensions ())
 				return false;
 
 			// IgnoreInvalDraw is set around the extension call, so invalidations raised while the
 			// extensions recalculate are not handled as redraw requests.
 			m_flags |= ScaleFlags.IgnoreInvalDraw;
-			if (aam.Extensions.a(ExtensionId.PaintX, IPaintXMethod.PaintRecalc, new object[] { gx, rectangle, fCanHide }))
+			if (chart.Extensions.Dispatch(ExtensionId.PaintX, IPaintXMethod.PaintRecalc, new object[] { gx, rectangle, fCanHide }))
 			{
-				Rectangle tr = aam.Frame.InsideRectangle;
+				Rectangle tr = chart.Frame.InsideRectangle;
 				DrawingHelpers.CopyRectangle(out rectangle, ref tr);
 			}
 			m_flags &= ~ScaleFlags.IgnoreInvalDraw;
@@ -680,9 +684,9 @@ namespace DravoTec.WinForms
 		{
 			if ((m_pendingUpdates & DravoTec.WinForms.Internal.RepaintFlags.VolumeAttrib) != 0)
 			{
-				AttributesBase at = aam.AllSeries.Attributes;
-				at.SetFlag(AttributesFlags.Show3D, aam.View3D.Enabled);
-				at.SetFlag(AttributesFlags.Cluster, aam.View3D.Cluster);
+				AttributesBase at = chart.AllSeries.Attributes;
+				at.SetFlag(AttributesFlags.Show3D, chart.View3D.Enabled);
+				at.SetFlag(AttributesFlags.Cluster, chart.View3D.Cluster);
 				this.m_attributesFlags = at.flags;
 				m_pendingUpdates &= ~DravoTec.WinForms.Internal.RepaintFlags.VolumeAttrib;
 			}
@@ -702,7 +706,7 @@ namespace DravoTec.WinForms
 				int nPos = 0;
 				bool fRnd = true;
 
-				foreach (SeriesAttributes sa in aam.Series)
+				foreach (SeriesAttributes sa in chart.Series)
 				{
 					int s = sa.Series;
 
@@ -717,11 +721,11 @@ namespace DravoTec.WinForms
 
 				if (fRnd==false)
 				{
-					aam.AllSeries.Attributes.multiMask |= MultiFlag.SeriesOrder;
+					chart.AllSeries.Attributes.multiMask |= MultiFlag.SeriesOrder;
 					((IDataEx)m_data).ReorderSeries(nOrder);
 				}
 				else
-					aam.AllSeries.Attributes.multiMask &= ~MultiFlag.SeriesOrder;
+					chart.AllSeries.Attributes.multiMask &= ~MultiFlag.SeriesOrder;
 			}
 		}
 
@@ -732,10 +736,10 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				if ((aam.ExtraStyle & ChartStyles.ForceDataDriven)!=0)
+				if ((chart.ExtraStyle & ChartStyles.ForceDataDriven)!=0)
 					return false;
 				else if (m_data.X.HasData)
-					return (aam.AllSeries.TypeProp & GalleryProp.XY)!=0;
+					return (chart.AllSeries.TypeProp & GalleryProp.XY)!=0;
 				else
 					return false;
 			}
@@ -747,7 +751,7 @@ namespace DravoTec.WinForms
 		/// <returns>The margins.</returns>
 		public override Rectangle[] GetMarginsArray() 
 		{		
-            return DrawingHelpers.CreateFrameRectangles(ref m_rcControl, ref m_rcChart, aam.NagMessageHeight);
+            return DrawingHelpers.CreateFrameRectangles(ref m_rcControl, ref m_rcChart, chart.NagMessageHeight);
 		}
 
 		/// <summary>
@@ -755,7 +759,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public override void GetSeriesRange(int nSerie, out int firstSeries, out int lastSeries)
 		{
-			aam.a (nSerie, out firstSeries, out lastSeries);
+			chart.GetSeriesGroup (nSerie, out firstSeries, out lastSeries);
 		}
 
 		/// <summary>
@@ -764,7 +768,7 @@ namespace DravoTec.WinForms
 		private void CalculatePlotMargins(SeriesMarkPainter tx)
 		{
 			if (tx == null)
-				tx = new SeriesMarkPainter(aam, false, false);
+				tx = new SeriesMarkPainter(chart, false, false);
 
 			DravoTec.WinForms.Internal.IGraphicsEx gx = tx.m_gx;
 			bool fDisposeGx = false;
@@ -772,17 +776,17 @@ namespace DravoTec.WinForms
 			// against it rather than the printer graphics.
 			if (gx == null || (m_flags & ScaleFlags.Print) != 0)
 			{
-				gx = DrawingHelpers.CreateGraphicsEx(aam);
+				gx = DrawingHelpers.CreateGraphicsEx(chart);
 				fDisposeGx = true;
 			}
 
 			Rectangle rd = new Rectangle (0, 0, 0, 0);
-			bool fAxis = (aam.AllSeries.TypeProp & GalleryProp.Axis) != 0;
+			bool fAxis = (chart.AllSeries.TypeProp & GalleryProp.Axis) != 0;
 
 			if (fAxis)
 			{
-				aam.Panes.CalculateBounds(this, gx, m_pendingUpdates, ref rd);
-				aam.AxesX.a(this, gx, m_pendingUpdates, ref rd);
+				chart.Panes.CalculateBounds(this, gx, m_pendingUpdates, ref rd);
+				chart.AxesX.LayoutAxes(this, gx, m_pendingUpdates, ref rd);
 
 				if (tx.IsFlag(AttributesFlags.Show3D))
 				{
@@ -793,12 +797,12 @@ namespace DravoTec.WinForms
 					if (IsStyle(ChartStyles.ScrollBars))
 						wMarginFin = Math.Max(wMargin, 8);
 					if (m_x3DSig < 0)
-						rd.X += aam.AxisY.AutoScroll ? wMarginFin : wMargin;
+						rd.X += chart.AxisY.AutoScroll ? wMarginFin : wMargin;
 					else
-						rd.Width += aam.AxisY.AutoScroll ? wMarginFin : wMargin;
+						rd.Width += chart.AxisY.AutoScroll ? wMarginFin : wMargin;
 
 					if (this.HasFloor)
-						rd.Height += aam.AxisX.AutoScroll ? wMarginFin : wMargin;
+						rd.Height += chart.AxisX.AutoScroll ? wMarginFin : wMargin;
 
 					if (!tx.m_rotatedView)
 					{
@@ -811,7 +815,7 @@ namespace DravoTec.WinForms
 					if (labels!=null)
 					{
 						bool autoScrollWidth;
-						Size size = labels.GetTextExtent(gx, aam.AxisX.Font, false, out autoScrollWidth);
+						Size size = labels.GetTextExtent(gx, chart.AxisX.Font, false, out autoScrollWidth);
 
 						if (autoScrollWidth==false)
 						{
@@ -822,12 +826,12 @@ namespace DravoTec.WinForms
 				}
 			}
 
-			if (aam.ShouldSerializeTitles ())
+			if (chart.ShouldSerializeTitles ())
 			{
-				aam.Titles.a(gx, m_pendingUpdates, ref rd);
+				chart.Titles.CountLayoutItems(gx, m_pendingUpdates, ref rd);
 			}
 
-			RECT rtGaps = aam.Frame.Gaps;
+			RECT rtGaps = chart.Frame.Gaps;
 			RECT rtDefault;
 			if (fAxis)
 			{
@@ -840,7 +844,7 @@ namespace DravoTec.WinForms
 
 			if ((m_pendingUpdates & DravoTec.WinForms.Internal.RepaintFlags.PlotAreaLeft)!=0)
 			{
-				int gap = aam.PlotAreaMargin.Left;
+				int gap = chart.PlotAreaMargin.Left;
 				// A zero PlotAreaMargin means automatic. The frame gap is then used and added to
 				// the measured axis and title size, or a default is used if the gap is also zero.
 				// The result is never smaller than the measured size.
@@ -853,12 +857,12 @@ namespace DravoTec.WinForms
 						gap += rd.X;
 				}
 
-				aan.left = Math.Max (gap, rd.X);
+				plotMargins.left = Math.Max (gap, rd.X);
 			}
 
 			if ((m_pendingUpdates & DravoTec.WinForms.Internal.RepaintFlags.PlotAreaTop)!=0)
 			{
-				int gap = aam.PlotAreaMargin.Top;
+				int gap = chart.PlotAreaMargin.Top;
 				if (gap==0)
 				{
 					gap = rtGaps.top;
@@ -868,12 +872,12 @@ namespace DravoTec.WinForms
 						gap += rd.Y;
 				}
 
-				aan.top = Math.Max (gap, rd.Y);
+				plotMargins.top = Math.Max (gap, rd.Y);
 			}
 
 			if ((m_pendingUpdates & DravoTec.WinForms.Internal.RepaintFlags.PlotAreaRight)!=0)
 			{
-				int gap = aam.PlotAreaMargin.Right;
+				int gap = chart.PlotAreaMargin.Right;
 				if (gap==0)
 				{
 					gap = rtGaps.right;
@@ -883,14 +887,14 @@ namespace DravoTec.WinForms
 						gap += rd.Width;
 				}
 
-				aan.right = Math.Max (gap, rd.Width);
+				plotMargins.right = Math.Max (gap, rd.Width);
 			}
 
 			if ((m_pendingUpdates & DravoTec.WinForms.Internal.RepaintFlags.PlotAreaBottom)!=0)
 			{
 				// The bottom margin also reserves room for the nag message.
-				rd.Height +=aam.NagMessageHeight;
-				int gap = aam.PlotAreaMargin.Bottom;
+				rd.Height +=chart.NagMessageHeight;
+				int gap = chart.PlotAreaMargin.Bottom;
 				if (gap==0)
 				{
 					gap = rtGaps.bottom;
@@ -900,7 +904,7 @@ namespace DravoTec.WinForms
 						gap += rd.Height;
 				}
 
-				aan.bottom = Math.Max (gap, rd.Height);
+				plotMargins.bottom = Math.Max (gap, rd.Height);
 			}
 
 			if (fDisposeGx)
@@ -918,10 +922,10 @@ namespace DravoTec.WinForms
 			if ((m_pendingUpdates & (DravoTec.WinForms.Internal.RepaintFlags.PlotAreaLeft | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaTop
 				| DravoTec.WinForms.Internal.RepaintFlags.PlotAreaRight | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaBottom)) != 0)
 				this.CalculatePlotMargins(null);
-			size1.Width = aan.left;
-			size1.Height = aan.top;
-			size2.Width = aan.right;
-			size2.Height = aan.bottom;
+			size1.Width = plotMargins.left;
+			size1.Height = plotMargins.top;
+			size2.Width = plotMargins.right;
+			size2.Height = plotMargins.bottom;
 		}
 
 		
@@ -976,7 +980,7 @@ namespace DravoTec.WinForms
 			}
 
 			// An inverted X axis reverses the point order, on top of any flip from the view.
-			if (aam.AxisX.Inverted)
+			if (chart.AxisX.Inverted)
 				m_pointSign = (short)(-m_pointSign);
 
 			if (m_pointSign >= 0)
@@ -1011,17 +1015,17 @@ namespace DravoTec.WinForms
 			if (nOffset < 0)
 				nOffset = -nOffset;
 
-			if (this.aam.ShouldSerializeDataGrid() && this.aam.DataGrid.UseChartSize)
+			if (this.chart.ShouldSerializeDataGrid() && this.chart.DataGrid.UseChartSize)
 			{
-				this.aam.DataGrid.ScrollPosition = nOffset;
+				this.chart.DataGrid.ScrollPosition = nOffset;
 			}
 
-			if (this.aam.ShouldSerializeLegendBox()==false)
+			if (this.chart.ShouldSerializeLegendBox()==false)
 				return;
 
-			if (((ILegendItemCollection)this.aam.AxisX).ShowInLegend)
+			if (((ILegendItemCollection)this.chart.AxisX).ShowInLegend)
 			{
-				this.aam.LegendBox.Repaint();
+				this.chart.LegendBox.Repaint();
 			}
 		}
 	}

@@ -370,12 +370,12 @@ namespace DravoTec.WinForms
                 {
                     ptText = string.Format(
                         culture, "{0},{1}",
-                        axisX.v().FormatNumber(newX),
-                        axisY.v().FormatNumber(newVal));
+                        axisX.GetActiveFormat().FormatNumber(newX),
+                        axisY.GetActiveFormat().FormatNumber(newVal));
                 }
                 else
                 {
-                    ptText = axisY.v().FormatNumber(newVal);
+                    ptText = axisY.GetActiveFormat().FormatNumber(newVal);
                 }
 
                 chart.DrawWindow.a(ptText);
@@ -417,7 +417,7 @@ namespace DravoTec.WinForms
             if (this.chart.ShouldSerializePoint()
                 && !this.chart.Highlight.IgnorePointAttributes)
             {
-                PointAttributes attributes = this.chart.Points.a(series, point);
+                PointAttributes attributes = this.chart.Points.Find(series, point);
                 if (attributes != null)
                     e.Resolver = new PointAttributesResolver(this.chart, attributes);
             }

@@ -12,11 +12,11 @@ namespace DravoTec.WinForms {
         private RegistryKey mKey_;
 
         public RegistryPersist(RegistryKey root, string section) {
-            // A missing section leaves mKey_ null, and StartIfOpen then refuses to start.
+            // A missing section leaves mKey_ null, and Start then refuses to start.
             mKey_ = root.OpenSubKey(section);
         }
 
-        public override bool StartIfOpen(object root, string name, PersFlags flags) { 
+        public override bool Start(object root, string name, PersFlags flags) { 
             if(mKey_ == null) {
                 return false;
             }

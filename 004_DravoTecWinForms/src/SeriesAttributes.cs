@@ -452,7 +452,7 @@ namespace DravoTec.WinForms {
 			// with series settings only.
 			SeriesMarkPainter p = new SeriesMarkPainter((object) Ambient as Chart, false, true);
 			p.m_gx = new DravoTec.WinForms.Internal.GraphicsEx(g);
-			p.d(false);
+			p.BeginPaint(false);
 			p.m_currentSeries = Series;
 			p.SelectSeries(p.m_currentSeries);
 			if (item != -1) {
@@ -464,7 +464,7 @@ namespace DravoTec.WinForms {
 			p.m_attributesThis.markerSize = (short) radius;
 			p.CreateGDIObjects(false);
 			p.DrawMarkerAt(pt.X, pt.Y, radius, 0, drawLine);
-			p.y();
+			p.EndPaint();
 		}
 
 		#region Visual Designer Serializer ShouldSerialize Methods

@@ -72,7 +72,7 @@ namespace DravoTec.WinForms
 			{
                 // remove temporarily 3D
 				savedEngine3D = m_engine3D;
-				m_engine3D = Engine3D.b();
+				m_engine3D = Engine3D.CreatePlain();
 				m_attributesThis.flags &= ~Internal.AttributesFlags.Show3D;
 			}
 		}
@@ -95,7 +95,7 @@ namespace DravoTec.WinForms
 			}
 
 			DravoTec.WinForms.Internal.ILabelCollection labels = null;
-			if (dataSeries.bm())
+			if (dataSeries.HasSeriesAttributes)
 			{
 				labels = dataSeries.Series;
 			}
@@ -277,7 +277,7 @@ namespace DravoTec.WinForms
 
 			// The Y range is read again after the chart rectangle changes, since each cell has its
 			// own pixel size.
-			m_axisY.a(out m_minY, out m_maxY, true);
+			m_axisY.GetScaledRange(out m_minY, out m_maxY, true);
 
 			// The vertical inset is returned so the caller can place the series caption in that
 			// space just above the cell.
@@ -289,9 +289,9 @@ namespace DravoTec.WinForms
             info = new Internal.PercLabelInfo();
 
             info.m_sb = new System.Text.StringBuilder(128);
-            info.m_sFormat = string.Concat("f", m_axisY.v().Decimals);
+            info.m_sFormat = string.Concat("f", m_axisY.GetActiveFormat().Decimals);
 
-            info.m_pLabel = m_axisX.y();
+            info.m_pLabel = m_axisX.GetActiveLabels();
 
             info.m_nLabelCount = info.m_pLabel.Count;
 
@@ -311,7 +311,7 @@ namespace DravoTec.WinForms
 				    {
                         if (m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared)
                         {
-                            labelSize = m_axisX.a(m_gx, m_labelFont, true);
+                            labelSize = m_axisX.MeasureLabels(m_gx, m_labelFont, true);
                         }
 				    }
                     else
@@ -352,7 +352,7 @@ namespace DravoTec.WinForms
 				}
 				else if (m_scaleInfo.m_data.X.HasData && m_scaleInfo.m_data.X.Shared)
 				{
-					sb.Append(m_axisX.v().FormatNumber(m_scaleInfo.m_data.X[pointIndex]));
+					sb.Append(m_axisX.GetActiveFormat().FormatNumber(m_scaleInfo.m_data.X[pointIndex]));
 				}
 			}
 
@@ -390,10 +390,10 @@ namespace DravoTec.WinForms
 
 		void ApplySeriesAttributes(int series)
 		{
-		    if (dataSeries.bm())
+		    if (dataSeries.HasSeriesAttributes)
 		    {
 				cloneAttributes = baseAttributes.GetClone();
-				if (dataSeries.Series.a(series, cloneAttributes))
+				if (dataSeries.Series.ApplyAttributeAt(series, cloneAttributes))
 				{
 					m_attributesThis = cloneAttributes;
 					ApplyGalleryProp(m_attributesThis.typeProp);
@@ -410,7 +410,7 @@ namespace DravoTec.WinForms
 			Internal.MultiFlag previousMask = cloneAttributes.multiMask;
 			bool eachSeries = !IsFlag(Internal.AttributesFlags.EachBar);
 
-			if (dataSeries.bm())
+			if (dataSeries.HasSeriesAttributes)
 			{
 				cloneAttributes = baseAttributes.GetClone();
 
@@ -421,12 +421,12 @@ namespace DravoTec.WinForms
 					{
 						// Colors follow the series' original position, so reordered series keep
 						// their colors.
-						position = dataSeries.g(series).OriginalPosition;
+						position = dataSeries.GetSeriesAttributes(series).OriginalPosition;
 					}
 					ApplySeriesColors(cloneAttributes, position);
 				}
 
-				dataSeries.Series.a(series, cloneAttributes);
+				dataSeries.Series.ApplyAttributeAt(series, cloneAttributes);
 				cloneAttributes.markerSize = (short)m_scaleInfo.LogicalToPhysical(cloneAttributes.markerSize);
 
 				// Galleries that cannot stack have the stacked setting cleared, whatever the
@@ -475,7 +475,7 @@ namespace DravoTec.WinForms
 				clusterInfos[lastPane].side = m_nSide;
 				clusterInfos[lastPane].cluster = m_nCluster;
 
-				int pane = m_axisY.Pane.Index;
+				int pane = m_axisY.GetPane().Index;
 				// Moving to a new pane restarts the stacks and loads that pane's depth, cluster
 				// layout and pixel limits; the outgoing pane's cluster state is stored first.
 				if (pane != lastPane)
@@ -507,9 +507,9 @@ namespace DravoTec.WinForms
         public override void SelectSeriesUIObject(int series)
         {
 			object seriesObject = null;
-		    if (dataSeries.bm())
+		    if (dataSeries.HasSeriesAttributes)
 		    {
-				seriesObject = dataSeries.Series.a(series);
+				seriesObject = dataSeries.Series.GetAttributesAt(series);
 		    }
 
 		    if (seriesObject != null)
@@ -530,7 +530,7 @@ namespace DravoTec.WinForms
             point = m_scaleInfo.m_data.GetPointIndex(point);
 		    if (dataSeries.ShouldSerializePoint())
 		    {
-			    pointObject = dataSeries.Points.a((-1), point);
+			    pointObject = dataSeries.Points.Find(-1, point);
 		    }
 
 		    if (pointObject != null)

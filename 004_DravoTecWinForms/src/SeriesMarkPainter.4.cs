@@ -11,8 +11,8 @@ namespace DravoTec.WinForms
 		{
 			if (m_bAxis)
 			{
-				m_axisY.GetAdjustedMinMax(out m_minY, out m_maxY, true);
-				m_axisX.GetAdjustedMinMax(out m_minX, out m_maxX, true);
+				m_axisY.GetScaledRange(out m_minY, out m_maxY, true);
+				m_axisX.GetScaledRange(out m_minX, out m_maxX, true);
 				// Without BreakZero the baseline is the axis minimum; with it, zero is used when
 				// inside the range, otherwise the nearer end.
 				if ((m_axisY.Style & AxisStyles.BreakZero) == 0)
@@ -269,7 +269,7 @@ namespace DravoTec.WinForms
 				// The fill brush is sized to the pane of the Y axis when panes exist, else to the
 				// whole chart.
 				if (m_scaleInfo.m_paneInfo != null)
-					bounds = m_scaleInfo.m_paneInfo[m_axisY.Pane.Index].bounds;
+					bounds = m_scaleInfo.m_paneInfo[m_axisY.GetPane().Index].bounds;
 				else
 					bounds = m_rcChart;
 				this.PrepareFillBrush(ref bounds, true);

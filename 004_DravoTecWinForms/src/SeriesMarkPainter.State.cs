@@ -14,6 +14,20 @@ namespace DravoTec.WinForms
 			public int cluster;
 		}
 
+		/// <summary>
+		/// Walks the client rectangles of the panes, or yields the chart rectangle once when
+		/// there are no panes.
+		/// </summary>
+		private partial class PaneEnumerator
+		{
+			PaneCollection panes;
+			int paneCount;
+			Rectangle chartRect;
+			ScaleInfoBase scaleInfo;
+			int index;
+			Pane currentPane;
+		}
+
 		Chart dataSeries;
 		AttributesBase baseAttributes;
 		AttributesBase cloneAttributes;

@@ -45,7 +45,7 @@ namespace DravoTec.WinForms
 					bool bThisVisible = sa.Visible;
 					Gallery gal = sa.Gallery;
 
-					if (!bThisVisible && (IsMulti(MultiFlag.Visible) || yr != null)) {
+					if (!bThisVisible && (IsMulti(MultiFlag.Visible) || paneOffsets != null)) {
 						bDone = false;
 					}
 					else {
@@ -82,7 +82,7 @@ namespace DravoTec.WinForms
 						m_currentSeries += m_seriesSign;
 						bSeriesVisible = m_chart.IsSeriesVisible(m_currentSeries);
 					} while (m_currentSeries != m_lastSeries &&
-						(IsMulti(MultiFlag.Visible) || yr != null) &&
+						(IsMulti(MultiFlag.Visible) || paneOffsets != null) &&
 						!bSeriesVisible);
 					ComputeStackLayout(nLastSeries);
 				}

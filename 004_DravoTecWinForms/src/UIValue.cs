@@ -9,11 +9,11 @@ namespace DravoTec.WinForms
 		SeriesIndex = 2,
 		Color = 3,
 		Link = 4,
-		NETControlBack = 5,
-		NETControlFore = 6,
-		PointIndex = 7,
-		LinkFormat = 8,
-		Value = 9,
-		ForeColor = 10,
+		ForeColor = 5,
+		NETControlBack = 6,
+		NETControlFore = 7,
+		PointIndex = 8,
+		LinkFormat = 9,
+		Value = 10,
 	}
 }

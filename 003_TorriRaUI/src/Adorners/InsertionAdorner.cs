@@ -358,11 +358,9 @@ namespace TorriRa.UI.Adorners
 
                 case ReportItemType.Rectangle:
                 case ReportItemType.TextBox:
-                case ReportItemType.Tablix:
                 case ReportItemType.DatabaseImage:
                 case ReportItemType.EmbeddedImage:
                 case ReportItemType.ExternalImage:
-                case ReportItemType.Image:
                 case ReportItemType.Chart:
                 case ReportItemType.Table:
                 case ReportItemType.List:

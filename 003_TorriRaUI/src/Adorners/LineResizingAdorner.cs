@@ -40,7 +40,7 @@ namespace TorriRa.UI.Adorners
         public LineResizingAdorner(LineControl lineControl, ILineCtrlResizeLogic resizeLogic)
             : base(lineControl, resizeLogic)
         {
-            _thumbManager = new LineResizingAdornerThumbsManager(Constants.ResizingAdornerThumbSizeForLine);
+            _thumbManager = new LineResizingAdornerThumbsManager(UI.Constants.ResizingAdornerThumbSizeForLine);
             _thumbManager.InitThumbs(this, this.VisualChildren);
             this._resizeLogic = resizeLogic;
         }

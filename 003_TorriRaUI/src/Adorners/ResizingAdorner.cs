@@ -26,7 +26,7 @@ namespace TorriRa.UI.Adorners
         #region Constructors
 
         public ResizingAdorner(FrameworkElement adornedElement)
-            : this(adornedElement, new DefaultResizingAdornerThumbsManager(ArrangeModeType.OnBorder, Constants.ResizingAdornerDefaultThumbSize)) { }
+            : this(adornedElement, new DefaultResizingAdornerThumbsManager(ArrangeModeType.OnBorder, UI.Constants.ResizingAdornerDefaultThumbSize)) { }
 
         public ResizingAdorner(FrameworkElement adornedElement, IResizingAdornerThumbsManager thumbManager)
             : this(adornedElement, InteractionLogicFactory.Instance.CreateResizeLogic(adornedElement), thumbManager) { }

@@ -389,24 +389,12 @@ namespace TorriRa.UI.ChartQuickStyleLayout
             // scheme is still applied.
             if (seriesStyles.Count == seriesColors.Length && seriesColors.Length == seriesEndGradientColors.Length)
             {
-                //Radar and overlapping column charts get a border color, all others a background color
+                //Every RDL 2005 chart type gets a background color for its series
                 try
                 {
                     for (int i = 0; i < seriesStyles.Count; i++)
                     {
-                        // For these chart types the series colour goes to the border; the
-                        // end-gradient colour and gradient type are then ignored.
-                        if (rdlChartType == ChartType.Radar
-                            || (rdlChartType == ChartType.Column && rdlChartSubType == ChartSubtype.OverlapWithDeepBorders)
-                            || (rdlChartType == ChartType.Column && rdlChartSubType == ChartSubtype.OverlapWithThinBorders)
-                            )
-                        {
-                            AddBorderColorChangeCommand(cmdToAdd, seriesStyles[i], seriesColors[i]);
-                        }
-                        else
-                        {
-                            AddBackgroundColorChangeCommand(cmdToAdd, seriesStyles[i], seriesColors[i], seriesEndGradientColors[i], allSeriesBgGradientType);
-                        }
+                        AddBackgroundColorChangeCommand(cmdToAdd, seriesStyles[i], seriesColors[i], seriesEndGradientColors[i], allSeriesBgGradientType);
                     }
                 }
                 catch

@@ -145,7 +145,7 @@ namespace TorriRa.UI.Controls
                 _libraryFilterNode.Values.Clear();
 
                 // Only filter the results when not doing a global search, otherwise use the existing settings.
-                if (_browseControl.SearchType != QueryType.Global)
+                if (_browseControl.SearchType != QueryType.Federated)
                 {
                     // After the Clear above, a Global search leaves the library filter node with
                     // no values, so it adds no restriction.
@@ -192,7 +192,7 @@ namespace TorriRa.UI.Controls
                 _results.Cancel();
             }
             Guid filterRepoID;
-            if (_browseControl.SearchType == QueryType.User)
+            if (_browseControl.SearchType == QueryType.Local)
             {
                 filterRepoID = this._myRepoID;
             }
@@ -214,24 +214,24 @@ namespace TorriRa.UI.Controls
                 _rootNode.Values[_filterType.ToString()] = true;
             }
 
-            if (_browseControl.SearchType == QueryType.Global)
+            if (_browseControl.SearchType == QueryType.Federated)
             {
                 // Global queries get no repository list. Untyped queries are Workbook queries
                 // limited to one repository. Typed queries always run as User queries with no
                 // list, whatever search type is chosen. Each batch of results reaches AddRepoItem
                 // as it arrives.
-                _results = _browseEngine.Query(_rootNode, QueryType.Global, null, true, new NotifyCollectionChangedEventHandler(AddRepoItem));
+                _results = _browseEngine.Query(_rootNode, QueryType.Federated, null, true, new NotifyCollectionChangedEventHandler(AddRepoItem));
             }
             else if (_filterType == string.Empty)
             {
                 List<Guid> guidList = new List<Guid>();
                 guidList.Add(filterRepoID);
-                _results = _browseEngine.Query(_rootNode, QueryType.Workbook, guidList, true, new NotifyCollectionChangedEventHandler(AddRepoItem));
+                _results = _browseEngine.Query(_rootNode, QueryType.Target, guidList, true, new NotifyCollectionChangedEventHandler(AddRepoItem));
             }
             else
             {
                 // Skip the workbook filter for type filtered browses.
-                _results = _browseEngine.Query(_rootNode, QueryType.User, null, true, new NotifyCollectionChangedEventHandler(AddRepoItem));
+                _results = _browseEngine.Query(_rootNode, QueryType.Local, null, true, new NotifyCollectionChangedEventHandler(AddRepoItem));
             }
         }
 
@@ -375,7 +375,7 @@ namespace TorriRa.UI.Controls
             Guid filterRepoID;
 
             // If the user is searching just for their items  or for all items, always pickup the user browse repo
-            if (_browseControl.SearchType == QueryType.User || _browseControl.SearchType == QueryType.Global)
+            if (_browseControl.SearchType == QueryType.Local || _browseControl.SearchType == QueryType.Federated)
             {
                 filterRepoID = this._myRepoID;
             }
@@ -395,7 +395,7 @@ namespace TorriRa.UI.Controls
 
             // This filter node is joined to the root with And. DoSearch clears and refills its
             // values before every query.
-            _libraryFilterNode = _browseEngine.CreateBrowseNode(filterRepoID, _rootNode, _browseEngine.BrowsableFields["InMyLibrary"], BrowseType.And, DBBrowseValues.Literal);
+            _libraryFilterNode = _browseEngine.CreateBrowseNode(filterRepoID, _rootNode, _browseEngine.BrowsableFields["InMyLibrary"], BrowseType.completeString, DBBrowseValues.None);
         }
 
         public void RepoElementListStatusChange()

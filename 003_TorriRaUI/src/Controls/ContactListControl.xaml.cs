@@ -117,7 +117,7 @@ namespace TorriRa.UI.Controls
 
     private void HandlePeerCommunicationStateChangedInUIThread()
     {
-      // A recorded closure reason takes precedence over State. General, Faulted and Licensing show
+      // A recorded closure reason takes precedence over State. Address change, fault and licence show
       // their reason and return early. Any other reason falls through to the plain State switch
       // below.
       CloseReason? closeReason = peer.GetReasonForCurrentClosure();
@@ -126,8 +126,8 @@ namespace TorriRa.UI.Controls
       {
         switch( closeReason.Value )
         {
-          case CloseReason.General:
-          case CloseReason.Faulted:
+          case CloseReason.AddressChange:
+          case CloseReason.CommunicationFault:
             _statusText.Text = Resources["Disconnected"].ToString();
             _statusDescriptionText.Visibility = Visibility.Visible;
             _statusDescriptionText.Text = Resources["Disconnected.Reason.Faulted"].ToString();
@@ -135,7 +135,7 @@ namespace TorriRa.UI.Controls
             ContactListPanel.Visibility = Visibility.Collapsed;
             return;
 
-          case CloseReason.Licensing:
+          case CloseReason.LicenseRestriction:
             _statusText.Text = Resources["Disconnected"].ToString();
             _statusDescriptionText.Visibility = Visibility.Visible;
             _statusDescriptionText.Text = Resources["Disconnected.Reason.Licensing"].ToString();
@@ -475,7 +475,7 @@ namespace TorriRa.UI.Controls
       PeerGroup earlyFoundGroup;
       PeerFriendInfo info;
       // Messages from ids not in the contact list are only logged.
-      if( peerfriends.SearchForContact( peerId, out info, out earlyFoundGroup, ContactSearchMode.ByPeerId ) )
+      if( peerfriends.SearchForContact( peerId, out info, out earlyFoundGroup, ContactSearchMode.FriendsOnly ) )
       {
         // Invoke is synchronous, so the receive callback waits until the chat window has handled
         // the message on the UI thread.

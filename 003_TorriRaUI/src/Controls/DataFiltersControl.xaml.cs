@@ -92,7 +92,7 @@ namespace TorriRa.UI.Controls
 			ComboBox cb = (ComboBox)sender;
 			RDL.Filter filter = (RDL.Filter)((ContentPresenter)cb.TemplatedParent).Content;
 			_FilterToOperatorSelector[filter] = cb;
-			this.ReloadFilterOperators(filter, cb);
+			ReloadFilterOperators(filter, cb);
 			}
 
 		private void ReloadFilterOperators(RDL.Filter filter)

@@ -25,7 +25,7 @@ namespace TorriRa.UI.Controls
     ///<summary>
     ///presenter for DataFilter design view
     ///</summary>
-    internal sealed class DataFiltersControlPresenter : IModalDialogPresenter
+    internal sealed class DataFiltersControlPresenter : IModalDialogPresenter, IDisposable
     {
         public DataFiltersControlPresenter(DataRegion dataRegion, ICommandManager cmdMgr)
             : this(GetDataRegionFields(dataRegion), dataRegion.Filters, cmdMgr)
@@ -263,8 +263,8 @@ namespace TorriRa.UI.Controls
         //works in conjunction with HandleFilterOperatorChange
         internal static string GetFilterValuesString(Filter filter)
         {
-            if ((filter.Operator == FilterOperator.BottomCount) ||
-                (filter.Operator == FilterOperator.TopCount))
+            if ((filter.Operator == FilterOperator.BottomN) ||
+                (filter.Operator == FilterOperator.TopN))
             {
                 decimal parsed;
                 // A value that already parses as a plain number is shown as it is. Otherwise an
@@ -643,8 +643,8 @@ namespace TorriRa.UI.Controls
                     }
                     break;
 
-                case FilterOperator.TopCount:
-                case FilterOperator.BottomCount:
+                case FilterOperator.TopN:
+                case FilterOperator.BottomN:
                     {
                         if (args.Filter.FilterValues.Count > 0)
                         {
@@ -805,8 +805,8 @@ namespace TorriRa.UI.Controls
                 string newValue = null;
                 switch (args.Filter.Operator)
                 {
-                    case FilterOperator.BottomCount:
-                    case FilterOperator.TopCount:
+                    case FilterOperator.BottomN:
+                    case FilterOperator.TopN:
                         // A decimal from a numeric editor is wrapped so that the expression has
                         // the type the operator needs. For example, 5m becomes "=CInt(5)" for
                         // Top/BottomCount.
@@ -1080,7 +1080,7 @@ namespace TorriRa.UI.Controls
                 parameter = new ReportParameter(filter.OwnerReport,
                                                 filter.OwnerReport.ReportParameters,
                                                 filter.OwnerReport.DefaultName(
-                                                    IdentifiableKeyType.NameAndGuid,
+                                                    IdentifiableKeyType.Name,
                                                     IdentifiableElementType.ReportParameter,
                                                     GetDefaultParameterName(fieldToFilter)),
                                                 dataType);
@@ -1101,7 +1101,7 @@ namespace TorriRa.UI.Controls
                 isDataType = false;
             }
             else
-            if (filter.Operator == FilterOperator.TopCount || filter.Operator == FilterOperator.BottomCount)
+            if (filter.Operator == FilterOperator.TopN || filter.Operator == FilterOperator.BottomN)
             {
                 dataType = DataType.Integer;
                 isDataType = false;
@@ -1307,8 +1307,8 @@ namespace TorriRa.UI.Controls
                        filterOperator == FilterOperator.GreaterThan ||
                        filterOperator == FilterOperator.LessThanOrEqual ||
                        filterOperator == FilterOperator.LessThan ||
-                       filterOperator == FilterOperator.TopCount ||
-                       filterOperator == FilterOperator.BottomCount ||
+                       filterOperator == FilterOperator.TopN ||
+                       filterOperator == FilterOperator.BottomN ||
                        filterOperator == FilterOperator.TopPercent ||
                        filterOperator == FilterOperator.BottomPercent)
                         finalResStr = adjustedResStr;

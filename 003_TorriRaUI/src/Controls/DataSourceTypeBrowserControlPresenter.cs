@@ -36,8 +36,8 @@ namespace TorriRa.UI.Controls
 		{
 			List<DataSourceProvider> dataSrcs = new List<DataSourceProvider>();
 			// List order sets display order and the index seen through SelectedBrowserItemIndex.
-			dataSrcs.Add(new DataSourceProvider(DataProviderType.Custom));
-			dataSrcs.Add(new DataSourceProvider(DataProviderType.OleDB, Constants.OracleOleDBProviderName));
+			dataSrcs.Add(new DataSourceProvider(DataProviderType.SQL));
+			dataSrcs.Add(new DataSourceProvider(DataProviderType.OLEDB, Constants.OracleOleDBProviderName));
 			BrowserItemsSource = dataSrcs;
 
 			// View is non-null here because the base constructor rejects a null view.

@@ -189,7 +189,7 @@ namespace TorriRa.UI.Controls
             {
                 // An OleDB type whose provider is not installed stops here, before any data source
                 // dialog is shown.
-                if (presenter.SelectedBrowserItem.DataProviderType == DataProviderType.OleDB && !CommonTools.IsOleDBProviderExist(presenter.SelectedBrowserItem.OleDBProvider))
+                if (presenter.SelectedBrowserItem.DataProviderType == DataProviderType.OLEDB && !CommonTools.IsOleDBProviderExist(presenter.SelectedBrowserItem.OleDBProvider))
                 {
                     MessageBoxTools.ShowOKMessage(TorriRa.Common.CommonResources.GetString("Designer.Datasource.OleDBProviderNotFound"), MessageBoxTools.MessageBoxType.Information);
                     // restore old cursor

@@ -1071,7 +1071,7 @@ namespace TorriRa.UI.Controls
 				else if (_filteredFields.Contains(dbFieldDataContext))
 				{
 					//if the user tries to uncheck it - remove it from the _filteredItems
-					if (!isChecked.ToBool())
+					if (!isChecked.GetValueOrDefault())
 					{
 						_filteredFields.Remove(dbFieldDataContext);
 						isChecked = false;
@@ -1080,7 +1080,7 @@ namespace TorriRa.UI.Controls
 				else
 				{
 					//if the user tries to check it - add it to the _filteredItems
-					if (isChecked.ToBool())
+					if (isChecked.GetValueOrDefault())
 					{
 						_filteredFields.Add(dbFieldDataContext);
 						isChecked = true;
@@ -1571,6 +1571,32 @@ namespace TorriRa.UI.Controls
 			{
 				get { return _queryDataType; }
 			}
+		}
+		#endregion
+
+		#region DataRowComparer
+		private sealed class DataRowComparer : IComparer<DataRow>
+		{
+			#region IComparer<DataRow> Members
+
+			/// <summary>
+			/// Table and view rows are ordered by table name, then schema, using a current-culture,
+			/// case-insensitive comparison; rows without those columns by their first column.
+			/// </summary>
+			public int Compare(DataRow x, DataRow y)
+			{
+				string xName, xSchema, yName, ySchema;
+				if (TryGetTableNameAndSchema(x, out xName, out xSchema) && TryGetTableNameAndSchema(y, out yName, out ySchema))
+				{
+					int result = this.currICCmp.Compare(xName, yName);
+					return result != 0 ? result : this.currICCmp.Compare(xSchema, ySchema);
+				}
+				return this.currICCmp.Compare(x.ItemArray[0], y.ItemArray[0]);
+			}
+
+			#endregion
+
+			private StringComparer currICCmp = StringComparer.CurrentCultureIgnoreCase;
 		}
 		#endregion
 

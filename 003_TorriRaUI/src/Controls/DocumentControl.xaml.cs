@@ -199,7 +199,7 @@ namespace TorriRa.UI.Controls
         {
             // Only clear the selection and start adorning if the mouse is down over the document control
             // this will ensure we don't clear the selection on a toolbar state change
-            if (null != Document && Document.CursorMode == CursorState.Pointer &&
+            if (null != Document && Document.CursorMode == ReportControl.CursorModes.ObjectSelect &&
                 WPFUtils.FindTypeSpecificParent<ISelectableControl>(Mouse.DirectlyOver, typeof(ReportControl)) == null)
             {
                 // clear the selection

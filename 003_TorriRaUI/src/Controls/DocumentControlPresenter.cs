@@ -164,7 +164,7 @@ namespace TorriRa.UI.Controls
             {
                 // The SizeAndPosition arguments are built from the insertion point's Y, then its
                 // X, both converted from DI to inches.
-                Sdk.SizeAndPosition<double?> sizeAndPos = new Sdk.SizeAndPosition<double?>(LengthUnitConverter.ConvertDiToInch(UIEngine.ReportDefaultInsertionPoint.Y), LengthUnitConverter.ConvertDiToInch(UIEngine.ReportDefaultInsertionPoint.X));
+                Sdk.SizeAndPosition<double?> sizeAndPos = new Sdk.SizeAndPosition<double?>(LengthUnitConverter.ConvertDiToInch(UIEngine.ReportDefaultInsertionPoint.Y), LengthUnitConverter.ConvertDiToInch(UIEngine.ReportDefaultInsertionPoint.X), null, null);
    
                 // Falls back to the body when no region has been clicked since the report was
                 // bound, or since the last CloseReport.
@@ -672,7 +672,7 @@ namespace TorriRa.UI.Controls
                     case ReportItemType.Table:
                         _reportControl.CursorMode = ReportControl.CursorModes.TableInsert;
                         break;
-                    case ReportItemType.Textbox:
+                    case ReportItemType.TextBox:
                         _reportControl.CursorMode = ReportControl.CursorModes.TextBoxInsert;
                         break;
                 }
@@ -1630,7 +1630,7 @@ namespace TorriRa.UI.Controls
                 if ((gcRdlItem != null && (gcRdlItem.IsAllChildrenSelected || gcRdlItem.SelectedItems.Count == 0)) || gcRdlItem == null)
                 {
                     //Check whether the selected object is Textbox and the operation mode is "EDIT"
-                    if (!(rdlItem is TextboxControl && (rdlItem as TextboxControl).TextboxOperationMode == ReportTextboxControlPresenter.OperationMode.Edit))
+                    if (!(rdlItem is TextboxControl && (rdlItem as TextboxControl).TextboxOperationMode == TextboxControl.TextboxOperationModeType.TextInput))
                     {
                         IReportItemCtrlMoveResult result;
                         switch (direction)

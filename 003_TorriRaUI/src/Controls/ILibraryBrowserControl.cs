@@ -11,6 +11,7 @@ namespace TorriRa.UI.Controls {
 	using CanExecuteRoutedEventArgs		= System.Windows.Input.CanExecuteRoutedEventArgs;
 	using ExecutedRoutedEventHandler	= System.Windows.Input.ExecutedRoutedEventHandler;
 	using TorriRa.BusinessLayer.Report;
+	using TorriRa.BusinessLayer.Repository;
 
     /// <summary>
     /// Describes the needed interface for the library browse control portion of the application.  Used to hook-up events and interact with the browse control state.

@@ -66,7 +66,7 @@ namespace TorriRa.UI.Controls
 			_myRepoID = BusinessLayer.SDK.GetInstance().Identifier;
 
 			// set up drag drop
-			DragAndDropUtils.Instance.RegisterDragInitiator(_libraryBrowserControl.LibraryElementListView, LibraryBrowserControlDragInitiatorImpl.Instance);
+			DragAndDropUtils.Instance.RegisterDragInitiator(_libraryBrowserControl.LibraryElementListView, BrowseControlDragInitiatorImpl.Instance);
 
 			// Set up filters
 			AddFilterType("Chart", "Chart");
@@ -195,7 +195,7 @@ namespace TorriRa.UI.Controls
 				// The library filter is cleared on every search. Otherwise an online search would
 				// keep the local-library restriction left over from an earlier search.
 				_libraryFilterNode.Values.Clear();
-				if(_libraryBrowserControl.SearchType != QueryType.Online)
+				if(_libraryBrowserControl.SearchType != QueryType.Federated)
 				{
 					// search library only locally
 					_libraryFilterNode.Values["1"] = true;
@@ -206,7 +206,7 @@ namespace TorriRa.UI.Controls
 					// An online search with an empty search string and no fixed filter type runs
 					// no query. The earlier query has already been cancelled and the list is not
 					// cleared, so the previous results stay on screen.
-					if (!(_libraryBrowserControl.SearchString == string.Empty && _libraryBrowserControl.SearchType == QueryType.Online && _filterType.Equals(string.Empty)))
+					if (!(_libraryBrowserControl.SearchString == string.Empty && _libraryBrowserControl.SearchType == QueryType.Federated && _filterType.Equals(string.Empty)))
 					{
 						FillResultset();
 					}
@@ -253,18 +253,18 @@ namespace TorriRa.UI.Controls
 
 			queryDef.Type = queryType;
 			// Only online queries run asynchronously; other query types run synchronously.
-			queryDef.AsyncQuery = (QueryType.Online == queryType);
+			queryDef.AsyncQuery = (QueryType.Federated == queryType);
 			
 			// search only for things that depend on the passed in item
 			QueryFilterValues values = queryDef.Filters["Dependency"];
 			// The guid is matched exactly in lower-case string form.
-			values.Add(new QueryFilterValue(QueryFilterValue.QueryFilterType.ExactMatch, guidOfDependedItem.ToString().ToLower()));
+			values.Add(new QueryFilterValue(QueryFilterValue.QueryFilterType.exactMatch, guidOfDependedItem.ToString().ToLower()));
 
 			if (!string.IsNullOrEmpty(resultType))
 			{
 				// search on specific type
 				QueryFilterValues typeValues = queryDef.Filters["Type"];
-				typeValues.Add(new QueryFilterValue(QueryFilterValue.QueryFilterType.ExactMatch, resultType));
+				typeValues.Add(new QueryFilterValue(QueryFilterValue.QueryFilterType.exactMatch, resultType));
 			}
 
 			_results = queryEngine.Query(queryDef, AddRepoItem);
@@ -285,22 +285,22 @@ namespace TorriRa.UI.Controls
 				_libraryBrowserControl.LibraryElementObjects.Clear();
 			}
 
-			if (_libraryBrowserControl.SearchType == QueryType.Online)
+			if (_libraryBrowserControl.SearchType == QueryType.Federated)
 			{
-				_results = _browseEngine.Query(_rootNode, QueryType.Online, null, true, AddRepoItem);
+				_results = _browseEngine.Query(_rootNode, QueryType.Federated, null, true, AddRepoItem);
 			}
-			else if (_libraryBrowserControl.SearchType == QueryType.Library)
+			else if (_libraryBrowserControl.SearchType == QueryType.Local)
 			{
-				_results = _browseEngine.Query(_rootNode, QueryType.Library, null, true, AddRepoItem);
+				_results = _browseEngine.Query(_rootNode, QueryType.Local, null, true, AddRepoItem);
 			}
-			else if (_libraryBrowserControl.SearchType == QueryType.Targeted && _repoID != Guid.Empty)
+			else if (_libraryBrowserControl.SearchType == QueryType.Target && _repoID != Guid.Empty)
 			{
 				List<Guid> targetIDs = new List<Guid>();
 				targetIDs.Add(_repoID);
 				// Failures in a targeted query are only logged. The user sees an empty list.
 				try
 				{
-					_results = _browseEngine.Query(_rootNode, QueryType.Targeted, targetIDs, true, AddRepoItem);
+					_results = _browseEngine.Query(_rootNode, QueryType.Target, targetIDs, true, AddRepoItem);
 				}
 				catch(Exception ex)
 				{
@@ -494,11 +494,11 @@ namespace TorriRa.UI.Controls
 			//if it's mine then I'm searching my library
 			if(_repoID == _myRepoID)
 			{
-				_libraryBrowserControl.SearchType = QueryType.Library;
+				_libraryBrowserControl.SearchType = QueryType.Local;
 			}
 			else
 			{
-				_libraryBrowserControl.SearchType = QueryType.Targeted;
+				_libraryBrowserControl.SearchType = QueryType.Target;
 			}
 
 			// This rebuilds all browse nodes, so filter values set on the previous nodes are
@@ -513,7 +513,7 @@ namespace TorriRa.UI.Controls
 		private void SearchTargetedLibrary(BrowseTargetedLibraryEventArgs browseTargetedLibraryEventArgs)
 		{
 			//initializeBrowser sets the _libraryBrowserControl.SearchType and can take away the searchtype previously set - so only call initBrowser if it is needed
-			if(_libraryBrowserControl.SearchType != QueryType.Online)
+			if(_libraryBrowserControl.SearchType != QueryType.Federated)
 			{
 				Guid ID = (null == browseTargetedLibraryEventArgs) ? _myRepoID : browseTargetedLibraryEventArgs.LibraryID;
 				
@@ -539,14 +539,14 @@ namespace TorriRa.UI.Controls
 
 			// Create the root element that is used as the basis of all searches.  This determines which Type of Repository element will be searched.
 			// also, our current design is that the queries are never ANDd, so the filters function like folders.  This was requested as a ui search style
-			_rootNode = _browseEngine.CreateBrowseNode(_repoID, null, _browseEngine.BrowsableFields["Type"], BrowseType.Search, DBBrowseValues.InclusiveValues);
+			_rootNode = _browseEngine.CreateBrowseNode(_repoID, null, _browseEngine.BrowsableFields["Type"], BrowseType.completeString, DBBrowseValues.Unfiltered);
 
 			// set up the filters:
-			_ownerFilterNode = _browseEngine.CreateBrowseNode(_repoID, _rootNode, _browseEngine.BrowsableFields["Owner"], BrowseType.Search, DBBrowseValues.InclusiveValues);
+			_ownerFilterNode = _browseEngine.CreateBrowseNode(_repoID, _rootNode, _browseEngine.BrowsableFields["Owner"], BrowseType.completeString, DBBrowseValues.Unfiltered);
 
-			_categoryFilterNode = _browseEngine.CreateBrowseNode(_repoID, _rootNode, _browseEngine.BrowsableFields["Category"], BrowseType.Search, DBBrowseValues.InclusiveValues);
+			_categoryFilterNode = _browseEngine.CreateBrowseNode(_repoID, _rootNode, _browseEngine.BrowsableFields["Category"], BrowseType.completeString, DBBrowseValues.Unfiltered);
 
-			_libraryFilterNode = _browseEngine.CreateBrowseNode(_repoID, _rootNode, _browseEngine.BrowsableFields["InMyLibrary"], BrowseType.Search, DBBrowseValues.SubtractiveBoolean);
+			_libraryFilterNode = _browseEngine.CreateBrowseNode(_repoID, _rootNode, _browseEngine.BrowsableFields["InMyLibrary"], BrowseType.completeString, DBBrowseValues.None);
 		}
 
 		/// <summary>
@@ -565,7 +565,7 @@ namespace TorriRa.UI.Controls
 				_categoryFilterItems.Clear();
 				// Categories are always read from the user's own repository, whatever library is
 				// currently being browsed.
-				IBrowseNode categoryFilter = _browseEngine.CreateBrowseNode(_myRepoID, null, _browseEngine.BrowsableFields["Category"], BrowseType.Search, DBBrowseValues.InclusiveValues);
+				IBrowseNode categoryFilter = _browseEngine.CreateBrowseNode(_myRepoID, null, _browseEngine.BrowsableFields["Category"], BrowseType.completeString, DBBrowseValues.Unfiltered);
 				foreach (KeyValuePair<string, bool> categoryValuePair in categoryFilter.Values)
 				{
 					_categoryFilterItems.Add(new FilterItem(categoryValuePair.Key));
@@ -666,7 +666,7 @@ namespace TorriRa.UI.Controls
 			contextMenu.Items.Add(saveMenu);
 
 			// Remove is offered only when the menu is built during an own-library search.
-			if (_libraryBrowserControl.SearchType == QueryType.Library)
+			if (_libraryBrowserControl.SearchType == QueryType.Local)
 			{
 				MenuItem removeMenu = new MenuItem();
 				removeMenu.IsCheckable = false;

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using TorriRa.BusinessLayer.Repository;
 using TorriRa.Common;
 using TorriRa.UI.Templates;
+using SDK = TorriRa.BusinessLayer.SDK;
 
 namespace TorriRa.UI.Controls
 {
@@ -31,7 +32,7 @@ namespace TorriRa.UI.Controls
 			Guid appId = SDK.GetInstance().Identifier;
 
 			// Every known value of the Category browse field. All of them start unchecked.
-			var allCategories = browseEngine.CreateBrowseNode(appId, null, browseEngine.BrowsableFields["Category"], BrowseType.SelectionMode, DBBrowseValues.FieldValues);
+			var allCategories = browseEngine.CreateBrowseNode(appId, null, browseEngine.BrowsableFields["Category"], BrowseType.completeString, DBBrowseValues.Unfiltered);
 			_availableCategories = new AvailableCategories(allCategories.Values, reportItemCategories);
 
 			_ctrl.CategoryList.ItemsSource = _availableCategories.Items;

@@ -39,7 +39,7 @@ namespace TorriRa.UI.Controls
 			// contacts never appear in the list.
 			foreach (var onlineContact in peer.OnlinePeers.ContactInfoList)
 			{
-				if (!friends.SearchForContact(onlineContact.MessageOwner, out _))
+				if (!friends.SearchForContact(onlineContact.MessageOwner, out ContactInfo _, ContactSearchMode.FriendsOnly))
 				{
 					availableContacts.Add(onlineContact);
 				}

@@ -62,9 +62,9 @@ namespace TorriRa.UI.Controls {
             ValuesList.AllowDrop = true;
 
             // generate the context menus for the items 
-            ColumnLabelsList.ItemContainerGenerator.StatusChanged += delegate(object sender, EventArgs e) { this.ItemContainerGenerator_StatusChanged<ColumnGrouping>(ColumnLabelsList, this); };
-            RowLabelsList.ItemContainerGenerator.StatusChanged += delegate(object sender, EventArgs e) { this.ItemContainerGenerator_StatusChanged<RowGrouping>(RowLabelsList, this); };
-            ValuesList.ItemContainerGenerator.StatusChanged += delegate(object sender, EventArgs e) { this.ItemContainerGenerator_StatusChanged<MatrixCell>(ValuesList, this); };
+            ColumnLabelsList.ItemContainerGenerator.StatusChanged += delegate(object sender, EventArgs e) { ItemContainerGenerator_StatusChanged<ColumnGrouping>(ColumnLabelsList, this); };
+            RowLabelsList.ItemContainerGenerator.StatusChanged += delegate(object sender, EventArgs e) { ItemContainerGenerator_StatusChanged<RowGrouping>(RowLabelsList, this); };
+            ValuesList.ItemContainerGenerator.StatusChanged += delegate(object sender, EventArgs e) { ItemContainerGenerator_StatusChanged<MatrixCell>(ValuesList, this); };
 
             // Setup defaults
             IntersectionModeCtrl.IsChecked = false;

@@ -310,7 +310,7 @@ namespace TorriRa.UI.Controls
                 // The grouping is named from the field name through the report's default-name
                 // helper.
                 tmpRowLabelCmd.Add(new DisplayNameChangeCommand(rowGrouping.DynamicRows.Grouping,
-                        ((ReportLink)this._RdlMatrix).OwnerReport.DefaultName(IdentifiableKeyType.Grouping, IdentifiableElementType.Grouping, dataField.Name)));
+                        ((ReportLink)this._RdlMatrix).OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Grouping, dataField.Name)));
                 tmpRowLabelCmd.Add(new UpdateGroupingExpressionCommand(rowGrouping.DynamicRows.Grouping.GroupExpressions, fieldExpr));
                 rowLabelCmd = tmpRowLabelCmd;
             }
@@ -321,7 +321,7 @@ namespace TorriRa.UI.Controls
                 // We need to determine the correct location to insert.  We will insert as the first child
                 // of the inner most dynamic row grouping.  If none exist, we will insert at the top
                 int targetIndex = MatrixEditorUtils.GetInnerMostDynamicRowGroupingIndex(this._RdlMatrix.RowGroupings);
-                InsertPosition pos = InsertPosition.Child;
+                InsertPosition pos = InsertPosition.After;
                 if (targetIndex < 0)
                 {
                     targetIndex = 0;
@@ -369,7 +369,7 @@ namespace TorriRa.UI.Controls
                     tmpColumnLabelCmd.Add(textCommand);
                 }
                 tmpColumnLabelCmd.Add(new DisplayNameChangeCommand(colGrouping.DynamicColumns.Grouping,
-                        ((ReportLink)this._RdlMatrix).OwnerReport.DefaultName(IdentifiableKeyType.Grouping, IdentifiableElementType.Grouping, dataField.Name)));
+                        ((ReportLink)this._RdlMatrix).OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Grouping, dataField.Name)));
                 tmpColumnLabelCmd.Add(new UpdateGroupingExpressionCommand(colGrouping.DynamicColumns.Grouping.GroupExpressions, fieldExpr));
                 columnLabelCmd = tmpColumnLabelCmd;
             }
@@ -380,7 +380,7 @@ namespace TorriRa.UI.Controls
                 // We need to determine the correct location to insert.  We will insert as the first child
                 // of the inner most dynamic column grouping.  If none exist, we will insert at the top
                 int targetIndex = MatrixEditorUtils.GetInnerMostDynamicColumnGroupingIndex(this._RdlMatrix.ColumnGroupings);
-                InsertPosition pos = InsertPosition.Child;
+                InsertPosition pos = InsertPosition.After;
                 if (targetIndex < 0)
                 {
                     targetIndex = 0;
@@ -723,7 +723,7 @@ namespace TorriRa.UI.Controls
                     CompositeCommand compCmd = new CompositeCommand(3);
                     compCmd.Add(textChangeCmd);
 
-                    compCmd.Add(new DisplayNameChangeCommand(itemToRemove.DynamicColumns.Grouping, itemToRemove.OwnerReport.DefaultGroupingName(IdentifiableKeyType.Grouping, GroupingElementType.Grouping, this._RdlMatrix.Name)));
+                    compCmd.Add(new DisplayNameChangeCommand(itemToRemove.DynamicColumns.Grouping, itemToRemove.OwnerReport.DefaultGroupingName(IdentifiableKeyType.DisplayName, GroupingElementType.Grouping, this._RdlMatrix.Name)));
                     compCmd.Add(new UpdateGroupingExpressionCommand(itemToRemove.DynamicColumns.Grouping.GroupExpressions, string.Empty));
                     this._CmdMgr.DoCommand(compCmd);
                     // The label list filters out groupings with empty text. Clearing the text is
@@ -770,7 +770,7 @@ namespace TorriRa.UI.Controls
                     CompositeCommand compCmd = new CompositeCommand(3);
                     compCmd.Add(textChangeCmd);
 
-                    compCmd.Add(new DisplayNameChangeCommand(itemToRemove.DynamicRows.Grouping, itemToRemove.OwnerReport.DefaultGroupingName(IdentifiableKeyType.Grouping, GroupingElementType.Grouping, this._RdlMatrix.Name)));
+                    compCmd.Add(new DisplayNameChangeCommand(itemToRemove.DynamicRows.Grouping, itemToRemove.OwnerReport.DefaultGroupingName(IdentifiableKeyType.DisplayName, GroupingElementType.Grouping, this._RdlMatrix.Name)));
                     compCmd.Add(new UpdateGroupingExpressionCommand(itemToRemove.DynamicRows.Grouping.GroupExpressions, string.Empty));
                     this._CmdMgr.DoCommand(compCmd);
                     // Refresh re-runs the label filter, which hides the row grouping now that its

@@ -33,6 +33,19 @@ namespace TorriRa.UI.Controls
     protected readonly GroupingsType _groupings;
     protected readonly GroupingType _grouping;
 
+    /// <summary>
+    /// The grouping's parent is the groupings collection it sits in; the drill target follows
+    /// that collection's changes from here on.
+    /// </summary>
+    protected MatrixDrilldownHelper(ICommandManager CmdMgr, GroupingType grouping)
+    {
+      _CmdMgr = CmdMgr;
+      _grouping = grouping;
+      _groupings = (GroupingsType)grouping.ParentElement;
+      _groupings.CollectionChanged += _groupings_CollectionChanged;
+      _groupings_CollectionChanged(_groupings, null);
+    }
+
     #region drill properties and state management
 
     internal abstract bool DrilldownPossible { get; }

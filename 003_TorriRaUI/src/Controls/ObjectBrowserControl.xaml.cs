@@ -24,7 +24,7 @@ namespace TorriRa.UI.Controls
         private FilterItems _categoryFilterMenuItems = null;
         private FilterItems _typeFilterMenuItems = null;
 
-        private QueryType _queryType = QueryType.PartialTextMatchesFirstKeyword;
+        private QueryType _queryType = QueryType.Local;
         private string _searchString = String.Empty;
 
         private RoutedCommand _openReportCommand = null;

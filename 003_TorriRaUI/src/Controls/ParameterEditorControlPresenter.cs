@@ -27,7 +27,7 @@ namespace TorriRa.UI.Controls
             // The dummy parameter is never added to the report; it only supplies one valid-value
             // entry and one default-value entry that give the expression editor a context object,
             // so CreateExpression can index [0] on both lists.
-            _dummyParameter = new ReportParameter(_report, _report.ReportParameters, _report.DefaultName(IdentifiableKeyType.Unique, IdentifiableElementType.ReportParameter), DataType.Text);
+            _dummyParameter = new ReportParameter(_report, _report.ReportParameters, _report.DefaultName(IdentifiableKeyType.Name, IdentifiableElementType.ReportParameter), DataType.String);
             _dummyParameter.AddValidValuesParameterValue(string.Empty, string.Empty);
             _dummyParameter.AddDefaultValueValue(string.Empty);
 
@@ -42,7 +42,7 @@ namespace TorriRa.UI.Controls
         /// Chains to the main constructor with a fresh parameter under a unique default name; the
         /// flag set below makes OKAction build an add command instead of property-change commands.
         /// </summary>
-        public ParameterEditorControlPresenter(UIEngine engine, DataSets dsCollection, Report report) : this(engine, dsCollection, new ReportParameter(report, report.ReportParameters, report.DefaultName(IdentifiableKeyType.Unique, IdentifiableElementType.ReportParameter), DataType.Text))
+        public ParameterEditorControlPresenter(UIEngine engine, DataSets dsCollection, Report report) : this(engine, dsCollection, new ReportParameter(report, report.ReportParameters, report.DefaultName(IdentifiableKeyType.Name, IdentifiableElementType.ReportParameter), DataType.String))
         {
             _isNewParameter = true;
         }
@@ -107,7 +107,7 @@ namespace TorriRa.UI.Controls
                 _parameter.Prompt = _parameter.DisplayName;
             else
                 _parameter.Prompt = _ctrl.Prompt;
-            _parameter.UsedInQuery = UsedInQuery.Unspecified;
+            _parameter.UsedInQuery = UsedInQuery.Auto;
 
 
             if (validValuesSource == Constants.ParameterValuesSourceType.DataSet)
@@ -340,7 +340,7 @@ namespace TorriRa.UI.Controls
 
         void DisplayErrorMessage(string errorMessage)
         {
-            UI.Controls.MessageBoxTools.ShowOKMessage(errorMessage, MessageBoxTools.MessageBoxType.Error);
+            UI.MessageBoxTools.ShowOKMessage(errorMessage, MessageBoxTools.MessageBoxType.Error);
         }
 
         public BindingBase GetDialogTitleBinding()

@@ -108,7 +108,7 @@ namespace TorriRa.UI.Controls
                 if (_friendInfo == null)
                 {
                     PeerGroup temp;
-                    PeerFriends.GetInstance().SearchForContact(_SemanticElement.RepositoryObject.OwnerRepository, out _friendInfo, out temp, ContactSearchMode.PartialMatch);
+                    PeerFriends.GetInstance().SearchForContact(_SemanticElement.RepositoryObject.OwnerRepository, out _friendInfo, out temp, ContactSearchMode.AllPeers);
                 }
                 return this._friendInfo;
             }
@@ -191,8 +191,8 @@ namespace TorriRa.UI.Controls
 
         public void PublishRepoItem()
         {
-            // Items in a read-only repository are never published.
-            if (PublishState != RepositoryObjectState.ROS_IN_READ_ONLY_REPOSITORY)
+            // Items already published are not published again.
+            if (PublishState != RepositoryObjectState.Published)
             {
                 try
                 {

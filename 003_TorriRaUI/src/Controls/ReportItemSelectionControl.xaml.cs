@@ -47,7 +47,7 @@ namespace TorriRa.UI.Controls
 			// the selection into true or false.
 			var bindingSelectedItem = new Binding("SelectedItem");
 			bindingSelectedItem.Mode = BindingMode.OneWay;
-			bindingSelectedItem.Source = browserControl.RepoElementListControl;
+			bindingSelectedItem.Source = browserControl.RepoElementList;
 			bindingSelectedItem.Converter = ValueIsNotNullConverter.Instance;
 			btnOk.SetBinding(IsEnabledProperty, bindingSelectedItem);
 

@@ -194,9 +194,9 @@ namespace TorriRa.UI.Controls
             if (parameter != null)
             {
                 string parameterDataTemplateName;
-                // Typed entry wins over multi-select: an editable field with a known data type
+                // Typed entry wins over multi-select: an editable field (every parameter has a data type)
                 // always gets the entry template, even if MultiSelect is set.
-                if (parameter.EditableField && parameter.Parameter.DataType != TorriRa.BusinessLayer.Report.DataType.Unspecified)
+                if (parameter.EditableField)
                 {
                     parameterDataTemplateName = "UserEnteredParameterTemplate";
                 }

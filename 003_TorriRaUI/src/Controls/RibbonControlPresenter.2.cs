@@ -79,18 +79,18 @@ namespace TorriRa.UI.Controls
             // ReportItemTypeEventArgs arrive as null.
             _ribbonControl.NoBordersClick += (sender, e) => TableMatrixBorders(Border.None, e as ReportItemTypeEventArgs);
             _ribbonControl.AllBordersClick += (sender, e) => TableMatrixBorders(Border.All, e as ReportItemTypeEventArgs);
-            // The Outside button maps to Border.Connected.
-            _ribbonControl.OutsideBordersClick += (sender, e) => TableMatrixBorders(Border.Connected, e as ReportItemTypeEventArgs);
+            // The Outside button maps to Border.Outside.
+            _ribbonControl.OutsideBordersClick += (sender, e) => TableMatrixBorders(Border.Outside, e as ReportItemTypeEventArgs);
 
-            // The Inside button maps to Border.Divided.
-            _ribbonControl.InsideBordersClick += (sender, e) => TableMatrixBorders(Border.Divided, e as ReportItemTypeEventArgs);
+            // The Inside button maps to Border.Inside.
+            _ribbonControl.InsideBordersClick += (sender, e) => TableMatrixBorders(Border.Inside, e as ReportItemTypeEventArgs);
             _ribbonControl.TopBorderClick += (sender, e) => TableMatrixBorders(Border.Top, e as ReportItemTypeEventArgs);
             _ribbonControl.BottomBorderClick += (sender, e) => TableMatrixBorders(Border.Bottom, e as ReportItemTypeEventArgs);
             _ribbonControl.LeftBorderClick += (sender, e) => TableMatrixBorders(Border.Left, e as ReportItemTypeEventArgs);
 
             _ribbonControl.RightBorderClick += (sender, e) => TableMatrixBorders(Border.Right, e as ReportItemTypeEventArgs);
-            _ribbonControl.InsideHorizontalBorderClick += (sender, e) => TableMatrixBorders(Border.HorizontalDivider, e as ReportItemTypeEventArgs);
-            _ribbonControl.InsideVerticalBorderClick += (sender, e) => TableMatrixBorders(Border.VerticalDivider, e as ReportItemTypeEventArgs);
+            _ribbonControl.InsideHorizontalBorderClick += (sender, e) => TableMatrixBorders(Border.InsideHorizontal, e as ReportItemTypeEventArgs);
+            _ribbonControl.InsideVerticalBorderClick += (sender, e) => TableMatrixBorders(Border.InsideVertical, e as ReportItemTypeEventArgs);
         }
         #endregion TableStyleRibbonBar Events
 
@@ -232,13 +232,13 @@ namespace TorriRa.UI.Controls
             _ribbonControl.LegendNoneClick += (sender, e) => LegendVisible(false);
             // The four position buttons pass false for overlay, so choosing a position clears an
             // overlay set earlier.
-            _ribbonControl.LegendRightClick += (sender, e) => LegendPositionChange(LegendPosition.Right, false);
-            _ribbonControl.LegendTopClick += (sender, e) => LegendPositionChange(LegendPosition.Top, false);
-            _ribbonControl.LegendLeftClick += (sender, e) => LegendPositionChange(LegendPosition.Left, false);
-            _ribbonControl.LegendBottomClick += (sender, e) => LegendPositionChange(LegendPosition.Bottom, false);
+            _ribbonControl.LegendRightClick += (sender, e) => LegendPositionChange(LegendPosition.RightCenter, false);
+            _ribbonControl.LegendTopClick += (sender, e) => LegendPositionChange(LegendPosition.TopCenter, false);
+            _ribbonControl.LegendLeftClick += (sender, e) => LegendPositionChange(LegendPosition.LeftCenter, false);
+            _ribbonControl.LegendBottomClick += (sender, e) => LegendPositionChange(LegendPosition.BottomCenter, false);
             // Overlay keeps the legend on the right side; only the second argument differs from
             // the Right button, so overlay is carried by that flag and not by a separate position.
-            _ribbonControl.LegendOverlayClick += (sender, e) => LegendPositionChange(LegendPosition.Right, true);
+            _ribbonControl.LegendOverlayClick += (sender, e) => LegendPositionChange(LegendPosition.RightCenter, true);
             _ribbonControl.LegendOptionsClick += (sender, e) => LaunchChartPropertyChangeDialog(ChartSubPart.ChartSubPartType.Legend);
 
             // Chart Ribbon Bar Label
@@ -246,21 +246,21 @@ namespace TorriRa.UI.Controls
             _ribbonControl.LabelCenterClick += (sender, e) => LabelPositionChange(DataLabelPosition.Center);
             _ribbonControl.LabelLeftClick += (sender, e) => LabelPositionChange(DataLabelPosition.Left);
             _ribbonControl.LabelRightClick += (sender, e) => LabelPositionChange(DataLabelPosition.Right);
-            _ribbonControl.LabelAboveClick += (sender, e) => LabelPositionChange(DataLabelPosition.Above);
-            _ribbonControl.LabelBelowClick += (sender, e) => LabelPositionChange(DataLabelPosition.Below);
+            _ribbonControl.LabelAboveClick += (sender, e) => LabelPositionChange(DataLabelPosition.Top);
+            _ribbonControl.LabelBelowClick += (sender, e) => LabelPositionChange(DataLabelPosition.Bottom);
             _ribbonControl.LabelOptionsClick += (sender, e) => LaunchChartPropertyChangeDialog(ChartSubPart.ChartSubPartType.DataLabel);
 
             // Chart Ribbon Bar Axis Title
-            _ribbonControl.TitleAxisHNoneClick += (sender, e) => DisplayHAxisTitlePosition(false, TitlePosition.None);
-            // The axis title is shown with TitlePosition.None, so the Below button changes
+            _ribbonControl.TitleAxisHNoneClick += (sender, e) => DisplayHAxisTitlePosition(false, TitlePosition.Center);
+            // The axis title is shown with TitlePosition.Center, so the Below button changes
             // visibility only and leaves the position argument the same as the None button.
-            _ribbonControl.TitleAxisHBelowClick += (sender, e) => DisplayHAxisTitlePosition(true, TitlePosition.None);
+            _ribbonControl.TitleAxisHBelowClick += (sender, e) => DisplayHAxisTitlePosition(true, TitlePosition.Center);
             _ribbonControl.TitleAxisHOptionsClick += (sender, e) => LaunchChartPropertyChangeDialog(ChartSubPart.ChartSubPartType.XAxisTitle);
 
-            _ribbonControl.TitleAxisVNoneClick += (sender, e) => DisplayVAxisTitlePosition(false, TitlePosition.None);
-            // The vertical axis title is shown with TitlePosition.None as well, so this button
+            _ribbonControl.TitleAxisVNoneClick += (sender, e) => DisplayVAxisTitlePosition(false, TitlePosition.Center);
+            // The vertical axis title is shown with TitlePosition.Center as well, so this button
             // differs from the None button only in the visibility flag.
-            _ribbonControl.TitleAxisVVerticalClick += (sender, e) => DisplayVAxisTitlePosition(true, TitlePosition.None);
+            _ribbonControl.TitleAxisVVerticalClick += (sender, e) => DisplayVAxisTitlePosition(true, TitlePosition.Center);
             _ribbonControl.TitleAxisVOptionsClick += (sender, e) => LaunchChartPropertyChangeDialog(ChartSubPart.ChartSubPartType.YAxisTitle);
 
             // Chart Ribbon Bar Axis Label
@@ -359,10 +359,8 @@ namespace TorriRa.UI.Controls
         /// <summary>
         /// This method will browse the LocalRepository
         /// </summary>
-        void ICommandPerformer.ShowBrowseControl()
+        public void ShowBrowseControl()
         {
-            // This is an explicit interface member, so it can be called only through an
-            // ICommandPerformer reference.
             _engine.BrowseLocalRepository();
         }
 

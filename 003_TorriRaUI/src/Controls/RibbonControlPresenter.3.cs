@@ -582,7 +582,7 @@ namespace TorriRa.UI.Controls
 		#region DrawTextBox
 		public void DrawTextBox()
 		{			
-			_engine.SelectReportObjectType(ReportItemType.Textbox);
+			_engine.SelectReportObjectType(ReportItemType.TextBox);
 		}
 		#endregion 
 

@@ -241,7 +241,7 @@ namespace TorriRa.UI.Controls
             MatrixControl matrix = tempReportItem as MatrixControl;
             if (matrix != null)
             {
-                IUndoableCommand command = matrix.CreateEnableColumnSubtotalsCommand(SubtotalPosition.Left);
+                IUndoableCommand command = matrix.CreateEnableColumnSubtotalsCommand(SubtotalPosition.Before);
                 if (command != null)
                 {
                     GetCommandManager().DoCommand(command);
@@ -260,7 +260,7 @@ namespace TorriRa.UI.Controls
             MatrixControl matrix = tempReportItem as MatrixControl;
             if (matrix != null)
             {
-                IUndoableCommand command = matrix.CreateEnableColumnSubtotalsCommand(SubtotalPosition.Right);
+                IUndoableCommand command = matrix.CreateEnableColumnSubtotalsCommand(SubtotalPosition.After);
                 if (command != null)
                 {
                     GetCommandManager().DoCommand(command);
@@ -298,7 +298,7 @@ namespace TorriRa.UI.Controls
             MatrixControl matrix = tempReportItem as MatrixControl;
             if (matrix != null)
             {
-                IUndoableCommand command = matrix.CreateEnableRowSubtotalsCommand(SubtotalPosition.Above);
+                IUndoableCommand command = matrix.CreateEnableRowSubtotalsCommand(SubtotalPosition.Before);
                 if (command != null)
                 {
                     GetCommandManager().DoCommand(command);
@@ -317,7 +317,7 @@ namespace TorriRa.UI.Controls
             MatrixControl matrix = tempReportItem as MatrixControl;
             if (matrix != null)
             {
-                IUndoableCommand command = matrix.CreateEnableRowSubtotalsCommand(SubtotalPosition.Below);
+                IUndoableCommand command = matrix.CreateEnableRowSubtotalsCommand(SubtotalPosition.After);
                 if (command != null)
                 {
                     GetCommandManager().DoCommand(command);

@@ -493,8 +493,8 @@ namespace TorriRa.UI.Controls
                             _ribbonControl.EnableChartPieDoughnutSeriesStyleRibbon(); 
                         }
                         else if(chart.RdlChart.Type == ChartType.Line || 
-                            (chart.RdlChart.Type == ChartType.XYChart && chart.RdlChart.Subtype == ChartSubtype.LineMarkers) ||
-                             (chart.RdlChart.Type == ChartType.XYChart && chart.RdlChart.Subtype == ChartSubtype.LinesOnly))
+                            (chart.RdlChart.Type == ChartType.Scatter && chart.RdlChart.Subtype == ChartSubtype.Line) ||
+                             (chart.RdlChart.Type == ChartType.Scatter && chart.RdlChart.Subtype == ChartSubtype.SmoothLine))
                         {
                             _ribbonControl.EnableChartLineTypeSeriesStyleRibbon();
                             _ribbonControl.NoOutlineButtonVisible = false;

@@ -619,10 +619,10 @@ namespace TorriRa.UI.Controls
             _ribbonControl.RTLChecked = false;
             switch (direction)
             {
-                case TorriRa.BusinessLayer.Report.Direction.RTL:
+                case TorriRa.BusinessLayer.Report.Direction.RightToLeft:
                     _ribbonControl.RTLChecked = true;
                     break;
-                case TorriRa.BusinessLayer.Report.Direction.LTR:
+                case TorriRa.BusinessLayer.Report.Direction.LeftToRight:
                 default:
                     _ribbonControl.LTRChecked = true;
                     break;
@@ -650,7 +650,7 @@ namespace TorriRa.UI.Controls
         }
 
         /// <summary>
-        /// Any mode other than Vertical is shown as left-right, top-bottom.
+        /// Any mode other than top-bottom, right-left is shown as left-right, top-bottom.
         /// </summary>
         private void SetWritingMode(TorriRa.BusinessLayer.Report.WritingMode mode)
         {
@@ -658,10 +658,10 @@ namespace TorriRa.UI.Controls
             _ribbonControl.TBRLChecked = false;
             switch (mode)
             {
-                case TorriRa.BusinessLayer.Report.WritingMode.Vertical:
+                case TorriRa.BusinessLayer.Report.WritingMode.TopToBottomAndRightToLeft:
                     _ribbonControl.TBRLChecked = true;
                     break;
-                case TorriRa.BusinessLayer.Report.WritingMode.Horizontal:
+                case TorriRa.BusinessLayer.Report.WritingMode.LeftToRightAndTopToBottom:
                 default:
                     _ribbonControl.LRTBChecked = true;
                     break;

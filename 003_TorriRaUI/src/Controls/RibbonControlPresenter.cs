@@ -54,13 +54,13 @@ namespace TorriRa.UI.Controls
             TorriRa.BusinessLayer.DataAccess.DataAccessEngine dae = TorriRa.BusinessLayer.SDK.GetDataAccessEngine();
             foreach (DataProviderType dp in dae.DataProviderList)
             {
-                if (dp == DataProviderType.SqlServer)
+                if (dp == DataProviderType.SQL)
                 {
-                    _ribbonControl.SupportedDataSourceType.Add(DataProviderType.SqlServer);
+                    _ribbonControl.SupportedDataSourceType.Add(DataProviderType.SQL);
                 }
-                else if (dp == DataProviderType.OleDb)
+                else if (dp == DataProviderType.OLEDB)
                 {
-                    _ribbonControl.SupportedDataSourceType.Add(DataProviderType.OleDb);
+                    _ribbonControl.SupportedDataSourceType.Add(DataProviderType.OLEDB);
                 }
             }
 
@@ -662,19 +662,19 @@ namespace TorriRa.UI.Controls
         {
             _ribbonControl.SqlDataSourceClick += (sender, e) =>
             {
-                DataSourceDialog(DataProviderType.SqlServer, string.Empty);   
+                DataSourceDialog(DataProviderType.SQL, string.Empty);   
             };
 
             // The OLE DB button is the only one passing a provider name,
             // Constants.OracleOleDBProviderName; the others pass string.Empty.
             _ribbonControl.OLEDBDataSourceClick += (sender, e) =>
             {
-                DataSourceDialog(DataProviderType.OleDb, Constants.OracleOleDBProviderName);   
+                DataSourceDialog(DataProviderType.OLEDB, Constants.OracleOleDBProviderName);   
             };
             
             _ribbonControl.OracleDataSourceClick += (sender, e) =>
             {
-                DataSourceDialog(DataProviderType.Oracle, string.Empty);   
+                DataSourceDialog(DataProviderType.ORACLE, string.Empty);   
             };
             
             _ribbonControl.OdbcDataSourceClick += (sender, e) =>
@@ -1065,22 +1065,22 @@ namespace TorriRa.UI.Controls
 
             _ribbonControl.LTRClick += (sender, e) =>
             {
-                WriteDrirection(BusinessLayer.Report.Direction.LTR);
+                WriteDrirection(BusinessLayer.Report.Direction.LeftToRight);
             };
 
             _ribbonControl.RTLClick += (sender, e) =>
             {
-                WriteDrirection(BusinessLayer.Report.Direction.RTL);
+                WriteDrirection(BusinessLayer.Report.Direction.RightToLeft);
             };
 
             _ribbonControl.LRTBClick += (sender, e) =>
             {
-                WriteMode(BusinessLayer.Report.WritingMode.LrTb);
+                WriteMode(BusinessLayer.Report.WritingMode.LeftToRightAndTopToBottom);
             };
 
             _ribbonControl.TBRLClick += (sender, e) =>
             {
-                WriteMode(BusinessLayer.Report.WritingMode.TbRl);
+                WriteMode(BusinessLayer.Report.WritingMode.TopToBottomAndRightToLeft);
             };
 
             _ribbonControl.ShrinkToFitClick += (sender, e) =>

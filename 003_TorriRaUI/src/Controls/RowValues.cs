@@ -417,7 +417,7 @@ namespace TorriRa.UI.Controls
 					Expression e = ExpressionFactory.CreateExpression(
 						this._label, 
 						(IReportLink)this._reportLink.ValidValues.ParameterValues[0], 
-						ExpressionType.Label);
+						ExpressionType.String);
 
 					e.Validate();
 
@@ -509,7 +509,7 @@ namespace TorriRa.UI.Controls
 						Expression e = ExpressionFactory.CreateExpression(
 							this._value, 
 							(IReportLink)this._reportLink.ValidValues.ParameterValues[0], 
-							ExpressionType.Normal);
+							ExpressionType.Variant);
 
                         e.Validate();
                     }
@@ -657,7 +657,7 @@ namespace TorriRa.UI.Controls
 						Expression e = ExpressionFactory.CreateExpression(
 							this._value, 
 							(IReportLink)this._reportLink.DefaultValue.Values[0],
-							ExpressionType.Normal);
+							ExpressionType.Variant);
 
                         e.Validate();
                     }

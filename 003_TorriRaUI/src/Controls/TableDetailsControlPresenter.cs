@@ -657,9 +657,9 @@ namespace TorriRa.UI.Controls
 				calculationName = getCalculationName.ObjectToBeReturned as string;
 
 				Report report = this._rdlTable.OwnerReport;
-				// Only names not already used by a parameter or field are accepted; otherwise the
+				// Only names not already used by a report parameter are accepted; otherwise the
 				// user is told and asked again.
-				if (!report.IsNameUsed(IdentifiableKeyType.Name, IdentifiableElementType.ParameterReferenceOrField, calculationName))
+				if (!report.IsNameUsed(IdentifiableKeyType.Name, IdentifiableElementType.ReportParameter, calculationName))
 				{
 					continueLoop = false;
 				}

@@ -235,7 +235,7 @@ namespace TorriRa.UI.Controls
                             // row.
                             TableRow headerRow = tgroup.Header.TableRows.Add(0, TableDefaults.RowSize);
                             Textbox headerTB = (Textbox)headerRow.TableCells[0].ReportItem;
-                            headerTB.Value.SetSourceAndValidate(ExpressionFactory.CreateExpression(dataFieldStr, ExpressionType.Literal).Source);
+                            headerTB.Value.SetSourceAndValidate(ExpressionFactory.CreateExpression(dataFieldStr, ExpressionType.String).Source);
 
                             tgroup.Footer.TableRows.Add(0, TableDefaults.RowSize);
                         };

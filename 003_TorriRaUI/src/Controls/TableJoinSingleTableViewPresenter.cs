@@ -270,15 +270,15 @@ namespace TorriRa.UI.Controls
 					_view.HelpText = CommonResources.GetString("UIControls.TableJoin.InnerJoinHelpText");
 					break;
 
-				case JoinType.LeftOuterJoin:
+				case JoinType.LeftOuter:
 					_view.HelpText = CommonResources.GetString("UIControls.TableJoin.LeftOuterJoinHelpText");
 					break;
 
-				case JoinType.RightOuterJoin:
+				case JoinType.RightOuter:
 					_view.HelpText = CommonResources.GetString("UIControls.TableJoin.RightOuterJoinHelpText");
 					break;
 
-				case JoinType.FullOuterJoin:
+				case JoinType.FullOuter:
 					_view.HelpText = CommonResources.GetString("UIControls.TableJoin.FullOuterJoinHelpText");
 					break;
 			}
@@ -370,7 +370,7 @@ namespace TorriRa.UI.Controls
 
 		private void view_ShowAllFieldPairs(object sender, ItemEventArgs<TableRelationUIWrapper> e)
 		{
-			TableJoinFieldPairsPresenter presenter;
+			Window presenter;
 			presenter = TableJoinFieldPairsPresenter.CreateDialog(e.Item, _ownerUIEngine);
 
 			presenter.ShowDialog();

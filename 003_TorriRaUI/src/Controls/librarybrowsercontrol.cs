@@ -136,20 +136,20 @@ namespace TorriRa.UI.Controls
                 this._queryMode = value;
                 switch (value)
                 {
-                    case QueryType.MyLibrary:
+                    case QueryType.Local:
                         this.SelectMyLibraryContactListTreeViewItem();
                         if (this._searchTypeComboBox.SelectedIndex != 0)
                         {
                             this._searchTypeComboBox.SelectedIndex = 0;
                         }
                         break;
-                    case QueryType.MyNetworkLibrary:
+                    case QueryType.Target:
                         if (this._searchTypeComboBox.SelectedIndex != 0)
                         {
                             this._searchTypeComboBox.SelectedIndex = 0;
                         }
                         break;
-                    case QueryType.TargetedQuery:
+                    case QueryType.Federated:
                         this.UnselectContactListTVSelection();
                         if (this._searchTypeComboBox.SelectedIndex != 1)
                         {
@@ -419,9 +419,9 @@ namespace TorriRa.UI.Controls
             {
                 // Index 0 covers both MyLibrary and MyNetworkLibrary. Only a switch away from
                 // TargetedQuery resets the mode, so a chosen network contact is kept.
-                if (this.SearchType == QueryType.TargetedQuery)
+                if (this.SearchType == QueryType.Federated)
                 {
-                    this.SearchType = QueryType.MyLibrary;                    
+                    this.SearchType = QueryType.Local;                    
                 }
             }
             else if (this._searchTypeComboBox.SelectedIndex == 1)
@@ -429,9 +429,9 @@ namespace TorriRa.UI.Controls
                 // The guard matters because the SearchType setter writes SelectedIndex back, and
                 // that re-enters this handler. The guard stops a second BrowseTargetedLibrary from
                 // being raised.
-                if (this.SearchType != QueryType.TargetedQuery)
+                if (this.SearchType != QueryType.Federated)
                 {
-                    this.SearchType = QueryType.TargetedQuery;
+                    this.SearchType = QueryType.Federated;
                     if (this.BrowseTargetedLibrary != null)
                     {
                         this.BrowseTargetedLibrary(this, EventArgs.Empty);
@@ -519,7 +519,7 @@ namespace TorriRa.UI.Controls
             // Library entry.
             if (pfi != null && pfi.Online)
             {
-                this.SearchType = QueryType.MyNetworkLibrary;
+                this.SearchType = QueryType.Target;
                 if (this.BrowseTargetedLibrary != null)
                 {
                     this.BrowseTargetedLibrary(this, new BrowseTargetedLibraryEventArgs(((PeerMessage)pfi.ContactInfo).MessageOwner));
@@ -534,7 +534,7 @@ namespace TorriRa.UI.Controls
             }
             else if (this._contactLibraries.SelectedItem is string)
             {
-                this.SearchType = QueryType.MyLibrary;
+                this.SearchType = QueryType.Local;
                 if (this.BrowseTargetedLibrary != null)
                 {
                     this.BrowseTargetedLibrary(this, EventArgs.Empty);

@@ -86,7 +86,7 @@ namespace TorriRa.UI.CreateNewReportPages
                         // The counter is bumped before use, so the first report is named like
                         // "Sales1", the next "Sales2", and a failed attempt still uses up a
                         // number.
-                        return Sdk.CreateReport(elem.AddInTemplate.RDL, elem.DisplayName + (++_GeneratedFromAddInCount).ToString());
+                        return BusinessLayer.SDK.CreateReport(elem.AddInTemplate.RDL, elem.DisplayName + (++_GeneratedFromAddInCount).ToString());
                     }
                     catch(Exception e)
                     {
@@ -105,7 +105,7 @@ namespace TorriRa.UI.CreateNewReportPages
         /// <summary>
         /// The static logger for this class.
         /// </summary>
-        private static TorriRa.Logging.ILogger LOGGER = Sdk.GetLogger(typeof(AddInPage));
+        private static TorriRa.Logging.ILogger LOGGER = BusinessLayer.SDK.GetLogger(typeof(AddInPage));
     }
 
 }

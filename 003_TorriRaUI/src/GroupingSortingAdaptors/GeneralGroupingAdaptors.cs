@@ -48,12 +48,12 @@ namespace TorriRa.UI.GroupingSortingAdaptors
         /// </summary>
         public string NextGroupingName
         {
-            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.Name, GroupingElementType.Category, _RdlChart.DisplayName); }
+            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.Name, GroupingElementType.CategoryGrouping, _RdlChart.DisplayName); }
         }
 
         public string NextGroupingDisplayName
         {
-            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.DisplayName, GroupingElementType.Category, _RdlChart.DisplayName); }
+            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.DisplayName, GroupingElementType.CategoryGrouping, _RdlChart.DisplayName); }
         }
 
         /// <summary>
@@ -229,12 +229,12 @@ namespace TorriRa.UI.GroupingSortingAdaptors
 
         public string NextGroupingName
         {
-            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.Name, GroupingElementType.Series, _RdlChart.DisplayName); }
+            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.Name, GroupingElementType.SeriesGrouping, _RdlChart.DisplayName); }
         }
 
         public string NextGroupingDisplayName
         {
-            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.DisplayName, GroupingElementType.Series, _RdlChart.DisplayName); }
+            get { return _RdlChart.OwnerReport.DefaultGroupingName(IdentifiableKeyType.DisplayName, GroupingElementType.SeriesGrouping, _RdlChart.DisplayName); }
         }
 
         public string GroupingName

@@ -176,7 +176,7 @@ namespace TorriRa.UI.ReportContextMenus
             {
                 return new System.Windows.Controls.Image
                 {
-                    Source = CommonTools.ConvertWin32ImageToWPF(Resources.ContextMenuCheck20x20, ImageFormat.Png),
+                    Source = CommonTools.ConvertWin32ImageToWPF(Properties.Resources.ContextMenuCheck20x20, ImageFormat.Png),
                     Height = 16,
                     Width = 16,
                 };

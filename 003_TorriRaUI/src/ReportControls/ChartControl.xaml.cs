@@ -2342,10 +2342,10 @@ namespace TorriRa.UI.ReportControls
                 case TorriRa.BusinessLayer.Report.TitlePosition.Center:
                     axis.Title.Alignment = StringAlignment.Center;
                     break;
-                case TorriRa.BusinessLayer.Report.TitlePosition.End:
+                case TorriRa.BusinessLayer.Report.TitlePosition.Far:
                     axis.Title.Alignment = StringAlignment.Far;
                     break;
-                case TorriRa.BusinessLayer.Report.TitlePosition.Start:
+                case TorriRa.BusinessLayer.Report.TitlePosition.Near:
                     axis.Title.Alignment = StringAlignment.Near;
                     break;
             }
@@ -3162,7 +3162,7 @@ namespace TorriRa.UI.ReportControls
         }
 
         /// <summary>
-        /// Circle and Ellipse both map to the engine's Ellipse shape.
+        /// Circle and Auto both map to the engine's Ellipse shape.
         /// </summary>
         private MarkerShape ConvertRdlMarkerShape(TorriRa.BusinessLayer.Report.MarkerType rdlMarker)
         {
@@ -3175,13 +3175,13 @@ namespace TorriRa.UI.ReportControls
                 case TorriRa.BusinessLayer.Report.MarkerType.Diamond:
                     markerShape = MarkerShape.Diamond;
                     break;
-                case TorriRa.BusinessLayer.Report.MarkerType.Star:
-                    markerShape = MarkerShape.Star5;
+                case TorriRa.BusinessLayer.Report.MarkerType.Cross:
+                    markerShape = MarkerShape.Cross;
                     break;
                 case TorriRa.BusinessLayer.Report.MarkerType.Square:
                     markerShape = MarkerShape.Square;
                     break;
-                case TorriRa.BusinessLayer.Report.MarkerType.Ellipse:
+                case TorriRa.BusinessLayer.Report.MarkerType.Auto:
                     markerShape = MarkerShape.Ellipse;
                     break;
                 case TorriRa.BusinessLayer.Report.MarkerType.Triangle:
@@ -3437,7 +3437,7 @@ namespace TorriRa.UI.ReportControls
                 dataLabelMarkerStyle.DataLabelRotation = ConvertRdlDataLabelRotation(dataPoint.DataLabel.Rotation);
                 switch (dataPoint.DataLabel.Position)
                 {
-                    case TorriRa.BusinessLayer.Report.DataLabelPosition.BottomCenter:
+                    case TorriRa.BusinessLayer.Report.DataLabelPosition.Bottom:
                         dataLabelMarkerStyle.DataLabelHAlignment = StringAlignment.Center;
                         dataLabelMarkerStyle.DataLabelVAlignment = StringAlignment.Near;
                         break;
@@ -3449,15 +3449,15 @@ namespace TorriRa.UI.ReportControls
                         dataLabelMarkerStyle.DataLabelHAlignment = StringAlignment.Near;
                         dataLabelMarkerStyle.DataLabelVAlignment = StringAlignment.Near;
                         break;
-                    case TorriRa.BusinessLayer.Report.DataLabelPosition.LeftCenter:
+                    case TorriRa.BusinessLayer.Report.DataLabelPosition.Left:
                         dataLabelMarkerStyle.DataLabelHAlignment = StringAlignment.Far;
                         dataLabelMarkerStyle.DataLabelVAlignment = StringAlignment.Center;
                         break;
-                    case TorriRa.BusinessLayer.Report.DataLabelPosition.RightCenter:
+                    case TorriRa.BusinessLayer.Report.DataLabelPosition.Right:
                         dataLabelMarkerStyle.DataLabelHAlignment = StringAlignment.Near;
                         dataLabelMarkerStyle.DataLabelVAlignment = StringAlignment.Center;
                         break;
-                    case TorriRa.BusinessLayer.Report.DataLabelPosition.TopCenter:
+                    case TorriRa.BusinessLayer.Report.DataLabelPosition.Top:
                         dataLabelMarkerStyle.DataLabelHAlignment = StringAlignment.Center;
                         dataLabelMarkerStyle.DataLabelVAlignment = StringAlignment.Far;
                         break;

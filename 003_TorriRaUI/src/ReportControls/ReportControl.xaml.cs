@@ -884,7 +884,7 @@ namespace TorriRa.UI.ReportControls
       _SizeAndPositionWindowHost.Text = CommonResources.GetString("UIControl.SizeAndPositionDialog.Title");
       // The FormClosing handler cancels the close, so closing the window by the user only hides
       // it.
-      _SizeAndPositionWindowHost.FormClosing += this._SizeAndPositionWindowHost_FormClosing;
+      _SizeAndPositionWindowHost.FormClosing += _SizeAndPositionWindowHost_FormClosing;
       // The dialog keeps a reference to its host window.
       this._SizeAndPositionDialog.ParentHostWindow = _SizeAndPositionWindowHost;
     }

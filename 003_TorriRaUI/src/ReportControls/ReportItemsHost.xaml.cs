@@ -481,7 +481,7 @@ namespace TorriRa.UI.ReportControls
 
                     // A dropped field becomes a new textbox whose value is the field's default
                     // expression, placed here through an undoable change-parent command.
-                    Textbox txtBox = (Textbox)ReportItemFactory.CreateReportItem(ReportItemType.Textbox);
+                    Textbox txtBox = (Textbox)ReportItemFactory.CreateReportItem(ReportItemType.TextBox);
                     txtBox.Value.SetSourceAndValidate(RDLUtil.GetDefaultFieldExpression(f, _SingleReportItemHost));
 
                     BusinessLayer.IUndoableCommand cmd = ReportItemCommandFactory.Instance.CreateChangeParentCommand(txtBox, _SingleReportItemHost);

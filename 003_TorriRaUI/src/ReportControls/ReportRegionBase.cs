@@ -179,7 +179,7 @@ namespace TorriRa.UI.ReportControls
         {
             // Selecting by click happens only in pointer mode; in other cursor modes the click
             // goes straight to the base handling.
-            if (OwnerReportControl.CursorMode == CursorMode.Pointer)
+            if (OwnerReportControl.CursorMode == ReportControl.CursorModes.ObjectSelect)
             {
                 OwnerReportControl.SelectionManager.ProcessSelectionFromClick(this, e);
             }

@@ -1926,21 +1926,21 @@ namespace TorriRa.UI.ReportControls
 			// A new row is inserted at index 0 of the table header with the default row size. The
 			// details and footer handlers below pass the same index and position.
 			BusinessLayer.IUndoableCommand cmdInsertRow = TableCommandFactory.CreateInsertHeaderRowCommand( this._RdlTable, 
-						Constants.TableDefaults.RowSize, 0, Constants.InsertPosition.Left );
+						Constants.TableDefaults.RowSize, 0, Constants.InsertPosition.Before );
 			this.OwnerReportControl.GetCommandManager().DoCommand( cmdInsertRow );
 		}
 
 		internal void HandleInsertTableDetailsRow( object s, RoutedEventArgs e )
 		{
 			BusinessLayer.IUndoableCommand cmdInsertRow = TableCommandFactory.CreateInsertDetailsRowCommand( this._RdlTable, 
-						Constants.TableDefaults.RowSize, 0, Constants.InsertPosition.Left );
+						Constants.TableDefaults.RowSize, 0, Constants.InsertPosition.Before );
 			this.OwnerReportControl.GetCommandManager().DoCommand( cmdInsertRow );
 		}
 
 		internal void HandleInsertTableFooterRow( object s, RoutedEventArgs e )
 		{
 			BusinessLayer.IUndoableCommand cmdInsertRow = TableCommandFactory.CreateInsertFooterRowCommand( this._RdlTable, 
-						Constants.TableDefaults.RowSize, 0, Constants.InsertPosition.Left );
+						Constants.TableDefaults.RowSize, 0, Constants.InsertPosition.Before );
 			this.OwnerReportControl.GetCommandManager().DoCommand( cmdInsertRow );
 		}
 
@@ -2054,9 +2054,9 @@ namespace TorriRa.UI.ReportControls
 			int checkSelectionRightColIdx = -1;
 			int checkSelectionColSize = GetSelectedColumnIndices( out checkSelectionLeftColIdx, out checkSelectionRightColIdx );
 			
-			// Inserting to the left anchors at the selection's left edge, and otherwise at its
+			// Inserting before (to the left) anchors at the selection's left edge, and otherwise at its
 			// right edge.
-			int targetInsertColIdx = Constants.InsertPosition.Left == relativePosition ?
+			int targetInsertColIdx = Constants.InsertPosition.Before == relativePosition ?
 										checkSelectionLeftColIdx : checkSelectionRightColIdx;
 
 			if (0 < checkSelectionColSize)
@@ -2098,8 +2098,8 @@ namespace TorriRa.UI.ReportControls
 			
 			if (0 < checkSelectionRowSize)
 			{
-				// The anchor is the top cell for a left-hand insert and the bottom cell otherwise.
-				RDL.TableCell insertAnchorCell = Constants.InsertPosition.Left == relativePosition ?
+				// The anchor is the top cell for an insert before and the bottom cell otherwise.
+				RDL.TableCell insertAnchorCell = Constants.InsertPosition.Before == relativePosition ?
 										cellWithTopIdx : cellWithBottomIdx;
 				RDL.TableRow ownerRow = RDLTableUtils.GetParentRow( insertAnchorCell );
 				BLReport.ITableRowSection ownerRowSection = RDLTableUtils.GetParentRowSection( ownerRow );

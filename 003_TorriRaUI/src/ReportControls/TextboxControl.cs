@@ -124,12 +124,12 @@ namespace TorriRa.UI.ReportControls
         { 
             get
             { 
-                return RdlReportItem.Label; 
+                return RdlReportItem.Label.Source; 
             }
             
             set
             {
-                RdlReportItem.Label = value;
+                RdlReportItem.Label.SetSourceAndValidate(value);
             }
         }
 
@@ -150,11 +150,11 @@ namespace TorriRa.UI.ReportControls
         {
             get
             {
-                return RdlReportItem.Bookmark;
+                return RdlReportItem.Bookmark.Source;
             }
             set
             {
-                RdlReportItem.Bookmark = value;
+                RdlReportItem.Bookmark.SetSourceAndValidate(value);
             }
         }
 

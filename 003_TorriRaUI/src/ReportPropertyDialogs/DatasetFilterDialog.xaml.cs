@@ -53,7 +53,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
 
                 if (o == null)
                 {
-                    return RelationType.EQ;
+                    return RelationType.Equal;
                 }
                 else
                 {

@@ -56,7 +56,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Bar, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Bar2, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Area, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Area2, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Scatter, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Scatter2, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.HiLow, true, false, Properties.Resources.Stock2, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.HighLowClose, true, false, Properties.Resources.Stock2, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Doughnut, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Doughnut2, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Bubble, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Bubble2, true)
             };
@@ -75,12 +75,12 @@ namespace TorriRa.UI.ReportPropertyDialogs
                 // items
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Column, BusinessLayer.Report.ChartSubtype.Plain, false, false, Properties.Resources.ClusteredColumn, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Column, BusinessLayer.Report.ChartSubtype.Stacked, false, false, Properties.Resources.StackedColumn, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Column, BusinessLayer.Report.ChartSubtype.Stacked100Percentage, false, false, Properties.Resources._100PercentStackedColumn, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Column, BusinessLayer.Report.ChartSubtype.PercentStacked, false, false, Properties.Resources._100PercentStackedColumn, true),
                 // Headers
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Line, BusinessLayer.Report.ChartSubtype.Plain, false, true, Properties.Resources.Line, false),
                 // items
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Line, BusinessLayer.Report.ChartSubtype.Plain, false, false, Properties.Resources.Line, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Line, BusinessLayer.Report.ChartSubtype.WithMarkers, false, false, Properties.Resources.Line, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Line, BusinessLayer.Report.ChartSubtype.Smooth, false, false, Properties.Resources.Line, true),
                 // Headers
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Pie, BusinessLayer.Report.ChartSubtype.Plain, false, true, Properties.Resources.Pie, false),
                 // items
@@ -91,25 +91,25 @@ namespace TorriRa.UI.ReportPropertyDialogs
                 // items
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Bar, BusinessLayer.Report.ChartSubtype.Plain, false, false, Properties.Resources.ClusteredBar, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Bar, BusinessLayer.Report.ChartSubtype.Stacked, false, false, Properties.Resources.StackedBar, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Bar, BusinessLayer.Report.ChartSubtype.Stacked100Percentage, false, false, Properties.Resources._100PercentStackedBar, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Bar, BusinessLayer.Report.ChartSubtype.PercentStacked, false, false, Properties.Resources._100PercentStackedBar, true),
                 // Headers
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Area, BusinessLayer.Report.ChartSubtype.Plain, false, true, Properties.Resources.Area, false),
                 // items
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Area, BusinessLayer.Report.ChartSubtype.Plain, false, false, Properties.Resources.Area, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Area, BusinessLayer.Report.ChartSubtype.Stacked, false, false, Properties.Resources.StackedArea, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Area, BusinessLayer.Report.ChartSubtype.Stacked100Percentage, false, false, Properties.Resources._100PercentArea, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Area, BusinessLayer.Report.ChartSubtype.PercentStacked, false, false, Properties.Resources._100PercentArea, true),
                 // Headers
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Scatter, BusinessLayer.Report.ChartSubtype.Plain, false, true, Properties.Resources.ScatterWithMarkersAndLines, false),
                 // items
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Scatter, BusinessLayer.Report.ChartSubtype.Plain, false, false, Properties.Resources.ScatterWithMarkersAndLines, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Scatter, BusinessLayer.Report.ChartSubtype.StraightLinesOnly, false, false, Properties.Resources.ScatterWithStraightLinesOnly, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Scatter, BusinessLayer.Report.ChartSubtype.SmoothLinesOnly, false, false, Properties.Resources.ScatterWithSmoothLinesOnly, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Scatter, BusinessLayer.Report.ChartSubtype.Line, false, false, Properties.Resources.ScatterWithStraightLinesOnly, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Scatter, BusinessLayer.Report.ChartSubtype.SmoothLine, false, false, Properties.Resources.ScatterWithSmoothLinesOnly, true),
                 // Headers
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.Plain, false, true, Properties.Resources.HiLowClose, false),
                 // items
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.HiLow, false, false, Properties.Resources.HiLowClose, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.OpenHiLowClose, false, false, Properties.Resources.OpenHiLowClose, true),
-                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.VolumeHiLowClose, false, false, Properties.Resources.VolumeHiLowClose, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.HighLowClose, false, false, Properties.Resources.HiLowClose, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.OpenHighLowClose, false, false, Properties.Resources.OpenHiLowClose, true),
+                new ChartTypeElement(BusinessLayer.Report.ChartType.Stock, BusinessLayer.Report.ChartSubtype.Candlestick, false, false, Properties.Resources.VolumeHiLowClose, true),
                 // Headers
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Doughnut, BusinessLayer.Report.ChartSubtype.Plain, false, true, Properties.Resources.Doughnut, false),
                 // items

@@ -306,8 +306,8 @@ namespace TorriRa.UI.ValueConverters
                 // For a function call, the type comes from the function's result rather than the
                 // field, so Year(dateField) is typed by Year's result.
                 return dateTimeExpr != null
-                           ? dateTimeExpr.TypeCode().ConvertToDataType()
-                           : field.Fld.TypeName.ConvertToDataType();
+                           ? RDLUtil.ConvertToDataType(dateTimeExpr.TypeCode())
+                           : RDLUtil.ConvertToDataType(field.Fld.TypeName);
             }
             return null;
         }

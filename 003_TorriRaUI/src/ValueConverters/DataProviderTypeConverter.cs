@@ -8,6 +8,7 @@ using System.Windows.Media;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.UI.Controls;
 using TorriRa.UI.ReportControls;
+using DataSourceProvider = TorriRa.UI.Controls.DataSourceProvider;
 
 namespace TorriRa.UI.ValueConverters
 {
@@ -45,7 +46,7 @@ namespace TorriRa.UI.ValueConverters
                 case DataProviderType.ODBC:
                     retValue = GetObjForODBC();
                     break;
-                case DataProviderType.Oracle:
+                case DataProviderType.ORACLE:
                     retValue = GetObjForOracle();
                     break;
                 case DataProviderType.SQL:

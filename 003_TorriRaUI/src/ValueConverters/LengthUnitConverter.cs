@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using TorriRa.RDL;
+using TorriRa.Sdk;
 
 namespace TorriRa.UI.ValueConverters
 {
@@ -29,6 +30,22 @@ namespace TorriRa.UI.ValueConverters
         public static double ConvertDiToInch(double di)
         {
             return di / DiPerInch;
+        }
+
+        public static Point ConvertInchToDi(Point inches)
+        {
+            return new Point(ConvertInchToDi(inches.X), ConvertInchToDi(inches.Y));
+        }
+
+        public static Point ConvertDiToInch(Point di)
+        {
+            return new Point(ConvertDiToInch(di.X), ConvertDiToInch(di.Y));
+        }
+
+        public static SizeAndPosition<double> ConvertInchToDi(SizeAndPosition<double> inches)
+        {
+            return new SizeAndPosition<double>(ConvertInchToDi(inches.Top), ConvertInchToDi(inches.Left),
+                                               ConvertInchToDi(inches.Height), ConvertInchToDi(inches.Width));
         }
 
         public static double ConvertToDi(RDLSize size)

@@ -211,13 +211,13 @@ namespace TorriRa.UI.ValueConverters
 
             switch (joinType)
             {
-                case JoinType.Cross:
+                case JoinType.CrossJoin:
                     val = "Cross Join";
                     break;
                 case JoinType.FullOuter:
                     val = "Full Outer Join";
                     break;
-                case JoinType.Inner:
+                case JoinType.InnerJoin:
                     val = "Inner Join";
                     break;
                 case JoinType.LeftOuter:

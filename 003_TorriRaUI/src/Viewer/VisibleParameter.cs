@@ -40,7 +40,7 @@ namespace TorriRa.UI.Viewer
         /// <summary>
         /// Blank input counts only for Text parameters, whatever the parameter itself allows.
         /// </summary>
-        public bool AllowBlank { get { return (Parameter.DataType == DataType.Text && Parameter.AllowBlank); } }
+        public bool AllowBlank { get { return (Parameter.DataType == DataType.String && Parameter.AllowBlank); } }
         public bool Nullable { get { return Parameter.Nullable; } }
         public bool EditableField 
         {
@@ -86,7 +86,7 @@ namespace TorriRa.UI.Viewer
             set 
             {
                 // Text parameters and parameters chosen from a list are stored without conversion.
-                if (this.EditableField && this.Parameter.DataType != DataType.Text)
+                if (this.EditableField && this.Parameter.DataType != DataType.String)
                 {
                     // Only a null value on a nullable parameter skips this block, leaving
                     // ErrorString and HasError as they were.
@@ -164,7 +164,7 @@ namespace TorriRa.UI.Viewer
                     case DataType.Float:
                         value = Convert.ToSingle(value, formatProvider);
                         break;
-                    case DataType.Text:
+                    case DataType.String:
                         value = Convert.ToString(value, formatProvider);
                         break;
                     // Unlisted data types leave the value unchanged.

@@ -90,7 +90,7 @@ namespace DravoTec.WinForms.Galleries {
             }
             i = Math.Min(paint.m_rcThisPane.Width, paint.m_rcThisPane.Height);
             double min, max;
-            axisY.GetScaleLimits(out min, out max, true);
+            axisY.GetScaledRange(out min, out max, true);
             // The size value is scaled to the axis range. The maximum bubble diameter is
             // MaximumBubbleSize percent of half the smaller pane side. For example, with a pane of
             // 400 and a size of 20, the largest bubble is 40 pixels. This divides by zero when max

@@ -44,7 +44,7 @@ namespace DravoTec.WinForms.Galleries
 			// Boolean persistence stores each option as a separate named flag bit, and the bit
 			// values here must match the RadarOptions bits. Other formats store the whole enum
 			// against the Default2 default.
-			if ((iPersistBase.Flags & Internal.PersistFlags.Bool) != 0)
+			if ((iPersistBase.Flags & Internal.PersFlags.Bool) != 0)
 			{
 				uint padw = (uint) options;
 				padw = DrawingHelpers.SerializeFlags(iPersistBase, "ShowLines", padw, 1, true, true);

@@ -3,6 +3,7 @@ namespace DravoTec.WinForms.Internal
 	using System;
 	using System.Drawing;
 	using System.Drawing.Drawing2D;
+	using FillMode = DravoTec.WinForms.FillMode;
 
 	/// <summary>
 	/// The stored attribute values of a point, a series or of all series. The global attributes

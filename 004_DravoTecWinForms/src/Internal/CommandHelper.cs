@@ -40,7 +40,7 @@ namespace DravoTec.WinForms.Internal
             chart.c(RepaintFlags.UpdateToolBarButtons);
             if (chart.ShouldSerializeExtensions() && !skipExtensions)
             {
-                chart.Extensions.a(commands);
+                chart.Extensions.MergeCommands(commands);
             }
         }
 
@@ -103,7 +103,7 @@ namespace DravoTec.WinForms.Internal
                     commands.Add(subCommand);
                     subCommand.ImageIndex = imageIndex++;
                     subCommand.Text = strArray[i];
-                    chart.Extensions.a(count, galleryType, i);
+                    chart.Extensions.RegisterGallery(count, galleryType, i);
                     numArray[i] = count;
                     count++;
                 }

@@ -23,7 +23,7 @@ namespace DravoTec.WinForms.Internal
 		Color GetPaletteColor(int index);
 		void GetSeriesAxes(int series, out AxisX axisX, out AxisY axisY);
 		string GetStringFromTable(string key);
-		GlobalAttributes GlobalAttributes { get; }
+		AttributesBase GlobalAttributes { get; }
 		HighlightAttributes HighlightManager { get; }
 		bool IsSeriesVisible(int series);
 		void PrepareGraphics(IGraphicsEx gx);

@@ -36,5 +36,6 @@ namespace DravoTec.WinForms.Internal
 		void ResetReserved();
 		void ShowCommandMenu(ICommand cmd, int top, object container, Point loc, CommandEventHandler handler, CommandMenuFlags flags, IUIObject uiObject);
 		Font Font { get; set; }
+		Command this[int id] { get; }
 	}
 }

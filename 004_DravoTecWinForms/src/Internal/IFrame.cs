@@ -23,5 +23,7 @@ namespace DravoTec.WinForms.Internal
 		void RecalcLayout(IGraphicsEx gx, LayoutFlag flags);
 		void RemoveBar(IDockableBar bar);
 		void SendBarEvent(BarEvent barEvent, object objParam);
+		Rectangle InsideRectangle { get; }
+		RECT Gaps { get; }
 	}
 }

@@ -4,7 +4,7 @@ using DravoTec.WinForms.Internal.Highlight;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface ILegendItemCollection
+	public interface ILegendItemCollection : ILegendBoxItemCollection
 	{
 		bool HasKeyLegends { get; }
 		ILabelCollection Labels { get; }

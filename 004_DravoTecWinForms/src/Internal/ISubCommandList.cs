@@ -1,8 +1,9 @@
 using System;
+using System.Collections;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface ISubCommandList
+	public interface ISubCommandList : IEnumerable
 	{
 		int Count { get; }
 		int this[int index] { get; }

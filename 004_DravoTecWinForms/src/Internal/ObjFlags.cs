@@ -2,32 +2,39 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
+	/// <summary>
+	/// How a persister stores an object. The values follow the literals the readers and callers use
+	/// (PersistBase, Chart, GlobalAttributes): 1 embedded (member names prefixed, no element), 2 back
+	/// reference, 4 collection, 16 no own element, 32 array, 64 created from stored type info,
+	/// 128 margins, 256 axis and highlight objects, 512 item types stored with the items.
+	/// </summary>
 	[Flags]
 	public enum ObjFlags
 	{
 		None = 0,
-		HasBackstyle = 1,
-		Private = 2,
-		NonOverridable = 8,
-		Transient = 0x400,
-		NoSimplisticSerialization = 0x800,
-		AllowNull = 0x1000,
-		New = 0x2000,
-		Embedded = 0x4000,
-		NoElement = 0x8000,
-		NoAdvancedSerialize = 0x10000,
-		CreateObject = 0x20000,
-		Collection = 0x40000,
-		WriteIndex = 0x80000,
-		WriteTypeInfo = 0x100000,
-		DataSource = 0x200000,
-		CoreIgnored = 0x400000,
-		NoLength = 0x800000,
-		Array = 0x1000000,
-		STOREFULLTAGS = 0x2000000,
-		Binary = 0x4000000,
-		NotEmpty = 0x8000000,
-		Persist = 0x10000000,
-		InnerObject = 0x20000000,
+		Embedded = 1,
+		Reference = 2,
+		Collection = 4,
+		AllowNull = Collection,
+		DataSource = Collection,
+		InnerObject = Collection,
+		New = Collection,
+		Private = Collection,
+		Transient = Collection,
+		NoElement = 0x10,
+		Array = 0x20,
+		Binary = Array,
+		NoLength = Array,
+		NotEmpty = Array,
+		Persist = Array,
+		WriteIndex = Array,
+		CreateObject = 0x40,
+		HasBackstyle = CreateObject,
+		STOREFULLTAGS = CreateObject,
+		NoSimplisticSerialization = 0x80,
+		NonOverridable = 0x100,
+		WriteTypeInfo = 0x200,
+		CoreIgnored = 0x400,
+		NoAdvancedSerialize = 0x800,
 	}
 }

@@ -46,7 +46,7 @@ namespace DravoTec.WinForms.Internal
 		public int m_pointSign;
 		public int m_nValues;
 		public int m_hiddenCount;
-		public SeriesAttributes m_currentSeriesAttributes;
+		public int m_currentSeriesAttributes;
 
 		public int m_nCluster;
 		public int m_nThisCluster;
@@ -258,6 +258,25 @@ namespace DravoTec.WinForms.Internal
 			if (state == HighlightState.Dimmed)
 				return DimmedColor(color);
 			return color;
+		}
+
+		/// <summary>
+		/// Changes the current attributes to show the highlight state: dimmed items take the
+		/// dimmed colors, highlighted items the highlight attributes of the manager.
+		/// </summary>
+		public void ApplyHighlight(HighlightState state)
+		{
+			if (m_attributesThis == null)
+				return;
+			if (state == HighlightState.Dimmed)
+			{
+				m_attributesThis.color = DimmedColor(m_attributesThis.color);
+				m_attributesThis.alternateColor = DimmedColor(m_attributesThis.alternateColor);
+				m_attributesThis.border.color = DimmedColor(m_attributesThis.border.color);
+				m_attributesThis.pointLabels.textColor = DimmedColor(m_attributesThis.pointLabels.textColor);
+			}
+			else if (state == HighlightState.Highlighted && m_highlightManager != null)
+				m_highlightManager.ApplyHighlight(m_attributesThis);
 		}
 
 		#endregion

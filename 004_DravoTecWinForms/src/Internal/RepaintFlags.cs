@@ -3,7 +3,7 @@ using System;
 namespace DravoTec.WinForms.Internal
 {
 	/// <summary>
-	/// What must be recalculated or repainted. The bits match the repaint constants in Chart (0x10 size, 0x20 plot, 0x100 data grid, 0x200 legend, 0x400/0x800 toolbars, 0x1000 children, 0x2000 background, 0xF0000 plot-area sides, 0x100000 all bars, 0x200000 scale, 0x4000000 layout).
+	/// What must be recalculated or repainted. The bits match the repaint constants in Chart (0x10 size, 0x20 plot, 0x100 data grid, 0x200 legend, 0x400/0x800 toolbars, 0x1000 children, 0x2000 background, 0xF0000 plot-area sides; axis margins Left/Top/Right(Width)/Bottom(Height) 1/2/4/8, 0x100000 all bars, 0x200000 scale, 0x4000000 layout).
 	/// </summary>
 	[Flags]
 	public enum RepaintFlags
@@ -14,13 +14,12 @@ namespace DravoTec.WinForms.Internal
 		RecalcScales = 1,
 		Scale = 1,
 		ScaleChanged = 1,
-		TitleChanged = 1,
 		Axes = 2,
 		AxisModified = 2,
 		AxisX = 2,
-		AxisXShadow = 2,
-		AxisY = 2,
-		AxisYShadow = 2,
+		AxisXShadow = 8,
+		AxisY = 4,
+		AxisYShadow = 1,
 		DepthAxisChanged = 2,
 		HorizontalAxisChanged = 2,
 		Range = 2,
@@ -34,9 +33,9 @@ namespace DravoTec.WinForms.Internal
 		Data = 8,
 		RecalcData = 8,
 		Values = 8,
-		Height = 0x10,
+		Height = 8,
 		Layout_Margins = 0x10,
-		Width = 0x10,
+		Width = 4,
 		Attributes = 0x20,
 		ChartView = 0x20,
 		ColorsStyles = 0x20,
@@ -75,17 +74,18 @@ namespace DravoTec.WinForms.Internal
 		SeriesLayout = 0x8000,
 		SeriesInfo = 0x8200,
 		SERIES_LABEL_ADORNMENT = 0x9204,
-		Left = 0x10000,
+		Left = 1,
 		PlotAreaLeft = 0x10000,
 		PlotAreaTop = 0x20000,
-		Top = 0x20000,
+		Top = 2,
 		PlotAreaRight = 0x40000,
-		Right = 0x40000,
-		Bottom = 0x80000,
+		Right = 4,
+		Bottom = 8,
 		PlotAreaBottom = 0x80000,
 		Orientation = 0xF0000,
 		AXES_LABELSSCALEAREAS = 0xF0007,
 		RecalcFrame = 0x100000,
+		TitleChanged = 0x100000,
 		RecalculateScale = 0x200000,
 		VolumeAttrib = 0x400000,
 		SeriesOrder = 0x800000,

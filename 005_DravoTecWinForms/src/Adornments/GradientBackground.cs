@@ -88,12 +88,12 @@ namespace DravoTec.WinForms.Adornments
                 clip = this.backgroundArea_;
                 // Without pseudo clipping the stored area is moved into the coordinate space of r,
                 // adjusted by the info offset.
-                if ((paint.paintBar & PaintBarFlags.PseudoClipping) == PaintBarFlags.None)
+                if ((paint.paintBar & PaintBar.PseudoClipping) == PaintBar.None)
                 {
                     clip.X = this.backgroundArea_.X - (r.X + info.ptOffset.X);
                     clip.Y = this.backgroundArea_.Y - (r.Y + info.ptOffset.Y);
                 }
-                else if ((paint.paintBar & PaintBarFlags.Clipping) == PaintBarFlags.None)
+                else if ((paint.paintBar & PaintBar.Clipping) == PaintBar.None)
                 {
                     clip = r;
                 }

@@ -112,7 +112,7 @@ namespace DravoTec.WinForms.Adornments
 			// the image area.
 			Rectangle r = this.rectBounds.IsEmpty ? rectClip : this.rectBounds;
 			Point ptOffset = info.ptOffset;
-			if ((pi.paintBar & BarPaintFlags.NoScroll) == 0 || (pi.paintBar & BarPaintFlags.BackSurface) == 0) {
+			if ((pi.paintBar & PaintBar.NoScroll) == 0 || (pi.paintBar & PaintBar.BackSurface) == 0) {
 				/*
 				 * Adornments of scrollable frames are offset at their node location; the 'ptOffset'
 				 * field of the AdornmentInfo structure holds the current scroll offset.
@@ -154,7 +154,7 @@ namespace DravoTec.WinForms.Adornments
 						// The source rectangle begins at the scroll offset. It is empty when the
 						// offset lies past the image's width.
 						actSize = this.GetSize(imageSize, ptOffset, rectClip, rectClip.X, rectClip.Y);
-						if ((pi.paintBar & BarPaintFlags.BackSurface) != 0 && (pi.paintBar & BarPaintFlags.NoScroll) == 0) {
+						if ((pi.paintBar & PaintBar.BackSurface) != 0 && (pi.paintBar & PaintBar.NoScroll) == 0) {
 							actSize.Location = rectClip.Location;
 						}
 						gx.DrawImage(this.img, rectClip.X, rectClip.Y, actSize);
@@ -166,7 +166,7 @@ namespace DravoTec.WinForms.Adornments
 						}
 
 						Point offset = rectClip.Location;
-						if ((pi.paintBar & BarPaintFlags.NoScroll) == 0) {
+						if ((pi.paintBar & PaintBar.NoScroll) == 0) {
 							offset.Offset(ptOffset);
 						}
 

@@ -235,7 +235,7 @@ namespace DravoTec.WinForms.Adornments
 			// border whose back color differs from the outer color and is not transparent, but
 			// only while the bar is being painted in its accept state.
 			bool fillBack = info.dockBorder == DockBorder.Top && info.clrBack != info.clrExternal && info.clrBack != Color.Transparent;
-			if (!info.bNoBack || (fillBack && (paintInfo.paintBar & IDockableControl.PaintBarType.AcceptState) != 0))
+			if (!info.bNoBack || (fillBack && (paintInfo.paintBar & PaintBar.AcceptState) != 0))
 			{
 				BorderHelper.AdornmentFillBack(ref paintInfo, ref r, paintInfo.adornmentBack, info.clrBack);
 			}

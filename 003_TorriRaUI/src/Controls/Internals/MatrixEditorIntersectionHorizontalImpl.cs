@@ -150,7 +150,7 @@ namespace TorriRa.UI.Controls.Internals
 					cc.Add(TextChangeCommand.CreateCommand(tb, string.Empty));
 
 					// reset the name back to the default name
-					cc.Add(new DisplayNameChangeCommand(tb, tb.OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Top)));
+					cc.Add(new DisplayNameChangeCommand(tb, tb.OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Textbox)));
 
 					// remove text from the associated static column
 					ColumnGrouping profGroup = RdlMatrix.GetStaticColumnGrouping();

@@ -138,7 +138,7 @@ namespace TorriRa.UI.Controls.Internals
                     compCmd.Add(TextChangeCommand.CreateCommand(cellTextbox, string.Empty));
                     // Resetting to a default name drops the name that was derived from the removed
                     // field.
-                    compCmd.Add(new DisplayNameChangeCommand(cellTextbox, cellTextbox.OwnerReport.DefaultName(IdentifiableKeyType.Name, IdentifiableElementType.Control)));
+                    compCmd.Add(new DisplayNameChangeCommand(cellTextbox, cellTextbox.OwnerReport.DefaultName(IdentifiableKeyType.Name, IdentifiableElementType.Textbox)));
 
                     // if there is a corresponding static row, clear out that textbox as well
                     RowGrouping staticRowGrp = this.RdlMatrix.GetStaticRowGrouping();

@@ -489,13 +489,13 @@ namespace TorriRa.UI.Controls.Internals
 		private static void AddDynamicRowGroupingAtOuterMostPosition(Matrix rdlMatrix, ICommandManager cmdMgr, string width)
 		{
 			// The new outermost dynamic grouping starts with an empty constant expression.
-			IUndoableCommand cmd = new InsertDynamicRowGroupingCommand(rdlMatrix, ExpressionFactory.CreateExpression(String.Empty, ExpressionType.Constant), width, 0, InsertPosition.Before);
+			IUndoableCommand cmd = new InsertDynamicRowGroupingCommand(rdlMatrix, ExpressionFactory.CreateExpression(String.Empty, ExpressionType.Variant), width, 0, InsertPosition.Before);
 			cmdMgr.DoCommand(cmd);
 		}
 
 		private static void AddDynamicColumnGroupingAtOuterMostPosition(Matrix rdlMatrix, ICommandManager cmdMgr, string height)
 		{
-			IUndoableCommand cmd = new InsertDynamicColumnGroupingCommand(rdlMatrix, ExpressionFactory.CreateExpression(String.Empty, ExpressionType.Constant), height, 0, InsertPosition.Before);
+			IUndoableCommand cmd = new InsertDynamicColumnGroupingCommand(rdlMatrix, ExpressionFactory.CreateExpression(String.Empty, ExpressionType.Variant), height, 0, InsertPosition.Before);
 			cmdMgr.DoCommand(cmd);
 		}
 

@@ -31,11 +31,11 @@ namespace TorriRa.UI.Controls.Internals
         static TableRelationUIWrapper()
         {
             s_supportedJoinTypes = new List<JoinType>(5);
-            s_supportedJoinTypes.Add(JoinType.Inner);
+            s_supportedJoinTypes.Add(JoinType.InnerJoin);
             s_supportedJoinTypes.Add(JoinType.LeftOuter);
             s_supportedJoinTypes.Add(JoinType.RightOuter);
             s_supportedJoinTypes.Add(JoinType.FullOuter);
-            s_supportedJoinTypes.Add(JoinType.Cross);
+            s_supportedJoinTypes.Add(JoinType.CrossJoin);
         }
 
         public TableRelationUIWrapper(TableRelationUIWrappers parentCollection, Table table)
@@ -1212,7 +1212,7 @@ namespace TorriRa.UI.Controls.Internals
             /// </summary>
             public static bool IsFieldSelectionNeededForJoinType(JoinType joinType)
             {
-                return (joinType == JoinType.Cross ? false : true);
+                return (joinType == JoinType.CrossJoin ? false : true);
             }
         }
 

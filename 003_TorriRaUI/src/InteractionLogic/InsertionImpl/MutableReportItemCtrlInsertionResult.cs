@@ -303,7 +303,7 @@ namespace TorriRa.UI.InteractionLogic.InsertionImpl
 
                     // The default size is used only for a click; a thin drawn box keeps its size.
                     // Math.Max with a width of 0 always yields MinWidth.
-                    case ReportItemType.Textbox:
+                    case ReportItemType.TextBox:
                         // cases when a default, standard size is used instead of the drawn size.
                         if (insertSizeAndPos.Width == 0 && insertSizeAndPos.Height == 0)
                         {

@@ -137,7 +137,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl {
                             ? ptTopLeftDifference.Y 
                             : MatrixDefaults.MinCellHeightInDiUnits - lastRow.Height.Value;
 
-                        IUndoableCommand command = matrixCtrl.CreateResizeRowByDeltaCommand(lastRow, newRowHeightInDi);
+                        IUndoableCommand command = matrixCtrl.CreateResizeRowByDeltaCommand(lastRow, newRowHeightInDi, false);
 
                         if (command != null) {
                             resizeMatrixCompositeCommand.Add(command);
@@ -156,7 +156,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl {
                             ? ptTopLeftDifference.Y
                             : firstRow.Height.Value - MatrixDefaults.MinCellHeightInDiUnits;
 
-                        IUndoableCommand command = matrixCtrl.CreateResizeRowByDeltaCommand(firstRow, -newRowHeightInDi);
+                        IUndoableCommand command = matrixCtrl.CreateResizeRowByDeltaCommand(firstRow, -newRowHeightInDi, false);
 
                         if (command != null) {
                             resizeMatrixCompositeCommand.Add(command);
@@ -188,7 +188,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl {
                             ? ptTopLeftDifference.X 
                             : MatrixDefaults.MinCellWidthInDiUnits - lastColumn.Width.Value;
 
-                        IUndoableCommand command = matrixCtrl.CreateResizeColumnByDeltaCommand(lastColumn, newColWidthInDi);
+                        IUndoableCommand command = matrixCtrl.CreateResizeColumnByDeltaCommand(lastColumn, newColWidthInDi, false);
 
                         if (command != null) {
                             resizeMatrixCompositeCommand.Add(command);
@@ -206,7 +206,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl {
                             ? ptTopLeftDifference.X
                             : firstColumn.Width.Value - MatrixDefaults.MinCellWidthInDiUnits;
 
-                        IUndoableCommand command = matrixCtrl.CreateResizeColumnByDeltaCommand(firstColumn, -newColWidthInDi);
+                        IUndoableCommand command = matrixCtrl.CreateResizeColumnByDeltaCommand(firstColumn, -newColWidthInDi, false);
 
                         if (command != null) {
                             resizeMatrixCompositeCommand.Add(command);

@@ -33,12 +33,12 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl {
 
 
         public override IMutableReportItemCtrlResizeResult CalculateResizeTop(double deltaXInDi, double deltaYInDi) {
-            return ReportItemCtrlResizeMath.EnsureInContainer(UnderlyingLogic.CalculateResizeTop(deltaXInDi, deltaYInDi), false);
+            return ReportItemCtrlResizeMath.EnsureInContainer(UnderlyingLogic.CalculateResizeTop(deltaXInDi, deltaYInDi), false, null);
         }
 
 
         public override IMutableReportItemCtrlResizeResult CalculateResizeBottom(double deltaXInDi, double deltaYInDi) {
-            return ReportItemCtrlResizeMath.EnsureInContainer(UnderlyingLogic.CalculateResizeBottom(deltaXInDi, deltaYInDi), true);
+            return ReportItemCtrlResizeMath.EnsureInContainer(UnderlyingLogic.CalculateResizeBottom(deltaXInDi, deltaYInDi), true, null);
         }
 
 

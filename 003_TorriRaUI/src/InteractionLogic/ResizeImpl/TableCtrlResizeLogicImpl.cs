@@ -85,7 +85,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
         {
             // Starts from the table's RDL height and width plus the raw deltas, with no per-row or
             // per-column minimum.
-            return new MutableTableCtrlResizeResult(tableCtrl, resizingOnBottomHalf: true, resizingOnRightHalf: true)
+            return new MutableTableCtrlResizeResult(tableCtrl, isResizingOnBottomHalf: true, isResizingOnRightHalf: true)
             {
                 HeightInDi = tableCtrl.RdlTable.Height.Pixels + deltaYInDi,
                 WidthInDi = tableCtrl.RdlTable.Width.Pixels + deltaXInDi,

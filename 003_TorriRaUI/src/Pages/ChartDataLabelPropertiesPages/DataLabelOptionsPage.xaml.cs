@@ -206,8 +206,8 @@ namespace TorriRa.UI.Pages.ChartDataLabelPropertiesPages
             DataLabelPositionChangeCommand command = null;
             foreach (DataLabel rdlDataLabel in _rdlDataLabels)
             {
-                // NA is the model value that PopulateData reads back as Auto.
-                command = new DataLabelPositionChangeCommand(rdlDataLabel, DataLabelPosition.NA);
+                // Auto lets the chart place the label; PopulateData reads it back as Auto.
+                command = new DataLabelPositionChangeCommand(rdlDataLabel, DataLabelPosition.Auto);
                 _commadManager.DoCommand(command);
             }
             if (_rdlDataLabels.Count > 1)
@@ -269,14 +269,14 @@ namespace TorriRa.UI.Pages.ChartDataLabelPropertiesPages
 
 
         /// <summary>
-        /// Fills the controls from one label. Auto is chosen only when the position is NA, and then
+        /// Fills the controls from one label. Auto is chosen only when the position is Auto, and then
         /// the combo is left without a selection.
         /// </summary>
         private void PopulateData(DataLabel dataLabel)
         {
             this.txtValue.Text = dataLabel.Value.Source;
 
-            if (DataLabelPosition.NA == dataLabel.Position)
+            if (DataLabelPosition.Auto == dataLabel.Position)
             {
                 this.radAuto.IsChecked = true;
                 this.comboPosition.IsEnabled = false;

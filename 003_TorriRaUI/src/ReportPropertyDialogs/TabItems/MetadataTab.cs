@@ -10,6 +10,7 @@ using TorriRa.RDL;
 using TorriRa.UI.Controls;
 using TorriRa.UI.Templates;
 using Style = System.Windows.Style;
+using ICommandManager = TorriRa.BusinessLayer.ICommandManager;
 
 namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 {

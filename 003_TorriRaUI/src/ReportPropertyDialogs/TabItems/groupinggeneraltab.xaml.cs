@@ -141,7 +141,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 
             _exprList = new ObservableCollection<Expression>();
 
-            DataRegion dataRegion = groupingOwner.FindFirstAncestor<DataRegion>();
+            DataRegion dataRegion = RDLUtil.GetFirstAncestor<DataRegion>(groupingOwner);
             if (dataRegion != null)
             {
                 DataSet set;
@@ -188,7 +188,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
             if (!(_groupingOwner is TableGroup))
                 return;
 
-            Table table = _groupingOwner.FindFirstAncestor<Table>();
+            Table table = RDLUtil.GetFirstAncestor<Table>(_groupingOwner);
             // Find the footer cells we know how to work with.
             TableGroup tablixGroup = (TableGroup)_groupingOwner;
             if (tablixGroup.Footer.TableRows.Count == 0 || tablixGroup.Footer.TableRows[0].TableCells.Count == 0)
@@ -287,7 +287,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                         return;
 
                 // Do not add an Expression equivalent to a Field
-                DataRegion dataRegion = _groupingOwner.FindFirstAncestor<DataRegion>();
+                DataRegion dataRegion = RDLUtil.GetFirstAncestor<DataRegion>(_groupingOwner);
                 if (dataRegion != null)
                 {
                     DataSet set;
@@ -304,8 +304,8 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                 }
 
                 // New expressions go to the front of the list and become the selection.
-                // ExpressionType.Missing is passed because no type is known for free text.
-                _exprList.Insert(0, ExpressionFactory.CreateExpression(newGroupExpr, ExpressionType.Missing));
+                // ExpressionType.Variant is passed because no type is known for free text.
+                _exprList.Insert(0, ExpressionFactory.CreateExpression(newGroupExpr, ExpressionType.Variant));
                 _parentGroupList.SelectedItem = _exprList[0];
             }
         }

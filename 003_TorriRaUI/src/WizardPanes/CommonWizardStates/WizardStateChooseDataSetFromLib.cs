@@ -245,7 +245,7 @@ namespace TorriRa.UI.WizardPanes.CommonWizardStates
             // handler turns it back on.
             SetUIDataSetSelection(null);
             OwnerWizard.WizardWindow.IsNavigateNextEnabled = false;
-            _libBrowserPresenter.DoSearchWithReverseDependency(cachedDataSrcRepoElement.ObjectId, "RDL.DataSet", QueryType.InvalidReverseDependency);
+            _libBrowserPresenter.DoSearchWithReverseDependency(cachedDataSrcRepoElement.ObjectId, "RDL.DataSet", QueryType.Local);
             // Cleared only after a search has been started, so every failed path above leaves the
             // state invalidated.
             _isStateInvalidated = false;

@@ -153,7 +153,7 @@ namespace TorriRa.UI.WizardPanes.CommonWizardStates
                 SetUIDataSrcSelection(null);
                 if (_libBrowserPresenter == null)
                 {
-                    LibBrowserCtrl.SearchType = QueryType.Match;
+                    LibBrowserCtrl.SearchType = QueryType.Local;
                     _libBrowserPresenter = new LibraryBrowserControlPresenter(LibBrowserCtrl, "RDL.DataSource");
                     this._libBrowserPresenter.SetRepository(SDK.GetInstance().Identifier, null);
                 }

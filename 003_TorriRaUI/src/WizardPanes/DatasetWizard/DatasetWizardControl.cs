@@ -449,10 +449,10 @@ namespace TorriRa.UI.WizardPanes.DatasetWizard
             foreach (Parameter parameter in WizardData.SqlBuilderForTableJoinEditor.Parameters)
             {
                 String paramDisplayName = String.Format(CommonResources.GetString("Designer.Dataset.DefaultQueryParamNameFmt"), parameter.Field.Table.Name, parameter.Name);
-                paramDisplayName = rdlReport.DefaultName(IdentifiableKeyType.Display, IdentifiableElementType.ReportParameter, paramDisplayName);
+                paramDisplayName = rdlReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.ReportParameter, paramDisplayName);
 
                 DataType? possibleType = RDLUtil.ConvertToDataType(parameter.Field.FieldType.FullName);
-                ReportParameter newParam = new ReportParameter(rdlReport, rdlReport.ReportParameters, rdlReport.DefaultName(IdentifiableKeyType.Data, IdentifiableElementType.ReportParameter), possibleType == null ? DataType.String : possibleType.Value);
+                ReportParameter newParam = new ReportParameter(rdlReport, rdlReport.ReportParameters, rdlReport.DefaultName(IdentifiableKeyType.Name, IdentifiableElementType.ReportParameter), possibleType == null ? DataType.String : possibleType.Value);
                 newParam.DisplayName = paramDisplayName;
                 newParam.Prompt = parameter.Name;
                 // Parameters that carry a value seed both the default and the chosen value with

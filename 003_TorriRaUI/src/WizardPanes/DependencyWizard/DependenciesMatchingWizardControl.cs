@@ -39,13 +39,13 @@ namespace TorriRa.UI.WizardPanes.DependencyWizard
 			{
 				_parameterTypeDependencyCount = 0;
 			}
-			if (map.ContainsKey(ReportElementType.DataSetDefinition))
+			if (map.ContainsKey(ReportElementType.DataSet))
 			{
-				_datasetTypeDependencyCount = map[ReportElementType.DataSetDefinition].Count;
+				_datasetTypeDependencyCount = map[ReportElementType.DataSet].Count;
 
 				// Only the first dataset dependency's query parameters are counted at
 				// construction.
-				_parameterTypeDependencyCount += LoadQueryParametersForNextState(map[ReportElementType.DataSetDefinition][0].OriginalElement);
+				_parameterTypeDependencyCount += LoadQueryParametersForNextState(map[ReportElementType.DataSet][0].OriginalElement);
 			}
 			else
 			{

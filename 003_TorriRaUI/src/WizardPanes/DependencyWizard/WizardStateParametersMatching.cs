@@ -59,7 +59,7 @@ namespace TorriRa.UI.WizardPanes.DependencyWizard
             {
                 _presenter = new DependenciesMatchingControlPresenter(WizardData.RdlReportToAddElements,
                 WizardData.SemanticElementForParametersMatching,
-                ReportElementType.ReportQueryParameter,
+                ReportElementType.ReportParameter,
                 new DependenciesMatchingControl());
             }
             // Parameters are added on every entry; Back clears them, so returning via Next does

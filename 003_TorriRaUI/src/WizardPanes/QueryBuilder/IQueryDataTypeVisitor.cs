@@ -9,5 +9,6 @@ namespace TorriRa.UI.WizardPanes.QueryBuilder
         object VisitingTableType(QueryDataType dataType, object visitorSpecificData);
         object VisitingViewType(QueryDataType dataType, object visitorSpecificData);
         object VisitingStoredProcedureType(QueryDataType dataType, object visitorSpecificData);
+        object VisitingTableFunctionType(QueryDataType dataType, object visitorSpecificData);
     }
 }

@@ -94,6 +94,10 @@ namespace TorriRa.UI.WizardPanes.QueryBuilder {
 
                 columnList = dataTableColumnDict[dataTable];
                 foreach (QueryBuilderColumn qbColumn in columnList) {
+                    TableField field = addedTable.Fields.Add(qbColumn.Column);
+                    if (qbColumn.Filter != null) {
+                        sqlBuilder.Parameters.Add(field, qbColumn.Filter.RelationType, field.Name);
+                    }
                 }
 
 

@@ -104,7 +104,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard
             _presenter = new TableDetailsControlPresenter(
                 _wizardData.RdlTable,
                 _cmdManager != null ? _cmdManager : new UICommandManager(),
-                OwnerWizard.WizardWindow,
+                OwnerWizard.WizardWindow.ThisObjAsWindow,
                 _view);
         }
 

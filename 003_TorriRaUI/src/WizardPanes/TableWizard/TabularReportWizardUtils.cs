@@ -6,7 +6,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard {
 	using TorriRa.Logging;
 	using TorriRa.RDL;
 	using TorriRa.Sdk.Commands;
-	using Constants = Sdk.Constants;
+	using Constants = TorriRa.UI.Constants;
 
 	/// <summary>
 	/// Static helpers the table wizard uses to build a table, title and page number on a report,
@@ -68,7 +68,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard {
 		/// Adds a header textbox the full width of the report, showing the report name.
 		/// </summary>
 		public static void AddDefaultTabularReportTitle( Report rdlReport ) {
-			Textbox textbox = (Textbox) ReportItemFactory.CreateReportItem( ReportItemType.Textbox );
+			Textbox textbox = (Textbox) ReportItemFactory.CreateReportItem( ReportItemType.TextBox );
 			// Setting the height to the header height means the textbox fills the header band from
 			// top to bottom.
 			textbox.Height.Inches = rdlReport.PageHeader.Height.Inches;
@@ -92,7 +92,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard {
 		/// way the title is added.
 		/// </summary>
 		public static void AddDefaultTabularReportPageNumber( Report rdlReport ) {
-			Textbox textbox = (Textbox) ReportItemFactory.CreateReportItem( ReportItemType.Textbox );
+			Textbox textbox = (Textbox) ReportItemFactory.CreateReportItem( ReportItemType.TextBox );
 			textbox.Height.Inches = rdlReport.PageFooter.Height.Inches;
 
 			ExecuteCmd( ReportItemCommandFactory.Instance.CreateChangeParentCommand( textbox, rdlReport.PageFooter ) );

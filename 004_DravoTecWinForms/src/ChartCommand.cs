@@ -1,9 +1,0 @@
-using System;
-
-namespace DravoTec.WinForms
-{
-	public enum ChartCommand
-	{
-		None = 0,
-	}
-}

@@ -1,9 +1,0 @@
-using System;
-
-namespace DravoTec.WinForms.Internal
-{
-	public enum PersistFlags
-	{
-		Bool = 0,
-	}
-}
