@@ -279,7 +279,7 @@ namespace TorriRa.RDL
 			return false;
 		}
 
-        internal static T GetFirstAncestor<T>(IReportLink item)
+        public static T GetFirstAncestor<T>(IReportLink item)
         {
             while (item != null)
             {
@@ -815,6 +815,64 @@ namespace TorriRa.RDL
 
             return objectsList;
         }
+        /// <summary>
+        /// The RDL text that references a field's value, e.g. "=Fields!Amount.Value".
+        /// </summary>
+        public static string GetFieldRdlString(Field field)
+        {
+            return "=Fields!" + field.Name + ".Value";
+        }
+
+        /// <summary>
+        /// The field a plain field reference such as "=Fields!Amount.Value" points at; null for
+        /// any other expression, or when the field is not found.
+        /// </summary>
+        public static Field GetReferencedField(Expression expression)
+        {
+            FunctionField function = expression == null ? null : expression.InternalExpression as FunctionField;
+            return function == null ? null : function.Fld;
+        }
+
+        /// <summary>
+        /// The expression a field gets when it is dropped on or added to target. The nearest
+        /// table header or footer, matrix cell, data region or data set above the target decides.
+        /// In a data region of the field's own data set the field is referenced as it is
+        /// ("=Fields!Amount.Value"), but in a header, footer or matrix cell it is aggregated:
+        /// numeric fields with Sum, others with First ("=Sum(Fields!Amount.Value)"). Outside any
+        /// region of its data set it is aggregated over that data set
+        /// ("=First(Fields!Name.Value, "DataSet1")"). A null target, or one inside a data set
+        /// (its filters or calculated fields), gets the plain reference.
+        /// </summary>
+        public static string GetDefaultFieldExpression(Field field, IReportLink target)
+        {
+            string reference = GetFieldRdlString(field).Substring(1);
+            DataSet dataSet = field.ParentElement == null ? null : field.ParentElement.ParentElement as DataSet;
+            string dataSetName = dataSet == null ? null : dataSet.Name;
+            DataType? type = field.TypeName == null ? null : ConvertToDataType(field.TypeName);
+            string aggregate = (type == DataType.Integer || type == DataType.Float) ? "Sum" : "First";
+            bool inHeaderFooterOrCell = false;
+
+            if (target == null)
+                return "=" + reference;
+            for (IReportLink item = target; item != null; item = item.ParentElement)
+            {
+                if (item is DataSet)
+                    return "=" + reference;
+                if (item is TableHeaderFooter || item is MatrixCell)
+                    inHeaderFooterOrCell = true;
+                else if (item is DataRegion)
+                {
+                    string regionDataSetName = ((DataRegion)item).DataSetName;
+                    if (string.IsNullOrEmpty(regionDataSetName) || regionDataSetName == dataSetName)
+                        return inHeaderFooterOrCell ? "=" + aggregate + "(" + reference + ")" : "=" + reference;
+                    break;
+                }
+            }
+            if (string.IsNullOrEmpty(dataSetName))
+                return "=" + aggregate + "(" + reference + ")";
+            return "=" + aggregate + "(" + reference + ", \"" + dataSetName + "\")";
+        }
+
         #region convert typecode to VB Conversion Function
 
         /// <summary>

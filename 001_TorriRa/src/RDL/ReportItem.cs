@@ -184,6 +184,11 @@ namespace TorriRa.RDL
                     _Action = new Action(this.OwnerReport, this);
                 return _Action;
             }
+            set
+            {
+                _Action = value;
+                OnPropertyChanged("Action");
+            }
         }
 
         /// <summary>

@@ -517,17 +517,8 @@ namespace TorriRa.UI.ValueConverters
                 string typeName;
                 var subType = (ExpressionSubType)value;
                 //Every sub type configures the 'expression' property of the Textbox
-                switch (subType)
-                {
-                    case ExpressionSubType.Calculation:
-                        msgFmt = global::TorriRa.Common.CommonResources.GetString("Designer.Textbox.EditFormat");
-                        typeName = ReportItemHelper.GetLocalizedSubtypeName(subType);
-                        break;
-                    default:
-                        msgFmt = global::TorriRa.Common.CommonResources.GetString("Designer.Textbox.EditFormat");
-                        typeName = ReportItemHelper.GetLocalizedSubtypeName(subType);
-                        break;
-                }
+                msgFmt = global::TorriRa.Common.CommonResources.GetString("Designer.Textbox.EditFormat");
+                typeName = ReportItemHelper.GetLocalizedSubtypeName(subType);
                 return string.Format(msgFmt, typeName);
             }
             else

@@ -17,7 +17,16 @@ namespace TorriRa.Utils.Zip
 
 		public ZipReader(string fileName)
 		{
-			_Archive = new ZipArchive(new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read), ZipArchiveMode.Read);
+			FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+			try
+			{
+				_Archive = new ZipArchive(file, ZipArchiveMode.Read);
+			}
+			catch (InvalidDataException ex)
+			{
+				file.Dispose();
+				throw new ZipException(fileName + " is not a valid zip archive.", ex);
+			}
 		}
 
 		/// <summary>
