@@ -3,6 +3,7 @@
 # in front of it, the stand-in on TCP $TORRIRA_SQL_PORT (1433) with the SQL Browser answer on
 # UDP 1434. Needs Debian's postgresql (and gss-ntlmssp for integrated security under Mono) and
 # the dotnet SDK. Writes its state, logs and pid files under $TORRIRA_SQL_RUN; stop.sh stops both.
+# A second instance (other TORRIRA_SQL_RUN and ports) wants TORRIRA_SQL_BROWSER=0, or it may take UDP 1434.
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"
 run="${TORRIRA_SQL_RUN:-/tmp/torrira-sqlserver}"
@@ -11,6 +12,9 @@ port="${TORRIRA_SQL_PORT:-1433}"
 pgbin="$(ls -d /usr/lib/postgresql/*/bin 2>/dev/null | sort -V | tail -1)"
 [ -x "$pgbin/initdb" ] || { echo "PostgreSQL not found: apt-get install postgresql" >&2; exit 1; }
 mkdir -p "$run"
+# one start at a time per run directory (test fixtures may call this together); the servers
+# started below do not inherit the lock, so it ends with this script
+exec 9>"$run/start.lock"; flock 9
 as=()
 if [ "$(id -u)" = 0 ]; then as=(runuser -u postgres --); chown postgres "$run"; fi
 
@@ -22,16 +26,16 @@ if [ ! -f "$run/pgdata/PG_VERSION" ]; then
 fi
 if ! "${as[@]}" "$pgbin/pg_ctl" -D "$run/pgdata" status >/dev/null 2>&1; then
   "${as[@]}" "$pgbin/pg_ctl" -D "$run/pgdata" -w -l "$run/pgdata/postgres.log" \
-    -o "-c listen_addresses=127.0.0.1 -p $pgport -k $run/pgdata" start >/dev/null
+    -o "-c listen_addresses=127.0.0.1 -p $pgport -k $run/pgdata" start >/dev/null 9>&-
 fi
 
 # the Windows user's credentials that integrated security sends (the stand-in accepts any)
 [ -f "$run/ntlm_user" ] || echo "$(hostname | tr a-z A-Z):$(id -un):standin" > "$run/ntlm_user"
 
 if [ -f "$run/standin.pid" ] && kill -0 "$(cat "$run/standin.pid")" 2>/dev/null; then exit 0; fi
-dotnet build "$here/SqlServerStandIn.csproj" -c Release -o "$run/bin" -v q -nologo >"$run/build.log" 2>&1 || { cat "$run/build.log" >&2; exit 1; }
+dotnet build "$here/SqlServerStandIn.csproj" -c Release --artifacts-path "$run/build" -o "$run/bin" -v q -nologo >"$run/build.log" 2>&1 || { cat "$run/build.log" >&2; exit 1; }
 TORRIRA_SQL_PORT="$port" TORRIRA_SQL_PG="Host=127.0.0.1;Port=$pgport;Username=postgres" TORRIRA_SQL_LOG="$run/standin.log" \
-  nohup dotnet "$run/bin/SqlServerStandIn.dll" >>"$run/standin.out" 2>&1 < /dev/null &
+  nohup dotnet "$run/bin/SqlServerStandIn.dll" >>"$run/standin.out" 2>&1 < /dev/null 9>&- &
 echo $! > "$run/standin.pid"
 for _ in $(seq 1 60); do
   if (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; then

@@ -57,7 +57,15 @@ namespace TorriRa.Tests
         public static object Scalar(SqlConnection c, string sql) => new SqlCommand(sql, c).ExecuteScalar();
     }
 
-    public class SqlServerStandInTests : IClassFixture<SqlServerStandInFixture>
+    /// <summary>One stand-in fixture for every test class that needs it, so only one starts it.</summary>
+    [CollectionDefinition(Name)]
+    public sealed class SqlServerStandInCollection : ICollectionFixture<SqlServerStandInFixture>
+    {
+        public const string Name = "SQL Server stand-in";
+    }
+
+    [Collection(SqlServerStandInCollection.Name)]
+    public class SqlServerStandInTests
     {
         private readonly SqlServerStandInFixture _server;
         private readonly string _suffix = Guid.NewGuid().ToString("N").Substring(0, 8);
