@@ -171,7 +171,7 @@ namespace DravoTec.WinForms
 					SizeF measured = info.gx.MeasureString (text, attributes.font);
 					Size size = measured.ToSize ();
 					if (this.labelAngle != 0)
-						this.RotateSize (info.bHorz, ref size, this.labelAngle);
+						RotateSize (info.bHorz, ref size, this.labelAngle);
 
 					// A label is dropped when it is longer than the gap to the last drawn label on
 					// its level. The last position moves only when a label is drawn, so a run of

@@ -113,8 +113,9 @@ namespace DravoTec.WinForms
 
         protected void Add(Axis axis)
         {
-            // An axis with Index 0 replaces the main axis instead of becoming a second one.
-            if (axis.Index != 0)
+            // An axis with Index 0 replaces the main axis instead of becoming a second one; the
+            // first axis of an empty collection is simply appended.
+            if (axis.Index != 0 || Count == 0)
                 base.Add(axis);
             else
                 this[0] = axis;

@@ -48,7 +48,7 @@ namespace DravoTec.WinForms
 		public StringAlignment alignment;
 		public StringAlignment lineAlignment;
 
-		public double labelOffset;
+		public int labelOffset;
 		public double paintMin;
 		public double gridOffset;
 		public double dataOffset;

@@ -10,7 +10,7 @@ namespace DravoTec.WinForms
 	/// text color and back color.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public class AxisSection : AxisSectionBase, IPersistable, IRequiresAmbient
+	public class AxisSection : AxisSectionBase, IPersistable, IRequiresAmbient, IUIObject
 	{
 		double from;
 		double to;
@@ -130,5 +130,41 @@ namespace DravoTec.WinForms
 			if (section.drawText != null)
 				section.drawText.Color = TextColor;
 		}
+		#region IUIObject
+		HitType IHitTestElement.HitType
+		{
+			get { return HitType.Element; }
+		}
+
+		object IHitTestElement.ContextData
+		{
+			get { return axis; }
+		}
+
+		int IUIObject.GetCommandMenu()
+		{
+			return -1;
+		}
+
+		void IUIObject.OnCommandEvent(object source, CommandsEventArgs e, ref bool done)
+		{
+			e.bContinue = true;
+		}
+
+		string IUIObject.GetString(UIString key)
+		{
+			return null;
+		}
+
+		object IUIObject.GetValue(UIValue key)
+		{
+			return key == UIValue.BackColor ? (object) BackColor : null;
+		}
+
+		bool IUIObject.MouseTrack(int x, int y)
+		{
+			return false;
+		}
+		#endregion
 	}
 }

@@ -84,7 +84,7 @@ namespace DravoTec.WinForms {
       f.Alignment = (m_rotatedView && m_scaleInfo.m_zSig == m_scaleInfo.m_x3DSig) ? StringAlignment.Far : StringAlignment.Near;
       f.LineAlignment = (at && m_engine3D.AngleX == 90) ? StringAlignment.Center : StringAlignment.Near;
       Font f2 = m_axisX.Font;
-      Brush fb = new SolidBrush(this.a(ElementColor.Label, Color.Empty));
+      Brush fb = new SolidBrush(this.GetElementColor(ElementColor.Label, Color.Empty));
 
       int length = m_scaleInfo.m_data.Series;
 
@@ -166,7 +166,7 @@ namespace DravoTec.WinForms {
 				}
 
         string serial = ambient.GetStringFromTable("Serial");
-        serial = string.Format(ambient.Culture, serial, chart.License.e());
+        serial = string.Format(ambient.Culture, serial, chart.License.ComputeSerial());
 
         using (DrawText txt = new DrawText(DrawingHelpers.MakeColor((int)(opacity * 255f), 0, 0, 0), StringAlignment.Far, StringAlignment.Near)) {
 					txt.DrawString( gx, ((IAmbientDisplay)ambient).AmbientFont, serial, ref r );

@@ -91,7 +91,7 @@ namespace DravoTec.WinForms
 			// Global attributes are bound first because the horizontal flag and legend reload
 			// below read from them.
 			globalAttributes.BindChart(this);
-			chartInfo.m_bHorizontal = globalAttributes.ComputeHorizontal();
+			scaleInfo.m_bHorizontal = globalAttributes.ComputeHorizontal();
 			((IAmbient)this).ReloadLegendBox();
 			AmbientUtils.SetAmbient(titles, this);
 			AmbientUtils.SetAmbient(dataValues, this);
@@ -126,7 +126,7 @@ namespace DravoTec.WinForms
 			// Extensions, layout and conditional recalculation run only after every child has its
 			// ambient restored, since each may query the chart through them.
 			AttachExtensions();
-			RecalculateLayout();
+			SwitchToInteractiveMode(true);
 			ApplyLayout();
 
 			if (conditionalAttributes != null)
@@ -151,7 +151,7 @@ namespace DravoTec.WinForms
 			int version = CurrentFileVersion;
 			bool templateMode = (persist.Flags & TemplateModeFlag) != 0;
 
-			if (!persist.Start(chartInfo, "CFX7", PersFlags.None))
+			if (!persist.Start(this, "CFX7", PersFlags.None))
 				throw new FormatException(GetStringOverride("InvalidFile"));
 
 			SerializeHeader(writing, persist);
@@ -241,7 +241,7 @@ namespace DravoTec.WinForms
 						randomData.Bind(dataValues);
 				}
 				// Cached chart info refers to the old data, so it is reset after a data load.
-				chartInfo.Reset();
+				scaleInfo.BindData();
 			}
 
 			// Panes and axes are serialized whatever content bits are set.
@@ -270,7 +270,7 @@ namespace DravoTec.WinForms
 				if (!writing && series == null && persist.CanSerialize("series"))
 				{
 					series = new SeriesAttributesCollection((IAmbient)this);
-					series.BindData(data);
+					series.SyncWithData(data);
 				}
 				series = (SeriesAttributesCollection)persist.Serialize("Series", series, "SeriesAttributesCollection", CollectionObjectFlags);
 			}
@@ -347,7 +347,7 @@ namespace DravoTec.WinForms
 			// position, not by name.
 			flags = (LicenseFlags)persist.Serialize("", flags, default(LicenseFlags));
 			if (!writing)
-				ApplyLicense(writing, persist, key, flags);
+				ApplyLicense(license, key, flags);
 		}
 
 		private void SerializeStyles(bool writing, IPersistBase persist, bool templateMode)

@@ -28,7 +28,7 @@ namespace DravoTec.WinForms {
 			// %N still print the raw values.
 			int seriesIndex = System.Math.Max( series, 0 );
 			int pointIndex = System.Math.Max( point, 0 );
-			SeriesAttributes seriesAttr = this.GetSeries( seriesIndex );
+			SeriesAttributes seriesAttr = this.GetSeriesAttributes( seriesIndex );
 			Axis axisX = seriesAttr.AxisX;
 			Axis axisY = seriesAttr.AxisY;
 			ValueFormat formatX = axisX.GetActiveFormat();
@@ -117,7 +117,7 @@ namespace DravoTec.WinForms {
 								firstSeries = seriesIndex;
 								// With mixed galleries, the group is the run of adjacent series
 								// that share this gallery.
-								while( firstSeries > 0 && this.GetSeries( firstSeries - 1 ).Gallery == gallery )
+								while( firstSeries > 0 && this.GetSeriesAttributes( firstSeries - 1 ).Gallery == gallery )
 									firstSeries--;
 							}
 						}

@@ -106,7 +106,7 @@ namespace DravoTec.WinForms
 		//! ------------------------------------------------------------------------
 		void Internal.IAmbient.RemoveSeriesAttributes(int all) {
 			if (series != null) {
-				series.RemoveAttributes(all);
+				series.RemoveAtAndRenumber(all);
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace DravoTec.WinForms
 		//! ------------------------------------------------------------------------
 		void IDataAmbient.SetData(DataValues data) {
 			this.data = data;
-			plotScaleInfo.BindData();
+			scaleInfo.BindData();
 		}
 
 		//! ------------------------------------------------------------------------
@@ -261,7 +261,7 @@ namespace DravoTec.WinForms
 			// for the point index.
 			int series = (int)hit.GetValue(SeriesUIValue);
 			int pointIndex = (int)hit.GetValue(PointUIValue);
-			return BuildLabelText(url, ((Internal.IHitTestElement)hit).HitType, series, pointIndex, Internal.GetInfoStringFlag.Url);
+			return BuildLabelText(url, ((Internal.IHitTestElement)hit).HitType, series, pointIndex, Internal.GetInfoStringFlag.Url, null);
 		}
 
 		//! ------------------------------------------------------------------------
@@ -369,7 +369,7 @@ namespace DravoTec.WinForms
 				// The scale info and conditional attributes hold on to the data object, so they
 				// are rebound after "data" is replaced. The cached legend list is cleared because
 				// it holds the old series collection.
-				plotScaleInfo.BindData();
+				scaleInfo.BindData();
 				if (conditionalAttributes != null)
 				{
 					conditionalAttributes.BindPoints();
@@ -390,9 +390,9 @@ namespace DravoTec.WinForms
 			// This clears a pending-update bit that DataChanged sets for stacked charts. The scale
 			// is then recalculated once per request, and true tells the caller that a
 			// recalculation took place.
-			if ((plotScaleInfo.m_pendingUpdates & RecalculateScaleFlag) != 0)
+			if ((scaleInfo.m_pendingUpdates & RecalculateScaleFlag) != 0)
 			{
-				PlotScaleInfo ctrl = plotScaleInfo;
+				PlotScaleInfo ctrl = scaleInfo;
 				ctrl.m_pendingUpdates &= ~RecalculateScaleFlag;
 
 				data.RecalculateScale();
@@ -420,7 +420,7 @@ namespace DravoTec.WinForms
 		bool Internal.IContainerX.SolveAttach(Internal.AttachOperation op, ref int x, ref int y, ref double xV, ref double yV) {
 			// Coordinates are converted only for galleries with axes. In any other case false is
 			// returned and the ref values are left unchanged.
-			if ((plotScaleInfo.m_dwTypeProp & Internal.GalleryProp.Axis) == 0)
+			if ((scaleInfo.m_dwTypeProp & Internal.GalleryProp.Axis) == 0)
 			{
 				return false;
 			}
@@ -429,7 +429,7 @@ namespace DravoTec.WinForms
 				case Internal.AttachOperation.PhysicalToLogical:
 					// In horizontal charts the X axis runs vertically. The X value therefore pairs
 					// with the y pixel and the Y value with the x pixel, in both directions.
-					if (plotScaleInfo.m_bHorizontal)
+					if (scaleInfo.m_bHorizontal)
 					{
 						xV = this.AxisX.PixelToValue(y);
 						yV = this.AxisY.PixelToValue(x);
@@ -440,7 +440,7 @@ namespace DravoTec.WinForms
 					}
 					return true;
 				case Internal.AttachOperation.LogicalToPhysical:
-					if (plotScaleInfo.m_bHorizontal)
+					if (scaleInfo.m_bHorizontal)
 					{
 						y = this.AxisX.ValueToPixel(xV);
 						x = this.AxisY.ValueToPixel(yV);
@@ -512,13 +512,13 @@ namespace DravoTec.WinForms
 		//! ------------------------------------------------------------------------
 		System.Drawing.Rectangle Internal.IContainerX.PlotArea {
 			get {
-				System.Drawing.Rectangle r = new System.Drawing.Rectangle(plotScaleInfo.m_rcChart.left, plotScaleInfo.m_rcChart.top, plotScaleInfo.m_rcChart.Width, plotScaleInfo.m_rcChart.Height);
+				System.Drawing.Rectangle r = new System.Drawing.Rectangle(scaleInfo.m_rcChart.left, scaleInfo.m_rcChart.top, scaleInfo.m_rcChart.Width, scaleInfo.m_rcChart.Height);
 				// The plot rectangle grows by the depth offset in width and height and moves up by
 				// the same amount. For example, a 100x50 area at top 20 with a depth of 8 becomes
 				// 108x58 at top 12.
-				r.Width += plotScaleInfo.m_zDesp;
-				r.Height += plotScaleInfo.m_zDesp;
-				r.Y -= plotScaleInfo.m_zDesp;
+				r.Width += scaleInfo.m_zDesp;
+				r.Height += scaleInfo.m_zDesp;
+				r.Y -= scaleInfo.m_zDesp;
 				return r;
 			}
 		}

@@ -26,7 +26,7 @@ namespace DravoTec.WinForms
             // component is created.
             license = (ChartLicense) LicenseManager.Validate(typeof(Chart), this);
             InitializeComponents();
-            br();
+            InitializeComponent();
             ResumeLayout();
         }
 
@@ -119,12 +119,8 @@ namespace DravoTec.WinForms
                 attributesBase.alternateColor = DrawingHelpers.GetBorderColor(BorderEffect.Opposite, attributesBase.color);
                 // Series settings are applied before point settings, so a point's own values
                 // override its series.
-                this.Series.a(series, attributesBase);
+                this.Series.ApplyAttributeAt(series, attributesBase);
                 this.Points.LoadAttributes(series, point, attributesBase);
-                if (this.sq != null)
-                {
-                    this.sq.a(attributesBase);
-                }
             }
             // The cast throws if extra is neither null nor a PointAttributes.
             PointAttributes attributes3 = (PointAttributes) extra;
@@ -141,7 +137,7 @@ namespace DravoTec.WinForms
         {
             get
             {
-                this.ay();
+                this.EnsurePaletteNames();
                 return this.customProperties;
             }
             set
@@ -170,7 +166,7 @@ namespace DravoTec.WinForms
 
         void IContainerX.SetDirty()
         {
-            this.bn();
+            this.MarkDirty();
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -230,7 +226,7 @@ namespace DravoTec.WinForms
         public void ResetBorder()
         {
             ((IAdornmentHost) this).OnAdornmentDirty(true, true);
-            this.az();
+            this.ResetBorderAdornment();
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -258,7 +254,7 @@ namespace DravoTec.WinForms
         public void ResetBackground()
         {
             ((IAdornmentHost) this).OnAdornmentDirty(true, true);
-            this.a0();
+            this.ResetBackgroundAdornment();
         }
 
         /// <summary>
@@ -343,20 +339,12 @@ namespace DravoTec.WinForms
             // Galleries past Pyramid need a virtual-gallery repaint before layout runs.
             if (this.globalAttributes.Attributes.gallery > Gallery.Pyramid)
             {
-                this.c(RepaintFlags.VirtualGallery);
+                this.Repaint(RepaintFlags.VirtualGallery);
             }
             this.PerformLayout();
             // Tracking is reset after layout, so changes made while loading are not counted as
             // user changes.
             this.chartStateTracker.ResetTracking();
-        }
-
-        /// <summary>
-        /// Runs once deserialization has finished, so layout sees the fully restored state.
-        /// </summary>
-        void IDeserializationCallback.OnDeserialization(object sender)
-        {
-            this.ApplyLayout();
         }
 
         protected internal void OnPrePaint(CustomPaintEventArgs e)

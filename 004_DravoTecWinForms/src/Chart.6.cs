@@ -203,7 +203,7 @@ namespace DravoTec.WinForms
 			{
 				// The user font is recorded before the base setter raises its font-change
 				// notifications.
-				this.SetUserFont(value);
+				this.SetFont(value);
 				base.Font = value;
 			}
 		}

@@ -84,7 +84,7 @@ namespace DravoTec.WinForms
 				chartStateTracker.Invalidate(rect);
 			}
 			// The pending flag is set on every invalidation, including partial ones.
-			plotScaleInfo.m_pendingUpdates |= (RepaintFlags)32;
+			scaleInfo.m_pendingUpdates |= (RepaintFlags)32;
 		}
 		object IContainerX.Window => chartStateTracker;
 
@@ -103,7 +103,7 @@ namespace DravoTec.WinForms
 			case LayoutClientState.PreLayoutPaint:
 				Invalidate((RepaintFlags)16);
 				// The Print flag of the layout decides whether this paint is for printing.
-				Paint(args.m_gx, (args.m_flags & LayoutFlag.Print) != (LayoutFlag)0, ref args.m_rect);
+				PaintChart(args.m_gx, (args.m_flags & LayoutFlag.Print) != (LayoutFlag)0, ref args.m_rect);
 				break;
 			case LayoutClientState.LayoutPaint:
 				Invalidate((RepaintFlags)16);
@@ -169,7 +169,7 @@ namespace DravoTec.WinForms
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
 			base.OnMouseWheel(e);
-			if (plotScaleInfo.m_bHorizontal)
+			if (scaleInfo.m_bHorizontal)
 			{
 				// One notch of a standard wheel gives a Delta of 120, so each notch scrolls one
 				// step; a Delta of 240 scrolls two. On a horizontal chart the direction is
@@ -223,10 +223,10 @@ namespace DravoTec.WinForms
 			case Keys.Prior:
 				// Page keys scroll by the number of marks divided by the current step. For
 				// example, 10 marks with a step of 2 scrolls 5 positions.
-				scrollX = -(int)(plotScaleInfo.m_nNumMark / AxisX.CurrentStep);
+				scrollX = -(int)(scaleInfo.m_nNumMark / AxisX.CurrentStep);
 				break;
 			case Keys.Next:
-				scrollX = (int)(plotScaleInfo.m_nNumMark / AxisX.CurrentStep);
+				scrollX = (int)(scaleInfo.m_nNumMark / AxisX.CurrentStep);
 				break;
 			case Keys.End:
 				// End moves to ScrollSize and Home moves to zero by adding the difference to the
@@ -239,7 +239,7 @@ namespace DravoTec.WinForms
 			}
 			// On a horizontal chart the X and Y amounts are swapped, so arrow keys move along the
 			// axis as it appears on screen.
-			if (plotScaleInfo.m_bHorizontal)
+			if (scaleInfo.m_bHorizontal)
 			{
 				DrawingHelpers.SwapInts(ref scrollX, ref scrollY);
 			}
@@ -297,9 +297,9 @@ namespace DravoTec.WinForms
 			Rectangle rect = base.ClientRectangle;
 			// The layout is recalculated only when a full-layout bit is pending. The argument is
 			// true only when every bit of the positions mask is set.
-			if ((plotScaleInfo.m_pendingUpdates & (RepaintFlags)4096) != 0)
+			if ((scaleInfo.m_pendingUpdates & (RepaintFlags)4096) != 0)
 			{
-				RecalculateLayout(((plotScaleInfo.m_pendingUpdates & (RepaintFlags)67112960) == (RepaintFlags)67112960) ? true : false);
+				SwitchToInteractiveMode(((scaleInfo.m_pendingUpdates & (RepaintFlags)67112960) == (RepaintFlags)67112960) ? true : false);
 			}
 			frame.Paint(new GraphicsEx(e.Graphics), ref rect, (PaintBar)18);
 		}

@@ -126,7 +126,7 @@ namespace DravoTec.WinForms
 				if (primaryToolBar == null)
 				{
 					EnsureCommands(true, true, false);
-					primaryToolBar = new ToolBar(ToolBarFlags.Default);
+					primaryToolBar = new ToolBar(this);
 					AddBar(primaryToolBar);
 				}
 				return primaryToolBar;
@@ -140,7 +140,7 @@ namespace DravoTec.WinForms
 				if (bottomToolBar == null)
 				{
 					EnsureCommands(true, false, true);
-					bottomToolBar = new ToolBar(ToolBarFlags.Menu);
+					bottomToolBar = new ToolBar(this);
 					AddBar(bottomToolBar);
 				}
 				return bottomToolBar;
@@ -204,7 +204,7 @@ namespace DravoTec.WinForms
 			get
 			{
 				if (randomData == null)
-					randomData = new RandomData(this);
+					randomData = new RandomData(dataValues);
 				return randomData;
 			}
 		}
@@ -357,7 +357,9 @@ namespace DravoTec.WinForms
 
 		public CultureInfo Culture
 		{
-			get { return cultureAmbient.Get(this); }
+			// The chart is the root of the ambient chain: without its own culture it uses the
+			// thread's current culture.
+			get { return cultureAmbient.Get(null); }
 			set
 			{
 				cultureAmbient.Set(value);

@@ -261,7 +261,7 @@ namespace DravoTec.WinForms
 
 			// Passing ChartCommand.None releases any active UI object before the 3D engine and
 			// collections are freed.
-			this.HandleUIObject(ChartCommand.None);
+			this.HandleUIObject(null);
 
 			if (scaleInfo.m_engine3D != null)
 				((IDisposable)scaleInfo.m_engine3D).Dispose();
@@ -567,7 +567,7 @@ namespace DravoTec.WinForms
 
 			SeriesAttributes attr = null;
 			if (series != null)
-				attr = series.Find(index);
+				attr = series.GetAttributesAt(index);
 
 			if (attr == null)
 				attr = globalAttributes.SelectSeries(index);
@@ -615,7 +615,7 @@ namespace DravoTec.WinForms
 
 			SeriesAttributes attributes = globalAttributes;
 			if (series != null)
-				attributes = series.Find(seriesIndex);
+				attributes = series.GetAttributesAt(seriesIndex);
 
 			// Otherwise groups are of equal size. For example, count 3 and seriesIndex 7 give
 			// first 6.

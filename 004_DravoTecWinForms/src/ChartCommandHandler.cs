@@ -331,7 +331,7 @@ namespace DravoTec.WinForms
 				cancel = true;
 				if (userCommandPending)
 				{
-					chart.j(false);
+					chart.UpdateNow(false);
 					userCommandPending = false;
 				}
 
@@ -383,7 +383,7 @@ namespace DravoTec.WinForms
 			}
 
 			if (refresh)
-				chart.bn();
+				chart.MarkDirty();
 		}
 
 		/// <summary>
@@ -744,7 +744,7 @@ namespace DravoTec.WinForms
 			// A negative sub-index is the combo box edit area with no palette entry, so palette
 			// colour 0 is used as a placeholder until it is replaced below.
 			col = am.GetPaletteColor((colIndex < 0) ? 0 : colIndex);
-			IUIObject panel = chart.DrawWindow.q();
+			IUIObject panel = chart.DrawWindow.ResolveActiveObject();
 			if (id != CommandId.ColorCombo)
 				rc.Width = rc.Height;
 			rc.Inflate(-3, -3);

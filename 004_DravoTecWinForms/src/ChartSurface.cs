@@ -209,7 +209,7 @@ namespace DravoTec.WinForms
             // info is then recomputed for that area before the chart draws into it.
             var paintBar = chart.Frame.PaintInClient(graphics, ref bounds, PaintBar.All);
             ambient.UpdateScaleInfo(graphics, false, bounds);
-            chart.b(paintBar, graphics, ref bounds);
+            chart.PaintChartArea(paintBar, graphics, ref bounds);
             if (useCache)
             {
                 e.Graphics.DrawImage(cachedImage, bounds.Location);
@@ -239,12 +239,12 @@ namespace DravoTec.WinForms
                 }
             }
             // A resize marks both the layout and the cached image as stale.
-            chart.d(RepaintFlags.Invalid | RepaintFlags.Image);
+            chart.Repaint(RepaintFlags.Invalid | RepaintFlags.Image);
         }
 
         private void RequestRepaint()
         {
-            chart.d(RepaintFlags.Image);
+            chart.Repaint(RepaintFlags.Image);
         }
 
         private void DrawCreditBubble(Graphics graphics)
@@ -332,7 +332,7 @@ namespace DravoTec.WinForms
         {
             base.OnMouseDown(e);
             // When the licence check fires, the licence dialog replaces all mouse handling.
-            if (chart.License.g())
+            if (chart.License.IsRuntimeLocked())
             {
                 LogoAdornment.ShowLicenseDialog(chart);
                 return;
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms
             {
                 return;
             }
-            chart.j(false);
+            chart.UpdateNow(false);
             // The splitter found during the last mouse move takes the press, so a drag resizes
             // panes.
             if (paneSplitter != null)
@@ -491,7 +491,7 @@ namespace DravoTec.WinForms
                 {
                     RestoreCursor();
                 }
-                paneSplitter = chart.Panes.a(e.X, e.Y);
+                paneSplitter = chart.Panes.GetSplitterTrack(e.X, e.Y);
                 if (paneSplitter != null)
                 {
                     SetSplitCursor();
@@ -696,7 +696,7 @@ namespace DravoTec.WinForms
                 case DragMode.Zoom:
                     // This zooms to the frame as last clipped to the plot area. Update forces the
                     // pending repaint to happen right away.
-                    chart.a(zoomRect.X, zoomRect.Y, zoomRect.Right, zoomRect.Bottom);
+                    chart.ZoomTo(zoomRect.X, zoomRect.Y, zoomRect.Right, zoomRect.Bottom);
                     Update();
                     break;
             }
@@ -1000,7 +1000,7 @@ namespace DravoTec.WinForms
 
         internal void RefreshChart()
         {
-            chart.j(true);
+            chart.UpdateNow(true);
         }
 
         internal void ShowContextMenu(Point location, IUIObject target, bool screenCoordinates)
@@ -1022,11 +1022,11 @@ namespace DravoTec.WinForms
             {
                 return;
             }
-            // The menu host is created once. When chart.bl() is true, a hidden zero-size relay
+            // The menu host is created once. While the chart highlights, a hidden zero-size relay
             // child receives the menu messages.
             if (contextMenuHost == null)
             {
-                if (chart.bl())
+                if (((IHighlightManager) chart.Highlight).Mode != HighlightModes.None)
                 {
                     CreateMessageRelay();
                 }
@@ -1037,7 +1037,7 @@ namespace DravoTec.WinForms
             }
             if (contextMenuHost != this)
             {
-                chart.b(activeObject);
+                chart.Highlight.HighlightItem(activeObject);
             }
             ((ICommandCollection) chart.Commands).ShowCommandMenu(null, menu, contextMenuHost, location, null,
                                                                   CommandMenuFlags.ExternalHandler, target);

@@ -407,7 +407,7 @@ namespace DravoTec.WinForms
 			legendItem = item;
 			if (paint.m_modeHighlight != HighlightModes.None)
 			{
-				HighlightState temp = paint.m_highlightManager.GetState(Highlight.HighlightType.Attributes, item.Attributes);
+				HighlightState temp = paint.m_highlightManager.GetState(HighlightType.Attributes, item.Attributes);
 				paint.ApplyHighlight(temp);
 			}
 			// Only items carrying a link attribute become the current object on the graphics, for

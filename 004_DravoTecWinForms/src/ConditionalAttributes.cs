@@ -50,7 +50,7 @@ namespace DravoTec.WinForms {
             p.Serialize("Series", ref m_series, -1);
             // After reading, the owner is reattached so later condition edits raise change
             // notifications again.
-            m_condition = (Condition)p.Serialize("Condition", m_condition, "Condition");
+            m_condition = (Condition)p.Serialize("Condition", m_condition, "Condition", ObjFlags.None);
             if (!write && m_condition != null)
                 m_condition.owner = this;
         }

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using DravoTec.WinForms.Internal;
 using DravoTec.WinForms.Adornments;
-using DravoTec.WinForms.Internal.Layout;
 using DravoTec.WinForms.Internal.Highlight;
 
 namespace DravoTec.WinForms
@@ -14,8 +13,6 @@ namespace DravoTec.WinForms
     /// <summary>
     /// Displays the plotted data in a tabular layout.
     /// </summary>
-    [TypeConverter(typeof(ExpandableObjectConverter))]
-    [ToolboxItem(false)]
     public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistable, IUIObject, IScrollBarContainer, IDockableBarMouse, IHitTest, IHighlightSource, IDataGridHost
     {
         private struct DataGridPaintState
@@ -76,6 +73,24 @@ namespace DravoTec.WinForms
                 this.alternateTextPainter = null;
                 this.textPainter = null;
                 this.highlightType = HighlightType.SeriesPoint;
+            }
+
+            internal bool IsMonochrome
+            {
+                get { return this.monochrome; }
+            }
+
+            /// <summary>
+            /// Starts a block of cells (row labels, header or data): the kind of highlight they
+            /// follow, and the text painters for their colour and the alternate (interlaced)
+            /// colour. Without an alternate colour both painters are the same.
+            /// </summary>
+            internal void BeginSection(HighlightType type, Color textColor, Color alternateColor, StringAlignment alignment)
+            {
+                this.DisposeOwnedObjects();
+                this.highlightType = type;
+                this.textPainter = new DrawText(textColor, alignment, StringAlignment.Center);
+                this.alternateTextPainter = alternateColor.IsEmpty ? this.textPainter : new DrawText(alternateColor, alignment, StringAlignment.Center);
             }
 
             internal HighlightState PaintHighlight(bool showMarker, int series, int point, int column, int row, ref Rectangle bounds, string text, ref GridPosition position, bool useAlternateText, bool markerSelected)

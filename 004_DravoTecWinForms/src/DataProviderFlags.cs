@@ -2,11 +2,16 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	/// <summary>
+	/// What a data provider offers; a set of bits, tested one by one (DataSourceSettings).
+	/// </summary>
+	[Flags]
 	public enum DataProviderFlags
 	{
-		ChangedEvent = 0,
-		RequiredDataSize = 1,
-		ColumnNames = 2,
-		DelayReadToBind = 3,
+		None = 0,
+		ChangedEvent = 1,
+		RequiredDataSize = 2,
+		ColumnNames = 4,
+		DelayReadToBind = 8,
 	}
 }

@@ -247,7 +247,7 @@ namespace DravoTec.WinForms
 						return false;
 					}
 				}
-				if (chart.a( attributeCode))
+				if (chart.ClearSeriesAttribute( attributeCode))
 				{
 					// Clearing the mask drops the record of per-series overrides, so the global
 					// value applies to all series again.

@@ -42,7 +42,7 @@ namespace DravoTec.WinForms
 			if (chartImage != null)
 				chartImage.Dispose();
 			RemoveContainer();
-			chart.a(previousBackground, false);
+			chart.SetBackground(previousBackground, false);
 		}
 		/// <summary>
 		/// Moves every control except the first ChartSurface from source to target; that surface
@@ -98,7 +98,7 @@ namespace DravoTec.WinForms
 				catch (SecurityException)
 				{
 					string text1 = string.Format(CultureInfo.InvariantCulture, ((IAmbient)chart0).GetStringFromTable("DevStudioLink"), str);
-					chart0.b(text1, null);
+					chart0.ShowErrorMessage(text1, null);
 				}
 			}
 
@@ -106,7 +106,7 @@ namespace DravoTec.WinForms
 			// license checks, then repaints.
 			chart0.License.ClearLockFlags();
 			ChartLicense.SetSkipCheck(true);
-			chart0.br();
+			chart0.Repaint(RepaintFlags.All);
 			chart0.Invalidate();
 		}
 		internal void InsertContainer(DockableFrame frame0)
@@ -391,12 +391,12 @@ namespace DravoTec.WinForms
 							// If this path throws SecurityException, the second export path is
 							// used at twice the size instead.
 							chart.ExportImageSize = new Size(sizeBitmap.Width * 4, sizeBitmap.Height * 4);
-							chartImage = chart.c(null);
+							chartImage = chart.ExportMetafile(null);
 						}
 						catch (SecurityException)
 						{
 							chart.ExportImageSize = new Size(sizeBitmap.Width * 2, sizeBitmap.Height * 2);
-							chartImage = chart.d(null);
+							chartImage = chart.ExportBitmap(null);
 						}
 						chart.IgnoreBackground = false;
 						chart.License.SetLockFlags();
@@ -483,7 +483,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private static string GetLicenseField(Chart chart0, string string0, string string1)
 		{
-			string str = chart0.License.t();
+			string str = chart0.License.LicenseKey;
 			string text1 = string.Format(CultureInfo.InvariantCulture, "{0}=", string0);
 			int int0 = text1.Length;
 			int int1;

@@ -190,7 +190,7 @@ namespace DravoTec.WinForms
 		{
 			if (!visible)
 				return;
-			axes.Draw(scaleInfo, gx, repaintFlags, ref redrawRect);
+			axes.LayoutAxes(scaleInfo, gx, repaintFlags, ref redrawRect);
 		}
 
 		internal void DrawAxes(ScaleInfoBase scaleInfo, IGraphicsEx gx, int offsetMin, int offsetMax)
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms
 				return AxisPaint.None;
 			if ((paintAxisFlags & AxisPaint.Before) != 0)
 				DrawTitle(paintMarks);
-			return axes.BackFrontPaint(paintMarks, rects, paintAxisFlags);
+			return axes.PaintAxes(paintMarks, rects, paintAxisFlags);
 		}
 
 		internal void PaintBackground(SeriesMarkPainter paintMarks, IAdornment background, bool paintSections)
@@ -218,7 +218,7 @@ namespace DravoTec.WinForms
 			else
 				Draw2D(paintMarks, background);
 			if (paintSections)
-				((AxisCollection)axes).PaintSections(paintMarks);
+				((AxisCollection)axes).PrepareAxes(paintMarks);
 		}
 		private void Draw2D(PaintMarkBase paintMarks, IAdornment background)
 		{
@@ -505,7 +505,7 @@ namespace DravoTec.WinForms
 		{
 			// Axes are tested first so they win over the pane area and the title where they
 			// overlap.
-			IUIObject hit = axes.HitTest(paintMarks, rects, x, y, ignorePane);
+			IUIObject hit = axes.HitTestAxes(paintMarks, rects, x, y, ignorePane);
 			if ((object)hit != null)
 				return hit;
 

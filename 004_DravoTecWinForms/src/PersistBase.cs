@@ -660,7 +660,9 @@ namespace DravoTec.WinForms
             if( typeName != null )
             {
                 typeName = namespacePrefix + typeName;
-                lookup = value != null;
+                //an object the caller passes is read into; only a missing one is created
+                lookup = value == null;
+                process = value != null;
             }
             else
             {

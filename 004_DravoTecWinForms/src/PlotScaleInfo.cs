@@ -23,7 +23,7 @@ namespace DravoTec.WinForms
 		internal PlotScaleInfo (Chart chart)
 			: base() 
 		{
-			chart = chart;
+			this.chart = chart;
 			m_nLogX = m_nLogY = 0;
 			m_nScrollPos = 0;
 			m_xyDist = 0;
@@ -299,7 +299,7 @@ namespace DravoTec.WinForms
 
 						for (int j = i + 1; j < end; j++)
 						{
-							if (chart.g(j).Gallery != gallery)
+							if (chart.GetSeriesAttributes(j).Gallery != gallery)
 							{
 								fValid = false;
 								break;
@@ -732,7 +732,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Gets whether the chart is plotted as an XY gallery.
 		/// </summary>
-		public override bool IsXyGallery
+		public override bool UseXData
 		{
 			get
 			{

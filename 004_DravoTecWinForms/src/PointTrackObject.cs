@@ -59,18 +59,18 @@ namespace DravoTec.WinForms
                 if ((pointAttrs != null) && (nPointNum != -1))
                 {
                     if (nSeriesNum != -1)
-                        pointAttributes[index++] = pointAttrs.a(nSeriesNum, nPointNum);
-                    pointAttributes[index++] = pointAttrs.a(-1, nPointNum);
+                        pointAttributes[index++] = pointAttrs.Find(nSeriesNum, nPointNum);
+                    pointAttributes[index++] = pointAttrs.Find(-1, nPointNum);
                 }
                 if ((seriesAttrs != null) && (nSeriesNum != -1))
-                    pointAttributes[index++] = seriesAttrs.a(nSeriesNum);
+                    pointAttributes[index++] = seriesAttrs.GetAttributesAt(nSeriesNum);
             }
         }
 
         private void Repaint(RepaintFlags internalFlags)
         {
             if (chart != null)
-                chart.d(internalFlags);
+                chart.Repaint(internalFlags);
         }
 
         public void SetTrackState(Rectangle rectHit, GalleryProp galleryProp, int markerSize)
@@ -306,7 +306,7 @@ namespace DravoTec.WinForms
             }
 
             // Label organization is paused during the drag and resumed in EndMouseTrack.
-            chart.AllSeries.PointLabelOrganizer.c();
+            chart.AllSeries.PointLabelOrganizer.SaveAutoArrange();
             if (sd.m_bUseXData)
                 return UITrackDirection.Both;
             if (sd.m_bHorizontal)
@@ -378,7 +378,7 @@ namespace DravoTec.WinForms
                     ptText = axisY.GetActiveFormat().FormatNumber(newVal);
                 }
 
-                chart.DrawWindow.a(ptText);
+                chart.DrawWindow.UpdateTip(ptText);
             }
 
             // Changing X can move the scale, so a full rescale is needed. A Y-only change
@@ -397,10 +397,10 @@ namespace DravoTec.WinForms
 
             if (sd.IsStyle(ChartStyles.ToolTips))
             {
-                chart.DrawWindow.r();
+                chart.DrawWindow.HideTip();
             }
 
-            chart.AllSeries.PointLabelOrganizer.e();
+            chart.AllSeries.PointLabelOrganizer.RestoreAutoArrange();
         }
         #endregion
 

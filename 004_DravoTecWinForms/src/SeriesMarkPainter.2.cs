@@ -107,7 +107,7 @@ namespace DravoTec.WinForms
 
 			text = m_attributesThis.pointLabels.format==null ?
 				m_axisY.GetActiveFormat().FormatNumber(val/m_axisY.ScaleUnit) :
-				dataSeries.FormatValue(m_attributesThis.pointLabels.format,HitType.Point,m_currentSeries,m_currentPoint,GetInfoStringFlag.None);
+				dataSeries.GetInfoString(m_attributesThis.pointLabels.format,HitType.Point,m_currentSeries,m_currentPoint,GetInfoStringFlag.None);
 
 			// An event handler may return null. In that case nothing is painted.
 			text = GetPointLabelFromEvent(m_axisY,text,m_currentSeries,m_currentPoint);

@@ -72,7 +72,7 @@ namespace DravoTec.WinForms
 			{
                 // remove temporarily 3D
 				savedEngine3D = m_engine3D;
-				m_engine3D = Engine3D.CreatePlain();
+				m_engine3D = Internal.Engine3D.CreatePlain();
 				m_attributesThis.flags &= ~Internal.AttributesFlags.Show3D;
 			}
 		}
@@ -334,7 +334,7 @@ namespace DravoTec.WinForms
             // alike.
             if (m_attributesThis.pointLabels.format != null)
 			{
-				return dataSeries.a(m_attributesThis.pointLabels.format, DravoTec.WinForms.HitType.LabelText, m_currentSeries, m_currentPoint, 0);
+				return dataSeries.GetInfoString(m_attributesThis.pointLabels.format, DravoTec.WinForms.HitType.LabelText, m_currentSeries, m_currentPoint, 0);
 			}
 			else
 			{

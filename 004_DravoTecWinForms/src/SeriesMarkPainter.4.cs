@@ -155,7 +155,7 @@ namespace DravoTec.WinForms
 			{
 				Font font = m_attributesThis.pointLabels.font;
 				if (font == null)
-					font = ((IAmbientDisplay)chart).AmbientFont;
+					font = ((IAmbientDisplay)dataSeries).AmbientFont;
 				m_labelFont = font;
 				m_labelsAlignment = m_attributesThis.pointLabels.alignment;
 				m_labelsLineAlignment = m_attributesThis.pointLabels.lineAlignment;
@@ -241,7 +241,7 @@ namespace DravoTec.WinForms
 			// A base pattern of -1 means each point gets its own hatch style, taken from the point
 			// index.
 			yenv.pattern = (baseAttributes.pattern == ((HatchStyle)(-1))) ? (HatchStyle)index : baseAttributes.pattern;
-			yenv.color = ((baseAttributes.color.IsEmpty) ? chart.GetDefaultSeriesColor(index) : baseAttributes.color);
+			yenv.color = ((baseAttributes.color.IsEmpty) ? m_chart.GetDefaultSeriesColor(index) : baseAttributes.color);
 			yenv.alternateColor = (baseAttributes.alternateColor.IsEmpty) ? DrawingHelpers.GetBorderColor(BorderEffect.Opposite, yenv.color) : baseAttributes.alternateColor;
 		}
 

@@ -224,7 +224,7 @@ namespace DravoTec.WinForms {
 		/// Returns the number of series required by the specified series.
 		/// </summary>
 		public override int GetReqSeries(int nSeries) {
-			Series s = dataSeries.GetSeries(nSeries);
+			SeriesAttributes s = dataSeries.GetSeriesAttributes(nSeries);
 			return s.RequiredSeries;
 		}
 

@@ -12,7 +12,7 @@ private IUIObject CreateLayoutObject(bool detectPoints,int x,int y,bool checkAxe
 System.Drawing.Rectangle[]margins=this.m_scaleInfo.GetMarginsArray();
 IUIObject obj=null;
 if(checkAxes&&!IsStyle(ChartStyles.OnlyChart)){
-obj=dataSeries.AxesX.FindUIObject(this,margins,x,y,false);
+obj=dataSeries.AxesX.HitTestAxes(this,margins,x,y,false);
 if(obj!=null)return obj;
 obj=dataSeries.Panes.FindUIObject(this,margins,x,y,false);
 if(obj!=null)return obj;
@@ -20,13 +20,13 @@ if(obj!=null)return obj;
 // Titles are checked only when points are not being detected.
 if(detectPoints)return null;
 if(!dataSeries.ShouldSerializeTitles())return null;
-return dataSeries.Titles.FindUIObject(this,margins);
+return dataSeries.Titles.HitTest(this,margins);
 }private IUIObject CreateDetectObject(bool detectPoints,int x,int y,bool checkAxes){
 // Same axis and pane order as in layout mode, but in detection mode, and without the title
 // fallback.
 if(!checkAxes||IsStyle(ChartStyles.OnlyChart))return null;
 System.Drawing.Rectangle[]margins=this.m_scaleInfo.GetMarginsArray();IUIObject obj=null;
-obj=dataSeries.AxesX.FindUIObject(this,margins,x,y,true);
+obj=dataSeries.AxesX.HitTestAxes(this,margins,x,y,true);
 if(obj!=null)return obj;
 obj=dataSeries.Panes.FindUIObject(this,margins,x,y,true);
 if(obj!=null)return obj;

@@ -18,6 +18,9 @@ namespace DravoTec.WinForms
 		{
 			if (m_scaleInfo == null || dataSeries == null)
 				return false;
+			baseAttributes = dataSeries.AllSeries.Attributes;
+			cloneAttributes = baseAttributes.GetClone();
+			m_attributesThis = cloneAttributes;
 			ScaleInfoBase si = m_scaleInfo;
 			m_rcChart = (Rectangle) si.m_rcChart;
 			m_engine3D = si.m_engine3D;

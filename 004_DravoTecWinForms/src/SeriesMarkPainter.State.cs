@@ -83,6 +83,8 @@ namespace DravoTec.WinForms
 			m_scaleInfo = ((IAmbient) chart).ScaleInfo;
 			m_engine3D = m_scaleInfo.m_engine3D;
 			baseAttributes = chart.AllSeries.Attributes;
+			// Per-series attributes are built on a copy so the chart's own stay untouched.
+			cloneAttributes = baseAttributes.GetClone();
 			m_attributesThis = baseAttributes;
 			m_axisX = chart.AxisX;
 			m_axisY = chart.AxisY;

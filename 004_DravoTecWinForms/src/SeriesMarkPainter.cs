@@ -175,7 +175,7 @@ namespace DravoTec.WinForms
 			m_regionFull = m_gx.Clip;
 			SetClipRegion(new Rectangle(m_rcChart.X,m_rcChart.Y,m_rcChart.Width,m_rcChart.Height));
 
-			bool bFullSpeed = m_modeHighlight == Highlight.HighlightModes.None;
+			bool bFullSpeed = m_modeHighlight == Internal.Highlight.HighlightModes.None;
 			while (m_nValues != 0) {
 				BeginLoop();
 				CreateGDIObjects(bFullSpeed);

@@ -102,7 +102,7 @@ namespace DravoTec.WinForms
 
         private void Draw(Internal.IGraphicsEx gx, Rectangle bounds)
         {
-            if (items == null) return;
+            if (this.items == null) return;
 
             Internal.CommandPaint commandPaintFull;
             // A brush and a pen are created for each paint and are released by the Dispose below.
@@ -319,7 +319,7 @@ namespace DravoTec.WinForms
 
         private void Commit()
         {
-            if (items == null) return;
+            if (this.items == null) return;
 
             // Layout starts from the client area. A zero width or height means the bar is not laid
             // out yet, and the previous hilite rectangles are kept as they were.

@@ -54,7 +54,7 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// ID of the command pushed by the button; -1 for a separator.
 		/// </summary>
-		public int CommandID
+		public int CommandId
 		{
 			get { return commandId; }
 			set { commandId = value; }

@@ -73,12 +73,12 @@ namespace DravoTec.WinForms {
             Flush();
 
             if(name == null) {
-                Indent("{0}", SecurityElement.Escape(obj.ToString()));
+                Indent("{0}", SecurityElement.Escape(Convert.ToString(obj, mCulture_)));
             }
             else {
                 // mObjName_ holds the names of enclosing embedded objects, so a value "Size"
                 // inside embedded "Font" is written as <FONTSIZE>.
-                Indent("<{2}{0}>{1}</{2}{0}>", name.ToUpper(mCulture_), SecurityElement.Escape(obj.ToString()), mObjName_);
+                Indent("<{2}{0}>{1}</{2}{0}>", name.ToUpper(mCulture_), SecurityElement.Escape(Convert.ToString(obj, mCulture_)), mObjName_);
             }
             return true;      
         }

@@ -6,12 +6,14 @@ namespace DravoTec.WinForms.DataProviders
 	using DravoTec.WinForms.Internal;
 
 	/// <summary>
-	/// Reads the rows of a data reader once, from the first to the last; each column is a field.
+	/// Reads the rows of a data reader once, from the first to the last; each column is a field,
+	/// read from a copy of the current row.
 	/// </summary>
 	public class DataReaderProvider : IDataProvider
 	{
 		readonly IDataReader reader;
 		int position;
+		object[] current;
 
 		public DataReaderProvider(IDataReader reader)
 		{
@@ -37,7 +39,7 @@ namespace DravoTec.WinForms.DataProviders
 
 		public object Current
 		{
-			get { return position >= 0 ? reader : null; }
+			get { return position >= 0 ? current : null; }
 		}
 
 		public bool MoveNext()
@@ -45,6 +47,8 @@ namespace DravoTec.WinForms.DataProviders
 			if (!reader.Read())
 				return false;
 			position++;
+			current = new object[reader.FieldCount];
+			reader.GetValues(current);
 			return true;
 		}
 
@@ -66,63 +70,8 @@ namespace DravoTec.WinForms.DataProviders
 		{
 			PropertyDescriptor[] fields = new PropertyDescriptor[reader.FieldCount];
 			for (int i = 0; i < fields.Length; i++)
-				fields[i] = new FieldDescriptor(reader.GetName(i), i, reader.GetFieldType(i));
+				fields[i] = new ArrayFieldDescriptor(reader.GetName(i), i, reader.GetFieldType(i));
 			return new PropertyDescriptorCollection(fields);
-		}
-
-		/// <summary>
-		/// A column of the reader, read from the current row.
-		/// </summary>
-		sealed class FieldDescriptor : PropertyDescriptor
-		{
-			readonly int ordinal;
-			readonly Type type;
-
-			internal FieldDescriptor(string name, int ordinal, Type type) : base(name, null)
-			{
-				this.ordinal = ordinal;
-				this.type = type;
-			}
-
-			public override Type ComponentType
-			{
-				get { return typeof(IDataRecord); }
-			}
-
-			public override bool IsReadOnly
-			{
-				get { return true; }
-			}
-
-			public override Type PropertyType
-			{
-				get { return type; }
-			}
-
-			public override object GetValue(object component)
-			{
-				return ((IDataRecord) component).GetValue(ordinal);
-			}
-
-			public override bool CanResetValue(object component)
-			{
-				return false;
-			}
-
-			public override void ResetValue(object component)
-			{
-				throw new NotSupportedException();
-			}
-
-			public override void SetValue(object component, object value)
-			{
-				throw new NotSupportedException();
-			}
-
-			public override bool ShouldSerializeValue(object component)
-			{
-				return false;
-			}
 		}
 	}
 }

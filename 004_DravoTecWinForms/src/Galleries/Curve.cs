@@ -92,7 +92,7 @@ namespace DravoTec.WinForms.Galleries
 			switch (num)
 			{
 				case GalleryAttribute.Highlight:
-					return Chart.ProcessHighlightAttribute(Gallery.Lines, value);
+					return Chart.GetPointAttributes(Gallery.Lines, value);
 				case GalleryAttribute.DesignString:
 					m_designString = value as String;
 					return null;

@@ -44,7 +44,7 @@ namespace DravoTec.WinForms.Galleries
 			// Boolean persistence stores each option as a separate named flag bit, and the bit
 			// values here must match the RadarOptions bits. Other formats store the whole enum
 			// against the Default2 default.
-			if ((iPersistBase.Flags & Internal.PersFlags.Bool) != 0)
+			if ((iPersistBase.Flags & PersFlags.Bool) != 0)
 			{
 				uint padw = (uint) options;
 				padw = DrawingHelpers.SerializeFlags(iPersistBase, "ShowLines", padw, 1, true, true);
@@ -409,7 +409,7 @@ namespace DravoTec.WinForms.Galleries
 						pj.m_gx.DrawLine(cPenInner, points[1].X, points[1].Y, points[2].X, points[2].Y);
 					}
 					else if (shadows)
-						pj.m_gx.FillPie(brush, rcChart, xAngle - xStep, xStep);
+						pj.m_gx.FillPie(brush, rcChart, (float)(xAngle - xStep), (float)xStep);
 
 					if (shadows)
 						brush.Dispose();

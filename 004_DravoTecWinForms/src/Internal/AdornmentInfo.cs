@@ -14,6 +14,8 @@ namespace DravoTec.WinForms.Internal
 		public Color clrBack;
 		public Color clrExternal;
 		public bool bNoBack;
+		public bool bNoAdornment;
+		public Rectangle rBack;
 		public DockBorder dockBorder;
 		public Point ptOffset;
 		public int nParam;

@@ -34,10 +34,10 @@ namespace DravoTec.WinForms.Internal
         {
             EnsureCommandUI();
             ResourceSet resources = chart.LoadResourceSet("Tools.Commands", null);
-            chart.i(state);
+            chart.EnsureCommandHandler(state);
             CommandCollection commands = chart.Commands;
             ((ICommandCollection)commands).Init(resources, 0x10, 0x7300, 0x75ff, 0x7500, chart);
-            chart.c(RepaintFlags.UpdateToolBarButtons);
+            chart.Repaint(RepaintFlags.UpdateToolBarButtons);
             if (chart.ShouldSerializeExtensions() && !skipExtensions)
             {
                 chart.Extensions.MergeCommands(commands);

@@ -14,11 +14,29 @@ namespace DravoTec.WinForms.Internal
 		Graphics graphics;
 		Bitmap screenBitmap;
 		object currentObject;
+		bool ownsGraphics;
+		System.Windows.Forms.Control control;
 		SmoothFlags smooth;
 
 		public GraphicsEx(Graphics g)
 		{
 			graphics = g;
+		}
+
+		/// <summary>
+		/// Graphics for drawing the control; with <paramref name="ownsGraphics"/> it is disposed
+		/// with this object.
+		/// </summary>
+		public GraphicsEx(Graphics g, bool ownsGraphics, System.Windows.Forms.Control control) : this(g)
+		{
+			this.ownsGraphics = ownsGraphics;
+			this.control = control;
+		}
+
+		/// <summary>The control drawn on, or null.</summary>
+		public System.Windows.Forms.Control Control
+		{
+			get { return control; }
 		}
 
 		/// <summary>
@@ -35,6 +53,7 @@ namespace DravoTec.WinForms.Internal
 		public Graphics Graphics
 		{
 			get { return graphics; }
+			set { graphics = value; }
 		}
 
 		/// <summary>
@@ -88,6 +107,11 @@ namespace DravoTec.WinForms.Internal
 				graphics.Dispose();
 				screenBitmap.Dispose();
 				screenBitmap = null;
+			}
+			else if (ownsGraphics && graphics != null)
+			{
+				graphics.Dispose();
+				graphics = null;
 			}
 		}
 
@@ -205,6 +229,14 @@ namespace DravoTec.WinForms.Internal
 		public void DrawImage(Image image, int x, int y, Size size)
 		{
 			graphics.DrawImage(image, x, y, size.Width, size.Height);
+		}
+
+		/// <summary>
+		/// Draws the part <paramref name="srcRect"/> of the image with its top left corner at (x, y).
+		/// </summary>
+		public void DrawImage(Image image, int x, int y, Rectangle srcRect)
+		{
+			graphics.DrawImage(image, x, y, srcRect, GraphicsUnit.Pixel);
 		}
 
 		public void DrawImage(Image image, Rectangle rect)

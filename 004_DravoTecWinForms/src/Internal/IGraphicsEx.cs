@@ -15,6 +15,7 @@ namespace DravoTec.WinForms.Internal
 		void DrawEllipse(Pen pen, int x, int y, int width, int height);
 		void DrawImage(Image image, int x, int y);
 		void DrawImage(Image image, int x, int y, Size size);
+		void DrawImage(Image image, int x, int y, Rectangle srcRect);
 		void DrawImage(Image image, Rectangle rect);
 		void DrawImage(Image image, RectangleF rect);
 		void DrawImage(Image image, Rectangle destRect, int srcX, int srcY, int srcWidth, int srcHeight, GraphicsUnit unit, ImageAttributes attributes);

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace DravoTec.WinForms.Internal
 {
-	public interface IPersistBase
+	public interface IPersistBase : IDisposable
 	{
 		EventHandler CreateObjectDelegate { get; set; }
 		CultureInfo Culture { get; set; }

@@ -111,14 +111,14 @@ namespace DravoTec.WinForms.Internal
 				ChartLicense ret = new ChartLicense(type, key, validate, 0);
 				if (caller != null)
 				{
-					if (ret.GetKey() == null || ret.GetKey().IndexOf(String.Concat("caller=", caller)) == -1)
+					if (ret.LicenseKey == null || ret.LicenseKey.IndexOf(String.Concat("caller=", caller)) == -1)
 						return null;
 					ret.SetFeatureFlags(ret.GetFeatureFlags() | LicenseFlags.CallerVerified);
 					ret.ClearKey();
 					return ret;
 				}
 
-				if (ret.GetKey() != null && ret.GetKey().IndexOf("caller=") != -1)
+				if (ret.LicenseKey != null && ret.LicenseKey.IndexOf("caller=") != -1)
 					return null;
 
 				if (mode == LicenseUsageMode.Runtime && (ret.GetFeatureFlags() & LicenseFlags.CallerRestricted) != 0 && FindCallerLicenseKey(type, "") == null)

@@ -127,6 +127,7 @@ namespace DravoTec.WinForms.Internal
 		public HighlightModes m_modeHighlight;
 		public HighlightState m_highlightState;
 		public IHighlightManager m_highlightManager;
+		public SeriesPointInfo m_highlightInfo = new SeriesPointInfo();
 
 		#endregion
 

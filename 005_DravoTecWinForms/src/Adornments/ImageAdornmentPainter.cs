@@ -20,11 +20,11 @@ namespace DravoTec.WinForms.Adornments
 		public ImageAdornmentPainter(FileBorderSource i) : base(i)
 		{
 			this.source = i;
-			this.leadingLayer = this.source.bg;
-			this.trailingLayer = this.source.bh;
+			this.leadingLayer = this.source.LeadingLayer;
+			this.trailingLayer = this.source.TrailingLayer;
 			this.painterFlags = this.source.Flags;
 			if ((this.painterFlags & PainterFlags.InternalRectObj) != 0)
-				this.a(this.source.BorderType);
+				this.SetBorderType(this.source.BorderType);
 		}
 
 		// =============================================================
@@ -33,22 +33,22 @@ namespace DravoTec.WinForms.Adornments
 		{
 			// The leading frame may have no image, but the trailing frame is drawn
 			// unconditionally, so its image must be present for every section asked for.
-			ImageFrame leading = this.leadingLayer.bk(ofs);
-			ImageFrame trailing = this.trailingLayer.bk(ofs);
+			ImageFrame leading = this.leadingLayer.GetFrame(ofs);
+			ImageFrame trailing = this.trailingLayer.GetFrame(ofs);
 
-			gx.DrawImage((System.Drawing.Image)trailing.b, r, trailing.a.X, trailing.a.Y, trailing.a.Width, trailing.a.Height, GraphicsUnit.Pixel, bm);
+			gx.DrawImage((System.Drawing.Image)trailing.Image, r, trailing.Bounds.X, trailing.Bounds.Y, trailing.Bounds.Width, trailing.Bounds.Height, GraphicsUnit.Pixel, colorMap);
 
-			if (leading.b != null)
-				gx.DrawImage((System.Drawing.Image)leading.b, r, leading.a.X, leading.a.Y, leading.a.Width, leading.a.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+			if (leading.Image != null)
+				gx.DrawImage((System.Drawing.Image)leading.Image, r, leading.Bounds.X, leading.Bounds.Y, leading.Bounds.Width, leading.Bounds.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
 		}
 
 		public override void DrawTiled(IGraphicsEx gx, BorderSection ofs, ref System.Drawing.Rectangle r, int orientation, bool horizontal)
 		{
-			ImageFrame leading = this.leadingLayer.bk(ofs);
-			ImageFrame trailing = this.trailingLayer.bk(ofs);
+			ImageFrame leading = this.leadingLayer.GetFrame(ofs);
+			ImageFrame trailing = this.trailingLayer.GetFrame(ofs);
 
-			System.Drawing.Rectangle leadRect = leading.a;
-			System.Drawing.Rectangle trailRect = trailing.a;
+			System.Drawing.Rectangle leadRect = leading.Bounds;
+			System.Drawing.Rectangle trailRect = trailing.Bounds;
 
 			int nTrailX = trailRect.X;
 			int nTrailY = trailRect.Y;
@@ -67,21 +67,21 @@ namespace DravoTec.WinForms.Adornments
 			if ((this.painterFlags & PainterFlags.MaskScale) != 0 && orientation != 0)
 				bTileTrailing = true;
 			else if (!horizontal)
-				gx.DrawImage((System.Drawing.Image)trailing.b, r, nTrailX, nTrailY + 1, nTrailW, nTrailH - 2, GraphicsUnit.Pixel, bm);
+				gx.DrawImage((System.Drawing.Image)trailing.Image, r, nTrailX, nTrailY + 1, nTrailW, nTrailH - 2, GraphicsUnit.Pixel, colorMap);
 			else
-				gx.DrawImage((System.Drawing.Image)trailing.b, r, nTrailX + 1, nTrailY, nTrailW - 2, nTrailH, GraphicsUnit.Pixel, bm);
+				gx.DrawImage((System.Drawing.Image)trailing.Image, r, nTrailX + 1, nTrailY, nTrailW - 2, nTrailH, GraphicsUnit.Pixel, colorMap);
 
 			// Orientation zero means stretch only: the leading image is stretched the same way and
 			// no tiling follows.
 			if (orientation == 0)
 			{
-				if (leading.b == null)
+				if (leading.Image == null)
 					return;
 
 				if (!horizontal)
-					gx.DrawImage((System.Drawing.Image)leading.b, r, nLeadX, nLeadY + 1, nLeadW, nLeadH - 2, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage((System.Drawing.Image)leading.Image, r, nLeadX, nLeadY + 1, nLeadW, nLeadH - 2, GraphicsUnit.Pixel, (ImageAttributes)null);
 				else
-					gx.DrawImage((System.Drawing.Image)leading.b, r, nLeadX + 1, nLeadY, nLeadW - 2, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage((System.Drawing.Image)leading.Image, r, nLeadX + 1, nLeadY, nLeadW - 2, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
 
 				return;
 			}
@@ -101,14 +101,14 @@ namespace DravoTec.WinForms.Adornments
 					nLimit = r.Right - nTrailW;
 					while (rcDest.X <= nLimit)
 					{
-						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, bm);
+						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, colorMap);
 						rcDest.X += nTrailW;
 					}
 
 					if (rcDest.X < r.Right)
 					{
 						rcDest.Width = r.Right - rcDest.X;
-						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, rcDest.Width, nTrailH, GraphicsUnit.Pixel, bm);
+						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, rcDest.Width, nTrailH, GraphicsUnit.Pixel, colorMap);
 					}
 
 					// The destination is reset so the leading pass starts again at the panel's
@@ -116,20 +116,20 @@ namespace DravoTec.WinForms.Adornments
 					rcDest = new System.Drawing.Rectangle(r.Left, r.Top, leadRect.Width, leadRect.Height);
 				}
 
-				if (leading.b == null)
+				if (leading.Image == null)
 					return;
 
 				nLimit = r.Right - nLeadW;
 				while (rcDest.X <= nLimit)
 				{
-					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, nLeadX, nLeadY, nLeadW, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, nLeadX, nLeadY, nLeadW, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
 					rcDest.X += nLeadW;
 				}
 
 				if (rcDest.X < r.Right)
 				{
 					rcDest.Width = r.Right - rcDest.X;
-					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, nLeadX, nLeadY, rcDest.Width, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, nLeadX, nLeadY, rcDest.Width, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
 				}
 			}
 			else
@@ -139,33 +139,33 @@ namespace DravoTec.WinForms.Adornments
 					nLimit = r.Bottom - nTrailH;
 					while (rcDest.Y <= nLimit)
 					{
-						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, bm);
+						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, colorMap);
 						rcDest.Y += nTrailH;
 					}
 
 					if (rcDest.Y < r.Bottom)
 					{
 						rcDest.Height = r.Bottom - rcDest.Y;
-						gx.DrawImage((System.Drawing.Image)trailing.b, rcDest, nTrailX, nTrailY, nTrailW, rcDest.Height, GraphicsUnit.Pixel, bm);
+						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, rcDest.Height, GraphicsUnit.Pixel, colorMap);
 					}
 
 					rcDest = new System.Drawing.Rectangle(r.Left, r.Top, leadRect.Width, leadRect.Height);
 				}
 
-				if (leading.b == null)
+				if (leading.Image == null)
 					return;
 
 				nLimit = r.Bottom - nLeadH;
 				while (rcDest.Y <= nLimit)
 				{
-					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, leadRect.X, leadRect.Y, leadRect.Width, leadRect.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, leadRect.X, leadRect.Y, leadRect.Width, leadRect.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
 					rcDest.Y += nLeadH;
 				}
 
 				if (rcDest.Y < r.Bottom)
 				{
 					rcDest.Height = r.Bottom - rcDest.Y;
-					gx.DrawImage((System.Drawing.Image)leading.b, rcDest, leadRect.X, leadRect.Y, nLeadW, rcDest.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, leadRect.X, leadRect.Y, nLeadW, rcDest.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
 				}
 			}
 		}
@@ -173,8 +173,8 @@ namespace DravoTec.WinForms.Adornments
 		// =================================================================
 		private void DrawCorner(IGraphicsEx gx, BorderSection frameofs, Point ptPt, ImageAttributes ClrAttr)
 		{
-			ImageFrame adSrc = this.trailingLayer.bk(frameofs);
-			System.Drawing.Rectangle rcSrc = adSrc.a;
+			ImageFrame adSrc = this.trailingLayer.GetFrame(frameofs);
+			System.Drawing.Rectangle rcSrc = adSrc.Bounds;
 
 			// For right or bottom corners the anchor is the outer point, so the corner image is
 			// shifted back by its own size to end exactly at that point.
@@ -186,14 +186,14 @@ namespace DravoTec.WinForms.Adornments
 
 			System.Drawing.Rectangle rcDest = new System.Drawing.Rectangle(ptPt, rcSrc.Size);
 
-			gx.DrawImage((System.Drawing.Image)adSrc.b, rcDest, rcSrc.X, rcSrc.Y, rcSrc.Width, rcSrc.Height, GraphicsUnit.Pixel, ClrAttr);
+			gx.DrawImage((System.Drawing.Image)adSrc.Image, rcDest, rcSrc.X, rcSrc.Y, rcSrc.Width, rcSrc.Height, GraphicsUnit.Pixel, ClrAttr);
 		} //DrawCorner
 
 		public override void PaintCorners(ref PaintInfo pi, ref System.Drawing.Rectangle r)
 		{
 			// All four corners share one colour-mapping attributes object, which is disposed once
 			// they are drawn.
-			ImageAttributes ClrAttr = BorderRenderer.a(pi.adornmentInfo.clrExternal);
+			ImageAttributes ClrAttr = BorderRenderer.CreateColorMap(pi.adornmentInfo.clrExternal);
 			IGraphicsEx gx = pi.gx;
 
 			DrawCorner(gx, BorderSection.a7, new Point(0, 0), ClrAttr);
@@ -229,17 +229,17 @@ namespace DravoTec.WinForms.Adornments
 
 		public override System.Drawing.Size GetCornerSize(BorderSection ofs)
 		{
-			// When the leading layer's bk() is true, sizes are taken from the trailing layer
+			// When the leading layer has no images, sizes are taken from the trailing layer
 			// instead.
-			ImageLayer layer = this.leadingLayer.bk() ? this.trailingLayer : this.leadingLayer;
+			ImageLayer layer = this.leadingLayer.IsEmpty() ? this.trailingLayer : this.leadingLayer;
 
 			if ((int)ofs != 0)
 			{
-				ImageFrame frame = layer.bk(ofs);
-				if (frame.b == null)
-					return this.trailingLayer.bk(ofs).a.Size;
+				ImageFrame frame = layer.GetFrame(ofs);
+				if (frame.Image == null)
+					return this.trailingLayer.GetFrame(ofs).Bounds.Size;
 
-				return layer.bk(ofs).a.Size;
+				return layer.GetFrame(ofs).Bounds.Size;
 			}
 
 			BorderSection firstOfs;
@@ -281,8 +281,8 @@ namespace DravoTec.WinForms.Adornments
 					return new System.Drawing.Size(0, 0);
 			}
 
-			System.Drawing.Size szFirst = layer.bk(firstOfs).a.Size;
-			System.Drawing.Size szSecond = layer.bk(secondOfs).a.Size;
+			System.Drawing.Size szFirst = layer.GetFrame(firstOfs).Bounds.Size;
+			System.Drawing.Size szSecond = layer.GetFrame(secondOfs).Bounds.Size;
 
 			// An edge's thickness is the larger of its two adjacent corner images, taken per
 			// dimension, so corners of different sizes do not cut into the content.

@@ -364,7 +364,7 @@ namespace DravoTec.WinForms.Internal.Highlight
                     {
                         // The per-point attributes are looked up and compared by reference to the
                         // attributes held here.
-                        DravoTec.WinForms.PointAttributes value = this.chart.Points.a(p.Series, p.Point);
+                        DravoTec.WinForms.PointAttributes value = this.chart.Points.Find(p.Series, p.Point);
                         if (value == this.attributes)
                             return DravoTec.WinForms.HighlightState.Highlighted;
                         return DravoTec.WinForms.HighlightState.Dimmed;

@@ -228,7 +228,7 @@ internal sealed class AxisSettingsPage : AxisPageBase
         // Index 1 maps to 90 degrees, index 0 to 0 and any other index to 45, mirroring
         // LoadValues.
         axis.LabelAngle = (short)((index != 1) ? ((index != 0) ? 45 : 0) : 90);
-        chart.d(RepaintAll);
+        chart.Repaint(RepaintAll);
     }
 
     private void LoadValues()

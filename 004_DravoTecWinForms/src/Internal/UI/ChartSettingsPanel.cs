@@ -158,7 +158,7 @@ namespace DravoTec.WinForms.Internal.UI {
 			if (colorIndex != -1) {
 				chart.PlotAreaColor = ambient.GetPaletteColor(colorIndex);
 			}
-			chart.InvokeRepaint(RepaintFlags.Settings);
+			chart.Repaint(RepaintFlags.Settings);
 		}
 		void ConfigureControls() {
 			// ----- gui constraints

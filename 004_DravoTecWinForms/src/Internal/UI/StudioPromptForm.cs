@@ -14,7 +14,7 @@ namespace DravoTec.WinForms.Internal.UI
 
 		public StudioPromptForm(DravoTec.WinForms.Chart chart)
 		{
-			ResourceSet rs = chart.GetLayout("UI.DevStudioPrompt", typeof(ResourceSetOptimized));
+			ResourceSet rs = chart.LoadResourceSet("UI.DevStudioPrompt", typeof(ResourceSetOptimized));
 			ResourceFormLoader loader = new ResourceFormLoader(rs, typeof(StudioPromptForm));
 
 			ControlFactory.ApplyFormResources(loader, this);
