@@ -538,7 +538,6 @@ namespace SqlServerStandIn
         {
             string db = w[2].Name;
             if (db.Equals(Database, StringComparison.OrdinalIgnoreCase)) throw new TdsErrorException(3702, 16, "Cannot drop database \"" + db + "\" because it is currently in use.");
-            NpgsqlConnection.ClearAllPools();
             NonQuery("DROP DATABASE " + TSqlRewriter.PgName(db) + " WITH (FORCE)");
             Done(ctx, 0, false);
         }

@@ -25,6 +25,8 @@ namespace SqlServerStandIn
 
         public static void Install(Options o)
         {
+            // no pool: each session opens its own connection, so none outlives a restart of PostgreSQL
+            // (a pooled one would fail its first statement with 57P01 after that)
             o.PgConnectionString = new NpgsqlConnectionStringBuilder(o.PgConnectionString) { Pooling = false }.ConnectionString;
             var dbs = new List<string>();
             using (var c = new NpgsqlConnection(ConnectionString(o, "postgres")))
@@ -52,7 +54,6 @@ namespace SqlServerStandIn
                         "INSERT INTO sys.registry VALUES ('hkey_local_machine', 'software\\microsoft\\mssqlserver\\mssqlserver', 'loginmode', 'REG_DWORD', '1') ON CONFLICT DO NOTHING", c).ExecuteNonQuery();
                 }
             }
-            o.PgConnectionString = new NpgsqlConnectionStringBuilder(o.PgConnectionString) { Pooling = true }.ConnectionString;
             Log.Write("catalog installed into " + string.Join(", ", dbs));
         }
     }

@@ -33,6 +33,12 @@ fi
 [ -f "$run/ntlm_user" ] || echo "$(hostname | tr a-z A-Z):$(id -un):standin" > "$run/ntlm_user"
 
 if [ -f "$run/standin.pid" ] && kill -0 "$(cat "$run/standin.pid")" 2>/dev/null; then exit 0; fi
+# a stand-in that no pid file names (stop.sh can't stop it) would answer in place of this one
+if (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; then
+  echo "TCP port $port is taken by a process that $run/standin.pid does not name; stop it first:" >&2
+  ss -tlpn "sport = :$port" >&2
+  exit 1
+fi
 dotnet build "$here/SqlServerStandIn.csproj" -c Release --artifacts-path "$run/build" -o "$run/bin" -v q -nologo >"$run/build.log" 2>&1 || { cat "$run/build.log" >&2; exit 1; }
 TORRIRA_SQL_PORT="$port" TORRIRA_SQL_PG="Host=127.0.0.1;Port=$pgport;Username=postgres" TORRIRA_SQL_LOG="$run/standin.log" \
   nohup dotnet "$run/bin/SqlServerStandIn.dll" >>"$run/standin.out" 2>&1 < /dev/null 9>&- &

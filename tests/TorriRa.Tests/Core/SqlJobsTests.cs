@@ -86,6 +86,9 @@ namespace TorriRa.Tests.Core
             const string Key = "N'HKEY_LOCAL_MACHINE', N'Software\\Microsoft\\MSSQLServer\\MSSQLServer', N'LoginMode'";
             using (SqlConnection c = _server.Integrated())
                 new SqlCommand("EXEC xp_instance_regwrite " + Key + ", REG_DWORD, 1", c).ExecuteNonQuery();
+            // the core's connection setting names the same server (TORRIRA_SQL_SERVER may name another than its default)
+            object settings = typeof(SQLServerUtils).Assembly.GetType("TorriRa.Sdk.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings.GetType().GetProperty("Item", new[] { typeof(string) }).SetValue(settings, "Data Source=" + _server.DataSource + ";Integrated Security=True", new object[] { "ConnectionString" });
 
             Assert.True(SQLServerUtils.UpdateSQLServerAuthenticationMode());
             Assert.False(SQLServerUtils.UpdateSQLServerAuthenticationMode());
