@@ -247,7 +247,7 @@ namespace DravoTec.WinForms
 
 		private HighlightState GetHighlightState (SeriesMarkPainter painter, ref Color color, ref Color color2)
 		{
-			if (painter.m_modeHighlight == HighlightModes.Off)
+			if ((painter.m_modeHighlight & HighlightModes.On) == 0)
 				return HighlightState.Never;
 
 			bool dimmed = false;

@@ -15,17 +15,29 @@ namespace DravoTec.WinForms
 		/// Creates an axis along Y or X. The main axis of a collection sits on the near side; any
 		/// other axis on the far side.
 		/// </summary>
+		/// <summary>
+		/// A new axis scales itself, starts at zero, lays its labels out to fit and rounds its
+		/// automatic step to a whole number of tens (1, 2, 5 ...).
+		/// </summary>
+		const double UnsetMax = -1.79769313486231E+308;
+
+		const AxisStyles DefaultStyles = AxisStyles.AutoScale | AxisStyles.ForceZero | AxisStyles.AutoLabelLayout | AxisStyles.RoundStep;
+
 		internal Axis(bool isYAxis, bool ambientIsMain)
 		{
 			this.isYAxis = isYAxis;
 			axisLine = new Line(null, ElementColor.Line);
 			valueFormat = new ValueFormat();
 			position = ambientIsMain ? AxisPosition.Near : AxisPosition.Far;
-			axisStyles = AxisStyles.AutoScale | AxisStyles.ForceZero | AxisStyles.AutoLabelLayout;
+			axisStyles = DefaultStyles;
 			baseValue = dataMin = double.MaxValue;
-			defaultMax = dataMax = double.MinValue;
+			// The same unset marker the Max setter and ResetScale store.
+			defaultMax = dataMax = UnsetMax;
 			minorUnit = labelStep2 = labelStep = 1d;
 			extent = double.NaN;
+			// Labels are laid out one and a half label heights apart, so neighbouring labels on
+			// a vertical axis keep a gap between them.
+			lastPhysical = 1.5d;
 			Grids.Major.Visible = isYAxis;
 		}
 
@@ -57,9 +69,9 @@ namespace DravoTec.WinForms
 
 		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
-			axisStyles = (AxisStyles) persist.Serialize("Style", axisStyles, AxisStyles.AutoScale | AxisStyles.ForceZero | AxisStyles.AutoLabelLayout);
+			axisStyles = (AxisStyles) persist.Serialize("Style", axisStyles, DefaultStyles);
 			persist.Serialize("Min", ref baseValue, double.MaxValue);
-			persist.Serialize("Max", ref defaultMax, double.MinValue);
+			persist.Serialize("Max", ref defaultMax, UnsetMax);
 			persist.Serialize("Step", ref innerSpacing, 0d);
 			persist.Serialize("MinorStep", ref autoStep, 0d);
 			persist.Serialize("LogBase", ref logBase, 0d);
@@ -204,6 +216,9 @@ namespace DravoTec.WinForms
 				return;
 			ApplyAutoScale(scaleInfo);
 			ResetScrollRange();
+			// The points of a category axis are whole numbers, so its labels are never closer
+			// than one point apart.
+			minimumStep = ShouldMeasureRange(scaleInfo.m_bUseXData) ? 1d : 0d;
 			LayoutLabels(scaleInfo, gx, length, true);
 			Recalculate(scaleInfo, length, true);
 			SetScaleFactor(length, true);

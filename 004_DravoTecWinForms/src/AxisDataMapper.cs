@@ -82,9 +82,10 @@ namespace DravoTec.WinForms
 
 		/// <summary>
 		/// Distance to the next label or tick. For a data-driven axis it is the distance to the
-		/// next stored value, and a_next receives that value; otherwise a_delta is returned and
-		/// a_next moves on by it. The first call of a pass (first) only reports the offset to the
-		/// first position.
+		/// next stored value, and a_next receives the stored value of the current position (the
+		/// value the current label shows); otherwise a_delta is returned and a_next, the label of
+		/// the current position, is left as it is. The first call of a pass (first) only reports
+		/// the offset to the first position.
 		/// </summary>
 		protected double StepForward(bool first, double a_delta, ref double a_next)
 		{
@@ -94,17 +95,15 @@ namespace DravoTec.WinForms
 					return 0;
 				int count = PointCount;
 				double current = cachedValue;
+				a_next = current;
 				position++;
 				while (position < count && data[dimension, position] <= current)
 					position++;
 				if (position >= count)
 					return a_delta;
 				cachedValue = data[dimension, position];
-				a_next = cachedValue;
 				return cachedValue - current;
 			}
-			if (!first)
-				a_next += a_delta;
 			return a_delta;
 		}
 	}

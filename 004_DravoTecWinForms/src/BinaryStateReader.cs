@@ -199,10 +199,13 @@ namespace DravoTec.WinForms
 			byte kind = this.reader.ReadByte();
 			if (kind == 2)
 			{
-				value = this.Ensure(value, this.ReadTypeInfo(flags, coreName, value));
+				Type type = this.ReadTypeInfo(flags, coreName, value);
+				value = this.Ensure(value, type);
 				this.Register(value, id);
 				typed = true;
-				this.ReadEnumerable(value);
+				// The writer writes no items for an object that is not enumerable.
+				if (value is System.Collections.IEnumerable || (value == null && type != null && typeof(System.Collections.IEnumerable).IsAssignableFrom(type)))
+					this.ReadEnumerable(value);
 				kind = this.reader.ReadByte();
 			}
 			if (kind == 4)

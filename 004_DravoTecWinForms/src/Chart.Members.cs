@@ -394,6 +394,9 @@ namespace DravoTec.WinForms
 		/// </summary>
 		void UpdateScale(IGraphicsEx gx, bool reset, ref Rectangle rect)
 		{
+			// Data changed since the last scale is taken in first, so the scale counts the same
+			// series and points as the data it lays out.
+			ProcessPendingUpdates(false);
 			if (reset)
 				scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale;
 			scaleInfo.PaintScale(gx, scaleInfo.IsPrinting, ref rect, 0);
@@ -430,6 +433,21 @@ namespace DravoTec.WinForms
 		#region Painting
 
 		/// <summary>
+		/// The window is created without a caption: <see cref="Text"/> is always null, which some
+		/// window systems (Mono's X11 driver) do not accept as a caption.
+		/// </summary>
+		protected override CreateParams CreateParams
+		{
+			get
+			{
+				CreateParams cp = base.CreateParams;
+				if (cp.Caption == null)
+					cp.Caption = string.Empty;
+				return cp;
+			}
+		}
+
+		/// <summary>
 		/// Paints the plot area: the background, the panes and the axes behind the series, the
 		/// series, then the axes in front of them.
 		/// </summary>
@@ -452,19 +470,27 @@ namespace DravoTec.WinForms
 				bool axes = (scaleInfo.m_dwTypeProp & GalleryProp.Axis) != 0;
 				Rectangle[] margins = scaleInfo.GetMarginsArray();
 				const AxisPaint Parts = AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid;
+				// The back pass paints the axes behind the series and reports, with After set,
+				// the parts (such as grids in front) that are painted again over the series.
+				AxisPaint front = AxisPaint.None;
 				if (axes)
 				{
 					panes.PaintAdornments(painter, plotAreaBackground, true);
-					panes.GetAxisPaint(painter, margins, Parts | AxisPaint.Before);
-					axesX.PaintAxes(painter, margins, Parts | AxisPaint.Before);
+					front |= panes.GetAxisPaint(painter, margins, Parts | AxisPaint.Before);
+					front |= axesX.PaintAxes(painter, margins, Parts | AxisPaint.Before);
 				}
 				if (hasSeries)
 					painter.PaintMarkers();
-				if (axes)
+				if (axes && (front & AxisPaint.After) != 0)
 				{
-					panes.GetAxisPaint(painter, margins, Parts | AxisPaint.After);
-					axesX.PaintAxes(painter, margins, Parts | AxisPaint.After);
+					front &= Parts;
+					panes.GetAxisPaint(painter, margins, front | AxisPaint.After);
+					axesX.PaintAxes(painter, margins, front | AxisPaint.After);
 				}
+				// The titles are drawn last, in the strips the layout left for them around the
+				// plot area.
+				if (titles != null)
+					titles.ResetHighlight(painter, margins);
 			}
 			finally
 			{
@@ -614,12 +640,52 @@ namespace DravoTec.WinForms
 		/// </summary>
 		void DrawTo(Graphics graphics, Rectangle bounds)
 		{
+			// Pending data changes are committed first; then the frame lays its bars out for
+			// the bounds, paints background, border and bars, and has the chart paint its area
+			// (IFrameClient.PaintClient), the way the printer does a page.
+			ProcessPendingUpdates(true);
+			// A chart that was never sized (not on a form) takes the size of the image while it
+			// draws, so its panes and axes are laid out for it.
+			Size oldSize = Size;
+			bool resized = Width <= 0 || Height <= 0;
+			if (resized)
+				Size = bounds.Size;
+			// A chart never shown has not been resized yet, and its frame lays nothing out until
+			// it knows it has a size.
+			frame.HasSize = true;
+			try
+			{
+				DrawFrame(graphics, bounds);
+			}
+			finally
+			{
+				if (resized)
+					Size = oldSize;
+			}
+		}
+
+		void DrawFrame(Graphics graphics, Rectangle bounds)
+		{
 			GraphicsEx gx = new GraphicsEx(graphics);
 			Rectangle rect = bounds;
-			PaintBar paintBar = frame.Paint(gx, ref rect, PaintBar.Export | (PaintBar) 18);
+			// Client and Borders make the bars (legend, titles, tool bar) paint their contents
+			// into the image too.
+			const PaintBar paintBar = PaintBar.Export | PaintBar.Chart | PaintBar.Legends | PaintBar.Background
+				| PaintBar.Border | PaintBar.PaintContents | PaintBar.Client | PaintBar.ClientBasic | PaintBar.Borders;
+			LayoutFlag layoutPaint, layoutReset;
+			frame.BeginPaint(gx, ref rect, paintBar, out layoutPaint, out layoutReset);
 			scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale;
-			PaintChartArea(paintBar | PaintBar.Export, gx, ref rect);
-			scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale;
+			try
+			{
+				frame.DoPaint(gx, ref rect, paintBar, layoutPaint);
+			}
+			finally
+			{
+				// The layout goes back to the control's own size, and the scale is worked out
+				// again for it on the next paint.
+				frame.EndPaint(gx, layoutReset);
+				scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale;
+			}
 		}
 
 		#endregion
@@ -636,13 +702,11 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// The colors of the chart, its palette, and the border and backgrounds.
+		/// The palette of the chart and its border and backgrounds (the colors themselves are
+		/// stored with the styles, before this section).
 		/// </summary>
 		void SerializeColors(bool writing, IPersistBase persist, bool templateMode)
 		{
-			backColorAmbient.Serialize("BackColor", writing, persist);
-			plotAreaColorAmbient.Serialize("PlotAreaColor", writing, persist);
-			foreColorAmbient.Serialize("ForeColor", writing, persist);
 			string paletteName = palette.Name;
 			persist.Serialize("Palette", ref paletteName);
 			if (!writing && paletteName != null && paletteName != palette.Name)
@@ -685,18 +749,20 @@ namespace DravoTec.WinForms
 		/// </summary>
 		void SerializeDockableBars(bool writing, IPersistBase persist, bool templateMode)
 		{
+			// Loaded bars join the frame without a layout pass: the rest of the chart is still
+			// being read, and the layout follows once loading is done.
 			LegendBox oldLegend = legendBox;
 			legendBox = (LegendBox) persist.Serialize("LegendBox", legendBox, "LegendBox", ObjFlags.AllowNull);
 			if (!writing && legendBox != null && legendBox != oldLegend)
-				AddBar(legendBox);
+				frame.Add(legendBox, IsDesignMode);
 			DataGrid oldGrid = dataGrid;
 			dataGrid = (DataGrid) persist.Serialize("DataGrid", dataGrid, "DataGrid", ObjFlags.AllowNull);
 			if (!writing && dataGrid != null && dataGrid != oldGrid)
-				AddBar(dataGrid);
+				frame.Add(dataGrid, IsDesignMode);
 			ToolBar oldToolBar = primaryToolBar;
 			primaryToolBar = (ToolBar) persist.Serialize("ToolBar", primaryToolBar, "ToolBar", ObjFlags.AllowNull);
 			if (!writing && primaryToolBar != null && primaryToolBar != oldToolBar)
-				AddBar(primaryToolBar);
+				frame.Add(primaryToolBar, IsDesignMode);
 		}
 
 		/// <summary>

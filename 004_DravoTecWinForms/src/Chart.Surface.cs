@@ -127,6 +127,8 @@ namespace DravoTec.WinForms
 				{
 					EnsureCommands(true, true, false);
 					primaryToolBar = new ToolBar(this);
+					// A new tool bar gets the standard buttons over the chart's commands.
+					CommandHelper.ConfigureToolBar(commandCollection, primaryToolBar, false, false);
 					AddBar(primaryToolBar);
 				}
 				return primaryToolBar;
@@ -151,7 +153,9 @@ namespace DravoTec.WinForms
 		{
 			get
 			{
-				EnsureCommands(true, false, false);
+				// Only creates (and then initializes) the collection when there is none yet;
+				// initializing reads this property, so it must not initialize again.
+				EnsureCommands(false, false, false);
 				return commandCollection;
 			}
 		}

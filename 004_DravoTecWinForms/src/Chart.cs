@@ -263,8 +263,10 @@ namespace DravoTec.WinForms
 			// collections are freed.
 			this.HandleUIObject(null);
 
-			if (scaleInfo.m_engine3D != null)
-				((IDisposable)scaleInfo.m_engine3D).Dispose();
+			// The 3D engine is released only when it holds something to release.
+			IDisposable engine = scaleInfo.m_engine3D as IDisposable;
+			if (engine != null)
+				engine.Dispose();
 
 			((IDisposable)axesX).Dispose();
 			((IDisposable)panes).Dispose();

@@ -117,6 +117,9 @@ namespace DravoTec.WinForms
 					if (m_pointCount != 0)
 						m_xyDist = DrawingHelpers.Identity(m_rcChart.Width / m_pointCount);
 					m_engine3D.Resize(ref m_rcControl, 0, DrawingHelpers.MultiplyDivide(m_rcChart.Width, tx.m_nDepthVal, 100), m_nDepth);
+					// Galleries without axes (pie, pyramid) still paint every series and point.
+					if (m_data.Y.HasData)
+						this.ComputeDrawOrder(tx, m_firstSeries, m_lastSeries);
 					tx.EndPaint();
 					return false;
 				}
@@ -700,6 +703,9 @@ namespace DravoTec.WinForms
 			if ((m_pendingUpdates & DravoTec.WinForms.Internal.RepaintFlags.SeriesOrder) != 0)
 			{
 				m_pendingUpdates &= ~DravoTec.WinForms.Internal.RepaintFlags.SeriesOrder;
+				// The series list follows the data's series count first, as the legend does, so
+				// there is one entry per series below.
+				chart.Series.SyncWithData(m_data);
 				// Series are renumbered 0..n-1 in collection order. nOrder maps each new position
 				// to the old index, and the data is reordered only if some series moved.
 				int[] nOrder = new int[m_seriesCount];

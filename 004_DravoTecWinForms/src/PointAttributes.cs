@@ -182,12 +182,25 @@ namespace DravoTec.WinForms
 		protected void SerializeAttributes(bool saving, IPersistBase persist)
 		{
 			AttributesBase defaults = new AttributesBase();
+			// A named (XML) store can tell whether a value was written; a binary stream has no
+			// names, so there each code is preceded by whether it is present.
+			bool named = (persist.Flags & (PersFlags) 2) != 0;
 			foreach (AttributeCode code in Enum.GetValues(typeof(AttributeCode)))
 			{
 				string name = code.ToString();
 				object value = GetAttribute(code, false);
-				if (saving ? value == null : !persist.CanSerialize(name))
-					continue;
+				if (named)
+				{
+					if (saving ? value == null : !persist.CanSerialize(name))
+						continue;
+				}
+				else
+				{
+					bool present = value != null;
+					persist.Serialize(name + "_Set", ref present, false);
+					if (!present)
+						continue;
+				}
 				switch (code)
 				{
 					case AttributeCode.Link:

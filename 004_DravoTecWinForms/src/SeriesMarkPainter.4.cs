@@ -42,6 +42,11 @@ namespace DravoTec.WinForms
 			else
 				m_zWidth = m_zDist * m_attributesThis.volume / 100;
 
+			// Each point gets the scale's slot width; its marker (a bar) takes the volume
+			// percentage of it, e.g. a 60 px slot at volume 75 gives a 45 px bar.
+			m_xyDist = m_scaleInfo.m_xyDist;
+			m_xyWidth = m_xyDist * m_attributesThis.volume / 100;
+
 			if (!dataSeries.ShouldSerializePoint())
 				this.LayoutPointLabels(false);
 		}

@@ -28,7 +28,11 @@ namespace DravoTec.WinForms {
 			m_bConnectedMarkers=m_bConnected && ((m_dwTypeProp & GalleryProp.Marker)!=0);
 			// Stacked and percentage types accumulate per value; Stacked100 additionally replaces
 			// values with percentages.
-			m_nAccumulate=(((m_dwTypeProp & GalleryProp.Stacked)!=0 || (m_dwTypeProp & GalleryProp.Percentage)!=0) ? ACCUMFLAG.PerValue : 0);
+			// GalleryProp.Stacked only says the gallery can stack; values add up only while the
+			// series really are stacked.
+			AttributesBase stackSource=m_attributesThis!=null ? m_attributesThis : baseAttributes;
+			bool stackedNow=stackSource.stacked!=Stacked.No || m_scaleInfo.m_multiStacked;
+			m_nAccumulate=((((m_dwTypeProp & GalleryProp.Stacked)!=0 && stackedNow) || (m_dwTypeProp & GalleryProp.Percentage)!=0) ? ACCUMFLAG.PerValue : 0);
 			if((m_attributesThis!=null && m_attributesThis.stacked==Stacked.Stacked100) || baseAttributes.stacked==Stacked.Stacked100) {
 				m_nAccumulate|=ACCUMFLAG.PerValue | ACCUMFLAG.ReplacePercentage;
 			}

@@ -33,12 +33,24 @@ namespace DravoTec.WinForms
 			m_firstPoint = si.m_firstPoint;
 			m_lastPoint = si.m_lastPoint;
 			m_pointSign = si.m_pointSign < 0 ? -1 : 1;
+			// Galleries with axes map values through the axes' scaled ranges (LayoutMarks).
+			m_bAxis = (si.m_dwTypeProp & GalleryProp.Axis) != 0;
+			// Galleries without axes (radar, pie) still read the value range of the scale.
+			if (!m_bAxis && m_axisY != null && m_axisX != null)
+			{
+				m_axisY.GetScaledRange(out m_minY, out m_maxY, true);
+				m_axisX.GetScaledRange(out m_minX, out m_maxX, true);
+			}
 			m_minYPix = si.m_minYPix;
 			m_maxYPix = si.m_maxYPix;
 			m_minXPix = si.m_minXPix;
 			m_maxXPix = si.m_maxXPix;
 			if (ShouldUsePanes())
+			{
 				paneOffsets = dataSeries.Panes;
+				// Each pane keeps its own side and cluster position while others paint.
+				clusterInfos = new ClusterInfo[paneOffsets.Count];
+			}
 
 			int points = si.m_pointCount == 0 ? 0 : Math.Abs(m_lastPoint - m_firstPoint) + 1;
 			int series = si.m_seriesCount == 0 ? 0 : Math.Abs(m_lastSeries - m_firstSeries) + 1;
@@ -104,6 +116,10 @@ namespace DravoTec.WinForms
 				return;
 			m_rcChart = (Rectangle) m_scaleInfo.m_rcChart;
 			m_engine3D = use3D ? m_scaleInfo.m_engine3D : Engine3D.CreatePlain();
+			// The item is laid out like a series of the chart: one depth slot at least.
+			m_nDepth = Math.Max(1, m_scaleInfo.m_nDepth);
+			m_nSideBySide = Math.Max(1, m_scaleInfo.m_nSideBySide);
+			m_bAxis = (m_scaleInfo.m_dwTypeProp & GalleryProp.Axis) != 0;
 			if (baseAttributes != null)
 			{
 				cloneAttributes = baseAttributes.GetClone();

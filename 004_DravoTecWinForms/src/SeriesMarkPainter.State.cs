@@ -2,6 +2,7 @@ namespace DravoTec.WinForms
 {
 	using System.Drawing;
 	using DravoTec.WinForms.Internal;
+	using DravoTec.WinForms.Internal.Highlight;
 
 	internal sealed partial class SeriesMarkPainter : PaintMarkBase
 	{
@@ -82,12 +83,19 @@ namespace DravoTec.WinForms
 			m_culture = ((IAmbient) chart).Culture;
 			m_scaleInfo = ((IAmbient) chart).ScaleInfo;
 			m_engine3D = m_scaleInfo.m_engine3D;
+			// Items drawn without a series pass (legend keys, data grid) are laid out like one
+			// series of the chart: at least one depth slot and one side.
+			m_nDepth = System.Math.Max(1, m_scaleInfo.m_nDepth);
+			m_nSideBySide = System.Math.Max(1, m_scaleInfo.m_nSideBySide);
 			baseAttributes = chart.AllSeries.Attributes;
 			// Per-series attributes are built on a copy so the chart's own stay untouched.
 			cloneAttributes = baseAttributes.GetClone();
 			m_attributesThis = baseAttributes;
 			m_axisX = chart.AxisX;
 			m_axisY = chart.AxisY;
+			// What is highlighted is asked of the chart's highlight manager while it is on.
+			m_highlightManager = ((IAmbient) chart).HighlightManager;
+			m_modeHighlight = m_highlightManager == null ? HighlightModes.None : m_highlightManager.Mode;
 		}
 
 		/// <summary>

@@ -336,18 +336,23 @@ namespace DravoTec.WinForms.Internal
 		}
 
 		/// <summary>
-		/// Draws the segment of an area from one point to the next: a slanted band whose front runs
-		/// from height <paramref name="heightFrom"/> at the first point to <paramref name="heightTo"/>
-		/// at the second, down to the base given by the points' y.
+		/// Draws the segment of an area from one point to the next: a quadrilateral whose top runs
+		/// from <paramref name="from"/> to <paramref name="heightTo"/> below it at the second point,
+		/// and whose base runs from <paramref name="heightFrom"/> below <paramref name="to"/> at
+		/// the first point to <paramref name="to"/>.
 		/// </summary>
 		public void Trapezoid(IGraphicsEx gx, Point3D from, Point3D to, Brush brush, Pen pen, Brush clippedBrush, Face faces, Flag3D flags, int heightFrom, int heightTo)
 		{
+			// from is the top corner at the start, to the bottom corner at the end; the top at the
+			// end lies heightTo below from.y and the bottom at the start heightFrom below to.y.
+			int topTo = from.y + heightTo;
+			int bottomFrom = to.y + heightFrom;
 			Point3D[] front = new Point3D[]
 			{
-				new Point3D(from.x, heightFrom, from.z),
-				new Point3D(to.x, heightTo, from.z),
-				new Point3D(to.x, to.y, from.z),
 				new Point3D(from.x, from.y, from.z),
+				new Point3D(to.x, topTo, from.z),
+				new Point3D(to.x, to.y, from.z),
+				new Point3D(from.x, bottomFrom, from.z),
 			};
 			if (Enabled && from.z != to.z)
 			{
@@ -356,14 +361,14 @@ namespace DravoTec.WinForms.Internal
 				{
 					Point3D[] roof = new Point3D[]
 					{
-						new Point3D(from.x, heightFrom, from.z), new Point3D(to.x, heightTo, from.z),
-						new Point3D(to.x, heightTo, to.z), new Point3D(from.x, heightFrom, to.z),
+						new Point3D(from.x, from.y, from.z), new Point3D(to.x, topTo, from.z),
+						new Point3D(to.x, topTo, to.z), new Point3D(from.x, from.y, to.z),
 					};
 					Plane(gx, roof, 4, top, pen);
 				}
 				if ((faces & Face.Right) != 0 && IsVisible(1, 0, 0, out normal))
 					using (Brush side = ShadeBrush(brush, false))
-						Plane(gx, new Point3D[] { new Point3D(to.x, heightTo, from.z), new Point3D(to.x, heightTo, to.z), new Point3D(to.x, to.y, to.z), new Point3D(to.x, to.y, from.z) }, 4, side, pen);
+						Plane(gx, new Point3D[] { new Point3D(to.x, topTo, from.z), new Point3D(to.x, topTo, to.z), new Point3D(to.x, to.y, to.z), new Point3D(to.x, to.y, from.z) }, 4, side, pen);
 			}
 			Point[] pts = ProjectAll(front, 4);
 			gx.FillPolygon(brush, pts);

@@ -1,0 +1,204 @@
+using System;
+using System.Drawing;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using DravoTec.WinForms;
+using Xunit;
+
+namespace TorriRa.Tests.WinFormsChart
+{
+    /// <summary>
+    /// Chart settings persistence (XML) and axis scales (logarithmic and dates).
+    /// </summary>
+    public class ChartPersistenceAndScaleTests
+    {
+        static DravoTec.WinForms.Chart NewChart()
+        {
+            // The designer's ChartControl sets up charts the same way: the deployment key it
+            // passes is empty.
+            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
+            return new DravoTec.WinForms.Chart();
+        }
+
+        static byte[] ExportXml(DravoTec.WinForms.Chart chart)
+        {
+            MemoryStream stream = new MemoryStream();
+            chart.Export(FileFormat.Xml, stream);
+            return stream.ToArray();
+        }
+
+        [Fact]
+        public void XmlExportAndImportKeepTheChartSettings()
+        {
+            DravoTec.WinForms.Chart source = NewChart();
+            source.AllSeries.Gallery = Gallery.Bar;
+            source.View3D.AngleX = 25;
+            source.AxisY.LogBase = 10;
+            source.AxisY.LabelsFormat.Decimals = 3;
+            source.PlotAreaColor = Color.FromArgb(255, 16, 32, 48);
+
+            DravoTec.WinForms.Chart target = NewChart();
+            target.Import(FileFormat.Xml, new MemoryStream(ExportXml(source)));
+
+            Assert.Equal(Gallery.Bar, target.AllSeries.Gallery);
+            Assert.Equal(25, target.View3D.AngleX);
+            Assert.Equal(10d, target.AxisY.LogBase);
+            Assert.Equal(3, target.AxisY.LabelsFormat.Decimals);
+            Assert.Equal(Color.FromArgb(255, 16, 32, 48).ToArgb(), target.PlotAreaColor.ToArgb());
+        }
+
+        [Fact]
+        public void BinaryExportAndImportKeepTheSettingsAndTheData()
+        {
+            DravoTec.WinForms.Chart source = NewChart();
+            source.AllSeries.Gallery = Gallery.Bar;
+            source.View3D.Enabled = true;
+            source.Data.Series = 2;
+            source.Data.Points = 3;
+            source.Data[1, 2] = 42.5;
+            MemoryStream stream = new MemoryStream();
+            source.Export(FileFormat.Binary, stream);
+
+            DravoTec.WinForms.Chart target = NewChart();
+            target.Import(FileFormat.Binary, new MemoryStream(stream.ToArray()));
+
+            Assert.Equal(Gallery.Bar, target.AllSeries.Gallery);
+            Assert.True(target.View3D.Enabled);
+            Assert.Equal(2, target.Data.Series);
+            Assert.Equal(3, target.Data.Points);
+            Assert.Equal(42.5, target.Data[1, 2]);
+        }
+
+        [Fact]
+        public void XmlExportWritesOnlySettingsThatDifferFromTheirDefaults()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            XmlDocument plain = new XmlDocument();
+            plain.Load(new MemoryStream(ExportXml(chart)));
+            Assert.Null(plain.DocumentElement.SelectSingleNode("//LOGBASE"));
+
+            chart.AxisY.LogBase = 10;
+            XmlDocument changed = new XmlDocument();
+            changed.Load(new MemoryStream(ExportXml(chart)));
+            Assert.Equal("10", changed.DocumentElement.SelectSingleNode("//LOGBASE").InnerText);
+        }
+
+        [Fact]
+        public void LogarithmicAxisSnapsToPowersAndSpacesDecadesEvenly()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            chart.Data.Series = 1;
+            chart.Data.Points = 4;
+            chart.Data[0, 0] = 3;
+            chart.Data[0, 1] = 40;
+            chart.Data[0, 2] = 120;
+            chart.Data[0, 3] = 350;
+            Axis axis = chart.AxisY;
+            axis.Style &= ~AxisStyles.ForceZero;
+            axis.LogBase = 10;
+
+            // Painting scales the axis from the data and lays it out over the chart's size.
+            chart.Size = new Size(400, 300);
+            chart.Export(FileFormat.Bitmap, new MemoryStream());
+
+            Assert.Equal(1d, axis.Min, 9);
+            Assert.Equal(1000d, axis.Max, 9);
+            int decade1 = Math.Abs(axis.ValueToPixel(10) - axis.ValueToPixel(1));
+            int decade2 = Math.Abs(axis.ValueToPixel(100) - axis.ValueToPixel(10));
+            int decade3 = Math.Abs(axis.ValueToPixel(1000) - axis.ValueToPixel(100));
+            Assert.True(decade1 > 10);
+            Assert.InRange(decade2 - decade1, -1, 1);
+            Assert.InRange(decade3 - decade1, -1, 1);
+            Assert.InRange(axis.PixelToValue(axis.ValueToPixel(100)), 90d, 110d);
+        }
+
+        [Fact]
+        public void LinearAxisRoundsItsRangeToTheFirstPowerOfTenThatFits()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            Axis axis = chart.AxisY;
+            axis.Style &= ~AxisStyles.ForceZero;
+            axis.Min = 3;
+            axis.Max = 347;
+            axis.AdjustScale();
+            // Hundreds would give 0..400, more than 1.1 times the data range, so tens are used.
+            Assert.Equal(0d, axis.Min, 9);
+            Assert.Equal(350d, axis.Max, 9);
+        }
+
+        [Fact]
+        public void BindingATableFillsTheDataAndNamesSeriesAfterItsColumns()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            DataTable table = new DataTable("Sales");
+            table.Columns.Add("Month", typeof(string));
+            table.Columns.Add("Sales", typeof(double));
+            table.Columns.Add("Costs", typeof(int));
+            table.Rows.Add("Jan", 10.5, 3);
+            table.Rows.Add("Feb", 20d, 4);
+
+            chart.DataSourceSettings.DataSource = table;
+
+            Assert.Equal(2, chart.Data.Series);
+            Assert.Equal(2, chart.Data.Points);
+            Assert.Equal(10.5, chart.Data[0, 0]);
+            Assert.Equal(4d, chart.Data[1, 1]);
+            Assert.Equal("Costs", chart.Series[1].Text);
+            Assert.Equal("Feb", chart.AxisX.Labels[1]);
+        }
+
+        static object DateScale(Axis axis)
+        {
+            Type type = typeof(DravoTec.WinForms.Chart).Assembly.GetType("DravoTec.WinForms.DateTimeScale", true);
+            return Activator.CreateInstance(type, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { axis, null, 0 }, null);
+        }
+
+        [Fact]
+        public void DateAxisPlacesMonthlyLabelsOnMonthEnds()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            Axis axis = chart.AxisX;
+            axis.LabelsFormat.Format = AxisFormat.Date;
+            axis.Style |= AxisStyles.AutoFirstLabel;
+            object scale = DateScale(axis);
+            Type type = scale.GetType();
+
+            double min = new DateTime(2020, 1, 10).ToOADate();
+            double max = new DateTime(2020, 12, 31).ToOADate();
+            object[] first = { min, max, 30d, false };
+            double offset = (double)type.GetMethod("GetDateLabelPosition").Invoke(scale, first);
+            Assert.Equal(new DateTime(2020, 1, 31), DateTime.FromOADate(min + offset));
+
+            double label = min + offset;
+            object[] next = { label, max, null, null, label };
+            double step = (double)type.GetMethod("GetDateTickPosition").Invoke(scale, next);
+            Assert.Equal(new DateTime(2020, 2, 29), DateTime.FromOADate(label + step));
+        }
+
+        [Fact]
+        public void DateAxisRoundsStepsToCalendarUnits()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            Axis axis = chart.AxisX;
+            axis.LabelsFormat.Format = AxisFormat.Date;
+            object scale = DateScale(axis);
+            MethodInfo compute = scale.GetType().GetMethod("ComputeDateTicks");
+
+            object[] days = { 500d, 100d, 0d };
+            compute.Invoke(scale, days);
+            Assert.Equal(180d, (double)days[1]);
+
+            object[] years = { 5000d, 800d, 0d };
+            compute.Invoke(scale, years);
+            Assert.Equal(365d * 3, (double)years[1]);
+            Assert.Equal(365d, (double)years[2]);
+
+            // Without a time format, steps under a day become one day.
+            object[] hours = { 2d, 0.1d, 0d };
+            compute.Invoke(scale, hours);
+            Assert.Equal(1d, (double)hours[1]);
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using System;
+using System.Drawing;
+using System.IO;
+using DravoTec.WinForms;
+using Xunit;
+
+namespace TorriRa.Tests.WinFormsChart
+{
+    /// <summary>
+    /// The galleries draw the chart's data into a bitmap (Export(FileFormat.Bitmap)); run under
+    /// Mono with a display (xvfb-run), since a Chart is a Windows Forms control.
+    /// </summary>
+    public class GalleryDrawingTests
+    {
+        static readonly Color First = Color.FromArgb(255, 200, 0, 0);
+        static readonly Color Second = Color.FromArgb(255, 0, 0, 200);
+
+        /// <summary>
+        /// Two series of four points, 2 3 4 5 and 4 6 8 10, each in its own solid colour.
+        /// </summary>
+        static DravoTec.WinForms.Chart NewChart(Gallery gallery)
+        {
+            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
+            DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
+            chart.Size = new Size(400, 300);
+            chart.Data.Series = 2;
+            chart.Data.Points = 4;
+            for (int s = 0; s < 2; s++)
+                for (int p = 0; p < 4; p++)
+                    chart.Data.Y[s, p] = (s + 1) * (p + 2);
+            chart.Series[0].Color = First;
+            chart.Series[1].Color = Second;
+            chart.Gallery = gallery;
+            return chart;
+        }
+
+        static Bitmap Draw(DravoTec.WinForms.Chart chart)
+        {
+            MemoryStream stream = new MemoryStream();
+            chart.Export(FileFormat.Bitmap, stream);
+            stream.Position = 0;
+            return new Bitmap(stream);
+        }
+
+        static int Count(Bitmap bitmap, Color color)
+        {
+            int count = 0;
+            for (int y = 0; y < bitmap.Height; y++)
+                for (int x = 0; x < bitmap.Width; x++)
+                    if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
+                        count++;
+            return count;
+        }
+
+        [Fact]
+        public void BarAndLineGalleriesDrawTheSameDataDifferently()
+        {
+            using (Bitmap bars = Draw(NewChart(Gallery.Bar)))
+            using (Bitmap lines = Draw(NewChart(Gallery.Lines)))
+            {
+                Assert.Equal(bars.Size, lines.Size);
+                int different = 0;
+                for (int y = 0; y < bars.Height; y++)
+                    for (int x = 0; x < bars.Width; x++)
+                        if (bars.GetPixel(x, y).ToArgb() != lines.GetPixel(x, y).ToArgb())
+                            different++;
+                Assert.True(different > 2000, "only " + different + " pixels differ");
+
+                // Bars fill the area under the values; lines only trace them.
+                int barPixels = Count(bars, Second);
+                int linePixels = Count(lines, Second);
+                Assert.True(barPixels > 3000, "bars of the second series: " + barPixels);
+                Assert.True(linePixels > 0 && linePixels < barPixels / 4, "line of the second series: " + linePixels);
+            }
+        }
+
+        [Fact]
+        public void TallerValuesDrawTallerBars()
+        {
+            // The second series is twice the first, so its bars cover about twice the pixels.
+            using (Bitmap bars = Draw(NewChart(Gallery.Bar)))
+            {
+                double ratio = (double) Count(bars, Second) / Count(bars, First);
+                Assert.InRange(ratio, 1.7, 2.3);
+            }
+        }
+
+        [Fact]
+        public void PieGivesEveryPointItsOwnSlice()
+        {
+            DravoTec.WinForms.Chart chart = NewChart(Gallery.Pie);
+            chart.Data.Series = 1;
+            chart.Series[0].Color = Color.Empty;
+            using (Bitmap pie = Draw(chart))
+            using (Bitmap bars = Draw(NewChart(Gallery.Bar)))
+            {
+                // A 4-point pie shows four colours of the palette, each over a sizeable slice.
+                var colours = new System.Collections.Generic.Dictionary<int, int>();
+                for (int y = 0; y < pie.Height; y++)
+                    for (int x = 0; x < pie.Width; x++)
+                    {
+                        int argb = pie.GetPixel(x, y).ToArgb();
+                        int n;
+                        colours.TryGetValue(argb, out n);
+                        colours[argb] = n + 1;
+                    }
+                int slices = 0;
+                foreach (var pair in colours)
+                {
+                    Color c = Color.FromArgb(pair.Key);
+                    bool grey = Math.Abs(c.R - c.G) < 12 && Math.Abs(c.G - c.B) < 12;
+                    if (!grey && pair.Value > 500)
+                        slices++;
+                }
+                Assert.True(slices >= 4, "slices: " + slices);
+                Assert.Equal(0, Count(pie, Second));
+                Assert.True(Count(bars, Second) > 0);
+            }
+        }
+
+        [Fact]
+        public void HiddenValuesAreNotDrawn()
+        {
+            DravoTec.WinForms.Chart chart = NewChart(Gallery.Bar);
+            for (int p = 0; p < 4; p++)
+                chart.Data.Y[0, p] = DravoTec.WinForms.Chart.Hidden;
+            // The legend would still show the series' colour in its key.
+            chart.LegendBox.Visible = false;
+            using (Bitmap bars = Draw(chart))
+            {
+                Assert.Equal(0, Count(bars, First));
+                Assert.True(Count(bars, Second) > 3000);
+            }
+        }
+    }
+}
