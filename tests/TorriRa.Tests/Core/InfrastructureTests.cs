@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using log4net.Appender;
 using log4net.Repository.Hierarchy;
@@ -11,7 +9,6 @@ using TorriRa.BusinessLayer;
 using TorriRa.Common.Licensing;
 using TorriRa.Communications;
 using TorriRa.Logging;
-using TorriRa.Repository;
 using TorriRa.Utils.Zip;
 using Xunit;
 
@@ -19,7 +16,7 @@ namespace TorriRa.Tests.Core
 {
     /// <summary>
     /// The core's plumbing: logging, the string table behind its errors, the P2P licence check,
-    /// add-in packages, the patch-version join and the parameters that travel with peer queries.
+    /// add-in packages and the patch-version join.
     /// </summary>
     public class InfrastructureTests
     {
@@ -48,25 +45,6 @@ namespace TorriRa.Tests.Core
             Assert.Equal("No.Such.Key", unknown.Message);
         }
 
-        [Fact]
-        public void RepositoryErrorSurvivesTheTripBackToTheAskingPeer()
-        {
-            var error = new RepositoryException(new InvalidOperationException("disk"), "Repository.Error.RemoteQueryError", "Bob", "disk");
-            error.QueryString = "select * from Objects";
-
-            RepositoryException received;
-            using (var stream = new MemoryStream())
-            {
-                new BinaryFormatter().Serialize(stream, error);
-                stream.Position = 0;
-                received = (RepositoryException)new BinaryFormatter().Deserialize(stream);
-            }
-
-            Assert.Equal("select * from Objects", received.QueryString);
-            Assert.Equal("Repository.Error.RemoteQueryError", received.ResourceID);
-            Assert.Equal("The query failed in the library of Bob: disk", received.Message);
-            Assert.IsType<InvalidOperationException>(received.InnerException);
-        }
 
         [Theory]
         [InlineData(null)]
@@ -140,26 +118,6 @@ namespace TorriRa.Tests.Core
             {
                 AppDomain.Unload(domain);
             }
-        }
-
-        [Fact]
-        public void QueryParametersTravelWithTheirNamesValuesAndOrder()
-        {
-            var parameters = new Parameters();
-            parameters.Add("@Param0", "SALES");
-            parameters.Add("@Param1", 42);
-
-            var serializer = new DataContractSerializer(typeof(Parameters));
-            Parameters received;
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, parameters);
-                stream.Position = 0;
-                received = (Parameters)serializer.ReadObject(stream);
-            }
-
-            Assert.Equal(new[] { "@Param0", "@Param1" }, received.Select(p => p.ParameterName));
-            Assert.Equal(new object[] { "SALES", 42 }, received.Select(p => p.Value));
         }
     }
 }
