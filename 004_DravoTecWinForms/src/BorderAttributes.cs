@@ -9,24 +9,11 @@ namespace DravoTec.WinForms
 	/// The border of the bars, areas and slices of a series or point.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public sealed class BorderAttributes
+	public sealed class BorderAttributes : PointAttributesPart
 	{
-		readonly PointAttributes owner;
-
 		internal BorderAttributes(PointAttributes owner)
+			: base(owner, RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation)
 		{
-			this.owner = owner;
-		}
-
-		object Get(AttributeCode code)
-		{
-			return owner.GetAttribute(code, true);
-		}
-
-		void Set(AttributeCode code, object value)
-		{
-			owner.SetAttribute(code, value);
-			owner.Invalidate(RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation);
 		}
 
 		/// <summary>Whether the border is drawn.</summary>
@@ -83,11 +70,6 @@ namespace DravoTec.WinForms
 		{
 			get { return (bool) Get(AttributeCode.Border_UseForLines); }
 			set { Set(AttributeCode.Border_UseForLines, value); }
-		}
-
-		public override string ToString()
-		{
-			return string.Empty;
 		}
 	}
 }

@@ -8,24 +8,11 @@ namespace DravoTec.WinForms
 	/// The pen of the lines drawn for a series or point by line galleries.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public sealed class LineAttributes
+	public sealed class LineAttributes : PointAttributesPart
 	{
-		readonly PointAttributes owner;
-
 		internal LineAttributes(PointAttributes owner)
+			: base(owner, RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation)
 		{
-			this.owner = owner;
-		}
-
-		object Get(AttributeCode code)
-		{
-			return owner.GetAttribute(code, true);
-		}
-
-		void Set(AttributeCode code, object value)
-		{
-			owner.SetAttribute(code, value);
-			owner.Invalidate(RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation);
 		}
 
 		/// <summary>Line width in pixels.</summary>
@@ -58,11 +45,6 @@ namespace DravoTec.WinForms
 		{
 			get { return (LineCap) Get(AttributeCode.Line_EndCap); }
 			set { Set(AttributeCode.Line_EndCap, value); }
-		}
-
-		public override string ToString()
-		{
-			return string.Empty;
 		}
 	}
 }

@@ -8,24 +8,11 @@ namespace DravoTec.WinForms
 	/// The labels drawn beside the points of a series or beside one point.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public sealed class PointLabelAttributes
+	public sealed class PointLabelAttributes : PointAttributesPart
 	{
-		readonly PointAttributes owner;
-
 		internal PointLabelAttributes(PointAttributes owner)
+			: base(owner, RepaintFlags.LabelsChanged | RepaintFlags.WithoutAnimation)
 		{
-			this.owner = owner;
-		}
-
-		object Get(AttributeCode code)
-		{
-			return owner.GetAttribute(code, true);
-		}
-
-		void Set(AttributeCode code, object value)
-		{
-			owner.SetAttribute(code, value);
-			owner.Invalidate(RepaintFlags.LabelsChanged | RepaintFlags.WithoutAnimation);
 		}
 
 		/// <summary>Whether the labels are shown.</summary>
@@ -106,11 +93,6 @@ namespace DravoTec.WinForms
 		{
 			get { return (string) Get(AttributeCode.PointLabels_Format); }
 			set { Set(AttributeCode.PointLabels_Format, value); }
-		}
-
-		public override string ToString()
-		{
-			return string.Empty;
 		}
 	}
 }

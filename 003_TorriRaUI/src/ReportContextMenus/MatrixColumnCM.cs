@@ -1,6 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-using ControlResources=TorriRa.Common.CommonResources;
 using TorriRa.RDL;
 using TorriRa.UI.ReportControls;
 
@@ -8,9 +5,9 @@ namespace TorriRa.UI.ReportContextMenus
 {
     /// <summary>
     /// Context menu of a matrix column selector (a matrix column or a row grouping); the column
-    /// counterpart of MatrixRowCM.
+    /// counterpart of MatrixRowCM, whose menu it shows.
     /// </summary>
-    internal class MatrixColumnCM : ContextMenuBase
+    internal class MatrixColumnCM : MatrixRowCM
     {
         #region member vars
 
@@ -20,50 +17,15 @@ namespace TorriRa.UI.ReportContextMenus
         #endregion
 
         public MatrixColumnCM(MatrixControl matrixControl, MatrixColumn matrixColumn)
-            : this(matrixControl)
+            : base(matrixControl)
         {
             _rdlColumn = matrixColumn;
         }
 
         public MatrixColumnCM(MatrixControl matrixControl, RowGrouping matrixRowGrouping)
-            : this(matrixControl)
+            : base(matrixControl)
         {
             _rdlRG = matrixRowGrouping;
-        }
-
-        protected MatrixColumnCM(MatrixControl matrixControl)
-            : base(matrixControl, matrixControl.RdlReportItem, matrixControl.OwnerReportControl)
-        {
-            DisableAllDefaultMenuItems();
-        }
-
-        #region Overrided Methods
-
-        protected override System.Collections.Generic.List<object> SetupSpecificMenuItems()
-        {
-            System.Collections.Generic.List<object> allItems = new System.Collections.Generic.List<object>();
-
-            allItems.Add(new Separator());
-
-            MenuItem item = new MenuItem();
-            item.Header = ControlResources.GetString("Designer.Matrix.EditMatrix");
-            item.Click += ShowEditMatrixDialog;
-            allItems.Add(item);
-
-            return allItems;
-        }
-
-        protected override bool HasHyperlink()
-        {
-            return false;
-        }
-
-        #endregion
-
-        private void ShowEditMatrixDialog(object sender, RoutedEventArgs e)
-        {
-            MatrixControl matrixControl = (MatrixControl)_ownerUIElement;
-            matrixControl.ShowEditMatrixDialog();
         }
     }
 }

@@ -1,31 +1,22 @@
-using System;
-using System.Globalization;
 using System.Windows;
-using System.Windows.Data;
-using TorriRa.RDL;
 
 namespace TorriRa.UI.ValueConverters
 {
     /// <summary>
     /// Converts the RDL font style to a WPF font style.
     /// </summary>
-    public sealed class ReportFontStyleConverter : IValueConverter
+    public sealed class ReportFontStyleConverter : ReportConstantConverter<BusinessLayer.Report.FontStyle>
     {
         public static readonly ReportFontStyleConverter Instance = new ReportFontStyleConverter();
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public ReportFontStyleConverter()
+            : base(FontStyles.Normal)
         {
-            Expression<BusinessLayer.Report.FontStyle> expression = value as Expression<BusinessLayer.Report.FontStyle>;
-            if (expression == null || !expression.IsConstant() || string.IsNullOrEmpty(expression.Source))
-            {
-                return FontStyles.Normal;
-            }
-            return expression.Value == BusinessLayer.Report.FontStyle.Italic ? FontStyles.Italic : FontStyles.Normal;
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        protected override object ConvertConstant(BusinessLayer.Report.FontStyle value)
         {
-            throw new NotSupportedException();
+            return value == BusinessLayer.Report.FontStyle.Italic ? FontStyles.Italic : FontStyles.Normal;
         }
     }
 }

@@ -1,17 +1,18 @@
-using System;
-using System.Globalization;
 using System.Windows;
-using System.Windows.Data;
-using TorriRa.RDL;
 
 namespace TorriRa.UI.ValueConverters
 {
     /// <summary>
     /// Converts the RDL font weight to a WPF font weight.
     /// </summary>
-    public sealed class ReportFontWeightConverter : IValueConverter
+    public sealed class ReportFontWeightConverter : ReportConstantConverter<BusinessLayer.Report.FontWeight>
     {
         public static readonly ReportFontWeightConverter Instance = new ReportFontWeightConverter();
+
+        public ReportFontWeightConverter()
+            : base(FontWeights.Normal)
+        {
+        }
 
         /// <summary>
         /// Lighter and Bolder have no fixed weight in WPF; they map to Light and ExtraBold.
@@ -36,19 +37,9 @@ namespace TorriRa.UI.ValueConverters
             }
         }
 
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        protected override object ConvertConstant(BusinessLayer.Report.FontWeight value)
         {
-            Expression<BusinessLayer.Report.FontWeight> expression = value as Expression<BusinessLayer.Report.FontWeight>;
-            if (expression == null || !expression.IsConstant() || string.IsNullOrEmpty(expression.Source))
-            {
-                return FontWeights.Normal;
-            }
-            return ConvertToWindowFontWeight(expression.Value);
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
+            return ConvertToWindowFontWeight(value);
         }
     }
 }

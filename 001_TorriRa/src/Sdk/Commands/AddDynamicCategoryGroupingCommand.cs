@@ -1,5 +1,3 @@
-using TorriRa.BusinessLayer;
-using TorriRa.Logging;
 using TorriRa.RDL;
 
 namespace TorriRa.Sdk.Commands
@@ -8,23 +6,11 @@ namespace TorriRa.Sdk.Commands
 	/// Undoable command that adds a dynamic category grouping to a chart. The grouping is made on the
 	/// first run; undo takes it out and redo puts the same grouping back.
 	/// </summary>
-	public class AddDynamicCategoryGroupingCommand : IUndoableCommand
+	public class AddDynamicCategoryGroupingCommand : AddDynamicChartGroupingCommand<CategoryGrouping>
 	{
-		private static ILogger LOGGER = SDK.GetLogger(typeof(AddDynamicCategoryGroupingCommand));
-
-		private readonly Chart _Chart;
-		private readonly string _GroupingName;
-		private readonly Expression _GroupExpression;
-		private readonly string _Label;
-		private CategoryGrouping _NewCategoryGrouping;
-		private bool _IsExecuted;
-
 		public AddDynamicCategoryGroupingCommand(Chart chart, string groupingName, Expression groupExpression, string label)
+			: base(chart, "category", groupingName, groupExpression, label)
 		{
-			_Chart = chart;
-			_GroupingName = groupingName;
-			_GroupExpression = groupExpression;
-			_Label = label;
 		}
 
 		/// <summary>
@@ -32,49 +18,22 @@ namespace TorriRa.Sdk.Commands
 		/// </summary>
 		public CategoryGrouping NewCategoryGrouping
 		{
-			get { return _NewCategoryGrouping; }
+			get { return NewGrouping; }
 		}
 
-		public bool IsNotExcecuted
+		protected override CategoryGrouping AddToChart(string groupingName, Expression groupExpression, string label)
 		{
-			get { return !_IsExecuted; }
+			return Chart.AddCategoryGrouping(groupingName, groupExpression, label);
 		}
 
-		public bool Execute()
+		protected override void AddToChart(CategoryGrouping grouping)
 		{
-			if (_IsExecuted)
-			{
-				return false;
-			}
-			if (_NewCategoryGrouping == null)
-			{
-				_NewCategoryGrouping = _Chart.AddCategoryGrouping(_GroupingName, _GroupExpression, _Label);
-			}
-			else
-			{
-				_Chart.AddCategoryGrouping(_NewCategoryGrouping);
-			}
-			_IsExecuted = true;
-			if (LOGGER.IsInfoEnabled)
-			{
-				LOGGER.Info("On Execute: category grouping " + _GroupingName + " added to " + _Chart.Name);
-			}
-			return true;
+			Chart.AddCategoryGrouping(grouping);
 		}
 
-		public bool Unexecute()
+		protected override void RemoveFromChart(CategoryGrouping grouping)
 		{
-			if (!_IsExecuted)
-			{
-				return false;
-			}
-			_Chart.RemoveCategoryGrouping(_NewCategoryGrouping);
-			_IsExecuted = false;
-			if (LOGGER.IsInfoEnabled)
-			{
-				LOGGER.Info("On Unexecute: category grouping " + _GroupingName + " removed from " + _Chart.Name);
-			}
-			return true;
+			Chart.RemoveCategoryGrouping(grouping);
 		}
 	}
 }

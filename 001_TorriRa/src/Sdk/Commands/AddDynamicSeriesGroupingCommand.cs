@@ -1,5 +1,3 @@
-using TorriRa.BusinessLayer;
-using TorriRa.Logging;
 using TorriRa.RDL;
 
 namespace TorriRa.Sdk.Commands
@@ -8,23 +6,11 @@ namespace TorriRa.Sdk.Commands
 	/// Undoable command that adds a dynamic series grouping to a chart. The grouping is made on the
 	/// first run; undo takes it out and redo puts the same grouping back.
 	/// </summary>
-	public class AddDynamicSeriesGroupingCommand : IUndoableCommand
+	public class AddDynamicSeriesGroupingCommand : AddDynamicChartGroupingCommand<SeriesGrouping>
 	{
-		private static ILogger LOGGER = SDK.GetLogger(typeof(AddDynamicSeriesGroupingCommand));
-
-		private readonly Chart _Chart;
-		private readonly string _GroupingName;
-		private readonly Expression _GroupExpression;
-		private readonly string _Label;
-		private SeriesGrouping _NewSeriesGrouping;
-		private bool _IsExecuted;
-
 		public AddDynamicSeriesGroupingCommand(Chart chart, string groupingName, Expression groupExpression, string label)
+			: base(chart, "series", groupingName, groupExpression, label)
 		{
-			_Chart = chart;
-			_GroupingName = groupingName;
-			_GroupExpression = groupExpression;
-			_Label = label;
 		}
 
 		/// <summary>
@@ -32,49 +18,22 @@ namespace TorriRa.Sdk.Commands
 		/// </summary>
 		public SeriesGrouping NewSeriesGrouping
 		{
-			get { return _NewSeriesGrouping; }
+			get { return NewGrouping; }
 		}
 
-		public bool IsNotExcecuted
+		protected override SeriesGrouping AddToChart(string groupingName, Expression groupExpression, string label)
 		{
-			get { return !_IsExecuted; }
+			return Chart.AddSeriesGrouping(groupingName, groupExpression, label);
 		}
 
-		public bool Execute()
+		protected override void AddToChart(SeriesGrouping grouping)
 		{
-			if (_IsExecuted)
-			{
-				return false;
-			}
-			if (_NewSeriesGrouping == null)
-			{
-				_NewSeriesGrouping = _Chart.AddSeriesGrouping(_GroupingName, _GroupExpression, _Label);
-			}
-			else
-			{
-				_Chart.AddSeriesGrouping(_NewSeriesGrouping);
-			}
-			_IsExecuted = true;
-			if (LOGGER.IsInfoEnabled)
-			{
-				LOGGER.Info("On Execute: series grouping " + _GroupingName + " added to " + _Chart.Name);
-			}
-			return true;
+			Chart.AddSeriesGrouping(grouping);
 		}
 
-		public bool Unexecute()
+		protected override void RemoveFromChart(SeriesGrouping grouping)
 		{
-			if (!_IsExecuted)
-			{
-				return false;
-			}
-			_Chart.RemoveSeriesGrouping(_NewSeriesGrouping);
-			_IsExecuted = false;
-			if (LOGGER.IsInfoEnabled)
-			{
-				LOGGER.Info("On Unexecute: series grouping " + _GroupingName + " removed from " + _Chart.Name);
-			}
-			return true;
+			Chart.RemoveSeriesGrouping(grouping);
 		}
 	}
 }

@@ -5,27 +5,11 @@ namespace TorriRa.Sdk.Commands
 	/// <summary>
 	/// Undoable command for the label (an expression) of a dynamic category grouping.
 	/// </summary>
-	public class DynamicCategoryGroupingLabelChangeCommand : ChartElementPropertyChangeCommand<DynamicCategories, string>
+	public class DynamicCategoryGroupingLabelChangeCommand : DynamicGroupingLabelChangeCommand<DynamicCategories>
 	{
 		public DynamicCategoryGroupingLabelChangeCommand(DynamicCategories item, string newLabel)
-			: base(item)
+			: base(item, newLabel)
 		{
-			SetNewValue(newLabel);
-		}
-
-		protected override string PropertyName
-		{
-			get { return "Label"; }
-		}
-
-		protected override string GetValue()
-		{
-			return _Item.Label.Source;
-		}
-
-		protected override void SetValue(string value)
-		{
-			_Item.Label.SetSourceAndValidate(value);
 		}
 	}
 }

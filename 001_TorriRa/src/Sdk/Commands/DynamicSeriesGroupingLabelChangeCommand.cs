@@ -5,27 +5,11 @@ namespace TorriRa.Sdk.Commands
 	/// <summary>
 	/// Undoable command for the label (an expression) of a dynamic series grouping.
 	/// </summary>
-	public class DynamicSeriesGroupingLabelChangeCommand : ChartElementPropertyChangeCommand<DynamicSeries, string>
+	public class DynamicSeriesGroupingLabelChangeCommand : DynamicGroupingLabelChangeCommand<DynamicSeries>
 	{
 		public DynamicSeriesGroupingLabelChangeCommand(DynamicSeries item, string newLabel)
-			: base(item)
+			: base(item, newLabel)
 		{
-			SetNewValue(newLabel);
-		}
-
-		protected override string PropertyName
-		{
-			get { return "Label"; }
-		}
-
-		protected override string GetValue()
-		{
-			return _Item.Label.Source;
-		}
-
-		protected override void SetValue(string value)
-		{
-			_Item.Label.SetSourceAndValidate(value);
 		}
 	}
 }

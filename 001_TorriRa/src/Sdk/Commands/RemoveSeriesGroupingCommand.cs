@@ -1,5 +1,3 @@
-using TorriRa.BusinessLayer;
-using TorriRa.Logging;
 using TorriRa.RDL;
 
 namespace TorriRa.Sdk.Commands
@@ -8,43 +6,21 @@ namespace TorriRa.Sdk.Commands
 	/// Undoable command that removes a series grouping from a chart; undo puts it back at its
 	/// position.
 	/// </summary>
-	public class RemoveSeriesGroupingCommand : IUndoableCommand
+	public class RemoveSeriesGroupingCommand : RemoveChartGroupingCommand<SeriesGrouping>
 	{
-		private static ILogger LOGGER = SDK.GetLogger(typeof(RemoveSeriesGroupingCommand));
-
-		private readonly Chart _Chart;
-		private readonly SeriesGrouping _SeriesGrouping;
-		private int _Index = -1;
-
 		public RemoveSeriesGroupingCommand(Chart chart, SeriesGrouping seriesGrouping)
+			: base(chart, "series", seriesGrouping)
 		{
-			_Chart = chart;
-			_SeriesGrouping = seriesGrouping;
 		}
 
-		public bool Execute()
+		protected override RDLReadOnlyCollection<SeriesGrouping> Groupings
 		{
-			_Index = _Chart.SeriesGroupings.IndexOf(_SeriesGrouping);
-			if (_Index < 0)
-			{
-				return false;
-			}
-			_Chart.RemoveSeriesGrouping(_SeriesGrouping);
-			if (LOGGER.IsInfoEnabled)
-			{
-				LOGGER.Info("On Execute: series grouping " + _Index + " removed from " + _Chart.Name);
-			}
-			return true;
+			get { return Chart.SeriesGroupings; }
 		}
 
-		public bool Unexecute()
+		protected override void RemoveFromChart(SeriesGrouping grouping)
 		{
-			((IInternalCollection<SeriesGrouping>)_Chart.SeriesGroupings).Insert(_Index, _SeriesGrouping);
-			if (LOGGER.IsInfoEnabled)
-			{
-				LOGGER.Info("On Unexecute: series grouping put back into " + _Chart.Name + " at " + _Index);
-			}
-			return true;
+			Chart.RemoveSeriesGrouping(grouping);
 		}
 	}
 }
