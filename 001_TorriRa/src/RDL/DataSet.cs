@@ -63,7 +63,7 @@ namespace TorriRa.RDL
             {
                 _Query = new Query(r, this, dataSourceName, commandText, commandType);
             }
-            DisplayName= displayname;
+            DisplayName= string.IsNullOrEmpty(displayname) ? _Name : displayname;
         }
 
 		/// <summary>

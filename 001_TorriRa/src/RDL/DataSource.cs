@@ -49,7 +49,7 @@ namespace TorriRa.RDL
             : base(r, p)
         {
             Name = name;
-            DisplayName = displayname;
+            DisplayName = string.IsNullOrEmpty(displayname) ? _Name : displayname;
             ConnectionProperties = new ConnectionProperties(r, this, dataProvider, connectionString);
         }
 

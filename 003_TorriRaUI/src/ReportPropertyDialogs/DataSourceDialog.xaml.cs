@@ -661,7 +661,7 @@ public partial class DataSourceDialog : Window
                             // Copies the latest user name and password into the scratch connection
                             // string before its Source is copied into the new data source.
                             EnsureConnectionStringHasLatestInfo ();
-                            DataSource datasource = ReportItemFactory.CreateDataSource(txtDataSourceLabel.Text, string.Empty,
+                            DataSource datasource = ReportItemFactory.CreateDataSource(txtDataSourceLabel.Text, _dataSourceName,
                                         _dataSource.ConnectionProperties.DataProvider,
                                         _dataSource.ConnectionProperties.ConnectString.Source);
 

@@ -80,6 +80,23 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void DataSourceAndDataSetAddedWithoutDisplayNameShowTheirNames()
+        {
+            Report report = SDK.CreateReport();
+            CommandManager commands = new CommandManager();
+
+            commands.DoCommand(new AddDataSourceCommand(report, "Connection1", BusinessLayer.Report.DataProviderType.SQL, "Data Source=localhost;Initial Catalog=master", true, null));
+            DataSource source = report.DataSources[0];
+            TorriRa.RDL.DataSet orders = ReportItemFactory.CreateDataSet(string.Empty, "Orders", source.Name, "SELECT 1 AS Id", System.Data.CommandType.Text);
+            orders.Fields.Add("Id", "Id", null);
+            commands.DoCommand(new AddDataSetCommand(report, orders));
+
+            Assert.Equal("Connection1", source.DisplayName);
+            Assert.Equal("Orders", report.DataSets[0].DisplayName);
+            Assert.Equal("Connection1", orders.Query.DataSourceName);
+        }
+
+        [Fact]
         public void ValidValuesHoldEitherADataSetOrLiteralValues()
         {
             Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
