@@ -937,7 +937,6 @@ namespace DravoTec.WinForms
 				case ElementColor.BackgroundElement:
 					return BackColor;
 				case ElementColor.PlotArea:
-				case ElementColor.DataPlot:
 					return PlotAreaColor;
 				case ElementColor.Text:
 				case ElementColor.Label:

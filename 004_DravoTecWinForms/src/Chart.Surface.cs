@@ -112,7 +112,7 @@ namespace DravoTec.WinForms
 			{
 				if (dataGrid == null)
 				{
-					dataGrid = new DataGrid();
+					dataGrid = new DataGrid(this);
 					AddBar(dataGrid);
 				}
 				return dataGrid;

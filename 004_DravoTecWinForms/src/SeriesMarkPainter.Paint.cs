@@ -126,6 +126,8 @@ namespace DravoTec.WinForms
 				m_attributesThis = cloneAttributes;
 				if (!use3D)
 					m_attributesThis.flags &= ~AttributesFlags.Show3D;
+				// The items take the gallery's properties (markers, one color per point).
+				ApplyGalleryProp(m_attributesThis.typeProp);
 			}
 			m_bFirst = true;
 		}

@@ -151,7 +151,8 @@ namespace DravoTec.WinForms.Galleries
 			bool stop = false;
 			int detectedSeries = 0, detectedPoint = 0;
 
-			for (int series = pj.m_firstSeries; series <= pj.m_lastSeries; ++series)
+			// The painter may hand the series in reverse order (first above last); all of them are drawn.
+			for (int series = Math.Min(pj.m_firstSeries, pj.m_lastSeries); series <= Math.Max(pj.m_firstSeries, pj.m_lastSeries); ++series)
 			{
 				pj.m_currentSeries = series;
 				pj.SelectSeries(series);
@@ -308,10 +309,10 @@ namespace DravoTec.WinForms.Galleries
 			}
 			else
 			{
-				// On success the shared value counter advances by one per point, so this backs out
-				// the extra pts - 1 the per-point loop already added; skipped when a hit was
-				// found, because the caller then reads the detected series and point instead.
-				pj.m_nValues -= pts - 1;
+				// Every series was drawn in this one call, so only the value the caller's EndLoop
+				// takes is left and the painter's loop ends; skipped when a hit was found, because
+				// the caller then reads the detected series and point instead.
+				pj.m_nValues = 1;
 				pj.m_currentPoint = pj.m_lastPoint;
 			}
 		}

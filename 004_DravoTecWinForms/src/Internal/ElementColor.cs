@@ -2,6 +2,10 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
+	/// <summary>
+	/// The element colours of a palette: a palette holds 28 (Palette.SetPalette), so the last four
+	/// names share the slot of the element they stand for (gradient ends: chart and bar backgrounds).
+	/// </summary>
 	public enum ElementColor
 	{
 		Text = 0,
@@ -32,9 +36,9 @@ namespace DravoTec.WinForms.Internal
 		Color1 = 25,
 		Border = 26,
 		MenuText = 27,
-		BackColorFrom = 28,
-		BackColorTo = 29,
-		Frame = 30,
-		DataPlot = 31,
+		BackColorFrom = DataArea,
+		BackColorTo = Legend,
+		Frame = Border,
+		DataPlot = PlotArea,
 	}
 }

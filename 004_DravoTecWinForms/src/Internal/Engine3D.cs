@@ -417,7 +417,8 @@ namespace DravoTec.WinForms.Internal
 				bool aIn = a.y >= top && a.y <= bottom;
 				if (aIn && n < work.Length)
 					work[n++] = a;
-				foreach (int edge in new int[] { top, bottom })
+				// Crossings are added in the order the edge meets them, so the polygon stays simple.
+				foreach (int edge in a.y <= b.y ? new int[] { top, bottom } : new int[] { bottom, top })
 				{
 					if ((a.y < edge && b.y > edge) || (a.y > edge && b.y < edge))
 					{
@@ -427,7 +428,8 @@ namespace DravoTec.WinForms.Internal
 					}
 				}
 			}
-			return n;
+			// A band that only touches the cell at a corner or along an edge has no area to fill.
+			return n < 3 ? 0 : n;
 		}
 	}
 }

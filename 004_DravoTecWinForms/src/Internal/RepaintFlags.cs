@@ -9,7 +9,7 @@ namespace DravoTec.WinForms.Internal
 	public enum RepaintFlags
 	{
 		None = 0,
-		InitScale = 1,
+		InitScale = 0x10,
 		LogScale = 1,
 		RecalcScales = 1,
 		Scale = 1,

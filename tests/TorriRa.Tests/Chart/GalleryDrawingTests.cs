@@ -119,6 +119,19 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void RadarLinksThePointsOfEverySeries()
+        {
+            // Lines join the points by default, for each series whatever order the painter walks them in.
+            DravoTec.WinForms.Chart chart = NewChart(Gallery.Radar);
+            chart.LegendBox.Visible = false;
+            using (Bitmap radar = Draw(chart))
+            {
+                Assert.True(Count(radar, First) > 100, "first series: " + Count(radar, First));
+                Assert.True(Count(radar, Second) > 100, "second series: " + Count(radar, Second));
+            }
+        }
+
+        [Fact]
         public void HiddenValuesAreNotDrawn()
         {
             DravoTec.WinForms.Chart chart = NewChart(Gallery.Bar);
