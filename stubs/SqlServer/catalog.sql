@@ -64,8 +64,23 @@ CREATE OR REPLACE VIEW sys.sql_logins AS
   SELECT r.rolname::text COLLATE sys.ci AS name, decode(md5(r.rolname), 'hex') AS sid, r.oid::integer AS principal_id,
          'S'::char(1) AS type, NOT r.rolcanlogin AS is_disabled
   FROM pg_roles r WHERE r.rolcanlogin;
+-- The Windows group logins SQL Server Express installs with, BUILTIN\Users and
+-- BUILTIN\Administrators: roles that don't log in themselves, listed by sys.syslogins under the
+-- groups' well-known SIDs (S-1-5-32-545 and S-1-5-32-544 in binary form).
+DO $$ DECLARE g text; BEGIN
+  FOREACH g IN ARRAY ARRAY['builtin\users', 'builtin\administrators'] LOOP
+    BEGIN
+      EXECUTE format('CREATE ROLE %I', g);
+    EXCEPTION WHEN duplicate_object THEN NULL; END;
+  END LOOP;
+END $$;
 CREATE OR REPLACE VIEW sys.syslogins AS
-  SELECT sid, name, name AS loginname, principal_id AS suid FROM sys.sql_logins;
+  SELECT sid, name, name AS loginname, principal_id AS suid FROM sys.sql_logins
+  UNION ALL
+  SELECT g.sid, g.name COLLATE sys.ci, g.name COLLATE sys.ci, r.oid::integer
+  FROM (VALUES ('BUILTIN\Users', '\x01020000000000052000000021020000'::bytea),
+               ('BUILTIN\Administrators', '\x01020000000000052000000020020000'::bytea)) AS g(name, sid)
+  JOIN pg_roles r ON r.rolname = lower(g.name);
 -- Database users (CREATE USER ... FOR LOGIN) are kept per database.
 CREATE TABLE IF NOT EXISTS sys.database_users (name text PRIMARY KEY, login text NOT NULL, createdate timestamp(3) NOT NULL DEFAULT localtimestamp(3));
 GRANT SELECT ON sys.database_users TO PUBLIC;

@@ -86,9 +86,7 @@ namespace TorriRa.Tests.Core
             const string Key = "N'HKEY_LOCAL_MACHINE', N'Software\\Microsoft\\MSSQLServer\\MSSQLServer', N'LoginMode'";
             using (SqlConnection c = _server.Integrated())
                 new SqlCommand("EXEC xp_instance_regwrite " + Key + ", REG_DWORD, 1", c).ExecuteNonQuery();
-            // the core's connection setting names the same server (TORRIRA_SQL_SERVER may name another than its default)
-            object settings = typeof(SQLServerUtils).Assembly.GetType("TorriRa.Sdk.Properties.Settings").GetProperty("Default").GetValue(null);
-            settings.GetType().GetProperty("Item", new[] { typeof(string) }).SetValue(settings, "Data Source=" + _server.DataSource + ";Integrated Security=True", new object[] { "ConnectionString" });
+            CoreSettingsNameTheStandIn();
 
             Assert.True(SQLServerUtils.UpdateSQLServerAuthenticationMode());
             Assert.False(SQLServerUtils.UpdateSQLServerAuthenticationMode());
@@ -96,6 +94,27 @@ namespace TorriRa.Tests.Core
             // the helper function the method leaves behind reads the mode it wrote
             using (SqlConnection c = _server.Integrated())
                 Assert.Equal(2, SqlServerStandInFixture.Scalar(c, "SELECT dbo.fn_SQLServerAuthenCheck()"));
+        }
+
+        [Fact]
+        public void SetupStepsRunInDoConfigurationsOrder()
+        {
+            CoreSettingsNameTheStandIn();
+
+            SQLServerUtils.SetupPermissionsForBuiltInUsers();
+            SQLServerUtils.CreateRemoteLoginUser();
+            SQLServerUtils.UpdateSQLServerAuthenticationMode();
+
+            // the grant went to the login with the BUILTIN\Users SID (S-1-5-32-545)
+            using (SqlConnection c = _server.Integrated())
+                Assert.Equal(true, SqlServerStandInFixture.Scalar(c, "SELECT rolcreatedb FROM pg_roles WHERE rolname = 'builtin\\users'"));
+        }
+
+        /// <summary>The core's connection setting names the same server (TORRIRA_SQL_SERVER may name another than its default).</summary>
+        private void CoreSettingsNameTheStandIn()
+        {
+            object settings = typeof(SQLServerUtils).Assembly.GetType("TorriRa.Sdk.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings.GetType().GetProperty("Item", new[] { typeof(string) }).SetValue(settings, "Data Source=" + _server.DataSource + ";Integrated Security=True", new object[] { "ConnectionString" });
         }
     }
 }
