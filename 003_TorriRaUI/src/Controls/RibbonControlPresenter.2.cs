@@ -100,8 +100,8 @@ namespace TorriRa.UI.Controls
             // The label is trimmed before it is passed on, so leading or trailing spaces never
             // reach the report, table or matrix name.
             _ribbonControl.ReportItemLabelChanged += (sender, e) => ReportItemLabelChanged(_ribbonControl.ReportItemLabel.Trim(), RdlObjectType.Report);
-            _ribbonControl.TableLabelChanged += (sender, e) => ReportItemLabelChanged(_ribbonControl.TableLabel.Trim(), RdlObjectType.Table);
-            _ribbonControl.MatrixLabelChanged += (sender, e) => ReportItemLabelChanged(_ribbonControl.MatrixLabel.Trim(), RdlObjectType.Matrix);
+            _ribbonControl.TableLabelChanged += (sender, e) => ReportItemLabelChanged(_ribbonControl.TableLabel.Trim(), RdlObjectType.TableControl);
+            _ribbonControl.MatrixLabelChanged += (sender, e) => ReportItemLabelChanged(_ribbonControl.MatrixLabel.Trim(), RdlObjectType.MatrixControl);
         }
         #endregion PropertiesRibbonBar Events
 

@@ -101,6 +101,8 @@ namespace TorriRa.UI.Temporary
             Add(insert, "AddExisting", "Existing Library Item...", () => Raise(AddExistingClick));
             Add(insert, "Bookmark", "&Bookmark...", () => Raise(BookmarkClick));
             Add(insert, "Hyperlink", "&Hyperlink...", () => Raise(HyperlinkClick));
+            Add(insert, "AddHeader", "Add Page Header", () => Raise(AddHeaderClick));
+            Add(insert, "AddFooter", "Add Page Footer", () => Raise(AddFooterClick));
 
             ToolStripMenuItem format = Menu("F&ormat", true);
             Add(format, "Font", "&Font...", ChooseFont);
@@ -289,9 +291,7 @@ namespace TorriRa.UI.Temporary
             Add(data, "DatasetsPane", "Data Sets Pane", () => Raise(DataFieldPaneClick));
 
             _headerFooterMenu = Menu("&Header/Footer", true);
-            Add(_headerFooterMenu, "AddHeader", "Add Page Header", () => Raise(AddHeaderClick));
             Add(_headerFooterMenu, "RemoveHeader", "Remove Page Header", () => Raise(RemoveHeaderClick));
-            Add(_headerFooterMenu, "AddFooter", "Add Page Footer", () => Raise(AddFooterClick));
             Add(_headerFooterMenu, "RemoveFooter", "Remove Page Footer", () => Raise(RemoveFooterClick));
             Add(_headerFooterMenu, "HeaderHeight", "Header Height...", () => { if (AskNumber("Height (in)", HeaderHeight, v => HeaderHeight = v)) Raise(HeaderSizeChange); });
             Add(_headerFooterMenu, "FooterHeight", "Footer Height...", () => { if (AskNumber("Height (in)", FooterHeight, v => FooterHeight = v)) Raise(FooterSizeChange); });
