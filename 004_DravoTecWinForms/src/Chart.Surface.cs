@@ -54,6 +54,8 @@ namespace DravoTec.WinForms
 			{
 				if (series == null)
 					series = new SeriesAttributesCollection(this);
+				// Data.Series only flags a new count, so the collection follows it here too.
+				series.SyncWithData(data);
 				return series;
 			}
 		}
