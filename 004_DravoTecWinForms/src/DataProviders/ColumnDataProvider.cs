@@ -14,6 +14,7 @@ namespace DravoTec.WinForms.DataProviders
 	{
 		readonly ArrayList rows;
 		readonly PropertyDescriptorCollection fields;
+		readonly bool columnNames;
 
 		public ColumnDataProvider(IDataAmbient ambient, int seriesCount, int pointCount, PropertyDescriptorCollection columns)
 		{
@@ -21,7 +22,8 @@ namespace DravoTec.WinForms.DataProviders
 			// repaints.
 			Random random = new Random(seriesCount * 7919 + pointCount);
 			ArrayList descriptors = new ArrayList();
-			if (columns != null && columns.Count > 0)
+			columnNames = columns != null && columns.Count > 0;
+			if (columnNames)
 			{
 				for (int i = 0; i < columns.Count; i++)
 					descriptors.Add(new ArrayFieldDescriptor(columns[i].Name, i, IsNumeric(columns[i].PropertyType) ? typeof(double) : typeof(string)));
@@ -73,6 +75,15 @@ namespace DravoTec.WinForms.DataProviders
 		public override PropertyDescriptorCollection GetItemProperties()
 		{
 			return fields;
+		}
+
+		/// <summary>
+		/// Only a data source's columns name the series; the made-up names of a sample without
+		/// one stay out of the legend, which then numbers every series, however many there are.
+		/// </summary>
+		public override DataProviderFlags Flags
+		{
+			get { return columnNames ? base.Flags : base.Flags & ~DataProviderFlags.ColumnNames; }
 		}
 	}
 }
