@@ -261,7 +261,9 @@ namespace DravoTec.WinForms.Internal
 			if (!Rotated)
 			{
 				gx.FillRectangle(front, rect);
-				if (pen != null && rect.Width > 0 && rect.Height > 0)
+				// A flat box (the open and close ticks of OpenHighLowClose) still draws its border
+				// as a line.
+				if (pen != null && (rect.Width > 0 || rect.Height > 0))
 					gx.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
 			}
 			else
