@@ -60,7 +60,7 @@ namespace DravoTec.WinForms
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			using (GraphicsEx gx = new GraphicsEx(e.Graphics))
-				bar.PaintWithInfo(gx, PaintBar.All);
+				bar.PaintWithInfo(gx, PaintBar.All & ~(PaintBar.Borders | PaintBar.Print | PaintBar.Export));
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs e)
