@@ -63,6 +63,12 @@ namespace DravoTec.WinForms
 				bar.PaintWithInfo(gx, PaintBar.All & ~(PaintBar.Borders | PaintBar.Print | PaintBar.Export));
 		}
 
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			((IDockableBar)bar).BarEvent(BarEvent.ChangeClient, false);
+		}
+
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
 			bar.PaintBackgroundArea(new GraphicsEx(e.Graphics), e.ClipRectangle);

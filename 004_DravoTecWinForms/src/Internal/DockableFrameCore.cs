@@ -151,7 +151,7 @@ namespace DravoTec.WinForms.Internal {
                 foreach (IDockableBar bar in m_bars) {
                     if (bar == null) continue;
                     if (!bar.Visible) continue;
-                    if (!bar.PaintTest((flags & LayoutFlag.Interactive) != 0 ? PaintBar.Interactive : PaintBar.None)) continue;
+                    if (!bar.PaintTest((PaintBar)flags)) continue;
                     bar.RecalcLayout(e);
                     // The first bar that reports its draw rectangle as settled decides the inside
                     // rectangle; later bars do not replace it.
