@@ -60,7 +60,13 @@ namespace DravoTec.WinForms
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			using (GraphicsEx gx = new GraphicsEx(e.Graphics))
-				bar.PaintWithInfo(gx, PaintBar.All);
+				bar.PaintWithInfo(gx, PaintBar.All & ~(PaintBar.Borders | PaintBar.Print | PaintBar.Export));
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			((IDockableBar)bar).BarEvent(BarEvent.ChangeClient, false);
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs e)
