@@ -97,6 +97,7 @@ namespace DravoTec.WinForms
 
 		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
+			chart.AllSeries.Attributes.flags = (AttributesFlags) DrawingHelpers.SerializeFlags(persist, "Enabled", (uint) chart.AllSeries.Attributes.flags, (uint) AttributesFlags.Show3D, false, true);
 			persist.Serialize("AngleX", ref angleX, 30);
 			persist.Serialize("AngleY", ref angleY, 45);
 			persist.Serialize("Cluster", ref cluster, false);

@@ -87,6 +87,8 @@ namespace DravoTec.WinForms
 			persist.Serialize("LabelsFormat", valueFormat, "ValueFormat", ObjFlags.None);
 			auxFormat = (ValueFormat) persist.Serialize("DataFormat", auxFormat, "ValueFormat", ObjFlags.None);
 			title = (Title) persist.Serialize("Title", title, "Title", ObjFlags.None);
+			persist.Serialize("Labels", Labels, "LabelCollection", ObjFlags.None);
+			persist.Serialize("KeyLabels", KeyLabels, "LabelCollection", ObjFlags.None);
 			SerializeSection(saving, persist);
 			customGridLines = (CustomGridLineCollection) persist.Serialize("CustomGridLines", customGridLines, null, ObjFlags.None);
 			if (!saving && customGridLines != null)
