@@ -300,11 +300,15 @@ namespace DravoTec.WinForms
 
 		#region Updating
 
-		/// <summary>Stops repainting until <see cref="EndUpdate"/>.</summary>
+		/// <summary>Stops repainting and the frame's layout until <see cref="EndUpdate"/>.</summary>
 		public void BeginUpdate()
 		{
 			if (updateCount++ == 0)
+			{
 				stateFlags |= ChartStateFlags.SuspendRepaint;
+				// The printer lowers this again while it lays out and paints its pages.
+				frame.IgnoreLayout++;
+			}
 		}
 
 		/// <summary>Repaints what changed since <see cref="BeginUpdate"/>.</summary>
@@ -312,6 +316,7 @@ namespace DravoTec.WinForms
 		{
 			if (updateCount == 0 || --updateCount != 0)
 				return;
+			frame.IgnoreLayout--;
 			stateFlags &= ~ChartStateFlags.SuspendRepaint;
 			ProcessRepaint(scaleInfo.m_pendingUpdates | RepaintChildren);
 		}
@@ -319,6 +324,8 @@ namespace DravoTec.WinForms
 		/// <summary>Ends an update without repainting.</summary>
 		public void CancelUpdate()
 		{
+			if (updateCount != 0)
+				frame.IgnoreLayout--;
 			updateCount = 0;
 			stateFlags &= ~ChartStateFlags.SuspendRepaint;
 		}

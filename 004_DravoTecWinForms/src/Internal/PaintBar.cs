@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Internal
 		Printing = 0x20,
 		Export = 0x40,
 		Chart = 0x80,
-		Legends = 0x100,
+		Legends = 0x100 | ClientBasic | Client | Borders,
 		Background = 0x200,
 		Border = 0x400,
 		EnableOffScreenBuffer = 0x800,

@@ -1,4 +1,7 @@
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
+using System.Reflection;
 using DravoTec.WinForms;
 using Xunit;
 
@@ -49,6 +52,50 @@ namespace TorriRa.Tests.WinFormsChart
             source.View3D.Enabled = true;
 
             Assert.True(RoundTrip(source, FileFormat.Xml).View3D.Enabled);
+        }
+
+        static void Handle(Printer printer, string handler, object args)
+        {
+            typeof(Printer).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(printer, new object[] { printer.Document, args });
+        }
+
+        /// <summary>
+        /// Prints the first page through the document's handlers onto a bitmap (Mono needs an
+        /// installed printer to print a document); counts the pixels drawn left of the last 70
+        /// pixels within the margins, and in them.
+        /// </summary>
+        static int[] PrintFirstPage()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            chart.Size = new Size(400, 300);
+            using (Bitmap page = new Bitmap(850, 1100))
+            using (Graphics graphics = Graphics.FromImage(page))
+            {
+                graphics.Clear(Color.White);
+                Rectangle margins = new Rectangle(50, 50, 750, 1000);
+                Handle(chart.Printer, "CBeginPrint", new PrintEventArgs());
+                Handle(chart.Printer, "CPrintPage", new PrintPageEventArgs(graphics, margins, new Rectangle(0, 0, 850, 1100), new PageSettings()));
+                Handle(chart.Printer, "CEndPrint", new PrintEventArgs());
+                int[] drawn = new int[2];
+                for (int y = margins.Top; y < margins.Bottom; y += 2)
+                    for (int x = margins.Left; x < margins.Right; x += 2)
+                        if (page.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+                            drawn[x < margins.Right - 70 ? 0 : 1]++;
+                return drawn;
+            }
+        }
+
+        [Fact]
+        public void PrintedPageShowsTheChart()
+        {
+            Assert.True(PrintFirstPage()[0] > 1000);
+        }
+
+        [Fact]
+        public void PrintedPageShowsTheLegend()
+        {
+            // The legend is docked at the right, beyond the plot area.
+            Assert.True(PrintFirstPage()[1] > 50);
         }
     }
 }
