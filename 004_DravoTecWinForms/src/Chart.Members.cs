@@ -399,7 +399,9 @@ namespace DravoTec.WinForms
 			ProcessPendingUpdates(false);
 			if (reset)
 				scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale;
-			scaleInfo.PaintScale(gx, scaleInfo.IsPrinting, ref rect, 0);
+			// PaintChart lends a graphics of the control when none is given (the legend lays
+			// out without one); the series painter measures the point label font on it.
+			PaintChart(gx, scaleInfo.IsPrinting, ref rect);
 		}
 
 		void UpdateScale(IGraphicsEx gx, bool reset)

@@ -49,6 +49,7 @@ namespace DravoTec.WinForms
 			// Negative values measured from a zero baseline get a mirrored label. Both DrawText
 			// objects are built once on first use and then reused, so later changes to colour,
 			// flags or angle do not reach them.
+			// An empty text colour takes the chart's text colour.
 			if (val < 0 && m_fZero == 0)
 			{
 				if (m_udtLabelsInvert == null)
@@ -65,7 +66,7 @@ namespace DravoTec.WinForms
 					else
 						sa2 = ReverseAlignment(sa2);
 
-					m_udtLabelsInvert = new DrawText(m_attributesThis.pointLabels.textColor, sa, sa2, flags, angle, angle);
+					m_udtLabelsInvert = new DrawText(GetElementColor(ElementColor.Text, m_attributesThis.pointLabels.textColor), sa, sa2, flags, angle, angle);
 				}
 				label = m_udtLabelsInvert;
 				labelOffset.X = -labelOffset.X;
@@ -73,7 +74,7 @@ namespace DravoTec.WinForms
 			else
 			{
 				if (m_udtLabels == null)
-					m_udtLabels = new DrawText(m_attributesThis.pointLabels.textColor, m_labelsAlignment, m_labelsLineAlignment, flags, angle, angle);
+					m_udtLabels = new DrawText(GetElementColor(ElementColor.Text, m_attributesThis.pointLabels.textColor), m_labelsAlignment, m_labelsLineAlignment, flags, angle, angle);
 				label = m_udtLabels;
 			}
 

@@ -1,0 +1,66 @@
+using System;
+using System.Drawing;
+using System.IO;
+using DravoTec.WinForms;
+using Xunit;
+
+namespace TorriRa.Tests.WinFormsChart
+{
+    /// <summary>
+    /// Point labels on a bar chart, drawn into a bitmap under Xvfb.
+    /// </summary>
+    public class PointLabelsAndRealTimeTests
+    {
+        /// <summary>
+        /// One series of five bars, 7 14 21 28 35.
+        /// </summary>
+        static DravoTec.WinForms.Chart NewBarChart(bool view3D)
+        {
+            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
+            DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
+            chart.Size = new Size(400, 300);
+            chart.Data.Series = 1;
+            chart.Data.Points = 5;
+            for (int p = 0; p < 5; p++)
+                chart.Data.Y[0, p] = (p + 1) * 7;
+            chart.Gallery = Gallery.Bar;
+            chart.View3D.Enabled = view3D;
+            return chart;
+        }
+
+        static Bitmap Draw(DravoTec.WinForms.Chart chart)
+        {
+            MemoryStream stream = new MemoryStream();
+            chart.Export(FileFormat.Bitmap, stream);
+            stream.Position = 0;
+            return new Bitmap(stream);
+        }
+
+        [Fact]
+        public void BarChartWithPointLabelsDraws()
+        {
+            // The legend lays the chart out without a graphics; the labels' font is measured then.
+            DravoTec.WinForms.Chart chart = NewBarChart(false);
+            chart.AllSeries.PointLabels.Visible = true;
+            Assert.Null(Record.Exception(() => Draw(chart).Dispose()));
+        }
+
+        [Fact]
+        public void PointLabelsShowInTheChartsTextColour()
+        {
+            DravoTec.WinForms.Chart labelled = NewBarChart(true);
+            labelled.AllSeries.PointLabels.Visible = true;
+            using (Bitmap plain = Draw(NewBarChart(true)))
+            using (Bitmap labels = Draw(labelled))
+            {
+                // The text is black (ForeColor) and smoothed: count the dark pixels it adds.
+                int text = 0;
+                for (int y = 0; y < plain.Height; y++)
+                    for (int x = 0; x < plain.Width; x++)
+                        if (plain.GetPixel(x, y) != labels.GetPixel(x, y) && labels.GetPixel(x, y).GetBrightness() < 0.3f)
+                            text++;
+                Assert.True(text > 50, "dark label pixels: " + text);
+            }
+        }
+    }
+}
