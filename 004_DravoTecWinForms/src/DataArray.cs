@@ -77,6 +77,9 @@ namespace DravoTec.WinForms
 			{
 				if (shared)
 					series = 0;
+				// With a real-time buffer, point i lies in slot (i + head) % BufferSize.
+				if (data != null)
+					point = data.GetPointIndex(point);
 				if (values == null || series < 0 || point < 0 || series >= values.GetLength(0) || point >= values.GetLength(1))
 					return DataValues.Hidden;
 				return values[series, point];
@@ -85,13 +88,16 @@ namespace DravoTec.WinForms
 			{
 				if (shared)
 					series = 0;
+				// Between BeginAddData and EndAddData the point counts back from the newest one,
+				// so 0 is the point being added.
+				if (data != null)
+					point = data is DataValues && ((DataValues) data).RealTime.AddingValues ? data.GetPointIndexFromOffset(point) : data.GetPointIndex(point);
+				// Every write goes through AdjustSize: it marks the data modified and real, and
+				// takes in a pending Series or Points change.
+				if (data != null)
+					data.AdjustSize(this, series, point);
 				if (values == null || series >= values.GetLength(0) || point >= values.GetLength(1))
-				{
-					if (data != null)
-						data.AdjustSize(this, series, point);
-					if (values == null || series >= values.GetLength(0) || point >= values.GetLength(1))
-						SetSize(Math.Max(series + 1, values == null ? 0 : values.GetLength(0)), Math.Max(point + 1, values == null ? 0 : values.GetLength(1)), true);
-				}
+					SetSize(Math.Max(series + 1, values == null ? 0 : values.GetLength(0)), Math.Max(point + 1, values == null ? 0 : values.GetLength(1)), true);
 				values[series, point] = value;
 				if (data != null)
 					data.FitNewValue(series, point, isX, value);
@@ -161,8 +167,8 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Moves every value <paramref name="count"/> points toward the start, hiding the freed
-		/// points at the end, as new real-time values arrive.
+		/// Moves every value <paramref name="count"/> points toward the end, hiding the freed
+		/// points at the start, where real-time values added without removal go.
 		/// </summary>
 		public void ShiftData(int count)
 		{
@@ -170,8 +176,8 @@ namespace DravoTec.WinForms
 				return;
 			int series = values.GetLength(0), points = values.GetLength(1);
 			for (int s = 0; s < series; s++)
-				for (int p = 0; p < points; p++)
-					values[s, p] = p + count < points ? values[s, p + count] : DataValues.Hidden;
+				for (int p = points - 1; p >= 0; p--)
+					values[s, p] = p - count >= 0 ? values[s, p - count] : DataValues.Hidden;
 		}
 	}
 }

@@ -65,8 +65,8 @@ namespace DravoTec.WinForms
 			// first slot.
 			labelOffset = dataOffset = 0;
 
-			// When points were added without removal and the buffer never filled, the added points
-			// are shifted back out of the data.
+			// When points are added without removal and the buffer is not full, the points there
+			// move toward the end to make room for the added ones at the start.
 			if ((realTimeFlags & RealTimeFlags.AddWithoutRemove) != RealTimeFlags.None
 				&& (realTimeFlags & RealTimeFlags.BufferFull) == RealTimeFlags.None)
 			{

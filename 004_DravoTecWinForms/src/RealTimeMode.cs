@@ -4,7 +4,9 @@ namespace DravoTec.WinForms
 {
 	public enum RealTimeMode
 	{
-		Loop = 0,
-		Scroll = 1,
+		// Scroll is the settings' default (RealTimeSettings serializes Mode against it), so it is
+		// the zero value a new RealTimeSettings starts with.
+		Scroll = 0,
+		Loop = 1,
 	}
 }

@@ -1,13 +1,14 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using DravoTec.WinForms;
 using Xunit;
 
 namespace TorriRa.Tests.WinFormsChart
 {
     /// <summary>
-    /// Point labels on a bar chart, drawn into a bitmap under Xvfb.
+    /// Point labels on a bar chart, drawn into a bitmap under Xvfb, and the real-time buffer.
     /// </summary>
     public class PointLabelsAndRealTimeTests
     {
@@ -61,6 +62,55 @@ namespace TorriRa.Tests.WinFormsChart
                             text++;
                 Assert.True(text > 50, "dark label pixels: " + text);
             }
+        }
+    
+        /// <summary>
+        /// A series of <paramref name="points"/> points with a buffer of six, then ten points
+        /// added one at a time with the values 0 1 4 ... 81; between BeginAddData and EndAddData
+        /// point 0 is the one being added.
+        /// </summary>
+        static DravoTec.WinForms.Chart AddSquares(int points, RealTimeAction action = RealTimeAction.AddAndRemove)
+        {
+            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
+            DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
+            chart.Data.Series = 1;
+            chart.Data.Points = points;
+            chart.RealTime.BufferSize = 6;
+            for (int i = 0; i < 10; i++)
+            {
+                chart.RealTime.BeginAddData(1, action);
+                chart.Data.Y[0, 0] = i * i;
+                chart.RealTime.EndAddData(false, false);
+            }
+            return chart;
+        }
+
+        static double[] Values(DravoTec.WinForms.Chart chart)
+        {
+            return Enumerable.Range(0, chart.Data.Points).Select(p => chart.Data.Y[0, p]).ToArray();
+        }
+
+        [Fact]
+        public void FullBufferKeepsTheLastValuesInOrder()
+        {
+            Assert.Equal(new double[] { 16, 25, 36, 49, 64, 81 }, Values(AddSquares(6)));
+        }
+
+        [Fact]
+        public void BufferFilledFromEmptyKeepsItsOrderAfterCommit()
+        {
+            // The point counts that grew while the buffer filled are taken in by the writes, so
+            // committing later does not start the ring over.
+            DravoTec.WinForms.Chart chart = AddSquares(0);
+            chart.Data.CommitChanges();
+            Assert.Equal(new double[] { 16, 25, 36, 49, 64, 81 }, Values(chart));
+        }
+
+        [Fact]
+        public void PointsAddedWithoutRemovalGoFirst()
+        {
+            // The points already there move back to make room, then the buffer drops the last.
+            Assert.Equal(new double[] { 81, 64, 49, 36, 25, 16 }, Values(AddSquares(0, RealTimeAction.AddWithoutRemove)));
         }
     }
 }
