@@ -63,7 +63,7 @@ namespace TorriRa.Tests.WinFormsChart
                 Assert.True(text > 50, "dark label pixels: " + text);
             }
         }
-    
+
         /// <summary>
         /// A series of <paramref name="points"/> points with a buffer of six, then ten points
         /// added one at a time with the values 0 1 4 ... 81; between BeginAddData and EndAddData
