@@ -109,11 +109,15 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Commands the axis does not handle go on to the next handler.
+		/// The grid command shows or hides the major grid lines; other commands the axis does not
+		/// handle go on to the next handler.
 		/// </summary>
 		protected virtual void OnCmdEvent(object sender, CommandsEventArgs e)
 		{
-			e.bContinue = true;
+			if ((CommandId)e.nID == CommandId.AxisGrid)
+				Grids.Major.Visible = !Grids.Major.Visible;
+			else
+				e.bContinue = true;
 		}
 
 		internal bool HasStyle(AxisStyles style)

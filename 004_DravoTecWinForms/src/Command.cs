@@ -11,9 +11,10 @@ namespace DravoTec.WinForms
 	/// <remarks>
 	/// Built-in commands are read from the "Commands" table of the command resources. The table
 	/// starts with the number of commands, followed by one record per command of six 32-bit
-	/// integers: style, image index (-1 for none), parent position (0 for none), position of the
-	/// first sub-command, number of sub-commands and initial state. The text of each command is
-	/// the resource string named by its position.
+	/// integers: style, image index (-1 for none), parent position (0 for none), start of the
+	/// sub-commands in the list after the records, number of sub-commands and initial state. That
+	/// list holds the positions of the sub-commands, one 32-bit integer each. The text of each
+	/// command is the resource string named by its position.
 	/// </remarks>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
 	public class Command : ICommand, IPersistable
@@ -80,8 +81,10 @@ namespace DravoTec.WinForms
 			if (subCount > 0 || (style & (CommandStyles.Selector | CommandStyles.VirtualList)) != 0)
 			{
 				subCommands = new SubCommandList(this);
+				resources.stream.Position = 0;
+				resources.stream.Position = sizeof(int) + (long) resources.reader.ReadInt32() * RecordSize + (long) subFirst * sizeof(int);
 				for (int i = 0; i < subCount; i++)
-					subCommands.Add(firstId + subFirst + i);
+					subCommands.Add(firstId + resources.reader.ReadInt32());
 			}
 			text = resources.resourceSet.GetString(tableIndex.ToString(owner.Culture));
 		}

@@ -351,7 +351,7 @@ namespace DravoTec.WinForms {
 						// the change event.
 						foreach (int tcm in parent.SubCommands) {
 							int cm = FindCommandIndex(tcm);
-							Command ism = commands[cm];
+							Command ism = GetOrCreateCommand(cm);
 							if ((ism.State & CommandStates.Selected) != 0) {
 								pos = cm;
 								irow = tcm;

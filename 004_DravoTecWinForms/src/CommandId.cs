@@ -6,7 +6,8 @@ namespace DravoTec.WinForms
 	/// Built-in command ids, 29440 to 30207; the command table is indexed by id - 29440. Ids below 29440 are user commands.
 	/// The values follow the table indices ChartCommandHandler reads (2-4/104 print, 5 3D, 7 cluster, 8 zoom, 10 titles,
 	/// 25 font, 26 point labels, 27 gallery, 35 axis menu (Axis.GetCommandMenu), 41.. gallery types, 61/64/68 radio groups,
-	/// 74-77, 79-81, 95, 119.. compact);
+	/// 74-77, 79-81, 95, 119.. compact), the dock group 100 + DockArea (DataGrid, LegendBox) and the buttons of
+	/// CommandHelper.PopulateToolBar (73 properties, 13 data grid, 16 legend box);
 	/// the palette and colour pickers (29951, 29952) lie past the table and are drawn by id.
 	/// </summary>
 	public enum CommandId
@@ -15,7 +16,7 @@ namespace DravoTec.WinForms
 		Color = 29952,
 		Font = 29465,
 		ContextMenuAxis = 29475,
-		Options = 29458,
+		Options = 29513,
 		CompactDay = 29560,
 		CompactMonth = 29562,
 		CompactQuarter = 29563,
@@ -24,7 +25,7 @@ namespace DravoTec.WinForms
 		ToolBar = 29451,
 		MenuBar = 29452,
 		DataGrid = 29453,
-		LegendBox = 29454,
+		LegendBox = 29456,
 		Show3D = 29445,
 		Cluster = 29447,
 		Zoom = 29448,
@@ -42,10 +43,10 @@ namespace DravoTec.WinForms
 		RotateX = 29519,
 		RotateY = 29520,
 		CompactNone = 29559,
-		Zoom100 = 29473,
-		Zoom150 = 29474,
-		Zoom200 = 29478,
-		Zoom400 = 29476,
+		Zoom100 = 29554,
+		Zoom150 = 29555,
+		Zoom200 = 29556,
+		Zoom400 = 29557,
 		PageSetup = 29444,
 		ExportBitmap = 29468,
 		ExportData = 29469,
@@ -56,7 +57,7 @@ namespace DravoTec.WinForms
 		PrintDialog = 29544,
 		Print = 29442,
 		PrintPreview = 29443,
-		Rotate = 29477,
+		Rotate = 29458,
 		AxesOptionsDialog = 29535,
 		ColorCombo = 29460,
 		ColorSelector = 29461,
@@ -74,6 +75,6 @@ namespace DravoTec.WinForms
 		AxisXShowLabels = 29532,
 		AxisXVertical = 29533,
 		AxisX2Levels = 29534,
-		ToolLeft = 29541,
+		ToolLeft = 29540,
 	}
 }

@@ -2,12 +2,14 @@ using System;
 
 namespace DravoTec.WinForms
 {
-	[Flags]
+	/// <summary>
+	/// How series are filled; the fill mode commands follow the same order.
+	/// </summary>
 	public enum FillMode
 	{
-		Solid = 1,
-		Monochrome = 2,
-		Pattern = 4,
-		Gradient = 8,
+		Solid = 0,
+		Monochrome = 1,
+		Pattern = 2,
+		Gradient = 3,
 	}
 }

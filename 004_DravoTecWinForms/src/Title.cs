@@ -286,7 +286,7 @@ namespace DravoTec.WinForms
 			Rectangle r = rect;
 			if (r.IsEmpty && strips != null)
 			{
-				Rectangle strip = strips[(int) dock - 1];
+				Rectangle strip = strips[(int) dock];
 				switch (dock)
 				{
 					case DockArea.Left:
