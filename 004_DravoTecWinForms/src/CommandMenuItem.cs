@@ -29,6 +29,8 @@ namespace DravoTec.WinForms{
 				mCmd = cmdCollection.GetCommandFromIndex(nID);
 			}
 			Enabled = mCmd.Enabled;
+			// Mono sizes owner-drawn menu items by their text and never asks OnMeasureItem.
+			Text = mCmd.Text;
 			ISubCommandList subcommands;
 			// Nested sub-commands are built recursively with the parent context's handlers and UI
 			// object.

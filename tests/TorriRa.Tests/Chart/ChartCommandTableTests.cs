@@ -90,7 +90,10 @@ namespace TorriRa.Tests.WinFormsChart
         public void ChoosingAreaInTheGalleryDropDownMakesTheChartArea()
         {
             DravoTec.WinForms.Chart chart = NewChart();
-            Item(Menu(chart, (int)CommandId.Gallery - 29440, null), "Area").PerformClick();
+            ContextMenu menu = Menu(chart, (int)CommandId.Gallery - 29440, null);
+            // Mono lays the owner-drawn items out by their Text.
+            Assert.Equal("Area", menu.MenuItems[2].Text);
+            Item(menu, "Area").PerformClick();
             Assert.Equal(Gallery.Area, chart.Gallery);
         }
 
