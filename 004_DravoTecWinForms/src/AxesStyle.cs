@@ -2,12 +2,11 @@ using System;
 
 namespace DravoTec.WinForms
 {
-	[Flags]
 	public enum AxesStyle
 	{
 		None = 0,
-		Math = 1,
-		Frame3D = 2,
-		FlatFrame = 4,
+		FlatFrame = 1,
+		Math = 2,
+		Frame3D = 3,
 	}
 }

@@ -2,17 +2,16 @@ using System;
 
 namespace DravoTec.WinForms
 {
-	[Flags]
 	public enum AxisFormat
 	{
 		None = 0,
 		Number = 1,
 		Currency = 2,
-		Scientific = 4,
-		Percentage = 8,
-		Date = 0x10,
-		LongDate = 0x20,
-		Time = 0x40,
-		DateTime = 0x80,
+		Scientific = 3,
+		Percentage = 4,
+		Date = 5,
+		LongDate = 6,
+		Time = 7,
+		DateTime = 8,
 	}
 }
