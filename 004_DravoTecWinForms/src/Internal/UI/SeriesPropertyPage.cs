@@ -28,7 +28,7 @@ namespace DravoTec.WinForms.Internal.UI
 			if (uiObject != null && uiObject.GetValue(UIValue.SeriesIndex) is int)
 				index = Math.Max(0, (int) uiObject.GetValue(UIValue.SeriesIndex));
 			series = chart.Series.Count > index ? chart.Series[index] : null;
-			Text = ((IAmbient) chart).GetStringFromTable("LegMask.Series");
+			Text = string.Format(((IAmbient) chart).Culture, ((IAmbient) chart).GetStringFromTable("LegMask.Series"), index + 1);
 		}
 
 		protected override void OnVisibleChanged(EventArgs e)
