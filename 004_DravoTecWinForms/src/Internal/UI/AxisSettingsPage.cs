@@ -290,9 +290,7 @@ internal sealed class AxisSettingsPage : AxisPageBase
             axis.Step = step;
         if (min != double.MaxValue)
             axis.Min = min;
-        // max starts at double.MinValue, so this check never skips; an empty max field writes
-        // double.MinValue to the axis.
-        if (max != double.MaxValue)
+        if (max != double.MinValue)
             axis.Max = max;
     }
 

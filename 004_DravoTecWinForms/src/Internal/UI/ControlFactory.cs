@@ -168,6 +168,9 @@ namespace DravoTec.WinForms.Internal.UI
 					foreach (AxisPageBase page in pages)
 						if (!page.IsValid())
 							return;
+					foreach (AxisPageBase page in pages)
+						if (page.Controls.Count != 0)
+							page.Refresh();
 					form.DialogResult = DialogResult.OK;
 				};
 				buttons.Controls.AddRange(new Control[] { cancel, ok });
