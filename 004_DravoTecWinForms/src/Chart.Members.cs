@@ -471,7 +471,9 @@ namespace DravoTec.WinForms
 			}
 			Rectangle area = rc;
 			SeriesMarkPainter painter = CreateMarkPainter(paintBar, gx, ref area);
-			bool hasSeries = painter.m_nValues > 0;
+			// A plot area collapsed by the margins gets no draw order from the scale: no series
+			// are painted in it.
+			bool hasSeries = painter.m_nValues > 0 && painter.HasLayout();
 			try
 			{
 				if (!ignoreBackground)
