@@ -18,11 +18,7 @@ namespace TorriRa.Tests.WinFormsChart
     {
         static DravoTec.WinForms.Chart NewChart()
         {
-            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
-            DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
-            chart.Size = new Size(400, 300);
-            chart.Data.Series = 2;
-            chart.Data.Points = 4;
+            DravoTec.WinForms.Chart chart = ChartSetup.New(2, 4);
             for (int s = 0; s < 2; s++)
                 for (int p = 0; p < 4; p++)
                     chart.Data.Y[s, p] = (s + 1) * (p + 2);

@@ -20,11 +20,7 @@ namespace TorriRa.Tests.WinFormsChart
         /// </summary>
         static DravoTec.WinForms.Chart NewChart(Gallery gallery)
         {
-            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
-            DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
-            chart.Size = new Size(400, 300);
-            chart.Data.Series = 2;
-            chart.Data.Points = 4;
+            DravoTec.WinForms.Chart chart = ChartSetup.New(2, 4);
             for (int s = 0; s < 2; s++)
                 for (int p = 0; p < 4; p++)
                     chart.Data.Y[s, p] = (s + 1) * (p + 2);
@@ -32,14 +28,6 @@ namespace TorriRa.Tests.WinFormsChart
             chart.Series[1].Color = Second;
             chart.Gallery = gallery;
             return chart;
-        }
-
-        static Bitmap Draw(DravoTec.WinForms.Chart chart)
-        {
-            MemoryStream stream = new MemoryStream();
-            chart.Export(FileFormat.Bitmap, stream);
-            stream.Position = 0;
-            return new Bitmap(stream);
         }
 
         static int Count(Bitmap bitmap, Color color)
@@ -55,8 +43,8 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void BarAndLineGalleriesDrawTheSameDataDifferently()
         {
-            using (Bitmap bars = Draw(NewChart(Gallery.Bar)))
-            using (Bitmap lines = Draw(NewChart(Gallery.Lines)))
+            using (Bitmap bars = ChartSetup.Draw(NewChart(Gallery.Bar)))
+            using (Bitmap lines = ChartSetup.Draw(NewChart(Gallery.Lines)))
             {
                 Assert.Equal(bars.Size, lines.Size);
                 int different = 0;
@@ -78,7 +66,7 @@ namespace TorriRa.Tests.WinFormsChart
         public void TallerValuesDrawTallerBars()
         {
             // The second series is twice the first, so its bars cover about twice the pixels.
-            using (Bitmap bars = Draw(NewChart(Gallery.Bar)))
+            using (Bitmap bars = ChartSetup.Draw(NewChart(Gallery.Bar)))
             {
                 double ratio = (double) Count(bars, Second) / Count(bars, First);
                 Assert.InRange(ratio, 1.7, 2.3);
@@ -91,8 +79,8 @@ namespace TorriRa.Tests.WinFormsChart
             DravoTec.WinForms.Chart chart = NewChart(Gallery.Pie);
             chart.Data.Series = 1;
             chart.Series[0].Color = Color.Empty;
-            using (Bitmap pie = Draw(chart))
-            using (Bitmap bars = Draw(NewChart(Gallery.Bar)))
+            using (Bitmap pie = ChartSetup.Draw(chart))
+            using (Bitmap bars = ChartSetup.Draw(NewChart(Gallery.Bar)))
             {
                 // A 4-point pie shows four colours of the palette, each over a sizeable slice.
                 var colours = new System.Collections.Generic.Dictionary<int, int>();
@@ -124,7 +112,7 @@ namespace TorriRa.Tests.WinFormsChart
             // Lines join the points by default, for each series whatever order the painter walks them in.
             DravoTec.WinForms.Chart chart = NewChart(Gallery.Radar);
             chart.LegendBox.Visible = false;
-            using (Bitmap radar = Draw(chart))
+            using (Bitmap radar = ChartSetup.Draw(chart))
             {
                 Assert.True(Count(radar, First) > 100, "first series: " + Count(radar, First));
                 Assert.True(Count(radar, Second) > 100, "second series: " + Count(radar, Second));
@@ -139,7 +127,7 @@ namespace TorriRa.Tests.WinFormsChart
                 chart.Data.Y[0, p] = DravoTec.WinForms.Chart.Hidden;
             // The legend would still show the series' colour in its key.
             chart.LegendBox.Visible = false;
-            using (Bitmap bars = Draw(chart))
+            using (Bitmap bars = ChartSetup.Draw(chart))
             {
                 Assert.Equal(0, Count(bars, First));
                 Assert.True(Count(bars, Second) > 3000);

@@ -17,24 +17,12 @@ namespace TorriRa.Tests.WinFormsChart
         /// </summary>
         static DravoTec.WinForms.Chart NewBarChart(bool view3D)
         {
-            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
-            DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
-            chart.Size = new Size(400, 300);
-            chart.Data.Series = 1;
-            chart.Data.Points = 5;
+            DravoTec.WinForms.Chart chart = ChartSetup.New(1, 5);
             for (int p = 0; p < 5; p++)
                 chart.Data.Y[0, p] = (p + 1) * 7;
             chart.Gallery = Gallery.Bar;
             chart.View3D.Enabled = view3D;
             return chart;
-        }
-
-        static Bitmap Draw(DravoTec.WinForms.Chart chart)
-        {
-            MemoryStream stream = new MemoryStream();
-            chart.Export(FileFormat.Bitmap, stream);
-            stream.Position = 0;
-            return new Bitmap(stream);
         }
 
         [Fact]
@@ -43,7 +31,7 @@ namespace TorriRa.Tests.WinFormsChart
             // The legend lays the chart out without a graphics; the labels' font is measured then.
             DravoTec.WinForms.Chart chart = NewBarChart(false);
             chart.AllSeries.PointLabels.Visible = true;
-            Assert.Null(Record.Exception(() => Draw(chart).Dispose()));
+            Assert.Null(Record.Exception(() => ChartSetup.Draw(chart).Dispose()));
         }
 
         [Fact]
@@ -51,8 +39,8 @@ namespace TorriRa.Tests.WinFormsChart
         {
             DravoTec.WinForms.Chart labelled = NewBarChart(true);
             labelled.AllSeries.PointLabels.Visible = true;
-            using (Bitmap plain = Draw(NewBarChart(true)))
-            using (Bitmap labels = Draw(labelled))
+            using (Bitmap plain = ChartSetup.Draw(NewBarChart(true)))
+            using (Bitmap labels = ChartSetup.Draw(labelled))
             {
                 // The text is black (ForeColor) and smoothed: count the dark pixels it adds.
                 int text = 0;

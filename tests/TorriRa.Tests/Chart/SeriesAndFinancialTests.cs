@@ -12,24 +12,6 @@ namespace TorriRa.Tests.WinFormsChart
     /// </summary>
     public class SeriesAndFinancialTests
     {
-        static DravoTec.WinForms.Chart NewChart(int series, int points)
-        {
-            DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
-            DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
-            chart.Size = new Size(400, 300);
-            chart.Data.Series = series;
-            chart.Data.Points = points;
-            return chart;
-        }
-
-        static Bitmap Draw(DravoTec.WinForms.Chart chart)
-        {
-            MemoryStream stream = new MemoryStream();
-            chart.Export(FileFormat.Bitmap, stream);
-            stream.Position = 0;
-            return new Bitmap(stream);
-        }
-
         static bool IsGrey(Color c)
         {
             return Math.Abs(c.R - c.G) < 12 && Math.Abs(c.G - c.B) < 12;
@@ -39,7 +21,7 @@ namespace TorriRa.Tests.WinFormsChart
         public void SeriesBeyondTheThirdAreThereRightAfterDataSeriesIsSet()
         {
             // As ChartExample and the designer's ChartControl do, before anything is drawn.
-            DravoTec.WinForms.Chart chart = NewChart(5, 2);
+            DravoTec.WinForms.Chart chart = ChartSetup.New(5, 2);
             chart.Series[4].Text = "Fifth";
             Assert.Equal(5, chart.Series.Count);
         }
@@ -47,14 +29,14 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void LegendListsSeriesBeyondTheThird()
         {
-            DravoTec.WinForms.Chart chart = NewChart(4, 2);
+            DravoTec.WinForms.Chart chart = ChartSetup.New(4, 2);
             Color fourth = Color.FromArgb(255, 200, 0, 200);
             chart.Series[3].Color = fourth;
             // The fourth series has no values, so its colour shows only in its legend key.
             for (int p = 0; p < 2; p++)
                 chart.Data.Y[3, p] = DravoTec.WinForms.Chart.Hidden;
             int keyPixels = 0;
-            using (Bitmap bitmap = Draw(chart))
+            using (Bitmap bitmap = ChartSetup.Draw(chart))
                 for (int y = 0; y < bitmap.Height; y++)
                     for (int x = 0; x < bitmap.Width; x++)
                         if (bitmap.GetPixel(x, y).ToArgb() == fourth.ToArgb())
@@ -65,13 +47,13 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void OpenHighLowCloseMarksOpenAndCloseBesideTheHighLowLine()
         {
-            DravoTec.WinForms.Chart chart = NewChart(4, 1);
+            DravoTec.WinForms.Chart chart = ChartSetup.New(4, 1);
             double[] lowOpenCloseHigh = { 8.5, 10.3, 12.7, 15.2 };
             for (int s = 0; s < 4; s++)
                 chart.Data.Y[s, 0] = lowOpenCloseHigh[s];
             chart.Gallery = Gallery.OpenHighLowClose;
             chart.LegendBox.Visible = false;
-            using (Bitmap bitmap = Draw(chart))
+            using (Bitmap bitmap = ChartSetup.Draw(chart))
             {
                 // The top of the low-high line (at the high) gives its columns; the open and
                 // close ticks stick out of them, to the left and to the right.
