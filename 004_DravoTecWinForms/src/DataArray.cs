@@ -88,14 +88,15 @@ namespace DravoTec.WinForms
 			{
 				if (shared)
 					series = 0;
-				// Between BeginAddData and EndAddData the point counts back from the newest one,
-				// so 0 is the point being added.
 				if (data != null)
+				{
+					// Between BeginAddData and EndAddData the point counts back from the newest one,
+					// so 0 is the point being added.
 					point = data is DataValues && ((DataValues) data).RealTime.AddingValues ? data.GetPointIndexFromOffset(point) : data.GetPointIndex(point);
-				// Every write goes through AdjustSize: it marks the data modified and real, and
-				// takes in a pending Series or Points change.
-				if (data != null)
+					// Every write goes through AdjustSize: it marks the data modified and real, and
+					// takes in a pending Series or Points change.
 					data.AdjustSize(this, series, point);
+				}
 				if (values == null || series >= values.GetLength(0) || point >= values.GetLength(1))
 					SetSize(Math.Max(series + 1, values == null ? 0 : values.GetLength(0)), Math.Max(point + 1, values == null ? 0 : values.GetLength(1)), true);
 				values[series, point] = value;

@@ -19,10 +19,7 @@ namespace TorriRa.Tests.WinFormsChart
             Application.ThreadException += handler;
             try
             {
-                DravoTec.WinForms.Chart.SetLicenseString(string.Empty);
-                DravoTec.WinForms.Chart chart = new DravoTec.WinForms.Chart();
-                chart.Data.Series = 2;
-                chart.Data.Points = 2;
+                DravoTec.WinForms.Chart chart = ChartSetup.New(2, 2);
                 chart.LegendBox.Visible = false;
                 using (Form form = new Form())
                 {
