@@ -21,9 +21,9 @@ namespace TorriRa.Tests.WinFormsChart
 
         /// <summary>
         /// Shows the dialog, then opens each page in <paramref name="pages"/>, hands the tabs to
-        /// <paramref name="edit"/> and presses OK. Fails on any error raised while it is shown.
+        /// <paramref name="edit"/> and presses OK (or Cancel). Fails on any error raised while it is shown.
         /// </summary>
-        static bool ShowDialog(DravoTec.WinForms.Chart chart, int[] pages, Action<TabControl> edit)
+        internal static bool ShowDialog(DravoTec.WinForms.Chart chart, int[] pages, Action<TabControl> edit, bool ok = true)
         {
             Exception error = null;
             ThreadExceptionEventHandler handler = (s, e) => error = error ?? e.Exception;
@@ -42,7 +42,7 @@ namespace TorriRa.Tests.WinFormsChart
                     if (error == null)
                         edit(tabs);
                     if (error == null)
-                        ((Button) dialog.AcceptButton).PerformClick();
+                        ((Button) (ok ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
                 }
                 catch (Exception e)
                 {
@@ -57,9 +57,9 @@ namespace TorriRa.Tests.WinFormsChart
                 timer.Start();
                 // Opened on the series page: the pages under test are built in the timer, where
                 // an error is caught instead of stopping the dialog from showing.
-                bool ok = chart.ShowPropertiesDialog(null, 1);
+                bool result = chart.ShowPropertiesDialog(null, 1);
                 Assert.Null(error);
-                return ok;
+                return result;
             }
             finally
             {
@@ -68,7 +68,7 @@ namespace TorriRa.Tests.WinFormsChart
             }
         }
 
-        static T Find<T>(TabControl tabs, string name) where T : Control
+        internal static T Find<T>(TabControl tabs, string name) where T : Control
         {
             return (T) tabs.Controls.Find(name, true).Single();
         }

@@ -50,21 +50,22 @@ namespace DravoTec.WinForms.Internal.UI
 				checkVisible.Text = "Visible";
 			if (checkLabels.Text.Length == 0)
 				checkLabels.Text = "Point labels";
-			Refresh();
-			comboGallery.SelectedIndexChanged += delegate { if (comboGallery.SelectedItem != null) series.Gallery = (Gallery) comboGallery.SelectedItem; };
-			checkVisible.CheckedChanged += delegate { series.Visible = checkVisible.Checked; };
-			checkLabels.CheckedChanged += delegate { series.PointLabels.Visible = checkLabels.Checked; };
+			comboGallery.SelectedItem = series.Gallery;
+			checkVisible.Checked = series.Visible;
+			checkLabels.Checked = series.PointLabels.Visible;
 			panel.Controls.AddRange(new Control[] { comboGallery, checkVisible, checkLabels });
 			Controls.Add(panel);
 		}
 
+		/// <summary>Applies the page's values to the series; called on OK, so Cancel keeps the series as it was.</summary>
 		public override void Refresh()
 		{
-			if (series == null || comboGallery == null)
-				return;
-			comboGallery.SelectedItem = series.Gallery;
-			checkVisible.Checked = series.Visible;
-			checkLabels.Checked = series.PointLabels.Visible;
+			if (comboGallery.SelectedItem != null && (Gallery) comboGallery.SelectedItem != series.Gallery)
+				series.Gallery = (Gallery) comboGallery.SelectedItem;
+			if (checkVisible.Checked != series.Visible)
+				series.Visible = checkVisible.Checked;
+			if (checkLabels.Checked != series.PointLabels.Visible)
+				series.PointLabels.Visible = checkLabels.Checked;
 		}
 	}
 }
