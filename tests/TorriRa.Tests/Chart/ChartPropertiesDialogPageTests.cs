@@ -24,5 +24,19 @@ namespace TorriRa.Tests.WinFormsChart
             Assert.Equal(Gallery.Scatter, chart.Series[0].Gallery);
         }
 
+        [Fact]
+        public void TheAxisPageAngleComboNamesTheAngleEachItemApplies()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+            string[] items = null;
+            Assert.True(ShowDialog(chart, new[] { 2 }, tabs =>
+            {
+                ComboBox angle = Find<ComboBox>(tabs, "cbLabelAngle");
+                items = angle.Items.Cast<string>().ToArray();
+                angle.SelectedItem = "90°";
+            }));
+            Assert.Equal(new[] { "0°", "90°", "45°" }, items);
+            Assert.Equal(90, chart.AxisY.LabelAngle);
+        }
     }
 }
