@@ -13,7 +13,7 @@ namespace DravoTec.WinForms
 		NoLegInvalidate = 6,
 		ToolTips = 7,
 		Default = 8,
-		OnlyChart = 9,
+		OnlyChart = 0x100,
 		DoubleBuffer = 10,
 		PaintMarker = 11,
 		SideBySide = 12,
