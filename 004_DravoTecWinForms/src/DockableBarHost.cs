@@ -6,12 +6,13 @@ namespace DravoTec.WinForms
 	using DravoTec.WinForms.Internal;
 
 	/// <summary>
-	/// The control a dockable bar (legend, toolbar, data grid) draws in. It paints the bar and
+	/// The control a dockable bar (legend, toolbar, data grid) draws in. It paints the bar, shows its tips and
 	/// passes the mouse on to it, then to the chart host.
 	/// </summary>
 	internal sealed class DockableBarHost : Control
 	{
 		readonly DockableBar bar;
+		readonly ToolTipController toolTips;
 		IChartHost chartHost;
 		bool mouseInside;
 
@@ -20,6 +21,14 @@ namespace DravoTec.WinForms
 			this.bar = bar;
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
 			TabStop = false;
+			toolTips = new ToolTipController(this, bar, 500, 5000);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				toolTips.Dispose();
+			base.Dispose(disposing);
 		}
 
 		/// <summary>
@@ -98,7 +107,10 @@ namespace DravoTec.WinForms
 				if (Mouse != null)
 					Mouse.OnMouseEnter();
 			}
-			if (Mouse != null && Mouse.OnMouseMove(e))
+			bool handled = Mouse != null && Mouse.OnMouseMove(e);
+			// The bar's tip is the one for the point the bar has just taken in.
+			toolTips.Enter(this, bar);
+			if (handled)
 				return;
 			if (chartHost != null)
 				chartHost.OnMouseMove(HitArgs(e));
@@ -138,6 +150,7 @@ namespace DravoTec.WinForms
 		{
 			base.OnMouseLeave(e);
 			mouseInside = false;
+			toolTips.Leave();
 			if (Mouse != null)
 				Mouse.OnMouseLeave();
 		}
