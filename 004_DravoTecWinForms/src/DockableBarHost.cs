@@ -21,7 +21,7 @@ namespace DravoTec.WinForms
 			this.bar = bar;
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
 			TabStop = false;
-			toolTips = new ToolTipController(this, bar, 500, 5000);
+			toolTips = new ToolTipController(this, bar, 2000, 30000);
 		}
 
 		protected override void Dispose(bool disposing)
