@@ -9,7 +9,8 @@ namespace DravoTec.WinForms
 	[TypeConverter(typeof(ExpandableObjectConverter))]
 	public sealed class Attributes3D : IPersistable
 	{
-		const RepaintFlags ViewRepaint = RepaintFlags.InitScale | RepaintFlags.Layout;
+		// ChartView redraws the surface's cached image; VolumeAttrib hands Cluster to the attributes.
+		const RepaintFlags ViewRepaint = RepaintFlags.InitScale | RepaintFlags.Layout | RepaintFlags.ChartView | RepaintFlags.VolumeAttrib;
 		Chart chart;
 		int angleX;
 		int angleY;
