@@ -19,7 +19,7 @@ namespace DravoTec.WinForms
 		private const GalleryProp MultiCompatibleProps = (GalleryProp) 0x1000;
 		private const GalleryProp PointLabelProps = (GalleryProp) 0x10001000;
 		private const GalleryProp StackingProps = (GalleryProp) 0x10;
-		private const RepaintFlags GalleryChangeRepaint = (RepaintFlags) 0x1F0030;
+		private const RepaintFlags GalleryChangeRepaint = (RepaintFlags) 0x1F0070;
 		private const RepaintFlags PointLabelRepaint = (RepaintFlags) 0x100F;
 		private const RepaintFlags OrientationRepaint = (RepaintFlags) 0x80000;
 		private const RepaintFlags SingleSeriesRepaint = (RepaintFlags) 0x8000;

@@ -72,6 +72,10 @@ namespace DravoTec.WinForms
 			this.UpdateVolumeAttributes();
 			this.UpdateSeriesOrder(); 
 			m_flags &= ~ScaleFlags.FastScroll;
+			// Until a changed gallery's series groups pass the check, no series are selected: the
+			// draw order at hand is the old gallery's.
+			if ((m_pendingUpdates & DravoTec.WinForms.Internal.RepaintFlags.Gallery) != 0)
+				m_flags |= ScaleFlags.InvalidGallery;
 			this.ApplyExtensions(gx, ref rect, fCanHide);
 
 			PaneCollection panes;
@@ -409,6 +413,7 @@ namespace DravoTec.WinForms
 			if (fValid)
 			{
 				m_pendingUpdates &= ~DravoTec.WinForms.Internal.RepaintFlags.Gallery;
+				m_flags &= ~ScaleFlags.InvalidGallery;
 			}
 			else
 			{

@@ -54,7 +54,8 @@ namespace DravoTec.WinForms
 
 			int points = si.m_pointCount == 0 ? 0 : Math.Abs(m_lastPoint - m_firstPoint) + 1;
 			int series = si.m_seriesCount == 0 ? 0 : Math.Abs(m_lastSeries - m_firstSeries) + 1;
-			m_nValues = points * series;
+			// A gallery whose series groups the scale found invalid paints no series.
+			m_nValues = (si.m_flags & ScaleFlags.InvalidGallery) != 0 ? 0 : points * series;
 			m_currentSeries = m_firstSeries;
 			m_currentPoint = m_firstPoint;
 			m_previousSeries = -1;
