@@ -15,8 +15,8 @@ namespace ChartExample
     ///
     /// The first line of the file names the series (its first cell is the name of the label
     /// column); every other line is a point: its label, then one value per series. The gallery
-    /// is a name of <see cref="Gallery"/> (Bar when left out). With an image path the chart is
-    /// saved there as PNG instead of being shown.
+    /// is a name of <see cref="Gallery"/> other than None (Bar when left out). With an image
+    /// path the chart is saved there as PNG instead of being shown.
     /// </summary>
     internal static class Program
     {
@@ -29,11 +29,18 @@ namespace ChartExample
                 return 2;
             }
 
+            // Only names are taken: Enum.TryParse also reads numbers, and None draws nothing.
+            string[] galleries = Array.FindAll(Enum.GetNames(typeof(Gallery)), g => g != "None");
             Gallery gallery = Gallery.Bar;
-            if (args.Length > 1 && !Enum.TryParse(args[1], true, out gallery))
+            if (args.Length > 1)
             {
-                Console.Error.WriteLine("unknown gallery '{0}'; one of: {1}", args[1], string.Join(", ", Enum.GetNames(typeof(Gallery))));
-                return 2;
+                string name = Array.Find(galleries, g => string.Equals(g, args[1], StringComparison.OrdinalIgnoreCase));
+                if (name == null)
+                {
+                    Console.Error.WriteLine("unknown gallery '{0}'; one of: {1}", args[1], string.Join(", ", galleries));
+                    return 2;
+                }
+                gallery = (Gallery)Enum.Parse(typeof(Gallery), name);
             }
 
             Table table;
