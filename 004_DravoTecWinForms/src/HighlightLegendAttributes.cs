@@ -98,7 +98,7 @@ namespace DravoTec.WinForms
 		internal void OnMouseHover(IHighlightSource source)
 		{
 			if (Active)
-				HighlightManager.OnMouseHover(this, source);
+				HighlightManager.OnMouseHover(control, source);
 		}
 
 		internal void OnMouseLeave(IHighlightSource source)
