@@ -137,6 +137,7 @@ namespace DravoTec.WinForms
             else
             {
                 chart.Series[this.nSeriesNum].SetAttribute(attribute, newValue);
+                this.Repaint(RepaintFlags.Attributes | RepaintFlags.Invalidate);
             }
         }
 
