@@ -1000,7 +1000,7 @@ namespace DravoTec.WinForms
 
         internal void RefreshChart()
         {
-            chart.UpdateNow(true);
+            chart.UpdateHighlight(true);
         }
 
         internal void ShowContextMenu(Point location, IUIObject target, bool screenCoordinates)
@@ -1037,10 +1037,12 @@ namespace DravoTec.WinForms
             }
             if (contextMenuHost != this)
             {
-                chart.Highlight.HighlightItem(activeObject);
+                chart.HighlightObject(activeObject);
             }
             ((ICommandCollection) chart.Commands).ShowCommandMenu(null, menu, contextMenuHost, location, null,
                                                                   CommandMenuFlags.ExternalHandler, target);
+            // The menu has closed when ShowCommandMenu returns; Mono sends the relay no WM_EXITMENULOOP.
+            RefreshChart();
         }
 
         private void CreateMessageRelay()

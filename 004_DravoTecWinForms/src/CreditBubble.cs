@@ -18,7 +18,7 @@ namespace DravoTec.WinForms
 		{
 			base.WndProc(ref message);
 
-			// 530 is WM_EXITMENULOOP; the chart is redrawn after a menu closes.
+			// 530 is WM_EXITMENULOOP; the highlight held for the menu is released and cleared after it closes.
 			if(message.Msg == 530 /*WM_EXITMENULOOP*/)
 			{
 				surface.RefreshChart();
