@@ -1,0 +1,178 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Internal.Highlight;
+using Xunit;
+
+namespace TorriRa.Tests.WinFormsChart
+{
+    /// <summary>
+    /// The data grid's hover highlighting and the series context menu, on a chart with its data
+    /// grid in a shown form (run under xvfb-run).
+    /// </summary>
+    public class GridHoverAndSeriesMenuTests
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        /// <summary>
+        /// A menu closed at once without a choice; as under Mono, no WM_EXITMENULOOP follows.
+        /// </summary>
+        sealed class MenuUI : ICommandUI
+        {
+            internal int lockCountWhileShown = -1;
+            internal HighlightAttributes highlight;
+
+            public bool IsClient { get { return true; } }
+            public Size MenuCheckSize { get { return SystemInformation.MenuCheckSize; } }
+            public Font MenuFont { get { return SystemInformation.MenuFont; } }
+
+            public void ShowMenu(object owner, Point location, ICommandCollection collection, ICommand command, CommandEventHandler handler, CommandMenuFlags flags, CommandEventHandler extraHandler, IUIObject uiObject)
+            {
+                lockCountWhileShown = ((IHighlightManager)highlight).Lock(0);
+            }
+        }
+
+        static MenuItem Item(ICommandCollection commands, ICommand command, IUIObject target, string text)
+        {
+            ContextMenu menu = new ContextMenu();
+            typeof(DravoTec.WinForms.Chart).Assembly.GetType("DravoTec.WinForms.CommandMenuItem")
+                .GetMethod("BuildMenu", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { commands, command, menu, null, true, null, target });
+            foreach (MenuItem item in menu.MenuItems)
+                if (((ICommand)item.GetType().GetField("mCmd", Members).GetValue(item)).Text == text)
+                    return item;
+            throw new InvalidOperationException("no menu item " + text);
+        }
+
+        static void Run(Action<DravoTec.WinForms.Chart, Control> test)
+        {
+            Exception error = null;
+            ThreadExceptionEventHandler handler = (o, e) => error = e.Exception;
+            Application.ThreadException += handler;
+            try
+            {
+                DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+                chart.ContextMenus = true;
+                chart.DataGrid.Visible = true;
+                for (int s = 0; s < 3; s++)
+                    for (int p = 0; p < 5; p++)
+                        chart.Data.Y[s, p] = 10 * (p + 1) + 15 * s;
+                using (Form form = new Form())
+                {
+                    form.ClientSize = new Size(400, 300);
+                    form.Controls.Add(chart);
+                    form.Show();
+                    Application.DoEvents();
+                    Thread.Sleep(200);
+                    Application.DoEvents();
+                    Control surface = null;
+                    foreach (Control c in chart.Controls)
+                        if (c.GetType().Name == "ChartSurface")
+                            surface = c;
+                    test(chart, surface);
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                Application.ThreadException -= handler;
+            }
+            Assert.Null(error);
+        }
+
+        static Point SeriesPoint(DravoTec.WinForms.Chart chart, Control surface)
+        {
+            for (int y = 0; y < surface.Height; y += 2)
+                for (int x = 0; x < surface.Width; x += 2)
+                    if (chart.HitTest(x, y).Element.GetType().Name == "PointTrackObject")
+                        return new Point(x, y);
+            throw new InvalidOperationException("no series found");
+        }
+
+        static void RightClick(Control surface, Point p)
+        {
+            MouseEventArgs e = new MouseEventArgs(MouseButtons.Right, 1, p.X, p.Y, 0);
+            typeof(Control).GetMethod("OnMouseDown", Members).Invoke(surface, new object[] { e });
+            typeof(Control).GetMethod("OnMouseUp", Members).Invoke(surface, new object[] { e });
+        }
+
+        /// <summary>
+        /// What the surface shows: its cached image unless a repaint was asked for.
+        /// </summary>
+        static Bitmap Shown(Control surface)
+        {
+            Bitmap bitmap = new Bitmap(surface.Width, surface.Height);
+            surface.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+            return bitmap;
+        }
+
+        static bool Same(Bitmap a, Bitmap b)
+        {
+            for (int y = 0; y < a.Height; y++)
+                for (int x = 0; x < a.Width; x++)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y))
+                        return false;
+            return true;
+        }
+
+        static void WithMenuUI(DravoTec.WinForms.Chart chart, MenuUI ui, Action action)
+        {
+            // The chart's commands set up the shared menu UI that is put back afterwards.
+            Assert.NotNull(chart.Commands);
+            ICommandUI old = CommandCollection.CmdUI;
+            CommandCollection.CmdUI = ui;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CommandCollection.CmdUI = old;
+            }
+        }
+
+        [Fact]
+        public void HoveringTheDataGridDoesNotThrow()
+        {
+            Run((chart, surface) => ((IDockableBarMouse)chart.DataGrid).OnMouseHover());
+        }
+
+        [Fact]
+        public void PointLabelsFromTheSeriesMenuRepaintsTheChart()
+        {
+            Run((chart, surface) =>
+            {
+                Point p = SeriesPoint(chart, surface);
+                IUIObject series = (IUIObject)chart.HitTest(p.X, p.Y).Element;
+                ICommandCollection commands = chart.Commands;
+                MenuItem labels = Item(commands, commands.GetCommandFromIndex(series.GetCommandMenu()), series, "Point Labels");
+                Bitmap before = Shown(surface);
+                labels.PerformClick();
+                Application.DoEvents();
+                Assert.False(Same(before, Shown(surface)));
+            });
+        }
+
+        [Fact]
+        public void ClosingTheSeriesMenuClearsTheHighlightItHeld()
+        {
+            Run((chart, surface) =>
+            {
+                // Once something was highlighted, the menus are shown through the relay and
+                // highlight what they were opened on.
+                chart.Highlight.HighlightItem(chart.Series[1]);
+                chart.Highlight.ClearHighlight(null);
+                MenuUI ui = new MenuUI { highlight = chart.Highlight };
+                WithMenuUI(chart, ui, () => RightClick(surface, SeriesPoint(chart, surface)));
+                IHighlightManager manager = chart.Highlight;
+                Assert.Equal(1, ui.lockCountWhileShown);
+                Assert.Equal(0, manager.Lock(0));
+                Assert.Null(manager.Resolver);
+            });
+        }
+    }
+}
