@@ -331,7 +331,7 @@ namespace DravoTec.WinForms
 				cancel = true;
 				if (userCommandPending)
 				{
-					chart.UpdateNow(false);
+					chart.UpdateHighlight(false);
 					userCommandPending = false;
 				}
 

@@ -363,7 +363,7 @@ namespace DravoTec.WinForms
             {
                 return;
             }
-            chart.UpdateNow(false);
+            chart.UpdateHighlight(false);
             // The splitter found during the last mouse move takes the press, so a drag resizes
             // panes.
             if (paneSplitter != null)
