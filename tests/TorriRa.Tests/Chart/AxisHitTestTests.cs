@@ -1,6 +1,4 @@
-using System;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -15,31 +13,16 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void HitTestOnTheAxisLabelsReturnsTheAxis()
         {
-            Exception error = null;
-            ThreadExceptionEventHandler handler = (o, e) => error = e.Exception;
-            Application.ThreadException += handler;
-            try
+            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+            chart.Dock = DockStyle.Fill;
+            for (int p = 0; p < 5; p++)
+                chart.Data.Y[0, p] = 10 * (p + 1);
+            ChartSetup.Shown(chart, new Size(640, 480), () =>
             {
-                DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
-                chart.Dock = DockStyle.Fill;
-                for (int p = 0; p < 5; p++)
-                    chart.Data.Y[0, p] = 10 * (p + 1);
-                using (Form form = new Form())
-                {
-                    form.ClientSize = new Size(640, 480);
-                    form.Controls.Add(chart);
-                    form.Show();
-                    Application.DoEvents();
-                    // The Y label "30" left of the plot, and the X label under the second point.
-                    Assert.Same(chart.AxisY, chart.HitTest(20, chart.AxisY.ValueToPixel(30)).Element);
-                    Assert.Same(chart.AxisX, chart.HitTest(chart.AxisX.ValueToPixel(2), chart.AxisY.ValueToPixel(0) + 15).Element);
-                }
-            }
-            finally
-            {
-                Application.ThreadException -= handler;
-            }
-            Assert.Null(error);
+                // The Y label "30" left of the plot, and the X label under the second point.
+                Assert.Same(chart.AxisY, chart.HitTest(20, chart.AxisY.ValueToPixel(30)).Element);
+                Assert.Same(chart.AxisX, chart.HitTest(chart.AxisX.ValueToPixel(2), chart.AxisY.ValueToPixel(0) + 15).Element);
+            });
         }
     }
 }

@@ -1,6 +1,10 @@
+using System;
 using System.Drawing;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using DravoTec.WinForms;
+using Xunit;
 
 namespace TorriRa.Tests.WinFormsChart
 {
@@ -26,6 +30,42 @@ namespace TorriRa.Tests.WinFormsChart
             chart.Export(FileFormat.Bitmap, stream);
             stream.Position = 0;
             return new Bitmap(stream);
+        }
+
+        /// <summary>
+        /// Shows the chart on a form of the given client size (run under xvfb-run), lets it paint,
+        /// runs the test and lets the form handle what the test caused: no exception may reach the
+        /// message loop.
+        /// </summary>
+        internal static void Shown(DravoTec.WinForms.Chart chart, Size clientSize, Action test)
+        {
+            Exception error = null;
+            ThreadExceptionEventHandler handler = (o, e) => error = error ?? e.Exception;
+            Application.ThreadException += handler;
+            try
+            {
+                using (Form form = new Form())
+                {
+                    form.ClientSize = clientSize;
+                    form.Controls.Add(chart);
+                    form.Show();
+                    Settle();
+                    test();
+                    Settle();
+                }
+            }
+            finally
+            {
+                Application.ThreadException -= handler;
+            }
+            Assert.Null(error);
+        }
+
+        internal static void Settle()
+        {
+            Application.DoEvents();
+            Thread.Sleep(300);
+            Application.DoEvents();
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
@@ -50,38 +49,20 @@ namespace TorriRa.Tests.WinFormsChart
 
         static void Run(Action<DravoTec.WinForms.Chart, Control> test)
         {
-            Exception error = null;
-            ThreadExceptionEventHandler handler = (o, e) => error = e.Exception;
-            Application.ThreadException += handler;
-            try
+            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+            chart.ContextMenus = true;
+            chart.DataGrid.Visible = true;
+            for (int s = 0; s < 3; s++)
+                for (int p = 0; p < 5; p++)
+                    chart.Data.Y[s, p] = 10 * (p + 1) + 15 * s;
+            ChartSetup.Shown(chart, new Size(400, 300), () =>
             {
-                DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
-                chart.ContextMenus = true;
-                chart.DataGrid.Visible = true;
-                for (int s = 0; s < 3; s++)
-                    for (int p = 0; p < 5; p++)
-                        chart.Data.Y[s, p] = 10 * (p + 1) + 15 * s;
-                using (Form form = new Form())
-                {
-                    form.ClientSize = new Size(400, 300);
-                    form.Controls.Add(chart);
-                    form.Show();
-                    Application.DoEvents();
-                    Thread.Sleep(200);
-                    Application.DoEvents();
-                    Control surface = null;
-                    foreach (Control c in chart.Controls)
-                        if (c.GetType().Name == "ChartSurface")
-                            surface = c;
-                    test(chart, surface);
-                    Application.DoEvents();
-                }
-            }
-            finally
-            {
-                Application.ThreadException -= handler;
-            }
-            Assert.Null(error);
+                Control surface = null;
+                foreach (Control c in chart.Controls)
+                    if (c.GetType().Name == "ChartSurface")
+                        surface = c;
+                test(chart, surface);
+            });
         }
 
         static Point SeriesPoint(DravoTec.WinForms.Chart chart, Control surface)

@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Threading;
-using System.Windows.Forms;
 using DravoTec.WinForms;
 using Xunit;
 
@@ -56,36 +54,13 @@ namespace TorriRa.Tests.WinFormsChart
             int pixels = SeriesPixels(chart);
             Assert.True(pixels > 100, "candle pixels: " + pixels);
         }
-    
+
         [Fact]
         public void CandlestickSwitchedOnAShownChartOfThreeSeriesPaintsWithoutError()
         {
-            Exception error = null;
-            ThreadExceptionEventHandler handler = (o, e) => error = e.Exception;
-            Application.ThreadException += handler;
-            try
-            {
-                DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
-                using (Form form = new Form())
-                {
-                    form.ClientSize = new Size(400, 300);
-                    form.Controls.Add(chart);
-                    form.Show();
-                    Application.DoEvents();
-                    Thread.Sleep(300);
-                    Application.DoEvents();
-                    // The draw order of the lines, last series first, is not the candles'.
-                    chart.Gallery = Gallery.Candlestick;
-                    Application.DoEvents();
-                    Thread.Sleep(300);
-                    Application.DoEvents();
-                }
-            }
-            finally
-            {
-                Application.ThreadException -= handler;
-            }
-            Assert.Null(error);
+            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+            // The draw order of the lines, last series first, is not the candles'.
+            ChartSetup.Shown(chart, new Size(400, 300), () => chart.Gallery = Gallery.Candlestick);
         }
     }
 }

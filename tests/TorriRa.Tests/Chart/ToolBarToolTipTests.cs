@@ -1,7 +1,5 @@
-using System;
 using System.Drawing;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
@@ -37,36 +35,21 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void HoveringAToolBarButtonTipsItsCommandText()
         {
-            Exception error = null;
-            ThreadExceptionEventHandler handler = (o, e) => error = e.Exception;
-            Application.ThreadException += handler;
-            try
+            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+            chart.ToolBar.Visible = true;
+            chart.Dock = DockStyle.Fill;
+            ChartSetup.Shown(chart, new Size(640, 480), () =>
             {
-                DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
-                chart.ToolBar.Visible = true;
-                chart.Dock = DockStyle.Fill;
-                using (Form form = new Form())
-                {
-                    form.ClientSize = new Size(640, 480);
-                    form.Controls.Add(chart);
-                    form.Show();
-                    Application.DoEvents();
-                    Control window = (Control)((IDockableBar)chart.ToolBar).Control;
-                    ToolBarItem first = null;
-                    foreach (ToolBarItem item in chart.ToolBar)
-                        first = first ?? item;
+                Control window = (Control)((IDockableBar)chart.ToolBar).Control;
+                ToolBarItem first = null;
+                foreach (ToolBarItem item in chart.ToolBar)
+                    first = first ?? item;
 
-                    // The mouse moves onto the first button (it starts two pixels in).
-                    typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(window, new object[] { new MouseEventArgs(MouseButtons.None, 0, 20, 12, 0) });
-                    Assert.Equal(first.Command.Text, TipOf(window));
-                }
-            }
-            finally
-            {
-                Application.ThreadException -= handler;
-            }
-            Assert.Null(error);
+                // The mouse moves onto the first button (it starts two pixels in).
+                typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(window, new object[] { new MouseEventArgs(MouseButtons.None, 0, 20, 12, 0) });
+                Assert.Equal(first.Command.Text, TipOf(window));
+            });
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -14,9 +13,7 @@ namespace TorriRa.Tests.WinFormsChart
     {
         static Bitmap Screen(Control control)
         {
-            Application.DoEvents();
-            Thread.Sleep(300);
-            Application.DoEvents();
+            ChartSetup.Settle();
             Bitmap bitmap = new Bitmap(control.Width, control.Height);
             using (Graphics g = Graphics.FromImage(bitmap))
                 g.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, control.Size);
@@ -26,38 +23,22 @@ namespace TorriRa.Tests.WinFormsChart
         /// <summary>Pixels of the plot, left of the legend, that the change redraws.</summary>
         static int PlotPixelsChanged(bool view3D, Action<DravoTec.WinForms.Chart> change)
         {
-            Exception error = null;
-            ThreadExceptionEventHandler handler = (o, e) => error = e.Exception;
-            Application.ThreadException += handler;
-            try
+            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+            chart.View3D.Enabled = view3D;
+            int changed = 0;
+            ChartSetup.Shown(chart, new Size(400, 300), () =>
             {
-                DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
-                chart.View3D.Enabled = view3D;
-                using (Form form = new Form())
+                using (Bitmap before = Screen(chart))
                 {
-                    form.ClientSize = new Size(400, 300);
-                    form.Controls.Add(chart);
-                    form.Show();
-                    using (Bitmap before = Screen(chart))
-                    {
-                        change(chart);
-                        using (Bitmap after = Screen(chart))
-                        {
-                            int changed = 0;
-                            for (int y = 0; y < before.Height; y++)
-                                for (int x = 0; x < before.Width * 2 / 3; x++)
-                                    if (before.GetPixel(x, y) != after.GetPixel(x, y))
-                                        changed++;
-                            Assert.Null(error);
-                            return changed;
-                        }
-                    }
+                    change(chart);
+                    using (Bitmap after = Screen(chart))
+                        for (int y = 0; y < before.Height; y++)
+                            for (int x = 0; x < before.Width * 2 / 3; x++)
+                                if (before.GetPixel(x, y) != after.GetPixel(x, y))
+                                    changed++;
                 }
-            }
-            finally
-            {
-                Application.ThreadException -= handler;
-            }
+            });
+            return changed;
         }
 
         [Fact]
