@@ -69,6 +69,7 @@ namespace DravoTec.WinForms
 			}
 
 			this.LayoutMarks(series);
+			m_nOriginalMarkerShape = m_attributesThis.markerShape;
 			this.ResetAccumulators();
 			return series;
 		}

@@ -69,7 +69,6 @@ namespace DravoTec.WinForms
 				return false;
 			SelectSeries(m_currentSeries);
 			m_nThisCluster = GetReqSeries(m_currentSeries);
-			m_nOriginalMarkerShape = m_attributesThis.markerShape;
 			return true;
 		}
 
