@@ -19,6 +19,8 @@ namespace DravoTec.WinForms
 			if (m_scaleInfo == null || dataSeries == null)
 				return false;
 			baseAttributes = dataSeries.AllSeries.Attributes;
+			// What the series set for themselves (gallery, visibility, stacking ...) is in the chart's mask.
+			m_dwMultiMask = baseAttributes.multiMask;
 			cloneAttributes = baseAttributes.GetClone();
 			m_attributesThis = cloneAttributes;
 			ScaleInfoBase si = m_scaleInfo;
