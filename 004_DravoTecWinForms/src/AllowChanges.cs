@@ -9,14 +9,14 @@ namespace DravoTec.WinForms
 	[Flags]
 	public enum AllowChanges
 	{
-		Titles = 1,
+		Titles = 128,
 		Fonts = 2,
 		Clipboard = 4,
 		Print = 8,
 		View3D = 16,
 		Rotate = 32,
 		SeriesGallery = 64,
-		AllowDrag = 128,
+		AllowDrag = 1,
 		ResizePanes = 256,
 		LogarithmicScale = 512,
 		AxisStep = 1024,

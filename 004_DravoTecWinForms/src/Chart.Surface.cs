@@ -11,10 +11,6 @@ namespace DravoTec.WinForms
 	/// </summary>
 	public partial class Chart
 	{
-		const ChartStyles CrosshairsStyle = (ChartStyles) 0x10000;
-		const ChartStyles ToolTipsStyle = (ChartStyles) 0x20000;
-		const ChartStyles ContextMenusStyle = (ChartStyles) 0x40000;
-
 		PlotScaleInfo scaleInfo;
 		bool highlightLocked;
 		IAdornment plotAreaBackground;
@@ -341,22 +337,22 @@ namespace DravoTec.WinForms
 
 		public bool ContextMenus
 		{
-			get { return HasChartStyle(ContextMenusStyle); }
-			set { SetChartStyle(ContextMenusStyle, value); }
+			get { return HasChartStyle(ChartStyles.ContextMenus); }
+			set { SetChartStyle(ChartStyles.ContextMenus, value); }
 		}
 
 		public bool ToolTips
 		{
-			get { return HasChartStyle(ToolTipsStyle); }
-			set { SetChartStyle(ToolTipsStyle, value); }
+			get { return HasChartStyle(ChartStyles.ToolTips); }
+			set { SetChartStyle(ChartStyles.ToolTips, value); }
 		}
 
 		public bool Crosshairs
 		{
-			get { return HasChartStyle(CrosshairsStyle); }
+			get { return HasChartStyle(ChartStyles.CrossHairs); }
 			set
 			{
-				SetChartStyle(CrosshairsStyle, value);
+				SetChartStyle(ChartStyles.CrossHairs, value);
 				Repaint(RepaintFlags.ColorsStyles);
 			}
 		}
