@@ -33,6 +33,9 @@ namespace DravoTec.WinForms
 			m_firstPoint = si.m_firstPoint;
 			m_lastPoint = si.m_lastPoint;
 			m_pointSign = si.m_pointSign < 0 ? -1 : 1;
+			// Until a series is selected the painter has the chart's gallery properties; Prepare3DEngine
+			// reads them (X data, no 3D).
+			m_dwTypeProp = si.m_dwTypeProp;
 			// Galleries with axes map values through the axes' scaled ranges (LayoutMarks).
 			m_bAxis = (si.m_dwTypeProp & GalleryProp.Axis) != 0;
 			// Galleries without axes (radar, pie) still read the value range of the scale.
