@@ -16,7 +16,7 @@ namespace TorriRa.Tests.WinFormsChart
         /// <summary>
         /// The tip a ToolTip held by the window (or by a helper it holds) gives for it.
         /// </summary>
-        static string TipOf(Control window)
+        internal static string TipOf(Control window)
         {
             const BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
             foreach (FieldInfo field in window.GetType().GetFields(own))
