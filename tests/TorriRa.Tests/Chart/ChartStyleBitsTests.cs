@@ -36,13 +36,11 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void AScatterSeriesAmongBarsTakesNoBarSlot()
         {
-            // Two panes make the scale count the slots series by series, as series galleries do.
             Color beta = Color.FromArgb(255, 200, 0, 0);
             int[] pixels = new int[2];
             for (int i = 0; i < 2; i++)
             {
                 DravoTec.WinForms.Chart chart = ChartSetup.New(2, 3);
-                chart.Panes.Add(new Pane());
                 chart.Gallery = Gallery.Bar;
                 chart.Series[0].Gallery = Gallery.Scatter;
                 chart.Series[0].Visible = i == 0;
