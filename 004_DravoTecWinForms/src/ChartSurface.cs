@@ -118,7 +118,7 @@ namespace DravoTec.WinForms
                 return null;
             }
             IUIObject target = HitTestAt(point.X, point.Y);
-            string text = target.GetString(UIString.ToolTip);
+            string text = target.GetString(UIString.ToolTipText);
             GetTipEventArgs args = new GetTipEventArgs(target, text);
             chart.OnGetTip(args);
             return args.Text;
