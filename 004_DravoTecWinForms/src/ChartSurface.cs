@@ -479,6 +479,7 @@ namespace DravoTec.WinForms
             {
                 return;
             }
+            toolTips.Enter(this, this);
             if (highlightManager != null)
             {
                 highlightManager.OnMouseMove(e.X, e.Y, this);
