@@ -66,14 +66,23 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void TheTipFollowsTheMouseFromBarToBar()
         {
-            Run((surface, bar) =>
+            Point home = Cursor.Position;
+            try
             {
-                Cursor.Position = surface.PointToScreen(bar(2, 2));
-                ChartSetup.Settle();
-                Cursor.Position = surface.PointToScreen(bar(0, 3));
-                ChartSetup.Settle();
-                Assert.Equal("Alpha\nQ4\n40", TipOf(surface));
-            });
+                Run((surface, bar) =>
+                {
+                    Cursor.Position = surface.PointToScreen(bar(2, 2));
+                    ChartSetup.Settle();
+                    Cursor.Position = surface.PointToScreen(bar(0, 3));
+                    ChartSetup.Settle();
+                    Assert.Equal("Alpha\nQ4\n40", TipOf(surface));
+                });
+            }
+            finally
+            {
+                // The mouse goes back off the forms the other tests show.
+                Cursor.Position = home;
+            }
         }
     }
 }
