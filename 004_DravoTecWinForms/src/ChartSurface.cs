@@ -118,7 +118,7 @@ namespace DravoTec.WinForms
                 return null;
             }
             IUIObject target = HitTestAt(point.X, point.Y);
-            string text = target.GetString(UIString.ToolTip);
+            string text = target.GetString(UIString.ToolTipText);
             GetTipEventArgs args = new GetTipEventArgs(target, text);
             chart.OnGetTip(args);
             return args.Text;
@@ -479,6 +479,7 @@ namespace DravoTec.WinForms
             {
                 return;
             }
+            toolTips.Enter(this, this);
             if (highlightManager != null)
             {
                 highlightManager.OnMouseMove(e.X, e.Y, this);
