@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
@@ -49,13 +48,6 @@ namespace TorriRa.Tests.WinFormsChart
             });
         }
 
-        static string TipOf(Control surface)
-        {
-            object controller = surface.GetType().GetField("toolTips", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(surface);
-            ToolTip tip = (ToolTip)controller.GetType().GetField("toolTip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
-            return tip.GetToolTip(surface);
-        }
-
         [Fact]
         public void ABarTipsItsSeriesLabelAndValue()
         {
@@ -75,7 +67,7 @@ namespace TorriRa.Tests.WinFormsChart
                     ChartSetup.Settle();
                     Cursor.Position = surface.PointToScreen(bar(0, 3));
                     ChartSetup.Settle();
-                    Assert.Equal("Alpha\nQ4\n40", TipOf(surface));
+                    Assert.Equal("Alpha\nQ4\n40", ToolBarToolTipTests.TipOf(surface));
                 });
             }
             finally
