@@ -217,8 +217,9 @@ namespace DravoTec.WinForms
 		/// </summary>
 		internal void DrawRelative(ScaleInfoBase scaleInfo, IGraphicsEx gx, int width, int height, int offsetMin, int offsetMax)
 		{
-			int length = (IsHorizontal(scaleInfo) ? width : height) - offsetMin - offsetMax;
-			if (length <= 0)
+			SetMargins(offsetMin, offsetMax);
+			int length = IsHorizontal(scaleInfo) ? width : height;
+			if (length - offsetMin - offsetMax <= 0)
 				return;
 			ApplyAutoScale(scaleInfo);
 			ResetScrollRange();
