@@ -12,7 +12,6 @@ namespace DravoTec.WinForms.Galleries {
 	public sealed class Pie : IGalleryType, IPersistable {
 		const int DefaultDoughnutThickness = 50;
 		int doughnutThickness;
-		int series;
 		int cell;
 		float angle;
 		double total;
@@ -20,7 +19,6 @@ namespace DravoTec.WinForms.Galleries {
 
 		public Pie() {
 			doughnutThickness = DefaultDoughnutThickness;
-			series = -1;
 		}
 
 		void IPersistable.Serialize(bool saving, IPersistBase persist) {
@@ -34,7 +32,6 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		void IGalleryType.Reset() {
-			series = -1;
 			cell = 0;
 		}
 
@@ -92,13 +89,36 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
-			if (paint.m_currentSeries != series) {
-				// A new series starts a new circle in the next cell.
-				if (series != -1)
-					cell++;
-				series = paint.m_currentSeries;
-				if (paint.m_currentSeries == paint.m_firstSeries)
-					cell = 0;
+			// The points of one series are painted one after another.
+			doneMarkEvent = 0;
+			doneDefaultPaint = 1;
+			if (!paint.m_bDetecting) {
+				PaintSlice(paint);
+				return;
+			}
+			// A hit test makes one call for the series: each slice is drawn and the detect pixel
+			// checked; a hit leaves its point current and returns 0/0.
+			for (int point = paint.m_firstPoint; ; point += paint.m_lastPoint > paint.m_firstPoint ? 1 : -1) {
+				paint.m_currentPoint = point;
+				paint.BeginLoop();
+				PaintSlice(paint);
+				if (paint.DetectCheck()) {
+					doneDefaultPaint = 0;
+					return;
+				}
+				if (point == paint.m_lastPoint)
+					return;
+			}
+		}
+
+		void PaintSlice(PaintMarkBase paint) {
+			if (paint.m_currentPoint == paint.m_firstPoint) {
+				// A series starts a new circle in its cell, numbered by the visible series before
+				// it, as the hit test numbers the cells.
+				cell = 0;
+				for (int i = 0; i < paint.m_currentSeries; i++)
+					if (paint.m_chart.IsSeriesVisible(i))
+						cell++;
 				bounds = GetCell(paint.m_scaleInfo, cell, paint.m_scaleInfo.m_visibleSeriesCount);
 				total = GetTotal(paint);
 				angle = -90f;
@@ -130,9 +150,6 @@ namespace DravoTec.WinForms.Galleries {
 				paint.m_p3DMarker.z = 0;
 				angle += sweep;
 			}
-			// The points of one series are painted one after another.
-			doneMarkEvent = 0;
-			doneDefaultPaint = 1;
 		}
 
 		static GraphicsPath PiePath(Rectangle rect, float start, float sweep) {
