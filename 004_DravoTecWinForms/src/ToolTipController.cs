@@ -69,6 +69,9 @@ namespace DravoTec.WinForms
 			if (!tipSource.IsToolTipEnabled())
 				return;
 			string text = tipSource.GetToolTipText(control.PointToClient(Control.MousePosition));
+			// Where nothing has a tip, none stays up.
+			if (string.IsNullOrEmpty(text))
+				toolTip.Hide(control);
 			toolTip.SetToolTip(control, text);
 		}
 

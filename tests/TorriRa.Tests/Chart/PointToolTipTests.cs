@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Internal;
@@ -73,6 +74,33 @@ namespace TorriRa.Tests.WinFormsChart
             finally
             {
                 // The mouse goes back off the forms the other tests show.
+                Cursor.Position = home;
+            }
+        }
+
+        [Fact]
+        public void NoTipStaysUpWhereNoPointIs()
+        {
+            Point home = Cursor.Position;
+            try
+            {
+                Run((surface, bar) =>
+                {
+                    Cursor.Position = surface.PointToScreen(bar(2, 2));
+                    for (int i = 0; i < 10; i++)
+                        ChartSetup.Settle();
+                    Cursor.Position = surface.PointToScreen(new Point(bar(2, 2).X, 2));
+                    ChartSetup.Settle();
+                    // Mono's ToolTip shows its tips in a window of its own.
+                    const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Instance;
+                    object controller = surface.GetType().GetField("toolTips", Members).GetValue(surface);
+                    object tip = controller.GetType().GetField("toolTip", Members).GetValue(controller);
+                    Control window = (Control)typeof(ToolTip).GetField("tooltip_window", Members).GetValue(tip);
+                    Assert.False(window.Visible);
+                });
+            }
+            finally
+            {
                 Cursor.Position = home;
             }
         }
