@@ -356,7 +356,10 @@ namespace DravoTec.WinForms
 			if (force || (scaleInfo.m_pendingUpdates & (RepaintFlags) 0x1000) != 0)
 			{
 				scaleInfo.RefreshScale();
-				scaleInfo.m_pendingUpdates &= ~(RepaintFlags) 0x1000;
+				// On a shown chart the bit stays for the chart's own paint, which also lays the
+				// bars out for the new data (the plot surface may paint first).
+				if (force || Parent == null || !Visible)
+					scaleInfo.m_pendingUpdates &= ~(RepaintFlags) 0x1000;
 				scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale | (RepaintFlags) 0x10;
 			}
 		}

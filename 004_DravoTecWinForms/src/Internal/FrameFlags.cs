@@ -7,6 +7,6 @@ namespace DravoTec.WinForms.Internal
 		FullBorder = 0,
 		HasSize = 1,
 		LayoutPending = 2,
-		DoesPartialBorder = 3,
+		DoesPartialBorder = 4,
 	}
 }
