@@ -308,6 +308,7 @@ namespace DravoTec.WinForms {
 			set {
 				visible = value;
 				host.Visible = visible;
+				RecalcFrameLayout(true);
 				OnVisibleChanged(EventArgs.Empty);
 			}
 		}

@@ -1,11 +1,12 @@
 using System.Drawing;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace TorriRa.Tests.WinFormsChart
 {
     /// <summary>
-    /// A series added to a chart already shown with its data grid (run under xvfb-run).
+    /// A chart already shown with its data grid: a series added, the grid hidden (run under xvfb-run).
     /// </summary>
     public class SeriesCountRefreshTests
     {
@@ -28,6 +29,21 @@ namespace TorriRa.Tests.WinFormsChart
                 ChartSetup.Settle();
                 object rows = chart.DataGrid.GetType().GetField("rowAxis", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart.DataGrid);
                 Assert.Equal(4, rows.GetType().GetField("visibleCount").GetValue(rows));
+            });
+        }
+
+        [Fact]
+        public void ThePlotTakesTheRoomOfADataGridHiddenOnAShownChart()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
+            chart.DataGrid.Visible = true;
+            ChartSetup.Shown(chart, new Size(400, 300), () =>
+            {
+                chart.DataGrid.Visible = false;
+                ChartSetup.Settle();
+                foreach (Control c in chart.Controls)
+                    if (c.GetType().Name == "ChartSurface")
+                        Assert.Equal(chart.ClientSize.Height, c.Bottom);
             });
         }
     }
