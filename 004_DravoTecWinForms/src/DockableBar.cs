@@ -309,6 +309,7 @@ namespace DravoTec.WinForms {
 				visible = value;
 				host.Visible = visible;
 				RecalcFrameLayout(true);
+				OnBarEvent(BarEvent.VisibleChanged, visible);
 				OnVisibleChanged(EventArgs.Empty);
 			}
 		}
