@@ -446,6 +446,10 @@ namespace DravoTec.WinForms
 			if ((chartStyles & ChartStyles.DoubleBuffer) == 0)
 				bar.BarEvent(BarEvent.SetDoubleBuffer, false);
 
+			// Bars that follow the chart's highlight (legend, data grid) hear of its changes.
+			if (bar is IDataGridHost)
+				highlightAttributes.Highlighted += ((IDataGridHost)bar).OnHighlightChange;
+
 			if ((stateFlags & ChartStateFlags.Disposing) == 0)
 				frame.PostAdd(bar);
 		}

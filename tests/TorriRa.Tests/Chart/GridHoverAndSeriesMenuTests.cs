@@ -123,6 +123,19 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void ClearingTheChartsHighlightRepaintsTheDataGrid()
+        {
+            Run((chart, surface) =>
+            {
+                chart.Highlight.HighlightItem(chart.Series[1]);
+                bool repainted = false;
+                ((Control)((IDockableBar)chart.DataGrid).Control).Invalidated += (o, e) => repainted = true;
+                chart.Highlight.ClearHighlight(null);
+                Assert.True(repainted);
+            });
+        }
+
+        [Fact]
         public void PointLabelsFromTheSeriesMenuRepaintsTheChart()
         {
             Run((chart, surface) =>
