@@ -119,7 +119,21 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void HoveringTheDataGridDoesNotThrow()
         {
-            Run((chart, surface) => ((IDockableBarMouse)chart.DataGrid).OnMouseHover());
+            Point home = Cursor.Position;
+            try
+            {
+                Run((chart, surface) =>
+                {
+                    // A hover comes while the mouse rests on the grid.
+                    Control grid = (Control)((IDockableBar)chart.DataGrid).Control;
+                    Cursor.Position = grid.PointToScreen(new Point(grid.Width / 2, grid.Height / 2));
+                    ((IDockableBarMouse)chart.DataGrid).OnMouseHover();
+                });
+            }
+            finally
+            {
+                Cursor.Position = home;
+            }
         }
 
         [Fact]
