@@ -150,6 +150,18 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void AHighlightedSeriesChangesHowThePlotIsDrawn()
+        {
+            Run((chart, surface) =>
+            {
+                Bitmap before = Shown(surface);
+                chart.Highlight.HighlightItem(chart.Series[0]);
+                Application.DoEvents();
+                Assert.False(Same(before, Shown(surface)));
+            });
+        }
+
+        [Fact]
         public void PointLabelsFromTheSeriesMenuRepaintsTheChart()
         {
             Run((chart, surface) =>
