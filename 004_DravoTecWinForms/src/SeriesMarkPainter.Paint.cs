@@ -201,6 +201,8 @@ namespace DravoTec.WinForms
 			info.Series = series;
 			info.Point = point;
 			HighlightState state = m_highlightManager.GetState(point == -2 ? HighlightType.Series : HighlightType.SeriesPoint, info);
+			// The legend dims the text of a dimmed item by it.
+			m_highlightState = state;
 			if (state != HighlightState.Dimmed && state != HighlightState.Highlighted)
 				return false;
 			ApplyHighlight(state);

@@ -162,6 +162,30 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void AHighlightedSeriesDimsTheTextOfTheOthersInTheLegend()
+        {
+            Run((chart, surface) =>
+            {
+                Control legend = (Control)((IDockableBar)chart.LegendBox).Control;
+                Func<int> darkPixels = () =>
+                {
+                    Bitmap bitmap = Shown(legend);
+                    int dark = 0;
+                    for (int y = 0; y < bitmap.Height; y++)
+                        for (int x = 0; x < bitmap.Width; x++)
+                            if (bitmap.GetPixel(x, y).GetBrightness() < 0.25f)
+                                dark++;
+                    return dark;
+                };
+                int before = darkPixels();
+                chart.Highlight.HighlightItem(chart.Series[0]);
+                Application.DoEvents();
+                // Only the text of the highlighted series stays dark.
+                Assert.True(2 * darkPixels() < before);
+            });
+        }
+
+        [Fact]
         public void PointLabelsFromTheSeriesMenuRepaintsTheChart()
         {
             Run((chart, surface) =>
