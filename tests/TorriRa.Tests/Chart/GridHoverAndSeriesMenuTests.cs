@@ -150,6 +150,20 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void AHighlightedSeriesRepaintsTheWholeDataGridWhileTheOthersAreDimmed()
+        {
+            Run((chart, surface) =>
+            {
+                // Dimmed is on by default, so every cell changes, not only the series' row.
+                Control grid = (Control)((IDockableBar)chart.DataGrid).Control;
+                bool whole = false;
+                grid.Invalidated += (o, e) => whole |= e.InvalidRect.Contains(grid.ClientRectangle);
+                chart.Highlight.HighlightItem(chart.Series[1]);
+                Assert.True(whole);
+            });
+        }
+
+        [Fact]
         public void AHighlightedSeriesChangesHowThePlotIsDrawn()
         {
             Run((chart, surface) =>

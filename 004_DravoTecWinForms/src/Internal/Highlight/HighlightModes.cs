@@ -6,11 +6,12 @@ namespace DravoTec.WinForms.Internal.Highlight
 	public enum HighlightModes
 	{
 		None = 0,
-		On = 1,
-		Immediate = 2,
-		GlobalChange = 4,
+		// Bits 0-2 are HighlightAttributes' flags copied in by its ModeMask (Dimmed2 0x2, UrlEnabled 0x4).
+		On = 0x10,
+		Immediate = 0x40,
+		GlobalChange = 0x80,
 		Transition = 8,
-		Dimmed = 0x10,
+		Dimmed = 2,
 		Off = 0x20,
 	}
 }
