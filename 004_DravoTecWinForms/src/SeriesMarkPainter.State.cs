@@ -95,7 +95,7 @@ namespace DravoTec.WinForms
 			m_axisY = chart.AxisY;
 			// What is highlighted is asked of the chart's highlight manager while it is on.
 			m_highlightManager = ((IAmbient) chart).HighlightManager;
-			m_modeHighlight = m_highlightManager == null ? HighlightModes.None : m_highlightManager.Mode;
+			m_modeHighlight = m_highlightManager == null || (m_highlightManager.Mode & HighlightModes.On) == 0 ? HighlightModes.None : m_highlightManager.Mode;
 			// A highlighted series dims the others (SelectSeries).
 			if (m_highlightManager != null && m_highlightManager.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No)
 				m_flags |= PaintMarkFlags.HighlightSeries;

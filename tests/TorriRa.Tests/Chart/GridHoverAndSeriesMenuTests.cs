@@ -200,6 +200,18 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void APaneTitleIsDrawnAfterAHighlightIsCleared()
+        {
+            Run((chart, surface) =>
+            {
+                chart.Panes[0].Title.Text = "Pane";
+                chart.Highlight.HighlightItem(chart.Series[1]);
+                chart.Highlight.ClearHighlight(null);
+                ChartSetup.Draw(chart).Dispose();
+            });
+        }
+
+        [Fact]
         public void PointLabelsFromTheSeriesMenuRepaintsTheChart()
         {
             Run((chart, surface) =>
