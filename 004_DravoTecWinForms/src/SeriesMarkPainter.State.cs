@@ -99,6 +99,12 @@ namespace DravoTec.WinForms
 			// A highlighted series dims the others (SelectSeries).
 			if (m_highlightManager != null && m_highlightManager.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No)
 				m_flags |= PaintMarkFlags.HighlightSeries;
+			// A highlighted point (an X value of all series) or marker (one point of a series) dims
+			// the other points (SelectPoint, and the markers of Line and Radar).
+			if (m_highlightManager != null && m_highlightManager.CanHighlight(HighlightType.Point, new SeriesPointInfo()) != Highlightable.No)
+				m_flags |= PaintMarkFlags.HighlightPoint;
+			if (m_highlightManager != null && m_highlightManager.CanHighlight(HighlightType.SeriesPoint, new SeriesPointInfo()) != Highlightable.No)
+				m_flags |= PaintMarkFlags.HighlightMarker;
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.WinForms;
@@ -196,6 +197,21 @@ namespace TorriRa.Tests.WinFormsChart
                 Application.DoEvents();
                 // Only the text of the highlighted series stays dark.
                 Assert.True(2 * darkPixels() < before);
+            });
+        }
+
+        [Fact]
+        public void AHighlightedXValueChangesHowThePlotIsDrawn()
+        {
+            Run((chart, surface) =>
+            {
+                Bitmap before = Shown(surface);
+                // The resolver hovering the X label of the second point gives.
+                HighlightEventArgs e = new HighlightEventArgs();
+                e.Resolver = new SeriesPointResolver(chart, -1, 1, false, true, true);
+                ((IHighlightManager)chart.Highlight).HighlightItem(chart, e);
+                Application.DoEvents();
+                Assert.False(Same(before, Shown(surface)));
             });
         }
 
