@@ -263,7 +263,8 @@ namespace DravoTec.WinForms.Internal
 
 		/// <summary>
 		/// Changes the current attributes to show the highlight state: dimmed items take the
-		/// dimmed colors, highlighted items the highlight attributes of the manager.
+		/// dimmed colors, highlighted items the highlight attributes of the manager (not the keys
+		/// the legend and data grid draw with NoHighlightAttr).
 		/// </summary>
 		public void ApplyHighlight(HighlightState state)
 		{
@@ -276,7 +277,7 @@ namespace DravoTec.WinForms.Internal
 				m_attributesThis.border.color = DimmedColor(m_attributesThis.border.color);
 				m_attributesThis.pointLabels.textColor = DimmedColor(m_attributesThis.pointLabels.textColor);
 			}
-			else if (state == HighlightState.Highlighted && m_highlightManager != null)
+			else if (state == HighlightState.Highlighted && m_highlightManager != null && (m_flags & PaintMarkFlags.NoHighlightAttr) == 0)
 				m_highlightManager.ApplyHighlight(m_attributesThis);
 		}
 

@@ -216,6 +216,27 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void TheLegendKeyOfAHighlightedSeriesIsDrawnWithoutTheHighlightAttributes()
+        {
+            Run((chart, surface) =>
+            {
+                Control legend = (Control)((IDockableBar)chart.LegendBox).Control;
+                Bitmap before = Shown(legend);
+                chart.Highlight.PointAttributes.Color = Color.Red;
+                chart.Highlight.HighlightItem(chart.Series[0]);
+                Application.DoEvents();
+                Bitmap after = Shown(legend);
+                // The first series' row, around its text: the first dark pixels from the top.
+                int top = 0;
+                while (!Enumerable.Range(0, before.Width).Any(x => before.GetPixel(x, top).GetBrightness() < 0.25f))
+                    top++;
+                for (int y = top - 5; y < top + 14; y++)
+                    for (int x = 0; x < before.Width; x++)
+                        Assert.Equal(before.GetPixel(x, y), after.GetPixel(x, y));
+            });
+        }
+
+        [Fact]
         public void APaneTitleIsDrawnAfterAHighlightIsCleared()
         {
             Run((chart, surface) =>
