@@ -89,19 +89,25 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
-			// The points of one series are painted one after another.
+			PaintPoints(paint, PaintSlice, out doneMarkEvent, out doneDefaultPaint);
+		}
+
+		/// <summary>
+		/// Paints a point of one series; the points are painted one after another. A hit test makes
+		/// one call for the series: each point is drawn and the detect pixel checked; a hit leaves
+		/// its point current and returns 0/0.
+		/// </summary>
+		internal static void PaintPoints(PaintMarkBase paint, Action<PaintMarkBase> paintPoint, out int doneMarkEvent, out int doneDefaultPaint) {
 			doneMarkEvent = 0;
 			doneDefaultPaint = 1;
 			if (!paint.m_bDetecting) {
-				PaintSlice(paint);
+				paintPoint(paint);
 				return;
 			}
-			// A hit test makes one call for the series: each slice is drawn and the detect pixel
-			// checked; a hit leaves its point current and returns 0/0.
 			for (int point = paint.m_firstPoint; ; point += paint.m_lastPoint > paint.m_firstPoint ? 1 : -1) {
 				paint.m_currentPoint = point;
 				paint.BeginLoop();
-				PaintSlice(paint);
+				paintPoint(paint);
 				if (paint.DetectCheck()) {
 					doneDefaultPaint = 0;
 					return;
@@ -111,14 +117,22 @@ namespace DravoTec.WinForms.Galleries {
 			}
 		}
 
+		/// <summary>
+		/// The cell of the current series: the number of visible series before it, as the hit test
+		/// numbers the cells.
+		/// </summary>
+		internal static int CellOf(PaintMarkBase paint) {
+			int cell = 0;
+			for (int i = 0; i < paint.m_currentSeries; i++)
+				if (paint.m_chart.IsSeriesVisible(i))
+					cell++;
+			return cell;
+		}
+
 		void PaintSlice(PaintMarkBase paint) {
 			if (paint.m_currentPoint == paint.m_firstPoint) {
-				// A series starts a new circle in its cell, numbered by the visible series before
-				// it, as the hit test numbers the cells.
-				cell = 0;
-				for (int i = 0; i < paint.m_currentSeries; i++)
-					if (paint.m_chart.IsSeriesVisible(i))
-						cell++;
+				// A series starts a new circle in its cell.
+				cell = CellOf(paint);
 				bounds = GetCell(paint.m_scaleInfo, cell, paint.m_scaleInfo.m_visibleSeriesCount);
 				total = GetTotal(paint);
 				angle = -90f;

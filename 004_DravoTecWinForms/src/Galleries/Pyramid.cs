@@ -45,35 +45,12 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
-			doneMarkEvent = 0;
-			doneDefaultPaint = 1;
-			if (!paint.m_bDetecting) {
-				PaintBand(paint);
-				return;
-			}
-			// A hit test makes one call for the series: each band is drawn and the detect pixel
-			// checked; a hit leaves its point current and returns 0/0.
-			for (int point = paint.m_firstPoint; ; point += paint.m_lastPoint > paint.m_firstPoint ? 1 : -1) {
-				paint.m_currentPoint = point;
-				paint.BeginLoop();
-				PaintBand(paint);
-				if (paint.DetectCheck()) {
-					doneDefaultPaint = 0;
-					return;
-				}
-				if (point == paint.m_lastPoint)
-					return;
-			}
+			Pie.PaintPoints(paint, PaintBand, out doneMarkEvent, out doneDefaultPaint);
 		}
 
 		void PaintBand(PaintMarkBase paint) {
 			if (paint.m_currentPoint == paint.m_firstPoint) {
-				// A series' cell is numbered by the visible series before it, as the hit test numbers
-				// the cells.
-				cell = 0;
-				for (int i = 0; i < paint.m_currentSeries; i++)
-					if (paint.m_chart.IsSeriesVisible(i))
-						cell++;
+				cell = Pie.CellOf(paint);
 				Rectangle square = Pie.GetCell(paint.m_scaleInfo, cell, paint.m_scaleInfo.m_visibleSeriesCount);
 				bounds = square;
 				total = Pie.GetTotal(paint);
