@@ -24,6 +24,29 @@ namespace TorriRa.Tests.WinFormsChart
             return chart;
         }
 
+        /// <summary>
+        /// A chart of three series by five points with the values: Alpha rises, Beta falls,
+        /// Gamma zigzags.
+        /// </summary>
+        internal static DravoTec.WinForms.Chart Quarters()
+        {
+            DravoTec.WinForms.Chart chart = New(3, 5);
+            double[][] v = { new double[] { 10, 20, 30, 40, 50 }, new double[] { 40, 35, 30, 25, 20 }, new double[] { 25, 5, 45, 15, 35 } };
+            for (int s = 0; s < 3; s++)
+                for (int p = 0; p < 5; p++)
+                    chart.Data[s, p] = v[s][p];
+            return chart;
+        }
+
+        /// <summary>The control the chart draws its plot on.</summary>
+        internal static Control Surface(DravoTec.WinForms.Chart chart)
+        {
+            foreach (Control c in chart.Controls)
+                if (c.GetType().Name == "ChartSurface")
+                    return c;
+            return null;
+        }
+
         internal static Bitmap Draw(DravoTec.WinForms.Chart chart)
         {
             MemoryStream stream = new MemoryStream();

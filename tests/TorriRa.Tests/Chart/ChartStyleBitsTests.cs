@@ -68,10 +68,7 @@ namespace TorriRa.Tests.WinFormsChart
                 chart.Data.Y[0, p] = 10 * (p + 1);
             ChartSetup.Shown(chart, new Size(640, 480), () =>
             {
-                Control surface = null;
-                foreach (Control c in chart.Controls)
-                    if (c.GetType().Name == "ChartSurface")
-                        surface = c;
+                Control surface = ChartSetup.Surface(chart);
                 const BindingFlags Members = BindingFlags.Instance | BindingFlags.NonPublic;
                 int x = chart.AxisX.ValueToPixel(5), top = chart.AxisY.ValueToPixel(50) + 1;
                 typeof(Control).GetMethod("OnMouseDown", Members).Invoke(surface, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, top, 0) });

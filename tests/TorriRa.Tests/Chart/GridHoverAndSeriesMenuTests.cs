@@ -58,10 +58,7 @@ namespace TorriRa.Tests.WinFormsChart
                     chart.Data.Y[s, p] = 10 * (p + 1) + 15 * s;
             ChartSetup.Shown(chart, new Size(400, 300), () =>
             {
-                Control surface = null;
-                foreach (Control c in chart.Controls)
-                    if (c.GetType().Name == "ChartSurface")
-                        surface = c;
+                Control surface = ChartSetup.Surface(chart);
                 test(chart, surface);
             });
         }

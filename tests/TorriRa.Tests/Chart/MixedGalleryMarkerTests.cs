@@ -12,11 +12,7 @@ namespace TorriRa.Tests.WinFormsChart
         /// <summary>Bars of the data, the first series in the given gallery; no legend.</summary>
         static Bitmap DrawBarsWithFirst(Gallery gallery, MarkerShape shape)
         {
-            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
-            double[][] v = { new double[] { 10, 20, 30, 40, 50 }, new double[] { 40, 35, 30, 25, 20 }, new double[] { 25, 5, 45, 15, 35 } };
-            for (int s = 0; s < 3; s++)
-                for (int p = 0; p < 5; p++)
-                    chart.Data[s, p] = v[s][p];
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
             chart.Gallery = Gallery.Bar;
             chart.Series[0].Gallery = gallery;
             chart.AllSeries.MarkerShape = shape;

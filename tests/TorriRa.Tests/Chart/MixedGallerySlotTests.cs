@@ -15,11 +15,7 @@ namespace TorriRa.Tests.WinFormsChart
         [Fact]
         public void TwoBarSeriesInALinesChartStandSideBySide()
         {
-            DravoTec.WinForms.Chart chart = ChartSetup.New(3, 5);
-            double[][] v = { new double[] { 10, 20, 30, 40, 50 }, new double[] { 40, 35, 30, 25, 20 }, new double[] { 25, 5, 45, 15, 35 } };
-            for (int s = 0; s < 3; s++)
-                for (int p = 0; p < 5; p++)
-                    chart.Data[s, p] = v[s][p];
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
             chart.Gallery = Gallery.Lines;
             chart.Series[1].Gallery = Gallery.Bar;
             chart.Series[2].Gallery = Gallery.Bar;

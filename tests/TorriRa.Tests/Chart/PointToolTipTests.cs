@@ -30,10 +30,7 @@ namespace TorriRa.Tests.WinFormsChart
                 chart.AxisX.Labels[p] = "Q" + (p + 1);
             ChartSetup.Shown(chart, new Size(400, 300), () =>
             {
-                Control surface = null;
-                foreach (Control c in chart.Controls)
-                    if (c.GetType().Name == "ChartSurface")
-                        surface = c;
+                Control surface = ChartSetup.Surface(chart);
                 // Where the bar of a series and point is, found by the chart's hit test.
                 test(surface, (series, point) =>
                 {

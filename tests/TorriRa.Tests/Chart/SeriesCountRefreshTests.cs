@@ -41,9 +41,7 @@ namespace TorriRa.Tests.WinFormsChart
             {
                 chart.DataGrid.Visible = false;
                 ChartSetup.Settle();
-                foreach (Control c in chart.Controls)
-                    if (c.GetType().Name == "ChartSurface")
-                        Assert.Equal(chart.ClientSize.Height, c.Bottom);
+                Assert.Equal(chart.ClientSize.Height, ChartSetup.Surface(chart).Bottom);
             });
         }
     }
