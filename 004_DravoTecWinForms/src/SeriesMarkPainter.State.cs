@@ -96,15 +96,18 @@ namespace DravoTec.WinForms
 			// What is highlighted is asked of the chart's highlight manager while it is on.
 			m_highlightManager = ((IAmbient) chart).HighlightManager;
 			m_modeHighlight = m_highlightManager == null || (m_highlightManager.Mode & HighlightModes.On) == 0 ? HighlightModes.None : m_highlightManager.Mode;
-			// A highlighted series dims the others (SelectSeries).
-			if (m_highlightManager != null && m_highlightManager.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No)
-				m_flags |= PaintMarkFlags.HighlightSeries;
-			// A highlighted point (an X value of all series) or marker (one point of a series) dims
-			// the other points (SelectPoint, and the markers of Line and Radar).
-			if (m_highlightManager != null && m_highlightManager.CanHighlight(HighlightType.Point, new SeriesPointInfo()) != Highlightable.No)
-				m_flags |= PaintMarkFlags.HighlightPoint;
-			if (m_highlightManager != null && m_highlightManager.CanHighlight(HighlightType.SeriesPoint, new SeriesPointInfo()) != Highlightable.No)
-				m_flags |= PaintMarkFlags.HighlightMarker;
+			if (m_highlightManager != null)
+			{
+				// A highlighted series dims the others (SelectSeries).
+				if (m_highlightManager.CanHighlight(HighlightType.Series, new SeriesPointInfo()) != Highlightable.No)
+					m_flags |= PaintMarkFlags.HighlightSeries;
+				// A highlighted point (an X value of all series) or marker (one point of a series)
+				// dims the other points (SelectPoint, and the markers of Line and Radar).
+				if (m_highlightManager.CanHighlight(HighlightType.Point, new SeriesPointInfo()) != Highlightable.No)
+					m_flags |= PaintMarkFlags.HighlightPoint;
+				if (m_highlightManager.CanHighlight(HighlightType.SeriesPoint, new SeriesPointInfo()) != Highlightable.No)
+					m_flags |= PaintMarkFlags.HighlightMarker;
+			}
 		}
 
 		/// <summary>
