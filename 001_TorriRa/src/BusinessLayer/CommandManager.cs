@@ -311,7 +311,7 @@ namespace TorriRa.BusinessLayer
             // we add to the end of the undo list, and remove from the  beginning
             // of the undo list so we know that the fewest number commands
             // are removed... i.e. we remove teh oldest instead of the newest
-            if ( _undoList.Count >= _undoLevel )
+            if ( _undoList.Count > 0 && _undoList.Count >= _undoLevel )
                 _undoList.RemoveFirst();
             _undoList.AddLast(command);
             // Raised even when an old command was dropped, so the count tracks steps away from
@@ -332,6 +332,9 @@ namespace TorriRa.BusinessLayer
 
         private void ClearRedoList()
         {
+            // The saved state lay in the redo history; once dropped, no sequence of undos can reach it.
+            if ( _cleanCount < 0 )
+                _cleanCount = _undoList.Count + 1;
             this.ClearCommandList(_redoList);
         }
 
