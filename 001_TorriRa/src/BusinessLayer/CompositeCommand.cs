@@ -22,7 +22,7 @@ namespace TorriRa.BusinessLayer
         public bool Unexecute()
         {
             // Tracks the child being undone so the catch knows where to re-execute from.
-            int i = this.Count - 1; // if an if block fails, thie index supposedly had a successful unexecute call
+            int i = this.Count - 1; // if a child's Unexecute throws, this is the index of that child
             bool result = false;
             // Empty composite does nothing and reports false, so CommandManager records nothing.
             if ( this.Count > 0 )
@@ -44,9 +44,9 @@ namespace TorriRa.BusinessLayer
                 {
                     if ( Logger.IsErrorEnabled )
                         Logger.Error(e.GetType().ToString() + " is caught when unexecuting child command #" + i + ": " + e.Message);
-                    // Re-executes from the failed child to the end so the already undone children
+                    // Re-executes from the child after the failed one to the end so the already undone children
                     // are redone and state goes back to fully executed before rethrowing.
-                    ForceExecute(i);
+                    ForceExecute(i + 1);
                     throw;
                 }
             }
