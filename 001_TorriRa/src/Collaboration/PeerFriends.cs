@@ -308,11 +308,17 @@ namespace TorriRa.Collaboration
         {
             PeerFriendInfo newFriend;
             PeerGroup previousGroup;
+            // Resolved before any change so an unknown group name leaves the friend where it is.
+            PeerGroup newGroup = this[group];
+            if (newGroup == null)
+            {
+                throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "Group {0} was not found", group), "group");
+            }
             // A friend can be in only one group. An existing entry is moved by removing it from
             // its old group; calling again with the same group changes nothing and does not save.
             if(SearchForContact(contact.MessageOwner, out newFriend, out previousGroup, ContactSearchMode.FriendsOnly))
             {
-                // This comparison uses the current UI culture, but the indexer below uses an
+                // This comparison uses the current UI culture, but the indexer above uses an
                 // invariant, exact comparison. Names that are equal under one rule and not the
                 // other can therefore differ in outcome.
                 if (CultureInfo.CurrentUICulture.CompareInfo.Compare(previousGroup.Name, group) != 0)
@@ -334,10 +340,6 @@ namespace TorriRa.Collaboration
             {
                 newFriend = PeerFriendInfo.GetInstance(contact);
             }
-
-            // Null when no group has this name, and the Add call on the next line then throws
-            // NullReferenceException.
-            PeerGroup newGroup = this[group];
 
             newGroup.Add(newFriend);
 
