@@ -48,8 +48,8 @@ namespace TorriRa.P2P
             m_friendlyName = peer.Name;
             m_hostName = peer.HostName;
             m_directConnectionUriPath = peer.PeerDirectConnection.PathAndQuery;
-            // Convert.ToInt16 throws OverflowException for ports above 32767.
-            m_nDirectConnectionPort = Convert.ToInt16(peer.PeerDirectConnection.Port);
+            // Ports above 32767 are stored wrapped into the signed field and read back unsigned.
+            m_nDirectConnectionPort = unchecked((short)peer.PeerDirectConnection.Port);
             m_securityIdentifier = peer.UserIdentity.Owner.ToString();
 
             UpdateVersion(true);
@@ -158,7 +158,7 @@ namespace TorriRa.P2P
         {
             UriBuilder builder = new UriBuilder(Peer.GetInstance().PeerDirectConnectionBinding.Scheme,
                 this.HostName,
-                (int)this.DirectConnectionPort,
+                (int)(ushort)this.DirectConnectionPort,
                 this.DirectConnectionPath);
 
             if (m_upn == null)
