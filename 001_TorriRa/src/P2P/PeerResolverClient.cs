@@ -75,6 +75,14 @@ namespace TorriRa.P2P
                 refreshInfo = new RefreshResponseInfo();
                 refreshInfo.Result = RefreshResult.RegistrationNotFound;
             }
+            catch (TimeoutException ex)
+            {
+                Peer.LOGGER.Error("An error occurred while contacting peer resolver", ex);
+
+                // Fake it.
+                refreshInfo = new RefreshResponseInfo();
+                refreshInfo.Result = RefreshResult.RegistrationNotFound;
+            }
 
             // Every result is currently ignored; only the rescheduling below has effect.
             switch (refreshInfo.Result)
