@@ -24,7 +24,7 @@ namespace TorriRa.RDL
         /// <param name="r">The components report</param>
         /// <param name="p">The parent ReportLink</param>
         internal BaseCategoriesSeriesGrouping(Report r, ReportLink p)
-            : this(r, p, "Grouping", ExpressionFactory.CreateExpression(string.Empty), "dummystring")
+            : this(r, p, "Grouping", ExpressionFactory.CreateExpression(string.Empty), null)
         {
         }
 
@@ -44,9 +44,10 @@ namespace TorriRa.RDL
             if (this._Grouping == null)
                 this._Grouping = new Grouping(r, this, groupingName, groupExpression);
 
-            // Reading Label creates the expression on demand, so after this HasLabel is true and
-            // the label is written out.
-            this.Label.SetSourceAndValidate(label);
+            // When a label is given, reading Label creates the expression on demand, so after this
+            // HasLabel is true and the label is written out.
+            if (label != null)
+                this.Label.SetSourceAndValidate(label);
         }
 
         /// <summary>
