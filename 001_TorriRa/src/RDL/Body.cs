@@ -200,8 +200,8 @@ namespace TorriRa.RDL
 
         protected override void WritePropertyRDL(XmlTextWriter rdlWriter)
         {
-            // Height is always written, even when _Height is null and was never read or given.
-            rdlWriter.WriteElementString("Height", RDLUtil.ToString(_Height));
+            // Height is always written; when none was read or given, the default size is used.
+            rdlWriter.WriteElementString("Height", RDLUtil.ToString(Height));
             // One column is the default and is omitted from the output.
             if (_Columns != 1)
                 rdlWriter.WriteElementString("Columns", RDLUtil.ToString(_Columns));
