@@ -673,6 +673,7 @@ namespace TorriRa.RDL
 
             if (_CategoryGroupings == null)
                 _CategoryGroupings = new CategoryGroupings(OwnerReport, this);
+            bool firstCategory = this.StaticCategories == null;
             if (this.StaticCategories == null)
                 _CategoryGroupings.AddStaticCategoryGrouping();
             this.StaticCategories.Add(label);
@@ -681,6 +682,10 @@ namespace TorriRa.RDL
             // as StaticCategories. This throws if _ChartData is null.
             foreach (ChartSeries chartSeries in _ChartData)
             {
+                // The single existing DataPoint of a chart without static categories becomes the
+                // DataPoint of the first category.
+                if (firstCategory && chartSeries.DataPoints.Count == 1)
+                    continue;
                 DataPoint dataPoint = new DataPoint(OwnerReport, chartSeries.DataPoints);
                 ((IInternalCollection<DataPoint>)chartSeries.DataPoints).Add(dataPoint);
                 foreach (string s in dataValues)
@@ -697,17 +702,16 @@ namespace TorriRa.RDL
         {
             if(_ChartData == null || _CategoryGroupings == null)
                 throw new NotSupportedException();
+            // This check runs before the label is removed, so throwing here leaves labels and
+            // data in step.
+            if (_ChartData.Count == 1 && _SeriesGroupings == null)
+                throw new Exception();
             // Removing the last category drops the whole static category grouping instead of
             // leaving it empty. In that case index is not used to remove the label.
             if(this.StaticCategories.Count == 1)
                 ((IInternalCollection<CategoryGrouping>)_CategoryGroupings).Remove((CategoryGrouping)this.StaticCategories.ParentElement);
             else
                 ((IInternalCollection<StaticMember>)this.StaticCategories).RemoveAt(index);
-
-            // This check runs after the label has already been removed, so throwing here leaves
-            // labels and data out of step.
-            if (_ChartData.Count == 1 && _SeriesGroupings == null)
-                throw new Exception();
 
             foreach (ChartSeries chartSeries in _ChartData)
             {
