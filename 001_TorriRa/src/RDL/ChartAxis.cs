@@ -55,7 +55,7 @@ namespace TorriRa.RDL
 		override protected void WriteElementRDL(XmlTextWriter rdlWriter) 
 		{
 			// Write the contained elements
-			_Axis.WriteRdl(rdlWriter);
+			Axis.WriteRdl(rdlWriter);
 		}
 
 		internal override object	Clone(IReportLink parentLink)
