@@ -168,6 +168,9 @@ namespace TorriRa.RDL
         {
             get
             {
+                // Without a helper the credentials can't be separated, so the source is cloned as it stands.
+                if (this.ConnectionStringHelper == null)
+                    return (Expression)this.ConnectString.Clone();
                 // Change notifications are ignored during the temporary helper edits so that they
                 // don't invalidate the data set cache.
                 ConnectString.IgnorePropertyChanges = true;
