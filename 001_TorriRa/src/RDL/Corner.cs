@@ -239,20 +239,21 @@ namespace TorriRa.RDL
 		}//end of Value
 
         /// <summary>
-        /// Reads the fields directly, so Name and Value must have been created through their
-        /// getters or the XML constructor before writing.
+        /// Reads Name and Value through their getters, which create them when absent.
         /// </summary>
         protected override void WritePropertyRDL(XmlTextWriter rdlWriter)
         {
-            rdlWriter.WriteElementString("Name", this._Name.Source);
-            rdlWriter.WriteElementString("Value", this._Value.Source);
+            rdlWriter.WriteElementString("Name", this.Name.Source);
+            rdlWriter.WriteElementString("Value", this.Value.Source);
         }
 
         internal override object Clone(IReportLink parentLink)
         {
             CustomProperty rCustomProperty = new CustomProperty(Report.ReportForClone, parentLink);
-            rCustomProperty._Name = (Expression) this._Name.Clone(rCustomProperty);
-            rCustomProperty._Value = (Expression) this._Value.Clone(rCustomProperty);
+            if (this._Name != null)
+                rCustomProperty._Name = (Expression) this._Name.Clone(rCustomProperty);
+            if (this._Value != null)
+                rCustomProperty._Value = (Expression) this._Value.Clone(rCustomProperty);
             return rCustomProperty;
         }
 
