@@ -251,7 +251,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                             // question.
                             using (DbConnection c = DataAccessEngineImpl.connectToDb(DataSource))
                             {
-                                _keywords = new Dictionary<string, string>();
+                                Dictionary<string, string> keywords = new Dictionary<string, string>();
                                 using (DataTable dt = c.GetSchema("ReservedWords"))
                                 {
                                     foreach (DataRow row in dt.Rows)
@@ -260,10 +260,11 @@ namespace TorriRa.RDLReportEngine.DataAccess
                                         // Duplicate reserved words in the schema table are
                                         // skipped, because Dictionary.Add would throw on a
                                         // repeated key.
-                                        if (!_keywords.ContainsKey(value.ToString()))
-                                            _keywords.Add((string)value, null);
+                                        if (!keywords.ContainsKey(value.ToString()))
+                                            keywords.Add((string)value, null);
                                     }
                                 }
+                                _keywords = keywords;
                             }
                         }
                     }   // end locker area
@@ -407,6 +408,8 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 // A null result binds one null-valued parameter, and a single value keeps the
                 // report parameter's own name. Only two or more values expand into a list.
                 IList<object> vals = TorriRa.RDL.RDLUtil.EvaluateExpression(ds.Query.QueryParameters[i].Value);
+                if (!bUsingNamedParameters && (vals == null || vals.Count == 1) && nSemiColonPos >= 0)
+                    nSemiColonPos = sql.LastIndexOf('?', nSemiColonPos) - 1;
                 if (vals == null)
                 {
                     paramList.Add(new ParamPair(paramName, null));
@@ -441,7 +444,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                     // The parameter name is used as a regular expression and matched
                     // case-insensitively. Every match in the text is replaced by the generated
                     // list.
-                    string regexSearch = string.Format("{0}", paramName);
+                    string regexSearch = string.Format(@"{0}(?!\w)", paramName);
                     cmd.CommandText = System.Text.RegularExpressions.Regex.Replace(cmd.CommandText, regexSearch, sb.ToString(), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 }
                 else
