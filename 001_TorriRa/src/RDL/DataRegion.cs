@@ -483,6 +483,11 @@ namespace TorriRa.RDL
                 }
             }
 
+            if (dataRegion == null)
+            {
+                return UIStyledCells;
+            }
+
             // The current border values are saved before any change so that UndoApplyBorderStyle
             // can put them back.
             dataRegion.MaintainPreviousStyle(UIStyledCells);
@@ -612,6 +617,9 @@ namespace TorriRa.RDL
             // apply the selected cells
             for (i = 0; i < selectedStyledCells[0].Length; i++)
             {
+                if (selectedStyledCells[0][i].RDLOneItemContainer == null)
+                    continue;
+
                 selectedStyledCells[0][i].RDLOneItemContainer.ReportItem.Style.BorderStyle.Top.SetSourceAndValidate(borderType.ToString());
                 selectedStyledCells[0][i].RDLOneItemContainer.ReportItem.Style.BorderColor.Top.SetSourceAndValidate(borderColor);
                 selectedStyledCells[0][i].RDLOneItemContainer.ReportItem.Style.BorderWidth.Top.SetSourceAndValidate(borderWidth);
@@ -626,7 +634,7 @@ namespace TorriRa.RDL
 
             // The neighbour array is indexed by the NeighborCells values cached in the top,
             // bottom, left and right fields; a null slot means there is nothing on that side.
-            if (neighborStyledCells[this.top] == null)
+            if (neighborStyledCells[this.top] == null || neighborStyledCells[this.top].Length <= 0)
             {
                 return;
             }
