@@ -236,6 +236,8 @@ namespace TorriRa.RDL
 
             if (_MetaData != null)
                 rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", _MetaData.Xml);
+            else if (_MetaDataString != null)
+                rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", _MetaDataString);
 
             rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "DisplayName", _DisplayName);
         }
