@@ -197,12 +197,12 @@ namespace TorriRa.RDL {
 				GetNextToken();
 				MatchExprRelational(out expr);
 				if (expr is FunctionRelationalIs)
-					result = new FunctionRelationalTypeOf(expr);
+					expr = new FunctionRelationalTypeOf(expr);
 				else
 					RDLExceptionHelper.WriteBadTypeOfSyntax(expr.WriteSource(), curToken.StartColumn, curToken.EndCol-2);
 			} // while    
 			// At EOF expr stays null, and the caller reports the missing operand.
-			if (curToken.Type != TokenTypes.EOF)
+			if (expr == null && curToken.Type != TokenTypes.EOF)
 				MatchExprRelational(out expr);
 
 			result = expr;
@@ -266,18 +266,22 @@ namespace TorriRa.RDL {
 			while ((oper = curToken.Type) == TokenTypes.SHIFTLEFT ||	oper == TokenTypes.SHIFTRIGHT) {
 				GetNextToken();
 				MatchExprConcatenate(out right);
-				// A shift node is built only when both sides are typed Double or Int32.
-				allNumeric = (right.TypeCode() == System.TypeCode.Double || right.TypeCode() == System.TypeCode.Int32) &&
-					(result.TypeCode() == System.TypeCode.Double || result.TypeCode() == System.TypeCode.Int32)? true: false;
+				// A side typed String is reported, as for '-'; any other type, such as Object or
+				// Decimal, is converted to a number when the shift is evaluated.
+				allNumeric = right.TypeCode() != System.TypeCode.String && result.TypeCode() != System.TypeCode.String;
 
 				switch (oper) {
 				case TokenTypes.SHIFTLEFT:
 					if (allNumeric)
 						result = new FunctionShiftLeft(result, right);
+					else
+						RDLExceptionHelper.WriteNumberOperator("'<<'", curToken.StartColumn, curToken.EndCol-2);
 					break;
 				case TokenTypes.SHIFTRIGHT:
 					if (allNumeric)
 						result = new FunctionShiftRight(result, right);
+					else
+						RDLExceptionHelper.WriteNumberOperator("'>>'", curToken.StartColumn, curToken.EndCol-2);
 					break;
 				} // switch
 			} // while    
@@ -620,7 +624,7 @@ namespace TorriRa.RDL {
 					// dataset named by the aggregate's scope argument, because that argument is
 					// parsed only after this one.
 					Field	field = (Field) _Parent.FieldScope[methodName];
-					if (field == null && !_InAggregate)
+					if (field == null && _FieldResolve == null)
 						RDLExceptionHelper.WriteFieldNotFound("Field", methodName, prevToken.StartColumn, prevToken.EndCol);
 					// A null property, as in Fields!X, passes as Value.
 					if (IsFieldProperty(parm0)) {
@@ -785,13 +789,17 @@ namespace TorriRa.RDL {
 							RDLExceptionHelper.WriteAggregateErrorsGroups(methodName, _Parent.ParentElement.ToString(), curToken.StartColumn, curToken.EndCol);
 						{
 							bool aggr = IsAggregate(methodName);
-							// Nested aggregates such as Sum(Count(x)) are reported.
-							if (_InAggregate) {
+							// Nested aggregates such as Sum(Count(x)) or Sum(Len(Count(x))) are
+							// reported.
+							if (_FieldResolve != null) {
 								if (aggr)
 									RDLExceptionHelper.WriteAggregateErrorsGroups(methodName, _Parent.ParentElement.ToString(), curToken.StartColumn, curToken.EndCol);
 							} 
+							// _InAggregate holds only for the aggregate's own arguments, where
+							// Nothing is a scope; it is put back after a call inside them.
+							bool inAggregate = _InAggregate;
 							_InAggregate = aggr;
-							if (_InAggregate) 
+							if (aggr) 
 								_FieldResolve = new List<FunctionField>();
 							{
 								List<IInternalExpression> parms = new List<IInternalExpression>();
@@ -816,11 +824,11 @@ namespace TorriRa.RDL {
 								} // while true
 							
 								// need to resolve field references
-								if (_InAggregate) {
+								if (aggr) {
 									ResolveFields(methodName, _FieldResolve, parms);
 									_FieldResolve = null;
-									_InAggregate  = false;
 								}
+								_InAggregate = inAggregate;
 
 								{
 									IInternalExpression[] fnParms = new IInternalExpression[argCount];
