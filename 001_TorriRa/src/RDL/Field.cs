@@ -110,11 +110,10 @@ namespace TorriRa.RDL
 			switch(e.PropertyName)
 			{
 				case "Source":
-				// Setting a non-empty source tries to clear DataField, but the DataField setter
-				// ignores null, so DataField is kept.
+				// Setting a non-empty source clears DataField, keeping the two exclusive.
 				if (string.IsNullOrEmpty(((Expression)sender).Source) && string.IsNullOrEmpty(DataField))
 					RDLExceptionHelper.WriteEitherOrExistingMessage("Value", "DataField", "Field");
-				else
+				else if (!string.IsNullOrEmpty(((Expression)sender).Source))
 					DataField = null;
 				break;
 			
@@ -184,12 +183,13 @@ namespace TorriRa.RDL
 			get {return _DataField;}
 			set 
 			{
-				// Only replaces an existing non-empty DataField with a non-empty one, which
-				// discards the Value expression; any other assignment does nothing.
-				if (!string.IsNullOrEmpty(_DataField) && !string.IsNullOrEmpty(value))
+				// A non-empty DataField discards the Value expression; null or empty clears
+				// DataField.
+				if (_DataField != value)
 				{
 					_DataField = value;
-					_Value = null;
+					if (!string.IsNullOrEmpty(value))
+						_Value = null;
 					((DataSet)ParentElement.ParentElement).HasLatestData = false;
 				}
 			}
