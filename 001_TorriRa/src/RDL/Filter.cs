@@ -190,17 +190,23 @@ namespace TorriRa.RDL
                 case BL.FilterOperator.TopN:
                 case BL.FilterOperator.TopPercent:
 					// The operator is assigned through the property, so changing it raises a
-					// change notification and invalidates the cache. Replacing the values alone
-					// does neither.
+					// change notification and invalidates the cache. Replacing the values does
+					// the same.
 					_FilterValues = fvs;
+					OnPropertyChanged("FilterValues");
+					CacheChanged();
 					Operator = filterOperator;
 					break;
                 case BL.FilterOperator.In:
 					_FilterValues = fvs;
+					OnPropertyChanged("FilterValues");
+					CacheChanged();
 					Operator = filterOperator;
 					break;
                 case BL.FilterOperator.Between:
 					_FilterValues = fvs;
+					OnPropertyChanged("FilterValues");
+					CacheChanged();
 					Operator = filterOperator;
 					break;
 				// An unlisted operator leaves both the operator and the old values unchanged, and
@@ -219,17 +225,17 @@ namespace TorriRa.RDL
 
         protected override void WriteElementRDL(XmlTextWriter rdlWriter)
         {
-            // This assumes FilterValues has already been created. It is not null-checked here.
-            _FilterValues.WriteRdl(rdlWriter);
+            // The getter creates an empty collection if none exists yet.
+            FilterValues.WriteRdl(rdlWriter);
         }
 
         internal override void UpdateOwner(Report ownerReport)
         {
             DEBUGConstraint();
             base.UpdateOwner(ownerReport);
-            // Both fields are dereferenced without null checks, so the values and the expression
-            // must already exist.
-            _FilterValues.UpdateOwner(ownerReport);
+            // The values may not exist yet; the expression is always created by the constructors.
+            if (_FilterValues != null)
+                _FilterValues.UpdateOwner(ownerReport);
             _FilterExpression.UpdateOwner(ownerReport);
         }
 
@@ -242,7 +248,7 @@ namespace TorriRa.RDL
             // The field is assigned directly, so the cloned expression does not get the
             // cache-invalidation handler that the getter attaches.
             f._FilterExpression = (Expression) _FilterExpression.Clone(f);
-            f._FilterValues = (FilterValues) _FilterValues.Clone(f);
+            f._FilterValues = _FilterValues == null ? null : (FilterValues) _FilterValues.Clone(f);
             f._Operator = Operator;
             return f;
         }
