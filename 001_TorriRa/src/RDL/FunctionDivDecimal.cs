@@ -55,14 +55,14 @@ namespace TorriRa.RDL
 			if (Math.Abs(d) < decimal.MaxValue / ((decimal) TowToThePowerof16))
 			{
 				decimal k = 
-					Math.Abs((Int32) d * TowToThePowerof16 - 
+					Math.Abs(decimal.Truncate(d) * TowToThePowerof16 - 
 							 d * TowToThePowerof16);
 
 				// A fractional part smaller than 1 / TowToThePowerof16 is truncated away.
 				if (k < 1 && k > 0)
-					d = (decimal) ((Int32) d * TowToThePowerof16 / TowToThePowerof16);
+					d = (decimal) (decimal.Truncate(d) * TowToThePowerof16 / TowToThePowerof16);
 				// A whole quotient comes back as Int32 rather than decimal, so 8 / 4 gives 2.
-				if (d == (decimal) (Int32) d)
+				if (d == decimal.Truncate(d) && d >= Int32.MinValue && d <= Int32.MaxValue)
 					return (Int32) d;
 			}
 			return d;
