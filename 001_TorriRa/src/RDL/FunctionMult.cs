@@ -48,7 +48,10 @@ namespace TorriRa.RDL
 			// handle integer mults directly
 			if ((lhs is Int32) && (rhs is Int32))
 			{
-				return  Convert.ToInt32(lhs) * Convert.ToInt32(rhs);
+				long p = (long) Convert.ToInt32(lhs) * Convert.ToInt32(rhs);
+				if (p >= Int32.MinValue && p <= Int32.MaxValue)
+					return (Int32) p;
+				return (double) p;
 			}
 
 			// return values less than maxvalue of double and for better fidelity
