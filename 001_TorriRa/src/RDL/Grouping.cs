@@ -576,6 +576,7 @@ namespace TorriRa.RDL
             // The display name is copied directly, so it bypasses name resolution on the clone
             // report.
             g._DisplayName = _DisplayName;
+            g._Name = _Name;
             return g;
         }
 
