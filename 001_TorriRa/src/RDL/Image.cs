@@ -210,23 +210,29 @@ namespace TorriRa.RDL
                               break;
                          }
                     }
-                    // With no image bound yet, a successful lookup by name ends the sync here, and
-                    // the collection and counter code below is skipped.
-                    if (_BaseImage.EmbeddedImage == null && _BaseImage.FoundEmbeddedImageByName())
+                    // With no image bound yet, the image is looked up by name and the sync ends here,
+                    // and the collection and counter code below is skipped.
+                    if (_BaseImage.EmbeddedImage == null)
+                    {
+                         _BaseImage.FoundEmbeddedImageByName();
                          return;
+                    }
 
      		        if (OwnerReport.EmbeddedImages == null)
      				        OwnerReport.EmbeddedImages = new EmbeddedImages(OwnerReport, null);
      		        // The lookup is by image data, not by name, so an image already stored under
      		        // another name is shared instead of being added twice. When a match is found,
-     		        // this image is rebound to the stored instance.
+     		        // this image is rebound to the stored instance and counted as one more user.
      		        EmbeddedImage found = OwnerReport.EmbeddedImages.Contains(_BaseImage.EmbeddedImage.ImageData);
      		        if (found == null)
      		        {
      			        ((IInternalCollection<EmbeddedImage>)OwnerReport.EmbeddedImages).Add(_BaseImage.EmbeddedImage);
      		        }
      		        else
+     		        {
      			        _BaseImage.EmbeddedImage = found;
+     			        found.ReferenceCounter++;
+     		        }
      		        // An image that is newly added or has never been counted starts at one use. A
      		        // count above zero is left as it is.
      		        if (_BaseImage.EmbeddedImage.ReferenceCounter == 0)
