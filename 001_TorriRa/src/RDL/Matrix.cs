@@ -1269,7 +1269,7 @@ namespace TorriRa.RDL
                 matrixRow = new MatrixRow(this.OwnerReport, 
                                                     this.MatrixRows,
                                                     rowHeight,
-                                                    this.MatrixRows[0].MatrixCells.Count);
+                                                    this.MatrixRows.Count > 0 ? this.MatrixRows[0].MatrixCells.Count : this.MatrixColumns.Count);
             }
             ((IInternalCollection<MatrixRow>)this.MatrixRows).Insert(index, matrixRow);
 
