@@ -286,7 +286,7 @@ namespace TorriRa.RDL
 				rdlWriter.WriteElementString("CommandType", RDLUtil.ToString(_CommandType));
 			}
 
-			rdlWriter.WriteElementString("CommandText", _CommandText.Source);
+			rdlWriter.WriteElementString("CommandText", _CommandText != null ? _CommandText.Source : "");
 
 			if (_Timeout != 0)
 			{
@@ -313,8 +313,11 @@ namespace TorriRa.RDL
 				_QueryParameters.UpdateOwner(ownerReport);
 			}
 
-			// Unlike the parameters, the command text is not null-checked here.
-			_CommandText.UpdateOwner(ownerReport);
+			// Like the parameters, the command text is only updated when it exists.
+			if (_CommandText != null)
+			{
+				_CommandText.UpdateOwner(ownerReport);
+			}
 		}
 
 		public override void UpdateNamedReferences()
