@@ -367,9 +367,8 @@ namespace TorriRa.RDL
             //write proietary element
             foreach (RDLXmlNode unknown in this._ProperietaryElements)
             {
-                // Proprietary elements go out through WriteString, so their InnerXml is written as
-                // text and the writer escapes its markup.
-                rdlWriter.WriteString(unknown.InnerXml);
+                // Proprietary elements are written whole, with their tag, as they were read.
+                unknown.WriteTo(rdlWriter);
             }
             rdlWriter.WriteEndElement();
         }
