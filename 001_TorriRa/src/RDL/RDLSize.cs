@@ -400,8 +400,8 @@ namespace TorriRa.RDL
 					return ToRdlSizeString(Points) + "pt";
 				case RdlUnitType.Picas:
 					// Six picas make one inch and there are 72 points in an inch, so picas are
-					// points divided by 12; multiplying by 6 gives 12 points as 72pc, not 1pc.
-					return ToRdlSizeString(Points * 6) + "pc";
+					// points divided by 12; for example 12 points give 1pc.
+					return ToRdlSizeString(Points / 12) + "pc";
 				default:
 					return "ERROR";
 			}
