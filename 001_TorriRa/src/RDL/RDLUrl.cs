@@ -30,7 +30,7 @@ namespace TorriRa.RDL
             {
                 if (!IsStartWith())
                 {
-                    _Url="http://";                    
+                    _Url = "http://" + _Url;
                 }
                 return _Url;
             }
