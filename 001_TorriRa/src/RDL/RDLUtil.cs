@@ -773,15 +773,24 @@ namespace TorriRa.RDL
         /// </summary>
         internal static bool IsCyclicReferencing(Textbox textbox, string currenttextboxName)
         {
+            return IsCyclicReferencing(textbox, currenttextboxName, new List<Textbox>());
+        }
+
+        private static bool IsCyclicReferencing(Textbox textbox, string currenttextboxName, List<Textbox> visited)
+        {
             if (textbox.Name == currenttextboxName)
                 return true;
+
+            if (visited.Contains(textbox))
+                return false;
+            visited.Add(textbox);
 
             if (textbox.Value.InternalExpression is FunctionTextbox)
             {
                 if (((FunctionTextbox)textbox.Value.InternalExpression).Textbox.Name == currenttextboxName)
                     return true;
 
-                if (IsCyclicReferencing(((FunctionTextbox)textbox.Value.InternalExpression).Textbox, currenttextboxName))
+                if (IsCyclicReferencing(((FunctionTextbox)textbox.Value.InternalExpression).Textbox, currenttextboxName, visited))
                     return true;
             }
             return false;
