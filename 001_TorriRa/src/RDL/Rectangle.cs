@@ -158,7 +158,7 @@ namespace TorriRa.RDL
             DEBUGConstraint();
             Rectangle dst = new Rectangle(Report.ReportForClone, parentLink);  // need a new ReportItem
             dst = (Rectangle) base.Clone(dst, parentLink);
-            if (this.ReportItems != null)
+            if (this._ReportItems != null)
                 dst._ReportItems = (ReportItems)this._ReportItems.Clone(dst);
 
             // The fields are set directly, so the copy raises no property-changed events.
