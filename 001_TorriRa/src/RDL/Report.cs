@@ -1743,7 +1743,7 @@ namespace TorriRa.RDL
             }
             foreach (RDLXmlNode element in _ProperietaryElements)
             {
-                rdlWriter.WriteElementString(element.Name, element.InnerXml);
+                element.WriteTo(rdlWriter);
             }
         }
         #endregion
