@@ -840,6 +840,7 @@ namespace TorriRa.RDL
             c._ObjectId = _ObjectId;
             // The metadata object is shared with the clone, not copied.
             c._MetaData = _MetaData;
+            c._MetaDataString = _MetaDataString;
             return c;
         }
 
@@ -1169,7 +1170,7 @@ namespace TorriRa.RDL
             
             if (_ObjectId != Guid.Empty)
                 rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "ObjectId", RDLUtil.ToString(this.ObjectId));
-            if (_MetaData != null)
+            if (_MetaData != null || _MetaDataString != null)
                 rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", this.MetaData.Xml);
 
             // DisplayName is always written, even when it equals Name.
