@@ -2783,7 +2783,7 @@ namespace TorriRa.RDL
 
                 (_BackgroundGradientEndColorEnabled == false || _BackgroundGradientEndColor == null || string.IsNullOrEmpty(_BackgroundGradientEndColor.Source)) &&
 
-                (_FontStyleEnabled == false || _FontStyle == null || (string.IsNullOrEmpty(_FontStyle.Source) || _FontStyle.Source == "Arial")) &&
+                (_FontStyleEnabled == false || _FontStyle == null || (string.IsNullOrEmpty(_FontStyle.Source) || _FontStyle.Source == BusinessLayer.Report.FontStyle.Normal.ToString())) &&
 
                 (_FontFamilyEnabled == false || _FontFamily == null || string.IsNullOrEmpty(_FontFamily.Source)) &&
 
