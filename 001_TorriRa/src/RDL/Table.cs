@@ -879,10 +879,10 @@ namespace TorriRa.RDL
 
 			// Unused slots are removed because rows without a left or right neighbour leave nulls
 			// in the arrays.
-			RemoveEmptyCells(_NeighborStyledCell[top]);
-			RemoveEmptyCells(_NeighborStyledCell[bottom]);
-			RemoveEmptyCells(_NeighborStyledCell[left]);
-			RemoveEmptyCells(_NeighborStyledCell[right]);
+			_NeighborStyledCell[top] = RemoveEmptyCells(_NeighborStyledCell[top]);
+			_NeighborStyledCell[bottom] = RemoveEmptyCells(_NeighborStyledCell[bottom]);
+			_NeighborStyledCell[left] = RemoveEmptyCells(_NeighborStyledCell[left]);
+			_NeighborStyledCell[right] = RemoveEmptyCells(_NeighborStyledCell[right]);
 
 			//Stage 5
 			_UICells = new UIStyledCells(_SelectedStyledCell, _NeighborStyledCell, startingCell, endingCell);
