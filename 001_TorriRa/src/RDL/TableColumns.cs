@@ -138,7 +138,7 @@ namespace TorriRa.RDL
 
 				// RemovedCell entries were recorded in the same section order as RemoveCells walks
 				// the rows: details, header, footer, then each group's header and footer rows.
-				for(int i=0; i < tc.RemovedCell.Length; i++)
+				for(int i=0; i < tc.RemovedCellCount; i++)
 				{
                     TableRow refTableRow;				
 				    RemovedCell removedCell = tc.RemovedCell[i];
@@ -159,7 +159,10 @@ namespace TorriRa.RDL
 					if(indexArr.Length > 0)
 					{
 						TableCell tableCell = ((Table)ParentElement).GetColumnBasedRowCell(indexArr[0], refTableRow);
-						((IInternalCollection<TableCell>)tableCells).Insert(tableCells.IndexOf(tableCell), removedCell.TableCell);
+						if(removedCell.TableCell == null)
+							tableCells.Add(tableCells.IndexOf(tableCell));
+						else
+							((IInternalCollection<TableCell>)tableCells).Insert(tableCells.IndexOf(tableCell), removedCell.TableCell);
 					}
 					else if(removedCell.isCellColSpanGreaterThanOne == true)     
 					   tableCells[removedCell.Index].ColSpan += 1;
@@ -276,9 +279,21 @@ namespace TorriRa.RDL
 			for(int i = startIndex; i <= endIndex; i++)
 			{
 				// _MergedColumnCount is only a fill position here and is reset to zero after the
-				// push.
+				// loop.
 				_MergedColumnWidth[_MergedColumnCount++] = (RDLSize)this[i].Width.Clone();
 				width = this[i].Width + width;
+			}
+			_MergedColumnCount = 0;
+
+			// Cells are merged before the columns are removed, while column indices still match
+			// the row cells.
+			try
+			{
+				MergeCells(startIndex, endIndex);
+			}
+			finally
+			{
+				_RowIndexPush = 0;
 			}
 
 			//Set the merged width to the Column with startIndex		
@@ -288,11 +303,6 @@ namespace TorriRa.RDL
 			// Merges are undone in reverse order, so width and cell stacks must be pushed and
 			// popped together, once per merge.
 			_MergedColumnWidthStack.Push(_MergedColumnWidth);
-			_MergedColumnCount = 0;
-
-			// Cells are merged before the columns are removed, while column indices still match
-			// the row cells.
-			MergeCells(startIndex, endIndex);
 
 			for(int i = startIndex+1; i <= endIndex; i++)
 			{
