@@ -142,7 +142,7 @@ namespace TorriRa.RDL
                 if (_Height < minHeight)
                 {
                     //Change heightOffset when minimum height is reached. The new height offset is the new height minus the previsou height
-                    heightOffset = (_Height / scale) - minHeight;
+                    heightOffset = minHeight - (_Height / scale);
                     _Height.Import(minHeight);
                     _UserSettingApplied = false;
                 }
@@ -327,6 +327,12 @@ namespace TorriRa.RDL
                 {
 
                     TableCell oldCell = _TableCells[startIndex];
+                    if (oldCell.ReportItem == null)
+                    {
+                        //store the old colspan to stack.
+                        _MergedCellStack.Push(oldCell.ColSpan);
+                        isTextbox = false;
+                    }
                     foreach (TableCell t in _TableCells)
                     {
 
