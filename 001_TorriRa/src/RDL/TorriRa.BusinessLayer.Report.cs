@@ -85,7 +85,7 @@ namespace TorriRa.RDL
 		#region GETTAG
 		public override string GetTag()
 		{
-			return "Line";
+			return "CustomData";
 		}			
 		#endregion
 		
@@ -118,6 +118,32 @@ namespace TorriRa.RDL
 				this.DataRows.WriteRdl(rdlWriter);
 			}
 		}			
+		#endregion
+		
+		#region THING_START_CLONE
+		internal override object Clone(IReportLink parentLink)
+		{
+			CustomData		copy = new CustomData(Report.ReportForClone, (ReportLink) parentLink, this._DataSetName);
+			
+			if (this._Filters != null)
+			{
+				copy._Filters = (Filters) this._Filters.Clone(copy);
+			}
+			if (this._DataColumnGroupings != null)
+			{
+				copy._DataColumnGroupings = (DataColumnGroupings) this._DataColumnGroupings.Clone(copy);
+			}
+			if (this._DataRowGroupings != null)
+			{
+				copy._DataRowGroupings = (DataRowGroupings) this._DataRowGroupings.Clone(copy);
+			}
+			if (this._DataRows != null)
+			{
+				copy._DataRows = (DataRows) this._DataRows.Clone(copy);
+			}
+			
+			return base.Clone(copy);
+		}
 		#endregion
 		
 		#region THING_START_NamedRef
@@ -204,7 +230,7 @@ namespace TorriRa.RDL
 		private	AltReportItem		_AltReportItem;
 		private	CustomData			_CustomData;
 	
-		public CustomReportItem(Report r, IReportLink p, string Type)  
+		public CustomReportItem(Report r, IReportLink p, string Type):base(r,p)
 		{
 			if (Type != null && Type != "")
 			{
@@ -326,11 +352,11 @@ namespace TorriRa.RDL
 			
 			if (this._AltReportItem != null)
 			{
-				copy._AltReportItem = (AltReportItem) this._AltReportItem;
+				copy._AltReportItem = (AltReportItem) this._AltReportItem.Clone(copy);
 			}
 			if (this._CustomData != null)
 			{
-				copy._CustomData = (CustomData) this._CustomData;
+				copy._CustomData = (CustomData) this._CustomData.Clone(copy);
 			}			
 
 			return copy;
