@@ -275,7 +275,8 @@ namespace TorriRa.RDLReportEngine.DataAccess
         /// DBOleDbProviderFilterSet setting, a semicolon-separated list.
         /// </summary>
         internal DataTable getProviders() {
-            if (_providerSources == null || !_providerSources.IsAlive) {
+            DataTable dt = _providerSources != null ? (DataTable)_providerSources.Target : null;
+            if (dt == null) {
                 string[] filteredProviders = TorriRa.Sdk.Properties.Settings.Default.DBOleDbProviderFilterSet.ToLower().Split(new char[] { ';' });
                 OleDbEnumerator oleDbEnum = new OleDbEnumerator();
                 DataTable allProviders = oleDbEnum.GetElements();
@@ -312,9 +313,8 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 // The filtered table is held only weakly. Later calls reuse it until the garbage
                 // collector reclaims it, and then the providers are enumerated and filtered again.
                 _providerSources = new WeakReference(providers);
+                dt = providers;
             }
-
-            DataTable dt = (DataTable)_providerSources.Target;
 
             LOGGER.InfoFormat("fetch OleDB providers returning [{0}] providers", dt.Rows.Count);
 
