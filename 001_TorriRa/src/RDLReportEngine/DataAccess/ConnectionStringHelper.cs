@@ -227,7 +227,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 }
                 catch (ArgumentException e)
                 {
-                    LOGGER.Error(String.Format("bad connection string syntax [{0}]", connectionString), e);
+                    LOGGER.Error("bad connection string syntax.", e);
                 }
             }
             catch (Exception ex)
@@ -260,7 +260,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 }
                 catch (ArgumentException e)
                 {
-                    LOGGER.Error(String.Format("bad connection string syntax [{0}]", connectionString), e);
+                    LOGGER.Error("bad connection string syntax.", e);
                 }
             }
             catch (Exception ex)
@@ -294,9 +294,8 @@ namespace TorriRa.RDLReportEngine.DataAccess
             get
             {
                 object val = IntegratedSecurityHelper;
-                // Throws NullReferenceException if the key is missing or the string cannot be
-                // read, because a null is unboxed to bool.
-                return (bool)val;
+                // Reads as false if the key is missing or the string cannot be read.
+                return val is bool && (bool)val;
             }
             [DebuggerStepThrough]
             set
