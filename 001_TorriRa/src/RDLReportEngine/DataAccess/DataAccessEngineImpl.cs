@@ -189,7 +189,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                         // For OleDb, the text from the first WHERE onward is dropped instead of
                         // adding parameters. This returns the column schema without binding any
                         // parameter values.
-                        cmd.CommandText = Regex.Replace(cmd.CommandText, @"\s\bWHERE\b\s.*", "", RegexOptions.IgnoreCase);
+                        cmd.CommandText = Regex.Replace(cmd.CommandText, @"\s\bWHERE\b\s.*", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                     }
                     else
                     {
@@ -606,9 +606,9 @@ namespace TorriRa.RDLReportEngine.DataAccess
 
                 if (isOracleProvider && maxRows > 0)
                 {
-                    // For Oracle, rows are limited with ROWNUM. This is safe to append because any
-                    // WHERE was already removed above.
-                    queryString = queryString + string.Format(" WHERE ROWNUM <= {0}", maxRows);
+                    // For Oracle, rows are limited with ROWNUM on an outer query, so trailing
+                    // ORDER BY or GROUP BY clauses of the inner query stay valid.
+                    queryString = string.Format("SELECT * FROM ({0}) WHERE ROWNUM <= {1}", queryString, maxRows);
                 }
 
                 myDataSet.Query.CommandText.SetSourceAndValidate(queryString);
