@@ -194,11 +194,19 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 c.Connection = DbConnection;
                 // This replaces the shared adapter's select command, so later calls that read
                 // _dataAdapter.SelectCommand see this procedure command until something else sets
-                // it.
+                // it. Its cloned parameters are dropped after the fill, so later calls do not send
+                // them.
                 _dataAdapter.SelectCommand = c;
-                // Fill runs the procedure for real, so any side effects it has happen here; the
-                // rows fetched are dropped by the Clone below.
-                _dataAdapter.Fill(dt);
+                try
+                {
+                    // Fill runs the procedure for real, so any side effects it has happen here; the
+                    // rows fetched are dropped by the Clone below.
+                    _dataAdapter.Fill(dt);
+                }
+                finally
+                {
+                    c.Parameters.Clear();
+                }
 
                 // remove the owner from the table name
                 string[] names = c.CommandText.Split('.');
