@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess;
 using TorriRa.BusinessLayer.DataAccess.Schema;
@@ -256,17 +257,24 @@ namespace TorriRa.RDLReportEngine.DataAccess {
       }
 
       bool needFirstJoin = true;
+      List<Table> writtenTables = new List<Table>();
       foreach (TableRelation tableRelation in relations2) {
-        if (needFirstJoin) {
-          // Only the first relation writes its FromTable; every later relation writes only its
-          // ToTable, so the ordering above decides which tables appear.
-          builder.AppendFormat("{0} ", tableRelation.FromTable.NameForFromClause);
+        if (!writtenTables.Contains(tableRelation.FromTable)) {
+          // A relation whose FromTable is not yet written writes it: alone when it is the first
+          // table, otherwise cross joined to what precedes it.
+          if (needFirstJoin) {
+            builder.AppendFormat("{0} ", tableRelation.FromTable.NameForFromClause);
+          } else {
+            builder.AppendFormat("{0} {1} ", TorriRa.BusinessLayer.DataAccess.Conversions.StringFromJoinType(JoinType.CrossJoin), tableRelation.FromTable.NameForFromClause);
+          }
           if (null != command && tableRelation.FromTable is IHasDbParameters) {
             CopySQLParameters(((IHasDbParameters)tableRelation.FromTable).Parameters, command);
           }
           needFirstJoin = false;
+          writtenTables.Add(tableRelation.FromTable);
         }
         builder.AppendFormat("{0} {1} ", TorriRa.BusinessLayer.DataAccess.Conversions.StringFromJoinType(tableRelation.JoinType), tableRelation.ToTable.NameForFromClause);
+        writtenTables.Add(tableRelation.ToTable);
         if (JoinType.CrossJoin != tableRelation.JoinType) {
           if (null != command && tableRelation.ToTable is IHasDbParameters) {
             CopySQLParameters(((IHasDbParameters)tableRelation.ToTable).Parameters, command);
@@ -365,12 +373,13 @@ namespace TorriRa.RDLReportEngine.DataAccess {
 
 
     /// <summary>
-    /// Replaces everything before the first "from", matched case-insensitively, so a column name
-    /// containing "from" earlier in the list would be cut at that point.
+    /// Replaces everything before the first whole word "from", matched case-insensitively; without
+    /// one the whole statement is replaced.
     /// </summary>
     internal string ReplaceSelectList(string sqlStmt, string newFieldList) {
       string lower = sqlStmt.ToLower();
-      int fromIndex = lower.IndexOf("from");
+      Match fromMatch = Regex.Match(lower, @"\bfrom\b");
+      int fromIndex = fromMatch.Success ? fromMatch.Index : sqlStmt.Length;
       string newStmt = string.Format("select {0} {1}", newFieldList, sqlStmt.Substring(fromIndex));
       return newStmt;
     }
@@ -380,7 +389,7 @@ namespace TorriRa.RDLReportEngine.DataAccess {
 
       // A builder holding only a stored procedure yields just its name, so that callers running it
       // as a stored procedure command get a valid command text.
-      if (this._tables.Count == 1) {
+      if (this.Tables.Count == 1) {
         List<Table> tables = new List<Table>(this.Tables.Values);
         StoredProcedure sp = tables[0] as StoredProcedure;
         if (null != sp) {
@@ -415,6 +424,8 @@ namespace TorriRa.RDLReportEngine.DataAccess {
 
     public override void Clear() {
       this._tables = null;
+      this._relations = null;
+      this._parameters = null;
     }
 
     #region Utilities
