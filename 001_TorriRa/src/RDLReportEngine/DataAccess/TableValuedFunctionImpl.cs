@@ -40,9 +40,10 @@ namespace TorriRa.RDLReportEngine.DataAccess {
                     }
                 }
 
-                // _queryString is not reset here, so a FROM text already built keeps the old
+                // _queryString is reset here, so the FROM text is rebuilt with the new
                 // arguments.
                 _params = value;
+                _queryString = null;
             }
             get {
                 return _params;
