@@ -167,11 +167,11 @@ namespace TorriRa.RDLReportEngine.DataAccess {
       this._tRelation = tr;
     }
     /// <summary>
-    /// This constructor leaves the relation unset, so the Add it calls dereferences a null
-    /// relation.
+    /// This constructor leaves the relation unset, so it stores the pair without the relation
+    /// check.
     /// </summary>
     public LinkPairsImpl(TableField field1, TableField field2) {
-      this.Add(field1, field2);
+      base.Add(new LinkPairImpl(field1, field2));
     }
     public override LinkPair Add(TableField field1, TableField field2) {
       Table t1 = field1.Table;
