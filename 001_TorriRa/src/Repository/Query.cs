@@ -7,6 +7,7 @@ using System.Xml;
 using System.IO;
 using System.Data.SqlClient;
 using System.Threading;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using log4net;
 using TorriRa.Logging;
@@ -638,6 +639,20 @@ namespace TorriRa.Repository
 
 
 
+        private sealed class RepositoryExceptionBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                // An exception's Data dictionary and a SqlException's errors travel with it.
+                if (type != null && (typeof(Exception).IsAssignableFrom(type) || type.IsEnum || type == typeof(Guid)
+                    || type == typeof(ArrayList) || type == typeof(SqlErrorCollection) || type == typeof(SqlError)
+                    || type.FullName.StartsWith("System.Collections.ListDictionaryInternal", StringComparison.Ordinal)))
+                    return type;
+                throw new SerializationException("Type not permitted in error content: " + typeName);
+            }
+        }
+
         internal void NotifyResults(Guid messageOwner, Stream queryResult)
         {
             if (_contentType == ContentType.RepoDBQuery)
@@ -666,6 +681,7 @@ namespace TorriRa.Repository
 
 
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new RepositoryExceptionBinder();
                 RepositoryException repoEx = (RepositoryException)bf.Deserialize(transferContents);
 
                 if(LOGGER.IsWarnEnabled)
