@@ -200,6 +200,7 @@ namespace TorriRa.Repository
                 // fresh row.
                 if (this._remoteRepo == RepositoryFactory.GetLocalDBInstance().RepositoryId && this.Published)
                 {
+                    this.EnsureAllProps();
                     this.UpdateNewVersion();
                 }
                 else if (this._remoteRepo != RepositoryFactory.GetLocalDBInstance().RepositoryId && this._objectState == RowState.Update)  //Dont save updates of remote objects and create new versions locally
@@ -400,15 +401,9 @@ namespace TorriRa.Repository
             {
                 Repository localRepo = RepositoryFactory.GetLocalDBInstance();
 
-                //A deleted object that has never been saved, still need to save first
-                //since the _files collection may depend on the objects internal state
-                //(existance) during update/commit
-                this._objectState = RowState.New;  //Will save with a new ID to allow for update commit
-                // The Delete state is turned into New just for this commit, so the object is
-                // inserted under its current Guid and the file collection sees it as existing.
+                //A deleted object is committed in the Delete state so that its row
+                //and files are removed for its current Guid
                 localRepo.Commit(this);
-
-                this._objectState = RowState.Update;
             }
             else if (this._objectState == RowState.Update)
             {
@@ -1194,6 +1189,9 @@ namespace TorriRa.Repository
             AddComma = BuildSelectHelper("TimeStamp", this._timestamp, AddComma, ref sqlStmt);
             AddComma = BuildSelectHelper("InMyLibrary", this._inMyLibrary, AddComma, ref sqlStmt);
             AddComma = BuildSelectHelper("Owner", this._owner, AddComma, ref sqlStmt);
+            // With every column loaded the list would be empty; the Guid keeps the statement valid.
+            if (!AddComma)
+                sqlStmt += "[Guid]";
 
             sqlStmt = sqlStmt + " FROM [dbo].[Objects] WHERE [Guid] = @Guid";
 
