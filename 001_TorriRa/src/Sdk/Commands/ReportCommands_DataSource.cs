@@ -310,6 +310,7 @@ namespace TorriRa.Sdk.Commands
 
         private string _oldValue;
         private readonly string _newValue;
+        private bool _isExecuted;
 
         public DataSourcePromptChangeCommand(DataSource dataSource, string prompt)
         {
@@ -321,10 +322,11 @@ namespace TorriRa.Sdk.Commands
 
         public bool Unexecute()
         {
-            if ((_dataSource != null) && (_oldValue != null))
+            if ((_dataSource != null) && _isExecuted)
             {
                 _dataSource.ConnectionProperties.Prompt = _oldValue;
                 _oldValue = null;
+                _isExecuted = false;
                 return true;
             }
             return false;
@@ -338,10 +340,11 @@ namespace TorriRa.Sdk.Commands
         {
             // The culture-aware comparison treats text that is equal under the current UI culture
             // as no change.
-            if ((_dataSource != null) && (_oldValue == null) && (Thread.CurrentThread.CurrentUICulture.CompareInfo.Compare(_dataSource.ConnectionProperties.Prompt, _newValue) != 0))
+            if ((_dataSource != null) && !_isExecuted && (Thread.CurrentThread.CurrentUICulture.CompareInfo.Compare(_dataSource.ConnectionProperties.Prompt, _newValue) != 0))
             {
                 _oldValue = _dataSource.ConnectionProperties.Prompt;
                 _dataSource.ConnectionProperties.Prompt = _newValue;
+                _isExecuted = true;
                 return true;
             }
             return false;
