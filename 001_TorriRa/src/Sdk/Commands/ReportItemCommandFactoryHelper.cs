@@ -125,11 +125,11 @@ namespace TorriRa.Sdk.Commands
          double imgWidthInInches = ConvertDiToInches(imageData.Width);
 
          // Position and size are built as strings such as "1.5in" for FromString; the double is
-         // formatted with the current culture here.
+         // formatted with RDLSize.NumericFormatProvider here.
          ReportItemCommandFactoryHelper.SetReportItemSize(
              rdlImage,
-             imgTopInInches + "in", imgLeftInInches + "in",
-             imgHeightInInches + "in", imgWidthInInches + "in");
+             imgTopInInches.ToString(RDLSize.NumericFormatProvider) + "in", imgLeftInInches.ToString(RDLSize.NumericFormatProvider) + "in",
+             imgHeightInInches.ToString(RDLSize.NumericFormatProvider) + "in", imgWidthInInches.ToString(RDLSize.NumericFormatProvider) + "in");
 
          return rdlImage;
       }
@@ -331,13 +331,13 @@ namespace TorriRa.Sdk.Commands
              / Constants.MatrixDefaults.Columns - Constants.GridSplitterThicknessInInches;
          // The minimum keeps a small matrix from getting zero or negative columns.
          colSizeInInches = Math.Max(colSizeInInches, Constants.MatrixDefaults.ColumnSizeInches);
-         string colSize = string.Format("{0} in", colSizeInInches);
+         string colSize = string.Format("{0} in", colSizeInInches.ToString(RDLSize.NumericFormatProvider));
 
          // Rows follow the same formula as columns; the lower bound here is also ColumnSizeInches.
          double rowSizeInInches = (matrix.Height.Inches - 2 * Constants.MatrixDefaults.RowSizeInches)
              / Constants.MatrixDefaults.Rows - Constants.GridSplitterThicknessInInches;
          rowSizeInInches = Math.Max(rowSizeInInches, Constants.MatrixDefaults.ColumnSizeInches);
-         string rowSize = string.Format("{0} in", rowSizeInInches);
+         string rowSize = string.Format("{0} in", rowSizeInInches.ToString(RDLSize.NumericFormatProvider));
 
          // Starting at the existing count only adds what is missing, so a matrix that already has
          // the defaults gets no extra columns or rows.
