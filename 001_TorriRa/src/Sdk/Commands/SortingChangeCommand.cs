@@ -155,10 +155,10 @@ namespace TorriRa.Sdk.Commands
             }
 
             // Creates the sorting when absent, otherwise rewrites the expression of the first
-            // entry.
+            // entry when a new expression is given.
             if (_Parent.Sorting == null)
                 _Parent.CreateSorting(ExpressionFactory.CreateExpression(_NewSortExpr));
-            else if (_Parent.Sorting.Count > 0)
+            else if (_Parent.Sorting.Count > 0 && _NewSortExpr != null)
                 _Parent.Sorting[0].SortExpression.SetSourceAndValidate(_NewSortExpr);
 
             // A null direction keeps whatever direction the sorting already has.
