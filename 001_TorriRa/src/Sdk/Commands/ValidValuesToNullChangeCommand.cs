@@ -28,8 +28,8 @@ namespace TorriRa.Sdk.Commands
             }
             else if (_reportParameterItem.ValidValues.DataSetReference != null)
             {
-                // LabelField is not copied into this snapshot.
-                _oldDataSetReference = new DataSetReference(_reportParameterItem.OwnerReport, _reportParameterItem, _reportParameterItem.ValidValues.DataSetReference.DataSetName, _reportParameterItem.ValidValues.DataSetReference.ValueField);
+                // The original reference is kept so DataSetName, ValueField and LabelField all survive.
+                _oldDataSetReference = _reportParameterItem.ValidValues.DataSetReference;
             }
         }
 
