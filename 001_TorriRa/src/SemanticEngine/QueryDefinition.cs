@@ -154,12 +154,31 @@ namespace TorriRa.SemanticEngine
         else
         {
           // we have to wrap it in a less efficient filter so we don't accidently filter all of the values
-          queryString = this.SelectClause + " FROM Objects WHERE GUID IN (SELECT DISTINCT GUID " +
+          queryString = this.SelectClause + _fromClause + SelectedXMLFieldsApply() + " WHERE GUID IN (SELECT DISTINCT GUID " +
             this.FromClause + this.WhereClause + ")";
         }
 
         return queryString;
       }
+    }
+
+    private String SelectedXMLFieldsApply()
+    {
+      String crossApply = String.Empty;
+      List<String> applied = new List<String>();
+
+      foreach (String fieldName in _fields)
+      {
+        QueryField field = this._repositoryFields[fieldName] as QueryField;
+        if (field.FieldType != QueryField.QueryFieldType.DatabaseField && !applied.Contains(fieldName))
+        {
+          applied.Add(fieldName);
+          crossApply += " CROSS APPLY Metadata.nodes('" + field.FieldPath + "') as " +
+            this._repositoryFields[fieldName].Name + "(Value)";
+        }
+      }
+
+      return crossApply;
     }
 
     public Guid RepositoryID
