@@ -175,13 +175,13 @@ namespace TorriRa.SemanticEngine
         while (reader != null && !reader.EOF)
         {
           XmlNode metaDataFieldNode = doc.ReadNode(reader);
-          // Attributes are read by position: 0 is Name, 1 is Description, in the order of the
-          // SELECT list. A name already present is skipped, so the first description seen wins.
+          // Name is read by position 0, in the order of the SELECT list; Description is read by name
+          // and may be absent. A name already present is skipped, so the first description seen wins.
           if (metaDataFieldNode != null && !this._availableFields.ContainsKey(metaDataFieldNode.Attributes[0].Value))
           {
             this._availableFields.Add(metaDataFieldNode.Attributes[0].Value, new QueryField(
               metaDataFieldNode.Attributes[0].Value,
-              metaDataFieldNode.Attributes[1].Value,
+              metaDataFieldNode.Attributes["Description"] != null ? metaDataFieldNode.Attributes["Description"].Value : metaDataFieldNode.Attributes[0].Value,
               metaDataFieldNode.Attributes[0].Value,
               true,
               QueryField.QueryFieldType.XMLMetadataValueField));
