@@ -120,6 +120,8 @@ namespace TorriRa.SemanticEngine
             {
                 List<IQueryResult> newResults = new List<IQueryResult>();
                 CollectionLock.AcquireWriterLock(Timeout.Infinite);
+                try
+                {
                 foreach (IRepositoryObject obj in objs)
                 {
                     // Results are keyed by Original, so later versions of the same object merge
@@ -137,7 +139,11 @@ namespace TorriRa.SemanticEngine
                         ((QueryResult)resultSet[obj.Original]).Append(obj);
                     }
                 }
-                CollectionLock.ReleaseWriterLock();
+                }
+                finally
+                {
+                    CollectionLock.ReleaseWriterLock();
+                }
 
                 // Raised after the writer lock is released, on the thread that delivered the
                 // results, even when newResults is empty.
