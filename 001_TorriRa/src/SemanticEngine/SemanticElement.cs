@@ -127,6 +127,7 @@ namespace TorriRa.SemanticEngine
                 }
 
                 img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                ms.Position = 0;
                 return ms;
             }
         }
