@@ -43,11 +43,10 @@ namespace TorriRa.Setup.Configuration
 
 				MsiInterop.Log("[SqlConfiguration] Allowing SQL auth connections");
 				var updateSqlServerAuthenticationMode = sqlServerType.GetMethod("UpdateSQLServerAuthenticationMode");
-				// Only this last call's result decides the return value: true gives 1, false gives
-				// 0.
-				object result = updateSqlServerAuthenticationMode.Invoke(null, null);
-				bool success = (bool)result;
-				return (success ? 1 : 0);
+				// This call's result only tells whether it changed the mode (false: SQL logins were
+				// already allowed), so every step that returns succeeds with 0; errors throw.
+				updateSqlServerAuthenticationMode.Invoke(null, null);
+				return 0;
 			}
 			catch (Exception ex)
 			{
