@@ -225,7 +225,7 @@ namespace TorriRa.UI.Adorners
             if (_isResizingState)
             {
                 // DI _i_ final event.
-                _effectiveNewDimensions = resizeDelegate.Invoke(args.HorizontalChange, args.VerticalChange);
+                _effectiveNewDimensions = resizeDelegate.Invoke(_cumulativeDelta.X, _cumulativeDelta.Y);
                 IUndoableCommand cmd = _effectiveNewDimensions.CreateCommandFromResult();
                 if (null != cmd)
                 {
