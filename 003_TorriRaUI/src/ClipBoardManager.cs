@@ -337,8 +337,8 @@ namespace TorriRa.UI {
         void CutImpl(FrameworkElement cutControl) {
             CopyImpl(cutControl);
             // The clipboard content decides what was copied. Text means the selection is cleared.
-            // The cast assumes that text was placed only by the textbox branch of the copy.
-            if (System.Windows.Clipboard.ContainsText()) {
+            // The cast runs only when the cut control is a textbox.
+            if (System.Windows.Clipboard.ContainsText() && cutControl is TextboxControl) {
                 TextboxControl textBox = (TextboxControl)cutControl;
                 textBox.Selection.Text = string.Empty;
             } else if (System.Windows.Clipboard.ContainsData(_rdlObjectClipboardFormat)) {
