@@ -77,7 +77,7 @@ namespace TorriRa.UI {
             // The real pattern accepts forms such as "-5", ".5", "-.5" and "12.5", and needs at
             // least one digit at the end. "5." does not match it.
             String strValidRealPattern = "^([-]|[.]|[-.]|[0-9])[0-9]*[.]*[0-9]+$";
-            String strValidIntegerPattern = "^([-]|[0-9])[0-9]*$";
+            String strValidIntegerPattern = "^[-]?[0-9]+$";
             Regex objNumberPattern = new Regex("(" + strValidRealPattern + ")|(" + strValidIntegerPattern + ")");
 
             return !objNotNumberPattern.IsMatch(strNumber) &&
@@ -183,10 +183,11 @@ namespace TorriRa.UI {
 
         internal static BitmapImage ConvertWin32ImageToWPF(System.Drawing.Image image, ImageFormat imageFormat) {
             BitmapImage result = new BitmapImage();
-            // The stream stays open and is handed to the image as its source. Its position after
-            // Save is not reset.
+            // The stream stays open and is handed to the image as its source. Its position is
+            // reset to the start after Save.
             Stream ms = new MemoryStream();
             image.Save(ms, imageFormat);
+            ms.Position = 0;
             result.BeginInit();
             result.StreamSource = ms;
             result.EndInit();
