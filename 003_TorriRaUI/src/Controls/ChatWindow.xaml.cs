@@ -94,13 +94,16 @@ namespace TorriRa.UI.Controls
 
                 try
                 {
-                    // A failed send is only logged; the message is still echoed locally, so the
-                    // user sees it even if the partner never got it.
+                    // A failed send is logged and the text is put back in the input field
+                    // instead of being echoed locally.
                     _owner.SendTextMessage(message, _peerInfo.ContactInfo);
                 }
                 catch (Exception exception)
                 {
                     LOGGER.Warn("Was unable to send text message", exception);
+                    TextBox.Text = message;
+                    TextBox.Focus();
+                    return;
                 }
 
                 MessageDisplay(_owner.Name, message, false);
@@ -240,9 +243,9 @@ namespace TorriRa.UI.Controls
         {
             SingleControlHostForm host = sender as SingleControlHostForm;
 
-            if (host != null)
+            if (host != null && e.CloseReason == System.Windows.Forms.CloseReason.UserClosing)
             {
-                // Closing is cancelled and the form hidden instead, keeping the ElementHost and
+                // Closing by the user is cancelled and the form hidden instead, keeping the ElementHost and
                 // chat history for the next UseChatWindow call.
                 e.Cancel = true;
 
