@@ -276,13 +276,14 @@ namespace TorriRa.UI.Controls
         {
             if (e.Key == Key.Return)
             {
-                // Enter normally triggers Create through the default button. While Cancel has
-                // focus, the key is swallowed so that it neither creates a report nor presses
-                // Cancel.
+                // Enter triggers Create here and is marked handled, so the default button does
+                // not fire as well. While Cancel has focus, the key is swallowed so that it
+                // neither creates a report nor presses Cancel.
                 if (!this._btnCancel.IsFocused)
                 {
                     // same as click Create button.
                     this.HandleBtnCreateClick(sender, e);
+                    e.Handled = true;
                 }
                 else
                 {
