@@ -118,11 +118,10 @@ namespace TorriRa.UI.Controls
                 // list changes in HandleSetFilterIsPrompt.
                 _view.GetFilterValueCtrl(args.Filter).WpfBugWorkaroundUnselectEverything();
 
-                // The index used here is the filter's position in its parent collection, and it is
-                // then used as an index into the filter's own values. HandleGetFilterIsPrompt
+                // The index used here is that of the filter's first value, used as an index into
+                // the filter's own values. HandleGetFilterIsPrompt
                 // returns false when it is out of range.
-                Filters filters = (Filters) args.Filter.ParentElement;
-                int indexof = filters.IndexOf(args.Filter);
+                int indexof = 0;
 
                 // A value bound to a report parameter is rebound to the same parameter, so its
                 // prompt and valid values follow the new expression. Otherwise every value is
@@ -484,13 +483,13 @@ namespace TorriRa.UI.Controls
                                             {
                                                 if (uniqueValue is float)
                                                 {
-                                                    output = string.Format(SingleArgRdlExprFmt, "CSng", uniqueValue);
+                                                    output = string.Format(CultureInfo.InvariantCulture, SingleArgRdlExprFmt, "CSng", uniqueValue);
                                                 }
                                                 else
                                                 {
                                                     if (uniqueValue is double)
                                                     {
-                                                        output = string.Format(SingleArgRdlExprFmt, "CDbl",
+                                                        output = string.Format(CultureInfo.InvariantCulture, SingleArgRdlExprFmt, "CDbl",
                                                                                uniqueValue);
                                                     }
                                                     else
@@ -499,11 +498,12 @@ namespace TorriRa.UI.Controls
                                                         {
                                                             // The custom format drops trailing zeros and uses no
                                                             // exponent. For example, 1.500m becomes
-                                                            // "=CDec(1.5)". The decimal separator follows the
-                                                            // current culture.
+                                                            // "=CDec(1.5)". The decimal separator is always a
+                                                            // period.
                                                             output = string.Format(SingleArgRdlExprFmt, "CDec",
                                                                                    ((decimal) uniqueValue).ToString(
-                                                                                       "0.###################"));
+                                                                                       "0.###################",
+                                                                                       CultureInfo.InvariantCulture));
                                                         }
                                                         else
                                                         {
