@@ -1158,7 +1158,14 @@ namespace TorriRa.UI.Controls
 				//2. construct the DbCommand object if needed
 				if (parameterQueryRow.DbCommand == null)
 				{
-					parameterQueryRow.DbCommand = _schemaProvider.GetTableValuedFunctionParameters(parameterQueryRow[1].ToString(), parameterQueryRow[2].ToString());
+					if (parameterQueryRow.QueryDataType == QueryDataType.StoredProcedures)
+					{
+						parameterQueryRow.DbCommand = _schemaProvider.GetStoredProcedureParameters(parameterQueryRow[1].ToString(), parameterQueryRow[2].ToString());
+					}
+					else
+					{
+						parameterQueryRow.DbCommand = _schemaProvider.GetTableValuedFunctionParameters(parameterQueryRow[1].ToString(), parameterQueryRow[2].ToString());
+					}
 				}
 
 				//3. enable the context menu entry if the SP or TVF instance has input parameters
