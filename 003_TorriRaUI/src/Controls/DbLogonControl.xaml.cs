@@ -14,15 +14,16 @@ namespace TorriRa.UI.Controls {
 			this.InitializeComponent();
 			this._dataSource = dataSource;
 
-			// The prompt is guarded against null connection properties, but the lines below
-			// dereference them unconditionally.
+			// The prompt and the fields below are guarded against null connection properties.
 			if ((this._dataSource.CurrentConnectionProperties != null) && (!String.IsNullOrEmpty(dataSource.CurrentConnectionProperties.Prompt))) {
 				this.textPrompt.Text = dataSource.CurrentConnectionProperties.Prompt;
 			}
 
-			this.textboxUserName.Text = dataSource.CurrentConnectionProperties.ConnectionStringHelper.UserName;
-			this.textboxPassword.Password = dataSource.CurrentConnectionProperties.ConnectionStringHelper.Password;
-			this.cboxIntegratedSecurity.IsChecked = dataSource.CurrentConnectionProperties.IntegratedSecurity;
+			if (this._dataSource.CurrentConnectionProperties != null) {
+				this.textboxUserName.Text = dataSource.CurrentConnectionProperties.ConnectionStringHelper.UserName;
+				this.textboxPassword.Password = dataSource.CurrentConnectionProperties.ConnectionStringHelper.Password;
+				this.cboxIntegratedSecurity.IsChecked = dataSource.CurrentConnectionProperties.IntegratedSecurity;
+			}
 		}
 
 		internal void OKAction() {
