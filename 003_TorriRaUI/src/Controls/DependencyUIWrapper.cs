@@ -215,9 +215,15 @@ namespace TorriRa.UI.Controls
                 }
                 else
                 {
-                    // Already using an alternate: any different value replaces it and is
-                    // remembered, and only SelectedAlternateElement is announced.
-                    if (value != _underlyingSemanticDependency.ElementToUse)
+                    // Already using an alternate: a null pick falls back to the original and keeps
+                    // the active alternate remembered. Any other different value replaces it and
+                    // is remembered, and only SelectedAlternateElement is announced.
+                    if (value == null)
+                    {
+                        IsUsingAlternateElement = false;
+                        FirePropertyChanged("SelectedAlternateElement");
+                    }
+                    else if (value != _underlyingSemanticDependency.ElementToUse)
                     {
                         _lastSelectedAlternateElement = value;
                         _underlyingSemanticDependency.ElementToUse = value;                       
