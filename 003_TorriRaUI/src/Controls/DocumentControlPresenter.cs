@@ -2048,7 +2048,10 @@ namespace TorriRa.UI.Controls
                         if (addTextboxCommand.Execute())
                             compositeCommand.Add(addTextboxCommand);
                         else
+                        {
                             compositeCommand.Unexecute();
+                            return;
+                        }
                     }
                     catch (Exception exp)
                     {
