@@ -419,12 +419,12 @@ namespace TorriRa.UI.Controls.Internals
             }
 
             /// <summary>
-            /// Only the trailing pair and the count are checked. Complete means the trailing pair
-            /// is untouched and at least one pair sits before it. [A=B, empty] gives true. [empty]
+            /// Complete means the trailing pair is untouched, at least one pair is complete and no
+            /// pair is partly filled. [A=B, empty] gives true. [empty]
             /// gives false because Count is 1. [A=B, X=?] gives false because the trailing pair is
             /// partly filled.
             /// </summary>
-            public bool IsFieldPairCollectionComplete { get { return (_lastFieldPair != null && _lastFieldPair.IsFieldPairEmpty == false ? false : (this.Count < 2 ? false : true)); } }
+            public bool IsFieldPairCollectionComplete { get { return (_lastFieldPair != null && _lastFieldPair.IsFieldPairEmpty == false ? false : (this.Count < 2 ? false : HasCompleteAndNoPartialFieldPairs())); } }
             /// <summary>
             /// Empty means only the trailing placeholder is left and it has no field chosen.
             /// </summary>
@@ -463,6 +463,21 @@ namespace TorriRa.UI.Controls.Internals
                 base.ClearItems();
 
                 AddEmptyFieldPairAtEnd();
+            }
+
+            private bool HasCompleteAndNoPartialFieldPairs()
+            {
+                bool hasCompleteFieldPair = false;
+
+                foreach (FieldPair fieldPair in this)
+                {
+                    if (fieldPair.IsFieldPairComplete)
+                        hasCompleteFieldPair = true;
+                    else if (!fieldPair.IsFieldPairEmpty)
+                        return (false);
+                }
+
+                return (hasCompleteFieldPair);
             }
 
             private void AddEmptyFieldPairAtEnd()
