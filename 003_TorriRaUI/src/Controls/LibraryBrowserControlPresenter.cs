@@ -173,7 +173,7 @@ namespace TorriRa.UI.Controls
 		public void DoSearch()
 		{
 			// Searches do nothing until a browse engine has been created.
-			if (null != _browseEngine)
+			if (null != _browseEngine && null != _rootNode)
 			{
 				if(null != _results)
 				{
