@@ -84,7 +84,10 @@ namespace TorriRa.UI.Controls
 
 		private void AddContactInUiThread(LogonInfo logonInfo)
 		{
-			availableContacts.Add(logonInfo.ContactInfo);
+			if (!PeerFriends.GetInstance().SearchForContact(logonInfo.ContactInfo.MessageOwner, out ContactInfo _, ContactSearchMode.FriendsOnly))
+			{
+				availableContacts.Add(logonInfo.ContactInfo);
+			}
 		}
 
 		private void RemoveContactInUiThread(Guid peerId)
