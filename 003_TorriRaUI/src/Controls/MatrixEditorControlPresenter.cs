@@ -242,7 +242,7 @@ namespace TorriRa.UI.Controls
         /// Runs for user picks and for programmatic selection too, including ResyncDataSetName and
         /// unbinding the picker in CleanupCore. The field list is rebuilt from the selected data
         /// set. With no selection it stays empty and no command is issued. A selection also writes
-        /// the data set name to the matrix as an undoable command.
+        /// the data set name to the matrix as an undoable command when it differs from the current one.
         /// </summary>
         void DataSetPicker_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -251,8 +251,11 @@ namespace TorriRa.UI.Controls
             if (ds != null)
             {
                 this._DataFieldPresenter.FieldsCollection.Add(new SingleDatasetCategory(ds));
-                IUndoableCommand cmd = new DataSetNameChangeCommand(this._RdlMatrix, ds.Name);
-                this._CmdMgr.DoCommand(cmd);
+                if (string.Compare(ds.Name, this.RdlMatrix.DataSetName, StringComparison.CurrentCulture) != 0)
+                {
+                    IUndoableCommand cmd = new DataSetNameChangeCommand(this._RdlMatrix, ds.Name);
+                    this._CmdMgr.DoCommand(cmd);
+                }
             }
         }
 
