@@ -62,9 +62,9 @@ namespace TorriRa.UI.Controls
             _resultListViewDataProvider = new ObjectDataProvider();
             _resultListViewDataProvider.ObjectType = typeof(RepoElements);
             // The provider creates the RepoElements instance from its parameterless constructor on
-            // a background thread. Data, and therefore LibraryElementObjects, stays null until
+            // the calling thread. Data, and therefore LibraryElementObjects, stays null until
             // that creation finishes.
-            _resultListViewDataProvider.IsAsynchronous = true;
+            _resultListViewDataProvider.IsAsynchronous = false;
 
             _categoryFilterMenuItems = new FilterItems();
             _typeFilterMenuItems = new FilterItems();
@@ -107,7 +107,7 @@ namespace TorriRa.UI.Controls
         /// <value>The library element objects.</value>
         public RepoElements LibraryElementObjects
         {
-            // Null until the provider has finished its asynchronous creation.
+            // Null until the provider has finished its creation.
             get { return (RepoElements)_resultListViewDataProvider.Data; }
         }
 
