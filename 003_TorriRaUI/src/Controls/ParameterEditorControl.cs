@@ -365,9 +365,9 @@ namespace TorriRa.UI.Controls
             }
             int index = _validValuesValues.IndexOf(srv);
             // The last row is always the blank entry row, so the highest row that may move down is
-            // Count - 2. With 4 rows (3 values plus the blank one), only indexes 0 to 2 pass, and
-            // the row at index 2 moves down onto the blank row's slot.
-            if (index < 0 || (_validValuesValues.Count - 1) - 1 < index)
+            // Count - 3. With 4 rows (3 values plus the blank one), only indexes 0 and 1 pass, and
+            // the blank row stays last.
+            if (index < 0 || (_validValuesValues.Count - 1) - 2 < index)
             {
                 return;
             }
@@ -389,9 +389,9 @@ namespace TorriRa.UI.Controls
                 return;
             }
             int index = _validValuesValues.IndexOf(srv);
-            // Index 0 cannot move up. An index above Count - 1 cannot come back from IndexOf, so
-            // in practice only the first row is refused here.
-            if (index <= 0 || (_validValuesValues.Count - 1) < index)
+            // Index 0 cannot move up, and neither can the blank entry row at Count - 1, so that
+            // it stays last.
+            if (index <= 0 || (_validValuesValues.Count - 1) - 1 < index)
             {
                 return;
             }
