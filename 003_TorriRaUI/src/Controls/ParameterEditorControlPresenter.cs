@@ -420,10 +420,10 @@ namespace TorriRa.UI.Controls
             }
             else if (DefaultValueSource == Constants.ParameterValuesSourceType.ParameterValues)
             {
-                // Grid rows are checked only for non-Boolean, multi-value, non-nullable
+                // Grid rows are checked only for non-Boolean, multi-value
                 // parameters; in every other case only the single expression field's error flag is
                 // checked.
-                if (_ctrl.DataType != DataType.Boolean && _ctrl.MultiValue && !_ctrl.Nullable)
+                if (_ctrl.DataType != DataType.Boolean && _ctrl.MultiValue)
                 {
                     foreach (RowValue ip in _ctrl.Values)
                     {
@@ -442,7 +442,8 @@ namespace TorriRa.UI.Controls
             }
 
             // Exceptions while building commands are shown to the user and keep the dialog open.
-            // For a new parameter, properties already written to _parameter stay written.
+            // Collected commands and a new parameter's valid and default values are cleared, so a
+            // retry starts afresh.
             try
             {
                 if (_isNewParameter)
@@ -452,6 +453,12 @@ namespace TorriRa.UI.Controls
             }
             catch (System.Exception ex)
             {
+                _compositeCommand = new CompositeCommand();
+                if (_isNewParameter)
+                {
+                    _parameter.ValidValues = null;
+                    _parameter.DefaultValue = null;
+                }
                 DisplayErrorMessage(ex.Message);
                 return false;
             }
