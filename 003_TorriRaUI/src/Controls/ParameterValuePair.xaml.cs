@@ -20,6 +20,7 @@ namespace TorriRa.UI.Controls
         string _parameterName;
         object _parameterValue;
         string _parameterValueCache = string.Empty;
+        object _originalValue;
 
 
         internal ParameterValuePair(DbParameter parameter)
@@ -30,6 +31,7 @@ namespace TorriRa.UI.Controls
             if( parameter.Value != null)
                 _parameterValueCache = parameter.Value.ToString();
             _parameterValue = parameter.Value;
+            _originalValue = parameter.Value;
             // Only one leading "@" is removed for display. For example, "@id" is shown as "id".
             if (parameter.ParameterName.StartsWith("@"))
                 _parameterName = parameter.ParameterName.Substring(1, parameter.ParameterName.Length - 1);
@@ -200,7 +202,9 @@ namespace TorriRa.UI.Controls
             {
                 try
                 {
-                    _parameter.Value = ConvertToType(_parameterValueCache);
+                    _parameter.Value = _originalValue is byte[] ? _originalValue : ConvertToType(_parameterValueCache);
+                    _parameterValue = _parameter.Value;
+                    OnPropertyChanged(new PropertyChangedEventArgs("ParameterValue"));
                     returnValue = true;
                 }
                 catch
