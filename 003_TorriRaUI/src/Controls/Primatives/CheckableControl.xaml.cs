@@ -47,10 +47,10 @@ namespace TorriRa.UI.Controls.Primatives
         }
 
         /// <summary>
-        /// The accessors register against the routed event defined above, whatever handler type the
-        /// event declares.
+        /// The accessors register against the routed event defined above, with the handler type it
+        /// is registered with.
         /// </summary>
-        public event FilterValueChangeHandler IsCheckedChanged
+        public event IsCheckedChangedHandler IsCheckedChanged
         {
             add { AddHandler(IsCheckedChangedEvent, value); }
             remove { RemoveHandler(IsCheckedChangedEvent, value); }
