@@ -226,6 +226,7 @@ namespace TorriRa.UI.Controls.Primatives
                 // With nothing selected the sub-view is cleared directly, and
                 // OnSubPresenterUnloading is not asked.
                 _view.ItemSpecificView = null;
+                _currentSubPresenter = null;
             }
             else
             {
