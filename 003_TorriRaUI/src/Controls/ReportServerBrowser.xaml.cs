@@ -751,7 +751,7 @@ namespace TorriRa.UI.Controls
                             DataSourceReference dsr = dss.Item as DataSourceReference;
                             // Server references are matched to the report's reference by data
                             // source name, ignoring case. Only DataSourceReference items are used.
-                            if (dsr != null && String.Compare(reference, dss.Name, true) == 0) // names match
+                            if (dsr != null && String.Compare(dataSource.Name, dss.Name, true) == 0) // names match
                             {
                                 try
                                 {
@@ -839,9 +839,9 @@ namespace TorriRa.UI.Controls
                         {
                             LOGGER.Error("DataSourceReference could not be replaced because its target path does not exist. " + ex.Message);
                             dsList.Append(" ");
-                            // The folder prefix is removed from the name shown to the user. This
-                            // assumes the reference was prefixed with folderPath above.
-                            dsList.Append(reference.Substring(folderPath.Length, reference.Length - folderPath.Length));
+                            // The folder prefix, when present, is removed from the name shown to
+                            // the user.
+                            dsList.Append(reference.StartsWith(folderPath) ? reference.Substring(folderPath.Length) : reference);
                             dataSourceNotFound = true;
                         }
                     }
