@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Controls.Primitives;
@@ -576,8 +577,8 @@ namespace TorriRa.UI.Controls
 			if (rdlStyle != null)
 			{
 				// Widths are stored as point strings; e.g. 1.5 becomes "1.5pt". ToString uses the
-				// current culture, so the decimal separator follows it.
-				string newWidth = width.ToString() + "pt";
+				// invariant culture, so the decimal separator is always a point.
+				string newWidth = width.ToString(CultureInfo.InvariantCulture) + "pt";
 
 				ICommandManager manager = GetCommandManager();
 				if (manager != null)
@@ -786,7 +787,7 @@ namespace TorriRa.UI.Controls
 									BorderChangeWithVisibleBorderStyleCommand.
 										CreateBorderWidthChangeWithVisibleBorderStyleCommand(rdlStyle,
 										border,
-										width.ToString() + "pt");
+										width.ToString(CultureInfo.InvariantCulture) + "pt");
 
 								IUndoableCommand styleCmd =
 									new BorderStyleChangeCommand(rdlStyle,
@@ -808,7 +809,7 @@ namespace TorriRa.UI.Controls
 							gridControl.CreateChangeBorderOnSelectedGridRegionCommand(border,
 							borderType,
 							CommonTools.ConvertColorToColorString(_ribbonControl.OutlineColor),
-							width.ToString() + "pt");
+							width.ToString(CultureInfo.InvariantCulture) + "pt");
 						if (command != null)
 						{
 							manager.DoCommand(command);
