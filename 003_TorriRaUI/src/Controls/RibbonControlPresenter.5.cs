@@ -494,9 +494,12 @@ namespace TorriRa.UI.Controls
             {
                 ChartControl tempChartControl = _selectedItem as ChartControl;
 
-                // Always uses the category axis, unlike the other horizontal axis handlers, which
-                // swap axes for bar charts.
-                Axis theAxis = tempChartControl.RdlChart.CategoryAxis.Axis;
+                // A bar chart draws its axes swapped, so its horizontal axis is the value axis.
+                Axis theAxis;
+                if (tempChartControl.RdlChart.Type == ChartType.Bar)
+                    theAxis = tempChartControl.RdlChart.ValueAxis.Axis;
+                else
+                    theAxis = tempChartControl.RdlChart.CategoryAxis.Axis;
                 IUndoableCommand tempCommand = new AxisLabelsVisibleChangeCommand(theAxis) { NewVisible = false };
                 GetCommandManager().DoCommand(tempCommand);
             }
