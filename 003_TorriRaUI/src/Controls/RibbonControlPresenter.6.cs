@@ -28,7 +28,15 @@ namespace TorriRa.UI.Controls
             if (_ribbonControl.SelectedReportItemType == Constants.RdlObjectType.Chart)
             {
                 ChartControl chart = (ChartControl)_selectedItem;
-                Axis axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                Axis axis;
+                if (chart.RdlChart.Type == ChartType.Bar)
+                {
+                    axis = ((ChartAxis)chart.RdlChart.CategoryAxis).Axis;
+                }
+                else
+                {
+                    axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                }
                 AxisLabelsVisibleChangeCommand command = new AxisLabelsVisibleChangeCommand(axis);
                 command.NewVisible = false;
                 GetCommandManager().DoCommand(command);
