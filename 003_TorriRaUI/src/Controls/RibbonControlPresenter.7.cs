@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using TorriRa.BusinessLayer;
@@ -274,7 +275,8 @@ namespace TorriRa.UI.Controls
 
                 // The order matters. _selectedItemStyle must already be set at this point, because
                 // BindPropertiesToControls reads its border values.
-                BindProperties((_selectedItem as IRdlReportItemControl).RdlReportItem);
+                if (_selectedItem != null)
+                    BindProperties((_selectedItem as IRdlReportItemControl).RdlReportItem);
 
                 // Now Set the Style Controls on the Ribbon Bar to the Style Properties
                 BindStyles(_selectedItemStyle);
@@ -308,7 +310,7 @@ namespace TorriRa.UI.Controls
                 {
                     // The last two characters of the size text are dropped before parsing. For
                     // example, a size text of "12pt" gives 12.
-                    int fontSize = Convert.ToInt32(style.FontSize.ToString().Remove(style.FontSize.ToString().Length - 2));
+                    int fontSize = Convert.ToInt32(Convert.ToDouble(style.FontSize.ToString().Remove(style.FontSize.ToString().Length - 2), CultureInfo.InvariantCulture));
                     if (_ribbonControl.FontSize != fontSize)
                         _ribbonControl.FontSize = fontSize;
                 }
@@ -375,7 +377,7 @@ namespace TorriRa.UI.Controls
                     case "FontSize":
                         if (style.FontSizeEnabled)
                         {
-                            int fontSize = Convert.ToInt32(style.FontSize.ToString().Remove(style.FontSize.ToString().Length - 2));
+                            int fontSize = Convert.ToInt32(Convert.ToDouble(style.FontSize.ToString().Remove(style.FontSize.ToString().Length - 2), CultureInfo.InvariantCulture));
                             if (_ribbonControl.FontSize != fontSize)
                                 _ribbonControl.FontSize = fontSize;
                         }
