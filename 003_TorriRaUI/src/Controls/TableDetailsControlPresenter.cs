@@ -189,11 +189,14 @@ namespace TorriRa.UI.Controls
 			// Empty detail should get the rdl _dataset
 			// Fill details get _rdlTable.Details.
 			// Both style can use this control.
-			var listView = new DisposableListCollectionView(_rdlDataSetForTable.Fields);
-			// Hides fields whose display name already maps to a textbox in the target row; the
-			// view must be refreshed after each change since the filter is not re-run on its own.
-			listView.Filter = IsDataFieldNotInDetails;
-			this._view._availableFieldsListView.ItemsSource = listView;
+			if (_rdlDataSetForTable != null)
+			{
+				var listView = new DisposableListCollectionView(_rdlDataSetForTable.Fields);
+				// Hides fields whose display name already maps to a textbox in the target row; the
+				// view must be refreshed after each change since the filter is not re-run on its own.
+				listView.Filter = IsDataFieldNotInDetails;
+				this._view._availableFieldsListView.ItemsSource = listView;
+			}
 			var listView2 = new DisposableListCollectionView(_rdlTable.Details.TableRows[_targetRow].TableCells);
 			// Empty textboxes such as the placeholder in a new default table are hidden, so the
 			// selected list shows only real columns.
@@ -262,9 +265,12 @@ namespace TorriRa.UI.Controls
 			{
 				return false;
 			}
-			// Assumes every cell holds a Textbox; any other report item gives null and the next
-			// line throws.
+			// A cell holding any report item other than a Textbox is never empty.
 			Textbox textbox = (obj as TableCell).ReportItem as Textbox;
+			if (textbox == null)
+			{
+				return true;
+			}
 			if (textbox.Value.Source.Equals(string.Empty))
 			{
 				return false;
