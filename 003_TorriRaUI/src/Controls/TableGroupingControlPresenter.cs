@@ -397,10 +397,14 @@ namespace TorriRa.UI.Controls
                 }
                 // The third neighbour is whichever group will sit just above the moved group once
                 // it lands. Moving index 3 up to 2 disables groups 3, 2 and 1. Moving index 0 down
-                // to 1 disables 0 and then 0 again. A move up to index 0 adds no third command.
-                if ((targetIdx < tgIdx && targetIdx > 0) || targetIdx > tgIdx)
+                // to 1 disables 0 and then 1. A move up to index 0 adds no third command.
+                if (targetIdx < tgIdx && targetIdx > 0)
                 { 
                     compositeCmd.Add(TableDrilldownHelper.DisableDrilldown(groups[targetIdx - 1]));
+                }
+                else if (targetIdx > tgIdx)
+                {
+                    compositeCmd.Add(TableDrilldownHelper.DisableDrilldown(groups[targetIdx]));
                 }
                 // The group is removed first and then inserted at targetIdx, which is read against
                 // the shortened list. Group 1 moved down therefore lands at 2, after the group
