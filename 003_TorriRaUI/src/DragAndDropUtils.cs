@@ -331,9 +331,9 @@ namespace TorriRa.UI
                     // and being dropped onto a different HWND.
                     args.Handled = true;
 
-                    // The drop goes to the initiating region, not to the sender, and positions are
-                    // measured against that region.
-                    ReportItemDropToContainer(args, originInfo, originInfo.InitiatingRegion);
+                    // The drop goes to the sender region, and positions are measured against that
+                    // region.
+                    ReportItemDropToContainer(args, originInfo, sender as IReportItemContainerControl);
                 }
             }
         }
