@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -52,13 +53,13 @@ namespace TorriRa.UI
 			IComparable obj2 = (IComparable)propertyInfo.GetValue(y, null);
 			if (_sortingOrder == SortOrder.Ascending)
 			{
-				// A null value in x fails here; a null in y is left to CompareTo.
-				return obj1.CompareTo(obj2);
+				// A null value sorts before any non-null value.
+				return Comparer.Default.Compare(obj1, obj2);
 			}
 			else
 			{
 				// Descending order swaps the operands instead of negating the result.
-				return obj2.CompareTo(obj1);
+				return Comparer.Default.Compare(obj2, obj1);
 			}
 		}
 
