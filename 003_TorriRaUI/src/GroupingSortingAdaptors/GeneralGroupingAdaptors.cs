@@ -136,7 +136,7 @@ namespace TorriRa.UI.GroupingSortingAdaptors
 
             // The command is run here only if it has not run yet, so a repeated call does not add
             // a second grouping.
-            if (_AddGroupingCommand.IsNotExcecuted)
+            if (_AddGroupingCommand != null && _AddGroupingCommand.IsNotExcecuted)
                 _AddGroupingCommand.Execute();
 
             return _AddGroupingCommand;
@@ -305,7 +305,7 @@ namespace TorriRa.UI.GroupingSortingAdaptors
             if (RdlGrouping == null)
                 _AddGroupingCommand = new Sdk.Commands.AddDynamicSeriesGroupingCommand(_RdlChart, groupingName, Rdl.ExpressionFactory.CreateExpression(string.Empty), string.Empty);
 
-            if (_AddGroupingCommand.IsNotExcecuted)
+            if (_AddGroupingCommand != null && _AddGroupingCommand.IsNotExcecuted)
                 _AddGroupingCommand.Execute();
 
             return _AddGroupingCommand;
