@@ -136,11 +136,11 @@ namespace TorriRa.UI.InteractionLogic.MoveImpl
             {
                 dstContainer = targetRegion.RDLReportRegion;
             }
-            else if (this.TargetContainerCtrl.SingleReportItemParent != null)
+            else if (this.TargetContainerCtrl != null && this.TargetContainerCtrl.SingleReportItemParent != null)
             {
                 dstContainer = this.TargetContainerCtrl.SingleReportItemParent;
             }
-            else
+            else if (this.TargetContainerCtrl != null)
             {
                 dstContainer = this.TargetContainerCtrl.ReportItemCollection.ParentElement as IReportItemContainer;
             }
