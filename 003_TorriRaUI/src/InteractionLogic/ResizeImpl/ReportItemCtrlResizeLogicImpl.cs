@@ -470,10 +470,9 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
 
     public IMutableReportItemCtrlResizeResult CalculateResizeBottomRight(double deltaXInDi, double deltaYInDi)
     {
-      // The bottom-right corner skips the per-row and per-column minimums and adds the raw deltas
-      // to the stored RDL size, so it can make the last row or column smaller than the cell
-      // minimum.
-      return MatrixCtrlResizePreviewerForBottomRight((MatrixControl)_reportItemCtrl, deltaXInDi, deltaYInDi);
+      // The bottom-right corner applies the same per-row and per-column minimums as the other
+      // edges, so the last row or column is never made smaller than the cell minimum.
+      return MatrixCtrlResizePreviewerCore(_reportItemCtrl, deltaXInDi, deltaYInDi, true, true);
     }
 
     public IMutableReportItemCtrlResizeResult CalculateResizeBottomLeft(double deltaXInDi, double deltaYInDi)
