@@ -92,7 +92,7 @@ namespace TorriRa.UI
                 result = (MessageBoxResult)control.Dispatcher.Invoke(DispatcherPriority.Normal, new ShowMessageDelegate(MessageBox.Show)
                     , ex.Message, GetMessageBoxCaption(messageBoxType), MessageBoxButton.OK, GetMessageBoxImage(messageBoxType) );
 
-                control.Dispatcher.Invoke(DispatcherPriority.Normal, method, args);
+                control.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => method.DynamicInvoke(args)));
             }
             else
             {
@@ -170,7 +170,7 @@ namespace TorriRa.UI
             // result on either thread.
             if (control.Dispatcher.Thread != Thread.CurrentThread)
             {
-                return (MessageBoxResult)control.Dispatcher.Invoke(DispatcherPriority.Normal, new ShowMessageWithOwnerDelegate(MessageBox.Show)
+                return (MessageBoxResult)control.Dispatcher.Invoke(DispatcherPriority.Normal, new ShowMessageWithOwnerDelegate(ShowMessageBoxWpfOwner)
                     , messageBoxOwner, message, titleToshow, messageBoxButton, messageBoxImage);
             }
             else
