@@ -953,6 +953,7 @@ namespace TorriRa.UI.ReportControls
 
             if (_ChartEngine == null)
             {
+                OwnerReportControl.RegisterContextMenuEventHandlers(this.ContextMenu);
                 InitializeChartEngine();
                 RefreshChartFromRdl();
             }
@@ -2758,20 +2759,20 @@ namespace TorriRa.UI.ReportControls
 
                 if (RdlChart.CategoryAxis.Axis.MajorGridLines.ShowGridLines)
                 {
-                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.XAxisMajorGridLines, xAxis.MajorGridLines.Style);
+                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.XAxisMajorGridLines, RdlChart.CategoryAxis.Axis.MajorGridLines.Style);
                 }
                 if (RdlChart.CategoryAxis.Axis.MinorGridLines.ShowGridLines)
                 {
-                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.XAxisMinorGridLines, xAxis.MinorGridLines.Style);
+                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.XAxisMinorGridLines, RdlChart.CategoryAxis.Axis.MinorGridLines.Style);
                 }
 
                 if (RdlChart.ValueAxis.Axis.MajorGridLines.ShowGridLines)
                 {
-                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.YAxisMajorGridLines, yAxis.MajorGridLines.Style);
+                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.YAxisMajorGridLines, RdlChart.ValueAxis.Axis.MajorGridLines.Style);
                 }
                 if (RdlChart.ValueAxis.Axis.MinorGridLines.ShowGridLines)
                 {
-                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.YAxisMinorGridLines, yAxis.MinorGridLines.Style);
+                    _CurrentSubParts.Add(ChartSubPart.ChartSubPartType.YAxisMinorGridLines, RdlChart.ValueAxis.Axis.MinorGridLines.Style);
                 }
 
                 if (!string.IsNullOrEmpty(xAxis.Title.Caption.Source))
