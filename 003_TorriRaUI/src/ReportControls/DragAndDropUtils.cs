@@ -102,6 +102,7 @@ namespace TorriRa.UI.ReportControls
 				if (_implObj.CheckDragCandidateConditions(sender, e, _initialClickDragItem) && _implObj.OnDragConditionsSatisfied(sender, e, _initialClickDragItem, _initialClickImplObjData))
 				{
 					ResetInitialClick();
+					_dragNotReadyUntilMouseLeftButtonUp = (MouseButtonState.Pressed == Mouse.LeftButton);
 				}
 				else
 				{
