@@ -817,6 +817,13 @@ namespace TorriRa.UI.ReportControls
         /// </summary>
         private void MatrixControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (_WrapperClosed)
+            {
+                _RdlMatrixWrapper = new MatrixRDLWrapper(_RdlMatrix, new MatrixRDLEventsHandler(this));
+                OwnerReportControl.RegisterContextMenuEventHandlers(ContextMenu);
+                _WrapperClosed = false;
+            }
+
             AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(this);
             if (null != adornerLayer)
             {
@@ -867,6 +874,7 @@ namespace TorriRa.UI.ReportControls
             // tree.
             OwnerReportControl.UnregisterContextMenuEventHandlers(ContextMenu);
             RdlWrapper.Close();
+            _WrapperClosed = true;
         }
         #endregion
 
@@ -2040,6 +2048,7 @@ namespace TorriRa.UI.ReportControls
         private readonly ReportControl _OwnerReportControl;
         private ReportItemCtrlAdornerSelector _AdornerSelector;
         private MatrixRDLWrapper _RdlMatrixWrapper;
+        private bool _WrapperClosed;
         private GridRow _DynamicRowsSubtotalGridRow;
         private GridColumn _DynaimcColumnsSubtotalGridColumn;
         private int _DynamicColumnsSubtotalCount;
