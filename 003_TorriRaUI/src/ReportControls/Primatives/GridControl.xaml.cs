@@ -262,7 +262,7 @@ namespace TorriRa.UI.ReportControls.Primatives
                 {
                     int thisRow = _Parent.RowDefinitions.IndexOf(_ParentRow);
                     // The index is a column number. The result is null when that column has no
-                    // cell starting in this row, so the enumerator can yield nulls.
+                    // cell starting in this row.
                     int col = _Parent.ColumnDefinitions.IndexOf(_Parent.GridColumns[index]);
 
                     foreach (UIElement ctrl in _Parent.InternalChildren)
@@ -364,7 +364,14 @@ namespace TorriRa.UI.ReportControls.Primatives
 
             public IEnumerator<UIElement> GetEnumerator()
             {
-                return new ListIndexEnumerator<UIElement>(this);
+                return GetCellEnumerator();
+            }
+
+            private IEnumerator<UIElement> GetCellEnumerator()
+            {
+                // Yields the cells whose start row is this row, in column order.
+                int thisRow = _Parent.RowDefinitions.IndexOf(_ParentRow);
+                return _Parent.InternalChildren.Cast<UIElement>().Where(ctrl => thisRow == GetRow(ctrl)).ToList().GetEnumerator();
             }
 
             #endregion
@@ -373,7 +380,7 @@ namespace TorriRa.UI.ReportControls.Primatives
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
             {
-                return new ListIndexEnumerator<UIElement>(this);
+                return GetCellEnumerator();
             }
 
             #endregion
