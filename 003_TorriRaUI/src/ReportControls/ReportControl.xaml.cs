@@ -236,8 +236,8 @@ namespace TorriRa.UI.ReportControls
             //Create Category List for the datatool windown
             this._expressionList = new CategoryList(_RDLReport.DataSets, _RDLReport.ReportParameters);
 
-            // HandleLoaded and HandleUnloaded each unsubscribe themselves after running, so each
-            // runs at most once per instance.
+            // HandleLoaded and HandleUnloaded each unsubscribe themselves after running and
+            // subscribe the other, so they alternate across load and unload.
             this.Loaded += new RoutedEventHandler(HandleLoaded);
             this.Unloaded += new RoutedEventHandler(this.HandleUnloaded);
 
@@ -895,7 +895,7 @@ namespace TorriRa.UI.ReportControls
     private static void _SizeAndPositionWindowHost_FormClosing(object sender, WinForm.FormClosingEventArgs e)
     {
       SingleControlHostForm window = sender as SingleControlHostForm;
-      if (window != null)
+      if (window != null && e.CloseReason == WinForm.CloseReason.UserClosing)
       {
             // Cancelling the close and hiding keeps the form and its hosted WPF dialog alive for
             // the next show.
@@ -908,6 +908,16 @@ namespace TorriRa.UI.ReportControls
     #region Events
     private void HandleLoaded(object sender, EventArgs e)
     {
+        if (null != _BodyControl)
+        {
+            // Loaded again after an unload: restore what HandleUnloaded released.
+            _BodyControl.PreviewMouseDown += new MouseButtonEventHandler(ReportRegion_PreviewMouseDown);
+            _RDLReport.PropertyChanged += this._RDLReport_PropertyChanged;
+            _insertionAdorner = new InsertionAdorner(this);
+            this.Unloaded += this.HandleUnloaded;
+            this.Loaded -= this.HandleLoaded;
+            return;
+        }
         // The body and any header or footer are built only once the control is loaded, not in the
         // constructor.
         _BodyControl = new BodyControl(this);
@@ -935,6 +945,7 @@ namespace TorriRa.UI.ReportControls
         if (null != _insertionAdorner)
             _insertionAdorner.Close();
         this.Unloaded -= this.HandleUnloaded;
+        this.Loaded += this.HandleLoaded;
     }
 
     /// <summary>
