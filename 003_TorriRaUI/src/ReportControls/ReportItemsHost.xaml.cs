@@ -297,7 +297,7 @@ namespace TorriRa.UI.ReportControls
                 // Now only the adding of items is necessary in our case where it puts together the controls, so
                 // that logic was moved to the else, since by leveraging the fact that ReportItems.Removed did 
                 // not get changed in our sample scenario above we have cut the controls down to size quite a bit!
-                if (_ReportItemCollection.Count > 0)
+                if ((_ReportItemCollection.Count > 0) || (Children.Count > 0))
                 {
                     // Remove all items that have been removed externally (like through a command or undo).
                     List<ReportItem> drawnReportItems = new List<ReportItem>(Children.Count);
