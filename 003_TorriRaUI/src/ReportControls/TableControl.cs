@@ -2009,9 +2009,18 @@ namespace TorriRa.UI.ReportControls
 						{	
 							foreach (RDL.TableRow row in rowSec.TableRows)
 							{
-								// A selected column colours the cell at the column's index in
+								// A selected column colours the cell covering the column in
 								// every row, across all sections in display order.
-								colCells.Add( row.TableCells[colIdx] );
+								foreach (RDL.TableCell rowCell in row.TableCells)
+								{
+									int cellLeftIdx, cellRightIdx;
+									GetCellColumnIndices( rowCell, out cellLeftIdx, out cellRightIdx );
+									if (cellLeftIdx <= colIdx && colIdx <= cellRightIdx)
+									{
+										colCells.Add( rowCell );
+										break;
+									}
+								}
 							}
 						};
 
@@ -2233,14 +2242,17 @@ namespace TorriRa.UI.ReportControls
 			BusinessLayer.CompositeCommand cmCmds = null;
 			GridColumn tmpGridCol = null;
 			RDL.TableColumn rdlColToRemove;
+			List<RDL.TableColumn> rdlColsToRemove = new List<RDL.TableColumn>();
 			foreach (DependencyObject itemOkToRemove in this.SelectedItems)
 			{
 				// Each selected cell contributes the rightmost column it covers. Null is returned
 				// when no column was found.
 				tmpGridCol = GetSelectedGridColumn( itemOkToRemove );
 
-				if (null != tmpGridCol && TryGetRdlTableColumn( tmpGridCol, out rdlColToRemove ))
+				if (null != tmpGridCol && TryGetRdlTableColumn( tmpGridCol, out rdlColToRemove )
+					&& !rdlColsToRemove.Contains( rdlColToRemove ))
 				{
+					rdlColsToRemove.Add( rdlColToRemove );
 					if (null == cmCmds)
 					{
 						cmCmds = new BusinessLayer.CompositeCommand();
