@@ -399,7 +399,7 @@ namespace TorriRa.UI.ReportControls
             OwnerReportControl.UnregisterContextMenuEventHandlers(ContextMenu);
             OwnerReportControl.SelectionManager.PropertyChanged -= this.SelectionManager_PropertyChanged;
 
-            // A disposable menu is dropped here; the control keeps no menu after unloading.
+            // A disposable menu is dropped here; a new one is built when the control loads again.
             var disposableContextMenu = ContextMenu as IDisposable;
             if (disposableContextMenu != null)
             {
@@ -411,6 +411,11 @@ namespace TorriRa.UI.ReportControls
         private void TextboxControl_Loaded(object sender, RoutedEventArgs e)
         {
             Document.PagePadding = new Thickness(0, 0, 0, 0);
+            if (ContextMenu == null)
+            {
+                ContextMenu = CreateContextMenu(_RDLTextBox);
+                OwnerReportControl.RegisterContextMenuEventHandlers(ContextMenu);
+            }
             _RDLTextBox.Value.PropertyChanged += HandleValueChanged;
             _RDLTextBox.PropertyChanged += HandleValueChanged;
             // Filling the document from the model is kept out of the RichTextBox's undo history.
