@@ -91,12 +91,12 @@ namespace TorriRa.UI.ReportPropertyDialogs
 				}
 			}
 
-			int staticCount = _RdlStaticMembers.Count;
+			int staticCount = Math.Min(_RdlStaticMembers.Count, _RdlChart.ChartData.Count);
 			for (int i = 0; i < staticCount; i++)
 			{
 				// Pairs members and series by position: the i-th static member maps to the i-th
-				// entry of ChartData. The loop runs over the static member count, so every static
-				// member gets an entry.
+				// entry of ChartData. The loop runs over the smaller of the two counts, so members
+				// without a matching series get no entry.
 				_RdlStaticMemberToChartSeriesMap.Add(_RdlStaticMembers[i], _RdlChart.ChartData[i]);
 			}
 
