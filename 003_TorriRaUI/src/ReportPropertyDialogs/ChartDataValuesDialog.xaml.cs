@@ -127,7 +127,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
                     "number for the current chart type.");
             }
 
-            int loopCount = dataValuesLabel.Length;
+            int loopCount = Math.Min(dataValuesLabel.Length, rdlDataPoint.DataValues.Count);
             for (int i = 0; i < loopCount; i++)
             {
                 // creates the layout with data value label (i.e. x value 1) and corresponding expression text box
