@@ -334,20 +334,21 @@ namespace TorriRa.UI.ReportPropertyDialogs
                     catch (Exception ex)
                     {
                         MessageBoxTools.ShowOKMessage(ex, MessageBoxTools.MessageBoxType.Error);
+                        return;
                     }
                 }
                 else
                 {
                     MessageBoxTools.ShowOKMessage(CommonResources.GetString("UIControl.DataSetDialog.NoDataSource"), MessageBoxTools.MessageBoxType.Error);
+                    return;
                 }
             }
             else
             {
                 MessageBoxTools.ShowOKMessage(CommonResources.GetString("UIControl.DataSetDialog.DataSetNameNotSet"), MessageBoxTools.MessageBoxType.Error);
+                return;
             }
-            // Reached after a successful add, after a caught exception, and after the missing-name
-            // or missing-data-source messages, so the dialog closes with true in each of these
-            // cases.
+            // Reached only after a successful add, so the dialog closes with true.
             this.DialogResult = true;
         }
 
