@@ -697,6 +697,11 @@ public partial class DataSourceDialog : Window
                 }
                 else
                 {
+                    if (txtDataSourceLabel.Text.Trim().Equals(string.Empty))
+                    {
+                        MessageBoxTools.ShowOKMessage (CommonResources.GetString("UIControl.DataSourceDialog.DataSourceNameNotSet"), MessageBoxTools.MessageBoxType.Warning, this);
+                        return;
+                    }
                     // Renaming an existing source to its own current name is not treated as a
                     // duplicate. Only a changed name is checked against the report.
                     if (Thread.CurrentThread.CurrentUICulture.CompareInfo.Compare(_existingDataSource.DisplayName, txtDataSourceLabel.Text) != 0)
