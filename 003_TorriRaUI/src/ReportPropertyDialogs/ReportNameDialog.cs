@@ -53,7 +53,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
 
         private void _textBoxReportName_KeyDown( object sender, KeyEventArgs e )
         {
-            if (Key.Return == e.Key)
+            if (Key.Return == e.Key && _buttonOk.IsEnabled)
             {
                 TryCommitAndClose();
             }
