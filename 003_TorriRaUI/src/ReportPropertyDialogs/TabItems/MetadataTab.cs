@@ -270,9 +270,9 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 			if( !_newKeyTextBox.Text.Trim().Equals(string.Empty) && !_newKeyTextBox.Text.Trim().Equals(NEW_KEY_TEXT_BOX_DEFAULT_TEXT) )
             {
                 _rdlObject.MetaData.Add( _newKeyTextBox.Text.Trim(), string.Empty.Trim() );
-                // This lookup uses the untrimmed text while the Add above uses the trimmed key, so
-                // a key with surrounding spaces may not be found here.
-                _rdlObject.MetaData[_newKeyTextBox.Text].Values.Add( _newValueTextBox.Text.Trim() );
+                // This lookup uses the same trimmed key as the Add above, so the new key is
+                // found here.
+                _rdlObject.MetaData[_newKeyTextBox.Text.Trim()].Values.Add( _newValueTextBox.Text.Trim() );
             }
 			// Rebuilding makes a newly added key appear as a normal row and resets the new-key row
 			// to the placeholder.
