@@ -266,7 +266,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
             string initialValue = null;
             Field f = (_parentGroupList.SelectedItem as Field);
             if (f == null)
-                initialValue = _parentGroupList.SelectedItem.ToString();
+                initialValue = Convert.ToString(_parentGroupList.SelectedItem);
             else
                 initialValue = RDLUtil.GetFieldRdlString(f);
 
