@@ -158,7 +158,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
             // SelectionChanged in turn. This check stops the round trip: the sub-type list is
             // moved only when it has no selection or shows a different chart type. Without it,
             // picking a main type would keep resetting the chosen variant to the first match.
-            if (listItem == null || (newItem.Type != listItem.Type))
+            if (newItem != null && (listItem == null || (newItem.Type != listItem.Type)))
             {
                 // The main-list element is looked up in the sub-type list, so the result depends
                 // on how ChartTypeElement compares entries. Headers share Type and Subtype with
@@ -178,7 +178,10 @@ namespace TorriRa.UI.ReportPropertyDialogs
             // when a main entry compares equal to that variant.
             int indexToSelect = ListChartType.Items.IndexOf(listItem);
             ListChartType.SelectedIndex = indexToSelect;
-            ListChartType.ScrollIntoView(ListChartType.Items[indexToSelect]);
+            if (indexToSelect >= 0)
+            {
+                ListChartType.ScrollIntoView(ListChartType.Items[indexToSelect]);
+            }
         }
 
         private void HandleOk(object sender, RoutedEventArgs e)
