@@ -71,6 +71,7 @@ namespace TorriRa.UI.Templates
                 Controls.Add(newChild);
             }
             _child = newChild;
+            SetChildSize();
         }
 
         /// <summary>
