@@ -73,9 +73,9 @@ namespace TorriRa.UI.Temporary
 
         public void ChangeDisplayMode(Constants.RibbonControlDisplayMode mode)
         {
-            // The mode only switches while a viewer is attached. Otherwise it logs an error and
+            // Preview only switches while a viewer is attached. Otherwise it logs an error and
             // leaves the docking and panel visibility as they are.
-            if (ReportView == null)
+            if (ReportView == null && mode == Constants.RibbonControlDisplayMode.ReportPreview)
             {
                 LOGGER.Error("ChangeDisplayMode didn't switch the mode because the ReportView is null.");
                 return;
