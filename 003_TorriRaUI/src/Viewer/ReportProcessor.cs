@@ -53,7 +53,7 @@ namespace TorriRa.UI.Viewer
                     if (parameter.Values.Count > 0 && parameter.SelectedValue.ToString() == String.Empty)
                     emptyResult = true;
                 else
-                        if (!parameter.AllowBlank && parameter.SelectedValue.ToString() == String.Empty)
+                        if (!parameter.AllowBlank && ObjectToString(parameter.SelectedValue) == String.Empty)
                     emptyResult = true;
                     else
                             if (parameter.HasError)
@@ -331,7 +331,9 @@ namespace TorriRa.UI.Viewer
             {
                 ParameterValue foundParamValue = vp.FindParameterValueByValue(defaultValue);
                 // FindParameterValueByValue may find nothing when defaultValue is not among the
-                // valid values; the result is used without a null check.
+                // valid values; null is returned in that case.
+                if (foundParamValue == null)
+                    return null;
                 return foundParamValue.Value;
             }
             return defaultValue;
@@ -486,9 +488,8 @@ namespace TorriRa.UI.Viewer
                                                             vp.Parameter.DefaultValue, dataSet,
                                                             vp.Parameter.DefaultValue.DataSetReference.LabelField);
                                     // Label-field values are mapped to the matching entry in
-                                    // vp.Values. GetValueFromVisibleDefaultValue dereferences the
-                                    // lookup result, so a label that matches no valid value
-                                    // throws.
+                                    // vp.Values. GetValueFromVisibleDefaultValue returns null for
+                                    // a label that matches no valid value.
                                     foreach (Object labelValue in lstLabelValues)
                                     {
                                         Object objVal = GetValueFromVisibleDefaultValue(vp, labelValue);
@@ -505,8 +506,8 @@ namespace TorriRa.UI.Viewer
                                 else
                                 {
                                     // If the data set returns no rows, defaultValues stays empty
-                                    // and indexing it throws here.
-                                    vp.SelectedValue = vp.defaultValues[0];
+                                    // and no value is selected.
+                                    vp.SelectedValue = vp.defaultValues.Count > 0 ? vp.defaultValues[0] : null;
                                     vp.SelectedValues.Clear();
                                 }
                             }
@@ -537,8 +538,8 @@ namespace TorriRa.UI.Viewer
                                 if (param.MultiValue)
                                 {
                                     if (resultValues != null)
-                                        foreach (string strVal in resultValues)
-                                            vp.SelectedValues.Add(strVal);
+                                        foreach (Object strVal in resultValues)
+                                            vp.SelectedValues.Add(ObjectToString(strVal));
                                 }
                                 else
                                     vp.SelectedValue = vp.defaultValues[0];
