@@ -162,7 +162,7 @@ namespace TorriRa.UI.Viewer
                         value = Convert.ToInt32(value, formatProvider);
                         break;
                     case DataType.Float:
-                        value = Convert.ToSingle(value, formatProvider);
+                        value = Convert.ToDouble(value, formatProvider);
                         break;
                     case DataType.String:
                         value = Convert.ToString(value, formatProvider);
