@@ -9,8 +9,8 @@ using TorriRa.BusinessLayer;
 namespace TorriRa.UI.WizardPanes.CommonWizardStates
 {
   /// <summary>
-  /// Pane for picking a data source of the report in the state data. The presenter is built once in
-  /// the constructor and bound to that report.
+  /// Pane for picking a data source of the report in the state data. The presenter is built in
+  /// the constructor, again on entry after cleanup, and bound to that report.
   /// </summary>
   public abstract class WizardStateChooseDataSrc : WizardStateBase
   {
@@ -65,6 +65,10 @@ namespace TorriRa.UI.WizardPanes.CommonWizardStates
     {
       // The presenter keeps the report it was built with, so a replaced report in the state data
       // cannot be shown by it.
+      if ( _presenter == null )
+      {
+        _presenter = CreateAndInitPresenter();
+      }
       if ( !object.ReferenceEquals( _presenter.OwnerReport, _wizardData.RdlReportToChooseDataSrc ) )
       {
         throw new InvalidOperationException( "a presenter has been created but the RDL report in wizard data changed..." );
