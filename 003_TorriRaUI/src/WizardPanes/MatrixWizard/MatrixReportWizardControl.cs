@@ -70,8 +70,8 @@ namespace TorriRa.UI.WizardPanes.MatrixWizard
             get { return CommonResources.GetString("UIControl.WizardPanes.MatrixReportWizardName"); }
         }
         /// <summary>
-        /// States are built lazily on first access and then cached, so every access returns the
-        /// same instance.
+        /// States are built lazily on first access and then cached until the wizard window closes,
+        /// so every access while it runs returns the same instance.
         /// </summary>
         public WizardStateChooseDataSrcFromLib WizardStateChooseDataSrcFromLib
         {
@@ -111,6 +111,9 @@ namespace TorriRa.UI.WizardPanes.MatrixWizard
                 // once the wizard is closed.
                 _wizardData.Close(); // the trick that allow wizard states can really get disposed after the wizard is closed
                 _wizardData = null;
+                _stateChooseDataSrcFromLib = null;
+                _stateChooseDataSetFromLib = null;
+                _stateMatrixEditor = null;
             }
         }
         #endregion
