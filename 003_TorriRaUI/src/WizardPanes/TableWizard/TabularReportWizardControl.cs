@@ -28,8 +28,8 @@ namespace TorriRa.UI.WizardPanes.TableWizard
         #region Member Variables
 
         /// <summary>
-        /// Each wizard state is created lazily on first use and then reused for the wizard's
-        /// lifetime.
+        /// Each wizard state is created lazily on first use and then reused until the wizard
+        /// window closes.
         /// </summary>
         private WizardStateChooseDataSrcFromLib _stateChooseDataSrcFromLib;
         private WizardStateChooseDataSetFromLib _stateChooseDataSetFromLib;
@@ -118,6 +118,10 @@ namespace TorriRa.UI.WizardPanes.TableWizard
             {
                 _wizardData.Close();
                 _wizardData = null;
+                _stateChooseDataSrcFromLib = null;
+                _stateChooseDataSetFromLib = null;
+                _stateChooseFieldsForTableDetails = null;
+                _stateChooseTableGroupings = null;
             }
         }
 
