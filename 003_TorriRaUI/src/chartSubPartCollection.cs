@@ -282,6 +282,12 @@ namespace TorriRa.UI {
                     if(this._SeriesSubPart.Count == 0) {
                         this._SubPartExistsMap[foundSubPart.SubPartType] = false;
                     }
+                    this.RemoveSeriesDataLabel(series.ChartSeries);
+                } else if(foundSubPart.SubPartType == ChartSubPart.ChartSubPartType.DataLabel) {
+                    this._SeriesDataLabelSubPart.Remove(foundSubPart as ChartSeriesDataLabelSubPart);
+                    if(this._SeriesDataLabelSubPart.Count == 0) {
+                        this._SubPartExistsMap[foundSubPart.SubPartType] = false;
+                    }
                 } else {
                     this._SubPartExistsMap[foundSubPart.SubPartType] = false;
                 }
@@ -298,6 +304,7 @@ namespace TorriRa.UI {
                 if(foundSubPart.SubPartType == ChartSubPart.ChartSubPartType.Series) {
                     ChartSeriesSubPart series = foundSubPart as ChartSeriesSubPart;
                     this._SeriesSubPart.Remove(series);
+                    this.RemoveSeriesDataLabel(series.ChartSeries);
 
                     if(this._SeriesSubPart.Count == 0) {
                         this._SubPartExistsMap[foundSubPart.SubPartType] = false;
