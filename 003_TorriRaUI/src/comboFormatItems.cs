@@ -476,7 +476,7 @@ namespace TorriRa.UI
                         formatType.Equals(FormatType.Number) ||
                         formatType.Equals(FormatType.Percentage))
             {
-                format = ConvertFormatToCustomFormatString(format);
+                format = ConvertFormatToCustomFormatString(format).TrimEnd('%').TrimEnd();
                 string formatFirst = string.Empty;
                 string formatSecond = string.Empty;
                 FormatUtils.splitNumeric(format, ref formatFirst, ref formatSecond);
