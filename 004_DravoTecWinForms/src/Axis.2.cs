@@ -29,9 +29,9 @@ namespace DravoTec.WinForms {
             // the count.
             if (hasEmptyLabels && Ambient.ScaleInfo.m_nNumMark != Ambient.ScaleInfo.m_pointCount) {
                 int nNumMark = Ambient.ScaleInfo.m_nNumMark;
-                // The bound is inclusive, so this reads m_nNumMark + 1 labels starting at
+                // The bound is exclusive, so this reads m_nNumMark labels starting at
                 // minScrollExtent. That range must exist in labelCollection.
-                for (int i = 0; i <= Ambient.ScaleInfo.m_nNumMark; ++i) {
+                for (int i = 0; i < Ambient.ScaleInfo.m_nNumMark; ++i) {
                     if (labelCollection[minScrollExtent + i].Length == 0) {
                         --nNumMark;
                     }
@@ -64,13 +64,13 @@ namespace DravoTec.WinForms {
             return (paint.m_dwTypeProp & GalleryProp.NeedPen) != 0 && !paint.IsFlag(AttributesFlags.Show3D);
         }
         /// <summary>
-        /// visibleOnly runs from the scroll position to m_nNumMark - 1. Otherwise it covers every
+        /// visibleOnly runs m_nNumMark points from the scroll position. Otherwise it covers every
         /// point. When reversed, the bounds are swapped and the step becomes -1.
         /// </summary>
         void ILegendItemCollection.BeforeLoop(PaintMarkBase paint, bool reverse, bool visibleOnly, ref bool extra) {
             if (visibleOnly) {
                 paint.m_firstPoint = Ambient.ScaleInfo.m_nScrollPos;
-                paint.m_lastPoint = Ambient.ScaleInfo.m_nNumMark - 1;
+                paint.m_lastPoint = Ambient.ScaleInfo.m_nScrollPos + Ambient.ScaleInfo.m_nNumMark - 1;
             } else {
                 paint.m_firstPoint = 0;
                 paint.m_lastPoint = paint.m_scaleInfo.m_pointCount - 1;
