@@ -383,7 +383,7 @@ namespace DravoTec.WinForms
         {
             if ( dataMin == double.MaxValue )
             {
-                return false;
+                return true;
             }
             if ( dataMin == -1.79769313486231e+308 )
             {
