@@ -192,7 +192,7 @@ namespace DravoTec.WinForms
 			this.title.Flags &= ~TitleFlags.AutoDock;
 			if (this.IsOnFarSide(scaleInfo))
 			{
-				this.title.Dock = IsHorizontal(scaleInfo) ? DockArea.Top : DockArea.Left;
+				this.title.Dock = IsHorizontal(scaleInfo) ? DockArea.Top : DockArea.Right;
 			}
 			else
 			{
