@@ -305,7 +305,7 @@ namespace DravoTec.WinForms {
         int seriesToDisplay = r * nCols + c;
 
         if (!IsMulti(MultiFlag.Gallery) && m_scaleInfo.m_visibleSeriesCount == seriesCount)
-          m_currentSeries = seriesToDisplay / cloneAttributes.GetReqSeries();
+          m_currentSeries = seriesToDisplay * cloneAttributes.GetReqSeries();
         else {
           int x = 0;
           // The loop walks to the cell's visible series, stepping by the number of series each
