@@ -159,6 +159,9 @@ namespace DravoTec.WinForms
 			// don't react to half-loaded state; the matching decrement comes after all sections.
 			frame.IgnoreLayout += 1;
 			DetachExtensions();
+			bool completed = false;
+			try
+			{
 			FileContents contents = (FileContents)persist.FileContents;
 
 			if (!templateMode)
@@ -313,13 +316,18 @@ namespace DravoTec.WinForms
 			if ((contents & FileContents.Internet) != 0)
 				SerializeInternet(persist, writing);
 
-			frame.IgnoreLayout -= 1;
 			((IDisposable)persist).Dispose();
+			completed = true;
+			}
+			finally
+			{
+				frame.IgnoreLayout -= 1;
 
-			// After reading, extensions are reattached by the deserialization callback instead,
-			// after ambients and adornments are rebound.
-			if (writing)
-				AttachExtensions();
+				// After a completed read, extensions are reattached by the deserialization callback
+				// instead, after ambients and adornments are rebound; an unfinished read reattaches them here.
+				if (writing || !completed)
+					AttachExtensions();
+			}
 		}
 
 		private void DetachExtensions()
