@@ -226,7 +226,7 @@ namespace DravoTec.WinForms
 				this.Export(FileFormat.BinaryTemplate, stream);
 				stream.Flush();
 				byte[] buffer = stream.GetBuffer();
-				string template = Convert.ToBase64String(buffer);
+				string template = Convert.ToBase64String(buffer, 0, (int)stream.Length);
 				stream.Close();
 				return template;
 			}
