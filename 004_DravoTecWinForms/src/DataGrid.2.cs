@@ -122,7 +122,7 @@ namespace DravoTec.WinForms
                 // and colour.
                 if (state != HighlightState.Highlighted)
                 {
-                    styled = this.grid.PaintCell(this.graphics, column, row, bounds, ref this.font, ref this.textColor);
+                    styled |= this.grid.PaintCell(this.graphics, column, row, bounds, ref this.font, ref this.textColor);
                 }
 
                 if (text != null)
