@@ -1062,7 +1062,7 @@ namespace DravoTec.WinForms
 
 		void IDockableBarMouse.OnMouseLeave()
 		{
-			if (activeScrollBar != null && rowAxis.selectedIndex == -1)
+			if (activeScrollBar == null && rowAxis.selectedIndex == -1)
 			{
 				((HighlightLegendAttributes)highlightAttributes).OnMouseLeave(this);
 			}
@@ -1579,7 +1579,7 @@ namespace DravoTec.WinForms
 		{
 			bool pairedColumns = isMultiSeries ? isVertical : false;
 			int last = Math.Min(columnAxis.scrollOffset + columnAxis.visibleCount, columnAxis.totalCount);
-			int first = ComputeIndex(columnAxis.scrollOffset, true);
+			int first = ComputeIndex(columnAxis.scrollOffset, false);
 
 			if (pairedColumns)
 			{
@@ -1627,7 +1627,7 @@ namespace DravoTec.WinForms
 				state.PaintHighlight(true, index, index, -1, column, ref cell, caption, ref columnAxis, false, drawLine);
 			}
 
-			rowAxis.legendItems.AfterLoop(painter);
+			columnAxis.legendItems.AfterLoop(painter);
 		}
 
 		/// <summary>
@@ -2075,6 +2075,8 @@ namespace DravoTec.WinForms
 					size = axisX.MeasureLabels(gx, font, true);
 					DrawingHelpers.ExpandSizeTo(size, ref maxSize);
 				}
+
+				seriesIndex++;
 			}
 
 			int verticalGap = scaleInfo.LogicalToPhysical(CellGapX);
