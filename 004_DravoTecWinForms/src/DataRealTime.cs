@@ -88,7 +88,7 @@ namespace DravoTec.WinForms
 		{
 			// With no ring buffer, the index counts from the last point, so index 0 resolves to
 			// Points - 1.
-			if (bufferSize == 0) return index + data.Points - 1;
+			if (bufferSize == 0) return data.Points - index - 1;
 
             Boolean flag = (realTimeFlags & RealTimeFlags.BufferFull) != RealTimeFlags.None;
 			Int32 num = 0;
