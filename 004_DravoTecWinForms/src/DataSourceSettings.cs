@@ -236,11 +236,16 @@ namespace DravoTec.WinForms
 			// While Updating is set, DataChanged events raised by the provider during the load are
 			// ignored so loading cannot trigger its own repaint.
 			flags2 |= UpdateFlags.Updating;        // don't generate events while data is transfered
-			DoLoadData();
-			// The flag is cleared only when DoLoadData returns normally; an exception leaves it
-			// set and later change events are ignored.
-			flags2 &= ~UpdateFlags.Updating;       // generate events again
-			chart.EndUpdate();
+			try
+			{
+				DoLoadData();
+			}
+			finally
+			{
+				// The flag is cleared even when DoLoadData throws.
+				flags2 &= ~UpdateFlags.Updating;       // generate events again
+				chart.EndUpdate();
+			}
 		}
 
 		internal void DoLoadData()
@@ -319,7 +324,7 @@ namespace DravoTec.WinForms
 			ILabelCollection labels = null, keyLabels = null;
 
 			// With KeepLabels set the label collections stay null, so Label and KeyLabel fields
-			// must not be reached in that mode.
+			// are not written in that mode.
 			if ((flags & DataSourceStyles.KeepLabels) == 0)
 			{
 				labels = (transpose ? data.GetSeriesAttributes() : data.GetValuesLegend(false));
@@ -422,7 +427,7 @@ namespace DravoTec.WinForms
 							}
 							break;
 						case FieldUsage.KeyLabel:
-							if (!isnull)
+							if (!isnull && keyLabels != null)
 							{
 								string keyLabel = TypeConvert(typeCode, val, axisX);
 								// A single key label per point goes straight into its slot;
@@ -439,7 +444,7 @@ namespace DravoTec.WinForms
 							}
 							break;
 						case FieldUsage.Label:
-							if (!isnull)
+							if (!isnull && labels != null)
 							{
 								string label = TypeConvert(typeCode, val, axisX);
 								if (labelsPerPoint == 1 && !transpose)
@@ -467,12 +472,12 @@ namespace DravoTec.WinForms
 				SyncSeriesAttributes((IData)data);
 
 				// Builders are reset after each row so combined labels never run across rows.
-				if (labelsPerPoint > 1 || (labelsPerPoint == 1 && transpose))
+				if (labels != null && (labelsPerPoint > 1 || (labelsPerPoint == 1 && transpose)))
 				{
 					labels[labelIndex] = labelBuilder.ToString();
 					labelBuilder.Length = 0;
 				}
-				if (keyLabelsPerPoint > 1 || (keyLabelsPerPoint == 1 && transpose))
+				if (keyLabels != null && (keyLabelsPerPoint > 1 || (keyLabelsPerPoint == 1 && transpose)))
 				{
 					keyLabels[labelIndex] = keyLabelBuilder.ToString();
 					keyLabelBuilder.Length = 0;
