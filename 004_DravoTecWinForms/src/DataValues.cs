@@ -293,8 +293,8 @@ namespace DravoTec.WinForms
 			{
 				// Points only grow storage when the allocation is too small; otherwise only the
 				// logical count changes. With fixed chunks of 128, a need for 300 points allocates
-				// (300/128+1)*128 = 384. The doubling mode assumes pointsAllocated is already
-				// nonzero; from zero it takes the 128 branch only when pointCount <= 128.
+				// (300/128+1)*128 = 384. The doubling mode starts from at least 128 and keeps
+				// doubling until the requested count fits.
 				if (pointCount > pointsAllocated)
 				{
 					if (!AggressiveAllocation)
@@ -302,7 +302,11 @@ namespace DravoTec.WinForms
 					else if (pointCount <= allocationStep)
 						pointsAllocated = allocationStep;
 					else
-						pointsAllocated *= 2;
+					{
+						pointsAllocated = Math.Max(pointsAllocated, allocationStep);
+						while (pointsAllocated < pointCount)
+							pointsAllocated *= 2;
+					}
 					resize = true;
 				}
 
@@ -988,7 +992,7 @@ namespace DravoTec.WinForms
 
 			int sourcePoints = sourceData.Points;
 			AxisX axisX = ambient.GlobalAttributes.axisX;
-			double start = x.HasData ? x[0, 0] : axisX.Min;
+			double start = sourceData.x.HasData ? sourceData.x[0, 0] : axisX.Min;
 			if (start == double.MaxValue)
 				start = 0.0;
 			double end = start + sourcePoints;
