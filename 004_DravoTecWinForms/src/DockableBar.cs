@@ -626,13 +626,13 @@ namespace DravoTec.WinForms {
 
 				if (!autoSize && dockResult == 0) {
 					if (isHorizontal) {
-						if (height != 0)
+						if (height > 0)
 							size.Height = height;
 						else
 							fNeedAutoSizedSize = true;
 					}
 					else if (isVertical) {
-						if (width != 0)
+						if (width > 0)
 							size.Width = width;
 						else
 							fNeedAutoSizedSize = true;
@@ -857,6 +857,7 @@ namespace DravoTec.WinForms {
 			if (!needsDrawClient) {
 				if (needsPaintHost)
 					paintInfo.adornmentInfo.host.PaintBackground(ref paintInfo, ref paintInfo.r, border);
+				return true;
 			}
 			else {
 				// An internal border draws its adornment before the client, so the client can
