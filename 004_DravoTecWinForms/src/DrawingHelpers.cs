@@ -300,7 +300,7 @@ namespace DravoTec.WinForms
 				return;
 			case DrawingHelpers.ImageLayout2.Center:
 				size = image.Size;
-				graphics.DrawImage(image, (bounds.Width - size.Width) / 2, (bounds.Height - size.Height) / 2);
+				graphics.DrawImage(image, bounds.Left + (bounds.Width - size.Width) / 2, bounds.Top + (bounds.Height - size.Height) / 2);
 				return;
 			case DrawingHelpers.ImageLayout2.Tile:
 				DrawingHelpers.DrawFadedImage(graphics, image, bounds, color, alpha);
@@ -674,7 +674,7 @@ namespace DravoTec.WinForms
 			{
 				comboBox.Items.Add(i);
 			}
-			comboBox.MaxDropDownItems = max - min + 1;
+			comboBox.MaxDropDownItems = Math.Min(max - min + 1, 100);
 		}
 
 		internal static void FillComboFormatted(ComboBox comboBox, IAmbient ambient, string format, int count)
