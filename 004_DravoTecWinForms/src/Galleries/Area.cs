@@ -69,7 +69,9 @@ namespace DravoTec.WinForms.Galleries
 			// The first point of a run resets the state so nothing is joined to the previous run.
 			if(pmb.m_currentPoint == pmb.m_firstPoint)
 			{
-				pmb.m_bPaint = false;
+				// A single-point series keeps painting enabled so its box is drawn below.
+				if(pmb.m_firstPoint != pmb.m_lastPoint)
+					pmb.m_bPaint = false;
 				state.HasValue = state.Highlighted = false;
 				state.Hidden = state.PrevHidden = false;
 			}
@@ -86,7 +88,7 @@ namespace DravoTec.WinForms.Galleries
 			}
 			// A segment is drawn only when the position moved or 3D is on; a repeated flat point
 			// adds nothing in 2D.
-			if(state.HasValue && pmb.m_bPaint && (x != state.X || y != state.Y || pmb.IsFlag(AttributesFlags.Show3D)))
+			if(pmb.m_bPaint && ((state.HasValue && (x != state.X || y != state.Y || pmb.IsFlag(AttributesFlags.Show3D))) || pmb.m_firstPoint == pmb.m_lastPoint))
 			{
 				if(pmb.m_currentPoint == pmb.m_firstPoint)
 				{
