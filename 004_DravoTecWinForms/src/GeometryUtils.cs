@@ -28,11 +28,11 @@ namespace DravoTec.WinForms
 		{
 			x -= centerX;
 			y -= centerY;
-			// A point on either axis returns the larger radius rather than its real distance to
-			// the edge. This also keeps x = 0 out of the division below.
+			// A point on either axis is measured straight along that axis to the edge. This also
+			// keeps x = 0 out of the division below.
 			if (x == 0 || y == 0)
 			{
-				return Math.Max(radiusX, radiusY);
+				return x == 0 ? radiusY - Math.Abs(y) : radiusX - Math.Abs(x);
 			}
 			double ratio = (double)y / (double)x;
 			double angle = Math.Atan(ratio);
