@@ -181,7 +181,7 @@ namespace DravoTec.WinForms
 					AmbientUtils.SetAmbient( attributes.galleryType, Ambient);
 					internalUpdateCount--;
 					galleryArray = galleryTypes;
-					for (i = 0; i < galleryArray.Length; i++)
+					for (i = 0; galleryArray != null && i < galleryArray.Length; i++)
 					{
 						arrayType = galleryArray[i];
 						// The active type already got its ambient just above, so it is skipped
