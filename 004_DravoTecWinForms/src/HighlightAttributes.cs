@@ -85,7 +85,9 @@ namespace DravoTec.WinForms
 			// Only the bits in SerializedMask are written; Pending, IgnoreSource and ModesSet stay
 			// runtime-only. Persistent is not in the mask, so after loading it is only set if it
 			// was already set or a later Enabled/Lock change sets it.
-			flags = (HighlightFlags)ar.Serialize("Flags", (Enum)(flags & HighlightFlags.SerializedMask), (Enum)HighlightFlags.DefaultFlags);
+			HighlightFlags loadedFlags = (HighlightFlags)ar.Serialize("Flags", (Enum)(flags & HighlightFlags.SerializedMask), (Enum)HighlightFlags.DefaultFlags);
+			if (!save)
+				flags = loadedFlags;
 			speed = (HighlightSpeed)ar.Serialize("Speed", (Enum)speed, (Enum)HighlightSpeed.Normal);
 			pointAttributes = (PointAttributes)ar.Serialize("PointAttributes", pointAttributes, null, 0);
 		}
@@ -507,7 +509,7 @@ namespace DravoTec.WinForms
 
 			// Nothing is dispatched while locked or when nothing is highlighted; the resolver is
 			// then kept as it is.
-			if (!IsHighlighting || (flags & HighlightFlags.Persistent) == 0)
+			if (!IsHighlighting || (!unlock && (flags & HighlightFlags.Persistent) == 0))
 				return;
 
 			modes = (HighlightModes)((int)flags & ModeMask);
