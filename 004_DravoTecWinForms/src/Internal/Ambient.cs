@@ -336,8 +336,13 @@ namespace DravoTec.WinForms.Internal {
 
 		protected void Sort (IComparer comparer)
 		{
-			// Sorting triggers no renumbering and no redraw.
+			// Sorting renumbers the items but triggers no redraw.
 			arrayList.Sort (comparer);
+			if (supportPosition) {
+				for (int num = 0; num < arrayList.Count; num++) {
+					SetIndex (arrayList [num], num);
+				}
+			}
 		}
 
 		[System.ComponentModel.Browsable (false)]
