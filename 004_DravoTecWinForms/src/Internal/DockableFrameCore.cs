@@ -361,7 +361,7 @@ namespace DravoTec.WinForms.Internal {
                         break;
                     // Loaded bars go through Add, so they regain their ZOrder position and frame
                     // ambient.
-                    IDockableBar bar = (IDockableBar)persistBase.Serialize("_DockableBar", null, null, ObjFlags.STOREFULLTAGS);
+                    IDockableBar bar = (IDockableBar)persistBase.Serialize("_Contents", null, null, ObjFlags.STOREFULLTAGS);
                     Add(bar, false);
                 }
             }
