@@ -45,9 +45,10 @@ namespace DravoTec.WinForms.Internal
                 {
                     while (xtr.Read())
                     {
-                        // Skips whitespace and declarations so that Name is empty only for text
+                        // Skips declarations so that Name is empty only for text and whitespace
                         // nodes, which become fragments.
-                        xtr.MoveToContent();
+                        if (xtr.NodeType != XmlNodeType.Whitespace && xtr.NodeType != XmlNodeType.SignificantWhitespace)
+                            xtr.MoveToContent();
                         // Tags are matched case-insensitively with the invariant culture, so
                         // culture settings do not change how tags are recognised.
                         string tag = xtr.Name.ToLower(ci);
@@ -181,6 +182,7 @@ namespace DravoTec.WinForms.Internal
                     return Size.Empty;
                 StringFormat sf = new StringFormat();
                 sf.Trimming = StringTrimming.None;
+                sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
 
                 // The 1000 by 1000 layout box caps the measured size; longer text is limited to
                 // it.
