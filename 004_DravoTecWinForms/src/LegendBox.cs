@@ -479,8 +479,7 @@ namespace DravoTec.WinForms
 			rText.Height = Math.Min(zoneY, bottom - rText.Y);
 			// With HidePartial, a collection whose first row would not fully fit is not drawn at
 			// all.
-			if ((m_boxStyles & LegendBoxStyles.HidePartial) != 0 && rText.Y + zoneY - lineHeight > bottom)
-				return detected;
+			bool skipCollection = (m_boxStyles & LegendBoxStyles.HidePartial) != 0 && rText.Y + zoneY - lineHeight > bottom;
 
 			// Legend markers are drawn without the per-point highlight attributes.
 			aw.m_flags |= PaintMarkFlags.NoHighlightAttr;
@@ -488,7 +487,7 @@ namespace DravoTec.WinForms
 			string key, text;
 			ILegendBoxItem item;
 			int index;
-			while (col.NextItem(aw, false, out key, out text, out item, out index))
+			while (!skipCollection && col.NextItem(aw, false, out key, out text, out item, out index))
 			{
 				if (string.IsNullOrEmpty(text))
 					continue;
