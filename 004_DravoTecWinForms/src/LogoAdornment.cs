@@ -120,9 +120,9 @@ namespace DravoTec.WinForms
 		{
 			MoveControls(container, frame.Container);
 			container.Dispose();
-			// Assigning the property to itself makes the frame pick up its own control collection
-			// again after the container has been removed.
-			frame.Controls = frame.Controls;
+			// Assigning the frame container's collection makes the frame pick up its own control
+			// collection again after the container has been removed.
+			frame.Controls = frame.Container.Controls;
 
 			frame.RecalcLayout(null, LayoutFlag.FullLayout);
 		}
