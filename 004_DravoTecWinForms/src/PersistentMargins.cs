@@ -7,11 +7,11 @@ namespace DravoTec.WinForms
     class PersistentMargins : Margins, IPersistable
     {
         public PersistentMargins(int left, int top, int right, int bottom)
-            : base(left, top, right, bottom)
+            : base(left, right, top, bottom)
         {
         }
         public PersistentMargins(Margins margins)
-            : base(margins.Left, margins.Top, margins.Right, margins.Bottom)
+            : base(margins.Left, margins.Right, margins.Top, margins.Bottom)
         {
         }
 
