@@ -93,6 +93,9 @@ namespace DravoTec.WinForms
 			// pass after changing rect. Every other path returns false.
 			while (true)
 			{
+				if (m_paneInfo != null)
+					Array.Clear(m_paneInfo, 0, m_paneInfo.Length);
+
 				if (fCanHide)
 					m_flags |= ScaleFlags.Print;
 				else
