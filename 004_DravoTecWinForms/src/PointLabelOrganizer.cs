@@ -85,8 +85,8 @@ namespace DravoTec.WinForms
                 // Any mismatch drops the whole cached layout. Later labels in the same draw then
                 // go to labels and are arranged again.
                 arrangedLabels = null;
-                labels.Add(label);
             }
+            labels.Add(label);
             this.labelIndex++;
         }
 
@@ -96,6 +96,8 @@ namespace DravoTec.WinForms
             // Only the current labels are measured. Cached clones keep the sizes they had when
             // they were cloned.
             this.MeasureLabels(graphics);
+            if (arrangedLabels != null && this.labelIndex < arrangedLabels.Count)
+                arrangedLabels = null;
             if (arrangedLabels == null && this.autoArrange)
                 this.Arrange(followLine, false, false);
             if (arrangedLabels != null)
@@ -314,9 +316,9 @@ namespace DravoTec.WinForms
                     arrangedLabels.Add(label.Clone());
                 this.arrangeTime = Environment.TickCount - startTime;
             } while (this.arrangeTime <= this.maximumTime && moved);
-            // When the last pass moved nothing, the loop reached a stable layout, and Arrange
-            // returns without running the collision threshold check or the hiding pass.
-            if (!moved)
+            // When the last pass moved nothing and left no overlapping labels, Arrange returns
+            // without running the collision threshold check or the hiding pass.
+            if (!moved && collisions == 0)
                 return;
             // When the final pass still leaves more overlapping labels than Count *
             // MaximumCollisions (for example 6 of 10 with the default 0.5), the cached clones are
