@@ -66,6 +66,41 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void NewCommandAfterUndoingPastTheSaveLeavesTheReportDirty()
+        {
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            CommandManager commands = new CommandManager();
+            commands.DoCommand(ReportItemCommandFactory.Instance.CreateAddTextboxCommand(report.Body, "saved", 1, 1, 0.25, 2));
+            commands.SetClean();
+
+            commands.Undo();
+            commands.DoCommand(ReportItemCommandFactory.Instance.CreateAddTextboxCommand(report.Body, "other", 1, 1, 0.25, 2));
+
+            Assert.True(commands.IsDirty);
+        }
+
+        [Fact]
+        public void ImageInsertedUnderACommaDecimalCultureKeepsItsPosition()
+        {
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                using (System.Drawing.Bitmap logo = new System.Drawing.Bitmap(144, 48))
+                    new CommandManager().DoCommand(ReportItemCommandFactory.Instance.CreateAddEmbeddedImageCommand(report.Body, logo, "Logo", 0.5, 1.25));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Image image = (Image)report.Body.ReportItems[2];
+            Assert.Equal("0.5in", image.Top.ToString());
+            Assert.Equal("1.25in", image.Left.ToString());
+        }
+
+        [Fact]
         public void ItemInsertedUnderATakenNameIsRenamedAndAdopted()
         {
             Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
