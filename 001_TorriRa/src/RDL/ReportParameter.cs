@@ -488,10 +488,12 @@ namespace TorriRa.RDL
 
             if (_ObjectId != Guid.Empty)
                 rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "ObjectId", RDLUtil.ToString(_ObjectId));
-            // MetaData is written only after the MetaData property has built the object. Until
-            // then the raw text that was read is not written.
+            // MetaData is written from the object once the MetaData property has built it;
+            // until then the raw text that was read is written.
             if (_MetaData != null)
                 rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", _MetaData.Xml);
+            else if (_MetaDataString != null)
+                rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", _MetaDataString);
 
             // Always written, even when it equals Name.
             rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "DisplayName", _DisplayName);
