@@ -346,7 +346,7 @@ namespace TorriRa.RDL
             get
             {
                 // Built lazily from the text read at parse time; until read, WritePropertyRDL
-                // writes no MetaData element.
+                // writes that text as it was read.
                 if (_MetaData == null)
                     _MetaData = new MetaDataProperties(this, _MetaDataString);
                 return _MetaData;
@@ -421,6 +421,10 @@ namespace TorriRa.RDL
             if (_MetaData != null)
             {
                 rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", _MetaData.Xml);
+            }
+            else if (_MetaDataString != null)
+            {
+                rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "MetaData", _MetaDataString);
             }
             // DisplayName is always written so it survives a round trip even when it equals Name.
             rdlWriter.WriteElementString(OwnerReport.NDSNamespace + "DisplayName", _DisplayName);
