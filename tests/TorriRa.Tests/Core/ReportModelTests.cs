@@ -132,6 +132,38 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void ValueGivenToAFieldReplacesItsDataField()
+        {
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            Field amount = report.DataSets[0].Fields[1];
+
+            amount.Value.SetSourceAndValidate("=1");
+
+            Assert.Null(amount.DataField);
+            Assert.DoesNotContain("<DataField>Amount</DataField>", WriteRdl(report));
+        }
+
+        [Fact]
+        public void MetaDataReadWithTheReportIsWrittenBack()
+        {
+            string rdl = "<Report xmlns=\"http://schemas.microsoft.com/sqlserver/reporting/2005/01/reportdefinition\" xmlns:nds=\"http://schemas.reportvendor.example/rdl/reportdefinition\">" +
+                "<DataSources><DataSource Name=\"Db\"><ConnectionProperties><DataProvider>SQL</DataProvider>" +
+                "<ConnectString>Data Source=localhost</ConnectString></ConnectionProperties><nds:MetaData>source</nds:MetaData></DataSource></DataSources>" +
+                "<ReportParameters><ReportParameter Name=\"Region\"><DataType>String</DataType><Prompt>Region</Prompt>" +
+                "<nds:MetaData>parameter</nds:MetaData></ReportParameter></ReportParameters>" +
+                "<EmbeddedImages><EmbeddedImage Name=\"Logo\"><MIMEType>image/png</MIMEType>" +
+                "<ImageData>iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==</ImageData>" +
+                "<nds:MetaData>image</nds:MetaData></EmbeddedImage></EmbeddedImages>" +
+                "<Body><Height>1in</Height></Body><Width>6in</Width></Report>";
+
+            string written = WriteRdl(SDK.CreateReport(rdl, "Meta"));
+
+            Assert.Contains("<nds:MetaData>source</nds:MetaData>", written);
+            Assert.Contains("<nds:MetaData>parameter</nds:MetaData>", written);
+            Assert.Contains("<nds:MetaData>image</nds:MetaData>", written);
+        }
+
+        [Fact]
         public void ValidValuesHoldEitherADataSetOrLiteralValues()
         {
             Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
