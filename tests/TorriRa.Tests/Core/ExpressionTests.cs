@@ -78,5 +78,23 @@ namespace TorriRa.Tests.Core
             scoped.Validate();
             Assert.Equal("=Sum(Fields!Amount.Value, \"Sales\")", scoped.Source);
         }
+
+        [Fact]
+        public void FieldInACallWithinAnAggregateTakesTheAggregateScope()
+        {
+            Report report = SDK.CreateReport(TwoDataSets, "Aggregates");
+
+            Expression counted = InBody(report, "=Count(IIf(Fields!Amount.Value > 0, 1, Nothing), \"Sales\")");
+            counted.Validate();
+            Assert.Equal("=Count(IIf(Fields!Amount.Value > 0, 1, Nothing), \"Sales\")", counted.Source);
+        }
+
+        [Theory]
+        [InlineData("=50000 * 50000")]
+        [InlineData("=CDec(50000 * 100000) / CDec(2)")]
+        public void ResultBeyondInt32KeepsItsValue(string source)
+        {
+            Assert.Equal(2500000000.0, System.Convert.ToDouble(InBody(new Report(), source).Evaluate()));
+        }
     }
 }
