@@ -55,5 +55,19 @@ namespace TorriRa.Tests.Core
             commands.Undo();
             Assert.Equal(BusinessLayer.Report.TickMarks.None, axis.MajorTickMarks);
         }
+
+        [Fact]
+        public void ChartWhoseValueAxisWasOnlyReadIsSaved()
+        {
+            Report report = SDK.CreateReport(ChartReport, "Charts");
+            Assert.NotNull(((Chart)report.Body.ReportItems[0]).ValueAxis);
+
+            System.IO.StringWriter text = new System.IO.StringWriter();
+            System.Xml.XmlTextWriter writer = new System.Xml.XmlTextWriter(text);
+            report.WriteRdl(writer);
+            writer.Flush();
+
+            Assert.Contains("<ValueAxis>", text.ToString());
+        }
     }
 }
