@@ -175,6 +175,42 @@ namespace TorriRa.Tests.Core
             Assert.Equal("Orders", region.ValidValues.DataSetReference.DataSetName);
         }
 
+        private static Report SimpleReportWithBefore(string frameSibling)
+        {
+            string text = File.ReadAllText(SimpleRdl).Replace("<Rectangle Name=\"Frame\">", frameSibling + "\n      <Rectangle Name=\"Frame\">");
+            return SDK.CreateReport(text, "Simple");
+        }
+
+        [Fact]
+        public void ForeignElementAmongReportItemsIsWrittenBackWithItsTag()
+        {
+            Report loaded = SimpleReportWithBefore("<rd:Note>kept</rd:Note>");
+
+            string rdl = WriteRdl(loaded);
+
+            Assert.Contains(">kept</rd:Note>", rdl);
+        }
+
+        [Fact]
+        public void CopiedCustomReportItemGetsItsOwnCustomData()
+        {
+            Report report = SimpleReportWithBefore(
+                "<CustomReportItem Name=\"Gauge\"><Type>Gauge</Type><CustomData><DataSetName>Orders</DataSetName></CustomData></CustomReportItem>");
+            CustomReportItem gauge = (CustomReportItem)report.Body.ReportItems[1];
+
+            CustomReportItem copy = (CustomReportItem)gauge.Clone();
+
+            Assert.NotSame(gauge.CustomData, copy.CustomData);
+            Assert.Same(copy, copy.CustomData.ParentElement);
+            Assert.Equal("Orders", copy.CustomData.DataSetName);
+        }
+
+        [Fact]
+        public void SizeInPicasIsWrittenInPicas()
+        {
+            Assert.Equal("1pc", new RDLSize(null, "1pc").ToString());
+        }
+
         [Fact]
         public void FileThatIsNoReportIsRefused()
         {
