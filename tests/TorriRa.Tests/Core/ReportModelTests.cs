@@ -206,6 +206,18 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void RowIsAddedToAMatrixWhoseRowsWereAllRemoved()
+        {
+            Matrix matrix = (Matrix)ReportItemFactory.CreateReportItem(BusinessLayer.Report.ReportItemType.Matrix);
+            matrix.RemoveRow(0);
+
+            MatrixRow row = matrix.AddRow("0.25in");
+
+            Assert.Same(row, matrix.MatrixRows[0]);
+            Assert.Equal(matrix.MatrixColumns.Count, row.MatrixCells.Count);
+        }
+
+        [Fact]
         public void SizeInPicasIsWrittenInPicas()
         {
             Assert.Equal("1pc", new RDLSize(null, "1pc").ToString());
