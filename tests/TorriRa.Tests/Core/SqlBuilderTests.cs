@@ -86,5 +86,38 @@ namespace TorriRa.Tests.Core
             builder.Relations.Add("ba", b, a, JoinType.InnerJoin);
             Assert.Throws<DataAccessException>(() => builder.ToString());
         }
+
+        [Fact]
+        public void TwoSeparateJoinsWriteAllFourTables()
+        {
+            SqlBuilder builder = _provider.GetSqlBuilder();
+            builder.Clear();
+            TableField a = builder.Tables.Add("dbo", "A").Fields.Add("Id", typeof(int));
+            TableField b = builder.Tables.Add("dbo", "B").Fields.Add("AId", typeof(int));
+            TableField c = builder.Tables.Add("dbo", "C").Fields.Add("Code", typeof(int));
+            TableField d = builder.Tables.Add("dbo", "D").Fields.Add("CCode", typeof(int));
+            builder.Relations.Add("ab", a, b, JoinType.InnerJoin);
+            builder.Relations.Add("cd", c, d, JoinType.InnerJoin);
+
+            Assert.Equal("SELECT dbo.A.Id, dbo.B.AId, dbo.C.Code, dbo.D.CCode " +
+                "FROM dbo.A INNER JOIN dbo.B ON dbo.A.Id = dbo.B.AId CROSS JOIN dbo.C INNER JOIN dbo.D ON dbo.C.Code = dbo.D.CCode", builder.ToString());
+        }
+
+        [Fact]
+        public void ClearedBuilderKeepsNoJoinOrFilterOfTheLastStatement()
+        {
+            SqlBuilder builder = _provider.GetSqlBuilder();
+            builder.Clear();
+            TableField a = builder.Tables.Add("dbo", "A").Fields.Add("Id", typeof(int));
+            TableField b = builder.Tables.Add("dbo", "B").Fields.Add("AId", typeof(int));
+            builder.Relations.Add("ab", a, b, JoinType.InnerJoin);
+            builder.Parameters.Add(a, RelationType.Equal, "Id");
+            builder.ToString();
+
+            builder.Clear();
+            builder.Tables.Add("dbo", "C").Fields.Add("Name", typeof(string));
+
+            Assert.Equal("SELECT Name FROM dbo.C", builder.ToString());
+        }
     }
 }
