@@ -99,6 +99,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard
             WizardStateUtils.HandleCommandManagersOnWizardClosed(Result, WizardCommandManager, OwnerUIEngine.DocumentControlPresenter.ReportControl.GetCommandManager());
             
             base.OnWizardWindowClosed();
+            _stateChooseDataSetFromReport = null;
         }
 
         protected override TableWizardStateChooseFieldsForTableDetails CreateStateChooseFieldsForTableDetails()
