@@ -90,6 +90,7 @@ namespace TorriRa.UI.WizardPanes.MatrixWizard
             WizardStateUtils.HandleCommandManagersOnWizardClosed(Result, WizardCommandManager, 
                 OwnerUIEngine.DocumentControlPresenter.ReportControl.GetCommandManager());
             base.OnWizardWindowClosed();
+            _stateChooseDataSetFromReport = null;
         }
 
         protected override MatrixWizardStateMatrixEditor CreateWizardStateMatrixEditor()
