@@ -50,7 +50,6 @@ namespace TorriRa.UI.ReportControls
             // Bindings on this control resolve against the RDL image.
             DataContext = _RDLImage;
             ContextMenu = new ImageCM(this);
-            OwnerReportControl.RegisterContextMenuEventHandlers(ContextMenu);
             ReportItemHelper.AddReportItemBindings(RdlReportItem, this);
             ReportItemHelper.AddStyleBindings(RdlStyle, this);
 
@@ -186,6 +185,7 @@ namespace TorriRa.UI.ReportControls
             // not keep calling a control that has left the visual tree, and a reloaded control
             // listens again.
             RdlImage.PropertyChanged += RdlImage_PropertyChanged;
+            OwnerReportControl.RegisterContextMenuEventHandlers(ContextMenu);
         }
 
         private void ImageControl_Unloaded(object sender, RoutedEventArgs e)
