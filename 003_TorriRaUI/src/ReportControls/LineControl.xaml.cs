@@ -48,7 +48,6 @@ namespace TorriRa.UI.ReportControls
             this.DataContext = _RDLLine;
 
             ContextMenu = new LineCM(this);
-            OwnerReportControl.RegisterContextMenuEventHandlers(this.ContextMenu);
 
             // Bindings are added after DataContext and the context menu are set, so the handlers
             // they trigger see a fully wired control.
@@ -304,6 +303,7 @@ namespace TorriRa.UI.ReportControls
             // attached on Loaded and removed on Unloaded, so a control that is not loaded does not
             // keep listening to the model.
             _RDLLine.Style.BorderWidth.Default.PropertyChanged += new PropertyChangedEventHandler(this.HandleStyleBorderWidthChange);
+            OwnerReportControl.RegisterContextMenuEventHandlers(this.ContextMenu);
         }
 
         /// <summary>
