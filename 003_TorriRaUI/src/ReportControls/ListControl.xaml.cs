@@ -14,13 +14,13 @@ namespace TorriRa.UI.ReportControls
     public class ListControl : GroupingContainerBase
     {
         /// <summary>
-        /// The context menu registered here is unregistered in ListControl_Unloaded.
+        /// The context menu made here is registered in ListControl_Loaded and unregistered in
+        /// ListControl_Unloaded.
         /// </summary>
         public ListControl(List list, ReportControl ownerReportControl)
             : base(list, ownerReportControl)
         {
             ContextMenu = new ListCM(this);
-            OwnerReportControl.RegisterContextMenuEventHandlers(this.ContextMenu);
 
             this.Loaded += this.ListControl_Loaded;
             this.Unloaded += this.ListControl_Unloaded;
@@ -42,6 +42,7 @@ namespace TorriRa.UI.ReportControls
         {
             this.PreviewDragEnter += this.HandlePreviewDragEnter;
             this.PreviewDragOver += this.HandlePreviewDragOver;
+            OwnerReportControl.RegisterContextMenuEventHandlers(this.ContextMenu);
         }
 
         private void ListControl_Unloaded(object sender, RoutedEventArgs e)
