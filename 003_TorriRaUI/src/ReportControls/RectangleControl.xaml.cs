@@ -15,10 +15,10 @@ namespace TorriRa.UI.ReportControls
             : base(rect, ownerReportControl)
         {
             ContextMenu = new RectangleCM(this);
-            OwnerReportControl.RegisterContextMenuEventHandlers(this.ContextMenu);
 
-            // Only Unloaded is handled, to release the context menu registered in the constructor;
-            // this control has no drag preview handlers.
+            // Loaded and Unloaded only register and release the context menu; this control has no
+            // drag preview handlers.
+            this.Loaded += this.RectangleControl_Loaded;
             this.Unloaded += this.RectangleControl_Unloaded;
 
             _adornerSelector = new ReportItemCtrlAdornerSelector(this);
@@ -46,6 +46,11 @@ namespace TorriRa.UI.ReportControls
         public override double? MinWidthInDiUnits
         {
             get { return RectangleDefaults.MinWidth; }
+        }
+
+        private void RectangleControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            OwnerReportControl.RegisterContextMenuEventHandlers(this.ContextMenu);
         }
 
         private void RectangleControl_Unloaded(object sender, RoutedEventArgs e)
