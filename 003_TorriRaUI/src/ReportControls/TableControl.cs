@@ -271,7 +271,8 @@ namespace TorriRa.UI.ReportControls
 		#endregion //internal maps
 
 		private readonly ReportControl _OwnerReportControl;
-		private readonly TableRDLWrapper _RdlWrapper;
+		private TableRDLWrapper _RdlWrapper;
+		private bool _WrapperClosed;
 		private ReportItemCtrlAdornerSelector _AdornerSelector;
 		private RDL.UIStyledCells _RdlCellsSelection;
 		private GridRow _SelectedGridRow;
@@ -865,6 +866,13 @@ namespace TorriRa.UI.ReportControls
 
 		private void TableControl_Loaded( object sender, RoutedEventArgs e )
 		{
+			if (_WrapperClosed)
+			{
+				_RdlWrapper = new Primatives.TableRDLWrapper( _RdlTable, new TableRDLEventsHandler( this ) );
+				OwnerReportControl.RegisterContextMenuEventHandlers( this.ContextMenu );
+				_WrapperClosed = false;
+			}
+
 			AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer( this );
 			if (null != adornerLayer)
 			{
@@ -890,6 +898,7 @@ namespace TorriRa.UI.ReportControls
 			OwnerReportControl.UnregisterContextMenuEventHandlers( this.ContextMenu );
 			// Closing the wrapper ends the routing of model events to this control.
 			RdlWrapper.Close();
+			_WrapperClosed = true;
 		}
 
 		private void TableControl_PreviewDragEnter( object dragSender, DragEventArgs dragEvent )
