@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using DravoTec.WinForms;
 using Xunit;
@@ -147,6 +148,41 @@ namespace TorriRa.Tests.WinFormsChart
             Assert.Equal(4d, chart.Data[1, 1]);
             Assert.Equal("Costs", chart.Series[1].Text);
             Assert.Equal("Feb", chart.AxisX.Labels[1]);
+        }
+
+        [Fact]
+        public void BindingATableWithKeepLabelsKeepsTheAxisLabels()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            chart.AxisX.Labels[0] = "North";
+            chart.AxisX.Labels[1] = "South";
+            chart.DataSourceSettings.Style = DataSourceStyles.KeepLabels;
+            DataTable table = new DataTable("Sales");
+            table.Columns.Add("Month", typeof(string));
+            table.Columns.Add("Sales", typeof(double));
+            table.Rows.Add("Jan", 10.5);
+            table.Rows.Add("Feb", 20d);
+
+            Assert.Null(Record.Exception(() => chart.DataSourceSettings.DataSource = table));
+            Assert.Equal("South", chart.AxisX.Labels[1]);
+        }
+
+        [Fact]
+        public void AChartLaysOutAgainAfterAFileFailsToImport()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            MemoryStream stream = new MemoryStream();
+            chart.Export(FileFormat.Binary, stream);
+            byte[] half = new byte[stream.Length / 2];
+            Array.Copy(stream.ToArray(), half, half.Length);
+            Assert.ThrowsAny<Exception>(() => chart.Import(FileFormat.Binary, new MemoryStream(half)));
+
+            chart.ToolBar.Visible = true;
+            ChartSetup.Shown(chart, new Size(640, 400), () =>
+            {
+                Control bar = (Control)((DravoTec.WinForms.Internal.IDockableBar)chart.ToolBar).Control;
+                Assert.Equal(chart.ClientSize.Width, bar.Width);
+            });
         }
 
         static object DateScale(Axis axis)

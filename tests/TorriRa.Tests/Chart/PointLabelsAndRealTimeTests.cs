@@ -100,5 +100,19 @@ namespace TorriRa.Tests.WinFormsChart
             // The points already there move back to make room, then the buffer drops the last.
             Assert.Equal(new double[] { 81, 64, 49, 36, 25, 16 }, Values(AddSquares(0, RealTimeAction.AddWithoutRemove)));
         }
+
+        [Fact]
+        public void PointsAddedWithoutABufferFollowTheOldOnes()
+        {
+            // Without a buffer the added points go after the three already there; 0 is the newest.
+            DravoTec.WinForms.Chart chart = ChartSetup.New(1, 3);
+            for (int p = 0; p < 3; p++)
+                chart.Data.Y[0, p] = p + 1;
+            chart.RealTime.BeginAddData(2, RealTimeAction.AddAndRemove);
+            chart.Data.Y[0, 0] = 9;
+            chart.Data.Y[0, 1] = 8;
+            chart.RealTime.EndAddData(false, false);
+            Assert.Equal(new double[] { 1, 2, 3, 8, 9 }, Values(chart));
+        }
     }
 }
