@@ -133,5 +133,26 @@ namespace TorriRa.Tests.WinFormsChart
                 Assert.True(Count(bars, Second) > 3000);
             }
         }
+
+        [Fact]
+        public void AnAreaOfOnePointIsDrawn()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.New(1, 1);
+            chart.Data.Y[0, 0] = 30;
+            chart.Series[0].Color = First;
+            chart.Gallery = Gallery.Area;
+            chart.LegendBox.Visible = false;
+            // The one-pixel-wide box shows in its border, a darker red than the fill.
+            int red = 0;
+            using (Bitmap area = ChartSetup.Draw(chart))
+                for (int y = 0; y < area.Height; y++)
+                    for (int x = 0; x < area.Width; x++)
+                    {
+                        Color c = area.GetPixel(x, y);
+                        if (c.R > 100 && c.G < 50 && c.B < 50)
+                            red++;
+                    }
+            Assert.True(red > 100);
+        }
     }
 }

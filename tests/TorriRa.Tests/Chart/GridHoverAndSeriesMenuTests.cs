@@ -234,6 +234,17 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void ClearingAHighlightWorksWhileHoverHighlightingIsOff()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            chart.Highlight.Enabled = false;
+            Bitmap before = ChartSetup.Draw(chart);
+            chart.Highlight.HighlightItem(chart.Series[0]);
+            chart.Highlight.ClearHighlight(null);
+            Assert.True(Same(before, ChartSetup.Draw(chart)));
+        }
+
+        [Fact]
         public void APaneTitleIsDrawnAfterAHighlightIsCleared()
         {
             Run((chart, surface) =>

@@ -97,5 +97,18 @@ namespace TorriRa.Tests.WinFormsChart
             // The legend is docked at the right, beyond the plot area.
             Assert.True(PrintFirstPage()[1] > 50);
         }
+
+        [Fact]
+        public void PrinterMarginsKeepEachSide()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            chart.Printer.Margins = new Margins(10, 20, 30, 40);
+
+            Margins margins = chart.Printer.Margins;
+            Assert.Equal(10, margins.Left);
+            Assert.Equal(20, margins.Right);
+            Assert.Equal(30, margins.Top);
+            Assert.Equal(40, margins.Bottom);
+        }
     }
 }
