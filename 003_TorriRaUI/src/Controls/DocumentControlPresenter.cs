@@ -2085,9 +2085,9 @@ namespace TorriRa.UI.Controls
         {
             SingleControlHostForm ruleWindow = sender as SingleControlHostForm;
 
-            if (ruleWindow != null)
+            if (ruleWindow != null && e.CloseReason == CloseReason.UserClosing)
             {
-                //keep the search window alive, just hide it
+                //keep the search window alive when the user closes it, just hide it
                 e.Cancel = true;
 
                 ruleWindow.Hide();
