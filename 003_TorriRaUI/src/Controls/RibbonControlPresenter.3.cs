@@ -932,7 +932,7 @@ namespace TorriRa.UI.Controls
         public void FontSizeChange()
         {
             // The style value needs a unit suffix, so a ribbon size of 12 becomes "12pt".
-            string fontSize = this._ribbonControl.FontSize.ToString() + "pt";
+            string fontSize = this._ribbonControl.FontSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + "pt";
 
             IUndoableCommand cmd = null;
 
