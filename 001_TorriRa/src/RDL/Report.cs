@@ -1695,6 +1695,10 @@ namespace TorriRa.RDL
             {
                 rdlWriter.WriteElementString(NDSNamespace + "MetaData", MetaData.Xml);
             }
+            else if (_MetaDataString != null)
+            {
+                rdlWriter.WriteElementString(NDSNamespace + "MetaData", _MetaDataString);
+            }
             if (_AddInId != Guid.Empty)
             {
                 rdlWriter.WriteElementString(NDSNamespace + "AddInId", RDLUtil.ToString(AddInId));

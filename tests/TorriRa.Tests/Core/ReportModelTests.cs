@@ -154,13 +154,14 @@ namespace TorriRa.Tests.Core
                 "<EmbeddedImages><EmbeddedImage Name=\"Logo\"><MIMEType>image/png</MIMEType>" +
                 "<ImageData>iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==</ImageData>" +
                 "<nds:MetaData>image</nds:MetaData></EmbeddedImage></EmbeddedImages>" +
-                "<Body><Height>1in</Height></Body><Width>6in</Width></Report>";
+                "<Body><Height>1in</Height></Body><Width>6in</Width><nds:MetaData>report</nds:MetaData></Report>";
 
             string written = WriteRdl(SDK.CreateReport(rdl, "Meta"));
 
             Assert.Contains("<nds:MetaData>source</nds:MetaData>", written);
             Assert.Contains("<nds:MetaData>parameter</nds:MetaData>", written);
             Assert.Contains("<nds:MetaData>image</nds:MetaData>", written);
+            Assert.Contains("<nds:MetaData>report</nds:MetaData>", written);
         }
 
         [Fact]
