@@ -46,7 +46,7 @@ namespace TorriRa.RDL
                 case ReportItemType.Chart:
                     return new Chart(r, null);
                 case ReportItemType.Table:
-                    return new Table(r, null);
+                    return new Table(r, null, new RDLArgs());
                 case ReportItemType.List:
                     return new List(r, null);
                 case ReportItemType.Matrix:

@@ -66,6 +66,24 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void NewTableHoldsOneEmptyCellARowAndIsInsertedByCommand()
+        {
+            // The table wizard's start: a new table, one row in each section, one empty textbox to fill.
+            Table table = (Table)ReportItemFactory.CreateReportItem(TorriRa.BusinessLayer.Report.ReportItemType.Table);
+            table.Header.TableRows.Add(0, "0.25in");
+            table.Details.TableRows.Add(0, "0.25in");
+            Assert.Equal(1, table.TableColumns.Count);
+            Assert.Equal(string.Empty, ((Textbox)table.Details.TableRows[0].TableCells[0].ReportItem).Value.Source);
+
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            CommandManager commands = new CommandManager();
+            commands.DoCommand(ReportItemCommandFactory.Instance.CreateAddTableCommand(report.Body.ReportItems, 1, 1, 0.75, 3));
+            Assert.IsType<Table>(report.Body.ReportItems[2]);
+            commands.Undo();
+            Assert.Equal(2, report.Body.ReportItems.Count);
+        }
+
+        [Fact]
         public void NewCommandAfterUndoingPastTheSaveLeavesTheReportDirty()
         {
             Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
