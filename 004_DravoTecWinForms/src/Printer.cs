@@ -121,7 +121,17 @@ namespace DravoTec.WinForms
 			}
 			// A document that is replaced is disposed, so a caller must not keep using the old
 			// one.
-			set{ if(_Doc!=null) _Doc.Dispose(); _Doc = value; }
+			set{ if(_Doc!=null) _Doc.Dispose(); _Doc = value; if(_Doc!=null) AttachHandlers(_Doc); }
+		}
+
+		void AttachHandlers(PrintDocument doc)
+		{
+			doc.BeginPrint -= new PrintEventHandler(this.CBeginPrint);
+			doc.BeginPrint += new PrintEventHandler(this.CBeginPrint);
+			doc.EndPrint -= new PrintEventHandler(this.CEndPrint);
+			doc.EndPrint += new PrintEventHandler(this.CEndPrint);
+			doc.PrintPage -= new PrintPageEventHandler(this.CPrintPage);
+			doc.PrintPage += new PrintPageEventHandler(this.CPrintPage);
 		}
 		/// <summary>
 		/// Causes the Chart control to print all pages using the default document settings.
