@@ -203,7 +203,7 @@ namespace DravoTec.WinForms {
 				attributes.galleryTypeEx = this.GalleryTypeEx;
 				attributes.galleryType =  this.GalleryType;
 				attributes.typeProp = this.TypeProp;
-				attributes.galleryIndex = galleryIndex;
+				attributes.galleryIndex = GalleryIndex;
 			}
 			return ret;
 		}
