@@ -32,7 +32,10 @@ namespace DravoTec.WinForms
 
 			double val = m_scaleInfo.m_data.Y[m_currentSeries, m_currentPoint];
 			if (DataValues.IsHiddenValue(val))
+			{
+				m_currentPoint = currentPoint;
 				return;
+			}
 
 			Point labelOffset = m_labelOffset;
 			string text;
