@@ -317,11 +317,11 @@ namespace DravoTec.WinForms
                     else
                     {
                         bool extent;
-                        info.m_pLabel.GetTextExtent(m_gx, m_labelFont, false, out extent);
+                        labelSize = info.m_pLabel.GetTextExtent(m_gx, m_labelFont, false, out extent);
                     }
 
-                    // labelSize stays empty unless shared X data gives the point names, so in
-                    // every other case nothing is added.
+                    // labelSize stays empty unless point labels or shared X data give the point
+                    // names, so in every other case nothing is added.
                     info.m_szSizeLabel.Width += labelSize.Width;
                 }
 			}
