@@ -277,7 +277,7 @@ namespace DravoTec.WinForms
             Color shadowDark, shadowLight;
             DrawingHelpers.GetShadowColors(BackColorSafe, out shadowDark, out shadowLight);
             commandPaintFull.painterBack = this;
-            commandPaintFull.brushBack = new SolidBrush(Color.Red);
+            commandPaintFull.brushBack = new SolidBrush(BackColorSafe);
             commandPaintFull.penSeparatorDark = null;
             commandPaintFull.penSeparatorLight = null;
             commandPaintFull.fontText = Font;
@@ -743,7 +743,7 @@ namespace DravoTec.WinForms
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int Length
         {
-            get { return items.Length; }
+            get { return items == null ? 0 : items.Length; }
         }
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
