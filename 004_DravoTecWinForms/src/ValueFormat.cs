@@ -65,10 +65,11 @@ namespace DravoTec.WinForms
                 {
                     customFormat = null;
                     separatorIndex = -1;
+                    flags &= ~ValueFormatFlags.HasCustomFormat;
                 }
                 persist.Serialize("CustomFormat", ref customFormat);
-                // An empty loaded pattern leaves HasCustomFormat as it was, so a flag set before
-                // loading stays set.
+                // An empty loaded pattern leaves HasCustomFormat cleared, so the built-in pattern
+                // is rebuilt below.
                 if (!saving && !string.IsNullOrEmpty(customFormat))
                 {
                     flags |= ValueFormatFlags.HasCustomFormat;
@@ -103,11 +104,11 @@ namespace DravoTec.WinForms
 
         /// <summary>
         /// '_' stands for "no pattern", so a first pattern is always seen as a change of kind. An
-        /// empty customFormat would throw here.
+        /// empty customFormat also counts as no pattern.
         /// </summary>
         internal char FirstFormatChar()
         {
-            if (customFormat != null)
+            if (!string.IsNullOrEmpty(customFormat))
             {
                 return customFormat[0];
             }
@@ -123,6 +124,11 @@ namespace DravoTec.WinForms
             // A custom pattern set by the user is never overwritten by Format or Decimals changes.
             if ((this.flags & ValueFormatFlags.HasCustomFormat) != 0)
             {
+                // The labels are still redrawn, since the custom pattern itself may have changed.
+                if (repaint && ambient != null)
+                {
+                    ambient.Repaint(this.affectedMargins | RepaintFlags.Layout_Margins | RepaintFlags.Formats | RepaintFlags.Layout_Positions);
+                }
                 return;
             }
             // The first character is read before the pattern changes so a change of pattern kind
