@@ -273,8 +273,8 @@ namespace DravoTec.WinForms.Adornments
         }
 
         /// <summary>
-        /// The getter reads the first color while the setter writes the last one, so setting and
-        /// reading back do not round-trip.
+        /// The getter and the setter both use the first color, so setting and reading back
+        /// round-trip.
         /// </summary>
         Color IAdornment.Color
         {
@@ -284,7 +284,7 @@ namespace DravoTec.WinForms.Adornments
             }
             set
             {
-                this.colors_.ColorTo = value;
+                this.colors_.ColorFrom = value;
             }
         }
 
