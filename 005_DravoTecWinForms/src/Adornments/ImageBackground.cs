@@ -49,16 +49,13 @@ namespace DravoTec.WinForms.Adornments
 		}
 
 		void IPersistable.Serialize(bool bReading, IPersistBase ip) {
-			// The pixel format is cached from the current image before writing, so it matches the
-			// saved image.
-			if (!bReading) {
-				//save p.f.
-				pxf = (img == null) ? PixelFormat.Undefined : img.PixelFormat;
-			}
 			// Stretch is the default, matching the Mode property's DefaultValue.
 			imm = (ImageMode)ip.Serialize("Mode", imm, ImageMode.Stretch);
 			ip.Serialize("Image", ref this.img);
 			ip.Serialize("BackColor", ref this.clrBack);
+			// The pixel format is cached once the image is saved or loaded (despite its name,
+			// bReading is false when loading), so a loaded image gets its own format.
+			pxf = (img == null) ? PixelFormat.Undefined : img.PixelFormat;
 		}
 
 		void IDisposable.Dispose() {
@@ -98,9 +95,12 @@ namespace DravoTec.WinForms.Adornments
 
 		AdornmentFlags IAdornment.Draw(AdornmentItem item, IGraphicsEx gx, ref Rectangle rectClip, ref AdornmentInfo info, ref PaintInfo pi) {
 			Color color = info.clrBack;
-			if (color.IsEmpty) {
+			if (color.IsEmpty && info.host != null) {
 				//use ambient if not defined
 				color = ((IAmbientDisplay)info.host.FrameAmbient).GetElementColor(ElementColor.Frame);
+			}
+			if (color.IsEmpty) {
+				color = info.clrExternal;
 			}
 			// Without an image, the whole clip is filled with the backdrop colour.
 			if (this.img == null) {
