@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Data;
+using System.Drawing.Printing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -235,6 +236,40 @@ namespace TorriRa.Tests.WinFormsChart
             object[] hours = { 2d, 0.1d, 0d };
             compute.Invoke(scale, hours);
             Assert.Equal(1d, (double)hours[1]);
+        }
+
+        /// <summary>
+        /// Raises a document's print events the way PrintDocument.Print does on a machine with a
+        /// printer (Mono needs an installed one to print).
+        /// </summary>
+        class PageDocument : PrintDocument
+        {
+            internal void PrintOnePage(Graphics graphics, Rectangle margins)
+            {
+                OnBeginPrint(new PrintEventArgs());
+                OnPrintPage(new PrintPageEventArgs(graphics, margins, new Rectangle(0, 0, 850, 1100), new PageSettings()));
+                OnEndPrint(new PrintEventArgs());
+            }
+        }
+
+        [Fact]
+        public void AChartPrintsOnADocumentGivenToItsPrinter()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            PageDocument document = new PageDocument();
+            chart.Printer.Document = document;
+            using (Bitmap page = new Bitmap(850, 1100))
+            using (Graphics graphics = Graphics.FromImage(page))
+            {
+                graphics.Clear(Color.White);
+                document.PrintOnePage(graphics, new Rectangle(50, 50, 750, 1000));
+                int drawn = 0;
+                for (int y = 50; y < 1050; y += 4)
+                    for (int x = 50; x < 800; x += 4)
+                        if (page.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+                            drawn++;
+                Assert.True(drawn > 500, drawn + " pixels drawn");
+            }
         }
     }
 }
