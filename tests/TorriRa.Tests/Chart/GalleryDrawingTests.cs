@@ -135,6 +135,36 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void InvertedXAxisMirrorsTheBars()
+        {
+            DravoTec.WinForms.Chart inverted = NewChart(Gallery.Bar);
+            inverted.AxisX.Inverted = true;
+            using (Bitmap normal = ChartSetup.Draw(NewChart(Gallery.Bar)))
+            using (Bitmap mirrored = ChartSetup.Draw(inverted))
+            {
+                // The same bars stay on the scale, the first point now on the right, so the
+                // rising series weighs to the left.
+                double ratio = (double) Count(mirrored, Second) / Count(normal, Second);
+                Assert.InRange(ratio, 0.9, 1.1);
+                Assert.True(MeanX(mirrored, Second) < MeanX(normal, Second) - 20);
+            }
+        }
+
+        static double MeanX(Bitmap bitmap, Color color)
+        {
+            double sum = 0;
+            int count = 0;
+            for (int y = 0; y < bitmap.Height; y++)
+                for (int x = 0; x < bitmap.Width; x++)
+                    if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
+                    {
+                        sum += x;
+                        count++;
+                    }
+            return sum / count;
+        }
+
+        [Fact]
         public void AnAreaOfOnePointIsDrawn()
         {
             DravoTec.WinForms.Chart chart = ChartSetup.New(1, 1);
