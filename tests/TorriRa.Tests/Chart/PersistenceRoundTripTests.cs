@@ -54,6 +54,34 @@ namespace TorriRa.Tests.WinFormsChart
             Assert.True(RoundTrip(source, FileFormat.Xml).View3D.Enabled);
         }
 
+        [Fact]
+        public void ImportWithoutCustomFormatDropsTheOldOne()
+        {
+            DravoTec.WinForms.Chart source = NewChart();
+            source.AxisY.LabelsFormat.Decimals = 2;
+            MemoryStream stream = new MemoryStream();
+            source.Export(FileFormat.Xml, stream);
+            DravoTec.WinForms.Chart target = NewChart();
+            target.AxisY.LabelsFormat.CustomFormat = "0.0000";
+
+            target.Import(FileFormat.Xml, new MemoryStream(stream.ToArray()));
+
+            Assert.Equal("", target.AxisY.LabelsFormat.CustomFormat);
+            Assert.Equal(source.AxisY.LabelsFormat.FormatNumber(12.345), target.AxisY.LabelsFormat.FormatNumber(12.345));
+        }
+
+        [Fact]
+        public void ClearedCustomFormatGoesBackToTheDecimals()
+        {
+            ValueFormat format = NewChart().AxisY.LabelsFormat;
+            format.Decimals = 2;
+            format.CustomFormat = "0.0";
+
+            format.CustomFormat = "";
+
+            Assert.Equal(12.345.ToString("f2", format.Culture), format.FormatNumber(12.345));
+        }
+
         static void Handle(Printer printer, string handler, object args)
         {
             typeof(Printer).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(printer, new object[] { printer.Document, args });
