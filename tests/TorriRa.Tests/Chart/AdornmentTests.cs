@@ -1,0 +1,40 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using DravoTec.WinForms;
+using DravoTec.WinForms.Adornments;
+using Xunit;
+
+namespace TorriRa.Tests.WinFormsChart
+{
+    /// <summary>
+    /// The chart's background and border adornments.
+    /// </summary>
+    public class AdornmentTests
+    {
+        [Fact]
+        public void LoadedImageBackgroundFillsBehindItsClearPixels()
+        {
+            // Clear on the left half, blue on the right; saved and loaded with the chart, then drawn
+            // through its public Draw (no host), as LogoAdornment draws the background it covers.
+            Bitmap image = new Bitmap(20, 20, PixelFormat.Format32bppArgb);
+            using (Graphics g = Graphics.FromImage(image))
+                g.FillRectangle(Brushes.Blue, 10, 0, 10, 20);
+            DravoTec.WinForms.Chart source = ChartSetup.Quarters();
+            source.PlotAreaBackground = new ImageBackground(image);
+            MemoryStream stream = new MemoryStream();
+            source.Export(FileFormat.Binary, stream);
+            DravoTec.WinForms.Chart target = ChartSetup.New(3, 5);
+            target.Import(FileFormat.Binary, new MemoryStream(stream.ToArray()));
+
+            using (Bitmap bitmap = new Bitmap(200, 100))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                target.PlotAreaBackground.Draw(g, new Rectangle(0, 0, 200, 100), Color.Lime);
+                Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(50, 50).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(150, 50).ToArgb());
+            }
+        }
+    }
+}
