@@ -240,8 +240,10 @@ namespace DravoTec.WinForms
 
 		static object SerializeValue(IPersistBase persist, string name, object value)
 		{
+			// When writing, only values set here come this far; each default differs from the
+			// value, since the XML writer leaves out a value equal to its default.
 			if (value is Enum)
-				return persist.Serialize(name, (Enum) value, (Enum) value);
+				return persist.Serialize(name, (Enum) value, null);
 			if (value is Color)
 			{
 				Color color = (Color) value;
@@ -251,7 +253,7 @@ namespace DravoTec.WinForms
 			if (value is short)
 			{
 				short number = (short) value;
-				persist.Serialize(name, ref number, number);
+				persist.Serialize(name, ref number, (short) ~number);
 				return number;
 			}
 			if (value is bool)
