@@ -55,6 +55,20 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void XmlKeepsASeriesOwnGallery()
+        {
+            DravoTec.WinForms.Chart source = NewChart();
+            source.Data.Series = 3;
+            source.Gallery = Gallery.Bar;
+            source.Series[1].Gallery = Gallery.Lines;
+
+            DravoTec.WinForms.Chart target = RoundTrip(source, FileFormat.Xml);
+
+            Assert.Equal(Gallery.Bar, target.Series[0].Gallery);
+            Assert.Equal(Gallery.Lines, target.Series[1].Gallery);
+        }
+
+        [Fact]
         public void ImportWithoutCustomFormatDropsTheOldOne()
         {
             DravoTec.WinForms.Chart source = NewChart();
