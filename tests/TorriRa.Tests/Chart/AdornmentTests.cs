@@ -36,5 +36,28 @@ namespace TorriRa.Tests.WinFormsChart
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(150, 50).ToArgb());
             }
         }
+
+        [Fact]
+        public void SolidPlotAreaBackgroundShowsOnScreen()
+        {
+            // A solid gradient, as the designer makes from an RDL background colour: its Draw says
+            // it painted the area itself, so the plain fill must not cover it.
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            chart.PlotAreaBackground = new GradientBackground(GradientType.Horizontal) { ColorFrom = Color.Yellow, ColorTo = Color.Yellow };
+            int yellow = 0;
+            ChartSetup.Shown(chart, chart.Size, () =>
+            {
+                using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                        g.CopyFromScreen(chart.PointToScreen(Point.Empty), Point.Empty, chart.Size);
+                    for (int x = 0; x < bitmap.Width; x++)
+                        for (int y = 0; y < bitmap.Height; y++)
+                            if (bitmap.GetPixel(x, y).ToArgb() == Color.Yellow.ToArgb())
+                                yellow++;
+                }
+            });
+            Assert.True(yellow > 20000, yellow + " yellow pixels on screen");
+        }
     }
 }
