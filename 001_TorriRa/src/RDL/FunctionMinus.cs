@@ -38,10 +38,14 @@ namespace TorriRa.RDL
 
 			double d=0;
 			int i = 65536;
-			// Two Int32 values subtract as integers and return Int32.
+			// Two Int32 values subtract as integers and return Int32 (a difference beyond Int32 as a
+			// Double).
 			if (lhs is Int32 && rhs is Int32)
 			{
-				return Convert.ToInt32(lhs) - Convert.ToInt32(rhs);
+				long difference = (long) Convert.ToInt32(lhs) - Convert.ToInt32(rhs);
+				if (difference >= Int32.MinValue && difference <= Int32.MaxValue)
+					return (Int32) difference;
+				return (double) difference;
 			}
 
 			// Two dates subtract to a TimeSpan.

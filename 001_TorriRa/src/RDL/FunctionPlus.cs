@@ -41,10 +41,15 @@ namespace TorriRa.RDL
 
 			double d=0;
 			int k = 65536;
-			// Two Int32 values add as integers; whole double sums also come back as Int32, so 1.5
-			// + 1.5 gives 3.
+			// Two Int32 values add as integers (a sum beyond Int32 as a Double); whole double sums
+			// also come back as Int32, so 1.5 + 1.5 gives 3.
 			if (lhs is Int32 && rhs is Int32)
-				return Convert.ToInt32(lhs) + Convert.ToInt32(rhs);
+			{
+				long sum = (long) Convert.ToInt32(lhs) + Convert.ToInt32(rhs);
+				if (sum >= Int32.MinValue && sum <= Int32.MaxValue)
+					return (Int32) sum;
+				return (double) sum;
+			}
 
 			d = Lhs.EvaluateDouble() + Rhs.EvaluateDouble();
 			if (Math.Abs(d) < double.MaxValue / (k))

@@ -92,6 +92,8 @@ namespace TorriRa.Tests.Core
         [Theory]
         [InlineData("=50000 * 50000")]
         [InlineData("=CDec(50000 * 100000) / CDec(2)")]
+        [InlineData("=2000000000 + 500000000")]
+        [InlineData("=500000000 - (0 - 2000000000)")]
         public void ResultBeyondInt32KeepsItsValue(string source)
         {
             Assert.Equal(2500000000.0, System.Convert.ToDouble(InBody(new Report(), source).Evaluate()));
