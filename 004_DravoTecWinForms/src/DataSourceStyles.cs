@@ -2,15 +2,16 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	[Flags]
 	public enum DataSourceStyles
 	{
-		RewindBeforeReading = 0,
-		Transpose = 1,
-		KeepScale = 2,
-		KeepLabels = 3,
-		KeepSeriesLegend = 4,
-		ReadXValues = 5,
-		ReadYFromValues = 6,
-		DatesAsLabels = 7,
+		RewindBeforeReading = 1,
+		Transpose = 2,
+		KeepScale = 4,
+		KeepLabels = 8,
+		KeepSeriesLegend = 16,
+		ReadXValues = 32,
+		ReadYFromValues = 64,
+		DatesAsLabels = 128,
 	}
 }

@@ -169,6 +169,22 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void BindingATableWithKeepScaleStillReadsItsLabels()
+        {
+            DravoTec.WinForms.Chart chart = NewChart();
+            chart.DataSourceSettings.Style = DataSourceStyles.RewindBeforeReading | DataSourceStyles.KeepScale;
+            DataTable table = new DataTable("Sales");
+            table.Columns.Add("Month", typeof(string));
+            table.Columns.Add("Sales", typeof(double));
+            table.Rows.Add("Jan", 10.5);
+            table.Rows.Add("Feb", 20d);
+
+            chart.DataSourceSettings.DataSource = table;
+
+            Assert.Equal("Feb", chart.AxisX.Labels[1]);
+        }
+
+        [Fact]
         public void AChartLaysOutAgainAfterAFileFailsToImport()
         {
             DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
