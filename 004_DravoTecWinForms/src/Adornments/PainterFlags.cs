@@ -2,11 +2,12 @@ using System;
 
 namespace DravoTec.WinForms.Adornments
 {
+	[Flags]
 	public enum PainterFlags
 	{
-		InternalRectObj = 0,
-		BorderColor = 1,
-		GradientList = 2,
-		MaskScale = 3,
+		InternalRectObj = 1,
+		BorderColor = 2,
+		GradientList = 4,
+		MaskScale = 8,
 	}
 }
