@@ -2,12 +2,14 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	// Menu items cast System.Windows.Forms.DrawItemState to this type, so the shared bits keep its values.
+	[Flags]
 	public enum DrawItemCmdState
 	{
-		Disabled = 0,
-		ComboBoxEdit = 1,
-		Selected = 2,
-		Default = 3,
-		Toolbar = 4,
+		Disabled = 4,
+		ComboBoxEdit = 0x1000,
+		Selected = 1,
+		Default = 0x20,
+		Toolbar = 0x2000,
 	}
 }
