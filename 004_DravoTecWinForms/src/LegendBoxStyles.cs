@@ -2,11 +2,12 @@ using System;
 
 namespace DravoTec.WinForms
 {
+	[Flags]
 	public enum LegendBoxStyles
 	{
-		ShowMenu = 0,
-		Wordbreak = 1,
-		HidePartial = 2,
-		RightAlign = 3,
+		ShowMenu = 1,
+		Wordbreak = 2,
+		HidePartial = 4,
+		RightAlign = 8,
 	}
 }
