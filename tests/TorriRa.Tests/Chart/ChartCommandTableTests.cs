@@ -141,5 +141,28 @@ namespace TorriRa.Tests.WinFormsChart
             IUIObject series = SeriesAt(chart);
             Assert.True(Item(Menu(chart, series.GetCommandMenu(), series), "Gallery").Enabled);
         }
+
+        [Fact]
+        public void TheMenuItemUnderTheMouseIsDrawnHighlighted()
+        {
+            // Windows Forms hands a menu item its DrawItemState, which the chart reads as a DrawItemCmdState.
+            DravoTec.WinForms.Chart chart = NewChart();
+            MenuItem item = Menu(chart, (int)CommandId.Gallery - 29440, null).MenuItems[0];
+            MethodInfo draw = item.GetType().GetMethod("OnDrawItem", BindingFlags.Instance | BindingFlags.NonPublic);
+            Func<DrawItemState, Bitmap> drawn = state =>
+            {
+                Bitmap bitmap = new Bitmap(120, 24);
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    draw.Invoke(item, new object[] { new DrawItemEventArgs(g, SystemFonts.MenuFont, new Rectangle(0, 0, 120, 24), 0, state) });
+                return bitmap;
+            };
+            int changed = 0;
+            using (Bitmap plain = drawn(DrawItemState.None))
+            using (Bitmap selected = drawn(DrawItemState.Selected))
+                for (int y = 0; y < 24; y++)
+                    for (int x = 0; x < 120; x++)
+                        changed += plain.GetPixel(x, y) == selected.GetPixel(x, y) ? 0 : 1;
+            Assert.NotEqual(0, changed);
+        }
     }
 }

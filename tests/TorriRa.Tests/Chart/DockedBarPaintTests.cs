@@ -110,5 +110,39 @@ namespace TorriRa.Tests.WinFormsChart
                     Assert.NotEqual(0, Count(image, new Rectangle(0, 0, image.Width, window.Height), drawn));
             }
         }
+
+        [Fact]
+        public void ToolBarDockedAtTheSideStillShowsItsImages()
+        {
+            DravoTec.WinForms.Chart chart = NewChart(4);
+            chart.ToolBar.Visible = true;
+            using (Form form = Show(chart))
+            {
+                chart.ToolBar.Dock = DockArea.Left;
+                Application.DoEvents();
+                Assert.True(chart.ToolBar.ShowImages);
+            }
+        }
+
+        [Fact]
+        public void LegendWithWordbreakAndHidePartialStaysLeftToRight()
+        {
+            // The first series' marker (blue) comes before its name (dark text), as without styles.
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            chart.LegendBox.Visible = true;
+            chart.LegendBox.Style = LegendBoxStyles.Wordbreak | LegendBoxStyles.HidePartial;
+            using (Bitmap image = ChartSetup.Draw(chart))
+            {
+                int marker = int.MaxValue, text = int.MaxValue;
+                for (int x = image.Width - 1; x >= image.Width / 2 + 110; x--)
+                    for (int y = 0; y < image.Height; y++)
+                    {
+                        Color c = image.GetPixel(x, y);
+                        if (c.B > c.R + 60 && c.B > 150) marker = x;
+                        if (Dark(c)) text = x;
+                    }
+                Assert.True(marker < text, "marker at x " + marker + ", text at x " + text);
+            }
+        }
     }
 }

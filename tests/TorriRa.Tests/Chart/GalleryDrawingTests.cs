@@ -184,5 +184,24 @@ namespace TorriRa.Tests.WinFormsChart
                     }
             Assert.True(red > 100);
         }
+
+        [Fact]
+        public void ALineComingDownFromAboveTheAxisIsClippedAtThePlotTop()
+        {
+            DravoTec.WinForms.Chart chart = NewChart(Gallery.Lines);
+            for (int p = 0; p < 4; p++)
+                chart.Data.Y[1, p] = 10 - 2 * p;
+            chart.AxisY.Min = 0;
+            chart.AxisY.Max = 6;
+            using (Bitmap image = ChartSetup.Draw(chart))
+            {
+                int top = chart.AxisY.ValueToPixel(6), above = 0;
+                for (int y = 0; y < top - 8; y++)
+                    for (int x = 0; x < image.Width; x++)
+                        if (image.GetPixel(x, y).ToArgb() == Second.ToArgb())
+                            above++;
+                Assert.True(above == 0, above + " pixels of the second series above the plot top at y " + top);
+            }
+        }
     }
 }
