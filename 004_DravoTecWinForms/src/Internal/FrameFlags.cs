@@ -2,9 +2,10 @@ using System;
 
 namespace DravoTec.WinForms.Internal
 {
+	[Flags]
 	public enum FrameFlags
 	{
-		FullBorder = 0,
+		FullBorder = 8,
 		HasSize = 1,
 		LayoutPending = 2,
 		DoesPartialBorder = 4,
