@@ -685,7 +685,7 @@ namespace DravoTec.WinForms
 			// Client and Borders make the bars (legend, titles, tool bar) paint their contents
 			// into the image too.
 			const PaintBar paintBar = PaintBar.Export | PaintBar.Chart | PaintBar.Legends | PaintBar.Background
-				| PaintBar.Border | PaintBar.PaintContents | PaintBar.Client | PaintBar.ClientBasic | PaintBar.Borders;
+				| PaintBar.Border | PaintBar.PaintContents | PaintBar.Client | PaintBar.ClientBasic | PaintBar.Borders | PaintBar.BackSurface;
 			LayoutFlag layoutPaint, layoutReset;
 			frame.BeginPaint(gx, ref rect, paintBar, out layoutPaint, out layoutReset);
 			scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale;
