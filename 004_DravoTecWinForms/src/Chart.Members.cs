@@ -480,7 +480,7 @@ namespace DravoTec.WinForms
 			try
 			{
 				if (!ignoreBackground)
-					painter.PaintBarAdornment(paintBar, plotAreaBackground, true, Point.Empty);
+					painter.PaintBarAdornment(paintBar, frame.Background, true, Point.Empty);
 				bool axes = (scaleInfo.m_dwTypeProp & GalleryProp.Axis) != 0;
 				Rectangle[] margins = scaleInfo.GetMarginsArray();
 				const AxisPaint Parts = AxisPaint.Axis | AxisPaint.Grid | AxisPaint.Labels | AxisPaint.Title | AxisPaint.CustomGrid;
