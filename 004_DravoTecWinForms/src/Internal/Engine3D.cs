@@ -152,8 +152,7 @@ namespace DravoTec.WinForms.Internal
 
 		public void EraseBkgnd(IGraphicsEx gx, Color color)
 		{
-			using (Brush brush = new SolidBrush(color))
-				gx.FillRectangle(brush, Rectangle.FromLTRB(viewRect.left, viewRect.top, viewRect.right, viewRect.bottom));
+			// Drawn straight on the graphics, with no buffer of its own: the caller has just painted the background.
 		}
 
 		public void SelectColor(IGraphicsEx gx, Brush brush, Color color, BorderEffect effect)
