@@ -59,5 +59,20 @@ namespace TorriRa.Tests.WinFormsChart
             });
             Assert.True(yellow > 20000, yellow + " yellow pixels on screen");
         }
+
+        [Fact]
+        public void SolidPlotAreaBackgroundShowsInExport()
+        {
+            // The bitmap export fills the plot area with its background, as the screen does.
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            chart.PlotAreaBackground = new GradientBackground(GradientType.Horizontal) { ColorFrom = Color.Yellow, ColorTo = Color.Yellow };
+            int yellow = 0;
+            using (Bitmap bitmap = ChartSetup.Draw(chart))
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                        if (bitmap.GetPixel(x, y).ToArgb() == Color.Yellow.ToArgb())
+                            yellow++;
+            Assert.True(yellow > 20000, yellow + " yellow pixels in the exported bitmap");
+        }
     }
 }
