@@ -214,9 +214,9 @@ namespace DravoTec.WinForms
 
 				// check if the point is out of the Y range
 				if (m_dValue + tolerance < m_minY)
-					o = o | (m_axisY.PixelsPerUnit < 0 ? Outside.Up : Outside.Down);
-				if (m_dValue > m_maxY + tolerance)
 					o = o | (m_axisY.PixelsPerUnit < 0 ? Outside.Down : Outside.Up);
+				if (m_dValue > m_maxY + tolerance)
+					o = o | (m_axisY.PixelsPerUnit < 0 ? Outside.Up : Outside.Down);
 
 				// check if the point is out of the X range
 				if (m_scaleInfo.m_bUseXData) {

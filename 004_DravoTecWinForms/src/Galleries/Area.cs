@@ -134,24 +134,21 @@ namespace DravoTec.WinForms.Galleries
 					PaintSegment(pmb, state.X, state.Y, x, y, state.ZeroY, zeroY, face);
 				}
 			}
-			// Missing values do not update the state, so the next real point joins to the last
-			// real one.
-			if(pmb.m_dValue != double.MaxValue)
+			// Clip points (m_dValue is double.MaxValue) update the state too, so the next piece starts
+			// where the line crosses the plot edge.
+			if(pmb.m_hidden)
+				state.Highlighted = true;
+			else
 			{
-				if(pmb.m_hidden)
-					state.Highlighted = true;
-				else
-				{
-					state.X = x;
-					state.Y = y;
-					state.ZeroY = zeroY;
-					state.Value = pmb.m_dValue;
-					state.HasValue = true;
-					state.Highlighted = false;
-				}
-				state.PrevHidden = state.Hidden;
-				state.Hidden = pmb.m_hidden;
+				state.X = x;
+				state.Y = y;
+				state.ZeroY = zeroY;
+				state.Value = pmb.m_dValue;
+				state.HasValue = true;
+				state.Highlighted = false;
 			}
+			state.PrevHidden = state.Hidden;
+			state.Hidden = pmb.m_hidden;
 			// Per-series mode steps across series first; otherwise it steps along points.
 			if(perSeries)
 			{
