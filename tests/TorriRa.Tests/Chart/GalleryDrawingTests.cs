@@ -203,5 +203,25 @@ namespace TorriRa.Tests.WinFormsChart
                 Assert.True(above == 0, above + " pixels of the second series above the plot top at y " + top);
             }
         }
+
+        [Fact]
+        public void ALineGoingUpOutOfTheAxisIsDrawnUpToThePlotTop()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            chart.Series[2].Color = Second;
+            chart.Gallery = Gallery.Lines;
+            chart.AxisY.Min = 0;
+            chart.AxisY.Max = 30;
+            using (Bitmap image = ChartSetup.Draw(chart))
+            {
+                // Gamma rises from 5 at point 2 to 45 at point 3 and crosses 30 at about x 2.6.
+                int top = chart.AxisY.ValueToPixel(30), near = 0;
+                for (int y = top; y < top + 10; y++)
+                    for (int x = chart.AxisX.ValueToPixel(2) + 1; x < chart.AxisX.ValueToPixel(3); x++)
+                        if (image.GetPixel(x, y).ToArgb() == Second.ToArgb())
+                            near++;
+                Assert.True(near > 0, "no pixels of Gamma just below the plot top at y " + top + " between points 2 and 3");
+            }
+        }
     }
 }
