@@ -25,7 +25,7 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         /// <summary>
-        /// A chart of three series by five points with the values: Alpha rises, Beta falls,
+        /// A chart of three series by five points: Alpha rises, Beta falls,
         /// Gamma zigzags.
         /// </summary>
         internal static DravoTec.WinForms.Chart Quarters()

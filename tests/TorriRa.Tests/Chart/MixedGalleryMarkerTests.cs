@@ -9,7 +9,7 @@ namespace TorriRa.Tests.WinFormsChart
     /// </summary>
     public class MixedGalleryMarkerTests
     {
-        /// <summary>Bars of the data, the first series in the given gallery; no legend.</summary>
+        /// <summary>Bars of the Quarters data, the first series in the given gallery; no legend.</summary>
         static Bitmap DrawBarsWithFirst(Gallery gallery, MarkerShape shape)
         {
             DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
