@@ -77,25 +77,25 @@ namespace TorriRa.Sdk.Commands
       // All types of the RDL objects
       //
       public readonly string
-          RDL_NODE_TYPE_CHART = ((Constants.RdlObjectType)Constants.RdlObjectType.Chart).ToString().ToLower();
+          RDL_NODE_TYPE_CHART = Constants.RdlObjectType.Chart.ToString().ToLower();
       /// <summary>
       /// Each name is the enum member's text in lower case, so renaming an enum member changes
       /// which XML node names are recognized.
       /// </summary>
       public readonly string
-          RDL_NODE_TYPE_EMBEDDED_IMAGE = ((Constants.RdlObjectType)Constants.RdlObjectType.EmbeddedImage).ToString().ToLower();
+          RDL_NODE_TYPE_EMBEDDED_IMAGE = Constants.RdlObjectType.EmbeddedImage.ToString().ToLower();
       public readonly string
-          RDL_NODE_TYPE_LINE = ((Constants.RdlObjectType)Constants.RdlObjectType.Line).ToString().ToLower();
+          RDL_NODE_TYPE_LINE = Constants.RdlObjectType.Line.ToString().ToLower();
       public readonly string
-          RDL_NODE_TYPE_LIST = ((Constants.RdlObjectType)Constants.RdlObjectType.List).ToString().ToLower();
+          RDL_NODE_TYPE_LIST = Constants.RdlObjectType.List.ToString().ToLower();
       public readonly string
-          RDL_NODE_TYPE_MATRIX = ((Constants.RdlObjectType)Constants.RdlObjectType.Matrix).ToString().ToLower();
+          RDL_NODE_TYPE_MATRIX = Constants.RdlObjectType.Matrix.ToString().ToLower();
       public readonly string
-          RDL_NODE_TYPE_RECTANGLE = ((Constants.RdlObjectType)Constants.RdlObjectType.Rectangle).ToString().ToLower();
+          RDL_NODE_TYPE_RECTANGLE = Constants.RdlObjectType.Rectangle.ToString().ToLower();
       public readonly string
-          RDL_NODE_TYPE_TABLE = ((Constants.RdlObjectType)Constants.RdlObjectType.Table).ToString().ToLower();
+          RDL_NODE_TYPE_TABLE = Constants.RdlObjectType.Table.ToString().ToLower();
       public readonly string
-          RDL_NODE_TYPE_TEXTBOX = ((Constants.RdlObjectType)Constants.RdlObjectType.TextBox).ToString().ToLower();
+          RDL_NODE_TYPE_TEXTBOX = Constants.RdlObjectType.TextBox.ToString().ToLower();
 
       /// <summary>
       /// The single shared instance is created once, when the type's static fields are initialized.
