@@ -16,7 +16,7 @@ namespace TorriRa.Sdk.Commands
         /// </summary>
         public static IUndoableCommand CreateCommand(List<ReportItem> items, Report report)
         {
-            return CreateCommand(items, report, (IReportItemContainer)report.Body);
+            return CreateCommand(items, report, report.Body);
         }
 
         public static IUndoableCommand CreateCommand(List<ReportItem> items, Report report, IReportItemContainer container)
@@ -37,7 +37,7 @@ namespace TorriRa.Sdk.Commands
                 {
                     if (NextParent is IRdlGrouping)
                     {
-                        parentGrouping = NextParent as ReportItem;
+                        parentGrouping = NextParent;
                     }
                     // ParentElement is taken twice per step, so each item's container is assumed
                     // to sit one element below the owning report item.
