@@ -94,9 +94,9 @@ namespace TorriRa.Sdk.Commands
             // This call inserts at the target index itself, so the base Execute finds it already
             // in place and does not move it.
             ColumnGrouping theColumnGrouping = Matrix.ColumnGroupings.InsertDynamicColumn(TargetIndex, Size, _GroupingName, _GroupExpression);
-            Textbox subtotalTextbox = (Textbox)theColumnGrouping.DynamicColumns.ReportItem;
-            // The subtotal textbox shows the group expression's text as a string-typed expression.
-            subtotalTextbox.Value.SetSourceAndValidate(ExpressionFactory.CreateExpression(_GroupExpression.ToString(), BusinessLayer.Report.ExpressionType.String).Source);
+            Textbox groupingTextbox = (Textbox)theColumnGrouping.DynamicColumns.ReportItem;
+            // The grouping textbox shows the group expression's text as a string-typed expression.
+            groupingTextbox.Value.SetSourceAndValidate(ExpressionFactory.CreateExpression(_GroupExpression.ToString(), BusinessLayer.Report.ExpressionType.String).Source);
             return theColumnGrouping;
         }
     }
