@@ -85,14 +85,14 @@ namespace TorriRa.Sdk.Commands
         public BorderWidthChangeCommand(Style item, Border border, string newBorderWidth)
             : this(item)
         {
-            Style _Style = item;
+            Style style = item;
 
             // Start from the current widths so that sides not chosen below keep their value.
-            _newBorderWidthDefault = _Style.BorderWidth.Default.Source;
-            _newBorderWidthTop = _Style.BorderWidth.Top.Source;
-            _newBorderWidthBottom = _Style.BorderWidth.Bottom.Source;
-            _newBorderWidthLeft = _Style.BorderWidth.Left.Source;
-            _newBorderWidthRight = _Style.BorderWidth.Right.Source;
+            _newBorderWidthDefault = style.BorderWidth.Default.Source;
+            _newBorderWidthTop = style.BorderWidth.Top.Source;
+            _newBorderWidthBottom = style.BorderWidth.Bottom.Source;
+            _newBorderWidthLeft = style.BorderWidth.Left.Source;
+            _newBorderWidthRight = style.BorderWidth.Right.Source;
 
             switch (border)
             {
