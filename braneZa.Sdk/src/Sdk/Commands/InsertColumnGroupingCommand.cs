@@ -115,8 +115,7 @@ namespace TorriRa.Sdk.Commands
         {
             // The target index is not passed here. The base Execute moves the new grouping to the
             // target index if it landed elsewhere.
-            ColumnGrouping theColumnGrouping = Matrix.ColumnGroupings.InsertStaticColumn(Size);
-            return theColumnGrouping;
+            return Matrix.ColumnGroupings.InsertStaticColumn(Size);
         }
     }
 }

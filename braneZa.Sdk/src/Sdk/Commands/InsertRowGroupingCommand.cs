@@ -113,8 +113,7 @@ namespace TorriRa.Sdk.Commands
         {
             // Created without an index. The base Execute relocates it to the target index when
             // needed.
-            RowGrouping theRowGrouping =  Matrix.RowGroupings.InsertStaticRows(Size);
-            return theRowGrouping;
+            return Matrix.RowGroupings.InsertStaticRows(Size);
         }
     }
 }

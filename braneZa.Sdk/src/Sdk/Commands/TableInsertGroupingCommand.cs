@@ -44,8 +44,7 @@ namespace TorriRa.Sdk.Commands
       {
         return _ExistingTableGroup;
       }
-      TableGroup newGroup = _TableGroups.Add(_GroupingName, _GroupingExpr);
-      return newGroup;
+      return _TableGroups.Add(_GroupingName, _GroupingExpr);
     }
 
     protected override ReportLinkCollection<TableGroup> ItemList
