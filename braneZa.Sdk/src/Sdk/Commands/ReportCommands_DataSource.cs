@@ -167,10 +167,10 @@ namespace TorriRa.Sdk.Commands
         /// </summary>
         private bool? _oldValue;
 
-        public DataSourceTransactionChangeCommand(DataSource dataSource, bool transactionType)
+        public DataSourceTransactionChangeCommand(DataSource dataSource, bool transaction)
         {
             _dataSource = dataSource;
-            _newValue = transactionType;
+            _newValue = transaction;
         }
 
         #region IUndoableCommand Members
