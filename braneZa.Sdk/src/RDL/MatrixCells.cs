@@ -37,8 +37,8 @@ namespace TorriRa.RDL {
         /// DeepClone fills it from this collection.
         /// </summary>
         internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink) {
-            MatrixCells newTablixCells = new MatrixCells(Report.ReportForClone, parentLink);
-            return DeepClone(newTablixCells);
+            MatrixCells newMatrixCells = new MatrixCells(Report.ReportForClone, parentLink);
+            return DeepClone(newMatrixCells);
         }
     }
     /// <summary>
@@ -167,9 +167,9 @@ namespace TorriRa.RDL {
         }
         internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink) {
             // The temporary "0 pt" width is replaced at once by the cloned width through Import.
-            MatrixColumn newTablixColumns = new MatrixColumn(Report.ReportForClone, parentLink, "0 pt");
-            newTablixColumns.Width.Import((RDLSize)this._Width.Clone());
-            return newTablixColumns;
+            MatrixColumn newMatrixColumn = new MatrixColumn(Report.ReportForClone, parentLink, "0 pt");
+            newMatrixColumn.Width.Import((RDLSize)this._Width.Clone());
+            return newMatrixColumn;
         }
     }
     /// <summary>
@@ -214,8 +214,8 @@ namespace TorriRa.RDL {
             }
         }
         internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink) {
-            MatrixColumns newTablixColumns = new MatrixColumns(Report.ReportForClone, (ReportLink)parentLink);
-            return DeepClone(newTablixColumns);
+            MatrixColumns newMatrixColumns = new MatrixColumns(Report.ReportForClone, (ReportLink)parentLink);
+            return DeepClone(newMatrixColumns);
         }
     }
     /// <summary>
@@ -387,12 +387,12 @@ namespace TorriRa.RDL {
         internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink) {
             DEBUGConstraint();
 
-            MatrixRow newTablixRow = new MatrixRow(Report.ReportForClone, parentLink, "0 pt");
-            newTablixRow.Height.Import((RDLSize)this._Height.Clone());
+            MatrixRow newMatrixRow = new MatrixRow(Report.ReportForClone, parentLink, "0 pt");
+            newMatrixRow.Height.Import((RDLSize)this._Height.Clone());
             
-            newTablixRow._MatrixCells = (MatrixCells)this._MatrixCells.Clone(newTablixRow);
+            newMatrixRow._MatrixCells = (MatrixCells)this._MatrixCells.Clone(newMatrixRow);
             
-            return newTablixRow;
+            return newMatrixRow;
         }
 
         internal override void UpdateOwner(Report ownerReport) {
@@ -458,8 +458,8 @@ namespace TorriRa.RDL {
             }
         }
         internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink) {
-            MatrixRows newTablixRows = new MatrixRows(Report.ReportForClone, (ReportLink)parentLink);
-            return DeepClone(newTablixRows);
+            MatrixRows newMatrixRows = new MatrixRows(Report.ReportForClone, (ReportLink)parentLink);
+            return DeepClone(newMatrixRows);
         }
     }
     /// <summary>
@@ -866,8 +866,8 @@ namespace TorriRa.RDL {
             return p;
         }
         internal override object Clone(TorriRa.BusinessLayer.Report.IReportLink parentLink) {
-            Parameters newTablixColumns = new Parameters(Report.ReportForClone, (ReportLink)parentLink);
-            return DeepClone(newTablixColumns);
+            Parameters newParameters = new Parameters(Report.ReportForClone, (ReportLink)parentLink);
+            return DeepClone(newParameters);
         }
     }
 }
