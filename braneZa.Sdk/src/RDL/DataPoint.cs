@@ -217,7 +217,7 @@ namespace TorriRa.RDL
             }
             if (this.DataElementOutput != DataElementOutputNormal.Output)
             {
-                rdlWriter.WriteElementString("DataElementOutput", RDLUtil.ToString((object)this.DataElementOutput));
+                rdlWriter.WriteElementString("DataElementOutput", RDLUtil.ToString(this.DataElementOutput));
             }
         }
 

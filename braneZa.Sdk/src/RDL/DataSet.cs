@@ -56,7 +56,7 @@ namespace TorriRa.RDL
         /// <param name="commandText">the SQL Statment used to retrieve the Dataset from the dataSource</param>
         /// <param name="commandType">most commands Types are Text - we do not really support these other types for ReporttEngine created DataSets.</param>
         public DataSet(Report r,IReportLink p,string displayname, string name, string dataSourceName, string commandText, System.Data.CommandType commandType)
-            : this(r, p, (XmlNode)null)
+            : this(r, p, null)
         {
             Name = RDLUtil.convertToClsComplaintName(name);
             if (!string.IsNullOrEmpty(dataSourceName))

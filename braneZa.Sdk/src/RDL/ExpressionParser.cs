@@ -710,7 +710,7 @@ namespace TorriRa.RDL {
 					} catch (KeyNotFoundException) {					
 						RDLExceptionHelper.WriteFieldNotFound("ReportItem", methodName, curToken.StartColumn, curToken.EndCol);
 					}
-					result = (IInternalExpression) new FunctionTextbox((Textbox) textbox);
+					result = new FunctionTextbox(textbox);
 					_ObjectDependencyList.Add(new ObjectDependency(ReportElementType.ReportItem, methodName, _DefaultScope));
 					return true;
 				} // case ReportItems
@@ -1281,7 +1281,7 @@ namespace TorriRa.RDL {
 					if (_Container is Body || _Container is PageFooter || _Container is PageHeader) 
 						RDLExceptionHelper.WriteNothingNotAllowed(scopeChoice, olderToken.StartColumn, (short) (olderToken.EndCol-2));
 					else 
-						scopeParm = (string)"Nothing";
+						scopeParm = "Nothing";
 				}
 			}
 			if(scopeParm == null) {
@@ -1366,7 +1366,7 @@ namespace TorriRa.RDL {
 									&& aggrFunction.ToLower() != "level") {
 									RDLExceptionHelper.WriteNothingNotAllowed(scopeChoice, olderToken.StartColumn, (short) (olderToken.EndCol-2));
 								} else {
-									scopeParm = (string)"Nothing";
+									scopeParm = "Nothing";
 								}
 							}
 						}

@@ -199,7 +199,7 @@ namespace TorriRa.RDL
 					if (currentKey != null && !SameValues(currentKey, GroupKey(group, ds, row)))
 						continue;
 					ds.DataRow = row;
-					values.Add(_Expr == null ? (object) row : _Expr.Evaluate());
+					values.Add(_Expr == null ? row : _Expr.Evaluate());
 					if (toCurrentRow && row == current)
 						break;
 				}

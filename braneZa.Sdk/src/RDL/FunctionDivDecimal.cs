@@ -52,7 +52,7 @@ namespace TorriRa.RDL
 			d = Lhs.EvaluateDecimal() / Rhs.EvaluateDecimal();
 
 			// The bound keeps d times TowToThePowerof16 inside decimal range.
-			if (Math.Abs(d) < decimal.MaxValue / ((decimal) TowToThePowerof16))
+			if (Math.Abs(d) < decimal.MaxValue / TowToThePowerof16)
 			{
 				decimal k = 
 					Math.Abs(decimal.Truncate(d) * TowToThePowerof16 - 
@@ -60,7 +60,7 @@ namespace TorriRa.RDL
 
 				// A fractional part smaller than 1 / TowToThePowerof16 is truncated away.
 				if (k < 1 && k > 0)
-					d = (decimal) (decimal.Truncate(d) * TowToThePowerof16 / TowToThePowerof16);
+					d = decimal.Truncate(d) * TowToThePowerof16 / TowToThePowerof16;
 				// A whole quotient comes back as Int32 rather than decimal, so 8 / 4 gives 2.
 				if (d == decimal.Truncate(d) && d >= Int32.MinValue && d <= Int32.MaxValue)
 					return (Int32) d;

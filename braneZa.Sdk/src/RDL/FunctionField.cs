@@ -127,7 +127,7 @@ namespace TorriRa.RDL
 			switch (TypeCode())
 			{
 				case System.TypeCode.Int32:
-					return (Int32) 1;
+					return 1;
 				case System.TypeCode.Double:
 					return (Double) 1;
 				case System.TypeCode.Decimal:
@@ -135,9 +135,9 @@ namespace TorriRa.RDL
 				case System.TypeCode.String:
 					return "1";
 				case System.TypeCode.Boolean:
-					return (Boolean) false;
+					return false;
 				case System.TypeCode.DateTime:
-					return (DateTime) DateTime.Now;
+					return DateTime.Now;
 				default:
 					return "#Error";
 			}

@@ -57,7 +57,7 @@ namespace TorriRa.RDL
 		/// </summary>
 		public object Evaluate()
 		{
-			return (int) 1;
+			return 1;
 		}
 
 		public string EvaluateString()

@@ -52,7 +52,7 @@ namespace TorriRa.RDL
 
 		public object Evaluate()
 		{
-			return (int) 1;
+			return 1;
 		}
 
 		public string EvaluateString()

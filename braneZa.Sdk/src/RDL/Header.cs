@@ -85,7 +85,7 @@ namespace TorriRa.RDL
 				// The change is ignored without an event when the value is unchanged or when this
 				// header is not inside a Table, so the flag then silently keeps its old value.
 				if (_FixedHeader != value &&
-					RDLUtil.ItemIsIn<Table>(this as IReportLink))		// Needs to be in a table to be set
+					RDLUtil.ItemIsIn<Table>(this))		// Needs to be in a table to be set
 				{
 					_FixedHeader = value;
 					OnPropertyChanged("FixedHeader");
@@ -106,7 +106,7 @@ namespace TorriRa.RDL
 			// the file round-trips.
 			if (_FixedHeader)
 			{
-				rdlWriter.WriteElementString("FixedHeader", RDLUtil.ToString((object)_FixedHeader));
+				rdlWriter.WriteElementString("FixedHeader", RDLUtil.ToString(_FixedHeader));
 			}
 		}
 		#endregion

@@ -23,7 +23,7 @@ namespace TorriRa.RDL
 			}
 			set
 			{
-                _DrawingColor = System.Drawing.Color.FromArgb((int)value.A, (int)value.R, (int)value.G, (int)value.B);
+                _DrawingColor = System.Drawing.Color.FromArgb(value.A, value.R, value.G, value.B);
 				_Value = String.Format("#{0:x6}", _DrawingColor.ToArgb() & 0x00FFFFFF);
 			}
 		}
@@ -100,7 +100,7 @@ namespace TorriRa.RDL
 				return (this == null && obj == null);
 			}
 			// Equality compares only the ARGB value, so "Red" and "#FFFF0000" are equal.
-			return ((RDLColor)this)._DrawingColor.ToArgb() == ((RDLColor)obj)._DrawingColor.ToArgb();
+			return this._DrawingColor.ToArgb() == ((RDLColor)obj)._DrawingColor.ToArgb();
 		}
 
 		public override int GetHashCode()

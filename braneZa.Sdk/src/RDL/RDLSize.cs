@@ -412,7 +412,7 @@ namespace TorriRa.RDL
 			// Sizes within 0.001 units count as equal, but the unit and the range must match
 			// exactly.
 			return (((Math.Abs((this._Size)-(((RDLSize)obj)._Size)))<0.001) 
-				&& (((RDLSize)this)._UnitType==((RDLSize)obj)._UnitType) 
+				&& (this._UnitType==((RDLSize)obj)._UnitType) 
 				&& ((this._Max)==((RDLSize)obj)._Max) 
 				&& ((this._Min)==((RDLSize)obj)._Min));
 		}
@@ -427,7 +427,7 @@ namespace TorriRa.RDL
 		public bool CompareWith(RDLSize obj)
 		{
 			// Allows a 10-unit tolerance, 0.1 mm, and ignores the unit.
-			if (Math.Abs(((RDLSize)this)._Size - ((RDLSize)obj)._Size) < 10)
+			if (Math.Abs(this._Size - obj._Size) < 10)
 				return true;
 			else
 				return false;

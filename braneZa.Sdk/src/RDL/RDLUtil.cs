@@ -1026,7 +1026,7 @@ namespace TorriRa.RDL
         internal static double ConvertToDouble(object value)
         {
             if (value == null || value is System.DBNull)
-                return (double)0;
+                return 0;
             else
                 return Convert.ToDouble(value);
         }

@@ -39,7 +39,7 @@ namespace TorriRa.RDL
 					switch (xNodeLoop.Name)
 					{
 						case "TableRows":
-							_TableRows = new TableRows(r, (IReportLink) this, xNodeLoop);
+							_TableRows = new TableRows(r, this, xNodeLoop);
 							break;
 						case "RepeatOnNewPage":		
 							_RepeatOnNewPage= RDLUtil.Boolean(xNodeLoop.InnerText.Trim());

@@ -30,15 +30,15 @@ namespace TorriRa.RDL
                     textbox.SubType = ExpressionSubType.Calculation;
                     return textbox;
                 case ReportItemType.DatabaseImage:
-                    Image databaseImage = new Image(r, null, (object)string.Empty);
+                    Image databaseImage = new Image(r, null, string.Empty);
                     databaseImage.Source = ImageSource.Database;
                     return databaseImage;
                 case ReportItemType.EmbeddedImage:
-                    Image embeddedImage = new Image(r, null, (object)string.Empty);
+                    Image embeddedImage = new Image(r, null, string.Empty);
                     embeddedImage.Source = ImageSource.Embedded;
                     return embeddedImage;
                 case ReportItemType.ExternalImage:
-                    Image externalImage = new Image(r, null, (object)string.Empty);
+                    Image externalImage = new Image(r, null, string.Empty);
                     externalImage.Source = ImageSource.External;
                     return externalImage;
                 case ReportItemType.SubReport:

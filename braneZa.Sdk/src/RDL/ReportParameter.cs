@@ -109,7 +109,7 @@ namespace TorriRa.RDL
                         _MultiValue = RDLUtil.Boolean(node.InnerText.Trim());
                         break;
                     case "UsedInQuery":
-                        _UsedInQuery = (UsedInQuery)RDLUtil.ConvertToEnum<UsedInQuery>(node);
+                        _UsedInQuery = RDLUtil.ConvertToEnum<UsedInQuery>(node);
                         break;
                     // The plain tag name and the namespaced tag name are both accepted.
                     case "ObjectId":

@@ -35,7 +35,7 @@ namespace TorriRa.RDL
                         SortExpression.SetSourceAndValidate(node.InnerText.Trim());
                         break;
                     case "Direction":
-                        _Direction = (DirectionSortBy)RDLUtil.ConvertToEnum<DirectionSortBy>(node);
+                        _Direction = RDLUtil.ConvertToEnum<DirectionSortBy>(node);
                         break;
                     default:
                         ProcessUnknownElement(node);
@@ -119,7 +119,7 @@ namespace TorriRa.RDL
             DEBUGConstraint();
 
             // The empty expression is a placeholder that the next line replaces with a clone.
-            SortBy target = new SortBy(Report.ReportForClone, (IReportLink)parentLink, ExpressionFactory.CreateExpression(string.Empty));
+            SortBy target = new SortBy(Report.ReportForClone, parentLink, ExpressionFactory.CreateExpression(string.Empty));
             target._SortExpression = (Expression)_SortExpression.Clone(target);
             target._Direction = _Direction;
             return target;

@@ -3136,7 +3136,7 @@ namespace TorriRa.RDL
             // behave the same way.
             if (FontStyleEnabled && FontStyle.Value!=BusinessLayer.Report.FontStyle.Normal)
 
-                rdlWriter.WriteElementString("FontStyle", RDLUtil.ToString((object)FontStyle.Value));
+                rdlWriter.WriteElementString("FontStyle", RDLUtil.ToString(FontStyle.Value));
 
             if (_FontFamilyEnabled && _FontFamily != null && _FontFamily.Source != "Arial")
 
@@ -3158,7 +3158,7 @@ namespace TorriRa.RDL
 
             if (TextDecorationEnabled && TextDecoration.Value!=BusinessLayer.Report.TextDecoration.None)
 
-                rdlWriter.WriteElementString("TextDecoration", RDLUtil.ToString((object)TextDecoration.Value));
+                rdlWriter.WriteElementString("TextDecoration", RDLUtil.ToString(TextDecoration.Value));
 
             
 

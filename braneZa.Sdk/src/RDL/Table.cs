@@ -968,13 +968,13 @@ namespace TorriRa.RDL
 				{
 					if (tempRowColumnBasedSpan <= endCellColumnBasedIndexSpan)
 					{
-						StyledCell tempStyledCell = new StyledCell((RDLOneItemContainer)rowCells[rowCellRowBasedIndex]);
+						StyledCell tempStyledCell = new StyledCell(rowCells[rowCellRowBasedIndex]);
 						tempStyledCellRow[rowCellRowBasedIndex - startCellRowBasedIndex] = tempStyledCell;
 						tempRowColumnBasedSpan += rowCells[rowCellRowBasedIndex].ColSpan;
 					}
 					else if (rightNeighborAdded == false)
 					{
-						StyledCell tempStyledCell = new StyledCell((RDLOneItemContainer)rowCells[rowCellRowBasedIndex]);
+						StyledCell tempStyledCell = new StyledCell(rowCells[rowCellRowBasedIndex]);
 
 						_RightNeighborCells[_RightNeighborCellsCount] = tempStyledCell;
 						_RightNeighborCellsCount++;
@@ -992,7 +992,7 @@ namespace TorriRa.RDL
 				{
 					if (tempRowColumnBasedSpan <= endCellColumnBasedIndexSpan)
 					{
-						StyledCell tempStyledCell = new StyledCell((RDLOneItemContainer)rowCells[rowCellRowBasedIndex]);
+						StyledCell tempStyledCell = new StyledCell(rowCells[rowCellRowBasedIndex]);
 						tempStyledCellRow[rowCellRowBasedIndex - startCellRowBasedIndex] = tempStyledCell;
 						tempRowColumnBasedSpan += rowCells[rowCellRowBasedIndex].ColSpan;
 					}
@@ -1013,7 +1013,7 @@ namespace TorriRa.RDL
 			//find the cell on the left. Offset by Left margin
 			if (isForTopOrBottomNeighborCells == false && startCellRowBasedIndex > 0)
 			{
-				StyledCell tempStyledCell = new StyledCell((RDLOneItemContainer)rowCells[startCellRowBasedIndex - 1]);
+				StyledCell tempStyledCell = new StyledCell(rowCells[startCellRowBasedIndex - 1]);
 				_LeftNeighborCells[_LeftNeighborCellsCount] = tempStyledCell;
 				_LeftNeighborCellsCount++;
 			}

@@ -116,7 +116,7 @@ namespace TorriRa.RDL
 			// its own cells are put back instead of blank ones being made.
 			if(tableColumn.RemovedCell != null && tableColumn.UndoIndex >= 0)
 			{                               
-				TableColumn tc = (TableColumn)tableColumn;
+				TableColumn tc = tableColumn;
 				tc.OwnerReport = this.OwnerReport;
 				tc.ParentElement = this; 
 	            

@@ -685,7 +685,7 @@ namespace TorriRa.RDL
                 textboxWidth = (int)singleHeight.Width + offset + 1;
             }
 
-            lineNum = SetLineNumber(text, stringFont, firstline, singleHeight, (int)textboxWidth);
+            lineNum = SetLineNumber(text, stringFont, firstline, singleHeight, textboxWidth);
             if (Style.HasPaddingBottom == true && Style.PaddingBottom.Value.Pixels > 0)
             {
                 lineNum += (int)Style.PaddingBottom.Value.Pixels;
