@@ -109,7 +109,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
             {
                 case DataType.Boolean: newValue = false; break;
                 case DataType.DateTime: newValue = default(DateTime); break;
-                case DataType.Integer: newValue = (int)0; break;
+                case DataType.Integer: newValue = 0; break;
                 case DataType.Float: newValue = (float)0; break;
                 default: newValue = string.Empty; break;
             };
