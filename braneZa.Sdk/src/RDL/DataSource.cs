@@ -511,9 +511,7 @@ namespace TorriRa.RDL
         private ConnectionProperties getDataSourceReferenceConnectionProperties(string
                                                                                     fileName)
         {
-            ConnectionProperties connectionProperties = null;
-
-            return connectionProperties;
+            return null;
         }
 
         /// <summary>

@@ -1071,8 +1071,7 @@ namespace TorriRa.RDL
                 case GlobalNameCategory.ReportItem:
                     return _ReportItemNameIdentifier.ResolveName(name, reportLink);
                 case GlobalNameCategory.GroupingDataset:
-                    string nm = _GroupingNameIdentifier.ResolveName(name, reportLink);
-                    return nm;
+                    return _GroupingNameIdentifier.ResolveName(name, reportLink);
                 case GlobalNameCategory.DataRegion:                    
                     // Dataregion name need to be saved in both dictionary
                     string newName = name;
