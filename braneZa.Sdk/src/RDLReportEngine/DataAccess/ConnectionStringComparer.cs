@@ -64,8 +64,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 Object DefaultVal = GetdefaultCSB[key];
                 Object newCSB = GetnewCSB[key];
                 // return if they are both the same which means it is a default
-                bool b = Object.Equals(newCSB, DefaultVal);
-                return b;
+                return Object.Equals(newCSB, DefaultVal);
             }
     }
 }

@@ -389,8 +389,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
                 object val = IntegratedSecurityHelper;
                 // Only "Yes", in any case, counts as true. Values such as "true" or "SSPI" read as
                 // false, and a missing key gives false.
-                bool bRes = ( string.Compare((string)val, "Yes" , true) == 0 );
-                return bRes;
+                return ( string.Compare((string)val, "Yes" , true) == 0 );
             }
             [DebuggerStepThrough]
             set

@@ -113,8 +113,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
         {
             // tableSchemaHelper calls buildResolvedName, which throws in this class, so this call
             // always fails.
-            DataTable dt = tableSchemaHelper(tableOwner, tableName, false);
-            return dt;
+            return tableSchemaHelper(tableOwner, tableName, false);
         }
 
         /// <summary>

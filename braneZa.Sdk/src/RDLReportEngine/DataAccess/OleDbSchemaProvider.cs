@@ -120,8 +120,7 @@ namespace TorriRa.RDLReportEngine.DataAccess
         {
             try
             {
-                DataTable dt = tableSchemaHelper(tableOwner, tableName, false);
-                return dt;
+                return tableSchemaHelper(tableOwner, tableName, false);
             }
             catch (OleDbException ex)
             {

@@ -418,8 +418,7 @@ namespace TorriRa.RDLReportEngine.DataAccess {
       if (orderByClause.Length > 0) {
         builder.AppendFormat("{0} {1}", SqlKeywords.OrderBy, orderByClause);
       }
-      string text = builder.ToString().Trim();
-      return text;
+      return builder.ToString().Trim();
     }
 
     public override void Clear() {

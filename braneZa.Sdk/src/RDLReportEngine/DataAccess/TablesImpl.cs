@@ -91,9 +91,7 @@ namespace TorriRa.RDLReportEngine.DataAccess {
         /// </summary>
         public override TableRelations Relations {
             get {
-                TableRelations list = new TableRelationsImpl(SqlBuilder);
-
-                return list;
+                return new TableRelationsImpl(SqlBuilder);
             }
         }
 
