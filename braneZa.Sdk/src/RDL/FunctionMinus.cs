@@ -37,7 +37,7 @@ namespace TorriRa.RDL
 			Object rhs = Rhs.Evaluate();
 
 			double d=0;
-			int i = 65536;
+			int i = TowToThePowerof16;
 			// Two Int32 values subtract as integers and return Int32 (a difference beyond Int32 as a
 			// Double).
 			if (lhs is Int32 && rhs is Int32)

@@ -44,7 +44,7 @@ namespace TorriRa.RDL
 			object rhs = Rhs.Evaluate();
 
 			double d=0;
-			int k = (int) Math.Pow(2, 16);
+			int k = TowToThePowerof16;
 			// handle integer mults directly
 			if ((lhs is Int32) && (rhs is Int32))
 			{

@@ -40,7 +40,7 @@ namespace TorriRa.RDL
 			object rhs = Rhs.Evaluate();
 
 			double d=0;
-			int k = 65536;
+			int k = TowToThePowerof16;
 			// Two Int32 values add as integers (a sum beyond Int32 as a Double); whole double sums
 			// also come back as Int32, so 1.5 + 1.5 gives 3.
 			if (lhs is Int32 && rhs is Int32)
