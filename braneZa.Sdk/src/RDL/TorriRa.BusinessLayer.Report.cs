@@ -189,11 +189,11 @@ namespace TorriRa.RDL
 
         public CustomProperty Add(string name, string value)
         {
-            CustomProperty newAction = new CustomProperty(OwnerReport, this);
-            newAction.Name.SetSourceAndValidate(name);
-            newAction.Value.SetSourceAndValidate(value);
-            this.Items.Add(newAction);
-            return newAction;
+            CustomProperty newProperty = new CustomProperty(OwnerReport, this);
+            newProperty.Name.SetSourceAndValidate(name);
+            newProperty.Value.SetSourceAndValidate(value);
+            this.Items.Add(newProperty);
+            return newProperty;
         }
 		
 		#region THING_START_NamedRef
