@@ -277,11 +277,11 @@ namespace TorriRa.RDLReportEngine.DataAccess
             {
                 int pos = Convert.ToInt32(row["ORDINAL_POSITION"]);
                 int parameterType = Convert.ToInt32(row["PARAMETER_TYPE"]);
-                string irunitittype = Convert.ToString(row["TYPE_NAME"]);
+                string typeName = Convert.ToString(row["TYPE_NAME"]);
                 string schema = Convert.ToString(row["PROCEDURE_SCHEMA"]);
 
                 // from SQLTypeInformation types 'table', skipping system functions
-                if (pos.Equals(0) && parameterType.Equals(4) && 0 == string.Compare(irunitittype, "TABLE", true) && 0 != string.Compare(schema, "sys", true))
+                if (pos.Equals(0) && parameterType.Equals(4) && 0 == string.Compare(typeName, "TABLE", true) && 0 != string.Compare(schema, "sys", true))
                 {
                     string name = Convert.ToString(row["PROCEDURE_NAME"]);
                     // Any ";" suffix on the name is removed, e.g. "fn;1" becomes "fn", before the

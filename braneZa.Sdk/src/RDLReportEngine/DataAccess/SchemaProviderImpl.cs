@@ -309,15 +309,15 @@ namespace TorriRa.RDLReportEngine.DataAccess
         public override ForeignKeyInfoCollection getForeignKeys(DataTable dataTable)
         {
             // Returns null when no foreign keys were stored, never an empty collection.
-            ForeignKeyInfoCollection sancol = null;
+            ForeignKeyInfoCollection foreignKeys = null;
 
             // retrieve only foreign keys
             if (dataTable.ExtendedProperties.ContainsKey(SchemaNames.ForeignKeys))
             {
-                sancol = (ForeignKeyInfoCollection)dataTable.ExtendedProperties[SchemaNames.ForeignKeys];
+                foreignKeys = (ForeignKeyInfoCollection)dataTable.ExtendedProperties[SchemaNames.ForeignKeys];
             }
 
-            return sancol;
+            return foreignKeys;
         }
 
         /// <summary>
