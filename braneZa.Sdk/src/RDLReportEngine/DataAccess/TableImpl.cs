@@ -210,10 +210,8 @@ namespace TorriRa.RDLReportEngine.DataAccess {
         public override string NameForFromClause {
             get {
                 if (HasAlias) {
-                    string ntfff = _provider.Provider.Factory is SqlClientFactory ?
+                    return _provider.Provider.Factory is SqlClientFactory ?
                         string.Format("{0} AS {1}", this.FullName, this.Alias) : string.Format("{0} {1}", this.FullName, this.Alias);
-
-                    return ntfff;
                 }
 
                 return this.FullName;
