@@ -45,7 +45,6 @@ namespace TorriRa.P2P
             // drop it.
             double timerDuration = this._Peer.PeerDirectConnectionBinding.ReceiveTimeout.TotalMilliseconds;
 
-            //Issue 1077.
             //timer is at 30 seconds less than the transport receive timeout. 
             //Since 60 seconds is the default protocol send timeout, 30 seconds will allow a sufficient queue to resend any pending messages.
             timerDuration -= TimeSpan.FromSeconds(30).TotalMilliseconds;
