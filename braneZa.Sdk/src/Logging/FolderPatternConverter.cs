@@ -16,7 +16,7 @@ namespace TorriRa.Logging
 		protected override void Convert(TextWriter writer, object state)
 		{
 			Environment.SpecialFolder folderId =
-				 (Environment.SpecialFolder)Enum.Parse(typeof(Environment.SpecialFolder), (string)Option, true);
+				 (Environment.SpecialFolder)Enum.Parse(typeof(Environment.SpecialFolder), Option, true);
 
 			string folderName = Environment.GetFolderPath(folderId);
 
