@@ -178,7 +178,7 @@ namespace TorriRa.Repository
 
         public IRepositoryObjectCollection CreateNewRepositoryObjects()
         {
-            return CreateNewRepositoryObjectsHelper(((IRepository)this).RepositoryId);
+            return CreateNewRepositoryObjectsHelper(RepositoryId);
         }
 
         public void Create(bool initializeComLayer)
@@ -441,7 +441,7 @@ namespace TorriRa.Repository
         private void _peer_OnReceiveQuery(Guid messageOwner, Guid queryId, QueryType queryType, ContentType queryDesiredType, String query, IParameters queryParameters)
         {
             // If we receive a message from ourselves, we're going to ignore it.
-            if (messageOwner == ((IRepository)this).RepositoryId)
+            if (messageOwner == RepositoryId)
             {
                 if (LOGGER.IsInfoEnabled)
                 {
@@ -783,7 +783,7 @@ namespace TorriRa.Repository
                     sqlConnect.Open();
 
                     // remove any slashes in the DB filename
-                    DatabaseName = "Repo_" + WindowsIdentity.GetCurrent().Name + "_" + ((IRepository)this).RepositoryId;
+                    DatabaseName = "Repo_" + WindowsIdentity.GetCurrent().Name + "_" + RepositoryId;
                     DatabaseName = DatabaseName.Replace("\\", "_");
 
                     String safeDB = "[" + DatabaseName.Replace("]", "]]") + "]";
