@@ -336,14 +336,12 @@ namespace TorriRa.Repository
             if (_contentType == ContentType.RepoDBQuery)
             {
                 BusinessLayer.Repository.IRepositoryObjectCollection results = repo.QueryToDB(BusinessLayer.Repository.QueryType.Local, BuildQueryCommand());
-                QueryEventArgs qea = new QueryEventArgs(repo.RepositoryId, _queryId, results);
-                return qea;
+                return new QueryEventArgs(repo.RepositoryId, _queryId, results);
             }
             else if (_contentType == ContentType.RepoMetaQuery)
             {
                 XmlReader results = repo.MetaQueryToDB(BusinessLayer.Repository.QueryType.Local, BuildQueryCommand());
-                QueryEventArgs qea = new QueryEventArgs(repo.RepositoryId, _queryId, results);
-                return qea;
+                return new QueryEventArgs(repo.RepositoryId, _queryId, results);
             }
             return new QueryEventArgs(repo.RepositoryId, _queryId);
         }

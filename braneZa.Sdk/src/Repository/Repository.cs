@@ -284,8 +284,7 @@ namespace TorriRa.Repository
         public IMetaQuery MetaQuery(String queryString)
         {
             // for now I am assuming that Federated is not required
-            MetaQuery metaQuery = new MetaQuery(_peer, queryString);
-            return metaQuery;
+            return new MetaQuery(_peer, queryString);
         }
 
         internal void MetaQueryToDBAsync(QueryType queryType, SqlCommand queryCommand, MetaQueryCallback callback, Object userState)
@@ -430,8 +429,7 @@ namespace TorriRa.Repository
         public IRepositoryObjectQuery Query(string queryString)
         {
             // for now I am assuming that Federated is not required
-            RepositoryObjectQuery objectQuery = new RepositoryObjectQuery(_peer, queryString);
-            return objectQuery;
+            return new RepositoryObjectQuery(_peer, queryString);
         }
 
         #endregion Repository interface

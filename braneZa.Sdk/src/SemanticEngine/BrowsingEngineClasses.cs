@@ -250,8 +250,7 @@ namespace TorriRa.SemanticEngine
             }
             else
             {
-                string[] q = nodeValue.Split(' ');
-                return q;
+                return nodeValue.Split(' ');
             }
 
         }
