@@ -125,10 +125,10 @@ namespace TorriRa.AddIn
                 throw new FileNotFoundException();
             }  
           
-            string _addinTemp = _TempDir + Guid.NewGuid().ToString() + @"\";
+            string addInTempDir = _TempDir + Guid.NewGuid().ToString() + @"\";
 
             //extract the addIn package to our temp directory
-            Directory.CreateDirectory(_addinTemp);
+            Directory.CreateDirectory(addInTempDir);
 
             TorriRa.Utils.Zip.ZipReader reader 
                 = new TorriRa.Utils.Zip.ZipReader(packagePath);
@@ -138,7 +138,7 @@ namespace TorriRa.AddIn
                 Zip.ZipEntry entry = reader.Current;
                 // Each entry path is checked before anything is written, so a name such as
                 // "..\x.dll" stops the import instead of writing outside the temp folder.
-                string entryPath = GetEntryPath(_addinTemp, entry.Name);
+                string entryPath = GetEntryPath(addInTempDir, entry.Name);
                 if (entry.IsDirectory)
                 {
                     Directory.CreateDirectory(entryPath);
@@ -166,7 +166,7 @@ namespace TorriRa.AddIn
             reader.Close();
 
             // look for a '.dll' file.. we should only find one
-            string[] assemblyFiles = Directory.GetFiles(_addinTemp, "*.dll");
+            string[] assemblyFiles = Directory.GetFiles(addInTempDir, "*.dll");
 
             AddIn addIn = null;
             if (assemblyFiles.Length == 1)

@@ -112,10 +112,10 @@ namespace TorriRa.AddIn
 
         internal AddIn(string Name, string Description, string AssemblyPath)
         {
-            Repository.IRepository _reposHandle = RepositoryFactory.GetLocalDBInstance();
+            Repository.IRepository reposHandle = RepositoryFactory.GetLocalDBInstance();
 
             // create the RepositoryObject
-            NDSRepository.IRepositoryObjectCollection colObjects = _reposHandle.CreateNewRepositoryObjects();
+            NDSRepository.IRepositoryObjectCollection colObjects = reposHandle.CreateNewRepositoryObjects();
             _reposObj = colObjects.AddNew();
             _reposObj.Name = Name;
             _reposObj.Description = Description;

@@ -131,13 +131,13 @@ namespace TorriRa.Repository
             }
         }
 
-        private QueryEventArgs CombineRepositoryObjectCollections(LinkedList<QueryEventArgs> _streamResults)
+        private QueryEventArgs CombineRepositoryObjectCollections(LinkedList<QueryEventArgs> streamResults)
         {
-            if(_streamResults.Count == 0)
+            if(streamResults.Count == 0)
                  return new QueryEventArgs(RepositoryFactory.GetInstance().RepositoryId, _queryId, new RepositoryObjects(RepositoryFactory.GetInstance().RepositoryId));
 
-            BusinessLayer.Repository.IRepositoryObjectCollection consolidatedRepoObjs = _streamResults.First.Value.Objs;
-            LinkedList<QueryEventArgs>.Enumerator lnkListEnumerator = _streamResults.GetEnumerator();
+            BusinessLayer.Repository.IRepositoryObjectCollection consolidatedRepoObjs = streamResults.First.Value.Objs;
+            LinkedList<QueryEventArgs>.Enumerator lnkListEnumerator = streamResults.GetEnumerator();
             lnkListEnumerator.MoveNext();
             while (lnkListEnumerator.MoveNext())
             {
@@ -264,22 +264,22 @@ namespace TorriRa.Repository
         private QueryEventArgs SendFederatedQuery()
         {
             AddHandlersForSyncCall();
-            LinkedList<QueryEventArgs> _streamResults = StreamResults;
-            lock (_streamResults)
+            LinkedList<QueryEventArgs> streamResults = StreamResults;
+            lock (streamResults)
             {
                 //SendFederatedAsyncQuery will raise exception if error occured
                 SendFederatedAsyncQuery();
 
-                Monitor.Wait(_streamResults);
+                Monitor.Wait(streamResults);
             }
 
             if (_contentType == ContentType.RepoDBQuery)
             {
-                return CombineRepositoryObjectCollections(_streamResults);
+                return CombineRepositoryObjectCollections(streamResults);
             }
             else if (_contentType == ContentType.Error)
             {
-                RepositoryException repoEx = _streamResults.First.Value.Exception;
+                RepositoryException repoEx = streamResults.First.Value.Exception;
                 throw repoEx;
             }
             else
@@ -411,11 +411,11 @@ namespace TorriRa.Repository
         private QueryEventArgs SendTargetQuery()
         {
             AddHandlersForSyncCall();
-            LinkedList<QueryEventArgs> _streamResults = StreamResults;
-            lock (_streamResults)
+            LinkedList<QueryEventArgs> streamResults = StreamResults;
+            lock (streamResults)
             {
                 SendTargetAsyncQuery();
-                Monitor.Wait(_streamResults);
+                Monitor.Wait(streamResults);
             }
 
             if (_reposReturned == 0)
@@ -426,19 +426,19 @@ namespace TorriRa.Repository
 
             if (_contentType == ContentType.RepoDBQuery)
             {
-                return CombineRepositoryObjectCollections(_streamResults);
+                return CombineRepositoryObjectCollections(streamResults);
             }
             else if (_contentType == ContentType.RepoMetaQuery)
             {
-                return _streamResults.First.Value;
+                return streamResults.First.Value;
             }
             else if (_contentType == ContentType.RepoFileQuery)
             {
-                return _streamResults.First.Value;
+                return streamResults.First.Value;
             }
             else if (_contentType == ContentType.Error)
             {
-                RepositoryException repoEx = _streamResults.First.Value.Exception;
+                RepositoryException repoEx = streamResults.First.Value.Exception;
                 throw repoEx;
             }
             else
@@ -449,8 +449,8 @@ namespace TorriRa.Repository
 
         void Query_QueryExpires(object sender, QueryEventArgs e)
         {
-            LinkedList<QueryEventArgs> _streamResults = StreamResults;
-            lock (_streamResults)
+            LinkedList<QueryEventArgs> streamResults = StreamResults;
+            lock (streamResults)
             {
                 Monitor.PulseAll(_syncEvents);
             }
@@ -458,10 +458,10 @@ namespace TorriRa.Repository
 
         void Query_QueryResults(object sender, QueryEventArgs e)
         {
-            LinkedList<QueryEventArgs> _streamResults = StreamResults;
-            lock (_streamResults)
+            LinkedList<QueryEventArgs> streamResults = StreamResults;
+            lock (streamResults)
             {
-                _streamResults.AddLast(e);
+                streamResults.AddLast(e);
                 if(_queryType == BusinessLayer.Repository.QueryType.Target)
                     _reposReturned++;
 
@@ -472,23 +472,23 @@ namespace TorriRa.Repository
 
                     _peer.CancelPendingQuery(e.QueryId);
                     _contentType = ContentType.Error;
-                    Monitor.PulseAll(_streamResults);
+                    Monitor.PulseAll(streamResults);
 
                 }
 
                 if (_targets != null && _targets.Count == _reposReturned)
                 {
-                    Monitor.PulseAll(_streamResults);
+                    Monitor.PulseAll(streamResults);
                 }
 
             }
         }
         void Query_QueryError(object sender, QueryEventArgs e)
         {
-            LinkedList<QueryEventArgs> _streamResults = StreamResults;
-            lock (_streamResults)
+            LinkedList<QueryEventArgs> streamResults = StreamResults;
+            lock (streamResults)
             {
-                _streamResults.AddFirst(e);
+                streamResults.AddFirst(e);
                 _reposReturned++;
                 _contentType = ContentType.Error;
                 Monitor.PulseAll(_syncEvents);

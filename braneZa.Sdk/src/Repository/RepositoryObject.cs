@@ -561,10 +561,10 @@ namespace TorriRa.Repository
             this._objectState = RowState.Update;
 
             // Pull the data from the reader
-            Object[] m_objects = new Object[reader.FieldCount];
+            Object[] columnValues = new Object[reader.FieldCount];
             // All column values are read at once; the switch below matches by column name, so the
             // column order of the query does not matter.
-            reader.GetValues(m_objects);
+            reader.GetValues(columnValues);
 
             // Go through each item and insert it into the
             // appropriate property field
@@ -574,42 +574,42 @@ namespace TorriRa.Repository
                 switch (reader.GetName(i).ToUpper())
                 {
                     case "GUID":
-                        this._Guid = (Guid)m_objects[i];
+                        this._Guid = (Guid)columnValues[i];
                         // A freshly loaded row has not changed version yet, so both Guids start
                         // out equal.
                         this._guidBeforeVersionChange = this._Guid;
                        break;
                     case "NAME":
-                        this._name = m_objects[i] as string;
+                        this._name = columnValues[i] as string;
                         break;
                     case "DESCRIPTION":
-                        this._description = m_objects[i] as string;
+                        this._description = columnValues[i] as string;
                         break;
                     case "TYPE":
-                        this._type = m_objects[i] as string;
+                        this._type = columnValues[i] as string;
                         break;
                     case "XMLDATA":
-                        this._XmlData = m_objects[i] as string;
+                        this._XmlData = columnValues[i] as string;
                         break;
                     case "METADATA":
-                        this._metadata = m_objects[i] as string;
+                        this._metadata = columnValues[i] as string;
                         break;
                     case "INTERNALPROPS":
-                        this._internalProps = m_objects[i] as string;
+                        this._internalProps = columnValues[i] as string;
                         break;
                     case "TIMESTAMP":
-                        this._timestamp = (DateTime)m_objects[i];
+                        this._timestamp = (DateTime)columnValues[i];
                         break;
                     case "ORIGINAL":
-                        this._originalGuid = (Guid)m_objects[i];
+                        this._originalGuid = (Guid)columnValues[i];
                         break;
                     case "INMYLIBRARY":
-                        this._inMyLibrary = (bool)m_objects[i];
+                        this._inMyLibrary = (bool)columnValues[i];
                         break;
                     case "OWNER":
                         // A null Owner column yields a null string here, which the
                         // SecurityIdentifier constructor rejects.
-                        this._owner = new SecurityIdentifier(m_objects[i] as string);
+                        this._owner = new SecurityIdentifier(columnValues[i] as string);
                         break;
                 }
             }
