@@ -101,13 +101,13 @@ namespace TorriRa.SemanticEngine
         {
           if (_alternateElements == null)
           {
-            AlternateElementMatcher alternameElementMatcher = AlternateElementMatcher.CreateMatcher(this);
+            AlternateElementMatcher alternateElementMatcher = AlternateElementMatcher.CreateMatcher(this);
 
             // A null matcher leaves the cache null, so the next read tries to create a matcher
             // again.
-            if (alternameElementMatcher != null)
+            if (alternateElementMatcher != null)
             {
-              _alternateElements = alternameElementMatcher.FindAlternateElements();
+              _alternateElements = alternateElementMatcher.FindAlternateElements();
             }
           }
         }
