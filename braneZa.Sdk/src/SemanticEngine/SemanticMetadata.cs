@@ -698,7 +698,7 @@ namespace TorriRa.SemanticEngine
     public abstract class DataRegionMetadata : ReportItemMetadata
     {
         internal const string dataRegionMetadataTag = "dataregion";
-        internal DataRegionMetadata(DataRegion dataRegion) : base((ReportItem)dataRegion) {}
+        internal DataRegionMetadata(DataRegion dataRegion) : base(dataRegion) {}
         /// <summary>
         /// Receives the dataregion element from a subclass and passes reportitem up to
         /// ReportItemMetadata.
@@ -725,7 +725,7 @@ namespace TorriRa.SemanticEngine
     public class TableMetadata : DataRegionMetadata
     {
         internal const string tableMetadataTag = "table";
-        internal TableMetadata(Table table) : base((DataRegion)table)
+        internal TableMetadata(Table table) : base(table)
         {
             this.Type = TableMetadata.tableMetadataTag;
         }
@@ -750,7 +750,7 @@ namespace TorriRa.SemanticEngine
     public class MatrixMetadata : DataRegionMetadata
     {
         internal const string matrixMetadataTag = "matrix";
-        internal MatrixMetadata(Matrix matrix) : base((DataRegion)matrix)
+        internal MatrixMetadata(Matrix matrix) : base(matrix)
         {
             this.Type = MatrixMetadata.matrixMetadataTag;
         }
@@ -786,7 +786,7 @@ namespace TorriRa.SemanticEngine
         private string _subtype = string.Empty;
 
         internal ChartMetadata(Chart chart)
-            : base((DataRegion)chart)
+            : base(chart)
         {
             this.Type = ChartMetadata.chartMetadataTag;
             _charttype = chart.Type.ToString();
@@ -840,7 +840,7 @@ namespace TorriRa.SemanticEngine
     public class ListMetadata : DataRegionMetadata
     {
         internal const string listMetadataTag = "list";
-        internal ListMetadata(List list) : base((DataRegion)list)
+        internal ListMetadata(List list) : base(list)
         {
             this.Type = ListMetadata.listMetadataTag;
         }
@@ -867,7 +867,7 @@ namespace TorriRa.SemanticEngine
     {
         internal const string rectMetadataTag ="rectangle";
 
-        internal RectangleMetadata(Rectangle rect) : base((ReportItem)rect) { this.Type = RectangleMetadata.rectMetadataTag; }
+        internal RectangleMetadata(Rectangle rect) : base(rect) { this.Type = RectangleMetadata.rectMetadataTag; }
         internal RectangleMetadata(XmlNode node) : base(node.ParentNode) { }
 
         protected override void WriteStartTagAndContent(XmlWriter xmlWriter)
@@ -890,7 +890,7 @@ namespace TorriRa.SemanticEngine
     public class TextboxMetadata : ReportItemMetadata
     {
         internal const string textboxMetadataTag = "textbox";
-        internal TextboxMetadata(Textbox textbox) : base((ReportItem)textbox) { this.Type = TextboxMetadata.textboxMetadataTag; }
+        internal TextboxMetadata(Textbox textbox) : base(textbox) { this.Type = TextboxMetadata.textboxMetadataTag; }
         internal TextboxMetadata(XmlNode node) : base(node.ParentNode) { }
 
         protected override void WriteStartTagAndContent(XmlWriter xmlWriter)
