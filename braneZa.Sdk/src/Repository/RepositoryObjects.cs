@@ -218,7 +218,7 @@ namespace TorriRa.Repository
             }
             LinkedList<RepositoryObject> tmpList = new LinkedList<RepositoryObject>();
 
-            XmlNode baseNode = (XmlNode)nodeList[0];
+            XmlNode baseNode = nodeList[0];
             foreach (XmlNode node in baseNode)
             {
                 if (node.Name == "RepositoryObject")

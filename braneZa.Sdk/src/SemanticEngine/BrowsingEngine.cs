@@ -36,7 +36,7 @@ namespace TorriRa.SemanticEngine
         protected BrowsingEngine()
             : base()
         {
-            _repo = (RepositoryInterface.IRepository)RepositoryInterface.RepositoryFactory.GetInstance();
+            _repo = RepositoryInterface.RepositoryFactory.GetInstance();
             _queryEngine = QueryEngine.GetInstance();
         }
 
