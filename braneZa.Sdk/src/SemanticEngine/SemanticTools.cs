@@ -7,7 +7,6 @@ using TorriRa.Sdk;
 using TorriRa.Sdk.Commands;
 using TorriRa.Logging;
 using rdl = TorriRa.RDL;
-using Rdl = TorriRa.BusinessLayer.Report;
 using reports = TorriRa.BusinessLayer.Report;
 
 namespace TorriRa.SemanticEngine
@@ -39,17 +38,17 @@ namespace TorriRa.SemanticEngine
             return commands;
         }
 
-        private static Rdl.IPersistible AddSemanticElementCore(rdl.Report rdlReport,
+        private static reports.IPersistible AddSemanticElementCore(rdl.Report rdlReport,
             reports.IReportItemContainer rdlParent, TorriRa.BusinessLayer.Repository.ISemanticElement reportElement,
             SizeAndPosition<double?>? sizeAndPos, Commands.CompositeCommand commands)
         {
-            IList<Rdl.ObjectReplacement> replacements = new List<Rdl.ObjectReplacement>();
+            IList<reports.ObjectReplacement> replacements = new List<reports.ObjectReplacement>();
 
             // go 1 level deep for data dependencies; settle them first
             // SEMANTIC STEP 2: REUSE PRELIMINARIES, PART 2: MOST DEPENDENCIES
             foreach( Dependency dependency in reportElement.MetaData.Dependencies)
             {
-                Rdl.IPersistible depRdl = null;
+                reports.IPersistible depRdl = null;
                 if (ReferenceEquals(dependency.OriginalElement, dependency.ElementToUse))
                 {
                     // we're using it it, using the current object                   
@@ -61,7 +60,7 @@ namespace TorriRa.SemanticEngine
                     }
                     if (dependency.OriginalName.Equals(depRdl.Name) == false)
                     {
-                        Rdl.ObjectReplacement replacement = new Rdl.ObjectReplacement(dependency.DependencyType,
+                        reports.ObjectReplacement replacement = new reports.ObjectReplacement(dependency.DependencyType,
                             dependency.OriginalName, depRdl.Name);
                         replacements.Add(replacement);
                     }
@@ -71,7 +70,7 @@ namespace TorriRa.SemanticEngine
                     depRdl = AddSemanticElementCore(rdlReport, null, dependency.ElementToUse, null, commands);
                     if (dependency.OriginalName.Equals(depRdl.Name) == false)
                     {
-                        Rdl.ObjectReplacement replacement = new Rdl.ObjectReplacement(dependency.DependencyType,
+                        reports.ObjectReplacement replacement = new reports.ObjectReplacement(dependency.DependencyType,
                             dependency.OriginalName, depRdl.Name);
                         replacements.Add(replacement);
                     }
@@ -79,7 +78,7 @@ namespace TorriRa.SemanticEngine
                 else if (dependency.OriginalName.Equals(dependency.ElementToUse.Name) == false)
                 {
                     // confirm names are the same; if not, replace them.
-                    Rdl.ObjectReplacement replacement = new Rdl.ObjectReplacement(dependency.DependencyType,
+                    reports.ObjectReplacement replacement = new reports.ObjectReplacement(dependency.DependencyType,
                         dependency.OriginalName, dependency.ElementToUse.Name);
                     replacements.Add(replacement);
                 }
@@ -106,7 +105,7 @@ namespace TorriRa.SemanticEngine
                 throw new SemanticException("SemanticEngine.Error.CorruptedData.InvalidXmlFormat");
             }
 
-            Rdl.IPersistible rdlObject = null;
+            reports.IPersistible rdlObject = null;
 
             Commands.IUndoableCommand lastCommand = null;
 
@@ -223,7 +222,7 @@ namespace TorriRa.SemanticEngine
         {
             foreach (Dependency dep in element.MetaData.Dependencies)
             {
-                if (dep.DependencyType == Rdl.ReportElementType.DataSet)
+                if (dep.DependencyType == reports.ReportElementType.DataSet)
                 {
                     return true;
                 }
