@@ -375,11 +375,11 @@ namespace TorriRa.Collaboration
         {
             if (PeerFriends.LOGGER.IsInfoEnabled) PeerFriends.LOGGER.InfoFormat("Adding new group {0}", groupName);
 
-            PeerGroup cfg = new PeerGroup(groupName);
-            this.Add(cfg);
+            PeerGroup peerGroup = new PeerGroup(groupName);
+            this.Add(peerGroup);
             if(PeerFriends.LOGGER.IsDebugEnabled)PeerFriends.LOGGER.DebugFormat("New group added: {0}", groupName);
             Save();
-            return cfg;
+            return peerGroup;
 
         }
         /// <summary>
@@ -392,11 +392,11 @@ namespace TorriRa.Collaboration
         {
             // The rename goes through the Name setter, so renaming to a name already in use throws
             // CommunicationException instead of returning false.
-            PeerGroup cfg = this[groupToRename];
-            if (cfg != null && groupToRename != newGroupName)
+            PeerGroup peerGroup = this[groupToRename];
+            if (peerGroup != null && groupToRename != newGroupName)
             {
                 if (PeerFriends.LOGGER.IsInfoEnabled) PeerFriends.LOGGER.InfoFormat("Renaming group {0} to {1}", groupToRename, newGroupName);
-                cfg.Name = newGroupName;
+                peerGroup.Name = newGroupName;
                 Save();
                 return true;
             }
@@ -413,14 +413,14 @@ namespace TorriRa.Collaboration
             // false.
             if (groupName != this[0].Name)
             {
-                PeerGroup cfg = this[groupName];
-                if (cfg == null)
+                PeerGroup peerGroup = this[groupName];
+                if (peerGroup == null)
                 {
                     return false;
                 }
                 // The members are copied first because MoveFriendToGroup removes each one from
-                // cfg, and enumerating cfg directly while it changes would throw.
-                List<PeerFriendInfo> temp = new List<PeerFriendInfo>(cfg);
+                // peerGroup, and enumerating peerGroup directly while it changes would throw.
+                List<PeerFriendInfo> temp = new List<PeerFriendInfo>(peerGroup);
                 foreach (PeerFriendInfo info in temp)
                 {
                     // Each move saves the list, so removing a group with n friends writes n + 1
@@ -429,8 +429,8 @@ namespace TorriRa.Collaboration
                 }
                 lock (this)
                 {
-                    base.Remove(cfg);
-                    if(PeerFriends.LOGGER.IsInfoEnabled) PeerFriends.LOGGER.InfoFormat("Group Removed: {0}",cfg.Name);
+                    base.Remove(peerGroup);
+                    if(PeerFriends.LOGGER.IsInfoEnabled) PeerFriends.LOGGER.InfoFormat("Group Removed: {0}",peerGroup.Name);
                 }
                 temp.Clear();
                 Save();
@@ -472,13 +472,13 @@ namespace TorriRa.Collaboration
 
             lock (this)
             {
-                foreach (PeerGroup cfg in this)
+                foreach (PeerGroup peerGroup in this)
                 {
-                    PeerFriendInfo friend = cfg[contactId];
+                    PeerFriendInfo friend = peerGroup[contactId];
                     if (friend != null)
                     {
                         friendInfo = friend;
-                        group = cfg;
+                        group = peerGroup;
                         if(PeerFriends.LOGGER.IsDebugEnabled) PeerFriends.LOGGER.DebugFormat("Contact {0} was found in group {1}.  Friendly Name = {2}",contactId, group.Name, friendInfo.ContactInfo.FriendlyName);
                         return true;
                     }
@@ -521,13 +521,13 @@ namespace TorriRa.Collaboration
             lock (this)
             {
                 
-                foreach (PeerGroup cfg in this)
+                foreach (PeerGroup peerGroup in this)
                 {
-                    PeerFriendInfo friend = cfg[contactId];
+                    PeerFriendInfo friend = peerGroup[contactId];
                     if (friend != null)
                     {
                         contactInfo = friend.ContactInfo;
-                        if (PeerFriends.LOGGER.IsDebugEnabled) PeerFriends.LOGGER.DebugFormat("Contact {0} was found in group {1}.  Friendly Name = {2}",contactId, cfg.Name, contactInfo.FriendlyName);
+                        if (PeerFriends.LOGGER.IsDebugEnabled) PeerFriends.LOGGER.DebugFormat("Contact {0} was found in group {1}.  Friendly Name = {2}",contactId, peerGroup.Name, contactInfo.FriendlyName);
                         return true;
                     }
                 }
