@@ -341,10 +341,9 @@ namespace TorriRa.AddIn
                         // The add-in class must have a public constructor that takes the report as
                         // its only argument.
                         objTemp = Activator.CreateInstance(typTemp, new Object[] { report });
-                        object returnObj = typTemp.InvokeMember(functionName,
+                        return typTemp.InvokeMember(functionName,
                             BindingFlags.InvokeMethod,
                             null, objTemp, new Object[] { });
-                        return returnObj;
                     }
                 }
                 throw new ArgumentException(assemblyPath + " is not a valid addIn assembly.");
