@@ -38,7 +38,7 @@ namespace TorriRa.Repository
                 throw new RepositoryException(ex, "Repository.Error.Initialization");
             }
             rep.Create(true);
-            return rep as Repository;
+            return rep;
         }
 
         internal static Repository GetLocalDBInstance()
@@ -53,7 +53,7 @@ namespace TorriRa.Repository
                 throw new RepositoryException(ex, "Repository.Error.Initialization");
             }
             rep.Create(false);
-            return rep as Repository;
+            return rep;
         }
 
         private class Nested
