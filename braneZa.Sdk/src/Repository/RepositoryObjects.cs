@@ -64,7 +64,7 @@ namespace TorriRa.Repository
 
             BinaryReader binReader = new BinaryReader(stream);
             byte version = binReader.ReadByte();
-            if (version == 1)
+            if (version == RepositoryStream.Version)
             {
                 lock (objectsToSkip)
                 {

@@ -10,7 +10,7 @@ namespace TorriRa.Repository
     /// </summary>
     internal class RepositoryStream : MemoryStream
     {
-        private const byte Version = 1;
+        internal const byte Version = 1;
 
         internal RepositoryStream(RepositoryObjects objects)
         {
