@@ -31,11 +31,11 @@ namespace TorriRa.UI.Controls
                 Axis axis;
                 if (chart.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chart.RdlChart.CategoryAxis).Axis;
+                    axis = chart.RdlChart.CategoryAxis.Axis;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                    axis = chart.RdlChart.ValueAxis.Axis;
                 }
                 AxisLabelsVisibleChangeCommand command = new AxisLabelsVisibleChangeCommand(axis);
                 command.NewVisible = false;
@@ -53,11 +53,11 @@ namespace TorriRa.UI.Controls
                 // the value axis.
                 if (chart.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chart.RdlChart.CategoryAxis).Axis;
+                    axis = chart.RdlChart.CategoryAxis.Axis;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                    axis = chart.RdlChart.ValueAxis.Axis;
                 }
                 SetAxisToDefault(axis);
             }
@@ -71,11 +71,11 @@ namespace TorriRa.UI.Controls
                 Axis axis;
                 if (chart.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chart.RdlChart.CategoryAxis).Axis;
+                    axis = chart.RdlChart.CategoryAxis.Axis;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                    axis = chart.RdlChart.ValueAxis.Axis;
                 }
                 AxisLabelsVisibleChangeCommand command = new AxisLabelsVisibleChangeCommand(axis);
                 command.NewVisible = visible;
@@ -91,11 +91,11 @@ namespace TorriRa.UI.Controls
                 Axis axis;
                 if (chart.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chart.RdlChart.CategoryAxis).Axis;
+                    axis = chart.RdlChart.CategoryAxis.Axis;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                    axis = chart.RdlChart.ValueAxis.Axis;
                 }
                 AxisLogScaleChangeCommand command = new AxisLogScaleChangeCommand(axis);
                 command.NewLogScale = logScale;
@@ -115,11 +115,11 @@ namespace TorriRa.UI.Controls
                 // otherwise.
                 if (chart.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                    axis = chart.RdlChart.ValueAxis.Axis;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chart.RdlChart.CategoryAxis).Axis;
+                    axis = chart.RdlChart.CategoryAxis.Axis;
                 }
                 SetAxisGridLineVisibility(axis, major, minor);
             }
@@ -134,11 +134,11 @@ namespace TorriRa.UI.Controls
                 Axis axis;
                 if (chart.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chart.RdlChart.ValueAxis).Axis;
+                    axis = chart.RdlChart.ValueAxis.Axis;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chart.RdlChart.CategoryAxis).Axis;
+                    axis = chart.RdlChart.CategoryAxis.Axis;
                 }
                 SetAxisInterlaced(axis, onOff);
             }

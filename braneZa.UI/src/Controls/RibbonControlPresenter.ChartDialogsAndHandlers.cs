@@ -130,11 +130,11 @@ namespace TorriRa.UI.Controls
             {
                 if (chartControl.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chartControl.RdlChart.ValueAxis).Axis;
+                    axis = chartControl.RdlChart.ValueAxis.Axis;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chartControl.RdlChart.CategoryAxis).Axis;
+                    axis = chartControl.RdlChart.CategoryAxis.Axis;
                     isCategoryAxis = true;
                 }
                 // X is passed to the page as the major axis and Y as the minor one, whatever the
@@ -145,12 +145,12 @@ namespace TorriRa.UI.Controls
             {
                 if (chartControl.RdlChart.Type == ChartType.Bar)
                 {
-                    axis = ((ChartAxis)chartControl.RdlChart.CategoryAxis).Axis;
+                    axis = chartControl.RdlChart.CategoryAxis.Axis;
                     isCategoryAxis = true;
                 }
                 else
                 {
-                    axis = ((ChartAxis)chartControl.RdlChart.ValueAxis).Axis;
+                    axis = chartControl.RdlChart.ValueAxis.Axis;
                 }
                 isMajorAxis = false;
             }
@@ -188,22 +188,22 @@ namespace TorriRa.UI.Controls
             {
                 if (chartControl.RdlChart.Type == ChartType.Bar)
                 {
-                    title = ((ChartAxis)chartControl.RdlChart.ValueAxis).Axis.Title;
+                    title = chartControl.RdlChart.ValueAxis.Axis.Title;
                 }
                 else
                 {
-                    title = ((ChartAxis)chartControl.RdlChart.CategoryAxis).Axis.Title;
+                    title = chartControl.RdlChart.CategoryAxis.Axis.Title;
                 }
             }
             else if (subPartType == ChartSubPart.ChartSubPartType.YAxisTitle)
             {
                 if (chartControl.RdlChart.Type == ChartType.Bar)
                 {
-                    title = ((ChartAxis)chartControl.RdlChart.CategoryAxis).Axis.Title;
+                    title = chartControl.RdlChart.CategoryAxis.Axis.Title;
                 }
                 else
                 {
-                    title = ((ChartAxis)chartControl.RdlChart.ValueAxis).Axis.Title;
+                    title = chartControl.RdlChart.ValueAxis.Axis.Title;
                 }
             }
             if (title != null)
