@@ -113,12 +113,12 @@ namespace TorriRa.UI.Controls
             // removals go through the command manager like every other edit.
             MatrixEditorUtils.RemoveEmptyRowGroupings(this._RdlMatrix, this._CmdMgr);
 
-            ((ReportLink)this._RdlMatrix).PropertyChanged += RdlMatrix_PropertyChanged;
+            this._RdlMatrix.PropertyChanged += RdlMatrix_PropertyChanged;
             // A matrix without a data set gets the report's first one, via a command, after the
             // PropertyChanged hook above is in place. If the report has no data sets, the matrix
             // stays unset and the field list stays empty. An existing name is only mirrored into
             // the picker.
-            if (string.IsNullOrEmpty(((DataRegion)this._RdlMatrix).DataSetName))
+            if (string.IsNullOrEmpty(this._RdlMatrix.DataSetName))
             {
                 if (this.OwnerRdlReport.DataSets.Count > 0)
                 {
@@ -194,7 +194,7 @@ namespace TorriRa.UI.Controls
         /// </summary>
         private Report OwnerRdlReport
         {
-            get { return ((ReportLink)this.RdlMatrix).OwnerReport; }
+            get { return this.RdlMatrix.OwnerReport; }
         }
         #endregion
 
@@ -299,7 +299,7 @@ namespace TorriRa.UI.Controls
             // inserted.
             if (MatrixEditorUtils.FindOuterMostEmptyTextDynamicRowGrouping(this._RdlMatrix.RowGroupings, out rowGrouping, out outerMostEmptyTextboxGroupIdx) == true)
             {
-                Textbox textBox = (Textbox)(((RDLOneItemContainer)rowGrouping.DynamicRows).ReportItem);
+                Textbox textBox = (Textbox)rowGrouping.DynamicRows.ReportItem;
                 
                 // Capacity 3 covers text, display name and group expression.
                 // TextChangeCommand.CreateCommand can return null, and then only the name and
@@ -313,7 +313,7 @@ namespace TorriRa.UI.Controls
                 // The grouping is named from the field name through the report's default-name
                 // helper.
                 tmpRowLabelCmd.Add(new DisplayNameChangeCommand(rowGrouping.DynamicRows.Grouping,
-                        ((ReportLink)this._RdlMatrix).OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Grouping, dataField.Name)));
+                        this._RdlMatrix.OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Grouping, dataField.Name)));
                 tmpRowLabelCmd.Add(new UpdateGroupingExpressionCommand(rowGrouping.DynamicRows.Grouping.GroupExpressions, fieldExpr));
                 rowLabelCmd = tmpRowLabelCmd;
             }
@@ -361,7 +361,7 @@ namespace TorriRa.UI.Controls
             // inserted.
             if (MatrixEditorUtils.FindOuterMostEmptyTextDynamicColumnGrouping(this._RdlMatrix.ColumnGroupings, out colGrouping, out outerMostEmptyTextboxGroupIdx) == true)
             {
-                Textbox textBox = (Textbox)(((RDLOneItemContainer)colGrouping.DynamicColumns).ReportItem);
+                Textbox textBox = (Textbox)colGrouping.DynamicColumns.ReportItem;
 
                 // Capacity 3 covers text, display name and group expression. A null text command
                 // leaves only the other two.
@@ -372,7 +372,7 @@ namespace TorriRa.UI.Controls
                     tmpColumnLabelCmd.Add(textCommand);
                 }
                 tmpColumnLabelCmd.Add(new DisplayNameChangeCommand(colGrouping.DynamicColumns.Grouping,
-                        ((ReportLink)this._RdlMatrix).OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Grouping, dataField.Name)));
+                        this._RdlMatrix.OwnerReport.DefaultName(IdentifiableKeyType.DisplayName, IdentifiableElementType.Grouping, dataField.Name)));
                 tmpColumnLabelCmd.Add(new UpdateGroupingExpressionCommand(colGrouping.DynamicColumns.Grouping.GroupExpressions, fieldExpr));
                 columnLabelCmd = tmpColumnLabelCmd;
             }
@@ -405,8 +405,8 @@ namespace TorriRa.UI.Controls
 
         private void View_AddReportFilter(IMatrixEditorControl sender, Field dataField)
         {
-            string reportFilter = RDLUtil.GetDefaultFieldExpression(dataField, ((DataRegion)this._RdlMatrix).Filters);
-            IUndoableCommand reportFilterCmd = new AddFilterCommand(((DataRegion)this._RdlMatrix).Filters, reportFilter, FilterOperator.Equal, "MyFilterValue");
+            string reportFilter = RDLUtil.GetDefaultFieldExpression(dataField, this._RdlMatrix.Filters);
+            IUndoableCommand reportFilterCmd = new AddFilterCommand(this._RdlMatrix.Filters, reportFilter, FilterOperator.Equal, "MyFilterValue");
             this._CmdMgr.DoCommand(reportFilterCmd);
         }
 
@@ -714,7 +714,7 @@ namespace TorriRa.UI.Controls
                 // more. A dynamic one also gets a default name built from the matrix name and an
                 // empty group expression. That leaves an empty-text dynamic grouping, which is
                 // what View_AddColumnLabel fills in before it would insert a new one.
-                Textbox textBox = ((RDLOneItemContainer)itemToRemove.DynamicColumns).ReportItem as Textbox;
+                Textbox textBox = itemToRemove.DynamicColumns.ReportItem as Textbox;
                 if (textBox != null)
                 {                   
                     IUndoableCommand textChangeCmd = TextChangeCommand.CreateCommand(textBox, string.Empty);
@@ -761,7 +761,7 @@ namespace TorriRa.UI.Controls
                 // For the last row grouping, the text is cleared. A dynamic one is also renamed
                 // from the matrix name and given an empty group expression, so View_AddRowLabel
                 // will reuse it.
-                Textbox textBox = ((RDLOneItemContainer)itemToRemove.DynamicRows).ReportItem as Textbox;
+                Textbox textBox = itemToRemove.DynamicRows.ReportItem as Textbox;
                 if (textBox != null)
                 {                   
                     IUndoableCommand textChangeCmd = TextChangeCommand.CreateCommand(textBox, string.Empty);
@@ -822,7 +822,7 @@ namespace TorriRa.UI.Controls
             // The field presenter is closed only after the picker is unbound. The matrix handler
             // is detached last, so the matrix stops calling back into this presenter.
             this._DataFieldPresenter.Close();
-            ((ReportLink)this._RdlMatrix).PropertyChanged -= RdlMatrix_PropertyChanged;
+            this._RdlMatrix.PropertyChanged -= RdlMatrix_PropertyChanged;
         }
 
         /// <summary>

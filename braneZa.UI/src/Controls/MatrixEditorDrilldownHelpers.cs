@@ -105,7 +105,7 @@ namespace TorriRa.UI.Controls
         {
           // Collapsed is reported only when Hidden is a constant true; an expression-based Hidden
           // counts as Expanded.
-          if (DrillTarget.Visibility.Hidden.IsConstant() && (bool)DrillTarget.Visibility.Hidden.Value)
+          if (DrillTarget.Visibility.Hidden.IsConstant() && DrillTarget.Visibility.Hidden.Value)
             drill = MatrixEditorDrillType.Collapsed;
           else
             drill = MatrixEditorDrillType.Expanded;

@@ -261,7 +261,7 @@ namespace TorriRa.UI.Controls.Internals
 			}
 			// columnIndex is expected to match the header position of the value column added by
 			// AddValue.
-			MatrixEditorUtils.SetStaticGroupText(colGrouping.StaticColumns[columnIndex] as StaticColumn, dataField, cmdMgr);
+			MatrixEditorUtils.SetStaticGroupText(colGrouping.StaticColumns[columnIndex], dataField, cmdMgr);
 
 			if (tookOverEmptyGrouping)
 			{
