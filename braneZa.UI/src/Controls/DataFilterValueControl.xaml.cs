@@ -210,13 +210,13 @@ namespace TorriRa.UI.Controls
         /// </summary>
         private void DataFilterValueControl_Loaded(object sender, RoutedEventArgs e)
         {
-            ((ReportLink)this.GetFilter()).PropertyChanged += RdlFilterPropertyChanged;
+            this.GetFilter().PropertyChanged += RdlFilterPropertyChanged;
             ApplyFilterOperator();
         }
 
         private void DataFilterValueControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            ((ReportLink)this.GetFilter()).PropertyChanged -= RdlFilterPropertyChanged;
+            this.GetFilter().PropertyChanged -= RdlFilterPropertyChanged;
         }
 
         private void HandleNumericUpDownValueChanged(object sender, RoutedPropertyChangedEventArgs<decimal> e)

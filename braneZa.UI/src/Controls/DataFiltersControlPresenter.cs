@@ -891,7 +891,7 @@ namespace TorriRa.UI.Controls
             {
                 FunctionReportParameter rp;
                 TryGetFunctionReportParameterFromExpr(args.Filter.FilterValues[i], out rp);
-                HandleSetFilterIsPrompt(args.Filter, i, false, ((object)rp) == null ? null : rp.Parameter);
+                HandleSetFilterIsPrompt(args.Filter, i, false, rp == null ? null : rp.Parameter);
             }
 
             IUndoableCommand cmd =
@@ -966,7 +966,7 @@ namespace TorriRa.UI.Controls
                         // only if this dialog created it. Parameters the report already had are
                         // never deleted here.
                         if (TryGetFunctionReportParameterFromExpr(filter.FilterValues[fvIdx], out pastRpFuncExpr) 
-                            && (((object)parameterToUse) != pastRpFuncExpr.Parameter)
+                            && (parameterToUse != pastRpFuncExpr.Parameter)
                             && _parametersCreated.Contains(pastRpFuncExpr.Parameter))
                         {
                             cc.Add(new DeleteReportParameterCommand(pastRpFuncExpr.Parameter));
@@ -1225,7 +1225,7 @@ namespace TorriRa.UI.Controls
                 else
                 {
                     cmd.Add(ReportParameterPropertyCommandFactory.Instance.CreateReportParameterPropertyChangeCommand(parameter,
-                                                                  (IList<ParameterValue>)generatedValues));
+                                                                  generatedValues));
                 }
             }
 
@@ -1334,7 +1334,7 @@ namespace TorriRa.UI.Controls
         {
             if (filter.Operator == FilterOperator.In)
             {
-                IEnumerable values = filter.FilterValues as IEnumerable;
+                IEnumerable values = filter.FilterValues;
                 List<object> selectedItems = new List<object>();
                 foreach (Expression value in values)
                 {
