@@ -55,7 +55,7 @@ namespace TorriRa.UI.Controls
             // The title is computed once here, so a later change to the contact's message owner
             // does not retitle the window. The cast requires ContactInfo to be a PeerMessage,
             // otherwise construction throws.
-            _title = string.Format(CommonResources.GetString("Designer.ChatWindow.TitleFormat"), peerInfo.ContactInfo, ((PeerMessage)peerInfo.ContactInfo).MessageOwner);
+            _title = string.Format(CommonResources.GetString("Designer.ChatWindow.TitleFormat"), peerInfo.ContactInfo, peerInfo.ContactInfo.MessageOwner);
         }
 
         /// <summary>

@@ -525,7 +525,7 @@ namespace TorriRa.UI.Controls
       m_dragElement = ( UIElement )sender;
       // The pressed element is remembered so that a move only starts a drag from the element where
       // the button went down.
-      m_dragStart = e.GetPosition( ( ( IInputElement )m_dragElement ) );
+      m_dragStart = e.GetPosition( m_dragElement );
     }
 
     private void HandleContactMouseMove( object sender, MouseEventArgs e )
@@ -534,7 +534,7 @@ namespace TorriRa.UI.Controls
 
       if( e.LeftButton == MouseButtonState.Pressed && uiElement == m_dragElement )
       {
-        Point dragMove = e.GetPosition( ( ( IInputElement )uiElement ) );
+        Point dragMove = e.GetPosition( uiElement );
 
         // Get the contact item to drag.
         DataObject dataObject = new DataObject();

@@ -50,7 +50,7 @@ namespace TorriRa.UI.Controls
             // RDLReadOnlyCollection<DataSource>.
             InitializeView(this._ownerReport, this._view);
             // need to select the new, or added datasource
-            ((RDLReadOnlyCollection<DataSource>)this._ownerReport.DataSources).CollectionChanged += new NotifyCollectionChangedEventHandler(DataSources_CollectionChanged);
+            this._ownerReport.DataSources.CollectionChanged += new NotifyCollectionChangedEventHandler(DataSources_CollectionChanged);
         }
 
         #endregion
@@ -255,7 +255,7 @@ namespace TorriRa.UI.Controls
         /// </summary>
         private void CleanupManagedResources()
         {
-            ((RDLReadOnlyCollection<DataSource>)this._ownerReport.DataSources).CollectionChanged -= new NotifyCollectionChangedEventHandler(DataSources_CollectionChanged);
+            this._ownerReport.DataSources.CollectionChanged -= new NotifyCollectionChangedEventHandler(DataSources_CollectionChanged);
             if (this._view != null && this._view.AvailableDataSources != null)
             {
                 // A collection of any other type is not disposed here, only logged.

@@ -37,7 +37,7 @@ namespace TorriRa.UI.Controls
 		private void HandleKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.Key == Key.Return && OKActionExecuted != null)
-				OKActionExecuted(sender, (KeyEventArgs)e);
+				OKActionExecuted(sender, e);
 		}
 
 		public BindingBase GetDialogTitleBinding()

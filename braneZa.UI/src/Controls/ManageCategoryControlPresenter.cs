@@ -115,7 +115,7 @@ namespace TorriRa.UI.Controls
 			// Return means OK only outside the text box and the Add button, because there it adds
 			// a category instead.
 			if (e.Key == Key.Return && OKActionExecuted != null && !_ctrl._newCategoryTextBox.IsFocused && !_ctrl._addButton.IsFocused)
-				OKActionExecuted(sender, (KeyEventArgs)e);
+				OKActionExecuted(sender, e);
 		}
 
 		public void SetFocusToCategoryTextBox()

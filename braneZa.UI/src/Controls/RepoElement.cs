@@ -42,7 +42,7 @@ namespace TorriRa.UI.Controls
             this._allowDrag = allowDrag;
             this._viewMode = viewMode;
             this.SetupProperties();
-            ((INotifyPropertyChanged)result).PropertyChanged += result_PropertyChanged;
+            result.PropertyChanged += result_PropertyChanged;
         }
 
         public bool AllowDrag

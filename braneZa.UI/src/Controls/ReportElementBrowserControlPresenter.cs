@@ -76,7 +76,7 @@ namespace TorriRa.UI.Controls
       foreach(DataSet ds in _rdlReport.DataSets)
       {
         // The cast throws InvalidCastException for any data set not implementing IIdentifiable.
-        _view.ReportElementItemsSource.Add((IIdentifiable)ds);
+        _view.ReportElementItemsSource.Add(ds);
       }
     }
 
@@ -84,7 +84,7 @@ namespace TorriRa.UI.Controls
     {
       foreach(DataSource ds in _rdlReport.DataSources)
       {
-        _view.ReportElementItemsSource.Add((IIdentifiable)ds);
+        _view.ReportElementItemsSource.Add(ds);
       }
     }
 

@@ -416,7 +416,7 @@ namespace TorriRa.UI.Controls
 					// at least one entry.
 					Expression e = ExpressionFactory.CreateExpression(
 						this._label, 
-						(IReportLink)this._reportLink.ValidValues.ParameterValues[0], 
+						this._reportLink.ValidValues.ParameterValues[0], 
 						ExpressionType.String);
 
 					e.Validate();
@@ -508,7 +508,7 @@ namespace TorriRa.UI.Controls
                         this._value = value;
 						Expression e = ExpressionFactory.CreateExpression(
 							this._value, 
-							(IReportLink)this._reportLink.ValidValues.ParameterValues[0], 
+							this._reportLink.ValidValues.ParameterValues[0], 
 							ExpressionType.Variant);
 
                         e.Validate();
@@ -656,7 +656,7 @@ namespace TorriRa.UI.Controls
 						// least one entry.
 						Expression e = ExpressionFactory.CreateExpression(
 							this._value, 
-							(IReportLink)this._reportLink.DefaultValue.Values[0],
+							this._reportLink.DefaultValue.Values[0],
 							ExpressionType.Variant);
 
                         e.Validate();

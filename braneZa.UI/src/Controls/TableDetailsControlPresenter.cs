@@ -454,7 +454,7 @@ namespace TorriRa.UI.Controls
 							this._rdlTable.Details.Sorting[0].SortExpression.SetSourceAndValidate(string.Empty);
 						}
 
-						key = ((Textbox)((TableCell)tableCell).ReportItem).DisplayName;
+						key = ((Textbox)tableCell.ReportItem).DisplayName;
 
 						//	special case - if there is only one table column, insert an empty string
 						//	inside the textbox instead of removing the table column
@@ -505,7 +505,7 @@ namespace TorriRa.UI.Controls
 			int index = this.GetTableCellColumnIndex(tableCell);
 
 			//	Get the Collcection of table cell to compare the indeces
-			TableCells tableCells = ((ReportLink)tableCell).ParentElement as TableCells;
+			TableCells tableCells = tableCell.ParentElement as TableCells;
 
 			//	if index (location of table cell collected) is
 			//   less than or equal to zero/0
@@ -535,7 +535,7 @@ namespace TorriRa.UI.Controls
 		{
 			TableCell tableCell = this._view._selectedFieldsListView.SelectedItem as TableCell;
 			int index = this.GetTableCellColumnIndex(tableCell);
-			TableCells tableCells = ((ReportLink)tableCell).ParentElement as TableCells;
+			TableCells tableCells = tableCell.ParentElement as TableCells;
 			// The last cell cannot move down, so the upper bound is Count - 1.
 			if (index < 0 || index >= tableCells.Count - 1)
 			{

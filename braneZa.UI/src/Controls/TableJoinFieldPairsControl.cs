@@ -30,7 +30,7 @@ namespace TorriRa.UI.Controls
         #region ITableJoinFieldPairsControl members
         public IEnumerable FieldPairItemsSource
         {
-            get { return _mainListView.ItemsSource as IEnumerable; }
+            get { return _mainListView.ItemsSource; }
             set { _mainListView.ItemsSource = value; }
         }
 

@@ -260,7 +260,7 @@ namespace TorriRa.UI.Controls
 		private void UpdateHelpText(JoinType joinType)
 		{
 			// Join types not listed keep whatever help text was shown before.
-			switch ((JoinType)joinType)
+			switch (joinType)
 			{
 				case JoinType.CrossJoin:
 					_view.HelpText = CommonResources.GetString("UIControls.TableJoin.CrossJoinHelpText");

@@ -522,7 +522,7 @@ namespace TorriRa.UI.Controls
                 this.SearchType = QueryType.Target;
                 if (this.BrowseTargetedLibrary != null)
                 {
-                    this.BrowseTargetedLibrary(this, new BrowseTargetedLibraryEventArgs(((PeerMessage)pfi.ContactInfo).MessageOwner));
+                    this.BrowseTargetedLibrary(this, new BrowseTargetedLibraryEventArgs(pfi.ContactInfo.MessageOwner));
                 }
             }
             else if (pfi != null && !pfi.Online)

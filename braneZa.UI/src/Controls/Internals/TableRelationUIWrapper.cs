@@ -776,7 +776,7 @@ namespace TorriRa.UI.Controls.Internals
             /// </summary>
             public override void DeleteRelation()
             {
-                ((List<TableRelation>)this.OwnerWrapper.OwnerSqlBuilder.Relations).Remove(_relation);
+                this.OwnerWrapper.OwnerSqlBuilder.Relations.Remove(_relation);
                 _isFieldPairsDirty = false; //do this to prevent commit behavior
                 Dispose();
             }
@@ -794,7 +794,7 @@ namespace TorriRa.UI.Controls.Internals
                     TableRelationUIWrappersUtils.TableRelationUIWrapperImplCommitCheck(this);
 
                     //clear all the links in the relation. Why? See the clear behavior were the _isFieldPairsDirty flag gets set.
-                    ((List<LinkPair>)_relation.Links).Clear();
+                    _relation.Links.Clear();
 
                     //add back all the links in the FieldPairs collection
                     if (TableRelationUIWrappersUtils.IsFieldSelectionNeededForJoinType((JoinType)SelectedJoinType)) //update as much as possible... only update the Links if it is possible for there to be any selected

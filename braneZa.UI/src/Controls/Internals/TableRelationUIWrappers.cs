@@ -99,7 +99,7 @@ namespace TorriRa.UI.Controls.Internals
 			foreach (TableRelationUIWrapper wrapper in this)
 			{
 				// The row that changed is not notified of its own change.
-				if ((object)changedWrapper != wrapper)
+				if (changedWrapper != wrapper)
 					wrapper.HandleOtherWrapperSelectedOtherTableChanged(changedWrapper, oldOtherTable, newOtherTable);
 			}
 		}

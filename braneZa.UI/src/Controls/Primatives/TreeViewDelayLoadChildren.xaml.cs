@@ -277,7 +277,7 @@ namespace TorriRa.UI.Controls.Primatives {
 
 								// If the parent is the tree itself, or is not registered, it is
 								// still set, here to false.
-								SetIsItemChecked(changedNodeInfo.Parent, (bool?)newParentStatus);
+								SetIsItemChecked(changedNodeInfo.Parent, newParentStatus);
 							}
 						}
 
@@ -364,7 +364,7 @@ namespace TorriRa.UI.Controls.Primatives {
 			var originalCursor = this.Cursor;
 			this.Cursor = Cursors.Wait;
 			try {
-                IEnumerable itemsSource = (IEnumerable)item.ItemsSource;
+                IEnumerable itemsSource = item.ItemsSource;
 				// The callback may replace the items source, and it reports through childrenLoaded
 				// whether the node should open.
 				this._loadChildrenCallback(item.Header, ref itemsSource, out childrenLoaded);
