@@ -163,8 +163,7 @@ namespace TorriRa.UI.Controls
 
 		private static IDependenciesImportPromptControl CreateDefaultView()
 		{
-			DependenciesImportPromptControl v = new DependenciesImportPromptControl();
-			return v;
+			return new DependenciesImportPromptControl();
 		}
 		#endregion
 		
