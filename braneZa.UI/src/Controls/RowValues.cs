@@ -536,24 +536,24 @@ namespace TorriRa.UI.Controls
                             {
                                 case DataType.Boolean:
                                     bool booleanValue = Convert.ToBoolean(this._value);
-                                    string str1 = booleanValue.ToString();
+                                    string booleanText = booleanValue.ToString();
                                     break;
 
                                 case DataType.DateTime:
                                     // Parsed with the current culture, to match the default date
                                     // that TheLabel writes.
                                     DateTime datetimeValue = DateTime.Parse(this._value, CultureInfo.CurrentCulture.DateTimeFormat);
-                                    string str2 = datetimeValue.ToString(CultureInfo.CurrentCulture.DateTimeFormat);
+                                    string datetimeText = datetimeValue.ToString(CultureInfo.CurrentCulture.DateTimeFormat);
                                     break;
 
                                 case DataType.Integer:
                                     long intValue = Convert.ToInt64(this._value);
-                                    string str3 = intValue.ToString();
+                                    string intText = intValue.ToString();
                                     break;
 
                                 case DataType.Float:
                                     float floatValue = float.Parse(this._value);
-                                    string str4 = floatValue.ToString();
+                                    string floatText = floatValue.ToString();
                                     break;
 
                                 case DataType.String:
@@ -682,22 +682,22 @@ namespace TorriRa.UI.Controls
                             {
                                 case DataType.Boolean:
                                     bool booleanValue = Convert.ToBoolean(this._value);
-                                    string str1 = booleanValue.ToString();
+                                    string booleanText = booleanValue.ToString();
                                     break;
 
                                 case DataType.DateTime:
                                     DateTime datetimeValue = DateTime.Parse(this._value, CultureInfo.CurrentCulture.DateTimeFormat);
-                                    string str2 = datetimeValue.ToString(CultureInfo.CurrentCulture.DateTimeFormat);
+                                    string datetimeText = datetimeValue.ToString(CultureInfo.CurrentCulture.DateTimeFormat);
                                     break;
 
                                 case DataType.Integer:
                                     long intValue = Convert.ToInt64(this._value);
-                                    string str3 = intValue.ToString();;
+                                    string intText = intValue.ToString();;
                                     break;
 
                                 case DataType.Float:
                                     float floatValue = float.Parse(this._value);
-                                    string str4 = floatValue.ToString();;
+                                    string floatText = floatValue.ToString();;
                                     break;
 
                                 case DataType.String:
