@@ -145,8 +145,8 @@ namespace TorriRa.UI.Controls
                 pvalues.Clear();
 
                 {
-                    IEnumerable pvalues2;
-                    HandleFilterLoadValues(args.Filter, true, out pvalues2);
+                    IEnumerable reloadedValues;
+                    HandleFilterLoadValues(args.Filter, true, out reloadedValues);
                 }
 
 
@@ -223,22 +223,22 @@ namespace TorriRa.UI.Controls
 
                     foreach (Expression expr in filter.FilterValues)
                     {
-                        object expr2;
+                        object storedValue;
                         FunctionReportParameter ignored;
                         // A value bound to a report parameter is stored as the Expression object
                         // itself. Any other value is stored as its source text, which matches the
                         // formatted strings that the sample data adds.
                         if (TryGetFunctionReportParameterFromExpr(expr, out ignored))
                         {
-                            expr2 = expr;
+                            storedValue = expr;
                         }
                         else
                         {
-                            expr2 = expr.Source;
+                            storedValue = expr.Source;
                         }
 
-                        if (!existingValues.Contains(expr2))
-                            existingValues.Add(expr2);
+                        if (!existingValues.Contains(storedValue))
+                            existingValues.Add(storedValue);
                     }
 
                     // Sample data is fetched at most once per cache entry, until Clear resets the
