@@ -371,7 +371,7 @@ namespace TorriRa.UI.Controls
         {
             if (_selectedItem != null && _selectedItemStyle != null)
             {
-                EventHandler chartTypeChaned = null;
+                EventHandler chartTypeChanged = null;
                 if (_selectedItem is ChartControl)
                 {
                     ChartControl chartControl = (ChartControl)_selectedItem;
@@ -379,8 +379,8 @@ namespace TorriRa.UI.Controls
                     chartControl.SelectedSubPartChanged -= HandleChartSelectedSubPartChanged;
                     // A fresh anonymous delegate is never equal to the one added earlier, so this
                     // removal does not detach any handler added before.
-                    chartControl.ChartTypeChanged -= chartTypeChaned ??
-                        (chartTypeChaned = delegate { UpdateChartQuickLayoutStyleRibonBar(((ChartControl)_selectedItem).RdlChart.Type.ToString()); });
+                    chartControl.ChartTypeChanged -= chartTypeChanged ??
+                        (chartTypeChanged = delegate { UpdateChartQuickLayoutStyleRibonBar(((ChartControl)_selectedItem).RdlChart.Type.ToString()); });
                     _ribbonControl.NoOutlineButtonVisible = true;
                     _ribbonControl.DisableTextboxFormatButtons();
                 }
