@@ -131,13 +131,11 @@ namespace TorriRa.UI.Controls
         {
             get
             {
-                ScrollViewer sv = null;
                 FrameworkElement element = _documentControlBrowser as FrameworkElement;
                 if (element == null)
                     return null;
 
-                sv = element.Parent as ScrollViewer;
-                return sv;
+                return element.Parent as ScrollViewer;
             }            
         }
 
