@@ -54,34 +54,34 @@ namespace TorriRa.UI.Controls
                                 // by tiny float differences. For example, 2.004 and 2.0 inches
                                 // both round to 2.00, so no assignment happens and no edit loops
                                 // back to the model.
-                                if (Math.Round(_ribbonControl.TableHeightProperty, 2) != Math.Round(notifyItem.RdlReportItem.Height.Inches, 2))
+                                if (Math.Round(_ribbonControl.TableHeightProperty, Constants.UIDecimalAccuracy) != Math.Round(notifyItem.RdlReportItem.Height.Inches, Constants.UIDecimalAccuracy))
                                     _ribbonControl.TableHeightProperty = notifyItem.RdlReportItem.Height.Inches;
                             }
                             else if (sender is TorriRa.RDL.Matrix)
                             {
-                                if (Math.Round(_ribbonControl.MatrixHeightProperty, 2) != Math.Round(notifyItem.RdlReportItem.Height.Inches, 2))
+                                if (Math.Round(_ribbonControl.MatrixHeightProperty, Constants.UIDecimalAccuracy) != Math.Round(notifyItem.RdlReportItem.Height.Inches, Constants.UIDecimalAccuracy))
                                     _ribbonControl.MatrixHeightProperty = notifyItem.RdlReportItem.Height.Inches;
                             }
                             else
                             {
-                                if (Math.Round(_ribbonControl.HeightProperty, 2) != Math.Round(notifyItem.RdlReportItem.Height.Inches, 2))
+                                if (Math.Round(_ribbonControl.HeightProperty, Constants.UIDecimalAccuracy) != Math.Round(notifyItem.RdlReportItem.Height.Inches, Constants.UIDecimalAccuracy))
                                    _ribbonControl.HeightProperty = notifyItem.RdlReportItem.Height.Inches;
                             }
                             break;
                         case "Width":
                             if (sender is TorriRa.RDL.Table)
                             {
-                                if (Math.Round(_ribbonControl.TableWidthProperty, 2) != Math.Round(notifyItem.RdlReportItem.Width.Inches, 2))
+                                if (Math.Round(_ribbonControl.TableWidthProperty, Constants.UIDecimalAccuracy) != Math.Round(notifyItem.RdlReportItem.Width.Inches, Constants.UIDecimalAccuracy))
                                     _ribbonControl.TableWidthProperty = notifyItem.RdlReportItem.Width.Inches;
                             }
                             else if (sender is TorriRa.RDL.Matrix)
                             {
-                                if (Math.Round(_ribbonControl.MatrixWidthProperty, 2) != Math.Round(notifyItem.RdlReportItem.Width.Inches, 2))
+                                if (Math.Round(_ribbonControl.MatrixWidthProperty, Constants.UIDecimalAccuracy) != Math.Round(notifyItem.RdlReportItem.Width.Inches, Constants.UIDecimalAccuracy))
                                     _ribbonControl.MatrixWidthProperty = notifyItem.RdlReportItem.Width.Inches;
                             }
                             else
                             {
-                                if (Math.Round(_ribbonControl.WidthProperty, 2) != Math.Round(notifyItem.RdlReportItem.Width.Inches, 2))
+                                if (Math.Round(_ribbonControl.WidthProperty, Constants.UIDecimalAccuracy) != Math.Round(notifyItem.RdlReportItem.Width.Inches, Constants.UIDecimalAccuracy))
                                     _ribbonControl.WidthProperty = notifyItem.RdlReportItem.Width.Inches;
                             }
                             break;
