@@ -492,12 +492,12 @@ namespace TorriRa.UI.Controls
                     if (LOGGER.IsErrorEnabled)
                         LOGGER.Error("Find() failed due to ArgumentOutOfRangeException. " + ex.Message);
                    
-                    //set flag to notify the a new search is taking [Bugzilla 9807]
+                    //set flag to notify the a new search is taking
                     _searchDialog.ResetSearch = true;
                 }
                 catch (NullReferenceException)//this exception occur if reportViewer not rendered report
                 {
-                    //This case give user a error message to ask them refresh the page again [Bug 10100]
+                    //This case give user a error message to ask them refresh the page again
                     MessageBoxTools.ShowOKMessage(CommonResources.GetString("UIControl.DocumentControlPresenter.HeaderFooterSearchError"), MessageBoxTools.MessageBoxType.Error);
                 }
             }
@@ -586,7 +586,7 @@ namespace TorriRa.UI.Controls
             //refresh 'current page' status
             _engine.UpdateCurrentPage(pageNumber);
 
-            //reset find dialog if the new report would be rendered [Bug 9873]
+            //reset find dialog if the new report would be rendered
             _searchDialog.ResetSearch = true;
 
             //this case comes here when report viewer is rendered again
@@ -1256,7 +1256,7 @@ namespace TorriRa.UI.Controls
                         }
                 }
 
-                //reset find dialog if the new report would be rendered [Bug 9873]
+                //reset find dialog if the new report would be rendered
                 _searchDialog.ResetSearch = true;
             }
 
@@ -1397,7 +1397,7 @@ namespace TorriRa.UI.Controls
                         if (LOGGER.IsErrorEnabled)
                             LOGGER.Error("PrintReportPreview() failed", exp);
 
-                        //bug 6879 error was not being caught.  catching Win32 error and displaying a message box to the user.                        
+                        //catching Win32 error and displaying a message box to the user.                        
                         System.Windows.Forms.MessageBox.Show(_engine.WinFormShellWindow, CommonResources.FormatString("UIControl.DocumentControlPresenter.PrintFailure", ReportControl.RDLReport.DisplayName, exp.Message), CommonResources.GetString("RibbonControl.ApplicationTitle"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     }
                 }
@@ -1885,7 +1885,7 @@ namespace TorriRa.UI.Controls
                     // the label textbox further down. The 10 DI added to the measured height is
                     // border padding; a 20 DI text height gives 30 DI before the conversion to
                     // inches.
-                    if (dragNDropInitiated == true)//Fix for bug 10964
+                    if (dragNDropInitiated == true)
                     {
                         //Display the parameter text as label for TreeView [OSIII-10960]
                         string paramText = string.Format(CommonResources.GetString("UIControl.ParameterRDLFormat"), reportElement.Name);
