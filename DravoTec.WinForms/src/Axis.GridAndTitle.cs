@@ -243,8 +243,8 @@ namespace DravoTec.WinForms
 			// returns the section or axis, not the title.
 			if ((axisPaint & AxisPaint.Detected) != 0)
 			{
-				int num = IsHorizontal(painter.m_scaleInfo) ? x : y;
-				double value = PixelToValue(num);
+				int pixel = IsHorizontal(painter.m_scaleInfo) ? x : y;
+				double value = PixelToValue(pixel);
 				if (this.ShouldMeasureRange(painter.m_scaleInfo.m_bUseXData))
 				{
 					// Range-measured axes place values at slot centres, so half a unit is removed
@@ -262,7 +262,7 @@ namespace DravoTec.WinForms
 				snapped += this.dataMin;
 				// The snapped value is kept only when it lands on the same pixel as the pointer,
 				// so a hit between ticks keeps its exact value.
-				if (ValueToPixel(snapped) == num)
+				if (ValueToPixel(snapped) == pixel)
 				{
 					value = snapped;
 				}

@@ -191,10 +191,10 @@ namespace DravoTec.WinForms
 				{
 					// A tolerance of one thousandth of a step keeps rounding error from dropping
 					// the last tick.
-					double temp = indexSign * (delta / 1000.0);
+					double tolerance = indexSign * (delta / 1000.0);
 					bool forceLabel = false;
 
-					if (value > maxValue + temp)
+					if (value > maxValue + tolerance)
 					{
 						// Past the maximum, a last forced label is drawn at maxValue when ShowEnds
 						// applies; otherwise the walk stops. With a zero break it restarts at zero
@@ -223,7 +223,7 @@ namespace DravoTec.WinForms
 						forceLabel = true;
 					}
 
-					if (value < minValue - temp)
+					if (value < minValue - tolerance)
 					{
 						// The downward walk ends at the minimum the same way, with one optional
 						// end label forced at minValue.

@@ -53,10 +53,10 @@ namespace DravoTec.WinForms {
 		/// </summary>
 		double ComputeScaledValue(ScaleInfoBase scaleInfo, double value, int length) {
 			if (HasScrollableRange(scaleInfo)) {
-				double num4 = scaleInfo.LogicalToPhysical(this.autoScrollExtent);
-				double number = length / num4;
-				if (number < value)
-					value = number;
+				double physicalExtent = scaleInfo.LogicalToPhysical(this.autoScrollExtent);
+				double maxPixelsPerUnit = length / physicalExtent;
+				if (maxPixelsPerUnit < value)
+					value = maxPixelsPerUnit;
 			}
 			return value;
 		}
@@ -65,16 +65,16 @@ namespace DravoTec.WinForms {
 		/// range, rounded up and never below zero.
 		/// </summary>
 		int ComputeScaledCount(ScaleInfoBase scaleInfo, int length, double step) {
-			int nit1 = 0;
+			int count = 0;
 			if (HasScrollableRange(scaleInfo)) {
-				double num5 = Math.Abs(this.ToLogValue(this.dataMax) - this.ToLogValue(this.dataMin));
+				double dataRange = Math.Abs(this.ToLogValue(this.dataMax) - this.ToLogValue(this.dataMin));
 				if (step != 0d) {
-					double num4 = scaleInfo.LogicalToPhysical(this.autoScrollExtent);
-					nit1 = (int)GeometryUtils.RoundUpWithTolerance((num5 - length / num4) / step);
-					nit1 = Math.Max(nit1, 0);
+					double physicalExtent = scaleInfo.LogicalToPhysical(this.autoScrollExtent);
+					count = (int)GeometryUtils.RoundUpWithTolerance((dataRange - length / physicalExtent) / step);
+					count = Math.Max(count, 0);
 				}
 			}
-			return nit1;
+			return count;
 		}
 		bool ShouldShowScrollBar(ScaleInfoBase scaleInfo) {
 			if (scaleInfo.IsPrinting)
@@ -84,13 +84,13 @@ namespace DravoTec.WinForms {
 		void UpdateScrollBar(ScaleInfoBase scaleInfo, int length) {
 			if (this.scrollBar == null)
 				this.scrollBar = new EmbeddedScrollBar((IScrollBarContainer)this);
-			EmbeddedScrollBar.Flags flags1 = EmbeddedScrollBar.Flags.DrawBox;
+			EmbeddedScrollBar.Flags flags = EmbeddedScrollBar.Flags.DrawBox;
 			if (IsHorizontal(scaleInfo))
-				flags1 |= EmbeddedScrollBar.Flags.Horz;
+				flags |= EmbeddedScrollBar.Flags.Horz;
 			this.scrollBar.Position = this.minScrollExtent;
 			// The ratio of scaled span to data span sets the visible fraction. It relies on
 			// dataMax differing from dataMin.
-			this.scrollBar.Initialize(length, (this.scaledMax - this.scaledMin) / (this.dataMax - this.dataMin), this.scrollExtent, flags1);
+			this.scrollBar.Initialize(length, (this.scaledMax - this.scaledMin) / (this.dataMax - this.dataMin), this.scrollExtent, flags);
 		}
 		void PaintAxisBody(SeriesMarkPainter painter, Rectangle rect, ref AxisPaintInfo info)
 		{
@@ -105,18 +105,18 @@ namespace DravoTec.WinForms {
 				rect.X += this.bottomMargin;
 				rect.Width -= this.bottomMargin + this.endOffset;
 			}
-			int num1 = info.xyAxis;
+			int axisPos = info.xyAxis;
 			if (info.bEmbeddedScroll)
-				num1 = !info.bHorz ? num1 - info.nWall : num1 + info.nWall;
+				axisPos = !info.bHorz ? axisPos - info.nWall : axisPos + info.nWall;
 			bool farSide = this.IsOnFarSide(scaleInfo);
 			if (farSide)
 			{
 				// On the far side, the bar follows the 3D depth offset of the plot.
 				rect.Offset(scaleInfo.m_zDesp, -scaleInfo.m_zDesp);
 				if (info.bHorz)
-					num1 -= scaleInfo.m_zDesp;
+					axisPos -= scaleInfo.m_zDesp;
 				else
-					num1 += scaleInfo.m_zDesp;
+					axisPos += scaleInfo.m_zDesp;
 			}
 			Rectangle layout;
 			if (info.bHorz)
@@ -124,16 +124,16 @@ namespace DravoTec.WinForms {
 				// The bar is 8 pixels thick with a 1-pixel gap from the axis line, placed on the
 				// side away from the plot.
 				if (farSide)
-					layout = new Rectangle(rect.X, num1 + 1, rect.Width, 8);
+					layout = new Rectangle(rect.X, axisPos + 1, rect.Width, 8);
 				else
-					layout = new Rectangle(rect.X, num1 - 8 - 1, rect.Width, 8);
+					layout = new Rectangle(rect.X, axisPos - 8 - 1, rect.Width, 8);
 			}
 			else
 			{
 				if (farSide)
-					layout = new Rectangle(num1 - 8 - 1, rect.Y, 8, rect.Height);
+					layout = new Rectangle(axisPos - 8 - 1, rect.Y, 8, rect.Height);
 				else
-					layout = new Rectangle(num1 + 1, rect.Y, 8, rect.Height);
+					layout = new Rectangle(axisPos + 1, rect.Y, 8, rect.Height);
 			}
 			Color backColor = ((IAmbientDisplay)Ambient).GetElementColor(ElementColor.ScrollBar);
 			// A fully transparent scroll bar color falls back to the chart background.
@@ -220,8 +220,8 @@ namespace DravoTec.WinForms {
 		#endregion Methods
 
 		#region Nested Types
-		void IScrollBarContainer.UpdateScrollPosition(EmbeddedScrollBar A_0) {
-			this.ScrollPosition = A_0.Position;
+		void IScrollBarContainer.UpdateScrollPosition(EmbeddedScrollBar sb) {
+			this.ScrollPosition = sb.Position;
 			((Chart)this.Ambient).OnUserScroll(new AxisEventArgs(this));
 		}
 
