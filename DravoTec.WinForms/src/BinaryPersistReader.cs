@@ -181,9 +181,9 @@ namespace DravoTec.WinForms
 			{
 				FontStyle style = value.Style;
 				string fontName = value.Name;
-				int num = 1;
+				int fixedField = 1;
 				float sizeInPoints = value.SizeInPoints;
-				((IPersistBase)this).Serialize(name, ref num, 1);
+				((IPersistBase)this).Serialize(name, ref fixedField, 1);
 				this.Serialize(name, ref fontName);
 				((IPersistBase)this).Serialize(name, ref sizeInPoints, 8f);
 				this.SerializeEnum(name, style, FontStyle.Regular);
@@ -231,20 +231,20 @@ namespace DravoTec.WinForms
 		/// </summary>
 		public bool Start(object obj, string signature, PersFlags flags)
 		{
-			ushort value = 0;
-			int value2 = 0;
+			ushort reserved16 = 0;
+			int reserved32 = 0;
 			this.writer.Write(signature.ToCharArray());
-			this.writer.Write(value);
-			this.writer.Write(value2);
+			this.writer.Write(reserved16);
+			this.writer.Write(reserved32);
 			Type type = obj.GetType();
 			this.rootAssembly = type.Assembly;
 			this.writer.Write(this.GetAssemblyName(this.rootAssembly));
-			string value3 = type.Namespace;
-			if (value3 == null)
+			string rootNamespace = type.Namespace;
+			if (rootNamespace == null)
 			{
-				value3 = string.Empty;
+				rootNamespace = string.Empty;
 			}
-			this.writer.Write(value3);
+			this.writer.Write(rootNamespace);
 			return true;
 		}
 
@@ -274,10 +274,10 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				bool flag;
-				long value = this.idGenerator.GetId(obj, out flag);
-				this.writer.Write(value);
-				result = flag;
+				bool firstTime;
+				long id = this.idGenerator.GetId(obj, out firstTime);
+				this.writer.Write(id);
+				result = firstTime;
 			}
 			return result;
 		}
@@ -289,18 +289,18 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private bool WriteTypeInfo(Type type, out long id, ObjFlags flags)
 		{
-			bool result;
-			id = this.idGenerator.GetId(type, out result);
+			bool isNewType;
+			id = this.idGenerator.GetId(type, out isNewType);
 			this.writer.Write(id);
-			bool flag = (flags & ObjFlags.CoreIgnored) == 0;
-			this.writer.Write(flag);
-			if (result && flag)
+			bool withCoreInfo = (flags & ObjFlags.CoreIgnored) == 0;
+			this.writer.Write(withCoreInfo);
+			if (isNewType && withCoreInfo)
 			{
-				bool flag2;
+				bool isNewAssembly;
 				Assembly assembly = type.Assembly;
-				long value2 = this.idGenerator.GetId(assembly, out flag2);
-				this.writer.Write(value2);
-				if (flag2)
+				long assemblyId = this.idGenerator.GetId(assembly, out isNewAssembly);
+				this.writer.Write(assemblyId);
+				if (isNewAssembly)
 				{
 					if (assembly != this.rootAssembly)
 					{
@@ -318,13 +318,13 @@ namespace DravoTec.WinForms
 				string value = type.FullName.Substring(typeNamespace.Length);
 				this.writer.Write(value);
 			}
-			return result;
+			return isNewType;
 		}
 
 		private bool WriteType(Type type)
 		{
-			long num;
-			return this.WriteTypeInfo(type, out num, ObjFlags.None);
+			long id;
+			return this.WriteTypeInfo(type, out id, ObjFlags.None);
 		}
 
 		/// <summary>
@@ -415,18 +415,18 @@ namespace DravoTec.WinForms
 			this.writer.Write(num);
 			if (typeCode == TypeCode.Int32)
 			{
-				int[] array3 = (int[])value;
+				int[] intValues = (int[])value;
 				for (int j = 0; j < num; j++)
 				{
-					this.writer.Write(array3[j]);
+					this.writer.Write(intValues[j]);
 				}
 			}
 			else if (typeCode == TypeCode.Double)
 			{
-				double[] array2 = (double[])value;
+				double[] doubleValues = (double[])value;
 				for (int i = 0; i < num; i++)
 				{
-					this.writer.Write(array2[i]);
+					this.writer.Write(doubleValues[i]);
 				}
 			}
 			else
@@ -458,14 +458,14 @@ namespace DravoTec.WinForms
 		/// </summary>
 		private void WriteObjectBody(string name, object value, ObjFlags flags)
 		{
-			long num;
-			bool flag = false;
+			long id;
+			bool typeInfoWritten = false;
 			Type type = value.GetType();
 			if ((flags & ObjFlags.Collection) != 0)
 			{
 				this.writer.Write((byte)2);
-				this.WriteTypeInfo(type, out num, flags);
-				flag = true;
+				this.WriteTypeInfo(type, out id, flags);
+				typeInfoWritten = true;
 				this.WriteEnumerable(type, value);
 			}
 			if ((flags & ObjFlags.NoLength) != 0)
@@ -478,9 +478,9 @@ namespace DravoTec.WinForms
 			if (persistable != null)
 			{
 				this.writer.Write((byte)0);
-				if (!flag)
+				if (!typeInfoWritten)
 				{
-					this.WriteTypeInfo(type, out num, flags);
+					this.WriteTypeInfo(type, out id, flags);
 				}
 				persistable.Serialize(true, this);
 			}
