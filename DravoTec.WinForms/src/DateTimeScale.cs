@@ -264,10 +264,10 @@ namespace DravoTec.WinForms
 			return this.StepForward(true, start - dmin, ref start);
 		}
 
-		public double GetDateTickPosition(double dmin, double dmax, out bool flag, out bool flag1, ref double a_step)
+		public double GetDateTickPosition(double dmin, double dmax, out bool hasData, out bool showLabel, ref double a_step)
 		{
-			flag1 = true;
-			flag = this.HasDataValues();
+			showLabel = true;
+			hasData = this.HasDataValues();
 			// An empty or reversed range yields one step and only refreshes the cached value.
 			if (dmin >= dmax)
 			{
@@ -276,8 +276,8 @@ namespace DravoTec.WinForms
 				return 1;
 			}
 			dmin = this.GetCachedValue(dmin);
-			double num = this.ConvertValue(dmin);
-			return this.StepForward(false, num - dmin, ref a_step);
+			double converted = this.ConvertValue(dmin);
+			return this.StepForward(false, converted - dmin, ref a_step);
 		}
 
 		protected override double ConvertValue(double dt)

@@ -14,11 +14,11 @@ namespace DravoTec.WinForms
 		}
 		public virtual void AdjustLogRange(ref double a_min, ref double a_max)
 		{
-			bool flag = (this.axis.Style & AxisStyles.ForceZero) != 0;
+			bool forceZero = (this.axis.Style & AxisStyles.ForceZero) != 0;
 			double dbl_logbase = this.axis.LogBase;
 			if (dbl_logbase != 0)
 			{
-				if (flag)
+				if (forceZero)
 					a_min = 0;
 				else
 					a_min = Math.Pow(dbl_logbase, GeometryUtils.RoundDownWithTolerance(axis.ToLogValue(a_min)));
@@ -28,9 +28,9 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				if (a_min > 0 && flag)
+				if (a_min > 0 && forceZero)
 					a_min = 0;
-				if (a_max < 0 && flag)
+				if (a_max < 0 && forceZero)
 					a_max = 0;
 				double dif = Math.Abs(a_max - a_min);
 				// A zero-width range has no power of ten to round to, so it is left unchanged.
@@ -45,7 +45,7 @@ namespace DravoTec.WinForms
 				{
 					div_val = Math.Pow(10, div);
 					max = GeometryUtils.RoundUpWithTolerance(a_max / div_val) * div_val;
-					if (!flag)
+					if (!forceZero)
 						min = GeometryUtils.RoundDownWithTolerance(a_min / div_val) * div_val;
 					div--;
 				} while (Math.Abs(max - min) > 1.1 * dif);
@@ -56,7 +56,7 @@ namespace DravoTec.WinForms
 
 		public virtual void ComputeLogTicks(double a_range, ref double a_step, ref double a_minor)
 		{
-			bool flag = (this.axis.Style & AxisStyles.AllowHalf) != 0;
+			bool allowHalf = (this.axis.Style & AxisStyles.AllowHalf) != 0;
 			AxisFormat axisFormat = this.axis.LabelsFormat.Format;
 			int dec = AdjustDecimals(axisFormat, this.axis.LabelsFormat.Decimals);
 			// Subtracting 0.5 picks a divisor one power lower once the range is under about 3.16
@@ -114,7 +114,7 @@ namespace DravoTec.WinForms
 			}
 			// Halving needs the step at least double the requested one and above two units of
 			// label precision.
-			if (flag && end >= a_step * 2 && end > 2 / dec_val)
+			if (allowHalf && end >= a_step * 2 && end > 2 / dec_val)
 				end /= 2;
 			// The step is rounded up to the label decimals so labels never show digits that the
 			// format drops.
