@@ -103,13 +103,13 @@ namespace DravoTec.WinForms
 			// still pick the extremes under the new font.
 			if (sizeValid && ((font != cachedFont) || Ambient.ScaleInfo.IsPrinting) && (gx != null))
 			{
-				ILabelCollection temp = this;
-				string text = temp[widestIndex];
-				SizeF sf1 = gx.MeasureString(text, font);
-				int width = (int)sf1.Width;
-				text = temp[tallestIndex];
-				SizeF sf2 = gx.MeasureString(text, font);
-				int height = (int)sf2.Height;
+				ILabelCollection labels = this;
+				string text = labels[widestIndex];
+				SizeF widestSize = gx.MeasureString(text, font);
+				int width = (int)widestSize.Width;
+				text = labels[tallestIndex];
+				SizeF tallestSize = gx.MeasureString(text, font);
+				int height = (int)tallestSize.Height;
 				measured = true;
 				return new Size(width, height);
 			}
@@ -134,14 +134,14 @@ namespace DravoTec.WinForms
 			get
 			{
 				// Items must implement ILabelStoreHost; any other item makes the cast yield null.
-				object temp = this[index];
-				ILabelStoreHost label = temp as ILabelStoreHost;
+				object item = this[index];
+				ILabelStoreHost label = item as ILabelStoreHost;
 				return label.Text;
 			}
 			set
 			{
-				object temp = this[index];
-				ILabelStoreHost label = temp as ILabelStoreHost;
+				object item = this[index];
+				ILabelStoreHost label = item as ILabelStoreHost;
 				label.Text = value;
 			}
 		}
@@ -158,11 +158,11 @@ namespace DravoTec.WinForms
 			// The maxima restart from zero, so an empty collection yields an empty size with both
 			// indexes left unchanged.
 			maxSize = new Size(0, 0);
-			ILabelCollection temp = this;
+			ILabelCollection labels = this;
 			int count = Count;
 			for (int index = 0; index < count; index++)
 			{
-				SizeF sf = gx.MeasureString(temp[index], font);
+				SizeF sf = gx.MeasureString(labels[index], font);
 				size = sf.ToSize();
 				if (size.Width > maxSize.Width)
 				{
@@ -181,13 +181,13 @@ namespace DravoTec.WinForms
 		{
 			notEmptyCount = 0;
 			string text = null;
-			ILabelCollection temp = this;
+			ILabelCollection labels = this;
 			// The count is marked valid before the loop, so the loop runs once per rebuild and
 			// reads go through the label indexer.
 			countValid = true;
 			for (int index = 0; index < Count; index++)
 			{
-				text = temp[index];
+				text = labels[index];
 				if (!string.IsNullOrEmpty(text))
 					notEmptyCount++;
 			}
@@ -213,12 +213,12 @@ namespace DravoTec.WinForms
 		protected void UpdateText(int index, string text)
 		{
 			int count = Count;
-			ILabelCollection temp = this;
+			ILabelCollection labels = this;
 			// An out-of-range index, as during an add before the item is stored, is treated as
 			// previously empty text.
-			string text1 = ((index >= 0) && (index < count)) ? temp[index] : string.Empty;
-			if (text1 == null)
-				text1 = string.Empty;
+			string oldText = ((index >= 0) && (index < count)) ? labels[index] : string.Empty;
+			if (oldText == null)
+				oldText = string.Empty;
 			if (text == null)
 				text = string.Empty;
 			bool invalidate = false;
@@ -226,7 +226,7 @@ namespace DravoTec.WinForms
 			// count is rebuilt on next read.
 			if (countValid)
 			{
-				bool oldEmpty = text1.Length == 0;
+				bool oldEmpty = oldText.Length == 0;
 				bool newEmpty = text.Length == 0;
 				if (oldEmpty && !newEmpty)
 				{
@@ -241,17 +241,17 @@ namespace DravoTec.WinForms
 			}
 			if (sizeValid)
 			{
-				Size size = Size.Empty;
-				Size size2 = Size.Empty;
+				Size oldSize = Size.Empty;
+				Size newSize = Size.Empty;
 				// A measuring failure clears sizeValid, and the check below then treats the cache
 				// as stale; the screen graphics are disposed on both paths.
 				IGraphicsEx gx = GraphicsEx.FromScreen();
 				try
 				{
-					SizeF sf1 = gx.MeasureString(text1, cachedFont);
-					size = sf1.ToSize();
-					SizeF sf2 = gx.MeasureString(text, cachedFont);
-					size2 = sf2.ToSize();
+					SizeF oldTextSize = gx.MeasureString(oldText, cachedFont);
+					oldSize = oldTextSize.ToSize();
+					SizeF newTextSize = gx.MeasureString(text, cachedFont);
+					newSize = newTextSize.ToSize();
 				}
 				catch
 				{
@@ -262,7 +262,7 @@ namespace DravoTec.WinForms
 				// no longer known without a full pass, so the size cache is dropped; for example,
 				// with a maximum width of 80 set by this label, replacing it with text 50 wide
 				// invalidates the cache.
-				if (!sizeValid || ((size2.Width <= size.Width) && (size.Width == maxSize.Width)))
+				if (!sizeValid || ((newSize.Width <= oldSize.Width) && (oldSize.Width == maxSize.Width)))
 				{
 					sizeValid = false;
 					invalidate = true;
@@ -271,15 +271,15 @@ namespace DravoTec.WinForms
 				{
 					// Otherwise the new text can only raise the maxima, so the cached size is
 					// grown in place and the full measurement is skipped.
-					if (size2.Width > maxSize.Width)
+					if (newSize.Width > maxSize.Width)
 					{
-						maxSize.Width = size2.Width;
+						maxSize.Width = newSize.Width;
 						widestIndex = index;
 						invalidate = true;
 					}
-					if (size2.Height > maxSize.Height)
+					if (newSize.Height > maxSize.Height)
 					{
-						maxSize.Height = size2.Height;
+						maxSize.Height = newSize.Height;
 						tallestIndex = index;
 						invalidate = true;
 					}
@@ -407,8 +407,8 @@ namespace DravoTec.WinForms
 			legendItem = item;
 			if (paint.m_modeHighlight != HighlightModes.None)
 			{
-				HighlightState temp = paint.m_highlightManager.GetState(HighlightType.Attributes, item.Attributes);
-				paint.ApplyHighlight(temp);
+				HighlightState state = paint.m_highlightManager.GetState(HighlightType.Attributes, item.Attributes);
+				paint.ApplyHighlight(state);
 			}
 			// Only items carrying a link attribute become the current object on the graphics, for
 			// hit-testing purposes.
@@ -539,12 +539,12 @@ namespace DravoTec.WinForms
 			if (!Active)
 				return;
 
-			ConditionalAttributesEventArgs temp = new ConditionalAttributesEventArgs(series, point);
-			FindMatchingAttributes(data, temp);
-			((Chart)Ambient).OnConditionalAttributes(temp);
-			index = temp.Attributes;
-			series = temp.Series;
-			point = data.GetPointIndex(temp.Point);
+			ConditionalAttributesEventArgs args = new ConditionalAttributesEventArgs(series, point);
+			FindMatchingAttributes(data, args);
+			((Chart)Ambient).OnConditionalAttributes(args);
+			index = args.Attributes;
+			series = args.Series;
+			point = data.GetPointIndex(args.Point);
 			// An index outside the collection, whether from no match or from a handler, clears the
 			// point's attributes.
 			if ((index >= 0) && (index < Count))
