@@ -90,30 +90,30 @@ namespace DravoTec.WinForms
 			// Points - 1.
 			if (bufferSize == 0) return data.Points - index - 1;
 
-            Boolean flag = (realTimeFlags & RealTimeFlags.BufferFull) != RealTimeFlags.None;
-			Int32 num = 0;
+            Boolean bufferFull = (realTimeFlags & RealTimeFlags.BufferFull) != RealTimeFlags.None;
+			Int32 position = 0;
 			if ((realTimeFlags & RealTimeFlags.AddAndRemove) != RealTimeFlags.None)
 			{
 				// When scrolling into a full buffer, the ring head already marks the oldest point.
 				// Before it fills, positions count back from the newest point.
-				if (flag) num = index;
-				else num = data.Points - index - 1;
+				if (bufferFull) position = index;
+				else position = data.Points - index - 1;
 			}
 			else if ((realTimeFlags & RealTimeFlags.AddWithoutRemove) != RealTimeFlags.None)
 			{
-				if (!flag)
+				if (!bufferFull)
 				{
-					num = index;
+					position = index;
 				}
 				else
 				{
 					// When adding into a full buffer, positions count back from the buffer end. A
 					// negative result wraps once, which covers an index up to twice bufferSize.
-					num = bufferSize - index - 1;
-					if (num < 0) num += bufferSize;
+					position = bufferSize - index - 1;
+					if (position < 0) position += bufferSize;
 				}
 			}
-			return GetBufferIndex(num,false);
+			return GetBufferIndex(position,false);
 		}
 		#endregion
 
@@ -294,15 +294,15 @@ namespace DravoTec.WinForms
 		public void EndAddData(bool scrollLabels,bool scrollToEnd) 
 		{
 			if (!AddingValues) throw new InvalidOperationException("BeginAddData and EndAddData must be called in pairs");
-			Boolean flag = (realTimeFlags & RealTimeFlags.BufferFull) != 0;
-			Boolean flag2 = (realTimeFlags & RealTimeFlags.AddAndRemove) != 0;
+			Boolean bufferFull = (realTimeFlags & RealTimeFlags.BufferFull) != 0;
+			Boolean addAndRemove = (realTimeFlags & RealTimeFlags.AddAndRemove) != 0;
 			Int32 index = bufferHead;
-			if (flag)
+			if (bufferFull)
 			{
 				// Scrolling moves the head forward by the added count. Adding without removal
 				// moves it back, and adding bufferSize before the modulo keeps the result
 				// non-negative when addedPoints is at most bufferSize.
-				if (flag2) bufferHead = (index + addedPoints) % bufferSize;
+				if (addAndRemove) bufferHead = (index + addedPoints) % bufferSize;
 				else bufferHead = (index + bufferSize - addedPoints) % bufferSize;
 			}
 
@@ -310,7 +310,7 @@ namespace DravoTec.WinForms
 			Axis axisX = ambient.GlobalAttributes.axisX;
 			// A scrolled axis or a full buffer is handled by partial invalidation or scrolling
 			// instead of a full repaint.
-			if (axisX.ScrollSize != 0 || flag)
+			if (axisX.ScrollSize != 0 || bufferFull)
 			{
 				repaint = false;
 				if (mode == RealTimeMode.Loop)
@@ -326,33 +326,33 @@ namespace DravoTec.WinForms
 					}
 					// Only the slots that were just written are invalidated. They begin at the old
 					// head when scrolling and at the new head otherwise.
-					Int32 point = flag2 ? index : bufferHead;
+					Int32 point = addAndRemove ? index : bufferHead;
 					for (Int32 k = 0; k < addedPoints; k++)
 					{
 						ambient.InvalidatePoint(point, ambient.GlobalAttributes.typeProp, true, scrollLabels, ticksCount);
 						point++;
 					}
 				}
-				else if (flag)
+				else if (bufferFull)
 				{
 					dataOffset++;
 					// Scrolling shifts the plot left by the added count; adding shifts it the
 					// other way.
-					if (flag2) ambient.ScrollPlotArea(addedPoints, scrollLabels, false);
+					if (addAndRemove) ambient.ScrollPlotArea(addedPoints, scrollLabels, false);
 					else ambient.ScrollPlotArea(-addedPoints, scrollLabels, false);
 
 					if (scrollLabels) labelOffset = dataOffset;
 
 					if (scrollToEnd)
 					{
-						axisX.ScrollPosition = flag2 ? axisX.ScrollSize : 0;
+						axisX.ScrollPosition = addAndRemove ? axisX.ScrollSize : 0;
 					}
 				}
 				else if (scrollToEnd)
 				{
 					// Before the buffer fills, the scroll size does not yet include the new
 					// points, so they are added here.
-					axisX.ScrollPosition = flag2 ? axisX.ScrollSize + addedPoints : 0;
+					axisX.ScrollPosition = addAndRemove ? axisX.ScrollSize + addedPoints : 0;
 					repaint = true;
 				}
 			}

@@ -43,16 +43,16 @@ namespace DravoTec.WinForms
 
 		internal bool RemoveAttributeFromAll(Internal.AttributeCode code)
 		{
-			int num = 0;
+			int removedCount = 0;
 			foreach (SeriesAttributes seriesAttributes in this)
 			{
 				if (seriesAttributes.RemoveAttribute(code))
 				{
-					num++;
+					removedCount++;
 				}
 			}
 			// True only if every item had the attribute; an empty collection also gives true.
-			return num == Count;
+			return removedCount == Count;
 		}
 
 		protected override void PrepareItemBeforeAdding(object item, int n)
@@ -213,27 +213,27 @@ namespace DravoTec.WinForms
 			{
 				return scaleInfo.m_visibleSeriesCount;
 			}
-			int num = ((ILabelCollection)this).CountNotEmpty;
-			bool flag = num != Count;
-			if (flag && (scaleInfo.m_visibleSeriesCount != scaleInfo.m_seriesCount || Count != scaleInfo.m_seriesCount))
+			int nonEmpty = ((ILabelCollection)this).CountNotEmpty;
+			bool someEmpty = nonEmpty != Count;
+			if (someEmpty && (scaleInfo.m_visibleSeriesCount != scaleInfo.m_seriesCount || Count != scaleInfo.m_seriesCount))
 			{
 				// Walks from the first series toward the last, stopping before it, and subtracts
 				// one for each series with empty text.
 				int visible = scaleInfo.m_visibleSeriesCount;
-				int num2 = scaleInfo.m_firstSeries;
-				while (num2 != scaleInfo.m_lastSeries)
+				int series = scaleInfo.m_firstSeries;
+				while (series != scaleInfo.m_lastSeries)
 				{
-					if (string.IsNullOrEmpty(this[num2].Text))
+					if (string.IsNullOrEmpty(this[series].Text))
 					{
 						visible--;
 					}
-					num2 += scaleInfo.m_seriesSign;
+					series += scaleInfo.m_seriesSign;
 				}
 				return visible;
 			}
-			if (flag)
+			if (someEmpty)
 			{
-				return num;
+				return nonEmpty;
 			}
 			return scaleInfo.m_visibleSeriesCount;
 		}
@@ -333,11 +333,11 @@ namespace DravoTec.WinForms
 			// Count is formatted into the mask as a representative width, since every row shows a
 			// generated number.
 			string text = Ambient.GetStringFromTable("LegMask.Series");
-			string text2 = string.Format(Ambient.Culture, text, new object[]
+			string sampleText = string.Format(Ambient.Culture, text, new object[]
 			{
 				Count
 			});
-			return graphics.MeasureString(text2, font).ToSize();
+			return graphics.MeasureString(sampleText, font).ToSize();
 		}
 
 		bool ILegendItemCollection.GetHighlightArgs(Chart chart, int index, Internal.Highlight.HighlightEventArgs args)
@@ -369,14 +369,14 @@ namespace DravoTec.WinForms
 
 		private string GetNextLegendText(ref int series, bool reverse, bool includeHidden, int lastSeries, out bool finished)
 		{
-			int num;
+			int step;
 			if (reverse)
 			{
-				num = -1;
+				step = -1;
 			}
 			else
 			{
-				num = 1;
+				step = 1;
 			}
 			finished = false;
 			string result;
@@ -389,7 +389,7 @@ namespace DravoTec.WinForms
 					finished = true;
 					return null;
 				}
-				series += num;
+				series += step;
 				result = this[series].Text;
 				if (includeHidden || this[series].Visible)
 				{
