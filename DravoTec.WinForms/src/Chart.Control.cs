@@ -546,13 +546,13 @@ namespace DravoTec.WinForms
 				case Gallery.Pie:
 					// A pie whose manager can highlight series gets a width-2 border. Otherwise it
 					// gets a width-2 border drawn between segments as well.
-					bool flag = false;
+					bool canHighlightSeries = false;
 					DravoTec.WinForms.Internal.Highlight.IHighlightManager internalManager = managerObj as DravoTec.WinForms.Internal.Highlight.IHighlightManager;
 					if (internalManager != null && internalManager.CanHighlight(DravoTec.WinForms.Internal.Highlight.HighlightType.Series, new DravoTec.WinForms.Internal.Highlight.SeriesPointInfo()) != DravoTec.WinForms.Internal.Highlight.Highlightable.No)
 					{
-						flag = true;
+						canHighlightSeries = true;
 					}
-					if (flag)
+					if (canHighlightSeries)
 					{
 						if (disabledPointAttributes == null)
 						{

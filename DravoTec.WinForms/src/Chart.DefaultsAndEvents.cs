@@ -97,23 +97,23 @@ namespace DravoTec.WinForms
             // either returns the cloned global attributes with only the extra overrides applied.
             if ((attributesBase != null) && (series != -1) && (point != -1))
             {
-                bool flag;
+                bool byPoint;
                 // With a one-series gallery or the EachBar flag, the point index picks the colour
                 // and pattern; otherwise the series index does, so every point of a series looks
                 // alike.
                 if ((this.globalAttributes.TypeProp & GalleryProp.OneSeries) != 0)
                 {
-                    flag = true;
+                    byPoint = true;
                 }
                 else
                 {
-                    flag = attributesBase.IsFlag(AttributesFlags.EachBar);
+                    byPoint = attributesBase.IsFlag(AttributesFlags.EachBar);
                 }
-                int num = flag ? point : series;
+                int styleIndex = byPoint ? point : series;
                 // The chosen index is cast straight to a hatch style, so index 3 gives hatch style
                 // value 3 and colour slot 3.
-                attributesBase.pattern = (HatchStyle) num;
-                attributesBase.color = ((IAmbient) this).GetDefaultSeriesColor(num);
+                attributesBase.pattern = (HatchStyle) styleIndex;
+                attributesBase.color = ((IAmbient) this).GetDefaultSeriesColor(styleIndex);
                 // The alternate colour is derived from the main colour, so it must be set after
                 // the colour line above.
                 attributesBase.alternateColor = DrawingHelpers.GetBorderColor(BorderEffect.Opposite, attributesBase.color);

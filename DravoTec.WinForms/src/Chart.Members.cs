@@ -255,7 +255,7 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>An image of the chart's resources; null when there is none.</summary>
-		internal static object LoadResourceOrNull(string name, bool flag)
+		internal static object LoadResourceOrNull(string name, bool decode)
 		{
 			// Only the resource set is needed here; EnsureStaticResources would build the
 			// default palette, which itself loads its data through this method.
@@ -263,7 +263,7 @@ namespace DravoTec.WinForms
 				EnsureStaticResources();
 			try
 			{
-				return GetInvariantResource(name, flag);
+				return GetInvariantResource(name, decode);
 			}
 			catch (MissingManifestResourceException)
 			{
@@ -271,17 +271,17 @@ namespace DravoTec.WinForms
 			}
 		}
 
-		internal static Image LoadBitmap(string name, bool flag)
+		internal static Image LoadBitmap(string name, bool decode)
 		{
-			return LoadResourceOrNull(name, flag) as Image;
+			return LoadResourceOrNull(name, decode) as Image;
 		}
 
 		/// <summary>
 		/// The bytes of a resource of the chart, or of a file when no resource has the name.
 		/// </summary>
-		internal static object LoadFileData(string path, bool flag)
+		internal static object LoadFileData(string path, bool decode)
 		{
-			object data = LoadResourceOrNull(path, flag);
+			object data = LoadResourceOrNull(path, decode);
 			if (data != null)
 				return data;
 			return File.Exists(path) ? File.ReadAllBytes(path) : null;

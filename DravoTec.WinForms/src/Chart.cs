@@ -184,9 +184,9 @@ namespace DravoTec.WinForms
 
 		#region Methods
 
-		internal static object GetInvariantResource(string name, bool flag)
+		internal static object GetInvariantResource(string name, bool decode)
 		{
-			return DrawingHelpers.GetResourceValue(resourceSet, name, flag);
+			return DrawingHelpers.GetResourceValue(resourceSet, name, decode);
 		}
 
 		/// <summary>
@@ -601,20 +601,20 @@ namespace DravoTec.WinForms
 					int galleryIndex = attr.GalleryIndex;
 					object value = galleryType.GetAttr(galleryIndex, GalleryAttribute.NumSeriesPaint, null, null);
 
-					int num;
+					int seriesCount;
 					if (value is int)
-						num = (int)value;
+						seriesCount = (int)value;
 					else
-						num = galleryType.GetNumSeries(galleryIndex);
+						seriesCount = galleryType.GetNumSeries(galleryIndex);
 
-					if (start + num > seriesIndex)
+					if (start + seriesCount > seriesIndex)
 					{
-						count = num;
+						count = seriesCount;
 						first = start;
 						return;
 					}
 
-					start += num;
+					start += seriesCount;
 				}
 				return;
 			}
