@@ -183,12 +183,12 @@ namespace DravoTec.WinForms
 		}
 		public static void GetEllipsePointRounded(double angle, int radiusX, int radiusY, int centerX, int centerY, out int x, out int y)
 		{
-			double num;
-			double num2;
-			GetEllipsePoint(angle, radiusX, radiusY, centerX, centerY, out num, out num2);
+			double pointX;
+			double pointY;
+			GetEllipsePoint(angle, radiusX, radiusY, centerX, centerY, out pointX, out pointY);
 			// Rounds half up, so -2.5 becomes -2, not away from zero.
-			y = (int)Math.Floor(num2 + 0.5);
-			x = (int)Math.Floor(num + 0.5);
+			y = (int)Math.Floor(pointY + 0.5);
+			x = (int)Math.Floor(pointX + 0.5);
 		}
 		public static double ConvertEllipseAngle(double angle, double radiusX, double radiusY, bool flip)
 		{
