@@ -162,9 +162,7 @@ namespace DravoTec.WinForms
 		}
 		public static double AngleFromVector(double x, double y)
 		{
-			double num = Math.Atan2(y, x);
-			num = ToDegrees(num);
-			return num;
+			return ToDegrees(Math.Atan2(y, x));
 		}
 		public static void GetEllipsePoint(double angle, int radiusX, int radiusY, int centerX, int centerY, out double x, out double y)
 		{
@@ -224,8 +222,7 @@ namespace DravoTec.WinForms
 		}
 		public static double PointDistance(Point first, Point second)
 		{
-			double num = Math.Sqrt((double)((first.X - second.X) * (first.X - second.X) + (first.Y - second.Y) * (first.Y - second.Y)));
-			return num;
+			return Math.Sqrt((double)((first.X - second.X) * (first.X - second.X) + (first.Y - second.Y) * (first.Y - second.Y)));
 		}
 		public static double DistanceToSegment(Point point, Point start, Point end)
 		{
