@@ -13,12 +13,12 @@ namespace DravoTec.WinForms {
       Color color = BackColor;
       if (color != Color.Transparent) {
         Rectangle r = m_scaleInfo.m_rcControl;
-        Color color2 = InsideColor;
+        Color insideColor = InsideColor;
 
         // A direct fill of the outer strips is used only for an opaque inside color that differs
         // from the back color in a flat chart; every other case goes through the adornment painter
         // over the whole control rectangle.
-        if (fillOutside && !IsFlag(AttributesFlags.Show3D) && (color2.A == 0xFF) && (color != color2)) {
+        if (fillOutside && !IsFlag(AttributesFlags.Show3D) && (insideColor.A == 0xFF) && (color != insideColor)) {
           Brush pcb = new SolidBrush(color);
 
           // The four strips around the plot area overlap the chart edges by one pixel on the top
@@ -83,7 +83,7 @@ namespace DravoTec.WinForms {
 			StringFormat f = new StringFormat();
       f.Alignment = (m_rotatedView && m_scaleInfo.m_zSig == m_scaleInfo.m_x3DSig) ? StringAlignment.Far : StringAlignment.Near;
       f.LineAlignment = (at && m_engine3D.AngleX == 90) ? StringAlignment.Center : StringAlignment.Near;
-      Font f2 = m_axisX.Font;
+      Font labelFont = m_axisX.Font;
       Brush fb = new SolidBrush(this.GetElementColor(ElementColor.Label, Color.Empty));
 
       int length = m_scaleInfo.m_data.Series;
@@ -100,7 +100,7 @@ namespace DravoTec.WinForms {
 
         Point g = m_engine3D.Project(ref pt3D);
 
-        m_gx.DrawString(s, f2, fb, g.X, g.Y, f);
+        m_gx.DrawString(s, labelFont, fb, g.X, g.Y, f);
       }
 
       fb.Dispose();

@@ -158,14 +158,14 @@ namespace DravoTec.WinForms {
 			if(from==to) return;
 			m_engine3D.SelectColor(m_gx,brush,color,BorderEffect.None);
 			int pos=axis.ValueToPixel(to),
-				max2=axis.ValueToPixel(from)-1;
+				endPos=axis.ValueToPixel(from)-1;
 			// A vertical axis yields a horizontal band on the back wall; a horizontal axis yields
 			// a vertical band on the side wall.
 			if(!axis.IsHorizontal(m_scaleInfo)) {
-				this.DrawBackWall(brush,pos,max2);
+				this.DrawBackWall(brush,pos,endPos);
 				return;
 			}
-			this.DrawSideWall(brush,pos,max2);
+			this.DrawSideWall(brush,pos,endPos);
 		}
 		/// <summary>
 		/// Draws a vertical band between two horizontal positions.

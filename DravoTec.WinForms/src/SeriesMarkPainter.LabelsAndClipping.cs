@@ -43,7 +43,7 @@ namespace DravoTec.WinForms
 			// further down converts it back to degrees.
 			int angle = m_attributesThis.pointLabels.angle * 10;
 			DrawTextStyles flags = DrawTextStyles.NoClipping;
-			StringAlignment sa, sa2;
+			StringAlignment alignment, lineAlignment;
 			DrawText label;
 
 			if(m_attributesThis.pointLabels.richText)
@@ -57,19 +57,19 @@ namespace DravoTec.WinForms
 			{
 				if (m_udtLabelsInvert == null)
 				{
-					sa = m_labelsAlignment;
-					sa2 = m_labelsLineAlignment;
+					alignment = m_labelsAlignment;
+					lineAlignment = m_labelsLineAlignment;
 
 					// The alignment that is flipped is the one lying along the value direction.
 					// That is the horizontal alignment when the chart is horizontal and the text
 					// is unrotated, or vertical and rotated. Otherwise the line alignment is
 					// flipped.
 					if(m_scaleInfo.m_bHorizontal == (angle == 0))
-						sa = ReverseAlignment(sa);
+						alignment = ReverseAlignment(alignment);
 					else
-						sa2 = ReverseAlignment(sa2);
+						lineAlignment = ReverseAlignment(lineAlignment);
 
-					m_udtLabelsInvert = new DrawText(GetElementColor(ElementColor.Text, m_attributesThis.pointLabels.textColor), sa, sa2, flags, angle, angle);
+					m_udtLabelsInvert = new DrawText(GetElementColor(ElementColor.Text, m_attributesThis.pointLabels.textColor), alignment, lineAlignment, flags, angle, angle);
 				}
 				label = m_udtLabelsInvert;
 				labelOffset.X = -labelOffset.X;
@@ -310,7 +310,7 @@ namespace DravoTec.WinForms
 		void ClipSegmentToRect(ref RECT rectangle, ref RECT limits, int signX, int signY, bool low, bool high, Outside lowOutside, Outside highOutside,
 			ref Point[] polygon, ref int points)
 		{
-			int top2,bottom2,x;
+			int limitsTop,limitsBottom,x;
 			RECT limitsX = new RECT();
 			Outside outside = lowOutside | highOutside;
 
@@ -335,14 +335,14 @@ namespace DravoTec.WinForms
 				if(lowOutside == highOutside && (outside & Outside.Vertical) == 0)
 					return;
 
-				top2 = System.Math.Min(limits.top,limits.bottom);
-				bottom2 = System.Math.Max(limits.top,limits.bottom);
+				limitsTop = System.Math.Min(limits.top,limits.bottom);
+				limitsBottom = System.Math.Max(limits.top,limits.bottom);
 
 				limitsX.left = System.Math.Max(rectangle.left, System.Math.Min(limits.left, limits.right));
-				limitsX.top = System.Math.Max(rectangle.top, top2);
+				limitsX.top = System.Math.Max(rectangle.top, limitsTop);
 				// The +1 makes the right and bottom limits inclusive for the range tests.
 				limitsX.right = System.Math.Min(rectangle.right, System.Math.Max(limits.left, limits.right)) + 1;
-				limitsX.bottom = System.Math.Min(rectangle.bottom, bottom2) + 1;
+				limitsX.bottom = System.Math.Min(rectangle.bottom, limitsBottom) + 1;
 
 				if(!limitsX.IsEmpty())
 				{
@@ -356,8 +356,8 @@ namespace DravoTec.WinForms
 				{
 					if((outside & Outside.Vertical) != 0)
 					{
-						limitsX.top = top2;
-						limitsX.bottom = bottom2 + 1;
+						limitsX.top = limitsTop;
+						limitsX.bottom = limitsBottom + 1;
 					}
 					if((outside & Outside.Left) != 0)
 						AddVerticalEdgePoint(ref limits,ref limitsX,ref polygon,ref points,rectangle.left);

@@ -251,14 +251,14 @@ namespace DravoTec.WinForms
 			yenv.alternateColor = (baseAttributes.alternateColor.IsEmpty) ? DrawingHelpers.GetBorderColor(BorderEffect.Opposite, yenv.color) : baseAttributes.alternateColor;
 		}
 
-		public void ApplyMonochrome(AttributesBase A_0)
+		public void ApplyMonochrome(AttributesBase attributes)
 		{
 			if (IsStyle(ChartStyles.Monochrome))
 			{
-				A_0.alternateColor = Color.White;
-				A_0.color = Color.Black;
-				A_0.pointLabels.textColor = Color.Black;
-				A_0.fillMode = FillMode.Monochrome;
+				attributes.alternateColor = Color.White;
+				attributes.color = Color.Black;
+				attributes.pointLabels.textColor = Color.Black;
+				attributes.fillMode = FillMode.Monochrome;
 			}
 		}
 

@@ -244,7 +244,7 @@ namespace DravoTec.WinForms
 			m_xyLastValue = m_xyValue;
 			m_xyLastIndex = m_xyIndex;
 			m_clippedFlagsLast = m_clippedFlags;
-			int temp = m_firstPoint;
+			int savedFirstPoint = m_firstPoint;
 
 			if (nClipPoints > 1) {
 				double oldY = m_dValue;
@@ -267,7 +267,7 @@ namespace DravoTec.WinForms
 				PaintGallery(out nTempSeries, out nTempPoint);
 
 				// Moves the first point one step outward so the second piece is not taken as the
-				// start of the series. The saved value in temp is restored after the real point is
+				// start of the series. The saved first point is restored after the real point is
 				// painted.
 				m_firstPoint += m_lastPoint > m_firstPoint ? -1 : 1;
 				m_bPaint = bPaint;
@@ -308,7 +308,7 @@ namespace DravoTec.WinForms
 			}
 
 			PaintGallery(out nSeries, out nPoint);
-			m_firstPoint = temp;
+			m_firstPoint = savedFirstPoint;
 			m_hiddenLast = m_hidden;
 			// Puts back the unclipped position saved above, so the next segment starts from the
 			// real point and not from a clip point.
