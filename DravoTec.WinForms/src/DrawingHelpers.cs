@@ -950,11 +950,6 @@ namespace DravoTec.WinForms
 			return Math.Log(value, newBase);
 		}
 
-		internal static int Identity(int value)
-		{
-			return value;
-		}
-
 		internal sealed class NativeClipboard
 		{
 			[DllImport("user32", EntryPoint = "SetClipboardData")]

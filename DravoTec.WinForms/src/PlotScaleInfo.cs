@@ -122,7 +122,7 @@ namespace DravoTec.WinForms
 					chart.AxisY.ApplyAutoScale(this);
 					chart.AxisY.Recalculate(this, 0, true);
 					if (m_pointCount != 0)
-						m_xyDist = DrawingHelpers.Identity(m_rcChart.Width / m_pointCount);
+						m_xyDist = m_rcChart.Width / m_pointCount;
 					m_engine3D.Resize(ref m_rcControl, 0, DrawingHelpers.MultiplyDivide(m_rcChart.Width, tx.m_nDepthVal, 100), m_nDepth);
 					// Galleries without axes (pie, pyramid) still paint every series and point.
 					if (m_data.Y.HasData)
@@ -222,7 +222,7 @@ namespace DravoTec.WinForms
 				{
 					// Integer spacing leaves chartWidth % m_nNumMark pixels unused. Example: 605
 					// px over 30 marks gives 20 px each with a remainder of 5.
-					m_xyDist = DrawingHelpers.Identity(chartWidth / m_nNumMark);
+					m_xyDist = chartWidth / m_nNumMark;
 					m_nRemainder = (short)(chartWidth % m_nNumMark);
 				}
 
@@ -464,7 +464,7 @@ namespace DravoTec.WinForms
 			if (!tx.IsFlag(AttributesFlags.Show3D))
 			{
 				this.m_zMax = 0;
-				m_xWall = DrawingHelpers.Identity(m_rcChart.left);
+				m_xWall = m_rcChart.left;
 				m_zWall = 1;
 				return;
 			}
@@ -472,17 +472,17 @@ namespace DravoTec.WinForms
 			// The depth in pixels is the wall distance times the depth factor times the number of
 			// depth rows. The back wall sits at m_zMax, kept at least 1, when the depth direction
 			// is positive, and at 0 otherwise.
-			m_zMax = DrawingHelpers.Identity((int)(dwDist * depthFactor * m_nDepth));
+			m_zMax = (int)(dwDist * depthFactor * m_nDepth);
 
 			if (m_zSig >= 0)
-				m_zWall = DrawingHelpers.Identity(Math.Max(m_zMax, 1));
+				m_zWall = Math.Max(m_zMax, 1);
 			else
 				m_zWall = 0;
 
 			if (m_x3DSig >= 0)
-				m_xWall = DrawingHelpers.Identity(m_rcChart.right);
+				m_xWall = m_rcChart.right;
 			else
-				m_xWall = DrawingHelpers.Identity(m_rcChart.left);
+				m_xWall = m_rcChart.left;
 		}
 
 		
@@ -527,7 +527,7 @@ namespace DravoTec.WinForms
 			// With even spacing, one pixel is kept back and the plot edge is moved to exactly
 			// m_nNumMark * m_xyDist, so no remainder is left. The far edge moves instead of the
 			// near one when the axis is inverted.
-			m_xyDist = DrawingHelpers.Identity((width - 1) / m_nNumMark);
+			m_xyDist = (width - 1) / m_nNumMark;
 			chart.AxisX.RoundStep();
 
 			if (m_bHorizontal)

@@ -257,7 +257,7 @@ namespace DravoTec.WinForms
 			m_scaleInfo.m_zDesp = 0;
             if (IsFlag(Internal.AttributesFlags.Show3D))
             {
-                m_scaleInfo.m_zMax = DrawingHelpers.Identity(DrawingHelpers.MultiplyDivide(m_rcChart.Width, m_nDepthVal, 100));
+                m_scaleInfo.m_zMax = DrawingHelpers.MultiplyDivide(m_rcChart.Width, m_nDepthVal, 100);
                 if (!m_engine3D.Rotated)
                 {
                     // Without rotation the depth is drawn obliquely, so the depth budget is split
