@@ -311,12 +311,7 @@ namespace DravoTec.WinForms
 		internal static object GetResourceValue(ResourceSet resources, string name, bool decode)
 		{
 			// The name lookup ignores case.
-			object value = resources.GetObject(name, true);
-			if (value == null)
-			{
-				return null;
-			}
-			return value;
+			return resources.GetObject(name, true);
 		}
 
 		internal static void GetShadowColors(Color color, out Color shadow, out Color darkShadow)
