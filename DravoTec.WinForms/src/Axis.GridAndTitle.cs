@@ -148,22 +148,22 @@ namespace DravoTec.WinForms
 						rect.X = info.xyAxis;
 						Point3D start = new Point3D(rect.X, rect.Y, info.zAxis);
 						Point3D end = new Point3D(rect.X, rect.Bottom, info.zAxis);
-						Point point = painter.m_engine3D.Project(ref start);
-						Point point2 = painter.m_engine3D.Project(ref end);
-						rect.X = point.X + width - rect.Width;
-						rect.Y = point.Y;
-						rect.Height = point2.Y - point.Y;
+						Point top = painter.m_engine3D.Project(ref start);
+						Point bottom = painter.m_engine3D.Project(ref end);
+						rect.X = top.X + width - rect.Width;
+						rect.Y = top.Y;
+						rect.Height = bottom.Y - top.Y;
 					}
 					else
 					{
 						rect.X = info.xyAxis - width;
-						Point3D start2 = new Point3D(rect.X + width, rect.Y, info.zAxis);
-						Point3D end2 = new Point3D(rect.X + width, rect.Bottom, info.zAxis);
-						Point point3 = painter.m_engine3D.Project(ref start2);
-						Point point4 = painter.m_engine3D.Project(ref end2);
-						rect.X = point3.X - width;
-						rect.Y = point3.Y;
-						rect.Height = point4.Y - point3.Y;
+						Point3D start = new Point3D(rect.X + width, rect.Y, info.zAxis);
+						Point3D end = new Point3D(rect.X + width, rect.Bottom, info.zAxis);
+						Point top = painter.m_engine3D.Project(ref start);
+						Point bottom = painter.m_engine3D.Project(ref end);
+						rect.X = top.X - width;
+						rect.Y = top.Y;
+						rect.Height = bottom.Y - top.Y;
 					}
 				}
 				// Runs in 2D and 3D alike: the title sits inside the rectangle on the far side for

@@ -245,7 +245,7 @@ namespace DravoTec.WinForms
 			rects [info.nRectangleIndex] = rect;
 		}
 
-		private HighlightState GetHighlightState (SeriesMarkPainter painter, ref Color color, ref Color color2)
+		private HighlightState GetHighlightState (SeriesMarkPainter painter, ref Color textColor, ref Color interlacedColor)
 		{
 			if ((painter.m_modeHighlight & HighlightModes.On) == 0)
 				return HighlightState.Never;
@@ -268,8 +268,8 @@ namespace DravoTec.WinForms
 			{
 				// Both colours are dimmed only when the resolver reports the axis as Dimmed. An
 				// axis that cannot be highlighted keeps its colours and reports Normal.
-				color2 = painter.DimmedColor (color2);
-				color = painter.DimmedColor (color);
+				interlacedColor = painter.DimmedColor (interlacedColor);
+				textColor = painter.DimmedColor (textColor);
 			}
 
 			return state;

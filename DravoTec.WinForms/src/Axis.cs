@@ -148,7 +148,7 @@ namespace DravoTec.WinForms {
 			// are compared as the loops below walk days and months.
 			DateTime widestDay = date;
 			bool hasDayNames = false;
-			Size size1 = this.MeasureValueText(g, font, DrawingHelpers.ToOleDate(date), 0d, format);
+			Size labelSize = this.MeasureValueText(g, font, DrawingHelpers.ToOleDate(date), 0d, format);
 			// Probes the pattern with a fixed culture so the letter checks below do not depend on
 			// the user's locale.
 			CultureInfo culture = new CultureInfo("en-US");
@@ -160,9 +160,9 @@ namespace DravoTec.WinForms {
 				for (int index1 = 0; index1 < 6; ++index1) {
 					date = date.AddDays(1d);
 					Size daySize = this.MeasureValueText(g, font, DrawingHelpers.ToOleDate(date), 0d, format);
-					if (daySize.Width > size1.Width)
+					if (daySize.Width > labelSize.Width)
 						widestDay = date;
-					size1 = new Size(Math.Max(daySize.Width, size1.Width), Math.Max(daySize.Height, size1.Height));
+					labelSize = new Size(Math.Max(daySize.Width, labelSize.Width), Math.Max(daySize.Height, labelSize.Height));
 				}
 			}
 			// A 'D' in the formatted text turns on the month scan: all twelve months are measured
@@ -172,9 +172,9 @@ namespace DravoTec.WinForms {
 				for (int month = 1; month <= 12; ++month) {
 					date = new DateTime(widestDay.Year, month, widestDay.Day);
 					Size monthSize = this.MeasureValueText(g, font, DrawingHelpers.ToOleDate(date), 0d, format);
-					if (monthSize.Width > size1.Width)
+					if (monthSize.Width > labelSize.Width)
 						widestMonth = date;
-					size1 = new Size(Math.Max(monthSize.Width, size1.Width), Math.Max(monthSize.Height, size1.Height));
+					labelSize = new Size(Math.Max(monthSize.Width, labelSize.Width), Math.Max(monthSize.Height, labelSize.Height));
 				}
 				if (hasDayNames) {
 					// Day 12 exists in every month, so the search for a matching weekday within
@@ -185,10 +185,10 @@ namespace DravoTec.WinForms {
 					for (int index1 = 0; index1 < 7 && date.DayOfWeek != widestDay.DayOfWeek; ++index1)
 						date = date.AddDays(1d);
 					Size combinedSize = this.MeasureValueText(g, font, DrawingHelpers.ToOleDate(date), 0d, format);
-					size1 = new Size(Math.Max(combinedSize.Width, size1.Width), Math.Max(combinedSize.Height, size1.Height));
+					labelSize = new Size(Math.Max(combinedSize.Width, labelSize.Width), Math.Max(combinedSize.Height, labelSize.Height));
 				}
 			}
-			return size1;
+			return labelSize;
 		}
 		LabelCollection CreateLabelCollection() {
 			return new LabelCollection(this.Ambient) {

@@ -931,15 +931,15 @@ namespace DravoTec.WinForms
 		/// <summary>
 		/// Gets the plot area margins.
 		/// </summary>
-		internal void GetPlotMargins (ref Size size1, ref Size size2)
+		internal void GetPlotMargins (ref Size leftTop, ref Size rightBottom)
 		{
 			if ((m_pendingUpdates & (DravoTec.WinForms.Internal.RepaintFlags.PlotAreaLeft | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaTop
 				| DravoTec.WinForms.Internal.RepaintFlags.PlotAreaRight | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaBottom)) != 0)
 				this.CalculatePlotMargins(null);
-			size1.Width = plotMargins.left;
-			size1.Height = plotMargins.top;
-			size2.Width = plotMargins.right;
-			size2.Height = plotMargins.bottom;
+			leftTop.Width = plotMargins.left;
+			leftTop.Height = plotMargins.top;
+			rightBottom.Width = plotMargins.right;
+			rightBottom.Height = plotMargins.bottom;
 		}
 
 		
