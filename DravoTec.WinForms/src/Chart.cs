@@ -397,7 +397,7 @@ namespace DravoTec.WinForms
 		internal void OnCommandEvent(object sender, CommandsEventArgs e)
 		{
 			this.EnsureCommandHandler(false);
-			commandUi.OnCommandEvent2(sender, e);
+			commandUi.OnCommandEvent(sender, e);
 		}
 
 		/// <summary>

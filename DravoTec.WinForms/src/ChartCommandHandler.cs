@@ -52,7 +52,7 @@ namespace DravoTec.WinForms
 			this.chart = chart;
 			ambient = chart;
 			ICommandCollection commands = this.chart.Commands;
-			commands.CommandEvent += new CommandEventHandler(this.OnCommandEvent2);
+			commands.CommandEvent += new CommandEventHandler(this.OnCommandEvent);
 			commands.MeasureItem += new MeasureItemCmdEventHandler(this.OnMeasureItem);
 			AttachDrawItem(commands);
 		}
@@ -320,7 +320,7 @@ namespace DravoTec.WinForms
 		/// and are always reported as handled. IDs from 29440 to 30207 go to the internal command
 		/// event and stop only if a handler sets Handled. Higher IDs, and unhandled internal ones,
 		/// apply personalization and then fall through to execution. The out value becomes the
-		/// refresh flag in OnCommandEvent2.
+		/// refresh flag in OnCommandEvent.
 		/// </summary>
 		internal bool RouteCommand(CommandsEventArgs cea, HitType hit, object uiObject, out bool cancel)
 		{
@@ -356,7 +356,7 @@ namespace DravoTec.WinForms
 		}
 
 
-		internal void OnCommandEvent2(object sender, CommandsEventArgs cea)
+		internal void OnCommandEvent(object sender, CommandsEventArgs cea)
 		{
 			bool refresh;
 			HitType hit;

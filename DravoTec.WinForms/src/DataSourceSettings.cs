@@ -23,7 +23,7 @@ namespace DravoTec.WinForms
 		private IDataProvider providerBound;
 		private Chart chart;
 		private DataChangedEventHandler dataChanged;
-		private UpdateFlags flags2;
+		private UpdateFlags updateFlags;
 		private FieldMapCollection fields;
 		private DataSourceStyles flags;
 		private string labelSeparator;
@@ -208,7 +208,7 @@ namespace DravoTec.WinForms
 		private void OnDataChanged(object sender, DataChangedEventArgs e)
 		{
 			// The repaint is skipped while a load is running.
-			if ((flags2 & UpdateFlags.Updating) == 0)
+			if ((updateFlags & UpdateFlags.Updating) == 0)
 				chart.Repaint((RepaintFlags)0x4020);
 		}
 
@@ -235,7 +235,7 @@ namespace DravoTec.WinForms
 			chart.BeginUpdate();
 			// While Updating is set, DataChanged events raised by the provider during the load are
 			// ignored so loading cannot trigger its own repaint.
-			flags2 |= UpdateFlags.Updating;        // don't generate events while data is transfered
+			updateFlags |= UpdateFlags.Updating;        // don't generate events while data is transfered
 			try
 			{
 				DoLoadData();
@@ -243,7 +243,7 @@ namespace DravoTec.WinForms
 			finally
 			{
 				// The flag is cleared even when DoLoadData throws.
-				flags2 &= ~UpdateFlags.Updating;       // generate events again
+				updateFlags &= ~UpdateFlags.Updating;       // generate events again
 				chart.EndUpdate();
 			}
 		}
@@ -617,7 +617,7 @@ namespace DravoTec.WinForms
 			set
 			{
 				object oldDataSource = dataSource;
-				flags2 &= ~UpdateFlags.Pending;
+				updateFlags &= ~UpdateFlags.Pending;
 				bool reload = false;
 
 				// A DataView is replaced by its table, so the stored source and the chosen

@@ -126,7 +126,7 @@ namespace DravoTec.WinForms
 			return new DataValues(ambient) { flags = (DataFlags.DataReady|DataFlags.RealData|(flags & DataFlags.Options)) };
 		}
 
-		internal void Repaint2(RepaintFlags repaintFlags)
+		internal void RepaintIfNotSuspended(RepaintFlags repaintFlags)
 		{
 			// Each SuspendUpdate must be matched by a ResumeUpdate, or repaints stay blocked.
 			if (suspendCount == 0)
@@ -153,7 +153,7 @@ namespace DravoTec.WinForms
 				if (Ambient.DesignMode)
 				{
 					flags &= ~(DataFlags.DataReady|DataFlags.RealData);
-					Repaint2(RepaintFlags.Legend | RepaintFlags.Data | RepaintFlags.GraphArea);
+					RepaintIfNotSuspended(RepaintFlags.Legend | RepaintFlags.Data | RepaintFlags.GraphArea);
 				}
 			}
 		}
@@ -186,7 +186,7 @@ namespace DravoTec.WinForms
 
 			flags &= ~DataFlags.RealData;
 			this.randomFlags |= randomFlags;
-			Repaint2(RepaintFlags.Legend | RepaintFlags.Data | RepaintFlags.GraphArea);
+			RepaintIfNotSuspended(RepaintFlags.Legend | RepaintFlags.Data | RepaintFlags.GraphArea);
 		}
 
 		internal static bool IsHiddenValue(double value)
@@ -555,7 +555,7 @@ namespace DravoTec.WinForms
 			if ((resize))
 				ResizeArrays();
 			if ((repaint))
-				Repaint2(RepaintFlags.Values | RepaintFlags.GraphArea | RepaintFlags.Axes);
+				RepaintIfNotSuspended(RepaintFlags.Values | RepaintFlags.GraphArea | RepaintFlags.Axes);
 			if ((compactedBy != 0))
 				compactPending = true;
 		}
@@ -574,11 +574,11 @@ namespace DravoTec.WinForms
 			if (scaleChanged)
 			{
 				flags |= DataFlags.ScaleChanged;
-				Repaint2(RepaintFlags.Values | RepaintFlags.GraphArea | RepaintFlags.Axes);
+				RepaintIfNotSuspended(RepaintFlags.Values | RepaintFlags.GraphArea | RepaintFlags.Axes);
 			}
 			else
 			{
-				Repaint2(RepaintFlags.Values | RepaintFlags.GraphArea);
+				RepaintIfNotSuspended(RepaintFlags.Values | RepaintFlags.GraphArea);
 			}
 		}
 
@@ -676,7 +676,7 @@ namespace DravoTec.WinForms
 				{
 					series = value;
 					flags |= DataFlags.SeriesChanged|DataFlags.Modified;
-					Repaint2(RepaintFlags.GraphArea | RepaintFlags.Axes);
+					RepaintIfNotSuspended(RepaintFlags.GraphArea | RepaintFlags.Axes);
 				}
 				flags |= DataFlags.RealData;
 			}
@@ -702,7 +702,7 @@ namespace DravoTec.WinForms
 				{
 					points = value;
 					flags |= DataFlags.PointsChanged|DataFlags.Modified;
-					Repaint2(RepaintFlags.GraphArea | RepaintFlags.Axes);
+					RepaintIfNotSuspended(RepaintFlags.GraphArea | RepaintFlags.Axes);
 				}
 				flags |= DataFlags.RealData;
 			}
@@ -843,7 +843,7 @@ namespace DravoTec.WinForms
 				{
 					flags &= ~DataFlags.InterpolateHidden;
 				}
-				Repaint2(RepaintFlags.GraphArea);
+				RepaintIfNotSuspended(RepaintFlags.GraphArea);
 			}
 		}
 		#endregion 
@@ -900,7 +900,7 @@ namespace DravoTec.WinForms
 				compactedBy = value;
 				compactPending = true;
 				flags |= DataFlags.Modified;
-				Repaint2(RepaintFlags.GraphArea | RepaintFlags.Axes);
+				RepaintIfNotSuspended(RepaintFlags.GraphArea | RepaintFlags.Axes);
 			}
 		}
 		#endregion
@@ -1086,7 +1086,7 @@ namespace DravoTec.WinForms
 				stepSize = calculator.GetStep(position, end, out flag, out flag, ref carry);
 			}
 
-			Repaint2(RepaintFlags.Legend | RepaintFlags.Palette | RepaintFlags.Data | RepaintFlags.GraphArea);
+			RepaintIfNotSuspended(RepaintFlags.Legend | RepaintFlags.Palette | RepaintFlags.Data | RepaintFlags.GraphArea);
 		}
 
 		/// <summary>
@@ -1101,7 +1101,7 @@ namespace DravoTec.WinForms
 			ambient.GlobalAttributes.axisX.SetCompactStep(0);
 			ambient.DataChanged(this);
 
-			Repaint2(RepaintFlags.Legend | RepaintFlags.Palette | RepaintFlags.Data | RepaintFlags.GraphArea);
+			RepaintIfNotSuspended(RepaintFlags.Legend | RepaintFlags.Palette | RepaintFlags.Data | RepaintFlags.GraphArea);
 		}
 
 		/// <summary>
