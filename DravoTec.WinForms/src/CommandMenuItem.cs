@@ -265,10 +265,10 @@ namespace DravoTec.WinForms{
 			// Sub-commands outside the scanned range are appended afterwards, skipping any already
 			// listed.
 			foreach (int iID in iscl){
-				int tmp = cl.GetCommandIndexFromID(iID);
-				if (!cb.Contains(tmp)){
-					cmd = cl.GetCommandFromIndex(tmp);
-					nSelInd = cb.Add(tmp);
+				int commandIndex = cl.GetCommandIndexFromID(iID);
+				if (!cb.Contains(commandIndex)){
+					cmd = cl.GetCommandFromIndex(commandIndex);
+					nSelInd = cb.Add(commandIndex);
 					if (cmd.Checked)
 						SelectedIndex = nSelInd;
 				}

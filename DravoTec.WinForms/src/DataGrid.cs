@@ -1523,8 +1523,8 @@ namespace DravoTec.WinForms
 				first = (first + 1) / 2;
 			}
 
-			bool flag = false;
-			rowAxis.legendItems.BeforeLoop(painter, false, false, ref flag);
+			bool extra = false;
+			rowAxis.legendItems.BeforeLoop(painter, false, false, ref extra);
 			bool drawLine = rowAxis.legendItems.DrawLine(painter);
 
 			StringAlignment alignment = ambient.RightToLeft ? StringAlignment.Far : StringAlignment.Near;
@@ -1586,8 +1586,8 @@ namespace DravoTec.WinForms
 				first = (first + 1) / 2;
 			}
 
-			bool flag = false;
-			columnAxis.legendItems.BeforeLoop(painter, false, false, ref flag);
+			bool extra = false;
+			columnAxis.legendItems.BeforeLoop(painter, false, false, ref extra);
 			bool drawLine = columnAxis.legendItems.DrawLine(painter);
 
 			state.BeginSection(isVertical ? HighlightType.Series : HighlightType.Point, TextColorHeader, Color.Empty, StringAlignment.Center);
