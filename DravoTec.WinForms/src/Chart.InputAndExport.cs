@@ -54,13 +54,13 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				Invalidate(positionsChanged ? ((RepaintFlags)67112960) : ((RepaintFlags)4096));
+				Invalidate(positionsChanged ? ((RepaintFlags)67112960) : RepaintChildren);
 			}
 		}
 
 		void IAdornmentHost.RecalcLayout(bool line)
 		{
-			Invalidate(line ? ((RepaintFlags)67112960) : ((RepaintFlags)4096));
+			Invalidate(line ? ((RepaintFlags)67112960) : RepaintChildren);
 		}
 
 		Graphics IContainerX.CreateGraphics()
@@ -84,7 +84,7 @@ namespace DravoTec.WinForms
 				chartStateTracker.Invalidate(rect);
 			}
 			// The pending flag is set on every invalidation, including partial ones.
-			scaleInfo.m_pendingUpdates |= (RepaintFlags)32;
+			scaleInfo.m_pendingUpdates |= RepaintPlot;
 		}
 		object IContainerX.Window => chartStateTracker;
 
@@ -101,12 +101,12 @@ namespace DravoTec.WinForms
 				Invalidate((RepaintFlags)31);
 				break;
 			case LayoutClientState.PreLayoutPaint:
-				Invalidate((RepaintFlags)16);
+				Invalidate(RepaintSize);
 				// The Print flag of the layout decides whether this paint is for printing.
 				PaintChart(args.m_gx, (args.m_flags & LayoutFlag.Print) != (LayoutFlag)0, ref args.m_rect);
 				break;
 			case LayoutClientState.LayoutPaint:
-				Invalidate((RepaintFlags)16);
+				Invalidate(RepaintSize);
 				break;
 			}
 		}
@@ -284,7 +284,7 @@ namespace DravoTec.WinForms
 			// handlers run.
 			frame.HasSize = true;
 			base.OnResize(e);
-			Invalidate((RepaintFlags)4096);
+			Invalidate(RepaintChildren);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
@@ -297,7 +297,7 @@ namespace DravoTec.WinForms
 			Rectangle rect = base.ClientRectangle;
 			// The layout is recalculated only when a full-layout bit is pending. The argument is
 			// true only when every bit of the positions mask is set.
-			if ((scaleInfo.m_pendingUpdates & (RepaintFlags)4096) != 0)
+			if ((scaleInfo.m_pendingUpdates & RepaintChildren) != 0)
 			{
 				SwitchToInteractiveMode(((scaleInfo.m_pendingUpdates & (RepaintFlags)67112960) == (RepaintFlags)67112960) ? true : false);
 			}
@@ -498,7 +498,7 @@ namespace DravoTec.WinForms
 
 		protected override void OnFontChanged(EventArgs e)
 		{
-			Invalidate((RepaintFlags)4096);
+			Invalidate(RepaintChildren);
 		}
 
 		/// <summary>

@@ -132,7 +132,7 @@ namespace DravoTec.WinForms
 			get { return smoothFlags != 0; }
 			set
 			{
-				smoothFlags = value ? (SmoothFlags) 11 : 0;
+				smoothFlags = value ? DefaultSmoothFlags : 0;
 				Repaint(RepaintFlags.ColorsStyles | RepaintFlags.Invalidate);
 			}
 		}
@@ -353,14 +353,14 @@ namespace DravoTec.WinForms
 		/// </summary>
 		void ProcessPendingUpdates(bool force)
 		{
-			if (force || (scaleInfo.m_pendingUpdates & (RepaintFlags) 0x1000) != 0)
+			if (force || (scaleInfo.m_pendingUpdates & RepaintChildren) != 0)
 			{
 				scaleInfo.RefreshScale();
 				// On a shown chart the bit stays for the chart's own paint, which also lays the
 				// bars out for the new data (the plot surface may paint first).
 				if (force || Parent == null || !Visible)
-					scaleInfo.m_pendingUpdates &= ~(RepaintFlags) 0x1000;
-				scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale | (RepaintFlags) 0x10;
+					scaleInfo.m_pendingUpdates &= ~RepaintChildren;
+				scaleInfo.m_pendingUpdates |= RepaintFlags.InitScale | RepaintSize;
 			}
 		}
 

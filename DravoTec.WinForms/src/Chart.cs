@@ -211,7 +211,7 @@ namespace DravoTec.WinForms
 			palette = defaultPalette;
 			allowChanges = AllowChanges.Default;
 			this.SetChartStyles(ChartStyles.Default);
-			smoothFlags = (DravoTec.WinForms.Internal.SmoothFlags)11;
+			smoothFlags = DefaultSmoothFlags;
 			// Both data fields point at the same DataValues instance at startup.
 			data = dataValues = new DataValues(this);
 			scaleInfo.BindData();
