@@ -54,7 +54,7 @@ namespace DravoTec.WinForms {
 					if( iniValues ) {
 						attrFlag |= GalleryAttrFlag.IniData;
 					}
-					mask = (string)seriesAttr.GalleryType.GetAttr( (int)seriesAttr.Gallery, GalleryAttribute.InfoString, (object)(int)attrFlag, null );
+					mask = (string)seriesAttr.GalleryType.GetAttr( (int)seriesAttr.Gallery, GalleryAttribute.InfoString, (int)attrFlag, null );
 				} else {
 					string key;
 					if( ( props & GalleryProp.Percentage ) != 0 ) {

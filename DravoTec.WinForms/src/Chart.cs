@@ -253,7 +253,7 @@ namespace DravoTec.WinForms
 			if (frame != null)
 				frame.Dispose();
 
-			if ((object)adornment != null)
+			if (adornment != null)
 			{
 				((IDisposable)adornment).Dispose();
 				adornment = null;
@@ -501,7 +501,7 @@ namespace DravoTec.WinForms
 			bool dispose = false;
 			// When no graphics object is passed, one is created for this control and disposed
 			// after painting.
-			if ((object)gx == null)
+			if (gx == null)
 			{
 				gx = DrawingHelpers.CreateGraphicsEx(this);
 				dispose = true;

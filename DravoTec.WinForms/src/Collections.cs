@@ -414,7 +414,7 @@ namespace DravoTec.WinForms
 			// hit-testing purposes.
 			link = (Link)item.Attributes.GetAttribute(AttributeCode.Link, false);
 			if (link != null)
-				paint.m_gx.CurrentObject = (object)item.Attributes;
+				paint.m_gx.CurrentObject = item.Attributes;
 			paint.CreateGDIObjects(false);
 			return true;
 		}

@@ -81,7 +81,7 @@ namespace DravoTec.WinForms {
 
 		private void Cond() {
 			if (m_conditionalAttributesCollection != null)
-				((ConditionalAttributesCollection)(object)m_conditionalAttributesCollection).Recalculate();
+				((ConditionalAttributesCollection)m_conditionalAttributesCollection).Recalculate();
 		}
 
 		/// <internalonly/>

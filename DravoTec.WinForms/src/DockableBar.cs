@@ -480,7 +480,7 @@ namespace DravoTec.WinForms {
 
 			paintInfo.adornmentInfo.nParam = (int)(this.dock);
 
-			if ((object)adornment != null) {
+			if (adornment != null) {
 				adornment.Draw(
 					adornmentFlags,
 					paintInfo.gx,
@@ -1271,7 +1271,7 @@ namespace DravoTec.WinForms {
 
 		Font IAmbientDisplay.AmbientFont {
 			get {
-				if ((object)this.ambient != null) {
+				if (this.ambient != null) {
 					return ((IAmbientDisplay)this.ambient).AmbientFont;
 				}
 				return null;
