@@ -64,11 +64,11 @@ namespace DravoTec.WinForms
 			bool xData = ShouldMeasureRange(scaleInfo.m_bUseXData);
 			// When the axis measures data points, values sit half a unit in from the cell edges;
 			// 0.5 is added to positions and taken off maxValue so ticks land on point centers.
-			double dummy = 0.0;
+			double centerOffset = 0.0;
 			if (xData)
 			{
-				dummy = 0.5;
-				maxValue -= dummy;
+				centerOffset = 0.5;
+				maxValue -= centerOffset;
 			}
 
 			// Minor ticks are drawn first only when a separate minor step exists; the loop then
@@ -118,16 +118,16 @@ namespace DravoTec.WinForms
 				double offsetDouble = 0.0;
 				if (xData)
 				{
-					offsetDouble = dummy;
+					offsetDouble = centerOffset;
 					offsetInt = scaleInfo.m_data.RealTimeDataOffset;
 					paintInfo.labelOffset = scaleInfo.m_data.RealTimeLabelOffset;
 				}
 
 				bool zeroBreak = HasZeroBreak();
-				double value = zeroBreak ? 0.0 : minValue + dummy;
+				double value = zeroBreak ? 0.0 : minValue + centerOffset;
 				bool centered = major && (axisStyles & AxisStyles.Centered) != 0;
 
-				double logMin = ToLogValue(zeroBreak ? 0.0 : paintInfo.paintMin + dummy);
+				double logMin = ToLogValue(zeroBreak ? 0.0 : paintInfo.paintMin + centerOffset);
 				delta = Math.Max(labelFormatter.CalculateStep(ToLogValue(value), logMin, delta, ref centered), 0.0);
 
 				bool showEnds = ((axisStyles & AxisStyles.ShowEnds) != 0) || centered;
@@ -139,7 +139,7 @@ namespace DravoTec.WinForms
 				if (centered)
 				{
 					if (xData)
-						paintInfo.gridOffset = dummy;
+						paintInfo.gridOffset = centerOffset;
 
 					if ((axisStyles & AxisStyles.LongTick) != 0 && major && !chartPaint.m_rotatedView)
 					{
@@ -175,7 +175,7 @@ namespace DravoTec.WinForms
 				}
 
 				value += delta;
-				int labelIndex = (int)(minValue + dummy);
+				int labelIndex = (int)(minValue + centerOffset);
 				if (sections != null)
 					sections.Reset(false);
 
@@ -306,7 +306,7 @@ namespace DravoTec.WinForms
 						if (bFirst)
 						{
 							if (xData)
-								textOffset -= dummy;
+								textOffset -= centerOffset;
 							else if (delta != 0.0)
 								forceLabel = true;
 							else
