@@ -95,9 +95,9 @@ namespace DravoTec.WinForms
         {
             if ( IsValidScaleValue( value ) )
             {
-                // The value is scaled by labelStep2 / minorUnit before formatting, so the measured
+                // The value is scaled by labelValueStep / minorUnit before formatting, so the measured
                 // text matches the displayed label rather than the raw value.
-                String valueText = format.FormatNumber( value * labelStep2 / minorUnit );
+                String valueText = format.FormatNumber( value * labelValueStep / minorUnit );
                 return gr.MeasureString( valueText, font ).ToSize();
             }
             else

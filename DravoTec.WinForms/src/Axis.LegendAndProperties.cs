@@ -329,11 +329,11 @@ namespace DravoTec.WinForms {
         [EldevexDescription("Axis.LabelValue")]
         public double LabelValue {
             get {
-                return labelStep2;
+                return labelValueStep;
             }
             set {
                 // Zero becomes 1, for the same reason as in ScaleUnit.
-                labelStep2 = value == 0d ? 1d : value;
+                labelValueStep = value == 0d ? 1d : value;
                 Repaint(repaintFlags | RepaintFlags.Scale | RepaintFlags.Layout);
             }
         }

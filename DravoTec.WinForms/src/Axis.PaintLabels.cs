@@ -147,8 +147,8 @@ namespace DravoTec.WinForms
 			this.lastLabelIndex = -1;
 			// Rounds down the position in label steps, with 0.1 added so a value a hair below a
 			// whole step still maps to that step's label. With paintMin 0, dataOffset 0 and
-			// labelStep2 2, a value of 3.98 gives 1.99 + 0.1 = 2.09, so label index 2.
-			int labelIndex = (int) GeometryUtils.RoundDownWithTolerance ((value - info.paintMin + info.dataOffset) / this.labelStep2 + 0.1);
+			// labelValueStep 2, a value of 3.98 gives 1.99 + 0.1 = 2.09, so label index 2.
+			int labelIndex = (int) GeometryUtils.RoundDownWithTolerance ((value - info.paintMin + info.dataOffset) / this.labelValueStep + 0.1);
 
 			if (info.hasLabels)
 			{

@@ -242,7 +242,7 @@ namespace DravoTec.WinForms
 					bool showLabel;
 					double nextDelta = indexSign * Math.Max(labelFormatter.NextStep(value, maxValue, out labelFlag, out showLabel, ref labelValue), 0.0);
 					// The label value is rescaled from internal units into display units.
-					labelValue = labelValue * labelStep2 / minorUnit;
+					labelValue = labelValue * labelValueStep / minorUnit;
 
 					if (sections != null)
 						paintInfo.axisSection = sections.PaintSections(chartPaint, axisPaints, this, major, labelValue, ref section);

@@ -190,10 +190,10 @@ namespace DravoTec.WinForms
                 roundedStep = GeometryUtils.RoundUpWithTolerance(roundedStep / minorUnit) * minorUnit;
             }
             // With explicit labels, or a label step other than 1, the step is also rounded up to a
-            // multiple of labelStep2, and the raw step follows it.
-            if (hasLabels || labelStep2 != 1d)
+            // multiple of labelValueStep, and the raw step follows it.
+            if (hasLabels || labelValueStep != 1d)
             {
-                step = roundedStep = GeometryUtils.RoundUpWithTolerance(roundedStep / labelStep2) * labelStep2;
+                step = roundedStep = GeometryUtils.RoundUpWithTolerance(roundedStep / labelValueStep) * labelValueStep;
             }
             innerSpacing = -roundedStep;
             // autoStep is only filled while it is not positive. LayoutLabels resets negative

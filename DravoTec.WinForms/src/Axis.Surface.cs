@@ -33,7 +33,7 @@ namespace DravoTec.WinForms
 			baseValue = dataMin = double.MaxValue;
 			// The same unset marker the Max setter and ResetScale store.
 			defaultMax = dataMax = UnsetMax;
-			minorUnit = labelStep2 = labelStep = 1d;
+			minorUnit = labelValueStep = labelStep = 1d;
 			extent = double.NaN;
 			// Labels are laid out one and a half label heights apart, so neighbouring labels on
 			// a vertical axis keep a gap between them.
@@ -76,7 +76,7 @@ namespace DravoTec.WinForms
 			persist.Serialize("MinorStep", ref autoStep, 0d);
 			persist.Serialize("LogBase", ref logBase, 0d);
 			persist.Serialize("ScaleUnit", ref minorUnit, 1d);
-			persist.Serialize("LabelValue", ref labelStep2, 1d);
+			persist.Serialize("LabelValue", ref labelValueStep, 1d);
 			persist.Serialize("FirstLabel", ref firstLabelValue, 0);
 			persist.Serialize("Separation", ref labelGap, 0);
 			persist.Serialize("LabelAngle", ref labelAngle, (short) 0);

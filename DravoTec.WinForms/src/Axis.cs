@@ -30,7 +30,7 @@ namespace DravoTec.WinForms {
 		double labelStep;
 		ValueFormat valueFormat;
 		ValueFormat auxFormat;
-		double labelStep2, minorUnit;
+		double labelValueStep, minorUnit;
 		int firstLabelValue;
 		short labelAngle;
 		double lastPhysical;
@@ -323,7 +323,7 @@ namespace DravoTec.WinForms {
 					if(!double.IsNaN(this.extent) && this.HasLegends) {
 						// extent holds the value under the mouse. It maps to a label index, and
 						// the +0.1 keeps values just below a label boundary on that label.
-						int nIndex = (int)GeometryUtils.RoundDownWithTolerance((this.extent - this.dataMin) / this.labelStep2 + 0.1);
+						int nIndex = (int)GeometryUtils.RoundDownWithTolerance((this.extent - this.dataMin) / this.labelValueStep + 0.1);
 						return this.labelCollection[nIndex];
 					}
 					if(this.title != null)

@@ -485,9 +485,9 @@ namespace DravoTec.WinForms
 
         protected internal void OnConditionalAttributes(ConditionalAttributesEventArgs e)
         {
-            if (this.AllowEvents && (this.conditionalAttributes2 != null))
+            if (this.AllowEvents && (this.conditionalAttributesCallback != null))
             {
-                this.conditionalAttributes2(this, e);
+                this.conditionalAttributesCallback(this, e);
             }
         }
 
@@ -496,20 +496,20 @@ namespace DravoTec.WinForms
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.conditionalAttributes2 = (ConditionalAttributesEventHandler) Delegate.Combine(this.conditionalAttributes2, value);
+                this.conditionalAttributesCallback = (ConditionalAttributesEventHandler) Delegate.Combine(this.conditionalAttributesCallback, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.conditionalAttributes2 = (ConditionalAttributesEventHandler) Delegate.Remove(this.conditionalAttributes2, value);
+                this.conditionalAttributesCallback = (ConditionalAttributesEventHandler) Delegate.Remove(this.conditionalAttributesCallback, value);
             }
         }
 
         protected internal void OnInternalCommand(CommandUIEventArgs e)
         {
-            if (this.AllowEvents && (this.commandUi2 != null))
+            if (this.AllowEvents && (this.internalCommand != null))
             {
-                this.commandUi2(this, e);
+                this.internalCommand(this, e);
             }
         }
 
@@ -518,12 +518,12 @@ namespace DravoTec.WinForms
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.commandUi2 = (CommandUIEventHandler) Delegate.Combine(this.commandUi2, value);
+                this.internalCommand = (CommandUIEventHandler) Delegate.Combine(this.internalCommand, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.commandUi2 = (CommandUIEventHandler) Delegate.Remove(this.commandUi2, value);
+                this.internalCommand = (CommandUIEventHandler) Delegate.Remove(this.internalCommand, value);
             }
         }
 

@@ -128,8 +128,8 @@ namespace DravoTec.WinForms
 		PointLabelEventHandler pointLabel;
 		PaintMarkerEventHandler paintMarker;
 		PaintMarkerEventHandler paintMarkerAfter;
-		ConditionalAttributesEventHandler conditionalAttributes2;
-		CommandUIEventHandler commandUi2;
+		ConditionalAttributesEventHandler conditionalAttributesCallback;
+		CommandUIEventHandler internalCommand;
 		CommandUIEventHandler commandUiAfter;
 		ChangedByUserEventHandler changedByUser;
 		AxisEventHandler axis;
