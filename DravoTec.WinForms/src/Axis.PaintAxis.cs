@@ -115,7 +115,7 @@ namespace DravoTec.WinForms
 					clrTxt = Color.Black;
 
 				Color clrTxtInt = clrTxt;
-				Color clrTxtInt2 = clrTxtInt;
+				Color textColorBeforeHighlight = clrTxtInt;
 				Color gridInterlacedColor = Grids.InterlacedColor;
 				highlight = GetHighlightState(pm, ref clrTxtInt, ref gridInterlacedColor);
 				paintInfo.highlightGridState = highlight;
@@ -176,7 +176,7 @@ namespace DravoTec.WinForms
 
 				axisSection = paintInfo.axisSection;
 				// The value label uses the text colour from before highlighting changed clrTxtInt.
-				drawTextParams.drawText.Color = clrTxtInt2;
+				drawTextParams.drawText.Color = textColorBeforeHighlight;
 				PaintValueLabel(pm, ref paintInfo, ref drawTextParams, paintInfo.xAct, paintInfo.yAct);
 
 				drawTextParams.drawText.Dispose();

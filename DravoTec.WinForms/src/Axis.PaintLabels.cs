@@ -96,7 +96,7 @@ namespace DravoTec.WinForms
 			info.gx.DrawString (text, Font, Brushes.Black, rect.X, rect.Y, StringFormat.GenericDefault);
 		}
 
-		private void PaintLabelText (SeriesMarkPainter painter, ref AxisPaintInfo info, int x, int y, ref SectionAttributes attributes, double value, int labelNumber, int position, ref int lastPosition, ref int lastPosition2, bool checkOverlap, double offset, double labelValue, bool checkUnclipped)
+		private void PaintLabelText (SeriesMarkPainter painter, ref AxisPaintInfo info, int x, int y, ref SectionAttributes attributes, double value, int labelNumber, int position, ref int lastPosition, ref int lastAlternatePosition, bool checkOverlap, double offset, double labelValue, bool checkUnclipped)
 		{
 			Point point;
 
@@ -166,7 +166,7 @@ namespace DravoTec.WinForms
 				{
 					// Each level keeps its own last drawn position, so an alternate label is only
 					// checked against the label two places back, on the same level.
-					int previous = alternate ? lastPosition2 : lastPosition;
+					int previous = alternate ? lastAlternatePosition : lastPosition;
 					int available = System.Math.Abs (position - previous);
 					SizeF measured = info.gx.MeasureString (text, attributes.font);
 					Size size = measured.ToSize ();
@@ -180,7 +180,7 @@ namespace DravoTec.WinForms
 					if (tooLarge)
 						text = string.Empty;
 					else if (alternate)
-						lastPosition2 = position;
+						lastAlternatePosition = position;
 					else
 						lastPosition = position;
 				}

@@ -157,7 +157,7 @@ namespace DravoTec.WinForms {
 			// measured so every weekday name is tried once.
 			if (text.IndexOf('M') != -1) {
 				hasDayNames = true;
-				for (int index1 = 0; index1 < 6; ++index1) {
+				for (int day = 0; day < 6; ++day) {
 					date = date.AddDays(1d);
 					Size daySize = this.MeasureValueText(g, font, DrawingHelpers.ToOleDate(date), 0d, format);
 					if (daySize.Width > labelSize.Width)
@@ -182,7 +182,7 @@ namespace DravoTec.WinForms {
 					date = new DateTime(1970, widestMonth.Month, 12);
 					// Moves to the widest weekday inside the widest month, so that pairing is also
 					// measured; the result only ever grows.
-					for (int index1 = 0; index1 < 7 && date.DayOfWeek != widestDay.DayOfWeek; ++index1)
+					for (int day = 0; day < 7 && date.DayOfWeek != widestDay.DayOfWeek; ++day)
 						date = date.AddDays(1d);
 					Size combinedSize = this.MeasureValueText(g, font, DrawingHelpers.ToOleDate(date), 0d, format);
 					labelSize = new Size(Math.Max(combinedSize.Width, labelSize.Width), Math.Max(combinedSize.Height, labelSize.Height));

@@ -123,12 +123,12 @@ namespace DravoTec.WinForms
                 this.Points.LoadAttributes(series, point, attributesBase);
             }
             // The cast throws if extra is neither null nor a PointAttributes.
-            PointAttributes attributes3 = (PointAttributes) extra;
+            PointAttributes extraAttributes = (PointAttributes) extra;
             // Extra point attributes are applied last and override everything above, even when the
             // per-item branch was skipped.
-            if ((attributes3 != null) && (attributesBase != null))
+            if ((extraAttributes != null) && (attributesBase != null))
             {
-                attributes3.Apply(attributesBase);
+                extraAttributes.Apply(attributesBase);
             }
             return attributesBase;
         }

@@ -124,11 +124,11 @@ namespace DravoTec.WinForms
 			if (dv != null)
 				return (new DataViewProvider(dv));
 
-			DataSet ds1 = dataSource as DataSet;
+			DataSet dataSet = dataSource as DataSet;
 			// Only the first table of a DataSet is used; a DataSet with no tables makes this
 			// throw.
-			if (ds1 != null)
-				return (new DataTableProvider(ds1.Tables[0]));
+			if (dataSet != null)
+				return (new DataTableProvider(dataSet.Tables[0]));
 
 			return (null);
 		}

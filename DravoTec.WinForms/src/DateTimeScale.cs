@@ -334,22 +334,22 @@ namespace DravoTec.WinForms
 			DateTime date = DrawingHelpers.FromOleDate(dt);
 			int year = date.Year;
 			IFormatProvider culture = format.Culture;
-			string date1;
+			string datePattern;
 			if (this.quarterly)
 			{
-				date1 = this.labelFormat.Replace("{q}", (((date.Month - 1) / 3) + 1).ToString(culture));
+				datePattern = this.labelFormat.Replace("{q}", (((date.Month - 1) / 3) + 1).ToString(culture));
 			}
 			else
 			{
-				date1 = this.labelFormat;
+				datePattern = this.labelFormat;
 			}
 			// The year suffix is appended only on the first label of each new year.
 			if (this.monthly && this.lastYear != year)
 			{
 				this.lastYear = year;
-				return date.ToString(date1 + this.yearFormat, culture);
+				return date.ToString(datePattern + this.yearFormat, culture);
 			}
-			return date.ToString(date1, culture);
+			return date.ToString(datePattern, culture);
 		}
 			#region CompactionCalculator
 		bool CompactionCalculator.IsActive()

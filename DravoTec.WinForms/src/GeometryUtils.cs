@@ -38,12 +38,12 @@ namespace DravoTec.WinForms
 			double angle = Math.Atan(ratio);
 			double sin = Math.Sin(angle);
 			double cos = Math.Cos(angle);
-			double radiusX2 = (double)radiusX * (double)radiusX;
-			double radiusY2 = (double)radiusY * (double)radiusY;
+			double radiusXSquared = (double)radiusX * (double)radiusX;
+			double radiusYSquared = (double)radiusY * (double)radiusY;
 			// Polar radius of an ellipse at this angle, r = a*b / sqrt(a²sin² + b²cos²). With a=4,
 			// b=2 at 45°, r = 8/sqrt(10) ≈ 2.53. Atan folds the angle into (-90°, 90°), which
 			// changes neither sin² nor cos².
-			double boundary = Math.Sqrt(radiusX2 * radiusY2 / (radiusX2 * sin * sin + radiusY2 * cos * cos));
+			double boundary = Math.Sqrt(radiusXSquared * radiusYSquared / (radiusXSquared * sin * sin + radiusYSquared * cos * cos));
 			double distance = Math.Sqrt((double)(x * x + y * y));
 			return boundary - distance;
 		}

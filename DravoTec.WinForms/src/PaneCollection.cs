@@ -326,15 +326,15 @@ namespace DravoTec.WinForms
 		double sum;
 		bool horizontal;
 
-		internal PaneSplitterTrack( Pane pane, Pane pane2, bool horizontal)
+		internal PaneSplitterTrack( Pane upperPane, Pane lowerPane, bool horizontal)
 		{
-			m_paneUpper = pane;
-			m_paneLower = pane2;
+			m_paneUpper = upperPane;
+			m_paneLower = lowerPane;
 
 			// The combined proportion and the union rectangle are fixed at creation; dragging only
 			// redistributes this total between the two panes.
 			sum = m_paneUpper.Proportion+m_paneLower.Proportion;
-			rcBounds = Rectangle.Union(pane.BoundingRectangle,pane2.BoundingRectangle);
+			rcBounds = Rectangle.Union(upperPane.BoundingRectangle,lowerPane.BoundingRectangle);
 			this.horizontal = horizontal;
 		}
 

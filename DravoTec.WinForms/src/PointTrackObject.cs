@@ -344,9 +344,9 @@ namespace DravoTec.WinForms
             }
             if (sd.m_bUseXData)
             {
-                PointLabelEventArgs labelEventArgs2 = new PointLabelEventArgs(newX.ToString(culture), nSeriesNum, nPointNum, axisX);
-                chart.OnDataChangedByUser(labelEventArgs2);
-                if (labelEventArgs2.Handled)
+                PointLabelEventArgs xLabelEventArgs = new PointLabelEventArgs(newX.ToString(culture), nSeriesNum, nPointNum, axisX);
+                chart.OnDataChangedByUser(xLabelEventArgs);
+                if (xLabelEventArgs.Handled)
                 {
                     newX = sd.m_data.X[this.nSeriesNum, this.nPointNum];
                 }

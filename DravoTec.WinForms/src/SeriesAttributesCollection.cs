@@ -444,9 +444,9 @@ namespace DravoTec.WinForms
 		{
 			public int Compare(object x, object y)
 			{
-				SeriesAttributes seriesAttributes = (SeriesAttributes)x;
-				SeriesAttributes seriesAttributes2 = (SeriesAttributes)y;
-				return seriesAttributes.Series - seriesAttributes2.Series;
+				SeriesAttributes first = (SeriesAttributes)x;
+				SeriesAttributes second = (SeriesAttributes)y;
+				return first.Series - second.Series;
 			}
 		}
 	}
