@@ -18,7 +18,6 @@ namespace DravoTec.WinForms {
 
 			Brush l_brush;
 			FillMode l_mode;
-			FillMode l_mode0;
 
 			if(m_bDetecting)
 				return;
@@ -30,9 +29,8 @@ namespace DravoTec.WinForms {
 			l_brush = null;
 
 			l_mode  = m_attributesThis.fillMode;
-			l_mode0 = l_mode;
 
-			switch(l_mode0)
+			switch(l_mode)
 			{
 				case FillMode.Solid:
 					if(_fillMode != FillMode.Solid || l_col0 != _color0)
@@ -43,7 +41,7 @@ namespace DravoTec.WinForms {
 				case FillMode.Pattern:
 					// Monochrome is drawn as a black-on-white pattern, so it shares the pattern
 					// branch and its cache is recorded under the Monochrome mode, not Pattern.
-					if(l_mode0 == FillMode.Monochrome)
+					if(l_mode == FillMode.Monochrome)
 					{
 						l_col0 = Color.Black;
 						l_col2 = l_col1 = Color.White;
