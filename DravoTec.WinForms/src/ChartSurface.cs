@@ -272,8 +272,7 @@ namespace DravoTec.WinForms
         IHitTestElement IHitTest.HitTest(int x, int y)
         {
             new SeriesMarkPainter(chart, true, true);
-            IUIObject target = HitTestAt(x, y);
-            return target;
+            return HitTestAt(x, y);
         }
 
         /// <summary>
