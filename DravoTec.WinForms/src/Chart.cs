@@ -406,10 +406,10 @@ namespace DravoTec.WinForms
 		internal void ChangeGallery(int seriesIndex, int commandId)
 		{
 			Gallery gallery;
-			if (commandId < 29481 || commandId > 29500)
+			if (commandId < (int)CommandId.Line || commandId > 29500)
 				gallery = (Gallery)commandId;
 			else
-				gallery = (Gallery)(commandId - 29481 + 1);
+				gallery = (Gallery)(commandId - (int)CommandId.Line + 1);
 
 			SeriesAttributes attr;
 			if (seriesIndex == -1)

@@ -18,8 +18,8 @@ namespace DravoTec.WinForms
 		/// on command IDs like these, so changing one changes which items get custom sizing and
 		/// drawing.
 		/// </summary>
-		internal const CommandId PaletteCommandId = (CommandId)29951;
-		internal const CommandId ColorCommandId = (CommandId)29952;
+		internal const CommandId PaletteCommandId = CommandId.PaletteSelector;
+		internal const CommandId ColorCommandId = CommandId.Color;
 
 		const int maxCompactLevel = 15;
 

@@ -1290,7 +1290,7 @@ namespace DravoTec.WinForms
 		/// </summary>
 		int IUIObject.GetCommandMenu()
 		{
-			CommandId id = (CommandId)(29540 + (int)Dock);
+			CommandId id = (CommandId)((int)CommandId.ToolLeft + (int)Dock);
 			ICommand command = ambient.GetCommand(id);
 			command.Checked = true;
 			return 99;

@@ -174,7 +174,7 @@ namespace DravoTec.WinForms
                     chart.Series[this.nSeriesNum].BringToFront();
                     break;
                 case CommandId.Line:
-                    chart.ChangeGallery(this.nSeriesNum, 29481 + e.nID2);
+                    chart.ChangeGallery(this.nSeriesNum, (int)CommandId.Line + e.nID2);
                     break;
                 case CommandId.Color:
                     // Only the RGB comes from the palette; the existing alpha is kept, so a
