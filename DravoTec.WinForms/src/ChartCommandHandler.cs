@@ -427,7 +427,7 @@ namespace DravoTec.WinForms
 						chart.ChangeGallery(-1, idParm);
 					break;
 				case CommandId.Line:
-					chart.ChangeGallery(-1, 29481 + idParm);
+					chart.ChangeGallery(-1, (int)CommandId.Line + idParm);
 					break;
 				case CommandId.PaletteSelector:
 					palettes = ((DravoTec.WinForms.Internal.IContainerX)chart).PaletteNames;
@@ -478,7 +478,7 @@ namespace DravoTec.WinForms
 					// Shifts the X-axis command ID onto the matching Y-axis ID (29529 maps to
 					// 29523), so the axis object handles both blocks the same way. The X-axis IDs
 					// must stay the same distance from the Y-axis block.
-					cea.nID = (int)cid - 29529 + 29523;
+					cea.nID = (int)cid - (int)CommandId.AxisXGrid + (int)CommandId.AxisGrid;
 					((DravoTec.WinForms.Internal.IUIObject)chart.AxisX).OnCommandEvent(sender, cea, ref cancel);
 					break;
 
