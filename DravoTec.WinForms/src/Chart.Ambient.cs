@@ -126,11 +126,11 @@ namespace DravoTec.WinForms
 		bool IDataAmbient.FitNewValue(Axis ax, int ix, int series, double val) {
 			// The result reports whether the axis range had to grow to fit the value. Conditional
 			// attributes for the point are refreshed whether or not it did.
-			bool b = ax.ExpandRange(val);
+			bool rangeGrew = ax.ExpandRange(val);
 			if (conditionalAttributes != null) {
 				conditionalAttributes.UpdatePointAttributes(data, ix, series);
 			}
-			return b;
+			return rangeGrew;
 		}
 
 		//! ------------------------------------------------------------------------
@@ -217,9 +217,9 @@ namespace DravoTec.WinForms
 		void IDataAmbient.ReadFromDataProvider(IDataProvider provider) {
 			// The previous data source is read before the provider replaces it, so the settings
 			// can be given the old source.
-			object obj = DataSource;
+			object previousSource = DataSource;
 			DataSource = provider;
-			DataSourceSettings.AssignDataSource(obj);
+			DataSourceSettings.AssignDataSource(previousSource);
 		}
 
 		//! ------------------------------------------------------------------------

@@ -292,9 +292,9 @@ namespace DravoTec.WinForms {
 			return rv;
 		}
 		static internal string GetFormattedString( string key, params object[] args ) {
-			string str = GetResourceString( key );
+			string format = GetResourceString( key );
 			// The resource text is used as the composite format pattern.
-			return string.Format( System.Threading.Thread.CurrentThread.CurrentCulture, str, args );
+			return string.Format( System.Threading.Thread.CurrentThread.CurrentCulture, format, args );
 		}
 		private string GetStringOverride( string key ) {
 			string text = null;

@@ -32,20 +32,20 @@ namespace DravoTec.WinForms
 			// one step short.
 			steps -= 1;
 			
-			int r2 = fromColor.R;
-			int g2 = fromColor.G;
-			int b2 = fromColor.B;
-			int r3 = toColor.R;
-			int g3 = toColor.G;
-			int b3 = toColor.B;
+			int fromRed = fromColor.R;
+			int fromGreen = fromColor.G;
+			int fromBlue = fromColor.B;
+			int toRed = toColor.R;
+			int toGreen = toColor.G;
+			int toBlue = toColor.B;
 			// For example, red going from 0 to 255 over 6 steps gives a step of 51, so the colors
 			// run 0, 51, 102, 153, 204, 255.
-			this.dr = (float)( r3 - r2 ) / steps;
-			this.dg = (float)( g3 - g2 ) / steps;
-			this.db = (float)( b3 - b2 ) / steps;
-			this.r1 = r2;
-			this.g1 = g2;
-			this.b1 = b2;
+			this.dr = (float)( toRed - fromRed ) / steps;
+			this.dg = (float)( toGreen - fromGreen ) / steps;
+			this.db = (float)( toBlue - fromBlue ) / steps;
+			this.r1 = fromRed;
+			this.g1 = fromGreen;
+			this.b1 = fromBlue;
 			StartBlending();
 		}
 		#endregion ColorBlender (constructor)
