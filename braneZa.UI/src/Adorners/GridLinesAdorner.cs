@@ -379,10 +379,9 @@ namespace TorriRa.UI.Adorners
             {
                 ReportItem reportItem = ((IRdlReportItemControl)ownerAdorner.OwnerGridCtrl).RdlReportItem;
                 // Wraps the row resize so the report region is resized after the inner command
-                // runs. This makes undo and redo treat both changes as one step. It assumes the
-                // grid's report item is a ReportLink.
+                // runs. This makes undo and redo treat both changes as one step.
                 innerCommand = new RegionResizeAfterInnerCommandExecute(
-                    innerCommand, ((ReportLink)reportItem).OwnerReport, ((ReportLink)reportItem).OwnerReport.Body, reportItem);
+                    innerCommand, reportItem.OwnerReport, reportItem.OwnerReport.Body, reportItem);
                 ((IRdlReportChildControl)ownerAdorner.OwnerGridCtrl).OwnerReportControl.GetCommandManager().DoCommand(innerCommand);
             }
 
@@ -441,7 +440,7 @@ namespace TorriRa.UI.Adorners
             {
                 ReportItem reportItem = ((IRdlReportItemControl)ownerAdorner.OwnerGridCtrl).RdlReportItem;
                 innerCommand = new RegionResizeAfterInnerCommandExecute(
-                    innerCommand, ((ReportLink)reportItem).OwnerReport, ((ReportLink)reportItem).OwnerReport.Body, reportItem);
+                    innerCommand, reportItem.OwnerReport, reportItem.OwnerReport.Body, reportItem);
                 ((IRdlReportChildControl)ownerAdorner.OwnerGridCtrl).OwnerReportControl.GetCommandManager().DoCommand(innerCommand);
             }
 

@@ -10,7 +10,7 @@ namespace TorriRa.UI.Appearance {
         private int i;
 
         public override System.Windows.Style SelectStyle(object item, System.Windows.DependencyObject container) {
-            ItemsControl itemsControl = ItemsControl.ItemsControlFromItemContainer(container) as ItemsControl;
+            ItemsControl itemsControl = ItemsControl.ItemsControlFromItemContainer(container);
             // Seeing the first item resets the count, so the first row always gets Style1. Rows
             // that are styled later or out of order, for example after a scroll, can get the other
             // style. This assumes the container sits inside an ItemsControl that has at least one

@@ -94,7 +94,7 @@ namespace TorriRa.UI.Appearance
 		{
 			get
 			{
-				return (Color)_SelectionAdornerBorderColor;
+				return _SelectionAdornerBorderColor;
 			}
 		}
 
@@ -105,7 +105,7 @@ namespace TorriRa.UI.Appearance
 		{
 			get
 			{
-				return (Color)_SelectionAdornerCirclesFillColor;
+				return _SelectionAdornerCirclesFillColor;
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace TorriRa.UI.Appearance
 		{
 			get
 			{
-				return (Color)_SelectionAdornerCirclesBorderColor;
+				return _SelectionAdornerCirclesBorderColor;
 			}
 		}
 
