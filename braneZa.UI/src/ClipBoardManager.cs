@@ -187,7 +187,7 @@ namespace TorriRa.UI {
                         {
                             // This takes the selected item's grandparent link (parent of its
                             // parent element). A null parent leaves the target unchanged.
-                            IReportItemContainer selectedReportItemOwner = ((ReportLink)container.RdlReportItem).ParentElement == null ? null : (IReportItemContainer)((ReportLink)container.RdlReportItem).ParentElement.ParentElement;
+                            IReportItemContainer selectedReportItemOwner = container.RdlReportItem.ParentElement == null ? null : (IReportItemContainer)container.RdlReportItem.ParentElement.ParentElement;
                             if (selectedReportItemOwner != null && selectedReportItemOwner is RDLOneItemContainer)
                             {
                                 reportItemContainer = selectedReportItemOwner;
@@ -393,7 +393,7 @@ namespace TorriRa.UI {
                 var ctrl = control as IRdlReportItemControl;
                 if (ctrl != null)//only report items (the dataFeildControlContainter is of type IRdlReportItemControl
                 {
-                    ReportItem cloneReportItem = ((ReportLink)ctrl.RdlReportItem).Clone() as ReportItem;
+                    ReportItem cloneReportItem = ctrl.RdlReportItem.Clone() as ReportItem;
 
                     // Nested items are given absolute coordinates by summing Left and Top up the
                     // report-item chain. For example, a child at (0.5, 0.2) inside a parent at (1,
@@ -406,13 +406,13 @@ namespace TorriRa.UI {
                         {
                             parentLocation.X += parentReportItem.Left.Inches;
                             parentLocation.Y += parentReportItem.Top.Inches;
-                            parentReportItem = ((ReportLink)parentReportItem).ParentElement.ParentElement as ReportItem;
+                            parentReportItem = parentReportItem.ParentElement.ParentElement as ReportItem;
                         }
                         while (parentReportItem != null);
                         cloneReportItem.Left.Inches = parentLocation.X;
                         cloneReportItem.Top.Inches = parentLocation.Y;
 
-                        var parentItemContainer = ((ReportLink)ctrl.RdlReportItem).ParentElement.ParentElement as RDLOneItemContainer;
+                        var parentItemContainer = ctrl.RdlReportItem.ParentElement.ParentElement as RDLOneItemContainer;
                         // Items that stretch to fill a one-item container take their rendered size
                         // in pixels. Pasted anywhere else, they keep that visible size.
                         if (parentItemContainer != null)//this is one of those controls that gets stretched to the parent's height and width (ColumnHeader/Footer etc.)
@@ -467,7 +467,7 @@ namespace TorriRa.UI {
             var sizeAndPosition = new SizeAndPosition<double?>(yLocation, xLocation, null, null);
             // The item is cloned again, so the stored clone is never inserted itself and can be
             // pasted repeatedly.
-            return ReportItemCommandFactory.Instance.CreateChangeParentCommand((ReportItem)((ReportLink)reportItem).Clone(), rItemContainer, sizeAndPosition);
+            return ReportItemCommandFactory.Instance.CreateChangeParentCommand((ReportItem)reportItem.Clone(), rItemContainer, sizeAndPosition);
         }
 
         static IUndoableCommand CreateDeleteReportItemCommand(IList<FrameworkElement> reportItems) {

@@ -569,7 +569,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
             if (rdlRegion != null)
             {
                 // A region takes its width from the owning report and its height from itself.
-                containerWidth = ((IReportLink)rdlRegion).OwnerReport.Width;
+                containerWidth = rdlRegion.OwnerReport.Width;
                 containerHeight = rdlRegion.Height;
             }
         }
