@@ -77,7 +77,7 @@ namespace TorriRa.UI.ReportControls
 
         static internal Matrix CreateDefaultRdlMatrix(Report ownerRdlReport, ICommandManager cmdManager)
         {
-            return CreateDefaultRdlMatrix(ownerRdlReport, cmdManager, (DataSet)null);
+            return CreateDefaultRdlMatrix(ownerRdlReport, cmdManager, null);
         }
 
         /// <summary>
@@ -945,7 +945,7 @@ namespace TorriRa.UI.ReportControls
 
                         if (SelectedItems[0] != uiCell.SingleItemHostChildUIElement)
                         {
-                            SelectedItems.Add((DependencyObject)uiCell.SingleItemHostChildUIElement);
+                            SelectedItems.Add(uiCell.SingleItemHostChildUIElement);
                         }
                     }
                 }
@@ -1019,7 +1019,7 @@ namespace TorriRa.UI.ReportControls
                     }
                     else
                     {
-                        SelectedItems.Add((DependencyObject)uiCell.SingleItemHostChildUIElement);
+                        SelectedItems.Add(uiCell.SingleItemHostChildUIElement);
                     }
 
                     //The following block puts the enclosed TextBox into selection mode, if the enclosed ui element is a TextBox
@@ -1890,7 +1890,7 @@ namespace TorriRa.UI.ReportControls
                 GridRows[RdlWrapper.RowGroupingsStartingAbsRowIndex].Cells.Insert(rowGroupingIndex, uiLastHeader, RdlWrapper.RowGroupingDynamicRowsRowSpan, 1);
 
                 //Add subtotal
-                UpdateUIDynamicRowsSubtotal((DynamicRows)rowGrouping.DynamicRows, true);
+                UpdateUIDynamicRowsSubtotal(rowGrouping.DynamicRows, true);
             }
             else if (null != rowGrouping.StaticRows)
             {

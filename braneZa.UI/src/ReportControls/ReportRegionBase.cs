@@ -220,7 +220,7 @@ namespace TorriRa.UI.ReportControls
             collection.Add(RDLBody, "Height", this, HeightProperty, LengthUnitConverter.Instance);
             // The cast to ReportLink is needed to reach OwnerReport; the body must be a ReportLink
             // or this throws.
-            collection.Add(((RDL.ReportLink)RDLBody).OwnerReport, "Width", this, WidthProperty, LengthUnitConverter.Instance);
+            collection.Add(RDLBody.OwnerReport, "Width", this, WidthProperty, LengthUnitConverter.Instance);
             
             // Create the context menu
             ContextMenu = new BodyContextMenu(this.OwnerReportControl);

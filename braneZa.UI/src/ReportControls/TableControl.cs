@@ -138,13 +138,13 @@ namespace TorriRa.UI.ReportControls
 			// starts at 0.
 			if (linkRowParent is RDL.Header && null == linkRowGronParent)
 			{
-				retVal += ((RDL.TableHeaderFooter)rdlTable.Header).TableRows.IndexOf( rdlRow );
+				retVal += rdlTable.Header.TableRows.IndexOf( rdlRow );
 				return retVal;
 			}
 
 			if (rdlTable.HasHeader)
 			{
-				retVal += ((RDL.TableHeaderFooter)rdlTable.Header).TableRows.Count;
+				retVal += rdlTable.Header.TableRows.Count;
 			}
 
 			if (linkRowParent is RDL.Header && null != linkRowGronParent)
@@ -155,11 +155,11 @@ namespace TorriRa.UI.ReportControls
 				{
 					if (rdlTable.TableGroups[i].HasHeader)
 					{
-						retVal += ((RDL.TableHeaderFooter)rdlTable.TableGroups[i].Header).TableRows.Count;
+						retVal += rdlTable.TableGroups[i].Header.TableRows.Count;
 					}
 				}
 
-				retVal += ((RDL.TableHeaderFooter)linkRowGronParent.Header).TableRows.IndexOf( rdlRow );		
+				retVal += linkRowGronParent.Header.TableRows.IndexOf( rdlRow );		
 				return retVal;
 			}
 
@@ -167,7 +167,7 @@ namespace TorriRa.UI.ReportControls
 			{
 				if (rdlTableGroup.HasHeader)
 				{
-					retVal += ((RDL.TableHeaderFooter)rdlTableGroup.Header).TableRows.Count;
+					retVal += rdlTableGroup.Header.TableRows.Count;
 				}
 			}
 
@@ -192,11 +192,11 @@ namespace TorriRa.UI.ReportControls
 				{
 					if (rdlTable.TableGroups[i].HasFooter)
 					{
-						retVal += ((RDL.TableHeaderFooter)rdlTable.TableGroups[i].Footer).TableRows.Count;
+						retVal += rdlTable.TableGroups[i].Footer.TableRows.Count;
 					}
 				}
 
-				retVal += ((RDL.TableHeaderFooter)linkRowGronParent.Footer).TableRows.IndexOf( rdlRow );		
+				retVal += linkRowGronParent.Footer.TableRows.IndexOf( rdlRow );		
 				return retVal;
 			}
 
@@ -204,13 +204,13 @@ namespace TorriRa.UI.ReportControls
 			{
 				if (rdlTableGroup.HasFooter)
 				{
-					retVal += ((RDL.TableHeaderFooter)rdlTableGroup.Footer).TableRows.Count;
+					retVal += rdlTableGroup.Footer.TableRows.Count;
 				}
 			}
 
 			if (linkRowParent is RDL.Footer && null == linkRowGronParent)
 			{
-				retVal += ((RDL.TableHeaderFooter)rdlTable.Footer).TableRows.IndexOf( rdlRow );	
+				retVal += rdlTable.Footer.TableRows.IndexOf( rdlRow );	
 				return retVal;
 			}
 

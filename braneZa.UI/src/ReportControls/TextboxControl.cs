@@ -42,7 +42,7 @@ namespace TorriRa.UI.ReportControls
         /// </summary>
         static TextboxControl()
         {
-            TextDecorationsProperty = DependencyProperty.Register("TextDecorations", typeof(TextDecorationCollection), typeof(TextboxControl), new PropertyMetadata((object)null, new PropertyChangedCallback(HandleTextDecorationChanged)));
+            TextDecorationsProperty = DependencyProperty.Register("TextDecorations", typeof(TextDecorationCollection), typeof(TextboxControl), new PropertyMetadata(null, new PropertyChangedCallback(HandleTextDecorationChanged)));
             ReportItemHelper.UpdateFrameworkPropertyMetadata(VisibilityProperty, typeof(TextboxControl), new FrameworkPropertyMetadata(new PropertyChangedCallback(ReportItemHelper.UpdateVisibilityHandler<TextboxControl>)));
             ReportItemHelper.UpdateFrameworkPropertyMetadata(ReportItemHelper.TopProperty, typeof(TextboxControl), new FrameworkPropertyMetadata(new PropertyChangedCallback(ReportItemHelper.UpdateTopHandler<TextboxControl>)));
             ReportItemHelper.UpdateFrameworkPropertyMetadata(ReportItemHelper.LeftProperty, typeof(TextboxControl), new FrameworkPropertyMetadata(new PropertyChangedCallback(ReportItemHelper.UpdateLeftHandler<TextboxControl>)));
