@@ -117,7 +117,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 
         private void HandleBuildTooltipExpression(object sender, RoutedEventArgs e)
         {
-            ExpressionEditorControl dialog = new ExpressionEditorControl(txtTooltip.Text, _parentReport.ExpressionList, _rdlObject as IReportLink);
+            ExpressionEditorControl dialog = new ExpressionEditorControl(txtTooltip.Text, _parentReport.ExpressionList, _rdlObject);
             dialog.Owner = _owner;
 
             bool? dialogResult = dialog.ShowDialog();

@@ -200,9 +200,9 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 			if( metadataProperty != null && metadataProperty.Values.Count > 0 )
 			{
                 str = ((IList<IMetaDataValue>) metadataProperty.Values)[0].DisplayValue;
-                if( ( (IList<IMetaDataValue>) metadataProperty.Values ).Count > 1 )
+                if( metadataProperty.Values.Count > 1 )
 				{
-                    for( int i = 1; i < ( (IList<IMetaDataValue>) metadataProperty.Values ).Count; i++ )
+                    for( int i = 1; i < metadataProperty.Values.Count; i++ )
 					{
                         str = str + ", " + ((IList<IMetaDataValue>) metadataProperty.Values)[i].DisplayValue;
 					}

@@ -373,7 +373,7 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
 
             // This command is added every time, so the composite is never empty and the name is
             // always part of the single undo step.
-            commands.Add(new DisplayNameChangeCommand(_groupingOwner.Grouping as IIdentifiable, _nameTextBox.Text));
+            commands.Add(new DisplayNameChangeCommand(_groupingOwner.Grouping, _nameTextBox.Text));
 
             TableGroup tg = _groupingOwner as TableGroup;
             if (tg != null)
