@@ -174,7 +174,7 @@ namespace TorriRa.UI.ValueConverters
                 var img = new System.Windows.Controls.Image();
                 // Converts the GDI+ bitmap through PNG so WPF can show it; a null bitmap gives a
                 // null result instead of an empty Image.
-                img.Source = (System.Windows.Media.ImageSource)CommonTools.ConvertWin32ImageToWPF(bmp, System.Drawing.Imaging.ImageFormat.Png);
+                img.Source = CommonTools.ConvertWin32ImageToWPF(bmp, System.Drawing.Imaging.ImageFormat.Png);
                 return img;
             }
             return null;
@@ -305,7 +305,7 @@ namespace TorriRa.UI.ValueConverters
             if (bmp != null)
             {
                 var img = new System.Windows.Controls.Image();
-                img.Source = (System.Windows.Media.ImageSource)CommonTools.ConvertWin32ImageToWPF(bmp, System.Drawing.Imaging.ImageFormat.Png);
+                img.Source = CommonTools.ConvertWin32ImageToWPF(bmp, System.Drawing.Imaging.ImageFormat.Png);
                 return img;
             }
             return null;

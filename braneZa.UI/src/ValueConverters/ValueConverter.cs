@@ -292,7 +292,7 @@ namespace TorriRa.UI.ValueConverters
             RoutedEventHandler evt = (RoutedEventHandler)values[2];
             // Only these sub-types get a menu; every other sub-type gives null, so no items are
             // shown.
-            switch ((ExpressionSubType)et)
+            switch (et)
             {
                 case ExpressionSubType.Field:
                 case ExpressionSubType.SummaryField:

@@ -200,7 +200,7 @@ namespace TorriRa.UI.WizardPanes.CommonWizardStates
             // Following steps only needed when switching states
             if (_isStateInvalidated)
             {
-                ConfigLibraryBrowserForDataSetsAndExecuteSearch((DataSource)WizardData.SelectedRdlDataSrcFromLib);
+                ConfigLibraryBrowserForDataSetsAndExecuteSearch(WizardData.SelectedRdlDataSrcFromLib);
             }
             else
             {

@@ -249,7 +249,7 @@ namespace TorriRa.UI.WizardPanes.DatasetWizard
 
             public override void HandleWizardNavigateBack()
             {
-                TableJoinEditorPresenter presenter = GetCurrentPresenter() as TableJoinEditorPresenter;
+                TableJoinEditorPresenter presenter = GetCurrentPresenter();
                 // Pending relation edits must commit before going back. A failed commit keeps the
                 // user on this pane.
                 if (presenter != null && !presenter.CommitAllRelations(true))
@@ -260,7 +260,7 @@ namespace TorriRa.UI.WizardPanes.DatasetWizard
 
             public override void HandleWizardNavigateFinish()
             {
-                TableJoinEditorPresenter presenter = GetCurrentPresenter() as TableJoinEditorPresenter;
+                TableJoinEditorPresenter presenter = GetCurrentPresenter();
                 if (presenter != null && !presenter.CommitAllRelations(false))
                     return;
 
