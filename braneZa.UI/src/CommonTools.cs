@@ -200,8 +200,7 @@ namespace TorriRa.UI {
             }
             // Invalid Base64 throws here rather than returning null.
             MemoryStream ms = new MemoryStream(Convert.FromBase64String(imageString));
-            BitmapFrame result = BitmapFrame.Create(ms);
-            return result;
+            return BitmapFrame.Create(ms);
         }
 
         internal static string ConvertColorToColorString(Color color) {

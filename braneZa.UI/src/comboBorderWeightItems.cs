@@ -96,8 +96,7 @@ namespace TorriRa.UI
         private double[] GetBorderWeightList()
         {
             // Weights are in points. For example, 2.25 is shown as "2 1/4 pt".
-            double[] weightList = new double[] { 0.25, 0.5, 0.75, 1, 1.5, 2.25, 3, 4.5, 6 };
-            return weightList;
+            return new double[] { 0.25, 0.5, 0.75, 1, 1.5, 2.25, 3, 4.5, 6 };
         }
         
         private string[] GetBorderWeightDisplayNameList()

@@ -99,8 +99,7 @@ namespace TorriRa.UI
                 "Wingdings 3"
             };
 
-            ArrayList list = new ArrayList(symbolFonts);
-            return list;
+            return new ArrayList(symbolFonts);
         }
     }
 }

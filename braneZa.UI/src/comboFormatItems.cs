@@ -149,8 +149,7 @@ namespace TorriRa.UI
                     "Expression..."       
                 };
 
-                ArrayList list = new ArrayList(displayNameList);
-                return list;
+                return new ArrayList(displayNameList);
             }
         }
 
@@ -171,8 +170,7 @@ namespace TorriRa.UI
                     "Expression..."
                 };
 
-                ArrayList list = new ArrayList(exampleList);
-                return list;
+                return new ArrayList(exampleList);
             }
         }
 
@@ -192,8 +190,7 @@ namespace TorriRa.UI
                                             FormatType.Expression,
                                             };
 
-                ArrayList list = new ArrayList(typeList);
-                return list;
+                return new ArrayList(typeList);
             }
         }
 
@@ -214,8 +211,7 @@ namespace TorriRa.UI
                                             Resources.Time32x32,
                                             Resources.Expression32x32
                                         };
-                ArrayList list = new ArrayList(imageList);
-                return list;
+                return new ArrayList(imageList);
             }
         }
 

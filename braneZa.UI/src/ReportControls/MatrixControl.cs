@@ -284,8 +284,7 @@ namespace TorriRa.UI.ReportControls
         {
             get 
             {
-                double minWidthUIRequiresInDiUnits = MatrixDefaults.MinCellWidthInDiUnits * GridColumns.Count;
-                return minWidthUIRequiresInDiUnits;
+                return MatrixDefaults.MinCellWidthInDiUnits * GridColumns.Count;
             }
         }
         #endregion

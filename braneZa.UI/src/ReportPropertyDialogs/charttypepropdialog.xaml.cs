@@ -48,7 +48,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
 
         private List<ChartTypeElement> CreateChartTypeList()
         {
-            List<ChartTypeElement> ChartMainTypes = new List<ChartTypeElement>()
+            return new List<ChartTypeElement>()
             {
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Column, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Column2, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Line, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Line2, true),
@@ -60,7 +60,6 @@ namespace TorriRa.UI.ReportPropertyDialogs
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Doughnut, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Doughnut2, true),
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Bubble, BusinessLayer.Report.ChartSubtype.Plain, true, false, Properties.Resources.Bubble2, true)
             };
-            return ChartMainTypes;
         }
 
         private List<ChartTypeElement> CreateChartSubTypeList()
@@ -68,7 +67,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
             // Order matters: each header comes before its variants, and each header has the same
             // Type and Subtype as the variant that follows it. Lookups take the first match, so
             // reordering entries changes which row gets selected.
-            List<ChartTypeElement> ChartSubTypes = new List<ChartTypeElement>()
+            return new List<ChartTypeElement>()
             {
                 // Headers
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Column, BusinessLayer.Report.ChartSubtype.Plain, false, true, Properties.Resources.StackedColumn, false),
@@ -120,7 +119,6 @@ namespace TorriRa.UI.ReportPropertyDialogs
                 // items
                 new ChartTypeElement(BusinessLayer.Report.ChartType.Bubble, BusinessLayer.Report.ChartSubtype.Plain, false, false, Properties.Resources.Bubble, true)
             };
-            return ChartSubTypes;
         }
 
         /// <summary>
