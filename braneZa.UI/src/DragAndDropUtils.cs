@@ -316,11 +316,10 @@ namespace TorriRa.UI
 
             if (!args.Handled)
             {
-                DraggableControlOriginInfo originInfo1 = GetReportItemDragAndDropData(args);
-                originInfo = originInfo1;
+                originInfo = GetReportItemDragAndDropData(args);
                 // Only drags that start in a region other than the sender are taken. Drags inside
                 // the same region are left to the other handlers.
-                if ((originInfo1 != null) &&
+                if ((originInfo != null) &&
                     !ReferenceEquals(
                         originInfo.InitiatingRegion,
                         sender))
