@@ -354,22 +354,22 @@ namespace TorriRa.UI.ValueConverters
                 (values[1] is TableRows))
             {
 
-                TableRows tr0 = (TableRows)values[0];
-                TableRows tr1 = (TableRows)values[1];
+                TableRows firstRows = (TableRows)values[0];
+                TableRows secondRows = (TableRows)values[1];
 
                 // Capacity is the sum of both counts, so two sections of 2 and 3 rows give a list
                 // of 5 with no regrowth.
-                List<TableRow> result = new List<TableRow>(tr0.Count +tr1.Count);
+                List<TableRow> result = new List<TableRow>(firstRows.Count +secondRows.Count);
 
                 // The first collection's rows come first and keep their order, followed by the
                 // second's, so the order of the two bindings decides the order of the combined
                 // list.
-                foreach (TableRow tableRow in tr0)
+                foreach (TableRow tableRow in firstRows)
                 {
                     result.Add(tableRow);
                 }
 
-                foreach (TableRow tableRow in tr1)
+                foreach (TableRow tableRow in secondRows)
                 {
                     result.Add(tableRow);
                 }
