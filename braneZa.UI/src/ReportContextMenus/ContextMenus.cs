@@ -39,19 +39,19 @@ namespace TorriRa.UI.ReportContextMenus
             itemList.Add(new Separator());
 
             // Change Chart Type
-            MenuItem mi1 = new MenuItem();
-            mi1.Header = CommonResources.GetString("Designer.Chart.ChangeChartType");
-            mi1.IsEnabled = true;
-            mi1.Click += new RoutedEventHandler(HandleChangeChartType);
-            itemList.Add(mi1);
+            MenuItem changeChartTypeItem = new MenuItem();
+            changeChartTypeItem.Header = CommonResources.GetString("Designer.Chart.ChangeChartType");
+            changeChartTypeItem.IsEnabled = true;
+            changeChartTypeItem.Click += new RoutedEventHandler(HandleChangeChartType);
+            itemList.Add(changeChartTypeItem);
 
 
             // Change Chart Data
-            MenuItem mi2 = new MenuItem();
-            mi2.Header = CommonResources.GetString("Designer.Chart.ChangeDataSource");
-            mi2.IsEnabled = true;
-            mi2.Click += new RoutedEventHandler(HandleChangeDataSource);
-            itemList.Add(mi2);
+            MenuItem changeDataSourceItem = new MenuItem();
+            changeDataSourceItem.Header = CommonResources.GetString("Designer.Chart.ChangeDataSource");
+            changeDataSourceItem.IsEnabled = true;
+            changeDataSourceItem.Click += new RoutedEventHandler(HandleChangeDataSource);
+            itemList.Add(changeDataSourceItem);
 
 
 
@@ -166,10 +166,10 @@ namespace TorriRa.UI.ReportContextMenus
             itemList.Add(new Separator());
 
             // Matrix Editor
-            MenuItem mi1 = new MenuItem();
-            mi1.Header = CommonResources.GetString("Designer.Matrix.EditMatrix");
-            mi1.Click += new RoutedEventHandler(ShowEditMatrixDialog);
-            itemList.Add(mi1);
+            MenuItem editMatrixItem = new MenuItem();
+            editMatrixItem.Header = CommonResources.GetString("Designer.Matrix.EditMatrix");
+            editMatrixItem.Click += new RoutedEventHandler(ShowEditMatrixDialog);
+            itemList.Add(editMatrixItem);
 
             return itemList;
         }
