@@ -414,16 +414,16 @@ namespace TorriRa.UI.ChartQuickStyleLayout
         /// </summary>
         protected static void AddBackgroundColorChangeCommand(CompositeCommand cmdToAdd, Style rdlStyle, Color bgColor, Color bgGradientColor, BackgroundGradientType bgGradientType)
         {
-            IUndoableCommand cmd1 = BackgroundColorChangeCommand.CreateCommand(rdlStyle, CommonTools.ConvertWPFColorToHtml(bgColor));
-            cmdToAdd.Add(cmd1);
+            IUndoableCommand colorCommand = BackgroundColorChangeCommand.CreateCommand(rdlStyle, CommonTools.ConvertWPFColorToHtml(bgColor));
+            cmdToAdd.Add(colorCommand);
 
-            BackgroundGradientEndColorChangeCommand cmd2 = new BackgroundGradientEndColorChangeCommand(rdlStyle);
-            cmd2.NewBackgroundGradientEndColor = CommonTools.ConvertWPFColorToHtml(bgGradientColor);
-            cmdToAdd.Add(cmd2);
+            BackgroundGradientEndColorChangeCommand gradientEndColorCommand = new BackgroundGradientEndColorChangeCommand(rdlStyle);
+            gradientEndColorCommand.NewBackgroundGradientEndColor = CommonTools.ConvertWPFColorToHtml(bgGradientColor);
+            cmdToAdd.Add(gradientEndColorCommand);
 
-            BackgroundGradientTypeChangeCommand cmd3 = new BackgroundGradientTypeChangeCommand(rdlStyle);
-            cmd3.NewBackgroundGradientType = bgGradientType;
-            cmdToAdd.Add(cmd3);
+            BackgroundGradientTypeChangeCommand gradientTypeCommand = new BackgroundGradientTypeChangeCommand(rdlStyle);
+            gradientTypeCommand.NewBackgroundGradientType = bgGradientType;
+            cmdToAdd.Add(gradientTypeCommand);
         }
 
         protected static void AddBorderColorChangeCommand(CompositeCommand cmdToAdd, Style rdlStyle, Color borderColor)
