@@ -193,7 +193,7 @@ namespace TorriRa.UI.Pages.ChartDataLabelPropertiesPages
         private void HandleRadAutoChecked(object sender, RoutedEventArgs e)
         {
             this.rotationPanel.IsEnabled = false;
-            this.rotationLabel1.IsEnabled = false;
+            this.angleLabel.IsEnabled = false;
             this.comboPosition.IsEnabled = false;
             // Clearing the selection raises SelectionChanged; the null check there stops it from
             // sending a position command.
@@ -225,7 +225,7 @@ namespace TorriRa.UI.Pages.ChartDataLabelPropertiesPages
         {
             this.comboPosition.IsEnabled = true;
             this.rotationPanel.IsEnabled = true;
-            this.rotationLabel1.IsEnabled = true;
+            this.angleLabel.IsEnabled = true;
             this.sliderRotation.IsEnabled = true;
         }
 
@@ -282,7 +282,7 @@ namespace TorriRa.UI.Pages.ChartDataLabelPropertiesPages
                 this.comboPosition.IsEnabled = false;
                 this.sliderRotation.IsEnabled = false;
                 this.rotationPanel.IsEnabled = false;
-                this.rotationLabel1.IsEnabled = false;
+                this.angleLabel.IsEnabled = false;
             }
             else
             {
@@ -290,7 +290,7 @@ namespace TorriRa.UI.Pages.ChartDataLabelPropertiesPages
                 this.comboPosition.IsEnabled = true;
                 this.sliderRotation.IsEnabled = true;
                 this.rotationPanel.IsEnabled = true;
-                this.rotationLabel1.IsEnabled = true;
+                this.angleLabel.IsEnabled = true;
                 this.comboPosition.SelectedItem = this.ConvertPositionEnumToComboItem(dataLabel.Position);
             }
 
