@@ -216,11 +216,11 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
 
             _reportItemContainerCtrl = reportItemCtrl;
 
-            double ratio1, ratio2;
+            double horizontalRatio, verticalRatio;
 
-            // ratio1 and ratio2 are fractions of the container's size that the worst horizontal
-            // and vertical children require.
-            if (ReportItemCtrlSizeUtils.FindRecursiveShrinkLimitingChildCtrl(_reportItemContainerCtrl, out _worstHorizontalCtrl, out ratio1, out _worstVerticalCtrl, out ratio2))
+            // horizontalRatio and verticalRatio are fractions of the container's size that the
+            // worst horizontal and vertical children require.
+            if (ReportItemCtrlSizeUtils.FindRecursiveShrinkLimitingChildCtrl(_reportItemContainerCtrl, out _worstHorizontalCtrl, out horizontalRatio, out _worstVerticalCtrl, out verticalRatio))
             {
                 SizeAndPosition<double> sizeAndPos;
                 if (!ReportItemCtrlSizeUtils.TryRetrieveSize(reportItemCtrl, out sizeAndPos))
@@ -231,19 +231,19 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
 
                 if (_worstHorizontalCtrl != null)
                 {
-                    if (Logger.IsInfoEnabled) Logger.Info("BeginActionImplForRecursiveResizing() this container has a limiting horizontal shrink ratio of " + ratio1 + " due to " + _worstHorizontalCtrl.GetType().Name);
+                    if (Logger.IsInfoEnabled) Logger.Info("BeginActionImplForRecursiveResizing() this container has a limiting horizontal shrink ratio of " + horizontalRatio + " due to " + _worstHorizontalCtrl.GetType().Name);
                     // The limit is the container size scaled by the child's ratio. The 0.005 inch
                     // pad is added before conversion, so rounding cannot shrink the container past
                     // the child. Example: Width 2 in at 96 DI per inch gives 192.48 DI, and with
-                    // ratio1 = 0.5 the limit is 96.24 DI.
-                    _horizontalShrinkLimitInDi = LengthUnitConverter.ConvertInchToDi(sizeAndPos.Width + 0.005) * ratio1;
+                    // horizontalRatio = 0.5 the limit is 96.24 DI.
+                    _horizontalShrinkLimitInDi = LengthUnitConverter.ConvertInchToDi(sizeAndPos.Width + 0.005) * horizontalRatio;
                 }
                 else _horizontalShrinkLimitInDi = null;
 
                 if (_worstVerticalCtrl != null)
                 {
-                    if (Logger.IsInfoEnabled) Logger.Info("BeginActionImplForRecursiveResizing() this container has a limiting vertical shrink ratio of " + ratio2 + " due to " + _worstVerticalCtrl.GetType().Name);
-                    _verticalShrinkLimitInDi = LengthUnitConverter.ConvertInchToDi(sizeAndPos.Height + 0.005) * ratio2;
+                    if (Logger.IsInfoEnabled) Logger.Info("BeginActionImplForRecursiveResizing() this container has a limiting vertical shrink ratio of " + verticalRatio + " due to " + _worstVerticalCtrl.GetType().Name);
+                    _verticalShrinkLimitInDi = LengthUnitConverter.ConvertInchToDi(sizeAndPos.Height + 0.005) * verticalRatio;
                 }
                 else _verticalShrinkLimitInDi = null;
 
