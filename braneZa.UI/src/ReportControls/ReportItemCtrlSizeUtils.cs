@@ -555,8 +555,8 @@ namespace TorriRa.UI.ReportControls
                 // Runs even when the child has no minimum size, so nested containers are always
                 // searched. fe is null when the item has no control in the map, and the cast then
                 // yields null.
-                IReportItemContainerControl containerCtrl2 = fe as IReportItemContainerControl;
-                if (null != containerCtrl2)
+                IReportItemContainerControl childContainerCtrl = fe as IReportItemContainerControl;
+                if (null != childContainerCtrl)
                 {
                     double childHorizontalLimitingChildShrinkableRatio = 0;
                     double childVerticalLimitingChildShrinkableRatio = 0;
@@ -564,7 +564,7 @@ namespace TorriRa.UI.ReportControls
                     IRdlReportItemControl childVerticalLimitingChildCtrl = null;
                     // A nested result replaces this level's only when its ratio is strictly
                     // higher, so on a tie the child found earlier is kept.
-                    if (FindRecursiveShrinkLimitingChildCtrl(containerCtrl2, out childHorizontalLimitingChildCtrl, out childHorizontalLimitingChildShrinkableRatio, out childVerticalLimitingChildCtrl, out childVerticalLimitingChildShrinkableRatio))
+                    if (FindRecursiveShrinkLimitingChildCtrl(childContainerCtrl, out childHorizontalLimitingChildCtrl, out childHorizontalLimitingChildShrinkableRatio, out childVerticalLimitingChildCtrl, out childVerticalLimitingChildShrinkableRatio))
                     {
                         if (null != childHorizontalLimitingChildCtrl && childHorizontalLimitingChildShrinkableRatio > horizontalLimitingChildShrinkableRatio)
                         {
