@@ -49,17 +49,17 @@ namespace TorriRa.UI
 		public int Compare(T x, T y)
 		{
 			PropertyInfo propertyInfo = typeof(T).GetProperty(_sortColumn);
-			IComparable obj1 = (IComparable)propertyInfo.GetValue(x, null);
-			IComparable obj2 = (IComparable)propertyInfo.GetValue(y, null);
+			IComparable xValue = (IComparable)propertyInfo.GetValue(x, null);
+			IComparable yValue = (IComparable)propertyInfo.GetValue(y, null);
 			if (_sortingOrder == SortOrder.Ascending)
 			{
 				// A null value sorts before any non-null value.
-				return Comparer.Default.Compare(obj1, obj2);
+				return Comparer.Default.Compare(xValue, yValue);
 			}
 			else
 			{
 				// Descending order swaps the operands instead of negating the result.
-				return Comparer.Default.Compare(obj2, obj1);
+				return Comparer.Default.Compare(yValue, xValue);
 			}
 		}
 

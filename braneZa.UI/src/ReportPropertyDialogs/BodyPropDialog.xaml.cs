@@ -55,14 +55,14 @@ namespace TorriRa.UI.ReportPropertyDialogs
         {
             // AwayFromZero rounding at UIDecimalAccuracy places. With two places, 8.125 shows as
             // 8.13.
-            double val = Math.Round(_bodyControl.RDLBody.Height.Inches,
+            double height = Math.Round(_bodyControl.RDLBody.Height.Inches,
                 Constants.UIDecimalAccuracy, MidpointRounding.AwayFromZero);
-            txtHeight.Text = Convert.ToString(val) + Constants.InchSymbol;
+            txtHeight.Text = Convert.ToString(height) + Constants.InchSymbol;
             _heightOldValue = txtHeight.Text;
             
-            double val2 = Math.Round(_bodyControl.RDLBody.OwnerReport.Width.Inches,
+            double width = Math.Round(_bodyControl.RDLBody.OwnerReport.Width.Inches,
                 Constants.UIDecimalAccuracy, MidpointRounding.AwayFromZero);
-            txtWidth.Text = Convert.ToString(val2) + Constants.InchSymbol;
+            txtWidth.Text = Convert.ToString(width) + Constants.InchSymbol;
             _widthOldValue = txtWidth.Text;
             
             ShowDialog();

@@ -282,8 +282,8 @@ namespace TorriRa.UI.ReportPropertyDialogs.TabItems
                 string newGroupExpr = expEd.ExpressionString;
 
                 // Do not introduce duplicates.
-                foreach (Expression e2 in _exprList)
-                    if (string.Equals(e2.Source, newGroupExpr, System.StringComparison.CurrentCulture))
+                foreach (Expression existingExpr in _exprList)
+                    if (string.Equals(existingExpr.Source, newGroupExpr, System.StringComparison.CurrentCulture))
                         return;
 
                 // Do not add an Expression equivalent to a Field
