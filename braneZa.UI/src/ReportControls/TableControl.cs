@@ -128,15 +128,15 @@ namespace TorriRa.UI.ReportControls
 		/// </summary>
 		public static int GetAbsoluteRowIndex( RDL.Table rdlTable, RDL.TableRow rdlRow )
 		{
-			BLReport.IReportLink linkRowParent = rdlRow.ParentElement.ParentElement;
+			BLReport.IReportLink rowSection = rdlRow.ParentElement.ParentElement;
 
-			RDL.TableGroup linkRowGronParent = linkRowParent.ParentElement as RDL.TableGroup;
+			RDL.TableGroup sectionGroup = rowSection.ParentElement as RDL.TableGroup;
 
 			int retVal = 0;
 
 			// A header whose section has no TableGroup parent is the table header, which always
 			// starts at 0.
-			if (linkRowParent is RDL.Header && null == linkRowGronParent)
+			if (rowSection is RDL.Header && null == sectionGroup)
 			{
 				retVal += rdlTable.Header.TableRows.IndexOf( rdlRow );
 				return retVal;
@@ -147,11 +147,11 @@ namespace TorriRa.UI.ReportControls
 				retVal += rdlTable.Header.TableRows.Count;
 			}
 
-			if (linkRowParent is RDL.Header && null != linkRowGronParent)
+			if (rowSection is RDL.Header && null != sectionGroup)
 			{
 				// Only the headers of groups before this one come before its rows. Later group
 				// headers come after it.
-				for (int i=0; i<rdlTable.TableGroups.IndexOf( linkRowGronParent ); i++)
+				for (int i=0; i<rdlTable.TableGroups.IndexOf( sectionGroup ); i++)
 				{
 					if (rdlTable.TableGroups[i].HasHeader)
 					{
@@ -159,7 +159,7 @@ namespace TorriRa.UI.ReportControls
 					}
 				}
 
-				retVal += linkRowGronParent.Header.TableRows.IndexOf( rdlRow );		
+				retVal += sectionGroup.Header.TableRows.IndexOf( rdlRow );		
 				return retVal;
 			}
 
@@ -171,7 +171,7 @@ namespace TorriRa.UI.ReportControls
 				}
 			}
 
-			if (linkRowParent is RDL.Details)
+			if (rowSection is RDL.Details)
 			{
 				retVal += rdlTable.Details.TableRows.IndexOf( rdlRow );	
 				return retVal;
@@ -182,13 +182,13 @@ namespace TorriRa.UI.ReportControls
 				retVal += rdlTable.Details.TableRows.Count;
 			}
 
-			if (linkRowParent is RDL.Footer && null != linkRowGronParent)
+			if (rowSection is RDL.Footer && null != sectionGroup)
 			{
 				// Group footers come in reverse group order, so only the footers of groups after
 				// this one (deeper groups) come before it. With groups 0 and 1 each having a 1-row
 				// footer, group 0's first footer row comes after group 1's footer and gets an
 				// offset of 1 past the details.
-				for (int i=rdlTable.TableGroups.IndexOf( linkRowGronParent ) + 1; i<rdlTable.TableGroups.Count; i++)
+				for (int i=rdlTable.TableGroups.IndexOf( sectionGroup ) + 1; i<rdlTable.TableGroups.Count; i++)
 				{
 					if (rdlTable.TableGroups[i].HasFooter)
 					{
@@ -196,7 +196,7 @@ namespace TorriRa.UI.ReportControls
 					}
 				}
 
-				retVal += linkRowGronParent.Footer.TableRows.IndexOf( rdlRow );		
+				retVal += sectionGroup.Footer.TableRows.IndexOf( rdlRow );		
 				return retVal;
 			}
 
@@ -208,7 +208,7 @@ namespace TorriRa.UI.ReportControls
 				}
 			}
 
-			if (linkRowParent is RDL.Footer && null == linkRowGronParent)
+			if (rowSection is RDL.Footer && null == sectionGroup)
 			{
 				retVal += rdlTable.Footer.TableRows.IndexOf( rdlRow );	
 				return retVal;
