@@ -56,21 +56,21 @@ namespace TorriRa.Setup.UI
 				// the button.
 				var path = values[0].ToString();
 
-				bool b = true;
+				bool enabled = true;
 				try
 				{
 					// Separators are removed before the invalid-character test because the list
 					// returned by GetInvalidFileNameChars includes them. "C:\Program Files\X"
 					// becomes "CProgram FilesX" and passes. A path that makes IsPathRooted throw
 					// disables the button.
-					b &= Path.IsPathRooted(path);
-					b &= path.Replace(_pathSep, string.Empty).Replace(_volSep, string.Empty).IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
+					enabled &= Path.IsPathRooted(path);
+					enabled &= path.Replace(_pathSep, string.Empty).Replace(_volSep, string.Empty).IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
 				}
 				catch (Exception)
 				{
-					b = false;
+					enabled = false;
 				}
-				return b;
+				return enabled;
 			}
 
 			public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
