@@ -34,7 +34,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
         public override bool BeginAction(object reportItemCtrl)
         {
             //cant let this object to have multiple calls to BeginAction without proper EndAction()'s in between
-            bool b = false;
+            bool accepted = false;
             
             // A second BeginAction without EndAction keeps the earlier region and limit, logs an
             // error and reports failure.
@@ -70,7 +70,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
                 }
                 else
                 {
-                    b = BeginActionImpl(report);
+                    accepted = BeginActionImpl(report);
                 }
             }
             // The underlying layer is called even when this layer rejected the call, so every
@@ -80,7 +80,7 @@ namespace TorriRa.UI.InteractionLogic.ResizeImpl
             {
                 return false;
             }
-            return b;            
+            return accepted;            
         }
 
         public override IMutableReportItemCtrlResizeResult CalculateResizeTop(double deltaXInDi, double deltaYInDi)
