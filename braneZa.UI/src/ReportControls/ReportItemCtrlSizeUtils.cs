@@ -491,25 +491,25 @@ namespace TorriRa.UI.ReportControls
                     continue;
                 }        
                 FrameworkElement fe = null;
-                IRdlReportItemControl irri = null;
+                IRdlReportItemControl childCtrl = null;
                 if (map.TryGetValue(reportItem, out fe))
                 {
-                    if (null != (irri = fe as IRdlReportItemControl))
+                    if (null != (childCtrl = fe as IRdlReportItemControl))
                     {
-                        if (irri.MinWidthInDiUnits != null || irri.MinHeightInDiUnits != null)
+                        if (childCtrl.MinWidthInDiUnits != null || childCtrl.MinHeightInDiUnits != null)
                         {
-                            SizeAndPosition<double> curCtrlSize = RetrieveReportItemSize(irri);
+                            SizeAndPosition<double> curCtrlSize = RetrieveReportItemSize(childCtrl);
                             
-                            if (null != irri.MinWidthInDiUnits)
+                            if (null != childCtrl.MinWidthInDiUnits)
                             {
-                                double childMinWidthInInches = LengthUnitConverter.ConvertDiToInch(irri.MinWidthInDiUnits.Value);
+                                double childMinWidthInInches = LengthUnitConverter.ConvertDiToInch(childCtrl.MinWidthInDiUnits.Value);
                                 // At or below its minimum the child cannot shrink at all; ratio 1
                                 // is the highest possible and takes over whatever was found
                                 // before.
                                 if (curCtrlSize.Width <= childMinWidthInInches)
                                 {
                                     horizontalLimitingChildShrinkableRatio = 1;
-                                    horizontalLimitingChildCtrl = irri;
+                                    horizontalLimitingChildCtrl = childCtrl;
                                 }
                                 else
                                 {
@@ -521,17 +521,17 @@ namespace TorriRa.UI.ReportControls
                                     if (null == horizontalLimitingChildCtrl || ratioCanBeShrunk > horizontalLimitingChildShrinkableRatio)
                                     {
                                         horizontalLimitingChildShrinkableRatio = ratioCanBeShrunk;
-                                        horizontalLimitingChildCtrl = irri;
+                                        horizontalLimitingChildCtrl = childCtrl;
                                     }                            
                                 }
                             }
-                            if (null != irri.MinHeightInDiUnits)
+                            if (null != childCtrl.MinHeightInDiUnits)
                             {
-                                double childMinHeightInInches = LengthUnitConverter.ConvertDiToInch(irri.MinHeightInDiUnits.Value);
+                                double childMinHeightInInches = LengthUnitConverter.ConvertDiToInch(childCtrl.MinHeightInDiUnits.Value);
                                 if (curCtrlSize.Height <= childMinHeightInInches)
                                 {
                                     verticalLimitingChildShrinkableRatio = 1;
-                                    verticalLimitingChildCtrl = irri;
+                                    verticalLimitingChildCtrl = childCtrl;
                                 }
                                 else
                                 {
@@ -539,7 +539,7 @@ namespace TorriRa.UI.ReportControls
                                     if (null == verticalLimitingChildCtrl || ratioCanBeShrunk > verticalLimitingChildShrinkableRatio)
                                     {
                                         verticalLimitingChildShrinkableRatio = ratioCanBeShrunk;
-                                        verticalLimitingChildCtrl = irri;
+                                        verticalLimitingChildCtrl = childCtrl;
                                     }                                 
                                 }                         
                             }
@@ -652,11 +652,11 @@ namespace TorriRa.UI.ReportControls
             foreach (RDL.ReportItem reportItem in items)
             {
                 FrameworkElement fe = null;
-                IRdlReportItemControl irri = null;
+                IRdlReportItemControl childCtrl = null;
                 SizeAndPosition<double> curCtrlSize;
                 if (map.TryGetValue(reportItem, out fe))
                 {
-                    if (null != (irri = fe as IRdlReportItemControl) && TryRetrieveSize(fe, out curCtrlSize))
+                    if (null != (childCtrl = fe as IRdlReportItemControl) && TryRetrieveSize(fe, out curCtrlSize))
                     {
                         // For a positive width this is the child's right edge in inches, for
                         // example Left 1.5 plus Width 2.0 gives 3.5; a zero or negative width (a
@@ -672,12 +672,12 @@ namespace TorriRa.UI.ReportControls
                         // check, even at 0.
                         if (null == limitingChildCtrlFromRight || minContainerWidthImposedByChildInInches < childBottom)
                         {
-                            limitingChildCtrlFromRight = irri;
+                            limitingChildCtrlFromRight = childCtrl;
                             minContainerWidthImposedByChildInInches = childBottom;
                         }
                         if (null == limitingChildCtrlFromBottom || minContainerHeightImposedByChildInInches < childRight)
                         {
-                            limitingChildCtrlFromBottom = irri;
+                            limitingChildCtrlFromBottom = childCtrl;
                             minContainerHeightImposedByChildInInches = childRight;
                         }
 
@@ -703,12 +703,12 @@ namespace TorriRa.UI.ReportControls
                             }
                             if (null == limitingChildCtrlFromLeft || minContainerWidthImposedByChildInInches_DraggedFromLeft < childBottom)
                             {
-                                limitingChildCtrlFromLeft = irri;
+                                limitingChildCtrlFromLeft = childCtrl;
                                 minContainerWidthImposedByChildInInches_DraggedFromLeft = childBottom;
                             }
                             if (null == limitingChildCtrlFromTop || minContainerHeightImposedByChildInInches_DraggedFromTop < childRight)
                             {
-                                limitingChildCtrlFromTop = irri;
+                                limitingChildCtrlFromTop = childCtrl;
                                 minContainerHeightImposedByChildInInches_DraggedFromTop = childRight;
                             }
                         }
