@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using TorriRa.Logging;
-using ND = TorriRa;
 using TorriRa.BusinessLayer;
 using BL = TorriRa.BusinessLayer;
 using TorriRa.Sdk.Commands;
@@ -33,21 +32,21 @@ namespace TorriRa.UI.ChartQuickStyleLayout
 		protected String _FontFamily;
 		protected String _FontSize;
 		protected String _ChartTitleFontSize;
-		protected readonly ND.BusinessLayer.Report.ChartType _ChartType;
+		protected readonly TorriRa.BusinessLayer.Report.ChartType _ChartType;
 		protected readonly int _QuickLayoutNumber;
 
 		/// <summary>
 		/// The settings are filled in here and never changed afterwards, so the factory can cache
 		/// one instance per type and number and share it.
 		/// </summary>
-		public ChartQuickLayout(ND.BusinessLayer.Report.ChartType chartType, int layoutNumber)
+		public ChartQuickLayout(TorriRa.BusinessLayer.Report.ChartType chartType, int layoutNumber)
 		{
 			this._ChartType = chartType;
 			this._QuickLayoutNumber = layoutNumber;
 			this.InitLayout(chartType, layoutNumber);
 		}
 
-		private void InitLayout(ND.BusinessLayer.Report.ChartType chartType, int layoutNumber) 
+		private void InitLayout(TorriRa.BusinessLayer.Report.ChartType chartType, int layoutNumber) 
 		{
 			// Only Area, Column and Line get settings. Any other chart type leaves every field at
 			// its default: all booleans false, both tick mark fields at the enum's zero value, and
@@ -341,9 +340,9 @@ namespace TorriRa.UI.ChartQuickStyleLayout
 		/// their Title and Style members, must be non-null, because each is dereferenced without a
 		/// check.
 		/// </summary>
-		public ND.BusinessLayer.IUndoableCommand CreateApplyQuickLayoutCommand(ND.RDL.Chart rdlChart)
+		public TorriRa.BusinessLayer.IUndoableCommand CreateApplyQuickLayoutCommand(TorriRa.RDL.Chart rdlChart)
 		{
-			ND.BusinessLayer.CompositeCommand undoCmd = new ND.BusinessLayer.CompositeCommand();
+			TorriRa.BusinessLayer.CompositeCommand undoCmd = new TorriRa.BusinessLayer.CompositeCommand();
 
 			// The chart title uses the default chart title text, and both axis titles use the
 			// default axis title text. That text is applied only when a title is being shown and
@@ -381,7 +380,7 @@ namespace TorriRa.UI.ChartQuickStyleLayout
 		/// all. Hiding a title always adds a command that sets the caption to an empty string, so
 		/// the user's text is overwritten, and undo is the only way to get it back.
 		/// </summary>
-		private static void AddShowTitleCommand(CompositeCommand cmdToAdd, bool showTitle, ND.RDL.Title rdlTitle, string titleText)
+		private static void AddShowTitleCommand(CompositeCommand cmdToAdd, bool showTitle, TorriRa.RDL.Title rdlTitle, string titleText)
 		{
 			if (showTitle)
 			{
@@ -405,7 +404,7 @@ namespace TorriRa.UI.ChartQuickStyleLayout
 		/// their visibility.
 		/// </summary>
 		private static void AddShowGridLineCommand(CompositeCommand cmdToAdd, bool showGridLine,
-			ND.RDL.BaseGridLines gridLines)
+			TorriRa.RDL.BaseGridLines gridLines)
 		{
 			cmdToAdd.Add(UICommandFactory.Instance.CreateChartGridLineVisibleCommand(gridLines, showGridLine));
 		}
@@ -413,14 +412,14 @@ namespace TorriRa.UI.ChartQuickStyleLayout
 		/// <summary>
 		/// A command is added even when the chart already has this tick mark value.
 		/// </summary>
-		private static void AddChangeMajorGridLineTickmarksCommand(CompositeCommand cmdToAdd, ND.RDL.Axis axis, BLReport.TickMarks tickmarks)
+		private static void AddChangeMajorGridLineTickmarksCommand(CompositeCommand cmdToAdd, TorriRa.RDL.Axis axis, BLReport.TickMarks tickmarks)
 		{
 			AxisMajorTickMarksChangeCommand changeCmd = new AxisMajorTickMarksChangeCommand(axis);
 			changeCmd.NewTickMarks = tickmarks;
 			cmdToAdd.Add(changeCmd);
 		}
 
-		private static void AddChangeMinorGridLineTickmarksCommand(CompositeCommand cmdToAdd, ND.RDL.Axis axis,
+		private static void AddChangeMinorGridLineTickmarksCommand(CompositeCommand cmdToAdd, TorriRa.RDL.Axis axis,
 			BLReport.TickMarks tickmarks)
 		{
 			AxisMinorTickMarksChangeCommand changeCmd = new AxisMinorTickMarksChangeCommand(axis);
@@ -433,7 +432,7 @@ namespace TorriRa.UI.ChartQuickStyleLayout
 		/// keeps its current value. This is what happens for chart types that InitLayout does not
 		/// handle, because their font fields stay null.
 		/// </summary>
-		private static void AddChangeTitleLabelStyleCommand(ND.BusinessLayer.CompositeCommand cmdToAdd, TorriRa.RDL.Style rdlStyle, string fontSize, string fontFamily)
+		private static void AddChangeTitleLabelStyleCommand(TorriRa.BusinessLayer.CompositeCommand cmdToAdd, TorriRa.RDL.Style rdlStyle, string fontSize, string fontFamily)
 		{
 			if (!String.IsNullOrEmpty(fontSize))
 			{
