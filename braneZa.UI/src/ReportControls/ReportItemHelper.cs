@@ -63,7 +63,7 @@ namespace TorriRa.UI.ReportControls
             }
 
             double widthInInches = Convert.ToDouble(e.NewValue);
-            Canvas.SetLeft(child, Convert.ToDouble(widthInInches));
+            Canvas.SetLeft(child, widthInInches);
         }
 
         internal static void UpdateTopHandler<ControlType>(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -76,7 +76,7 @@ namespace TorriRa.UI.ReportControls
             }
 
             double inches = Convert.ToDouble(e.NewValue);
-            Canvas.SetTop(child, Convert.ToDouble(inches));
+            Canvas.SetTop(child, inches);
         }
 
         internal static void UpdateTooltipHandler<ControlType>(DependencyObject obj, DependencyPropertyChangedEventArgs e)
