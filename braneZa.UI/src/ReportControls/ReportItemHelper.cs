@@ -62,8 +62,8 @@ namespace TorriRa.UI.ReportControls
                 return;
             }
 
-            double widthInInches = Convert.ToDouble(e.NewValue);
-            Canvas.SetLeft(child, widthInInches);
+            double inches = Convert.ToDouble(e.NewValue);
+            Canvas.SetLeft(child, inches);
         }
 
         internal static void UpdateTopHandler<ControlType>(DependencyObject obj, DependencyPropertyChangedEventArgs e)
