@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using TorriRa.Logging;
 using TorriRa.BusinessLayer;
-using ND = TorriRa;
 using TorriRa.BusinessLayer.Report;
 
 
@@ -20,14 +19,14 @@ namespace TorriRa.UI.ChartQuickStyleLayout
 		/// Maps each chart type to a map of layout number to layout. Plain dictionaries with no
 		/// locking are used, so calls are expected from a single thread.
 		/// </summary>
-		static IDictionary<ND.BusinessLayer.Report.ChartType, IDictionary<int, IChartQuickLayout>> _ChartQuickLayoutPool;
+		static IDictionary<TorriRa.BusinessLayer.Report.ChartType, IDictionary<int, IChartQuickLayout>> _ChartQuickLayoutPool;
 
 		static ChartQuickLayoutFactory()
 		{
-			_ChartQuickLayoutPool = new Dictionary<ND.BusinessLayer.Report.ChartType, IDictionary<int, IChartQuickLayout>>();
+			_ChartQuickLayoutPool = new Dictionary<TorriRa.BusinessLayer.Report.ChartType, IDictionary<int, IChartQuickLayout>>();
 		}
 
-		public static IChartQuickLayout GetChartQuickLayout(ND.BusinessLayer.Report.ChartType chartType, int layoutNumber)
+		public static IChartQuickLayout GetChartQuickLayout(TorriRa.BusinessLayer.Report.ChartType chartType, int layoutNumber)
 		{
 			if (_ChartQuickLayoutPool.ContainsKey(chartType))
 			{
