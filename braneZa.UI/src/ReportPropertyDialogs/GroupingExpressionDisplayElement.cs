@@ -3,7 +3,7 @@ using System.ComponentModel;
 using TorriRa.Common;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
-using expression = TorriRa.RDL.Expression;
+using Expression = TorriRa.RDL.Expression;
 
 namespace TorriRa.UI.ReportPropertyDialogs
 {
@@ -21,7 +21,7 @@ namespace TorriRa.UI.ReportPropertyDialogs
             this._displayName = dataField.Name;
         }//
 
-        internal GroupingExpressionDisplayElement(expression expression)
+        internal GroupingExpressionDisplayElement(Expression expression)
         {
             switch (expression.SubType)
             {
