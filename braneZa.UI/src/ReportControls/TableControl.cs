@@ -16,7 +16,6 @@ using System.Windows.Controls.Primitives;
 
 using TorriRa.UI.Adorners;
 using TorriRa.UI.ReportControls.Primatives;
-using ReportViewer = TorriRa.UI.ReportControls;
 
 using BusinessLayer = TorriRa.BusinessLayer;
 using BLReport = TorriRa.BusinessLayer.Report;
