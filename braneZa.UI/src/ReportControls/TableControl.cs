@@ -2150,16 +2150,16 @@ namespace TorriRa.UI.ReportControls
 				return null;
 			}
 
-			IRdlReportItemControl startCellIRRIC = SelectedItems[0] as IRdlReportItemControl;
-			IRdlReportItemControl endCellIRRIC = SelectedItems[1] as IRdlReportItemControl;
+			IRdlReportItemControl startCellCtrl = SelectedItems[0] as IRdlReportItemControl;
+			IRdlReportItemControl endCellCtrl = SelectedItems[1] as IRdlReportItemControl;
 
-			if (null == startCellIRRIC || null == endCellIRRIC)
+			if (null == startCellCtrl || null == endCellCtrl)
 			{
 				return null;
 			}
 
-			RDL.TableCell startCell = CommonTools.FindFirstAncestor<RDL.TableCell>( startCellIRRIC.RdlReportItem  );
-			RDL.TableCell endCell = CommonTools.FindFirstAncestor<RDL.TableCell>( endCellIRRIC.RdlReportItem );
+			RDL.TableCell startCell = CommonTools.FindFirstAncestor<RDL.TableCell>( startCellCtrl.RdlReportItem  );
+			RDL.TableCell endCell = CommonTools.FindFirstAncestor<RDL.TableCell>( endCellCtrl.RdlReportItem );
 
 			if (null == startCell || null == endCell)
 			{

@@ -289,8 +289,8 @@ namespace TorriRa.UI.ReportPropertyDialogs
             // keeping an existing name does not clash with itself.
             if (!string.Equals(this.txtGroupingName.Text, this._GroupingSortingAdaptor.GroupingDisplayName, StringComparison.CurrentCulture))
                 {
-                bool isTakedBool = this._GroupingSortingAdaptor.IsNameUsed(this.txtGroupingName.Text).Value;                
-                if (isTakedBool)
+                bool nameUsed = this._GroupingSortingAdaptor.IsNameUsed(this.txtGroupingName.Text).Value;                
+                if (nameUsed)
                 {
                     MessageBoxTools.ShowOKMessage(CommonResources.GetString("Designer.GroupingSortingDialog.Warn.GroupingNameInUse"), MessageBoxTools.MessageBoxType.Warning);
                     return;
