@@ -12,7 +12,7 @@ namespace TorriRa.UI.ReportContextMenus
         #region member vars
 
         private readonly MatrixColumn _rdlColumn;
-        private readonly RowGrouping _rdlRG;
+        private readonly RowGrouping _rdlRowGrouping;
 
         #endregion
 
@@ -25,7 +25,7 @@ namespace TorriRa.UI.ReportContextMenus
         public MatrixColumnCM(MatrixControl matrixControl, RowGrouping matrixRowGrouping)
             : base(matrixControl)
         {
-            _rdlRG = matrixRowGrouping;
+            _rdlRowGrouping = matrixRowGrouping;
         }
     }
 }

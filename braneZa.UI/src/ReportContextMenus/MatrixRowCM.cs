@@ -22,7 +22,7 @@ namespace TorriRa.UI.ReportContextMenus
         /// <summary>
         /// RDL col grouping that this is on if this is a row context menu
         /// </summary>
-        private readonly ColumnGrouping _rdlCG;
+        private readonly ColumnGrouping _rdlColumnGrouping;
         
         #endregion
 
@@ -41,7 +41,7 @@ namespace TorriRa.UI.ReportContextMenus
         public MatrixRowCM(MatrixControl matrixControl, ColumnGrouping matrixColumnGrouping)
             : this(matrixControl)
         {
-            _rdlCG = matrixColumnGrouping;
+            _rdlColumnGrouping = matrixColumnGrouping;
         }
 
         protected MatrixRowCM(MatrixControl matrixControl)
