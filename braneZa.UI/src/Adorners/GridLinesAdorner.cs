@@ -618,8 +618,8 @@ namespace TorriRa.UI.Adorners
                 {
                     // While dragging, the line spans the whole report width starting at the body's
                     // left edge, converted into grid coordinates, so it can reach beyond the grid.
-                    GeneralTransform cameraToW = this._ownerThumb.OwnerReportCtrl.BodyControl.TransformToDescendant(this._ownerThumb.OwnerGridCtrl);
-                    Point bodyLeftTopPointInLocal = cameraToW.Transform(new Point(0, 0));
+                    GeneralTransform bodyToGrid = this._ownerThumb.OwnerReportCtrl.BodyControl.TransformToDescendant(this._ownerThumb.OwnerGridCtrl);
+                    Point bodyLeftTopPointInLocal = bodyToGrid.Transform(new Point(0, 0));
                     double gridX1 = bodyLeftTopPointInLocal.X;
                     double gridX2 = gridX1 + this._ownerThumb.OwnerReportCtrl.RDLReport.Width.Pixels;
 
@@ -769,8 +769,8 @@ namespace TorriRa.UI.Adorners
                 /// </summary>
                 private void OnRenderWhenDragging(DrawingContext drawingContext)
                 {
-                    GeneralTransform cameraToWindow = this._ownerThumb.OwnerReportCtrl.BodyControl.TransformToDescendant(this._ownerThumb.OwnerGridCtrl);
-                    Point bodyLeftTopPointInLocal = cameraToWindow.Transform(new Point(0, 0));
+                    GeneralTransform bodyToGrid = this._ownerThumb.OwnerReportCtrl.BodyControl.TransformToDescendant(this._ownerThumb.OwnerGridCtrl);
+                    Point bodyLeftTopPointInLocal = bodyToGrid.Transform(new Point(0, 0));
                     double gridY1 = bodyLeftTopPointInLocal.Y;
                     double gridY2 = gridY1 + this._ownerThumb.OwnerReportCtrl.RDLReport.Body.Height.Pixels;
 
