@@ -286,7 +286,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard
             //-- close wizard
             state.OwnerWizard.CloseWizard(WizardResult.Finished);
 
-            //-- fix for region resize
+            //-- expand the body to contain the table
             CompositeCommand cmdOnTableLoc =
                 RegionResizingLogic.CheckRegionForRdlObjectFit(targetRdlReport, targetRdlReport.Body, tableToAdd.Height.Inches,
                                                                tableToAdd.Width.Inches, tableToAdd.Top.Inches, tableToAdd.Left.Inches);
@@ -326,7 +326,7 @@ namespace TorriRa.UI.WizardPanes.TableWizard
             //-- close wizard
             state.OwnerWizard.CloseWizard(WizardResult.Finished);
 
-            //-- fix for region resize
+            //-- expand the body to contain the table
             CompositeCommand cmdOnTableLoc =
                 RegionResizingLogic.CheckRegionForRdlObjectFit(targetRdlReport, targetRdlReport.Body, tableToAdd.Height.Inches,
                                                                tableToAdd.Width.Inches, tableToAdd.Top.Inches,
