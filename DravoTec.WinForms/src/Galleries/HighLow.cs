@@ -23,8 +23,8 @@ namespace DravoTec.WinForms.Galleries {
 		/// <summary>
 		/// HiLowClose4Series is the only persisted setting, with a default of false.
 		/// </summary>
-		void IPersistable.Serialize(bool A_0, IPersistBase A_1) {
-			A_1.Serialize("HiLowClose4Series", ref this.hiLowClose4Series, false);
+		void IPersistable.Serialize(bool saving, IPersistBase persist) {
+			persist.Serialize("HiLowClose4Series", ref this.hiLowClose4Series, false);
 		}
 		public HighLow() {
 			this.resetStatics = true;
@@ -32,22 +32,22 @@ namespace DravoTec.WinForms.Galleries {
 		void IGalleryType.Reset() {
 			this.resetStatics = true;
 		}
-		int IGalleryType.GetNumSeries(int A_0) {
-			return this.GetHiLocloseSeriesCount(A_0);
+		int IGalleryType.GetNumSeries(int subGallery) {
+			return this.GetHiLocloseSeriesCount(subGallery);
 		}
-		GalleryProp IGalleryType.GetProperties(int A_0) {
+		GalleryProp IGalleryType.GetProperties(int subGallery) {
 			return GalleryProp.Horz | GalleryProp.SideBySide | GalleryProp.Cylinder | GalleryProp.Axis;
 		}
 
-		object IGalleryType.GetAttr(int A_0, GalleryAttribute A_1, object A_2, PaintMarkBase A_3) {
-			switch (A_1) {
+		object IGalleryType.GetAttr(int subGallery, GalleryAttribute attribute, object parameter, PaintMarkBase paint) {
+			switch (attribute) {
 				case GalleryAttribute.DynamicSeries: {
-					bool invert = (A_3.m_firstSeries > A_3.m_lastSeries);
-					int numSeries = GetHiLocloseSeriesCount((int)A_3.m_attributesThis.gallery);
+					bool invert = (paint.m_firstSeries > paint.m_lastSeries);
+					int numSeries = GetHiLocloseSeriesCount((int)paint.m_attributesThis.gallery);
 					// A new cluster starts on the first mark or after a reset. It spans numSeries
 					// series, counting down when series are walked in reverse.
-					if (this.resetStatics || A_3.m_bFirst) {
-						this.clusterStart = A_3.m_currentSeries;
+					if (this.resetStatics || paint.m_bFirst) {
+						this.clusterStart = paint.m_currentSeries;
 						if (invert) {
 							this.clusterEnd = this.clusterStart - (numSeries - 1);
 						} else {
@@ -57,22 +57,22 @@ namespace DravoTec.WinForms.Galleries {
 						this.first = System.Math.Min(this.clusterStart, this.clusterEnd);
 						this.ascending = true;
 						this.incompleteCluster = false;
-					} else if (A_3.m_currentSeries == this.clusterEnd && (A_3.m_currentPoint == A_3.m_lastPoint || !A_3.IsFlag(AttributesFlags.Cluster))) {
+					} else if (paint.m_currentSeries == this.clusterEnd && (paint.m_currentPoint == paint.m_lastPoint || !paint.IsFlag(AttributesFlags.Cluster))) {
 						this.resetStatics = true;
 					}
 
 					int ret = this.first;
-					if (A_0 != (int)Gallery.HighLowClose) {
-						IData data = A_3.m_scaleInfo.m_data;
+					if (subGallery != (int)Gallery.HighLowClose) {
+						IData data = paint.m_scaleInfo.m_data;
 						IDataArray Y = data.Y;
-						if (A_3.IsMulti(MultiFlag.Gallery)) {
+						if (paint.IsMulti(MultiFlag.Gallery)) {
 							// A cluster is incomplete when it runs past the last series; outside
 							// multi-gallery mode it must also start on a multiple of the cluster
 							// size. Example: with 4 series per cluster and 6 series in all, a
 							// cluster starting at 4 is incomplete.
-							this.incompleteCluster = this.first + numSeries > A_3.m_scaleInfo.m_seriesCount;
+							this.incompleteCluster = this.first + numSeries > paint.m_scaleInfo.m_seriesCount;
 						} else {
-							this.incompleteCluster = (this.first + numSeries > A_3.m_scaleInfo.m_seriesCount) || (this.first % numSeries != 0);
+							this.incompleteCluster = (this.first + numSeries > paint.m_scaleInfo.m_seriesCount) || (this.first % numSeries != 0);
 						}
 
 						if (this.incompleteCluster) {
@@ -81,27 +81,27 @@ namespace DravoTec.WinForms.Galleries {
 							// Open-high-low-close ordering is first, first+1, first+2, first+3;
 							// the candle rises when the value in series first+2 is at least the
 							// value in series first+1.
-							this.ascending = Y[2 + this.first, A_3.m_currentPoint] >= Y[1 + this.first, A_3.m_currentPoint];
+							this.ascending = Y[2 + this.first, paint.m_currentPoint] >= Y[1 + this.first, paint.m_currentPoint];
 						}
 
 						// The swap series returns whichever of first+1 or first+2 is lower this
 						// point, so the drawn order follows the data direction.
-						bool isSwapSeries = invert ? (A_3.m_currentSeries == this.first + 1) : (A_3.m_currentSeries == this.first + 2);
+						bool isSwapSeries = invert ? (paint.m_currentSeries == this.first + 1) : (paint.m_currentSeries == this.first + 2);
 						if (isSwapSeries) {
 							ret = this.ascending ? this.first + 1 : this.first + 2;
 						}
 					}
 					// Clamped so a short cluster never returns a series index past the last one.
-					return System.Math.Min(ret, A_3.m_scaleInfo.m_seriesCount - 1);
+					return System.Math.Min(ret, paint.m_scaleInfo.m_seriesCount - 1);
 				}
 				case GalleryAttribute.Highlight: {
-					return Chart.GetPointAttributes(Gallery.Bar, A_2);
+					return Chart.GetPointAttributes(Gallery.Bar, parameter);
 				}
 				case GalleryAttribute.DesignObject: {
-					return new HighLowRandomDesign(A_0, this.hiLowClose4Series);
+					return new HighLowRandomDesign(subGallery, this.hiLowClose4Series);
 				}
 				case GalleryAttribute.DesignString: {
-					this.designString = A_2 as string;
+					this.designString = parameter as string;
 					return null;
 				}
 				default: {
@@ -109,29 +109,29 @@ namespace DravoTec.WinForms.Galleries {
 				}
 			}
 		}
-		void IGalleryType.Paint(int A_0, PaintMarkBase A_1, out int A_2, out int A_3) {
-			int z = A_1.m_zWidth, dz = 0;
-			int numSeries = this.GetHiLocloseSeriesCount((int)A_1.m_attributesThis.gallery);
-			bool invert = (A_1.m_firstSeries > A_1.m_lastSeries);
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
+			int z = paint.m_zWidth, dz = 0;
+			int numSeries = this.GetHiLocloseSeriesCount((int)paint.m_attributesThis.gallery);
+			bool invert = (paint.m_firstSeries > paint.m_lastSeries);
 
 			// An incomplete cluster draws nothing and advances one series at a time.
 			if (this.incompleteCluster) {
-				A_1.m_nThisCluster = 1;
-				A_2 = 1; A_3 = 0; return;
+				paint.m_nThisCluster = 1;
+				doneMarkEvent = 1; doneDefaultPaint = 0; return;
 			}
 
-			IData data = A_1.m_scaleInfo.m_data;
+			IData data = paint.m_scaleInfo.m_data;
 			IDataArray Y = data.Y;
 
 			int xyIndex;
-			if (A_1.m_hidden) {
-				xyIndex = A_1.m_xyIndex;
+			if (paint.m_hidden) {
+				xyIndex = paint.m_xyIndex;
 			}
 			else {
-				int series = A_1.m_currentSeries - this.first;
+				int series = paint.m_currentSeries - this.first;
 
 				bool reverse;
-				if (A_1.m_bDetecting) {
+				if (paint.m_bDetecting) {
 					reverse = !invert;
 				}
 				else {
@@ -139,13 +139,13 @@ namespace DravoTec.WinForms.Galleries {
 				}
 
 				int y;
-				if (A_1.m_scaleInfo.m_bHorizontal) {
-					y = A_1.m_engine3D.AngleY;
+				if (paint.m_scaleInfo.m_bHorizontal) {
+					y = paint.m_engine3D.AngleY;
 				}
 				else {
-					y = A_1.m_engine3D.AngleX;
+					y = paint.m_engine3D.AngleX;
 				}
-				bool bRotated = A_1.m_engine3D.Rotated;
+				bool bRotated = paint.m_engine3D.Rotated;
 
 				// Series order follows view rotation: past 180 degrees the walk reverses.
 				// Detection passes take the opposite sense from paint passes.
@@ -156,25 +156,25 @@ namespace DravoTec.WinForms.Galleries {
 				}
 
 				int first = this.first;
-				int first2 = this.first + 1;
-				int first3 = this.first + 2;
-				int first4;
+				int openSeries = this.first + 1;
+				int closeSeries = this.first + 2;
+				int highSeries;
 
 				// A three-series high-low-close has no open series, so close moves to first+1 and
 				// high to first+2. Series 2 is renumbered to 3 so it is read as high.
-				if (A_1.m_attributesThis.gallery == Gallery.HighLowClose && !this.hiLowClose4Series) {
-					first4 = first3;
-					first3 = first2;
+				if (paint.m_attributesThis.gallery == Gallery.HighLowClose && !this.hiLowClose4Series) {
+					highSeries = closeSeries;
+					closeSeries = openSeries;
 					if (series == 2) {
 						series = 3;
 					}
 				}
 				else {
-					first4 = this.first + 3;
+					highSeries = this.first + 3;
 				}
 
 				bool thin;
-				if (A_1.m_attributesThis.gallery == Gallery.HighLowClose) {
+				if (paint.m_attributesThis.gallery == Gallery.HighLowClose) {
 					// Thin segments are the wicks between values. Only the body series keeps full
 					// width, and only in candlesticks.
 					thin = invert ? (series != 1) : (series != 3);
@@ -183,93 +183,93 @@ namespace DravoTec.WinForms.Galleries {
 					thin = invert ? ((series & 1) == 0) : (series % 2 != 0);
 				}
 
-				int width = A_1.m_xyWidth / A_1.m_nSideBySide;
-				if (A_1.IsFlag(AttributesFlags.Cluster)) {
-					xyIndex = A_1.m_xyIndex + A_1.m_scaleInfo.m_xSign * ((A_1.m_scaleInfo.m_xyDist + 1) / 2);
+				int width = paint.m_xyWidth / paint.m_nSideBySide;
+				if (paint.IsFlag(AttributesFlags.Cluster)) {
+					xyIndex = paint.m_xyIndex + paint.m_scaleInfo.m_xSign * ((paint.m_scaleInfo.m_xyDist + 1) / 2);
 				}
 				else {
 					// Without clustering, the centre is shifted to this series' slot among the
 					// side-by-side slots. Example: xyDist 30, xyWidth 24, two slots of width 12,
 					// slot 1 gives (30-24+12+1)/2+12 = 21.
-					xyIndex = A_1.m_xyIndex + A_1.m_scaleInfo.m_xSign * ((A_1.m_scaleInfo.m_xyDist - A_1.m_xyWidth + width + 1) / 2 + width * A_1.m_nSide);
+					xyIndex = paint.m_xyIndex + paint.m_scaleInfo.m_xSign * ((paint.m_scaleInfo.m_xyDist - paint.m_xyWidth + width + 1) / 2 + width * paint.m_nSide);
 				}
 
-				if (thin || A_1.m_attributesThis.gallery != Gallery.Candlestick) {
+				if (thin || paint.m_attributesThis.gallery != Gallery.Candlestick) {
 					width /= 3;
 					z /= 3;
 					dz += z;
 				}
 
 				// A four-series high-low-close ignores the open series.
-				bool skipSeries = A_1.m_attributesThis.gallery == Gallery.HighLowClose && this.hiLowClose4Series && series == 2;
+				bool skipSeries = paint.m_attributesThis.gallery == Gallery.HighLowClose && this.hiLowClose4Series && series == 2;
 				if (!skipSeries) {
 					OpenHighLowClose ohlc = (OpenHighLowClose)series;
 					switch (ohlc) {
 						case OpenHighLowClose.Low: {
 							// Each series value is bounded by a neighbour, so a segment never
 							// passes the matching extreme even when the data is out of order.
-							A_1.m_dValue = System.Math.Max(Y[first4, A_1.m_currentPoint], Y[first, A_1.m_currentPoint]);
+							paint.m_dValue = System.Math.Max(Y[highSeries, paint.m_currentPoint], Y[first, paint.m_currentPoint]);
 							break;
 						}
 
 						case OpenHighLowClose.Open: {
-							A_1.m_dValue = System.Math.Max(Y[first2, A_1.m_currentPoint], Y[first3, A_1.m_currentPoint]);
+							paint.m_dValue = System.Math.Max(Y[openSeries, paint.m_currentPoint], Y[closeSeries, paint.m_currentPoint]);
 							break;
 						}
 
 						case OpenHighLowClose.Close: {
-							A_1.m_dValue = System.Math.Min(Y[first3, A_1.m_currentPoint], Y[first2, A_1.m_currentPoint]);
+							paint.m_dValue = System.Math.Min(Y[closeSeries, paint.m_currentPoint], Y[openSeries, paint.m_currentPoint]);
 							break;
 						}
 
 						case OpenHighLowClose.High: {
-							A_1.m_dValue = System.Math.Min(Y[first4, A_1.m_currentPoint], Y[first, A_1.m_currentPoint]);
+							paint.m_dValue = System.Math.Min(Y[highSeries, paint.m_currentPoint], Y[first, paint.m_currentPoint]);
 							break;
 						}
 
 						default: {
-							A_2 = 1; A_3 = 0; return;
+							doneMarkEvent = 1; doneDefaultPaint = 0; return;
 						}
 					}
 
 					// Values are clamped to the visible axis range, and a clipped value draws no
 					// open or close tick.
 					bool clipped;
-					if (A_1.m_dValue > A_1.m_maxY) {
-						A_1.m_dValue = A_1.m_maxY;
+					if (paint.m_dValue > paint.m_maxY) {
+						paint.m_dValue = paint.m_maxY;
 						clipped = true;
 					}
-					else if (A_1.m_dValue < A_1.m_minY) {
-						A_1.m_dValue = A_1.m_minY;
+					else if (paint.m_dValue < paint.m_minY) {
+						paint.m_dValue = paint.m_minY;
 						clipped = true;
 					}
 					else {
 						clipped = false;
 					}
 
-					int pixel = A_1.m_axisY.ValueToPixel(A_1.m_scaleInfo, A_1.m_dValue);
+					int pixel = paint.m_axisY.ValueToPixel(paint.m_scaleInfo, paint.m_dValue);
 
 					// Each segment is drawn from the previous series' pixel to this one, so the
 					// first series of a cluster only records its pixel.
-					if (A_1.m_bPaint && A_1.m_currentSeries != this.clusterStart) {
-						int left = xyIndex - A_1.m_scaleInfo.m_xSign * width / 2;
-						int tickWidth = System.Math.Max(width, (int)A_1.m_attributesThis.markerSize);
+					if (paint.m_bPaint && paint.m_currentSeries != this.clusterStart) {
+						int left = xyIndex - paint.m_scaleInfo.m_xSign * width / 2;
+						int tickWidth = System.Math.Max(width, (int)paint.m_attributesThis.markerSize);
 
-						if (!this.lastClipped && !thin && A_1.m_attributesThis.gallery == Gallery.OpenHighLowClose) {
+						if (!this.lastClipped && !thin && paint.m_attributesThis.gallery == Gallery.OpenHighLowClose) {
 							int tickTo = invert ? this.lastPixel : pixel;
 							int tickFrom = invert ? this.lastPixel : pixel;
-							Bar.DrawBar(A_1, this.ascending ? left - tickWidth : left + width, tickFrom, tickWidth, tickTo, A_1.m_p3DMarker.z + dz, z, Face.Top | Face.Bottom, double.MaxValue);
+							Bar.DrawBar(paint, this.ascending ? left - tickWidth : left + width, tickFrom, tickWidth, tickTo, paint.m_p3DMarker.z + dz, z, Face.Top | Face.Bottom, double.MaxValue);
 						}
 
 						// A zero-length thin segment is skipped unless it is drawn in 3D.
-						if (!thin || this.lastPixel != pixel || A_1.IsFlag(AttributesFlags.Show3D)) {
-							Bar.DrawBar(A_1, left, pixel, width, this.lastPixel, A_1.m_p3DMarker.z + dz, z, Face.All, double.MaxValue);
+						if (!thin || this.lastPixel != pixel || paint.IsFlag(AttributesFlags.Show3D)) {
+							Bar.DrawBar(paint, left, pixel, width, this.lastPixel, paint.m_p3DMarker.z + dz, z, Face.All, double.MaxValue);
 						}
 
-						if (!clipped && !thin && A_1.m_attributesThis.gallery != Gallery.Candlestick) {
+						if (!clipped && !thin && paint.m_attributesThis.gallery != Gallery.Candlestick) {
 							int tickTo;
 							if (invert) {
-								tickTo = A_1.m_bBorders ? pixel : pixel + 1;
+								tickTo = paint.m_bBorders ? pixel : pixel + 1;
 							}
 							else {
 								tickTo = this.lastPixel;
@@ -279,9 +279,9 @@ namespace DravoTec.WinForms.Galleries {
 								tickFrom = pixel;
 							}
 							else {
-								tickFrom = A_1.m_bBorders ? this.lastPixel : this.lastPixel - 1;
+								tickFrom = paint.m_bBorders ? this.lastPixel : this.lastPixel - 1;
 							}
-							Bar.DrawBar(A_1, this.ascending ? left + width : left - tickWidth, tickFrom, tickWidth, tickTo, A_1.m_p3DMarker.z + dz, z, Face.Top | Face.Bottom, double.MaxValue);
+							Bar.DrawBar(paint, this.ascending ? left + width : left - tickWidth, tickFrom, tickWidth, tickTo, paint.m_p3DMarker.z + dz, z, Face.Top | Face.Bottom, double.MaxValue);
 						}
 					}
 
@@ -292,21 +292,21 @@ namespace DravoTec.WinForms.Galleries {
 				}
 			}
 
-			int currentSeries = A_1.m_currentSeries;
+			int currentSeries = paint.m_currentSeries;
 			// At the end of a cluster, the series is rewound to the cluster start so the next
 			// point is drawn by the same cluster.
-			if (A_1.IsFlag(AttributesFlags.Cluster) && currentSeries == this.clusterEnd) {
-				if (A_1.m_currentPoint != A_1.m_lastPoint) {
-					A_1.m_currentSeries = this.clusterStart;
-					A_1.m_nThisCluster = A_1.GetReqSeries(currentSeries);
+			if (paint.IsFlag(AttributesFlags.Cluster) && currentSeries == this.clusterEnd) {
+				if (paint.m_currentPoint != paint.m_lastPoint) {
+					paint.m_currentSeries = this.clusterStart;
+					paint.m_nThisCluster = paint.GetReqSeries(currentSeries);
 				}
-				A_2 = 0; A_3 = 1; return;
+				doneMarkEvent = 0; doneDefaultPaint = 1; return;
 			}
 
-			A_1.m_xyIndex = xyIndex;
-			A_1.GetPointPos();
-			A_1.m_p3DMarker.z = A_1.m_p3DMarker.z + dz;
-			A_2 = 1; A_3 = 0;
+			paint.m_xyIndex = xyIndex;
+			paint.GetPointPos();
+			paint.m_p3DMarker.z = paint.m_p3DMarker.z + dz;
+			doneMarkEvent = 1; doneDefaultPaint = 0;
 		}
 		/// <summary>
 		/// Three series for high-low-close unless the four-series option is set; four for every
