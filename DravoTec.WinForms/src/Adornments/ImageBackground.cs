@@ -48,13 +48,13 @@ namespace DravoTec.WinForms.Adornments
 			return "Image";
 		}
 
-		void IPersistable.Serialize(bool bReading, IPersistBase ip) {
+		void IPersistable.Serialize(bool saving, IPersistBase ip) {
 			// Stretch is the default, matching the Mode property's DefaultValue.
 			imm = (ImageMode)ip.Serialize("Mode", imm, ImageMode.Stretch);
 			ip.Serialize("Image", ref this.img);
 			ip.Serialize("BackColor", ref this.clrBack);
-			// The pixel format is cached once the image is saved or loaded (despite its name,
-			// bReading is false when loading), so a loaded image gets its own format.
+			// The pixel format is cached once the image is saved or loaded, so a
+			// loaded image gets its own format.
 			pxf = (img == null) ? PixelFormat.Undefined : img.PixelFormat;
 		}
 

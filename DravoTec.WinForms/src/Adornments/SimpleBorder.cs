@@ -43,7 +43,7 @@ namespace DravoTec.WinForms.Adornments
 		{
 		}
 
-		void IPersistable.Serialize(bool load, IPersistBase persist)
+		void IPersistable.Serialize(bool saving, IPersistBase persist)
 		{
 			type = (SimpleBorderType)persist.Serialize("Type", type, SimpleBorderType.Color);
 			persist.Serialize("Color", ref color);

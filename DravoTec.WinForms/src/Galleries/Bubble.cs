@@ -22,7 +22,7 @@ namespace DravoTec.WinForms.Galleries {
 			ambient = value;
 		}
 
-        void IPersistable.Serialize(bool loading, IPersistBase persist) {
+        void IPersistable.Serialize(bool saving, IPersistBase persist) {
             persist.Serialize("MaximumBubbleSize", ref maximumBubbleSize, DefaultMaximumBubbleSize);
         }
 

@@ -48,7 +48,7 @@ namespace DravoTec.WinForms.Galleries
 			m_fTension = 0.5f;
 		}
 
-		void IPersistable.Serialize(bool bBefore, IPersistBase ps)
+		void IPersistable.Serialize(bool saving, IPersistBase ps)
 		{
 			ps.Serialize("Native", ref m_bNativeCurve, true);
 			ps.Serialize("Tension", ref m_fTension, 0.5f);

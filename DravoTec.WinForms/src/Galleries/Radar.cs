@@ -39,7 +39,7 @@ namespace DravoTec.WinForms.Galleries
 			options = RadarOptions.Default2;
 		}
 
-		void Internal.IPersistable.Serialize(bool isSet, Internal.IPersistBase iPersistBase)
+		void Internal.IPersistable.Serialize(bool saving, Internal.IPersistBase iPersistBase)
 		{
 			// Boolean persistence stores each option as a separate named flag bit, and the bit
 			// values here must match the RadarOptions bits. Other formats store the whole enum
