@@ -15,27 +15,27 @@ namespace DravoTec.WinForms.Internal
         /// </summary>
         internal static string ExtractBetween(string text, string startMarker, char endChar)
         {
-            int num = 0;
+            int start = 0;
 
             // A null marker means extraction starts at index 0.
             if (startMarker != null)
             {
-                num = text.IndexOf(startMarker);
+                start = text.IndexOf(startMarker);
 
-                if (num == -1)
+                if (start == -1)
                 {
                     return String.Empty;
                 }
-                num += startMarker.Length;
+                start += startMarker.Length;
             }
 
-            int num2 = text.IndexOf(endChar, num);
+            int end = text.IndexOf(endChar, start);
 
-            if (num2 == -1)
+            if (end == -1)
             {
-                return text.Substring(num);
+                return text.Substring(start);
             }
-            return text.Substring(num, num2 - num);
+            return text.Substring(start, end - start);
         }
 
         /// <summary>

@@ -282,8 +282,8 @@ namespace DravoTec.WinForms.Internal {
 
 		// FUNCTIONS
 
-		internal static bool IsCustomName(string A_0) {
-			bool r=(A_0!= DefaultPaletteName);
+		internal static bool IsCustomName(string name) {
+			bool r=(name!= DefaultPaletteName);
 			return r;
 		}
 	}
