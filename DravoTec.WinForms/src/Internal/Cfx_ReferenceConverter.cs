@@ -62,13 +62,11 @@ namespace DravoTec.WinForms.Internal
         // The designer recreates an axis only through its int constructor, passing the axis Index,
         // so the type being converted must expose a public constructor taking an int.
         ConstructorInfo ctr = value.GetType().GetConstructor(new Type[] { typeof(int) });
-        InstanceDescriptor result = new InstanceDescriptor(ctr, new object[] { ((Axis)value).Index });
-        return result;
+        return new InstanceDescriptor(ctr, new object[] { ((Axis)value).Index });
         }
       if (destinationType == typeof(string))
         return value.ToString();
-      object result2 = base.ConvertTo(context, culture, value, destinationType);
-      return result2;
+      return base.ConvertTo(context, culture, value, destinationType);
       }
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
       {
@@ -142,8 +140,7 @@ namespace DravoTec.WinForms.Internal
         {
         // Panes are recreated from their Index through the int constructor, just as axes are.
         ConstructorInfo ctr = value.GetType().GetConstructor(new Type[] { typeof(int) });
-        InstanceDescriptor result = new InstanceDescriptor(ctr, new object[] { ((Pane)value).Index });
-        return result;
+        return new InstanceDescriptor(ctr, new object[] { ((Pane)value).Index });
         }
       if (destinationType == typeof(string))
         return value.ToString();
@@ -293,8 +290,7 @@ namespace DravoTec.WinForms.Internal
         // The array type is recreated through a constructor that takes Color[], and the value
         // itself is passed as the argument.
         ConstructorInfo ctr = value.GetType().GetConstructor(new Type[] { typeof(Color[]) });
-        InstanceDescriptor result = new InstanceDescriptor(ctr, new object[] { value });
-        return result;
+        return new InstanceDescriptor(ctr, new object[] { value });
         }
       if (destinationType == typeof(string))
         {

@@ -44,11 +44,9 @@ namespace DravoTec.WinForms.Internal
         /// </summary>
         internal static void NotifyComponentsChanged(IComponent[] components, object chart)
         {
-            IComponent[] array = components;
-
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < components.Length; i++)
             {
-                IComponent component = array[i];
+                IComponent component = components[i];
                 IComponentChangeService componentChangeService = null;
 
                 if (component.Site != null)

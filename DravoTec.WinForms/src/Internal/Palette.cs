@@ -283,8 +283,7 @@ namespace DravoTec.WinForms.Internal {
 		// FUNCTIONS
 
 		internal static bool IsCustomName(string name) {
-			bool r=(name!= DefaultPaletteName);
-			return r;
+			return (name!= DefaultPaletteName);
 		}
 	}
 }
