@@ -317,7 +317,7 @@ namespace DravoTec.WinForms.Adornments
                     && this.host_ != null
                     && this.host_.FrameAmbient != null)
                 {
-                    return ((IAmbientDisplay)this.host_.FrameAmbient).GetElementColor(ElementColor.BackColorFrom);
+                    return this.host_.FrameAmbient.GetElementColor(ElementColor.BackColorFrom);
                 }
                 return color;
             }
@@ -341,7 +341,7 @@ namespace DravoTec.WinForms.Adornments
                     && this.host_ != null
                     && this.host_.FrameAmbient != null)
                 {
-                    return ((IAmbientDisplay)this.host_.FrameAmbient).GetElementColor(ElementColor.BackColorTo);
+                    return this.host_.FrameAmbient.GetElementColor(ElementColor.BackColorTo);
                 }
                 return color;
             }

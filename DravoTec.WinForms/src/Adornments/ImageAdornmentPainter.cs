@@ -36,10 +36,10 @@ namespace DravoTec.WinForms.Adornments
 			ImageFrame leading = this.leadingLayer.GetFrame(ofs);
 			ImageFrame trailing = this.trailingLayer.GetFrame(ofs);
 
-			gx.DrawImage((System.Drawing.Image)trailing.Image, r, trailing.Bounds.X, trailing.Bounds.Y, trailing.Bounds.Width, trailing.Bounds.Height, GraphicsUnit.Pixel, colorMap);
+			gx.DrawImage(trailing.Image, r, trailing.Bounds.X, trailing.Bounds.Y, trailing.Bounds.Width, trailing.Bounds.Height, GraphicsUnit.Pixel, colorMap);
 
 			if (leading.Image != null)
-				gx.DrawImage((System.Drawing.Image)leading.Image, r, leading.Bounds.X, leading.Bounds.Y, leading.Bounds.Width, leading.Bounds.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+				gx.DrawImage(leading.Image, r, leading.Bounds.X, leading.Bounds.Y, leading.Bounds.Width, leading.Bounds.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
 		}
 
 		public override void DrawTiled(IGraphicsEx gx, BorderSection ofs, ref System.Drawing.Rectangle r, int orientation, bool horizontal)
@@ -67,9 +67,9 @@ namespace DravoTec.WinForms.Adornments
 			if ((this.painterFlags & PainterFlags.MaskScale) != 0 && orientation != 0)
 				bTileTrailing = true;
 			else if (!horizontal)
-				gx.DrawImage((System.Drawing.Image)trailing.Image, r, nTrailX, nTrailY + 1, nTrailW, nTrailH - 2, GraphicsUnit.Pixel, colorMap);
+				gx.DrawImage(trailing.Image, r, nTrailX, nTrailY + 1, nTrailW, nTrailH - 2, GraphicsUnit.Pixel, colorMap);
 			else
-				gx.DrawImage((System.Drawing.Image)trailing.Image, r, nTrailX + 1, nTrailY, nTrailW - 2, nTrailH, GraphicsUnit.Pixel, colorMap);
+				gx.DrawImage(trailing.Image, r, nTrailX + 1, nTrailY, nTrailW - 2, nTrailH, GraphicsUnit.Pixel, colorMap);
 
 			// Orientation zero means stretch only: the leading image is stretched the same way and
 			// no tiling follows.
@@ -79,9 +79,9 @@ namespace DravoTec.WinForms.Adornments
 					return;
 
 				if (!horizontal)
-					gx.DrawImage((System.Drawing.Image)leading.Image, r, nLeadX, nLeadY + 1, nLeadW, nLeadH - 2, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, r, nLeadX, nLeadY + 1, nLeadW, nLeadH - 2, GraphicsUnit.Pixel, (ImageAttributes)null);
 				else
-					gx.DrawImage((System.Drawing.Image)leading.Image, r, nLeadX + 1, nLeadY, nLeadW - 2, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, r, nLeadX + 1, nLeadY, nLeadW - 2, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
 
 				return;
 			}
@@ -101,14 +101,14 @@ namespace DravoTec.WinForms.Adornments
 					nLimit = r.Right - nTrailW;
 					while (rcDest.X <= nLimit)
 					{
-						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, colorMap);
+						gx.DrawImage(trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, colorMap);
 						rcDest.X += nTrailW;
 					}
 
 					if (rcDest.X < r.Right)
 					{
 						rcDest.Width = r.Right - rcDest.X;
-						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, rcDest.Width, nTrailH, GraphicsUnit.Pixel, colorMap);
+						gx.DrawImage(trailing.Image, rcDest, nTrailX, nTrailY, rcDest.Width, nTrailH, GraphicsUnit.Pixel, colorMap);
 					}
 
 					// The destination is reset so the leading pass starts again at the panel's
@@ -122,14 +122,14 @@ namespace DravoTec.WinForms.Adornments
 				nLimit = r.Right - nLeadW;
 				while (rcDest.X <= nLimit)
 				{
-					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, nLeadX, nLeadY, nLeadW, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, nLeadX, nLeadY, nLeadW, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
 					rcDest.X += nLeadW;
 				}
 
 				if (rcDest.X < r.Right)
 				{
 					rcDest.Width = r.Right - rcDest.X;
-					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, nLeadX, nLeadY, rcDest.Width, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, nLeadX, nLeadY, rcDest.Width, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
 				}
 			}
 			else
@@ -139,14 +139,14 @@ namespace DravoTec.WinForms.Adornments
 					nLimit = r.Bottom - nTrailH;
 					while (rcDest.Y <= nLimit)
 					{
-						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, colorMap);
+						gx.DrawImage(trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, nTrailH, GraphicsUnit.Pixel, colorMap);
 						rcDest.Y += nTrailH;
 					}
 
 					if (rcDest.Y < r.Bottom)
 					{
 						rcDest.Height = r.Bottom - rcDest.Y;
-						gx.DrawImage((System.Drawing.Image)trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, rcDest.Height, GraphicsUnit.Pixel, colorMap);
+						gx.DrawImage(trailing.Image, rcDest, nTrailX, nTrailY, nTrailW, rcDest.Height, GraphicsUnit.Pixel, colorMap);
 					}
 
 					rcDest = new System.Drawing.Rectangle(r.Left, r.Top, leadRect.Width, leadRect.Height);
@@ -158,14 +158,14 @@ namespace DravoTec.WinForms.Adornments
 				nLimit = r.Bottom - nLeadH;
 				while (rcDest.Y <= nLimit)
 				{
-					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, leadRect.X, leadRect.Y, leadRect.Width, leadRect.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, leadRect.X, leadRect.Y, leadRect.Width, leadRect.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
 					rcDest.Y += nLeadH;
 				}
 
 				if (rcDest.Y < r.Bottom)
 				{
 					rcDest.Height = r.Bottom - rcDest.Y;
-					gx.DrawImage((System.Drawing.Image)leading.Image, rcDest, leadRect.X, leadRect.Y, nLeadW, rcDest.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, leadRect.X, leadRect.Y, nLeadW, rcDest.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
 				}
 			}
 		}
@@ -186,7 +186,7 @@ namespace DravoTec.WinForms.Adornments
 
 			System.Drawing.Rectangle rcDest = new System.Drawing.Rectangle(ptPt, rcSrc.Size);
 
-			gx.DrawImage((System.Drawing.Image)adSrc.Image, rcDest, rcSrc.X, rcSrc.Y, rcSrc.Width, rcSrc.Height, GraphicsUnit.Pixel, ClrAttr);
+			gx.DrawImage(adSrc.Image, rcDest, rcSrc.X, rcSrc.Y, rcSrc.Width, rcSrc.Height, GraphicsUnit.Pixel, ClrAttr);
 		} //DrawCorner
 
 		public override void PaintCorners(ref PaintInfo pi, ref System.Drawing.Rectangle r)

@@ -97,7 +97,7 @@ namespace DravoTec.WinForms.Adornments
 			Color color = info.clrBack;
 			if (color.IsEmpty && info.host != null) {
 				//use ambient if not defined
-				color = ((IAmbientDisplay)info.host.FrameAmbient).GetElementColor(ElementColor.Frame);
+				color = info.host.FrameAmbient.GetElementColor(ElementColor.Frame);
 			}
 			if (color.IsEmpty) {
 				color = info.clrExternal;

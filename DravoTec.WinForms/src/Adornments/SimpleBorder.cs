@@ -354,7 +354,7 @@ namespace DravoTec.WinForms.Adornments
 				}
 				if (host != null)
 				{
-					return ((IAmbientDisplay)host.FrameAmbient).GetElementColor(ElementColor.Color1);
+					return host.FrameAmbient.GetElementColor(ElementColor.Color1);
 				}
 				return color;
 			}

@@ -82,7 +82,7 @@ namespace DravoTec.WinForms.Internal
                 string[] strArray = (string[])galleryType.GetAttr(0, GalleryAttribute.GalleryStrings, 0, null);
                 int num = (int)galleryType.GetAttr(0, GalleryAttribute.NumTypes, 0, null);
                 CommandCollection commands = chart.Commands;
-                ICommandCollection commandCollection = (ICommandCollection)commands;
+                ICommandCollection commandCollection = commands;
                 // Dirty tracking is suspended while gallery commands are added and restored
                 // afterward; an exception partway would leave it suspended.
                 bool ignoreDirty = commandCollection.IgnoreDirty;
@@ -115,7 +115,7 @@ namespace DravoTec.WinForms.Internal
         internal static void RemoveSubCommand(Chart chart, int id)
         {
             CommandCollection commands = chart.Commands;
-            ICommandCollection commandCollection = (ICommandCollection)commands;
+            ICommandCollection commandCollection = commands;
             bool ignoreDirty = commandCollection.IgnoreDirty;
             commandCollection.IgnoreDirty = true;
             Command command = commandCollection.GetCommandFromIndex(0x1b);

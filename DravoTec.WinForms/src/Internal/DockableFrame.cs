@@ -32,7 +32,7 @@ namespace DravoTec.WinForms.Internal
 
 		public override void PostAdd(IDockableBar bar)
 		{
-			((IAmbientDisplay)Ambient).RecalcLayout();
+			Ambient.RecalcLayout();
 		}
 
 		public override void DeleteAll(bool disposing, object controlMain)

@@ -199,7 +199,7 @@ namespace DravoTec.WinForms.Internal {
             }
             else {
                 m_frameClient.LayoutClient(e, LayoutClientState.Layout);
-                ((IAmbientDisplay)m_frameClient).Repaint();
+                m_frameClient.Repaint();
                 m_rect.Size = e.m_rect.Size;
             }
         }

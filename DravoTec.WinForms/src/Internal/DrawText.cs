@@ -410,7 +410,7 @@ namespace DravoTec.WinForms.Internal
                 this.textFragments = null;
             }
             else
-                this.DrawString(gx, font, (Brush)this.brush, text, pt);
+                this.DrawString(gx, font, this.brush, text, pt);
         }
 
         public void DrawString(IGraphicsEx gx, Font font, string text, ref Rectangle r)
@@ -462,7 +462,7 @@ namespace DravoTec.WinForms.Internal
                 this.textFragments = null;
             }
             else
-                this.DrawString(gx, font, (Brush)this.brush, text, r);
+                this.DrawString(gx, font, this.brush, text, r);
         }
 
         private void DrawString(IGraphicsEx gx, Font font, Brush textBrush, string text, Rectangle rect)

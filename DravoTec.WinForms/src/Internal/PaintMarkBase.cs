@@ -233,7 +233,7 @@ namespace DravoTec.WinForms.Internal
 		{
 			if (!color.IsEmpty)
 				return color;
-			return ((IAmbientDisplay) m_chart).GetElementColor(element);
+			return m_chart.GetElementColor(element);
 		}
 
 		/// <summary>
