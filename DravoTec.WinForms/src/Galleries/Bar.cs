@@ -34,7 +34,7 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
         GalleryProp IGalleryType.GetProperties(int subGallery) {
-            GalleryProp prop = (GalleryProp)0;
+            GalleryProp prop = GalleryProp.None;
             switch (subGallery) {
                 case 2:
                     prop = GalleryProp.Stacked
