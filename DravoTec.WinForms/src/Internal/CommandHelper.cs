@@ -79,8 +79,8 @@ namespace DravoTec.WinForms.Internal
             Bitmap image = (Bitmap)galleryType.GetAttr(0, GalleryAttribute.GalleryBitmap, 0, null);
             if (image != null)
             {
-                string[] strArray = (string[])galleryType.GetAttr(0, GalleryAttribute.GalleryStrings, 0, null);
-                int num = (int)galleryType.GetAttr(0, GalleryAttribute.NumTypes, 0, null);
+                string[] typeNames = (string[])galleryType.GetAttr(0, GalleryAttribute.GalleryStrings, 0, null);
+                int typeCount = (int)galleryType.GetAttr(0, GalleryAttribute.NumTypes, 0, null);
                 CommandCollection commands = chart.Commands;
                 ICommandCollection commandCollection = commands;
                 // Dirty tracking is suspended while gallery commands are added and restored
@@ -90,24 +90,24 @@ namespace DravoTec.WinForms.Internal
                 int imageIndex = commands.AppendImage(image);
                 // The tag is read before the bitmap is disposed; the image itself has already been
                 // copied into the command images by AppendImage.
-                string s = (string)image.Tag;
+                string tag = (string)image.Tag;
                 image.Dispose();
                 Command command = commandCollection.GetCommandFromIndex(0x1b);
                 // Command ids come from a reserved contiguous range, and each subcommand uses the
-                // next consecutive image index. The strings array must hold at least num entries.
-                int count = commandCollection.ReserveCommands(num);
-                int[] numArray = new int[num];
-                for (int i = 0; i < num; i++)
+                // next consecutive image index. The strings array must hold at least typeCount entries.
+                int commandId = commandCollection.ReserveCommands(typeCount);
+                int[] subCommandIds = new int[typeCount];
+                for (int i = 0; i < typeCount; i++)
                 {
-                    Command subCommand = new Command(count);
+                    Command subCommand = new Command(commandId);
                     commands.Add(subCommand);
                     subCommand.ImageIndex = imageIndex++;
-                    subCommand.Text = strArray[i];
-                    chart.Extensions.RegisterGallery(count, galleryType, i);
-                    numArray[i] = count;
-                    count++;
+                    subCommand.Text = typeNames[i];
+                    chart.Extensions.RegisterGallery(commandId, galleryType, i);
+                    subCommandIds[i] = commandId;
+                    commandId++;
                 }
-                command.SubCommands.AddRange(numArray);
+                command.SubCommands.AddRange(subCommandIds);
                 commandCollection.IgnoreDirty = ignoreDirty;
             }
         }

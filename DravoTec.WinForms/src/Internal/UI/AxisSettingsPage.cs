@@ -201,10 +201,10 @@ internal sealed class AxisSettingsPage : AxisPageBase
         // here.
         if (gridColor != axis.Grids.Major.Color)
             axis.Grids.Major.Color = gridColor;
-        int num = interlacedColorPicker.SelectedId;
+        int selectedId = interlacedColorPicker.SelectedId;
         // A non-negative id is a palette entry and keeps the current alpha; a negative id means a
         // custom color whose ARGB value is held in Index.
-        Color interlacedColor = ((num >= 0) ? Color.FromArgb(axis.Grids.InterlacedColor.A, ambient.GetPaletteColor(num)) : Color.FromArgb(interlacedColorPicker.Index));
+        Color interlacedColor = ((selectedId >= 0) ? Color.FromArgb(axis.Grids.InterlacedColor.A, ambient.GetPaletteColor(selectedId)) : Color.FromArgb(interlacedColorPicker.Index));
         if (interlacedColor != axis.Grids.InterlacedColor)
             axis.Grids.InterlacedColor = interlacedColor;
         GridLine major = axis.Grids.Major;
@@ -268,9 +268,9 @@ internal sealed class AxisSettingsPage : AxisPageBase
         int labelAngle = axis.LabelAngle;
         comboLabelAngle.SelectedIndex = ((labelAngle != 90) ? ((labelAngle == 0) ? 0 : 2) : 1);
         textStep.Enabled = chart.IsChangeAllowed(AllowChanges.AxisStep);
-        bool flag = chart.IsChangeAllowed(AllowChanges.AxisScale);
-        textMin.Enabled = flag;
-        textMax.Enabled = flag;
+        bool canChangeScale = chart.IsChangeAllowed(AllowChanges.AxisScale);
+        textMin.Enabled = canChangeScale;
+        textMax.Enabled = canChangeScale;
         UpdateInterlacedState();
     }
 
