@@ -87,8 +87,8 @@ namespace DravoTec.WinForms.Adornments
 
 		private void FillRectangle(IGraphicsEx gx, Rectangle rect, Color clr) {
 			// A BackColor that is set overrides the colour passed in by the caller.
-			Color color2 = this.clrBack.IsEmpty ? clr : this.clrBack;
-			Brush b = new SolidBrush(color2);
+			Color fillColor = this.clrBack.IsEmpty ? clr : this.clrBack;
+			Brush b = new SolidBrush(fillColor);
 			gx.FillRectangle(b, rect);
 			b.Dispose();
 		}

@@ -124,8 +124,8 @@ namespace DravoTec.WinForms.Adornments
 						break;
 					case AdornmentItem.Border:
 						{
-							Rectangle r1 = new Rectangle(0, 0, 0, 0);
-							Rectangle r2 = r;
+							Rectangle bandSize = new Rectangle(0, 0, 0, 0);
+							Rectangle band = r;
 							bool bOffset = true;
 							// Etched and Bump keep their two edge layers on one side only, with no
 							// offset from an outer adornment, so the two tones read as a single
@@ -146,30 +146,30 @@ namespace DravoTec.WinForms.Adornments
 								// than the outside.
 								flags |= BorderCoreFlag.Swap;
 							}
-							// CalcEdge runs on an empty rectangle, so r1 ends up with negative
+							// CalcEdge runs on an empty rectangle, so bandSize ends up with negative
 							// size equal to the band thickness; negating it gives width and
-							// height, for example a two-layer edge shrinks r1 to -2 and gives a
+							// height, for example a two-layer edge shrinks bandSize to -2 and gives a
 							// band 2 pixels thick.
-							SimpleBorderCore.CalcEdge(ref r1, borderCoreType, flags, true);
-							int width = -r1.Width;
-							int height = -r1.Height;
+							SimpleBorderCore.CalcEdge(ref bandSize, borderCoreType, flags, true);
+							int width = -bandSize.Width;
+							int height = -bandSize.Height;
 							if (BorderHelper.IsVertical(docking))
 							{
 								// A left-docked area draws its band against its right side, next
 								// to the content, so the band starts at Right minus the thickness.
 								if (docking == DockArea.Left)
 								{
-									r2.X = r2.Right - width;
+									band.X = band.Right - width;
 								}
-								r2.Width = width;
+								band.Width = width;
 							}
 							else
 							{
 								if (docking == DockArea.Top)
 								{
-									r2.Y = r2.Bottom - height;
+									band.Y = band.Bottom - height;
 								}
-								r2.Height = height;
+								band.Height = height;
 							}
 							// The outer adornment reports how far its own edge reaches in, and the
 							// band is stretched by that amount at both ends so it meets the outer
@@ -181,16 +181,16 @@ namespace DravoTec.WinForms.Adornments
 								info.adornmentOutside.GetInternalOffset(this, docking, out offsetX, out offsetY);
 								if (BorderHelper.IsVertical(docking))
 								{
-									r2.Y -= offsetX;
-									r2.Height += offsetX + offsetY;
+									band.Y -= offsetX;
+									band.Height += offsetX + offsetY;
 								}
 								else
 								{
-									r2.X -= offsetX;
-									r2.Width += offsetX + offsetY;
+									band.X -= offsetX;
+									band.Width += offsetX + offsetY;
 								}
 							}
-							SimpleBorderCore.DrawEdge(cgxDraw, ref r2, borderCoreType, flags, clr, false);
+							SimpleBorderCore.DrawEdge(cgxDraw, ref band, borderCoreType, flags, clr, false);
 							// r is shrunk by the band on return so the caller lays out the
 							// remaining area inside it; the side removed is the same side the band
 							// was drawn on.
@@ -242,14 +242,14 @@ namespace DravoTec.WinForms.Adornments
 			return AdornmentFlags.Handled;
 		}
 
-		void IAdornment.RecalcLayout(AdornmentItem item, ref Rectangle r0, ref Rectangle r1, int nParam)
+		void IAdornment.RecalcLayout(AdornmentItem item, ref Rectangle rcBox, ref Rectangle rcPlot, int nParam)
 		{
 			if (type != SimpleBorderType.Color)
 			{
 				DockArea docking = (DockArea)nParam;
 				BorderCoreFlag flags = GetFlags(item, docking);
 				BorderCoreType borderCoreType = GetBorderType();
-				Rectangle r2 = r0;
+				Rectangle original = rcBox;
 				if (item == AdornmentItem.Border)
 				{
 					if (borderCoreType == (BorderCoreType.RaisedInner | BorderCoreType.SunkenOuter) || borderCoreType == (BorderCoreType.SunkenInner | BorderCoreType.RaisedOuter) || (borderCoreType & BorderCoreType.Flat) != 0)
@@ -257,9 +257,9 @@ namespace DravoTec.WinForms.Adornments
 						flags &= ~(BorderCoreFlag.Right | BorderCoreFlag.Bottom);
 					}
 				}
-				// Layout must shrink r0 by the same edges Draw paints, so the flag trimming for
+				// Layout must shrink rcBox by the same edges Draw paints, so the flag trimming for
 				// Border above has to match the trimming in Draw.
-				SimpleBorderCore.CalcEdge(ref r0, borderCoreType, flags, true);
+				SimpleBorderCore.CalcEdge(ref rcBox, borderCoreType, flags, true);
 				if (item == AdornmentItem.Border)
 				{
 					switch (docking)
@@ -267,16 +267,16 @@ namespace DravoTec.WinForms.Adornments
 						// For Left and Top only the far side is kept shrunk; the near coordinate
 						// goes back to its original value, matching where Draw places the band.
 						case DockArea.Left:
-							r0.X = r2.X;
+							rcBox.X = original.X;
 							break;
 						case DockArea.Top:
-							r0.Y = r2.Y;
+							rcBox.Y = original.Y;
 							break;
 					}
 				}
 				else if (item == AdornmentItem.Face && !internalOpposite && (borderCoreType & BorderCoreType.Flat) == 0)
 				{
-					SimpleBorderCore.CalcEdge(ref r0, borderCoreType, flags, true);
+					SimpleBorderCore.CalcEdge(ref rcBox, borderCoreType, flags, true);
 				}
 			}
 		}
