@@ -200,14 +200,14 @@ namespace DravoTec.WinForms.Galleries {
 					return;
 			}
 
-			Point3D gPoint = new Point3D();
-			gPoint.x = xLeft;
-			gPoint.y = yHigh;
-			gPoint.z = z;
-			Point3D gPoint2 = new Point3D();
-			gPoint2.x = xLeft + desiredWidth;
-			gPoint2.y = yLow;
-			gPoint2.z = z + zWidth;
+			Point3D min = new Point3D();
+			min.x = xLeft;
+			min.y = yHigh;
+			min.z = z;
+			Point3D max = new Point3D();
+			max.x = xLeft + desiredWidth;
+			max.y = yLow;
+			max.z = z + zWidth;
 
 			Brush brushClipped;
 			if (paint.m_clippedFlags != 0) {
@@ -224,11 +224,11 @@ namespace DravoTec.WinForms.Galleries {
 
 			switch (paint.m_attributesThis.barShape) {
 				case BarShape.Rectangle:
-					paint.m_engine3D.Cuboid( paint.m_gx, gPoint, gPoint2, paint.m_brushFill, paint.m_penBorder,
+					paint.m_engine3D.Cuboid( paint.m_gx, min, max, paint.m_brushFill, paint.m_penBorder,
 						brushClipped, sides, flag );
 					return;
 				case BarShape.Cylinder:
-					paint.m_engine3D.Cylinder( paint.m_gx, gPoint, gPoint2, paint.m_brushFill, paint.m_penBorder,
+					paint.m_engine3D.Cylinder( paint.m_gx, min, max, paint.m_brushFill, paint.m_penBorder,
 						brushClipped, sides, flag );
 					return;
 				case BarShape.Cone:
@@ -258,11 +258,11 @@ namespace DravoTec.WinForms.Galleries {
 					}
                     if (paint.m_attributesThis.barShape == BarShape.Cone)
                     {
-                        paint.m_engine3D.Cone(paint.m_gx, gPoint, gPoint2, paint.m_brushFill, paint.m_penBorder,
+                        paint.m_engine3D.Cone(paint.m_gx, min, max, paint.m_brushFill, paint.m_penBorder,
                             brushClipped, sides, flag, yValue, iYMarker);
                         return;
                     }
-                    paint.m_engine3D.Pyramid(paint.m_gx, gPoint, gPoint2, paint.m_brushFill, paint.m_penBorder,
+                    paint.m_engine3D.Pyramid(paint.m_gx, min, max, paint.m_brushFill, paint.m_penBorder,
                         brushClipped, sides, flag, yValue, iYMarker, 4);
                     return;
 			}

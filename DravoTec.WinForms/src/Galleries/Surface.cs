@@ -428,10 +428,10 @@ namespace DravoTec.WinForms.Galleries
 		}
 
 		bool ILegendItemCollection.NextItem(PaintMarkBase pm, 
-			bool bTopDownOrder, out string s1, out string s2, out ILegendBoxItem cb, out int group)
+			bool bTopDownOrder, out string key, out string text, out ILegendBoxItem item, out int group)
 		{
-			s1 = s2 = null;
-			cb = null;
+			key = text = null;
+			item = null;
 			group = -1;
 
 			if (pm.m_currentSeries == pm.m_lastSeries)
@@ -448,19 +448,19 @@ namespace DravoTec.WinForms.Galleries
 			StringBuilder sb = new StringBuilder();
 			// Both bounds are padded to the widest of the axis min and max labels so the ranges
 			// line up in the legend.
-			int nLen0 = Math.Max(vfmt.FormatNumber(axis.Max).Length, vfmt.FormatNumber(axis.Min).Length);
+			int labelLength = Math.Max(vfmt.FormatNumber(axis.Max).Length, vfmt.FormatNumber(axis.Min).Length);
 			// Band n covers Min + step*n to Min + step*(n+1), e.g. min 0, step 10, n 2 gives 20 -
 			// 30.
 			double d = axis.Min + step * pm.m_currentSeries;
 			string s = vfmt.FormatNumber(d);
-			s = s.PadLeft(nLen0, ' ');
+			s = s.PadLeft(labelLength, ' ');
 			sb.Append(s);
 			sb.Append(" - ");
 			d = axis.Min + step * (pm.m_currentSeries + 1);
 			s = vfmt.FormatNumber(d);
-			s = s.PadLeft(nLen0, ' ');
+			s = s.PadLeft(labelLength, ' ');
 			sb.Append(s);
-			s2 = sb.ToString();
+			text = sb.ToString();
 
 			pm.m_attributesThis.markerShape = MarkerShape.None;
 			pm.m_attributesThis.color = NextColor(pm.m_currentSeries);
@@ -470,17 +470,17 @@ namespace DravoTec.WinForms.Galleries
 			return true;
 		}
 		
-		Size ILegendItemCollection.GetTextExtent(IGraphicsEx gx, Font font, out bool index, out Size szKeyLegend)
+		Size ILegendItemCollection.GetTextExtent(IGraphicsEx gx, Font font, out bool extentFlag, out Size szKeyLegend)
 		{
 			szKeyLegend = Size.Empty;
 			Axis axis = m_ambient.GlobalAttributes.axisY;
 
 			ValueFormat vfmt = axis.GetActiveFormat();
-			int nLen0 = Math.Max(vfmt.FormatNumber(axis.Max).Length, vfmt.FormatNumber(axis.Min).Length);
+			int labelLength = Math.Max(vfmt.FormatNumber(axis.Max).Length, vfmt.FormatNumber(axis.Min).Length);
 			// Width is estimated from a string of nines twice the widest label plus the separator.
-			string s = (string.Empty.PadLeft(nLen0 * 2, '9')) + " - ";
+			string s = (string.Empty.PadLeft(labelLength * 2, '9')) + " - ";
 
-			index = true;
+			extentFlag = true;
 			return gx.MeasureString(s, font).ToSize();
 		}
 		

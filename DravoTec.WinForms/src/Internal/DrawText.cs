@@ -593,9 +593,9 @@ namespace DravoTec.WinForms.Internal
                 char c = text[i];
                 if (c == '<')
                 {
-                    int i2 = text.IndexOf('>', i + 1);
-                    if (i2 >= 0)
-                        i = i2;
+                    int tagEnd = text.IndexOf('>', i + 1);
+                    if (tagEnd >= 0)
+                        i = tagEnd;
                     else
                         break;
                 }

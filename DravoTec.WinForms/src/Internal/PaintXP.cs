@@ -14,7 +14,7 @@ public sealed partial class PaintXP : ICommandPaint, IUIPaint {
 	/// </summary>
 	const int kImageGapFix = 11;
 
-	int gap0 = 2;
+	int defaultGap = 2;
 	int GapSep = 4;
 
 	int CX, CY;
@@ -136,7 +136,7 @@ void IUIPaint.PaintImage(IGraphicsEx gx, int iIconOrImage, HiliteFlags hilite, C
 
 	int gap = cmdPaint.imageGap;
 	if (gap < 0)
-		gap = gap0;
+		gap = defaultGap;
 
 	// --
 
@@ -164,7 +164,7 @@ System.Drawing.Size IUIPaint.CalcSize(int iIconOrImage) {
 		gap = iIconOrImage;
 	}
 	else {
-		gap = gap0;
+		gap = defaultGap;
 	}
 	return CalcSize(gap);
 }
@@ -180,7 +180,7 @@ public void SetImage(System.Drawing.Image img, int wImg, int hImg) {
 	this.wImg = wImg;
 	this.hImg = hImg;
 
-	System.Drawing.Size size = this.CalcSize(this.gap0);
+	System.Drawing.Size size = this.CalcSize(this.defaultGap);
 	this.CX = size.Width; this.CY = size.Height;
 	this.dx = this.CX + 2;
 
@@ -394,8 +394,8 @@ public void Paint(ICommandCollection cmds, IGraphicsEx gx, ref System.Drawing.Re
 				yGap = 0;
 			}
 			else {
-				xGap = this.gap0 + 1;
-				yGap = this.gap0 + 1;
+				xGap = this.defaultGap + 1;
+				yGap = this.defaultGap + 1;
 			}
 
 			System.Drawing.Rectangle rc = new System.Drawing.Rectangle(xClient + xGap, yClient + yGap, this.wImg, this.hImg);
@@ -595,7 +595,7 @@ public void Paint(ICommandCollection cmds, IGraphicsEx gx, ref System.Drawing.Re
 		{
 			get 
 			{
-				return new System.Drawing.Size(gap0, gap0);
+				return new System.Drawing.Size(defaultGap, defaultGap);
 			}
 		}
 

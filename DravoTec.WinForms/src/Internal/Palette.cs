@@ -143,9 +143,9 @@ namespace DravoTec.WinForms.Internal {
 				if(names.Length<2)
 					return bufPalette;
 				if(names.Length==4) {
-					Assembly as1=Assembly.Load(names[0]);
-					ResourceManager rm1=new ResourceManager(names[1], as1, null);
-					rs=rm1.GetResourceSet(CultureInfo.InvariantCulture, true, true);
+					Assembly assembly=Assembly.Load(names[0]);
+					ResourceManager resourceManager=new ResourceManager(names[1], assembly, null);
+					rs=resourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, true);
 					bufPalette=(byte[])DrawingHelpers.GetResourceValue(rs, names[2], true);
 					szColors=names[3];
 				}

@@ -263,8 +263,8 @@ namespace DravoTec.WinForms.Internal.Highlight
                         return HighlightState.Dimmed;
                     return HighlightState.Normal;
                 case HighlightType.AxisSectionText:
-                    AxisSectionTest ast1 = (AxisSectionTest)item;
-                    if (ast1.Axis == this.axis)
+                    AxisSectionTest sectionTest = (AxisSectionTest)item;
+                    if (sectionTest.Axis == this.axis)
                         return HighlightState.Normal;
                     return HighlightState.Dimmed;
                 case HighlightType.CustomGridLine:
