@@ -96,20 +96,20 @@ namespace DravoTec.WinForms.Adornments
 		internal static BorderSegment[] ReadSegments(IStreamReader stm)
 		{
 			int nSize;
-			BorderSegment[] cTmp;
+			BorderSegment[] segments;
 			nSize = stm.TakeInt32();
             if (nSize == 0)
                 return null;
-			cTmp = new BorderSegment[nSize];
+			segments = new BorderSegment[nSize];
 			for(int i = 0; i < nSize; i++) 
 			{
-				cTmp[i].Kind = (SegmentKind)stm.TakeInt32();
-				cTmp[i].X = stm.TakeInt32();
-				cTmp[i].Y = stm.TakeInt32();
-				cTmp[i].Width = stm.TakeInt32();
-				cTmp[i].Height = stm.TakeInt32();
+				segments[i].Kind = (SegmentKind)stm.TakeInt32();
+				segments[i].X = stm.TakeInt32();
+				segments[i].Y = stm.TakeInt32();
+				segments[i].Width = stm.TakeInt32();
+				segments[i].Height = stm.TakeInt32();
 			}
-			return cTmp;
+			return segments;
 		}
 
 		/// <summary>
@@ -125,17 +125,17 @@ namespace DravoTec.WinForms.Adornments
 		/// The field order below must match the stored layout exactly, because each value is read
 		/// positionally from the stream; reordering or skipping one shifts every later field.
 		/// </summary>
-		protected void Load(IStreamReader stm, string file, string oldValue)
+		protected void Load(IStreamReader stm, string file, string section)
 		{
 			if (stm == null)
 				return;
 
 			// When no section name is passed, it is read from the stream before the section can be
 			// opened.
-			if (oldValue == null)
-				oldValue = stm.TakeString(null, file, ".txt", ImageRetriever.Callback);
+			if (section == null)
+				section = stm.TakeString(null, file, ".txt", ImageRetriever.Callback);
 
-			if (!stm.BeginSection(oldValue))
+			if (!stm.BeginSection(section))
 				return;
 
 			this.Flags = (PainterFlags)TakeEnum(stm, typeof(PainterFlags));
@@ -199,14 +199,14 @@ namespace DravoTec.WinForms.Adornments
 		/// Reads the flags and skips the optional border type, consuming the same leading fields as
 		/// Load; a section that fails to open returns 0.
 		/// </summary>
-		public static PainterFlags ReadFlags(IStreamReader stm, string oldValue, out string file)
+		public static PainterFlags ReadFlags(IStreamReader stm, string section, out string file)
 		{
             PainterFlags wFlags;
 
             wFlags = 0;
             file = null;
 
-		    if (stm.BeginSection(oldValue))
+		    if (stm.BeginSection(section))
 		    {
                 wFlags = (PainterFlags)TakeEnum(stm, typeof(PainterFlags));
                 if ((wFlags & PainterFlags.InternalRectObj) != 0)
