@@ -13,10 +13,10 @@ namespace DravoTec.WinForms.Adornments
 		internal System.Drawing.Rectangle padding;
 		internal AdornmentElement element;
 
-		public AdornmentElementDrawer(IStreamReader i)
+		public AdornmentElementDrawer(IStreamReader reader)
 		{
-			this.element = (AdornmentElement)i.TakeInt32();
-			this.padding = AdornmentPainter.ReadRectangle(i);
+			this.element = (AdornmentElement)reader.TakeInt32();
+			this.padding = AdornmentPainter.ReadRectangle(reader);
 		}
 
 		public void DrawEmpty(IAdornmentHost host)

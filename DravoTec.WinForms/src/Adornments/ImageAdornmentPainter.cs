@@ -17,9 +17,9 @@ namespace DravoTec.WinForms.Adornments
 		internal ImageLayer trailingLayer;
 		internal PainterFlags painterFlags;
 
-		public ImageAdornmentPainter(FileBorderSource i) : base(i)
+		public ImageAdornmentPainter(FileBorderSource source) : base(source)
 		{
-			this.source = i;
+			this.source = source;
 			this.leadingLayer = this.source.LeadingLayer;
 			this.trailingLayer = this.source.TrailingLayer;
 			this.painterFlags = this.source.Flags;
@@ -29,12 +29,12 @@ namespace DravoTec.WinForms.Adornments
 
 		// =============================================================
 
-		public override void Draw(IGraphicsEx gx, BorderSection ofs, ref System.Drawing.Rectangle r)
+		public override void Draw(IGraphicsEx gx, BorderSection section, ref System.Drawing.Rectangle r)
 		{
 			// The leading frame may have no image, but the trailing frame is drawn
 			// unconditionally, so its image must be present for every section asked for.
-			ImageFrame leading = this.leadingLayer.GetFrame(ofs);
-			ImageFrame trailing = this.trailingLayer.GetFrame(ofs);
+			ImageFrame leading = this.leadingLayer.GetFrame(section);
+			ImageFrame trailing = this.trailingLayer.GetFrame(section);
 
 			gx.DrawImage(trailing.Image, r, trailing.Bounds.X, trailing.Bounds.Y, trailing.Bounds.Width, trailing.Bounds.Height, GraphicsUnit.Pixel, colorMap);
 
@@ -42,10 +42,10 @@ namespace DravoTec.WinForms.Adornments
 				gx.DrawImage(leading.Image, r, leading.Bounds.X, leading.Bounds.Y, leading.Bounds.Width, leading.Bounds.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
 		}
 
-		public override void DrawTiled(IGraphicsEx gx, BorderSection ofs, ref System.Drawing.Rectangle r, int orientation, bool horizontal)
+		public override void DrawTiled(IGraphicsEx gx, BorderSection section, ref System.Drawing.Rectangle r, int orientation, bool horizontal)
 		{
-			ImageFrame leading = this.leadingLayer.GetFrame(ofs);
-			ImageFrame trailing = this.trailingLayer.GetFrame(ofs);
+			ImageFrame leading = this.leadingLayer.GetFrame(section);
+			ImageFrame trailing = this.trailingLayer.GetFrame(section);
 
 			System.Drawing.Rectangle leadRect = leading.Bounds;
 			System.Drawing.Rectangle trailRect = trailing.Bounds;
@@ -171,17 +171,17 @@ namespace DravoTec.WinForms.Adornments
 		}
 
 		// =================================================================
-		private void DrawCorner(IGraphicsEx gx, BorderSection frameofs, Point ptPt, ImageAttributes ClrAttr)
+		private void DrawCorner(IGraphicsEx gx, BorderSection section, Point ptPt, ImageAttributes ClrAttr)
 		{
-			ImageFrame adSrc = this.trailingLayer.GetFrame(frameofs);
+			ImageFrame adSrc = this.trailingLayer.GetFrame(section);
 			System.Drawing.Rectangle rcSrc = adSrc.Bounds;
 
 			// For right or bottom corners the anchor is the outer point, so the corner image is
 			// shifted back by its own size to end exactly at that point.
-			if ((frameofs & BorderSection.g) != 0)
+			if ((section & BorderSection.g) != 0)
 				ptPt.X -= rcSrc.Width;
 
-			if ((frameofs & BorderSection.c) != 0)
+			if ((section & BorderSection.c) != 0)
 				ptPt.Y -= rcSrc.Height;
 
 			System.Drawing.Rectangle rcDest = new System.Drawing.Rectangle(ptPt, rcSrc.Size);
@@ -227,62 +227,62 @@ namespace DravoTec.WinForms.Adornments
 			return true;
 		} //ShrinkContentRect
 
-		public override System.Drawing.Size GetCornerSize(BorderSection ofs)
+		public override System.Drawing.Size GetCornerSize(BorderSection section)
 		{
 			// When the leading layer has no images, sizes are taken from the trailing layer
 			// instead.
 			ImageLayer layer = this.leadingLayer.IsEmpty() ? this.trailingLayer : this.leadingLayer;
 
-			if ((int)ofs != 0)
+			if ((int)section != 0)
 			{
-				ImageFrame frame = layer.GetFrame(ofs);
+				ImageFrame frame = layer.GetFrame(section);
 				if (frame.Image == null)
-					return this.trailingLayer.GetFrame(ofs).Bounds.Size;
+					return this.trailingLayer.GetFrame(section).Bounds.Size;
 
-				return layer.GetFrame(ofs).Bounds.Size;
+				return layer.GetFrame(section).Bounds.Size;
 			}
 
-			BorderSection firstOfs;
-			BorderSection secondOfs;
+			BorderSection firstSection;
+			BorderSection secondSection;
 
-			if ((int)ofs > 512)
+			if ((int)section > 512)
 			{
-				if (ofs == BorderSection.c)
+				if (section == BorderSection.c)
 				{
-					firstOfs = BorderSection.aq;
-					secondOfs = BorderSection.@as;
+					firstSection = BorderSection.aq;
+					secondSection = BorderSection.@as;
 				}
-				else if (ofs == BorderSection.e)
+				else if (section == BorderSection.e)
 				{
-					firstOfs = BorderSection.al;
-					secondOfs = BorderSection.aq;
+					firstSection = BorderSection.al;
+					secondSection = BorderSection.aq;
 				}
-				else if (ofs == BorderSection.g)
+				else if (section == BorderSection.g)
 				{
-					firstOfs = BorderSection.an;
-					secondOfs = BorderSection.@as;
+					firstSection = BorderSection.an;
+					secondSection = BorderSection.@as;
 				}
 				else
 					return new System.Drawing.Size(0, 0);
 			}
 			else
 			{
-				if (ofs == BorderSection.a)
+				if (section == BorderSection.a)
 				{
-					firstOfs = BorderSection.al;
-					secondOfs = BorderSection.an;
+					firstSection = BorderSection.al;
+					secondSection = BorderSection.an;
 				}
-				else if (ofs == BorderSection.b)
+				else if (section == BorderSection.b)
 				{
-					firstOfs = BorderSection.ao;
-					secondOfs = BorderSection.ap;
+					firstSection = BorderSection.ao;
+					secondSection = BorderSection.ap;
 				}
 				else
 					return new System.Drawing.Size(0, 0);
 			}
 
-			System.Drawing.Size szFirst = layer.GetFrame(firstOfs).Bounds.Size;
-			System.Drawing.Size szSecond = layer.GetFrame(secondOfs).Bounds.Size;
+			System.Drawing.Size szFirst = layer.GetFrame(firstSection).Bounds.Size;
+			System.Drawing.Size szSecond = layer.GetFrame(secondSection).Bounds.Size;
 
 			// An edge's thickness is the larger of its two adjacent corner images, taken per
 			// dimension, so corners of different sizes do not cut into the content.
