@@ -13,12 +13,12 @@ namespace DravoTec.WinForms.Adornments
 	/// </summary>
 	[TypeConverter(typeof(InstanceDescriptorConverter))]
 	public class ImageBackground : MarshalByRefObject, IAdornment, IPersistable, IBackgroundAdornment {
-		ImageMode imm;
+		ImageMode imageMode;
 		Image img;
 		Rectangle rectBounds;
 		IAdornmentHost host;
 		Color clrBack;
-		PixelFormat pxf;
+		PixelFormat pixelFormat;
 
 		/// <summary>
 		/// Creates a new instance of the <see cref="ImageBackground"/> class.
@@ -50,12 +50,12 @@ namespace DravoTec.WinForms.Adornments
 
 		void IPersistable.Serialize(bool saving, IPersistBase ip) {
 			// Stretch is the default, matching the Mode property's DefaultValue.
-			imm = (ImageMode)ip.Serialize("Mode", imm, ImageMode.Stretch);
+			imageMode = (ImageMode)ip.Serialize("Mode", imageMode, ImageMode.Stretch);
 			ip.Serialize("Image", ref this.img);
 			ip.Serialize("BackColor", ref this.clrBack);
 			// The pixel format is cached once the image is saved or loaded, so a
 			// loaded image gets its own format.
-			pxf = (img == null) ? PixelFormat.Undefined : img.PixelFormat;
+			pixelFormat = (img == null) ? PixelFormat.Undefined : img.PixelFormat;
 		}
 
 		void IDisposable.Dispose() {
@@ -123,7 +123,7 @@ namespace DravoTec.WinForms.Adornments
 			Size imageSize = this.img.Size;
 			Rectangle actSize = new Rectangle();
 
-			ImageMode mode = this.imm;
+			ImageMode mode = this.imageMode;
 			// Watermark fading goes through a colour matrix on an ImageAttributes; a metafile is
 			// drawn stretched instead.
 			if (mode == ImageMode.Watermark && this.img is Metafile) {
@@ -135,7 +135,7 @@ namespace DravoTec.WinForms.Adornments
 						// Only images whose pixel format carries alpha get the backdrop first,
 						// because their transparent pixels would otherwise show whatever was
 						// painted before; opaque images cover it anyway.
-						if ((this.pxf & (PixelFormat.Alpha | PixelFormat.PAlpha)) != 0) {
+						if ((this.pixelFormat & (PixelFormat.Alpha | PixelFormat.PAlpha)) != 0) {
 							this.FillRectangle(gx, rectClip, color);
 						}
 						// The image is stretched to the layout bounds, which can be larger than
@@ -161,7 +161,7 @@ namespace DravoTec.WinForms.Adornments
 						break;
 					}
 				case ImageMode.Tile: {
-						if ((this.pxf & (PixelFormat.Alpha | PixelFormat.PAlpha)) != 0) {
+						if ((this.pixelFormat & (PixelFormat.Alpha | PixelFormat.PAlpha)) != 0) {
 							this.FillRectangle(gx, rectClip, color);
 						}
 
@@ -234,7 +234,7 @@ namespace DravoTec.WinForms.Adornments
 							y = rectClip.Y;
 						}
 
-						if (this.imm == ImageMode.Center) {
+						if (this.imageMode == ImageMode.Center) {
 							gx.DrawImage(this.img, x, y, actSize);
 						}
 						else {
@@ -311,10 +311,10 @@ namespace DravoTec.WinForms.Adornments
 		[EldevexDescription("ImageBackground.Mode")]
 		public ImageMode Mode {
 			get {
-				return this.imm;
+				return this.imageMode;
 			}
 			set {
-				this.imm = value;
+				this.imageMode = value;
 				if (this.host != null) {
 					this.host.OnAdornmentDirty(false, false);
 				}
@@ -335,7 +335,7 @@ namespace DravoTec.WinForms.Adornments
 				this.img = value;
 				// The cached pixel format decides whether Stretch and Tile paint a backdrop under
 				// the image.
-				this.pxf = (value == null) ? PixelFormat.Undefined : value.PixelFormat;
+				this.pixelFormat = (value == null) ? PixelFormat.Undefined : value.PixelFormat;
 				if (this.host != null) {
 					this.host.OnAdornmentDirty(false, false);
 				}
