@@ -451,14 +451,13 @@ namespace DravoTec.WinForms.Adornments
 
 		private BorderCoreType GetBorderType()
 		{
-			SimpleBorderType simpleBorderType = type;
 			// Light and Dark map to single light or dark outer edges and have no reversed form;
 			// any unknown type maps to an empty edge type.
-			if (simpleBorderType == SimpleBorderType.Light)
+			if (type == SimpleBorderType.Light)
 			{
 				return BorderCoreType.LightOuter;
 			}
-			switch (simpleBorderType)
+			switch (type)
 			{
 				case SimpleBorderType.Color:
 					return BorderCoreType.Outer | BorderCoreType.Flat;
@@ -491,12 +490,11 @@ namespace DravoTec.WinForms.Adornments
 		/// </summary>
 		private BorderCoreType GetReverseType()
 		{
-			SimpleBorderType simpleBorderType = type;
-			if (simpleBorderType == SimpleBorderType.Light)
+			if (type == SimpleBorderType.Light)
 			{
 				return BorderCoreType.LightOuter;
 			}
-			switch (simpleBorderType)
+			switch (type)
 			{
 				case SimpleBorderType.Color:
 					return BorderCoreType.Outer | BorderCoreType.Flat;
