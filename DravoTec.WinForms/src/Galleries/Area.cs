@@ -9,17 +9,17 @@ namespace DravoTec.WinForms.Galleries
 		{
 		}
 
-		int IGalleryType.GetNumSeries(int paneNumber)
+		int IGalleryType.GetNumSeries(int subGallery)
 		{
 			return 1;
 		}
 
-		GalleryProp IGalleryType.GetProperties(int paneNumber)
+		GalleryProp IGalleryType.GetProperties(int subGallery)
 		{
             return GalleryProp.Connected | GalleryProp.MustCluster | GalleryProp.Stacked | GalleryProp.XY | GalleryProp.Centered | GalleryProp.Axis | GalleryProp.UseIniValues;
 		}
 
-		object IGalleryType.GetAttr(int paneNumber, GalleryAttribute galleryAttribute, object objValue, PaintMarkBase pmb)
+		object IGalleryType.GetAttr(int subGallery, GalleryAttribute galleryAttribute, object objValue, PaintMarkBase pmb)
 		{
 			switch (galleryAttribute)
 			{			
@@ -38,7 +38,7 @@ namespace DravoTec.WinForms.Galleries
 				states[index] = new PointState();
 		}
 
-		void IGalleryType.Paint(int paneNumber, PaintMarkBase pmb, out int seriesStep, out int pointStep)
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase pmb, out int seriesStep, out int pointStep)
 		{
 			bool stacked = pmb.m_attributesThis.stacked != 0;
 			bool perSeries = stacked || pmb.m_scaleInfo.m_multiStacked;

@@ -79,7 +79,7 @@ namespace DravoTec.WinForms.Galleries {
             return null;
         }
 
-		void IGalleryType.Paint( int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint ) {
+		void IGalleryType.Paint( int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep ) {
 			int yValue;
 			int width;
 			yValue = paint.m_xyValue;
@@ -154,12 +154,12 @@ namespace DravoTec.WinForms.Galleries {
             if ((!paint.IsFlag(AttributesFlags.Cluster) && paint.IsFlag(AttributesFlags.Show3D))
                 || paint.m_attributesThis.stacked != 0
                 || paint.m_scaleInfo.m_multiStacked) {
-                doneMarkEvent = 1;
-                doneDefaultPaint = 0;
+                seriesStep = 1;
+                pointStep = 0;
             }
             else {
-                doneMarkEvent = 0;
-                doneDefaultPaint = 1;
+                seriesStep = 0;
+                pointStep = 1;
             }
 		}
 

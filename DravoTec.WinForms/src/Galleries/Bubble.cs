@@ -47,7 +47,7 @@ namespace DravoTec.WinForms.Galleries {
             return null;
         }
 
-		void IGalleryType.Paint( int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint ) {
+		void IGalleryType.Paint( int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep ) {
             int x, y, i, scaleY;
 			AxisY axisY;
 			double scale;
@@ -70,8 +70,8 @@ namespace DravoTec.WinForms.Galleries {
             // The size series only toggles flip. It has no marker and no default paint.
             if (!draw) {
                 paint.m_bPaint = false;
-                doneMarkEvent = 1;
-                doneDefaultPaint = 0;
+                seriesStep = 1;
+                pointStep = 0;
                 flip = !flip;
                 return;
             }
@@ -108,8 +108,8 @@ namespace DravoTec.WinForms.Galleries {
                     paint.m_gx.Clip = paint.m_regionFull;
                 }
             }
-            doneMarkEvent = 1;
-            doneDefaultPaint = 0;
+            seriesStep = 1;
+            pointStep = 0;
 		}
 
         private void Invalidate() {

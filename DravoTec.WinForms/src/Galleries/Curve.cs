@@ -74,22 +74,22 @@ namespace DravoTec.WinForms.Galleries
 			m_batchIndex = 0;
 		}
 
-		int IGalleryType.GetNumSeries(int nSeriesCount)
+		int IGalleryType.GetNumSeries(int subGallery)
 		{
 			return 1;
 		}
 
-		GalleryProp IGalleryType.GetProperties(int nPointsType)
+		GalleryProp IGalleryType.GetProperties(int subGallery)
 		{
-			if (nPointsType == 6)
+			if (subGallery == 6)
 				return GalleryProp.NeedPen | GalleryProp.Connected | GalleryProp.Marker | GalleryProp.XY | GalleryProp.Centered | GalleryProp.Axis | GalleryProp.NoClip;
 			else
 				return GalleryProp.Connected | GalleryProp.MustCluster | GalleryProp.XY | GalleryProp.Centered | GalleryProp.Axis | GalleryProp.NoClip;
 		}
 
-		object IGalleryType.GetAttr(int nPointsType, GalleryAttribute num, object value, PaintMarkBase mb)
+		object IGalleryType.GetAttr(int subGallery, GalleryAttribute attribute, object value, PaintMarkBase paint)
 		{
-			switch (num)
+			switch (attribute)
 			{
 				case GalleryAttribute.Highlight:
 					return Chart.GetPointAttributes(Gallery.Lines, value);
@@ -108,10 +108,10 @@ namespace DravoTec.WinForms.Galleries
 		/// the points. The draw pass draws each batch when its starting point comes round again and
 		/// paints the markers.
 		/// </summary>
-		void IGalleryType.Paint(int nPointsType, PaintMarkBase paintMark, out int nPointIncr, out int nSeriesIncr)
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paintMark, out int seriesStep, out int pointStep)
 		{
-			nPointIncr = 0;
-			nSeriesIncr = 1;
+			seriesStep = 0;
+			pointStep = 1;
 			if (paintMark.m_bFirst)
 			{
 				Init(paintMark);

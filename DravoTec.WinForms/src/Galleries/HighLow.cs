@@ -109,7 +109,7 @@ namespace DravoTec.WinForms.Galleries {
 				}
 			}
 		}
-		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep) {
 			int z = paint.m_zWidth, dz = 0;
 			int numSeries = this.GetHiLocloseSeriesCount((int)paint.m_attributesThis.gallery);
 			bool invert = (paint.m_firstSeries > paint.m_lastSeries);
@@ -117,7 +117,7 @@ namespace DravoTec.WinForms.Galleries {
 			// An incomplete cluster draws nothing and advances one series at a time.
 			if (this.incompleteCluster) {
 				paint.m_nThisCluster = 1;
-				doneMarkEvent = 1; doneDefaultPaint = 0; return;
+				seriesStep = 1; pointStep = 0; return;
 			}
 
 			IData data = paint.m_scaleInfo.m_data;
@@ -228,7 +228,7 @@ namespace DravoTec.WinForms.Galleries {
 						}
 
 						default: {
-							doneMarkEvent = 1; doneDefaultPaint = 0; return;
+							seriesStep = 1; pointStep = 0; return;
 						}
 					}
 
@@ -300,13 +300,13 @@ namespace DravoTec.WinForms.Galleries {
 					paint.m_currentSeries = this.clusterStart;
 					paint.m_nThisCluster = paint.GetReqSeries(currentSeries);
 				}
-				doneMarkEvent = 0; doneDefaultPaint = 1; return;
+				seriesStep = 0; pointStep = 1; return;
 			}
 
 			paint.m_xyIndex = xyIndex;
 			paint.GetPointPos();
 			paint.m_p3DMarker.z = paint.m_p3DMarker.z + dz;
-			doneMarkEvent = 1; doneDefaultPaint = 0;
+			seriesStep = 1; pointStep = 0;
 		}
 		/// <summary>
 		/// Three series for high-low-close unless the four-series option is set; four for every

@@ -67,7 +67,7 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		/// <summary>(Internal) Paints a new Point.</summary>
-		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint)
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep)
 		{
 			int x=paint.m_p3DMarker.x,y=paint.m_p3DMarker.y;
 
@@ -94,8 +94,8 @@ namespace DravoTec.WinForms.Galleries {
 				m_bHasLast = true;
 			}
 			// One series is painted per point, matching GetNumSeries.
-			doneMarkEvent = 0;
-			doneDefaultPaint = 1;
+			seriesStep = 0;
+			pointStep = 1;
 		}
 
 		void Paint(PaintMarkBase paint, int x, int y, int lastX, int lastY) {
@@ -249,7 +249,7 @@ namespace DravoTec.WinForms.Galleries {
 		}
 
 		/// <summary>(Internal) Paints a new Point.</summary>
-		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint)
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep)
 		{
 			int x = paint.m_xyValue;
 			int width;
@@ -287,8 +287,8 @@ namespace DravoTec.WinForms.Galleries {
 			// is recomputed.
 			paint.m_xyIndex = paint.m_xyIndex  + paint.m_scaleInfo.m_xSign * paint.m_xyDist/2;
 			paint.GetPointPos();
-			doneMarkEvent = 0;
-			doneDefaultPaint = 1;
+			seriesStep = 0;
+			pointStep = 1;
 		}
 
 		/// <summary>(Internal) Displays this object in text format (for debugging aid).</summary>

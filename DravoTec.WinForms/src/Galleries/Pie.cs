@@ -88,8 +88,8 @@ namespace DravoTec.WinForms.Galleries {
 			return sum;
 		}
 
-		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
-			PaintPoints(paint, PaintSlice, out doneMarkEvent, out doneDefaultPaint);
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep) {
+			PaintPoints(paint, PaintSlice, out seriesStep, out pointStep);
 		}
 
 		/// <summary>
@@ -97,9 +97,9 @@ namespace DravoTec.WinForms.Galleries {
 		/// one call for the series: each point is drawn and the detect pixel checked; a hit leaves
 		/// its point current and returns 0/0.
 		/// </summary>
-		internal static void PaintPoints(PaintMarkBase paint, Action<PaintMarkBase> paintPoint, out int doneMarkEvent, out int doneDefaultPaint) {
-			doneMarkEvent = 0;
-			doneDefaultPaint = 1;
+		internal static void PaintPoints(PaintMarkBase paint, Action<PaintMarkBase> paintPoint, out int seriesStep, out int pointStep) {
+			seriesStep = 0;
+			pointStep = 1;
 			if (!paint.m_bDetecting) {
 				paintPoint(paint);
 				return;
@@ -109,7 +109,7 @@ namespace DravoTec.WinForms.Galleries {
 				paint.BeginLoop();
 				paintPoint(paint);
 				if (paint.DetectCheck()) {
-					doneDefaultPaint = 0;
+					pointStep = 0;
 					return;
 				}
 				if (point == paint.m_lastPoint)

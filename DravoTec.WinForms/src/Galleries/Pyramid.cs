@@ -44,8 +44,8 @@ namespace DravoTec.WinForms.Galleries {
 			return (int) (right ? center + width / 2 : center - width / 2);
 		}
 
-		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
-			Pie.PaintPoints(paint, PaintBand, out doneMarkEvent, out doneDefaultPaint);
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep) {
+			Pie.PaintPoints(paint, PaintBand, out seriesStep, out pointStep);
 		}
 
 		void PaintBand(PaintMarkBase paint) {

@@ -63,55 +63,55 @@ namespace DravoTec.WinForms.Galleries
 		{
 		}
 
-		int Internal.IGalleryType.GetNumSeries(int nPoints)
+		int Internal.IGalleryType.GetNumSeries(int subGallery)
 		{
 			return 1;
 		}
 
-		Internal.GalleryProp Internal.IGalleryType.GetProperties(int nSeries)
+		Internal.GalleryProp Internal.IGalleryType.GetProperties(int subGallery)
 		{
             return Internal.GalleryProp.NeedPen | Internal.GalleryProp.Connected | Internal.GalleryProp.Marker |
                    Internal.GalleryProp.XY | Internal.GalleryProp.No3D | Internal.GalleryProp.NoCluster | Internal.GalleryProp.NoCrossTab;
 		}
 
-		object Internal.IGalleryType.GetAttr(int nSeries, Internal.GalleryAttribute a, object p, Internal.PaintMarkBase pj)
+		object Internal.IGalleryType.GetAttr(int subGallery, Internal.GalleryAttribute attribute, object parameter, Internal.PaintMarkBase paint)
 		{
-			switch (a)
+			switch (attribute)
 			{
 				case Internal.GalleryAttribute.Reset:
 					Reset();
 					break;
                 case Internal.GalleryAttribute.Highlight:
-                    return Chart.GetPointAttributes(Gallery.Lines, p);
+                    return Chart.GetPointAttributes(Gallery.Lines, parameter);
 			}
 			return null;
 		}
 
-		void Internal.IGalleryType.Paint(int nSeries, Internal.PaintMarkBase pj, out int nPriority, out int nTickFlags)
+		void Internal.IGalleryType.Paint(int subGalleryType, Internal.PaintMarkBase paint, out int seriesStep, out int pointStep)
 		{
-			nPriority = 1;
-			nTickFlags = 0;
+			seriesStep = 1;
+			pointStep = 0;
 
-			Internal.IData data = pj.m_scaleInfo.m_data;
+			Internal.IData data = paint.m_scaleInfo.m_data;
 			int pts = data.Points;
-			Rectangle rcChart = pj.m_rcChart;
+			Rectangle rcChart = paint.m_rcChart;
 
 			//
 			// Leave room for the labels of the X axis
 			//
-            if (pj.m_axisX.Visible)
+            if (paint.m_axisX.Visible)
             {
-                Internal.ILabelCollection labels = pj.m_axisX.GetActiveLabels();
+                Internal.ILabelCollection labels = paint.m_axisX.GetActiveLabels();
                 Size labelSize;
                 if (labels.Count == 0)
                 {
-                    string szText = string.Format(pj.m_culture, "{0}", pts);
-                    labelSize = pj.m_gx.MeasureString(szText, pj.m_axisX.Font).ToSize();
+                    string szText = string.Format(paint.m_culture, "{0}", pts);
+                    labelSize = paint.m_gx.MeasureString(szText, paint.m_axisX.Font).ToSize();
                 }
                 else
                 {
                     bool rotated;
-                    labelSize = labels.GetTextExtent(pj.m_gx, pj.m_axisX.Font, false, out rotated);
+                    labelSize = labels.GetTextExtent(paint.m_gx, paint.m_axisX.Font, false, out rotated);
                 }
                 // The rectangle shrinks by one label extent on each side so the angle labels drawn
                 // at the rim stay inside the chart.
@@ -125,13 +125,13 @@ namespace DravoTec.WinForms.Galleries
 			DrawingHelpers.SquareAndCenter(ref rcChart, out xClient, out yClient, out cx, out cy, true);
 			cx = Math.Max(cx,1);
 			cy = Math.Max(cy,1);
-			bool useXdata = (pj.m_flags & Internal.PaintMarkFlags.UseXData) != 0;
+			bool useXdata = (paint.m_flags & Internal.PaintMarkFlags.UseXData) != 0;
 
 			double xStep;
 			// A fixed axis step is taken as degrees per point. X data with an auto step defaults
 			// to 45°. Otherwise the points split the full circle evenly.
-			if (!pj.m_axisX.IsAutoStep)
-				xStep = pj.m_axisX.Step;
+			if (!paint.m_axisX.IsAutoStep)
+				xStep = paint.m_axisX.Step;
 			else if (useXdata)
 				xStep = 45d;
 			else
@@ -140,8 +140,8 @@ namespace DravoTec.WinForms.Galleries
 			if (!Clockwise)
 				xStep = -xStep;
 
-			int angles = DrawRadar(pj, xClient, yClient, cx, cy, rcChart, xStep);
-			if (!DrawValueAxis(pj, xClient, yClient, cx, cy, xStep, angles))
+			int angles = DrawRadar(paint, xClient, yClient, cx, cy, rcChart, xStep);
+			if (!DrawValueAxis(paint, xClient, yClient, cx, cy, xStep, angles))
 				return;
 
 			// Without X data the first point sits at the top (-90°). With X data, the X value
@@ -152,12 +152,12 @@ namespace DravoTec.WinForms.Galleries
 			int detectedSeries = 0, detectedPoint = 0;
 
 			// The painter may hand the series in reverse order (first above last); all of them are drawn.
-			for (int series = Math.Min(pj.m_firstSeries, pj.m_lastSeries); series <= Math.Max(pj.m_firstSeries, pj.m_lastSeries); ++series)
+			for (int series = Math.Min(paint.m_firstSeries, paint.m_lastSeries); series <= Math.Max(paint.m_firstSeries, paint.m_lastSeries); ++series)
 			{
-				pj.m_currentSeries = series;
-				pj.SelectSeries(series);
+				paint.m_currentSeries = series;
+				paint.SelectSeries(series);
 
-				if (pj.IsFlag(Internal.AttributesFlags.HideSeries))
+				if (paint.IsFlag(Internal.AttributesFlags.HideSeries))
 					continue;
 
 				bool firstHidden = false;
@@ -167,8 +167,8 @@ namespace DravoTec.WinForms.Galleries
 				// Get minimum and maximum values
 				//
 				double dLastValue = 0;
-				double yMin = pj.m_minY;
-				double yMax = pj.m_maxY;
+				double yMin = paint.m_minY;
+				double yMax = paint.m_maxY;
 				// Radius scale in pixels per data unit, where cx is the half-size after squaring.
 				// For example, with cx = 100 and a range of 0..50, the value 25 maps to radius 50.
 				// DrawValueAxis returns false first when yMin >= yMax, so this division never
@@ -180,20 +180,20 @@ namespace DravoTec.WinForms.Galleries
 				//
 				for (int x = 0; x < pts; ++x)
 				{
-					pj.m_currentPoint = x;
-					pj.BeginLoop();
-					pj.CreateGDIObjects(true);
+					paint.m_currentPoint = x;
+					paint.BeginLoop();
+					paint.CreateGDIObjects(true);
 					// Once a hit is found, the next point stops the loop even in InBetween mode.
 					// This gives one extra point to let a marker hit on the same point override a
 					// segment hit.
 					stop = detected;
-					double dValue = pj.m_dValue;
+					double dValue = paint.m_dValue;
 
 					//
 					// X Values provided: they are the angle of the point
 					//
 					if (useXdata)
-						xAngle = Clockwise ? pj.m_dXValue : -pj.m_dXValue;
+						xAngle = Clockwise ? paint.m_dXValue : -paint.m_dXValue;
 
 					GeometryUtils.NormalizeAngleDouble(ref xAngle);
 
@@ -202,10 +202,10 @@ namespace DravoTec.WinForms.Galleries
 						if (x == 0)
 							firstHidden = true;
 						else if (!DataValues.IsHiddenValue(dLastValue) &&
-							!DrawRadarPoint(pj, xAPrev, yAPrev, xA, yA, series, x, x - 1, true, xClient, yClient, ref detectedSeries, ref detectedPoint))
+							!DrawRadarPoint(paint, xAPrev, yAPrev, xA, yA, series, x, x - 1, true, xClient, yClient, ref detectedSeries, ref detectedPoint))
 						{
 							detected = true;
-							if ((pj.m_flags & Internal.PaintMarkFlags.InBetween) == 0)
+							if ((paint.m_flags & Internal.PaintMarkFlags.InBetween) == 0)
 								stop = true;
 							if (stop)
 								break;
@@ -234,10 +234,10 @@ namespace DravoTec.WinForms.Galleries
 									yFirst = yA;
 								}
 							}
-							else if (!DrawRadarPoint(pj, xAPrev, yAPrev, xA, yA, series, x, x - 1, false, xClient, yClient, ref detectedSeries, ref detectedPoint))
+							else if (!DrawRadarPoint(paint, xAPrev, yAPrev, xA, yA, series, x, x - 1, false, xClient, yClient, ref detectedSeries, ref detectedPoint))
 							{
 								detected = true;
-								if ((pj.m_flags & Internal.PaintMarkFlags.InBetween) == 0)
+								if ((paint.m_flags & Internal.PaintMarkFlags.InBetween) == 0)
 									stop = true;
 								if (stop)
 									break;
@@ -246,15 +246,15 @@ namespace DravoTec.WinForms.Galleries
 
 						xAPrev = xA;
 						yAPrev = yA;
-						lastMarkerShape = pj.m_attributesThis.markerShape;
-						lastMarkerSize = pj.m_attributesThis.markerSize;
+						lastMarkerShape = paint.m_attributesThis.markerShape;
+						lastMarkerSize = paint.m_attributesThis.markerSize;
 						if (stop)
 							break;
 					}
 
 					dLastValue = dValue;
 					xAngle += xStep;
-					pj.EndLoop(0, 0);
+					paint.EndLoop(0, 0);
 				}
 
 				if (stop)
@@ -267,8 +267,8 @@ namespace DravoTec.WinForms.Galleries
 				//
 				// Draw the marker of the last point and, if closed, the link to the first one
 				//
-				pj.BeginLoop();
-				pj.CreateGDIObjects(true);
+				paint.BeginLoop();
+				paint.CreateGDIObjects(true);
 				if (!Closed)
 				{
 					xFirst = xA;
@@ -278,55 +278,55 @@ namespace DravoTec.WinForms.Galleries
 				// Draws the last point's marker and, when Closed, the link from the last point
 				// back to the first. When the first value was hidden, firstHidden is true, so only
 				// the marker is drawn.
-				if (!DrawRadarPoint(pj, xA, yA, xFirst, yFirst, series, pj.m_currentPoint, pj.m_currentPoint, firstHidden, xClient, yClient, ref detectedSeries, ref detectedPoint))
+				if (!DrawRadarPoint(paint, xA, yA, xFirst, yFirst, series, paint.m_currentPoint, paint.m_currentPoint, firstHidden, xClient, yClient, ref detectedSeries, ref detectedPoint))
 				{
 					detected = true;
 					break;
 				}
 
-				pj.EndLoop(0, 0);
+				paint.EndLoop(0, 0);
 
 				// Point 0 never got its marker inside the loop, because its iteration only records
 				// xFirst/yFirst. It is drawn here with markerPoint -1, which also suppresses its
 				// point label. This is skipped when detecting or when the first value was hidden.
-				if (!firstHidden && !pj.m_bDetecting && Closed)
+				if (!firstHidden && !paint.m_bDetecting && Closed)
 				{
-					pj.m_currentPoint = 0;
-					pj.SelectPoint(series, 0, true);
-					pj.BeginLoop();
-					pj.CreateGDIObjects(true);
-					DrawRadarPoint(pj, xFirst, yFirst, xFirst, yFirst, series, 0, -1, true, xClient, yClient, ref detectedSeries, ref detectedPoint);
-					pj.EndLoop(0, 0);
+					paint.m_currentPoint = 0;
+					paint.SelectPoint(series, 0, true);
+					paint.BeginLoop();
+					paint.CreateGDIObjects(true);
+					DrawRadarPoint(paint, xFirst, yFirst, xFirst, yFirst, series, 0, -1, true, xClient, yClient, ref detectedSeries, ref detectedPoint);
+					paint.EndLoop(0, 0);
 				}
 			}
 
 			if (detected)
 			{
-				pj.m_currentSeries = detectedSeries;
-				pj.m_currentPoint = detectedPoint;
-				nPriority = 0;
-				nTickFlags = 0;
+				paint.m_currentSeries = detectedSeries;
+				paint.m_currentPoint = detectedPoint;
+				seriesStep = 0;
+				pointStep = 0;
 			}
 			else
 			{
 				// Every series was drawn in this one call, so only the value the caller's EndLoop
 				// takes is left and the painter's loop ends; skipped when a hit was found, because
 				// the caller then reads the detected series and point instead.
-				pj.m_nValues = 1;
-				pj.m_currentPoint = pj.m_lastPoint;
+				paint.m_nValues = 1;
+				paint.m_currentPoint = paint.m_lastPoint;
 			}
 		}
 
-		private int DrawRadar(Internal.PaintMarkBase pj, int xClient, int yClient, int cx, int cy, Rectangle rcChart, double xStep)
+		private int DrawRadar(Internal.PaintMarkBase paint, int xClient, int yClient, int cx, int cy, Rectangle rcChart, double xStep)
 		{
-			Axis axis = pj.m_axisX;
-			bool monochrome = pj.IsStyle(ChartStyles.Monochrome);
+			Axis axis = paint.m_axisX;
+			bool monochrome = paint.IsStyle(ChartStyles.Monochrome);
 			Point[] points = new Point[3];
 			points[0].X = xClient;
 			points[0].Y = yClient;
 			bool circular = Circular;
 			bool shadows = Shadows;
-			Color clrInside = pj.InsideColor;
+			Color clrInside = paint.InsideColor;
 			// This is the number of grid spokes. For example, 8 points with an auto step gives
 			// 360/8 = 45 degrees and 8 angles. A user step that does not divide 360 evenly
 			// truncates, so the last sector falls short of a full turn.
@@ -348,42 +348,42 @@ namespace DravoTec.WinForms.Galleries
 				shadows = false;
 
 			SolidBrush cSolid = new SolidBrush(clrInside);
-			Pen cPenInner = pj.m_axisX.Line.CreatePen(Color.Empty);
-			Pen cPenOuter = pj.m_axisY.Line.CreatePen(Color.Empty);
+			Pen cPenInner = paint.m_axisX.Line.CreatePen(Color.Empty);
+			Pen cPenOuter = paint.m_axisY.Line.CreatePen(Color.Empty);
 
-			if (circular && !pj.m_bDetecting)
+			if (circular && !paint.m_bDetecting)
 			{
 				if (!shadows)
-					pj.m_gx.FillEllipse(cSolid, rcChart.Left, rcChart.Top, cx * 2, cy * 2);
-				pj.m_gx.DrawEllipse(cPenInner, rcChart.Left, rcChart.Top, cx * 2, cy * 2);
+					paint.m_gx.FillEllipse(cSolid, rcChart.Left, rcChart.Top, cx * 2, cy * 2);
+				paint.m_gx.DrawEllipse(cPenInner, rcChart.Left, rcChart.Top, cx * 2, cy * 2);
 			}
 
 			GridLine gl = axis.Grids.Major;
 			bool majorGrid = gl.Visible;
 			Pen cPen = null;		// Axis grid pen
 			if (majorGrid)
-				cPen = pj.CreatePen(gl, Internal.ElementColor.Grid);
+				cPen = paint.CreatePen(gl, Internal.ElementColor.Grid);
 
 			Internal.ILabelCollection labels = axis.GetActiveLabels();
 			int nElements = labels.Count;
 			int elementFirst = axis.FirstLabel;
 			Font font = axis.Font;
 			Color fontColor = monochrome ? Color.Black : axis.TextColor;
-			double xAngle = ((pj.m_flags & Internal.PaintMarkFlags.UseXData) != 0) ? 0d : 270d;
+			double xAngle = ((paint.m_flags & Internal.PaintMarkFlags.UseXData) != 0) ? 0d : 270d;
 			int labelStep = axis.IsAutoStep ? 1 : (int) axis.Step;
 			Color clrSolid = clrInside;
 			Brush brush = cSolid;
-			pj.m_gx.CurrentObject = null;
+			paint.m_gx.CurrentObject = null;
 
 			int xA, yA, xB, yB;
 			GeometryUtils.GetEllipsePointRounded(xAngle, cx, cy, xClient, yClient, out xA, out yA);
 
 			for (int xI = 0; xI < angles; xI++)
 			{
-				bool showLabel = !pj.m_bDetecting && axis.Visible &&
+				bool showLabel = !paint.m_bDetecting && axis.Visible &&
 					((xI + 1 + (labelStep - elementFirst)) % labelStep == 0);
 				if (showLabel)
-					Drawlabels(pj, angles, labels, nElements, font, fontColor, xA, yA, xAngle, xI);
+					Drawlabels(paint, angles, labels, nElements, font, fontColor, xA, yA, xAngle, xI);
 
 				xAngle += xStep;
 				GeometryUtils.NormalizeAngleDouble(ref xAngle);
@@ -399,18 +399,18 @@ namespace DravoTec.WinForms.Galleries
 				xA = xB;
 				yA = yB;
 
-				if (!pj.m_bDetecting)
+				if (!paint.m_bDetecting)
 				{
 					if (shadows)
 						brush = new SolidBrush(clrSolid);
 
 					if (!circular)
 					{
-						pj.m_gx.FillPolygon(brush, points);
-						pj.m_gx.DrawLine(cPenInner, points[1].X, points[1].Y, points[2].X, points[2].Y);
+						paint.m_gx.FillPolygon(brush, points);
+						paint.m_gx.DrawLine(cPenInner, points[1].X, points[1].Y, points[2].X, points[2].Y);
 					}
 					else if (shadows)
-						pj.m_gx.FillPie(brush, rcChart, (float)(xAngle - xStep), (float)xStep);
+						paint.m_gx.FillPie(brush, rcChart, (float)(xAngle - xStep), (float)xStep);
 
 					if (shadows)
 						brush.Dispose();
@@ -418,7 +418,7 @@ namespace DravoTec.WinForms.Galleries
 					// The first spoke uses the Y axis line pen, and the others use the grid pen.
 					// Spokes are drawn only at labelled angles.
 					if ((xI == 0 || majorGrid) && showLabel)
-						pj.m_gx.DrawLine((xI == 0) ? cPenOuter : cPen, xClient, yClient, xA, yA);
+						paint.m_gx.DrawLine((xI == 0) ? cPenOuter : cPen, xClient, yClient, xA, yA);
 				}
 
 				if (shadows)
@@ -440,7 +440,7 @@ namespace DravoTec.WinForms.Galleries
 			return angles;
 		}
 
-		private static void Drawlabels(Internal.PaintMarkBase pj, int angles, Internal.ILabelCollection labels, int elementCount, Font font, Color fontcolor, int x, int y, double xAngle, int xI)
+		private static void Drawlabels(Internal.PaintMarkBase paint, int angles, Internal.ILabelCollection labels, int elementCount, Font font, Color fontcolor, int x, int y, double xAngle, int xI)
 		{
 			StringAlignment xAlign = StringAlignment.Near;
 			StringAlignment yAlign = StringAlignment.Near;
@@ -458,28 +458,28 @@ namespace DravoTec.WinForms.Galleries
 
 			if (elementCount != 0)
 				sz = labels[xI];
-			else if ((pj.m_flags & Internal.PaintMarkFlags.UseXData) != 0)
-				sz = string.Format(pj.m_culture, "{0}°", xI * 360 / angles);
+			else if ((paint.m_flags & Internal.PaintMarkFlags.UseXData) != 0)
+				sz = string.Format(paint.m_culture, "{0}°", xI * 360 / angles);
 			else
-				sz = string.Format(pj.m_culture, "{0}", xI + 1);
+				sz = string.Format(paint.m_culture, "{0}", xI + 1);
 
-			sz = pj.GetAxisLabelFromEvent(pj.m_axisX, sz);
+			sz = paint.GetAxisLabelFromEvent(paint.m_axisX, sz);
 		    Internal.DrawText drawText = new Internal.DrawText(fontcolor, xAlign, yAlign);
-			drawText.DrawString(pj.m_gx, font, sz, new Point(x, y));
+			drawText.DrawString(paint.m_gx, font, sz, new Point(x, y));
 			drawText.Dispose();
 		}
 
-		private bool DrawValueAxis(Internal.PaintMarkBase pj, int xClient, int yClient, int cx, int cy, double xStep, int angles)
+		private bool DrawValueAxis(Internal.PaintMarkBase paint, int xClient, int yClient, int cx, int cy, double xStep, int angles)
 		{
-			double yMin = pj.m_minY;
-			double yMax = pj.m_maxY;
+			double yMin = paint.m_minY;
+			double yMax = paint.m_maxY;
 			// An empty or inverted value range leaves nothing to scale, and Paint skips plotting
 			// entirely.
 			if (yMin >= yMax)
 				return false;
 
-			Axis axis = pj.m_axisY;
-			if ((axis.Style & AxisStyles.Hide) != 0 || pj.m_bDetecting)
+			Axis axis = paint.m_axisY;
+			if ((axis.Style & AxisStyles.Hide) != 0 || paint.m_bDetecting)
 				return true;
 
 			double yStep = axis.CurrentStep;
@@ -488,7 +488,7 @@ namespace DravoTec.WinForms.Galleries
 			// still plotted.
 			if (yStep <= 0d)
 			{
-				axis.LayoutLabels(pj.m_scaleInfo, pj.m_gx, cy, true);
+				axis.LayoutLabels(paint.m_scaleInfo, paint.m_gx, cy, true);
 				yStep = axis.CurrentStep;
 			}
 
@@ -497,16 +497,16 @@ namespace DravoTec.WinForms.Galleries
 
 			ValueFormat format = axis.LabelsFormat;
 			Font font = axis.Font;
-			bool monochrome = pj.IsStyle(ChartStyles.Monochrome);
+			bool monochrome = paint.IsStyle(ChartStyles.Monochrome);
 			Internal.ILabelCollection labels = axis.GetActiveLabels();
 			int nElements = labels.Count;
 			Color textColor = monochrome ? Color.Black : axis.TextColor;
 			GridLine gl = axis.Grids.Major;
 			bool majorGrid = gl.Visible;
-			Pen cPen = pj.CreatePen(gl, Internal.ElementColor.Grid);
+			Pen cPen = paint.CreatePen(gl, Internal.ElementColor.Grid);
 			Internal.DrawText drawText = new Internal.DrawText(textColor, StringAlignment.Near, StringAlignment.Near);
 			double yMultiplier = cx / (yMax - yMin);
-			int iHeight = pj.m_gx.MeasureString(format.FormatNumber(pj.m_maxY), font).ToSize().Height;
+			int iHeight = paint.m_gx.MeasureString(format.FormatNumber(paint.m_maxY), font).ToSize().Height;
 			int xPrev = 0, yPrev = 0;
 
 			for (double dValue = yMin + yStep; dValue <= yMax; dValue += yStep)
@@ -529,15 +529,15 @@ namespace DravoTec.WinForms.Galleries
 						else
 							sz = labels[(int) GeometryUtils.RoundDownWithTolerance((dValue - yMin) / axis.LabelValue + 0.1)];
 
-						sz = pj.GetAxisLabelFromEvent(axis, sz);
-						drawText.DrawString(pj.m_gx, font, sz, new Point(x + 4, y - iHeight / 2));
-						pj.m_gx.DrawLine(cPen, x - 2, y, x + 2, y);
+						sz = paint.GetAxisLabelFromEvent(axis, sz);
+						drawText.DrawString(paint.m_gx, font, sz, new Point(x + 4, y - iHeight / 2));
+						paint.m_gx.DrawLine(cPen, x - 2, y, x + 2, y);
 					}
 					else
 					{
 						if (!majorGrid)
 							break;
-						pj.m_gx.DrawLine(cPen, xPrev, yPrev, x, y);
+						paint.m_gx.DrawLine(cPen, xPrev, yPrev, x, y);
 					}
 
 					xAngle += xStep;
@@ -551,7 +551,7 @@ namespace DravoTec.WinForms.Galleries
 			return true;
 		}
 
-		private bool DrawRadarPoint(Internal.PaintMarkBase pj,
+		private bool DrawRadarPoint(Internal.PaintMarkBase paint,
 			int x, int y,
 			int xNext, int yNext,
 			int series, int pt, int markerPoint,
@@ -560,11 +560,11 @@ namespace DravoTec.WinForms.Galleries
 			ref int detectedSeries, ref int detectedPoint)
 		{
 			bool retVal = false;
-			bool isDetecting = pj.m_bDetecting;
+			bool isDetecting = paint.m_bDetecting;
 
 			if (!skipLine)
 			{
-				pj.SelectSeriesPointUIObject(series, pt);
+				paint.SelectSeriesPointUIObject(series, pt);
 
 				if (FillArea)
 				{
@@ -575,21 +575,21 @@ namespace DravoTec.WinForms.Galleries
 					points[1].Y = yNext;
 					points[2].X = xClient;
 					points[2].Y = yClient;
-					pj.m_gx.FillPolygon(pj.m_brushFill, points);
+					paint.m_gx.FillPolygon(paint.m_brushFill, points);
 				}
 
 				if (ShowLines)
-					pj.m_gx.DrawLine(pj.m_penBorder, x, y, xNext, yNext);
+					paint.m_gx.DrawLine(paint.m_penBorder, x, y, xNext, yNext);
 
 				// A line or fill hit switches on InBetween mode and reports the segment under the
 				// earlier point.
-				if (isDetecting && pj.DetectCheck())
+				if (isDetecting && paint.DetectCheck())
 				{
 					detectedSeries = series;
 					detectedPoint = markerPoint;
-					pj.m_flags |= Internal.PaintMarkFlags.InBetween;
+					paint.m_flags |= Internal.PaintMarkFlags.InBetween;
 					retVal = true;	// detected
-					pj.ResetDetect();
+					paint.ResetDetect();
 				}
 			}
 
@@ -598,28 +598,28 @@ namespace DravoTec.WinForms.Galleries
 			// A positive marker step draws every nth marker, with a minimum of 1. A negative step
 			// shifts the index by step-1, so the first drawn marker is at point |step|-1 instead
 			// of 0.
-			if (pj.m_attributesThis.markerStep >= 0)
-				markerStep = Math.Max(pj.m_attributesThis.markerStep, (short) 1);
+			if (paint.m_attributesThis.markerStep >= 0)
+				markerStep = Math.Max(paint.m_attributesThis.markerStep, (short) 1);
 			else
 			{
-				markerStep = -pj.m_attributesThis.markerStep;
+				markerStep = -paint.m_attributesThis.markerStep;
 				index += markerStep - 1;
 			}
 
-			if (pj.m_attributesThis.markerShape != MarkerShape.None && (index % markerStep) == 0)
+			if (paint.m_attributesThis.markerShape != MarkerShape.None && (index % markerStep) == 0)
 			{
-				if ((pj.m_flags & (Internal.PaintMarkFlags.HighlightPoint | Internal.PaintMarkFlags.HighlightMarker)) != 0 &&
-					pj.SelectPoint(pj.m_currentSeries, markerPoint, false))
-					pj.CreateGDIObjects(true);
+				if ((paint.m_flags & (Internal.PaintMarkFlags.HighlightPoint | Internal.PaintMarkFlags.HighlightMarker)) != 0 &&
+					paint.SelectPoint(paint.m_currentSeries, markerPoint, false))
+					paint.CreateGDIObjects(true);
 
-				pj.SelectSeriesPointUIObject(series, markerPoint);
-				pj.DrawMarker(x, y, 0);
+				paint.SelectSeriesPointUIObject(series, markerPoint);
+				paint.DrawMarker(x, y, 0);
 
 				// A marker hit clears the Detect flag and returns false so the caller stops. It
 				// takes priority over any segment hit recorded above.
-				if (isDetecting && pj.DetectCheck())
+				if (isDetecting && paint.DetectCheck())
 				{
-					pj.m_flags &= ~Internal.PaintMarkFlags.Detect;
+					paint.m_flags &= ~Internal.PaintMarkFlags.Detect;
 					detectedSeries = series;
 					detectedPoint = markerPoint;
 					return false;
@@ -631,9 +631,9 @@ namespace DravoTec.WinForms.Galleries
 			if (isDetecting)
 				return !retVal;
 
-			pj.m_gx.CurrentObject = null;
-			if (pj.m_attributesThis.pointLabels.visible && markerPoint != -1)
-				pj.PaintCurrentPointLabel(new Point(x, y), markerPoint != pt);
+			paint.m_gx.CurrentObject = null;
+			if (paint.m_attributesThis.pointLabels.visible && markerPoint != -1)
+				paint.PaintCurrentPointLabel(new Point(x, y), markerPoint != pt);
 
 			return true;
 		}

@@ -26,7 +26,7 @@ namespace DravoTec.WinForms.Galleries {
 			}
 		}
 
-		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int doneMarkEvent, out int doneDefaultPaint) {
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep) {
 			// Clipped points are left out; the marker is drawn inside the plot clip only.
 			if (paint.m_bPaint && paint.m_clippedFlags == Outside.None && !paint.m_hidden) {
 				if (paint.m_regionClip != null)
@@ -36,8 +36,8 @@ namespace DravoTec.WinForms.Galleries {
 					paint.m_gx.Clip = paint.m_regionFull;
 			}
 			// One series is painted per point, as for lines.
-			doneMarkEvent = 0;
-			doneDefaultPaint = 1;
+			seriesStep = 0;
+			pointStep = 1;
 		}
 
 		public override string ToString() {

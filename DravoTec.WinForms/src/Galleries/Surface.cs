@@ -60,14 +60,14 @@ namespace DravoTec.WinForms.Galleries
 			return;
 		}
 
-		int IGalleryType.GetNumSeries(int conceptCode)
+		int IGalleryType.GetNumSeries(int subGallery)
 		{
 			return 1;
 		}
 
-		GalleryProp IGalleryType.GetProperties(int conceptCode)
+		GalleryProp IGalleryType.GetProperties(int subGallery)
 		{
-			if (conceptCode == 10)
+			if (subGallery == 10)
 			{
 				return GalleryProp.MustCluster |
 					GalleryProp.NoDetect |
@@ -95,7 +95,7 @@ namespace DravoTec.WinForms.Galleries
 		}
 
 
-		object IGalleryType.GetAttr(int conceptCode, GalleryAttribute attrib, object arg, PaintMarkBase pm)
+		object IGalleryType.GetAttr(int subGallery, GalleryAttribute attrib, object arg, PaintMarkBase pm)
 		{
 			GalleryAttribute x = attrib;
 			if (x == GalleryAttribute.DesignObject)
@@ -111,7 +111,7 @@ namespace DravoTec.WinForms.Galleries
 			return null;
 		}
 
-		void IGalleryType.Paint(int nConceptIndex, PaintMarkBase pm, out int xStep, out int yStep)
+		void IGalleryType.Paint(int subGalleryType, PaintMarkBase pm, out int seriesStep, out int pointStep)
 		{
 			if (pm.m_bFirst)
 			{
@@ -165,8 +165,8 @@ namespace DravoTec.WinForms.Galleries
 			m_points[pm.m_currentSeries].X = xPix;
 			m_points[pm.m_currentSeries].Y = yPix;
 	
-			xStep = 1;
-			yStep = 0;
+			seriesStep = 1;
+			pointStep = 0;
 
 			// After the last point of the last series the cloned pen is released.
 			if (pm.m_currentSeries == pm.m_lastSeries && pm.m_currentPoint == pm.m_lastPoint)
