@@ -36,7 +36,7 @@ namespace DravoTec.WinForms.Galleries {
         GalleryProp IGalleryType.GetProperties(int subGallery) {
             GalleryProp prop = GalleryProp.None;
             switch (subGallery) {
-                case 2:
+                case (int)Gallery.Bar:
                     prop = GalleryProp.Stacked
                         | GalleryProp.Horz
                         | GalleryProp.Cylinder
@@ -44,13 +44,13 @@ namespace DravoTec.WinForms.Galleries {
                         | GalleryProp.UseIniValues;
                     break;
 
-                case 12:
+                case (int)Gallery.Cube:
                     prop = GalleryProp.Horz
                         | GalleryProp.Cylinder
                         | GalleryProp.Axis;
                     break;
 
-                case 20:
+                case (int)Gallery.Gantt:
                     prop = GalleryProp.Stacked
                         | GalleryProp.Horz
                         | GalleryProp.Cylinder

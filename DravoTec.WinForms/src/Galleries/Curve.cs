@@ -81,7 +81,7 @@ namespace DravoTec.WinForms.Galleries
 
 		GalleryProp IGalleryType.GetProperties(int subGallery)
 		{
-			if (subGallery == 6)
+			if (subGallery == (int)Gallery.Curve)
 				return GalleryProp.NeedPen | GalleryProp.Connected | GalleryProp.Marker | GalleryProp.XY | GalleryProp.Centered | GalleryProp.Axis | GalleryProp.NoClip;
 			else
 				return GalleryProp.Connected | GalleryProp.MustCluster | GalleryProp.XY | GalleryProp.Centered | GalleryProp.Axis | GalleryProp.NoClip;

@@ -25,7 +25,7 @@ namespace DravoTec.WinForms.Galleries {
 		/// <summary>(Internal) Queries the gallery object for its properties</summary>
 		GalleryProp IGalleryType.GetProperties(int subGallery) {
 			switch (subGallery) {
-				case 8:
+				case (int)Gallery.Step:
 					return GalleryProp.NeedPen |
 						GalleryProp.Connected |
 						GalleryProp.Horz |
@@ -34,7 +34,7 @@ namespace DravoTec.WinForms.Galleries {
 						GalleryProp.Centered |
 						GalleryProp.Axis |
 						GalleryProp.ClipStraight;
-				case 1:
+				case (int)Gallery.Lines:
 					return GalleryProp.NeedPen |
 						GalleryProp.Connected |
 						GalleryProp.Horz |

@@ -67,7 +67,7 @@ namespace DravoTec.WinForms.Galleries
 
 		GalleryProp IGalleryType.GetProperties(int subGallery)
 		{
-			if (subGallery == 10)
+			if (subGallery == (int)Gallery.Surface)
 			{
 				return GalleryProp.MustCluster |
 					GalleryProp.NoDetect |
