@@ -46,14 +46,14 @@ namespace DravoTec.WinForms.Galleries
 			// against the Default2 default.
 			if ((iPersistBase.Flags & PersFlags.Bool) != 0)
 			{
-				uint padw = (uint) options;
-				padw = DrawingHelpers.SerializeFlags(iPersistBase, "ShowLines", padw, 1, true, true);
-				padw = DrawingHelpers.SerializeFlags(iPersistBase, "FillArea", padw, 2, false, true);
-				padw = DrawingHelpers.SerializeFlags(iPersistBase, "Circular", padw, 4, false, true);
-				padw = DrawingHelpers.SerializeFlags(iPersistBase, "Closed", padw, 8, true, true);
-				padw = DrawingHelpers.SerializeFlags(iPersistBase, "Clockwise", padw, 32, true, true);
-				padw = DrawingHelpers.SerializeFlags(iPersistBase, "Shadows", padw, 16, false, true);
-				options = (RadarOptions) padw;
+				uint bits = (uint) options;
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "ShowLines", bits, 1, true, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "FillArea", bits, 2, false, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Circular", bits, 4, false, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Closed", bits, 8, true, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Clockwise", bits, 32, true, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Shadows", bits, 16, false, true);
+				options = (RadarOptions) bits;
 			}
 			else
 				options = (RadarOptions) iPersistBase.Serialize(null, options, RadarOptions.Default2);
