@@ -47,12 +47,12 @@ namespace DravoTec.WinForms.Galleries
 			if ((iPersistBase.Flags & PersFlags.Bool) != 0)
 			{
 				uint bits = (uint) options;
-				bits = DrawingHelpers.SerializeFlags(iPersistBase, "ShowLines", bits, 1, true, true);
-				bits = DrawingHelpers.SerializeFlags(iPersistBase, "FillArea", bits, 2, false, true);
-				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Circular", bits, 4, false, true);
-				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Closed", bits, 8, true, true);
-				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Clockwise", bits, 32, true, true);
-				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Shadows", bits, 16, false, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "ShowLines", bits, (uint) RadarOptions.ShowLines, true, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "FillArea", bits, (uint) RadarOptions.FillArea, false, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Circular", bits, (uint) RadarOptions.Circular, false, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Closed", bits, (uint) RadarOptions.Closed, true, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Clockwise", bits, (uint) RadarOptions.Clockwise, true, true);
+				bits = DrawingHelpers.SerializeFlags(iPersistBase, "Shadows", bits, (uint) RadarOptions.Shadows, false, true);
 				options = (RadarOptions) bits;
 			}
 			else
