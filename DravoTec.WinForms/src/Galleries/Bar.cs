@@ -210,7 +210,7 @@ namespace DravoTec.WinForms.Galleries {
 			max.z = z + zWidth;
 
 			Brush brushClipped;
-			if (paint.m_clippedFlags != 0) {
+			if (paint.m_clippedFlags != Outside.None) {
 				brushClipped = paint.m_brushClipped;
 			}
 			else {

@@ -532,7 +532,7 @@ namespace DravoTec.WinForms.Galleries
 						Face checkBuffer = buffer;
 						if ((p.x == nEdgeX) || (pNext.x == nEdgeX))
 							checkBuffer |= edgeFace;
-						engine.Trapezoid(gx, p, pNext, paintMark.m_brushFill, paintMark.m_penBorder, (paintMark.m_clippedFlags != 0) ? paintMark.m_brushClipped : null, checkBuffer, Flag3D.None, 0, yPix - p.y);
+						engine.Trapezoid(gx, p, pNext, paintMark.m_brushFill, paintMark.m_penBorder, (paintMark.m_clippedFlags != Outside.None) ? paintMark.m_brushClipped : null, checkBuffer, Flag3D.None, 0, yPix - p.y);
 					}
 					else
 					{
