@@ -40,7 +40,7 @@ namespace DravoTec.WinForms.Galleries
 
 		void IGalleryType.Paint(int subGalleryType, PaintMarkBase pmb, out int seriesStep, out int pointStep)
 		{
-			bool stacked = pmb.m_attributesThis.stacked != 0;
+			bool stacked = pmb.m_attributesThis.stacked != Stacked.None;
 			bool perSeries = stacked || pmb.m_scaleInfo.m_multiStacked;
 			PointState state;
 			if(perSeries)

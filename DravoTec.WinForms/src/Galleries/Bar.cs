@@ -108,7 +108,7 @@ namespace DravoTec.WinForms.Galleries {
                 Face sides;
                 // A stacked 3D segment draws only its side faces, so the faces inside the stack
                 // are not painted over the segments next to them.
-                if (paint.m_attributesThis.stacked != 0 && paint.IsFlag( AttributesFlags.Show3D)) {
+                if (paint.m_attributesThis.stacked != Stacked.None && paint.IsFlag( AttributesFlags.Show3D)) {
                     sides = Face.Front | Face.Back | Face.Right | Face.Left;
                     // While detecting, caps are added only for the last series. In normal painting
                     // every segment gets them.
@@ -152,7 +152,7 @@ namespace DravoTec.WinForms.Galleries {
             // In these cases the bar is the whole marker, so default marker painting is
             // suppressed.
             if ((!paint.IsFlag(AttributesFlags.Cluster) && paint.IsFlag(AttributesFlags.Show3D))
-                || paint.m_attributesThis.stacked != 0
+                || paint.m_attributesThis.stacked != Stacked.None
                 || paint.m_scaleInfo.m_multiStacked) {
                 seriesStep = 1;
                 pointStep = 0;
@@ -238,7 +238,7 @@ namespace DravoTec.WinForms.Galleries {
 					// Stacked cones and pyramids taper across the whole stack. The engine gets the
 					// total height of the stack and this segment's offset within it, so each
 					// segment draws its own slice of one shape.
-					if (paint.m_attributesThis.stacked != 0) {
+					if (paint.m_attributesThis.stacked != Stacked.None) {
 						double yValueTotal;
 						if (paint.m_attributesThis.stacked == Stacked.Stacked100) {
 							// A 100% stack totals 1 when labels show percentages, otherwise 100,
