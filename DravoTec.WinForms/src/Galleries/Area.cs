@@ -200,16 +200,16 @@ namespace DravoTec.WinForms.Galleries
 				}
 				// Intersection of the line y = k*x + l with the zero pixel row: x = (zeroPixel -
 				// l) / k. For example, from (0,100) to (10,40) with zero at 70 gives k = -6, l =
-				// 100, res = 5.
-				int res = (int)((zeroPixel - l) / k);
-				from.x = x1; from.y = y1; to.x = res; to.y = zeroPixel;
+				// 100, crossX = 5.
+				int crossX = (int)((zeroPixel - l) / k);
+				from.x = x1; from.y = y1; to.x = crossX; to.y = zeroPixel;
 				if(y1 < zeroPixel)
 					pmb.m_engine3D.Trapezoid(pmb.m_gx, from, to, pmb.m_brushFill, pmb.m_penBorder, clipBrush, face, Flag3D.None, 
 						zero1-zeroPixel, zeroPixel-y1);
 				else
 					pmb.m_engine3D.Trapezoid(pmb.m_gx, from, to, pmb.m_brushFill, pmb.m_penBorder, clipBrush, face, Flag3D.None, 
 						zero1>zeroPixel ? zero1-zeroPixel : 0, zeroPixel-y1);
-				from.x = res; from.y = zeroPixel; to.x = x2; to.y = y2;
+				from.x = crossX; from.y = zeroPixel; to.x = x2; to.y = y2;
 				if(y2 > zeroPixel)
 					pmb.m_engine3D.Trapezoid(pmb.m_gx, from, to, pmb.m_brushFill, pmb.m_penBorder, clipBrush, face, Flag3D.None, 
 						zeroPixel-y2, zero2>zeroPixel ? zero2-zeroPixel : 0);

@@ -170,12 +170,12 @@ namespace DravoTec.WinForms.Galleries {
 			if (yHigh == yLow && !paint.IsFlag(AttributesFlags.Show3D) && !paint.m_bBorders) {
 				yLow++;
 			}
-            bool burg = paint.m_attributesThis.gallery == Gallery.Cube;
+            bool isCube = paint.m_attributesThis.gallery == Gallery.Cube;
 			// For Cube, the far edge sits one width away from the last value, in the direction the
 			// bar grows, which gives a square block.
 			int yCube = paint.m_xyLastValue + (yLow < yHigh ? -desiredWidth : desiredWidth);
 			if (paint.m_scaleInfo.m_bHorizontal) {
-				if (burg) {
+				if (isCube) {
 					// Clamps the cube edge to the plot's pixel range. If clamping collapses it
 					// onto yHigh, nothing is drawn.
 					yLow = Math.Min(yCube, paint.m_minYPix );
@@ -193,7 +193,7 @@ namespace DravoTec.WinForms.Galleries {
 				yHigh--;
 				yLow--;
 			}
-			else if (burg) {
+			else if (isCube) {
 				yLow = Math.Min(yCube, paint.m_minYPix );
 				yLow = Math.Max(yLow, paint.m_maxYPix );
 				if (yLow == yHigh)

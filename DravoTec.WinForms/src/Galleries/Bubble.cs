@@ -48,7 +48,7 @@ namespace DravoTec.WinForms.Galleries {
         }
 
 		void IGalleryType.Paint( int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep ) {
-            int x, y, i, scaleY;
+            int x, y, smallerSide, scaleY;
 			AxisY axisY;
 			double scale;
             AxisX axisX;
@@ -88,14 +88,14 @@ namespace DravoTec.WinForms.Galleries {
             else {
                 scale = 0;
             }
-            i = Math.Min(paint.m_rcThisPane.Width, paint.m_rcThisPane.Height);
+            smallerSide = Math.Min(paint.m_rcThisPane.Width, paint.m_rcThisPane.Height);
             double min, max;
             axisY.GetScaledRange(out min, out max, true);
             // The size value is scaled to the axis range. The maximum bubble diameter is
             // MaximumBubbleSize percent of half the smaller pane side. For example, with a pane of
             // 400 and a size of 20, the largest bubble is 40 pixels. This divides by zero when max
             // equals min.
-            scaleY = (int)((scale - min) / (max - min) * (maximumBubbleSize * i / 200.0));
+            scaleY = (int)((scale - min) / (max - min) * (maximumBubbleSize * smallerSide / 200.0));
             // Clipped points are not drawn. The clip region is set only while drawing the marker,
             // then the full region is restored.
             if (paint.m_bPaint && paint.m_clippedFlags == Outside.None) {
