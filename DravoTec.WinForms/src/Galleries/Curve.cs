@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Galleries
 		private const GraphicsExCaps CapsCurvePath = (GraphicsExCaps)2;
 		private const Face FaceEndEdge = (Face)0x40000;
 		private const Face FaceStartEdge = (Face)0x80000;
-		private const RepaintFlags UpdateRepaintFlags = (RepaintFlags)0x1000020;
+		private const RepaintFlags UpdateRepaintFlags = RepaintFlags.NeedInflatePlotArea | RepaintFlags.Invalidate;
 
 		private IAmbient m_Ambient;
 		private double m_dValuePrev = 0;
