@@ -594,7 +594,7 @@ namespace DravoTec.WinForms.Galleries
 			SmoothFlags smooth = gx.Smooth;
 			// Smoothing is switched off while drawing one-pixel lines and columns, then restored
 			// afterwards.
-			gx.Smooth = 0;
+			gx.Smooth = SmoothFlags.None;
 			int xPix;
 			for (xPix = x1; xPix <= x2; xPix++)
 			{
