@@ -256,7 +256,7 @@ namespace DravoTec.WinForms.Galleries
 				{
 					if (paintMark.m_attributesThis.gallery == Gallery.CurveArea)
 					{
-						Point[] array = new Point[4];
+						Point[] baseline = new Point[4];
 						GraphicsPath path = new GraphicsPath();
 						if ((nPointsToDraw <= 1) && (nPointsToDraw >= m_points.Length))
 							path.AddLine(m_points[nPointStart], m_points[nPointStart + nPointsToDraw]);
@@ -264,11 +264,11 @@ namespace DravoTec.WinForms.Galleries
 							path.AddCurve(m_points, nPointStart, nPointsToDraw, m_fTension);
 						// Closes the area by going down to the baseline m_xyZero, across, and back
 						// up to the first point.
-						array[0] = m_points[nPointStart + nPointsToDraw];
-						array[1] = new Point(m_points[nPointStart + nPointsToDraw].X, paintMark.m_xyZero);
-						array[2] = new Point(m_points[nPointStart].X, paintMark.m_xyZero);
-						array[3] = m_points[nPointStart];
-						path.AddLines(array);
+						baseline[0] = m_points[nPointStart + nPointsToDraw];
+						baseline[1] = new Point(m_points[nPointStart + nPointsToDraw].X, paintMark.m_xyZero);
+						baseline[2] = new Point(m_points[nPointStart].X, paintMark.m_xyZero);
+						baseline[3] = m_points[nPointStart];
+						path.AddLines(baseline);
 						paintMark.m_gx.FillPath(paintMark.m_brushFill, path);
 						paintMark.m_gx.DrawPath(paintMark.m_penBorder, path);
 						path.Dispose();
@@ -499,12 +499,12 @@ namespace DravoTec.WinForms.Galleries
 				}
 				if (nPiece != nPieces - 1)
 					edgeFace = 0;
-				Face buffer;
+				Face faces;
 				if (bArea)
-					buffer = Face.Front | Face.Back | Face.Top | Face.Bottom | Face.NoSideBorders;
+					faces = Face.Front | Face.Back | Face.Top | Face.Bottom | Face.NoSideBorders;
 				else
 				{
-					buffer = Face.Top | Face.Bottom | Face.NoSideBorders;
+					faces = Face.Top | Face.Bottom | Face.NoSideBorders;
 					edgeFace = 0;
 				}
 				Point3D p = new Point3D();
@@ -529,10 +529,10 @@ namespace DravoTec.WinForms.Galleries
 						p.y = Math.Min(p.y, paintMark.m_minYPix);
 						p.y = Math.Max(p.y, paintMark.m_maxYPix);
 						pNext.y = paintMark.m_xyZero;
-						Face checkBuffer = buffer;
+						Face pieceFaces = faces;
 						if ((p.x == nEdgeX) || (pNext.x == nEdgeX))
-							checkBuffer |= edgeFace;
-						engine.Trapezoid(gx, p, pNext, paintMark.m_brushFill, paintMark.m_penBorder, (paintMark.m_clippedFlags != Outside.None) ? paintMark.m_brushClipped : null, checkBuffer, Flag3D.None, 0, yPix - p.y);
+							pieceFaces |= edgeFace;
+						engine.Trapezoid(gx, p, pNext, paintMark.m_brushFill, paintMark.m_penBorder, (paintMark.m_clippedFlags != Outside.None) ? paintMark.m_brushClipped : null, pieceFaces, Flag3D.None, 0, yPix - p.y);
 					}
 					else
 					{
@@ -570,7 +570,7 @@ namespace DravoTec.WinForms.Galleries
 							}
 							bOutside = (yPix > paintMark.m_minYPix) || (yPix < paintMark.m_maxYPix);
 						}
-						engine.Trapezoid(gx, p, pNext, paintMark.m_brushFill, paintMark.m_penBorder, null, buffer, Flag3D.None, p.y - pNext.y, pNext.y - p.y);
+						engine.Trapezoid(gx, p, pNext, paintMark.m_brushFill, paintMark.m_penBorder, null, faces, Flag3D.None, p.y - pNext.y, pNext.y - p.y);
 					}
 				}
 				if (bArea && (paintMark.IsFlag(AttributesFlags.InternalBorder) || (nSegment == 2)))
