@@ -51,8 +51,7 @@ namespace DravoTec.WinForms.Galleries {
 		void PaintBand(PaintMarkBase paint) {
 			if (paint.m_currentPoint == paint.m_firstPoint) {
 				cell = Pie.CellOf(paint);
-				Rectangle square = Pie.GetCell(paint.m_scaleInfo, cell, paint.m_scaleInfo.m_visibleSeriesCount);
-				bounds = square;
+				bounds = Pie.GetCell(paint.m_scaleInfo, cell, paint.m_scaleInfo.m_visibleSeriesCount);
 				total = Pie.GetTotal(paint);
 				done = 0;
 			}
