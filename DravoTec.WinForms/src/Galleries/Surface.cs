@@ -97,12 +97,11 @@ namespace DravoTec.WinForms.Galleries
 
 		object IGalleryType.GetAttr(int subGallery, GalleryAttribute attrib, object arg, PaintMarkBase pm)
 		{
-			GalleryAttribute x = attrib;
-			if (x == GalleryAttribute.DesignObject)
+			if (attrib == GalleryAttribute.DesignObject)
 			{
 				return new WaveDataDesign();
 			}
-			else if (x == GalleryAttribute.DesignString)
+			else if (attrib == GalleryAttribute.DesignString)
 			{
 				m_displayName = arg as String;
 				return null;
