@@ -315,15 +315,15 @@ namespace DravoTec.WinForms.Galleries
 			get{return m_colors == null || m_colors.Length == 0;}
 		}
 
-		private void SetupColors(Color c, Color c2, int nSeriesCount)
+		private void SetupColors(Color fromColor, Color toColor, int nSeriesCount)
 		{
 			if (this.UseColorBlender)
 			{
 				// Without a second color the blend ends at a contrast color of the first.
-				if (c2.IsEmpty)
-					c2 = DrawingHelpers.ContrastColor(c, 0f);
+				if (toColor.IsEmpty)
+					toColor = DrawingHelpers.ContrastColor(fromColor, 0f);
 				
-				m_colorBlender = new ColorBlender(c, c2, nSeriesCount);
+				m_colorBlender = new ColorBlender(fromColor, toColor, nSeriesCount);
 			}
 		}
 
