@@ -580,10 +580,9 @@ namespace DravoTec.WinForms.Galleries
 
 		void IGalleryDesign.GetRandomData(double[] data, Random rand, int k, int nMaxK, int series, int len)
 		{
-			int l = nMaxK;
 			// A sine over points times a cosine over series, shifted by 1 and scaled by half the
 			// range, keeps each sample between min and max.
-			data[0] = m_min + (1.0 + (double) (Math.Sin(k * 2 * Math.PI / (l - 1))) * Math.Cos((series + 5) * 2 * Math.PI / (l - 1))) * (m_max - m_min) / 2.0;
+			data[0] = m_min + (1.0 + (Math.Sin(k * 2 * Math.PI / (nMaxK - 1))) * Math.Cos((series + 5) * 2 * Math.PI / (nMaxK - 1))) * (m_max - m_min) / 2.0;
 		}
 
 		void IGalleryDesign.SetRange(double minY, double maxY)
