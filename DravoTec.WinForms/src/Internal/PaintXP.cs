@@ -659,9 +659,6 @@ public void Paint(ICommandCollection cmds, IGraphicsEx gx, ref System.Drawing.Re
 
 			System.Drawing.Rectangle rcFill = new System.Drawing.Rectangle(xClient, yClient, wClient, hClient);
 
-			Color colorPoints1 = colorBg;
-			Color colorPoints2 = colorMax;
-
 			System.Drawing.Drawing2D.LinearGradientMode gradientMode;
 			if (vertical) {
 				gradientMode = System.Drawing.Drawing2D.LinearGradientMode.Vertical;
@@ -669,7 +666,7 @@ public void Paint(ICommandCollection cmds, IGraphicsEx gx, ref System.Drawing.Re
 			else {
 				gradientMode = System.Drawing.Drawing2D.LinearGradientMode.Horizontal;
 			}
-			b = new System.Drawing.Drawing2D.LinearGradientBrush(rcFill, colorPoints1, colorPoints2, gradientMode);
+			b = new System.Drawing.Drawing2D.LinearGradientBrush(rcFill, colorBg, colorMax, gradientMode);
 
 			// With colorMin set, the gradient runs bg, min, max at 0, 0.5 and 1. Otherwise it is a
 			// plain two-colour bg-to-max gradient.
