@@ -22,7 +22,7 @@ namespace DravoTec.WinForms.Internal
         private bool trackFlag;
         private int oldPos;
         private Point basePoint;
-        private ScrollBarPart hitArrows;
+        private ScrollBarPart hitPart;
         private System.Windows.Forms.Timer mouseTimer;
 
 		/// <summary>
@@ -46,13 +46,13 @@ namespace DravoTec.WinForms.Internal
         /// <param name="y">input</param>
         public bool IsHit(int x, int y)
         {
-            ScrollBarPart cont;
+            ScrollBarPart part;
             bool ret;
             ScrollBarPart[] arrows;
 
-            // hitArrows is reset on every test, so a thumb hit leaves it null and BeginTrack
+            // hitPart is reset on every test, so a thumb hit leaves it null and BeginTrack
             // treats the press as a drag.
-            hitArrows = null;
+            hitPart = null;
             if(rThumb.Contains(x, y))
                 return true;
             else
@@ -63,10 +63,10 @@ namespace DravoTec.WinForms.Internal
                 arrows = GetArrows();
                 for(int i = 0; i < arrows.Length; i++)
                 {
-                    cont = arrows[i];
-                    if(cont.HitTest(x, y))
+                    part = arrows[i];
+                    if(part.HitTest(x, y))
                     {
-                        hitArrows = cont;
+                        hitPart = part;
                         ret = true;
                         break;
                     }
@@ -120,11 +120,11 @@ namespace DravoTec.WinForms.Internal
 
         void MouseTimerTick(object sender, System.EventArgs e)
         {
-            if (null == hitArrows)
+            if (null == hitPart)
                 return;
             // Paging through the track stops once the thumb has moved under the original press
             // point, so holding the mouse does not overshoot the click.
-            if (hitArrows.InTrack && rThumb.Contains(basePoint))
+            if (hitPart.InTrack && rThumb.Contains(basePoint))
                 return;
             AddMovement();
             // Only the first repeat waits repeatDelay; every later tick runs at 100 ms.
@@ -145,7 +145,7 @@ namespace DravoTec.WinForms.Internal
 			trackFlag = true;
 			basePoint = new Point(x, y);
 
-			if(hitArrows != null)
+			if(hitPart != null)
 			{
 				// The first step is applied at once; the timer then repeats after repeatDelay, and
 				// MouseTimerTick shortens the interval to 100 ms for the following steps.
@@ -177,7 +177,7 @@ namespace DravoTec.WinForms.Internal
 
 			// Arrow and track-page presses are driven by the timer, not by mouse movement, so
 			// drags are ignored here.
-			if (hitArrows != null)
+			if (hitPart != null)
 				return;
 
 			hor = ((iFlags & Flags.Horz) != 0);
@@ -255,14 +255,14 @@ namespace DravoTec.WinForms.Internal
 		{
 			int delta;
 
-			if (null == hitArrows)
+			if (null == hitPart)
 				return;
 
 			// Top2Bottom inverts the step only for vertical parts; horizontal parts always step
 			// left = -1, right = +1.
-			delta = hitArrows.GetStepDirection(!((iFlags & Flags.Top2Bottom) == 0)); 
+			delta = hitPart.GetStepDirection(!((iFlags & Flags.Top2Bottom) == 0)); 
 			// A press on the track beside the thumb pages by iDelta instead of stepping by 1.
-			if (hitArrows.InTrack)
+			if (hitPart.InTrack)
 				delta *= iDelta;
 
 			iPos += delta;
@@ -386,7 +386,7 @@ namespace DravoTec.WinForms.Internal
             private Rectangle rArrows;
             private Rectangle rSpace;
             private PartKind _position;
-            bool tempHit;
+            bool trackHit;
             public ScrollBarPart(Rectangle boxRect, Rectangle thumbRect, PartKind position)
             {
                 _position = position;
@@ -471,14 +471,14 @@ namespace DravoTec.WinForms.Internal
             }
             public bool HitTest(int x, int y)
             {
-                // tempHit records whether the last hit was on the track rather than the arrow;
+                // trackHit records whether the last hit was on the track rather than the arrow;
                 // InTrack reports it for paging.
-                tempHit = false;
+                trackHit = false;
                 if (rArrows.Contains(x, y))
                     return true;
                 else
-                    tempHit = rSpace.Contains(x, y);
-                return tempHit;
+                    trackHit = rSpace.Contains(x, y);
+                return trackHit;
             }
             public Rectangle ArrowBounds
             {
@@ -490,7 +490,7 @@ namespace DravoTec.WinForms.Internal
             }
             public bool InTrack
             {
-                get { return tempHit;    }
+                get { return trackHit;    }
             }
         }
         #endregion
