@@ -9,9 +9,9 @@ namespace DravoTec.WinForms.Internal.Highlight
     public sealed class SeriesPointResolver : IHighlightResolver
     {
         DravoTec.WinForms.Chart chart;
-        int lower;
-        int upper;
-        int indexStart;
+        int firstSeries;
+        int pointIndex;
+        int seriesEnd;
         DravoTec.WinForms.Pane pane;
         DravoTec.WinForms.Axis axisY, axisX;
         bool inPane, inBetween, connectedMarkers;
@@ -19,21 +19,21 @@ namespace DravoTec.WinForms.Internal.Highlight
         public SeriesPointResolver(DravoTec.WinForms.Chart chart, int series, int point, bool inPane, bool inBetween, bool connectedMarkers)
         {
             this.chart = chart;
-            this.upper = point;
-            // lower == -1 marks point mode, upper == -1 marks series mode; both set means one
+            this.pointIndex = point;
+            // firstSeries == -1 marks point mode, pointIndex == -1 marks series mode; both set means one
             // point of one series. The switches in GetState and CanHighlight branch on these two
             // sentinels.
             if (series == -1)
-                lower = -1;
+                firstSeries = -1;
             else
             {
                 int seriesTo, seriesFrom;
-                // The call fills seriesFrom and seriesTo, and indexStart is their sum, so the
-                // matched series run from seriesFrom up to indexStart - 1. indexStart stays 0 when
+                // The call fills seriesFrom and seriesTo, and seriesEnd is their sum, so the
+                // matched series run from seriesFrom up to seriesEnd - 1. seriesEnd stays 0 when
                 // series is -1.
                 chart.GetSeriesGroup(series, out seriesFrom, out seriesTo);
-                this.lower = seriesFrom;
-                this.indexStart = seriesFrom + seriesTo;
+                this.firstSeries = seriesFrom;
+                this.seriesEnd = seriesFrom + seriesTo;
             }
 
             // Pane and axes are captured only in series mode (point == -1). The lookup uses
@@ -62,7 +62,7 @@ namespace DravoTec.WinForms.Internal.Highlight
         }
 
         /// <summary>
-        /// Equality compares only lower, upper and inBetween, so resolvers differing in pane,
+        /// Equality compares only firstSeries, pointIndex and inBetween, so resolvers differing in pane,
         /// inPane or connectedMarkers count as equal. GetHashCode keeps the reference hash.
         /// </summary>
         public override bool Equals(object obj)
@@ -70,9 +70,9 @@ namespace DravoTec.WinForms.Internal.Highlight
             SeriesPointResolver o = obj as SeriesPointResolver;
             if (o == null)
                 return false;
-            if (this.upper != o.upper)
+            if (this.pointIndex != o.pointIndex)
                 return false;
-            if (this.lower != o.lower)
+            if (this.firstSeries != o.firstSeries)
                 return false;
             return this.inBetween == o.inBetween;
         }
@@ -85,7 +85,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 
         /// <summary>
         /// Point match used when connected markers apply on both sides; a hovered gap between
-        /// points highlights the two points around it. Example: upper = 5 with inBetween false
+        /// points highlights the two points around it. Example: pointIndex = 5 with inBetween false
         /// matches an in-between item whose Point is 5 or 4; with inBetween true, a plain point
         /// item matches at Point 5 or 6.
         /// </summary>
@@ -99,31 +99,31 @@ namespace DravoTec.WinForms.Internal.Highlight
             // Without connected markers on both this resolver and the item, only an exact point
             // index counts.
             if (!connectedMarkers || !value.ConnectedMarkers)
-                return point == this.upper;
+                return point == this.pointIndex;
 
             if (!inBetween)
             {
                 if (!value.InBetween)
-                    return point == this.upper;
-                if (point == this.upper)
+                    return point == this.pointIndex;
+                if (point == this.pointIndex)
                     return true;
-                return point == this.upper - 1;
+                return point == this.pointIndex - 1;
             }
 
             if (value.InBetween)
-                return point == this.upper;
-            if (point == this.upper)
+                return point == this.pointIndex;
+            if (point == this.pointIndex)
                 return true;
-            return point - 1 == this.upper;
+            return point - 1 == this.pointIndex;
         }
 
         private bool SeriesEquals(SeriesPointInfo value)
         {
             if (value.Series == -2)
                 return true;
-            if (value.Series < this.lower)
+            if (value.Series < this.firstSeries)
                 return false;
-            return value.Series < this.indexStart;
+            return value.Series < this.seriesEnd;
         }
 
         /// <summary>
@@ -135,11 +135,11 @@ namespace DravoTec.WinForms.Internal.Highlight
             switch (itemType)
             {
                 case HighlightType.Series:
-                    if (this.upper != -1)
+                    if (this.pointIndex != -1)
                         return DravoTec.WinForms.HighlightState.Normal;
 
                     // Series mode: a series counts as highlighted when its index lies in the range
-                    // from lower up to, but not including, indexStart; -2 matches every series.
+                    // from firstSeries up to, but not including, seriesEnd; -2 matches every series.
                     if (SeriesEquals(info))
                         return DravoTec.WinForms.HighlightState.Highlighted;
 
@@ -156,7 +156,7 @@ namespace DravoTec.WinForms.Internal.Highlight
                     return DravoTec.WinForms.HighlightState.Normal;
 
                 case HighlightType.Point:
-                    if (lower != -1)
+                    if (firstSeries != -1)
                         return DravoTec.WinForms.HighlightState.Normal;
 
                     if (SeriesCompare(info))
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 
                 case HighlightType.SeriesPoint:
                     bool res = true;
-                    if (lower == -1)
+                    if (firstSeries == -1)
                     {
                         // With no series chosen and a pane known, items from other panes are left
                         // normal instead of being dimmed.
@@ -177,7 +177,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 
                     // Both the series and the point tests must pass for Highlighted; a missing
                     // half (-1) is not tested.
-                    if (this.upper != -1)
+                    if (this.pointIndex != -1)
                         res &= SeriesCompare(info);
                     return res ? DravoTec.WinForms.HighlightState.Highlighted : DravoTec.WinForms.HighlightState.Dimmed;
 
@@ -185,7 +185,7 @@ namespace DravoTec.WinForms.Internal.Highlight
                 case HighlightType.AxisValue:
                     // Axes react only in series mode; the series' own X and Y axes keep their
                     // normal look while other axes follow the same pane rule as series.
-                    if (upper != -1 || lower == -1)
+                    if (pointIndex != -1 || firstSeries == -1)
                         return DravoTec.WinForms.HighlightState.Normal;
 
                     AxisValue value = (AxisValue)item;
@@ -202,10 +202,10 @@ namespace DravoTec.WinForms.Internal.Highlight
                 case HighlightType.AxisSection:
                     DravoTec.WinForms.AxisSection section = ((AxisSectionTest)item).Section;
                     // A section tied to a series (index >= 0) is highlighted only for a series
-                    // starting at lower; -3 keeps it normal and any other negative value dims it.
+                    // starting at firstSeries; -3 keeps it normal and any other negative value dims it.
                     if (section.Series >= 0)
                     {
-                        if (section.Series == this.lower)
+                        if (section.Series == this.firstSeries)
                             return HighlightState.Highlighted;
                         else
                             return HighlightState.Dimmed;
@@ -223,11 +223,11 @@ namespace DravoTec.WinForms.Internal.Highlight
 
                 case HighlightType.CustomGridLine:
                     DravoTec.WinForms.CustomGridLine gridLine = (DravoTec.WinForms.CustomGridLine)item;
-                    // Same series rule as axis sections: a match on lower highlights, -3 stays
+                    // Same series rule as axis sections: a match on firstSeries highlights, -3 stays
                     // normal, any other value dims.
                     if (gridLine.Highlight.Series >= 0)
                     {
-                        if (gridLine.Highlight.Series == this.lower)
+                        if (gridLine.Highlight.Series == this.firstSeries)
                             return DravoTec.WinForms.HighlightState.Highlighted;
                         return DravoTec.WinForms.HighlightState.Dimmed;
                     }
@@ -249,44 +249,44 @@ namespace DravoTec.WinForms.Internal.Highlight
             switch (itemType)
             {
                 case HighlightType.Series:
-                    if (this.lower == -1)
+                    if (this.firstSeries == -1)
                         return Highlightable.No;
 
-                    if (this.upper != -1)
+                    if (this.pointIndex != -1)
                         return Highlightable.No;
 
                     // CanHighlight also writes the resolved series or point back into the passed
                     // SeriesPointInfo, so item must be a SeriesPointInfo for these three cases.
-                    info.Series = this.lower;
+                    info.Series = this.firstSeries;
                     return Highlightable.Yes;
 
                 case HighlightType.Point:
-                    if (this.upper == -1)
+                    if (this.pointIndex == -1)
                         return Highlightable.No;
 
-                    if (this.lower != -1)
+                    if (this.firstSeries != -1)
                         return Highlightable.No;
 
-                    info.Point = this.upper;
+                    info.Point = this.pointIndex;
                     return Highlightable.Yes;
 
                 case HighlightType.SeriesPoint:
-                    if (this.upper == -1)
+                    if (this.pointIndex == -1)
                         return Highlightable.No;
 
-                    if (this.lower == -1)
+                    if (this.firstSeries == -1)
                         return Highlightable.No;
 
-                    info.Point = this.upper;
-                    info.Series = this.lower;
+                    info.Point = this.pointIndex;
+                    info.Series = this.firstSeries;
                     return Highlightable.Yes;
 
                 case HighlightType.Axis:
-                    if (this.upper != -1)
+                    if (this.pointIndex != -1)
                         return Highlightable.No;
 
                     // Yes is combined with Unknown for an axis of a selected series.
-                    if (this.lower != -1)
+                    if (this.firstSeries != -1)
                         return Highlightable.Yes | Highlightable.Unknown;
 
                     return Highlightable.No;
@@ -304,7 +304,7 @@ namespace DravoTec.WinForms.Internal.Highlight
         {
             // The event reports a point track for the current range; the boolean passed is the
             // inverse of inBetween.
-            return new HighlightingEventArgs(new DravoTec.WinForms.PointTrackObject(chart, lower, upper, !inBetween, connectedMarkers));
+            return new HighlightingEventArgs(new DravoTec.WinForms.PointTrackObject(chart, firstSeries, pointIndex, !inBetween, connectedMarkers));
         }
 
         #endregion
