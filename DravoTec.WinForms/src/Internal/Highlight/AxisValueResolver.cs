@@ -190,23 +190,23 @@ namespace DravoTec.WinForms.Internal.Highlight
                     // dimmed, so unrelated panes look unchanged.
                     if (this.pane != null && this.pane != sa.Pane)
                         return HighlightState.Normal;
-                    Axis tempAxis;
+                    Axis seriesAxis;
                     IDataArray data;
                     // The series' own X or Y axis is picked to match the orientation of the
                     // highlighted axis, together with the matching data array.
                     if (!this.axis.IsY())
                     {
-                        tempAxis = sa.AxisX;
+                        seriesAxis = sa.AxisX;
                         data = this.chart.Data.X;
                     }
                     else
                     {
-                        tempAxis = sa.AxisY;
+                        seriesAxis = sa.AxisY;
                         data = this.chart.Data.Y;
                     }
                     // A series plotted against a different axis of the same orientation, such as a
                     // secondary Y axis, is dimmed.
-                    if (this.axis != tempAxis)
+                    if (this.axis != seriesAxis)
                         return HighlightState.Dimmed;
                     if (data.HasData == false)
                         return HighlightState.Normal;
