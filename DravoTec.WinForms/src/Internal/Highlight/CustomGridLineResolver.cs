@@ -18,11 +18,11 @@ namespace DravoTec.WinForms.Internal.Highlight
             this.gridLine = gridLine;
         }
 
-        HighlightState IHighlightResolver.GetState(HighlightType t, object item)
+        HighlightState IHighlightResolver.GetState(HighlightType itemType, object item)
         {
             // Among custom gridlines only this instance is highlighted, matched by reference;
             // every other custom gridline is dimmed regardless of pane.
-            if (t == HighlightType.CustomGridLine)
+            if (itemType == HighlightType.CustomGridLine)
             {
                 if (item == (object)this.gridLine)
                     return HighlightState.Highlighted;
@@ -30,7 +30,7 @@ namespace DravoTec.WinForms.Internal.Highlight
             }
             // Calls through the interface reach this method first; everything except custom
             // gridlines goes to the base logic, which still sees the overridden Series.
-            return GetState(t, item);
+            return GetState(itemType, item);
         }
 
         HighlightingEventArgs IHighlightResolver.GetHighlightingEventArgs()
