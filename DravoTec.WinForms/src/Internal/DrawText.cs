@@ -109,12 +109,12 @@ namespace DravoTec.WinForms.Internal
                                         }
                                     }
 
-                                    string s = xtr.GetAttribute("face");
-                                    if (s != null)
+                                    string face = xtr.GetAttribute("face");
+                                    if (face != null)
                                     {
                                         // A face change keeps the current point size and style, so
                                         // nested bold or italic still applies.
-                                        font = new Font(s, font.SizeInPoints, font.Style);
+                                        font = new Font(face, font.SizeInPoints, font.Style);
                                     }
                                 }
                                 else
@@ -531,15 +531,15 @@ namespace DravoTec.WinForms.Internal
             // bottom left
             outline[3] = new Point(boundingRectangle.Left, boundingRectangle.Bottom);
 
-            Matrix R = new Matrix();
+            Matrix rotation = new Matrix();
 
             // Translating to pt, rotating, then translating back rotates the corners about the
             // anchor point instead of the origin.
-            R.Translate(pt.X, pt.Y);
-            R.Rotate(angle);
-            R.Translate(-pt.X, -pt.Y);
-            R.TransformPoints(outline);
-            R.Dispose();
+            rotation.Translate(pt.X, pt.Y);
+            rotation.Rotate(angle);
+            rotation.Translate(-pt.X, -pt.Y);
+            rotation.TransformPoints(outline);
+            rotation.Dispose();
             return outline;
         }
 
