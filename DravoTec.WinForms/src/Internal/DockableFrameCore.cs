@@ -307,11 +307,11 @@ namespace DravoTec.WinForms.Internal {
         /// </summary>
         public virtual void Add(IDockableBar bar, bool bDesignMode) {
             AmbientUtils.SetFrameAmbient(bar, m_frameClient);
-            int nBars = GetBarPosition(bar);
-            if (nBars == -1)
+            int position = GetBarPosition(bar);
+            if (position == -1)
                 m_bars.Add(bar);
             else
-                m_bars.Insert(nBars, bar);
+                m_bars.Insert(position, bar);
             bar.AddToFrame(this);
         }
 
