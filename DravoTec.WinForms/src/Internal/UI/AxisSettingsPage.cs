@@ -313,9 +313,7 @@ internal sealed class AxisSettingsPage : AxisPageBase
                 {
                     // Time steps are typed as a TimeSpan and stored as days; "12:00" gives 0.5
                     // times ScaleUnit.
-                    TimeSpan timeSpan = TimeSpan.Parse(value);
-                    double totalDays = timeSpan.TotalDays;
-                    step = totalDays * scaleUnit;
+                    step = TimeSpan.Parse(value).TotalDays * scaleUnit;
                 }
                 else
                     step = int.Parse(value, format.Culture) * scaleUnit;
