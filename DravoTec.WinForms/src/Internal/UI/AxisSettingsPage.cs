@@ -300,12 +300,12 @@ internal sealed class AxisSettingsPage : AxisPageBase
     /// </summary>
     private void ReadScale(ref double min, ref double max, ref double step)
     {
-        string strA = ambient.GetStringFromTable("Auto");
+        string autoText = ambient.GetStringFromTable("Auto");
         double scaleUnit = axis.ScaleUnit;
         try
         {
             string value = textStep.Text;
-            if (value.Length != 0 && string.Compare(value, strA, true, format.Culture) != 0)
+            if (value.Length != 0 && string.Compare(value, autoText, true, format.Culture) != 0)
             {
                 if (!format.IsDateTime)
                     step = format.Parse(value) * scaleUnit;
@@ -327,7 +327,7 @@ internal sealed class AxisSettingsPage : AxisPageBase
         try
         {
             string value = textMin.Text;
-            if (value.Length != 0 && string.Compare(value, strA, true, format.Culture) != 0)
+            if (value.Length != 0 && string.Compare(value, autoText, true, format.Culture) != 0)
                 min = format.Parse(value) * scaleUnit;
         }
         catch (FormatException)
@@ -336,7 +336,7 @@ internal sealed class AxisSettingsPage : AxisPageBase
         try
         {
             string value = textMax.Text;
-            if (value.Length != 0 && string.Compare(value, strA, true, format.Culture) != 0)
+            if (value.Length != 0 && string.Compare(value, autoText, true, format.Culture) != 0)
                 max = format.Parse(value) * scaleUnit;
         }
         catch (FormatException)
@@ -436,9 +436,9 @@ internal sealed class AxisSettingsPage : AxisPageBase
 
     private void OnGridColorChanged(object sender, System.EventArgs e)
     {
-        int curSel = gridColorPicker.SelectedId;
+        int selectedId = gridColorPicker.SelectedId;
         // The swatches are repainted so the style and weight samples show the new color.
-        gridColor = ((curSel < 0) ? Color.FromArgb(gridColorPicker.Index) : Color.FromArgb(gridColor.A, ambient.GetPaletteColor(curSel)));
+        gridColor = ((selectedId < 0) ? Color.FromArgb(gridColorPicker.Index) : Color.FromArgb(gridColor.A, ambient.GetPaletteColor(selectedId)));
         comboGridWeight.Invalidate();
         comboGridStyle.Invalidate();
     }
