@@ -120,10 +120,10 @@ namespace DravoTec.WinForms.Internal {
 			string szPal;
 			// The text after the last '.' selects a sub-palette by name; without a '.' the first
 			// sub-palette is used.
-			int nIndexColons=sPal.LastIndexOf('.');
-			if(nIndexColons!=-1) {
-				szPal=sPal.Substring(0, nIndexColons);
-				szColors=sPal.Substring(nIndexColons+1);
+			int lastDot=sPal.LastIndexOf('.');
+			if(lastDot!=-1) {
+				szPal=sPal.Substring(0, lastDot);
+				szColors=sPal.Substring(lastDot+1);
 			} else {
 				szColors=null;
 				szPal=sPal;
