@@ -133,17 +133,17 @@ namespace DravoTec.WinForms.Internal {
 		/// </summary>
 		public void Serialize (string tagName, bool saving, IPersistBase pers)
 		{
-			string str = culture == null ? null : culture.Name;
+			string name = culture == null ? null : culture.Name;
 			if (saving) {
-				pers.Serialize (tagName, ref str);
+				pers.Serialize (tagName, ref name);
 			}
 			else {
-				pers.Serialize (tagName, ref str);
-				if (str == null) {
+				pers.Serialize (tagName, ref name);
+				if (name == null) {
 					culture = null;
 				}
 				else {
-					culture = new System.Globalization.CultureInfo (str);
+					culture = new System.Globalization.CultureInfo (name);
 				}
 			}
 		}
@@ -321,8 +321,8 @@ namespace DravoTec.WinForms.Internal {
 			PrepareItemBeforeAdding (item, -1);
 			arrayList.Insert (index, item);
 			if (supportPosition) {
-				for (int num = index; num < arrayList.Count; num++) {
-					SetIndex (arrayList [num], num);
+				for (int i = index; i < arrayList.Count; i++) {
+					SetIndex (arrayList [i], i);
 				}
 				SetIndex (item, index);
 			}
@@ -339,8 +339,8 @@ namespace DravoTec.WinForms.Internal {
 			// Sorting renumbers the items but triggers no redraw.
 			arrayList.Sort (comparer);
 			if (supportPosition) {
-				for (int num = 0; num < arrayList.Count; num++) {
-					SetIndex (arrayList [num], num);
+				for (int i = 0; i < arrayList.Count; i++) {
+					SetIndex (arrayList [i], i);
 				}
 			}
 		}
@@ -366,8 +366,8 @@ namespace DravoTec.WinForms.Internal {
 		{
 			arrayList.RemoveAt (index);
 			if (supportPosition) {
-				for (int num = index; num < arrayList.Count; num++) {
-					SetIndex (arrayList [num], num);
+				for (int i = index; i < arrayList.Count; i++) {
+					SetIndex (arrayList [i], i);
 				}
 			}
 			Repaint (repaintFlags);
