@@ -294,10 +294,10 @@ namespace DravoTec.WinForms.Internal
         }
       if (destinationType == typeof(string))
         {
-        Color[] arr = value as Color[];
+        Color[] colors = value as Color[];
         StringBuilder sb = new StringBuilder();
-        if (arr != null)
-          foreach (Color color in arr)
+        if (colors != null)
+          foreach (Color color in colors)
             sb.AppendFormat("#{0:X2}{1:X2}{2:X2},", color.R, color.G, color.B);
         if (sb.Length > 0)
           sb.Length -= 1; //remove last comma
@@ -318,15 +318,15 @@ namespace DravoTec.WinForms.Internal
         {
         // Each comma-separated item is parsed separately, so the number of colors equals the
         // number of commas plus one. An empty string yields a single item.
-        string[] str = strValue.Split(',');
-        Color[] arr = new Color[str.Length];
+        string[] items = strValue.Split(',');
+        Color[] colors = new Color[items.Length];
         int i = 0;
-        foreach (string s in str)
+        foreach (string s in items)
           {
-          arr[i] = DrawingHelpers.ParseColor(s);
+          colors[i] = DrawingHelpers.ParseColor(s);
           i++;
           }
-        return arr;
+        return colors;
         }
       return base.ConvertFrom(context, culture, value);
       }

@@ -47,7 +47,7 @@ namespace DravoTec.WinForms.Internal
         public bool IsHit(int x, int y)
         {
             ScrollBarPart part;
-            bool ret;
+            bool hit;
             ScrollBarPart[] arrows;
 
             // hitPart is reset on every test, so a thumb hit leaves it null and BeginTrack
@@ -57,7 +57,7 @@ namespace DravoTec.WinForms.Internal
                 return true;
             else
             {
-                ret = false;
+                hit = false;
                 // The parts are rebuilt from the current rBox and rThumb, so hit testing reflects
                 // the thumb as it was last painted.
                 arrows = GetArrows();
@@ -67,11 +67,11 @@ namespace DravoTec.WinForms.Internal
                     if(part.HitTest(x, y))
                     {
                         hitPart = part;
-                        ret = true;
+                        hit = true;
                         break;
                     }
                 }
-                return ret;
+                return hit;
             }
         }
 
@@ -539,20 +539,20 @@ namespace DravoTec.WinForms.Internal
 		}
         private ScrollBarPart[] GetArrows()
         {
-            ScrollBarPart[] retVal;
+            ScrollBarPart[] parts;
             if((iFlags & Flags.Horz) == 0)
             {
-                retVal = new ScrollBarPart[2];
-                retVal[0] = new ScrollBarPart(rBox, rThumb, PartKind.Up);
-                retVal[1] = new ScrollBarPart(rBox, rThumb, PartKind.Down);
+                parts = new ScrollBarPart[2];
+                parts[0] = new ScrollBarPart(rBox, rThumb, PartKind.Up);
+                parts[1] = new ScrollBarPart(rBox, rThumb, PartKind.Down);
             }
             else
             {
-                retVal = new ScrollBarPart[2];
-                retVal[0] = new ScrollBarPart(rBox, rThumb, PartKind.Left);
-                retVal[1] = new ScrollBarPart(rBox, rThumb, PartKind.Right);
+                parts = new ScrollBarPart[2];
+                parts[0] = new ScrollBarPart(rBox, rThumb, PartKind.Left);
+                parts[1] = new ScrollBarPart(rBox, rThumb, PartKind.Right);
             }
-            return retVal;
+            return parts;
         }
         private enum PartKind
         {
