@@ -1053,7 +1053,7 @@ namespace DravoTec.WinForms
             contextMenuHost.Visible = true;
         }
 
-        AxisPageBase[] IPropertyPageProvider.a(ControlFactory factory)
+        AxisPageBase[] IPropertyPageProvider.CreatePages(ControlFactory factory)
         {
             AxisPageBase[] pages = new AxisPageBase[3];
             chart.EnsureStringsResources();

@@ -5,6 +5,6 @@ namespace DravoTec.WinForms.Internal
 {
 	internal interface IPropertyPageProvider
 	{
-		AxisPageBase[] a(ControlFactory factory);
+		AxisPageBase[] CreatePages(ControlFactory factory);
 	}
 }

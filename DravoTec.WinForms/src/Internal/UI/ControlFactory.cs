@@ -146,7 +146,7 @@ namespace DravoTec.WinForms.Internal.UI
 				ApplyFormResources(loader, form);
 				TabControl tabs = new TabControl();
 				tabs.Dock = DockStyle.Fill;
-				AxisPageBase[] pages = provider.a(factory);
+				AxisPageBase[] pages = provider.CreatePages(factory);
 				foreach (AxisPageBase page in pages)
 				{
 					page.Bind(chart, context, factory);
