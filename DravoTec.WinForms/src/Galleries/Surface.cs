@@ -391,27 +391,27 @@ namespace DravoTec.WinForms.Galleries
 			return false;
 		}
 		
-		void ILegendItemCollection.BeforeLoop(PaintMarkBase pm, bool bFront, bool bItemLabels, ref bool bReverse)
+		void ILegendItemCollection.BeforeLoop(PaintMarkBase pm, bool reverse, bool visibleOnly, ref bool extra)
 		{
 			int seriesCount = ((ILegendItemCollection)this).CountVisible();
-			// Items are produced from the highest range down unless bFront swaps the order.
-			bReverse = true;
+			// Items are produced from the highest range down unless reverse swaps the order.
+			extra = true;
 
 			pm.m_firstSeries = seriesCount - 1;
 			pm.m_lastSeries = 0;
 
-			if (bFront)
+			if (reverse)
 				DrawingHelpers.SwapInts(ref pm.m_firstSeries, ref pm.m_lastSeries);
 
 			// setup loop parameters
-			pm.m_seriesSign = (bFront? 1:-1);
+			pm.m_seriesSign = (reverse? 1:-1);
 			// Starts one before the first item because NextItem advances before producing each
 			// entry.
 			pm.m_currentSeries = pm.m_firstSeries - pm.m_seriesSign;
 
 			pm.SelectSeries(0);
 
-			if (bFront)
+			if (reverse)
 			{
 				SetupColors(pm.m_attributesThis.color, pm.m_attributesThis.alternateColor, seriesCount);
 				return;
