@@ -5,14 +5,14 @@ namespace DravoTec.WinForms.Adornments
 	[Flags]
 	public enum BorderSection
 	{
-		g = 1,
-		c = 2,
-		a7 = 4,
-		a8 = 8,
-		a9 = 0x10,
-		ba = 0x20,
-		a = 0x40,
-		e = 0x80,
+		Right = 1,
+		Bottom = 2,
+		TopLeft = 4,
+		TopRight = 8,
+		BottomLeft = 0x10,
+		BottomRight = 0x20,
+		Top = 0x40,
+		Left = 0x80,
 		aq = 0x100,
 		al = 0x200,
 		an = 0x400,

@@ -11,8 +11,8 @@ namespace DravoTec.WinForms.Adornments
 	{
 		internal static readonly BorderSection[] Sections =
 		{
-			BorderSection.a7, BorderSection.a8, BorderSection.a9, BorderSection.ba,
-			BorderSection.a, BorderSection.b, BorderSection.c, BorderSection.e, BorderSection.g,
+			BorderSection.TopLeft, BorderSection.TopRight, BorderSection.BottomLeft, BorderSection.BottomRight,
+			BorderSection.Top, BorderSection.b, BorderSection.Bottom, BorderSection.Left, BorderSection.Right,
 			BorderSection.al, BorderSection.an, BorderSection.ao, BorderSection.ap, BorderSection.aq, BorderSection.@as,
 		};
 

@@ -178,10 +178,10 @@ namespace DravoTec.WinForms.Adornments
 
 			// For right or bottom corners the anchor is the outer point, so the corner image is
 			// shifted back by its own size to end exactly at that point.
-			if ((section & BorderSection.g) != 0)
+			if ((section & BorderSection.Right) != 0)
 				ptPt.X -= rcSrc.Width;
 
-			if ((section & BorderSection.c) != 0)
+			if ((section & BorderSection.Bottom) != 0)
 				ptPt.Y -= rcSrc.Height;
 
 			System.Drawing.Rectangle rcDest = new System.Drawing.Rectangle(ptPt, rcSrc.Size);
@@ -196,10 +196,10 @@ namespace DravoTec.WinForms.Adornments
 			ImageAttributes ClrAttr = BorderRenderer.CreateColorMap(pi.adornmentInfo.clrExternal);
 			IGraphicsEx gx = pi.gx;
 
-			DrawCorner(gx, BorderSection.a7, new Point(0, 0), ClrAttr);
-			DrawCorner(gx, BorderSection.a8, new Point(r.Right, 0), ClrAttr);
-			DrawCorner(gx, BorderSection.a9, new Point(0, r.Bottom), ClrAttr);
-			DrawCorner(gx, BorderSection.ba, new Point(r.Right, r.Bottom), ClrAttr);
+			DrawCorner(gx, BorderSection.TopLeft, new Point(0, 0), ClrAttr);
+			DrawCorner(gx, BorderSection.TopRight, new Point(r.Right, 0), ClrAttr);
+			DrawCorner(gx, BorderSection.BottomLeft, new Point(0, r.Bottom), ClrAttr);
+			DrawCorner(gx, BorderSection.BottomRight, new Point(r.Right, r.Bottom), ClrAttr);
 
 			ClrAttr.Dispose();
 		} //PaintCorners
@@ -211,10 +211,10 @@ namespace DravoTec.WinForms.Adornments
 			if (base.ShrinkContentRect(ref rcObj, bInside, painter))
 				return true;
 
-			System.Drawing.Size szT = this.GetCornerSize(BorderSection.a);
-			System.Drawing.Size szB = this.GetCornerSize(BorderSection.c);
-			System.Drawing.Size szL = this.GetCornerSize(BorderSection.e);
-			System.Drawing.Size szR = this.GetCornerSize(BorderSection.g);
+			System.Drawing.Size szT = this.GetCornerSize(BorderSection.Top);
+			System.Drawing.Size szB = this.GetCornerSize(BorderSection.Bottom);
+			System.Drawing.Size szL = this.GetCornerSize(BorderSection.Left);
+			System.Drawing.Size szR = this.GetCornerSize(BorderSection.Right);
 
 			// The content rectangle loses the top and bottom thickness vertically and the left and
 			// right thickness horizontally; a 20-pixel top and 5-pixel bottom take 25 off the
@@ -247,17 +247,17 @@ namespace DravoTec.WinForms.Adornments
 
 			if ((int)section > 512)
 			{
-				if (section == BorderSection.c)
+				if (section == BorderSection.Bottom)
 				{
 					firstSection = BorderSection.aq;
 					secondSection = BorderSection.@as;
 				}
-				else if (section == BorderSection.e)
+				else if (section == BorderSection.Left)
 				{
 					firstSection = BorderSection.al;
 					secondSection = BorderSection.aq;
 				}
-				else if (section == BorderSection.g)
+				else if (section == BorderSection.Right)
 				{
 					firstSection = BorderSection.an;
 					secondSection = BorderSection.@as;
@@ -267,7 +267,7 @@ namespace DravoTec.WinForms.Adornments
 			}
 			else
 			{
-				if (section == BorderSection.a)
+				if (section == BorderSection.Top)
 				{
 					firstSection = BorderSection.al;
 					secondSection = BorderSection.an;
