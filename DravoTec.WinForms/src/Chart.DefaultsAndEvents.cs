@@ -150,16 +150,16 @@ namespace DravoTec.WinForms
         {
             // The stored flag is inverted: a set bit means validation is off.
             get => 
-                ((this.stateFlags & ChartStateFlags.r) == 0);
+                ((this.stateFlags & ChartStateFlags.SkipSeriesGalleryValidation) == 0);
             set
             {
                 if (value)
                 {
-                    this.stateFlags &= ~ChartStateFlags.r;
+                    this.stateFlags &= ~ChartStateFlags.SkipSeriesGalleryValidation;
                 }
                 else
                 {
-                    this.stateFlags |= ChartStateFlags.r;
+                    this.stateFlags |= ChartStateFlags.SkipSeriesGalleryValidation;
                 }
             }
         }
@@ -272,7 +272,7 @@ namespace DravoTec.WinForms
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public bool ShouldSerializeSeries() => 
-            (this.HasSeriesAttributes && ((this.InternalFlag & ChartStateFlags.q) == 0));
+            (this.HasSeriesAttributes && ((this.InternalFlag & ChartStateFlags.SkipSeriesSerialization) == 0));
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public bool ShouldSerializePoint()

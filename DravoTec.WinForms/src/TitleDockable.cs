@@ -56,14 +56,14 @@ namespace DravoTec.WinForms
                 // PlotAreaOnly is kept as a bit in Flags rather than a separate field, so it can
                 // be matched with FindByDockAndFlags.
                 if (value)
-                    Flags |= TitleFlags.a;
+                    Flags |= TitleFlags.PlotAreaOnly;
                 else
-                    Flags &= ~TitleFlags.a;
+                    Flags &= ~TitleFlags.PlotAreaOnly;
                 Repaint();
             }
             get
             {
-                return (Flags & TitleFlags.a) != 0;
+                return (Flags & TitleFlags.PlotAreaOnly) != 0;
             }
         }
     }

@@ -9,7 +9,7 @@ namespace DravoTec.WinForms
 		Bordered = 2,
 		Filled = 4,
 		Selected2 = 8,
-		a = 0x10,
+		PlotAreaOnly = 0x10,
 		ObjectInvalid = 0x20,
 		ShowPending = 0x40,
 	}
