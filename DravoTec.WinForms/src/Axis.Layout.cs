@@ -21,7 +21,7 @@ namespace DravoTec.WinForms
             if ( labelAngle != 0 )
             {
                 bool bAxisHorz = IsHorizontal( si );
-                RotateSize( bAxisHorz, ref szLabel, (int)labelAngle );
+                RotateSize( bAxisHorz, ref szLabel, labelAngle );
             }
             return label;
         }
@@ -203,7 +203,7 @@ namespace DravoTec.WinForms
                 size.Height = pixels;
                 size.Width = szLabel.Width;
             }
-            RotateSize( bHorz, ref size, (int)labelAngle );
+            RotateSize( bHorz, ref size, labelAngle );
             return size;
         }
         #endregion private Size ComputeLabelSize( double step, bool useStep, bool bHorz, bool doubled, Size szLabel )

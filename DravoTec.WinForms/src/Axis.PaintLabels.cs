@@ -302,9 +302,9 @@ namespace DravoTec.WinForms
 				// points the other way, so the arguments are swapped to keep the text from turning
 				// upside down.
 				if (painter.m_engine3D.AngleY >= 270 || painter.m_engine3D.AngleY <= 90)
-					angle += (int) (GeometryUtils.ToDegrees (System.Math.Atan2 ((double) center.y - (double) right.y, (double) right.x - (double) center.x)) * 10d);
+					angle += (int) (GeometryUtils.ToDegrees (System.Math.Atan2 ((double) center.y - right.y, (double) right.x - center.x)) * 10d);
 				else
-					angle += (int) (GeometryUtils.ToDegrees (System.Math.Atan2 ((double) right.y - (double) center.y, (double) center.x - (double) right.x)) * 10d);
+					angle += (int) (GeometryUtils.ToDegrees (System.Math.Atan2 ((double) right.y - center.y, (double) center.x - right.x)) * 10d);
 			}
 			else if (painter.m_rotatedView)
 			{

@@ -79,7 +79,7 @@ namespace DravoTec.WinForms
 			persist.Serialize("LabelValue", ref labelValueStep, 1d);
 			persist.Serialize("FirstLabel", ref firstLabelValue, 0);
 			persist.Serialize("Separation", ref labelGap, 0);
-			persist.Serialize("LabelAngle", ref labelAngle, (short) 0);
+			persist.Serialize("LabelAngle", ref labelAngle, 0);
 			persist.Serialize("AutoScroll", ref autoScrollExtent, 0d);
 			position = (AxisPosition) persist.Serialize("Position", position, AxisPosition.Near);
 			ambientFont.Serialize("Font", saving, persist);

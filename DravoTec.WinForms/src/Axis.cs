@@ -83,7 +83,7 @@ namespace DravoTec.WinForms {
 		}
 		void UpdateScrollBar(ScaleInfoBase scaleInfo, int length) {
 			if (this.scrollBar == null)
-				this.scrollBar = new EmbeddedScrollBar((IScrollBarContainer)this);
+				this.scrollBar = new EmbeddedScrollBar(this);
 			EmbeddedScrollBar.Flags flags = EmbeddedScrollBar.Flags.DrawBox;
 			if (IsHorizontal(scaleInfo))
 				flags |= EmbeddedScrollBar.Flags.Horz;
@@ -135,11 +135,11 @@ namespace DravoTec.WinForms {
 				else
 					layout = new Rectangle(axisPos + 1, rect.Y, 8, rect.Height);
 			}
-			Color backColor = ((IAmbientDisplay)Ambient).GetElementColor(ElementColor.ScrollBar);
+			Color backColor = Ambient.GetElementColor(ElementColor.ScrollBar);
 			// A fully transparent scroll bar color falls back to the chart background.
 			if (backColor.A == 0)
-				backColor = ((IAmbientDisplay)Ambient).GetElementColor(ElementColor.Background);
-			Color trackColor = this.axisLine != null ? this.axisLine.Color : ((IAmbientDisplay)Ambient).GetElementColor(ElementColor.ScrollTrack);
+				backColor = Ambient.GetElementColor(ElementColor.Background);
+			Color trackColor = this.axisLine != null ? this.axisLine.Color : Ambient.GetElementColor(ElementColor.ScrollTrack);
 			this.scrollBar.Paint(painter.m_gx, backColor, trackColor, ref layout);
 		}
 		Size MeasureLabels(IGraphicsEx g, Font font, ValueFormat format) {
@@ -249,7 +249,7 @@ namespace DravoTec.WinForms {
 			command.Enabled = this.title == null || !this.title.RichText;
 			Ambient.GetCommand(CommandId.AxisGrid).Checked = this.Grids.Major.Visible;
 			Ambient.GetCommand(CommandId.Axis2Levels).Checked = this.HasStyle(AxisStyles.Show2Levels);
-			Ambient.GetCommand(CommandId.AxisVertical).Checked = this.labelAngle == (short)90;
+			Ambient.GetCommand(CommandId.AxisVertical).Checked = this.labelAngle == 90;
 			Ambient.GetCommand(CommandId.AxisInterlaced).Checked = this.Grids.Interlaced;
 			command = Ambient.GetCommand(CommandId.ContextMenuAxis);
 			// The compact submenu item is shown only for a primary X axis with date values.
@@ -296,7 +296,7 @@ namespace DravoTec.WinForms {
 					this.Staggered = !this.Staggered;
 					break;
 				case CommandId.AxisVertical:
-					this.LabelAngle = (short)(((int)this.LabelAngle != 0) ? 0 : 90);
+					this.LabelAngle = (short)((this.LabelAngle != 0) ? 0 : 90);
 					break;
 				case CommandId.EditTitle:
 					dirty = false;
@@ -306,7 +306,7 @@ namespace DravoTec.WinForms {
 					this.Visible = !this.Visible;
 					break;
 				case CommandId.AxisShowLabels:
-					if((this.Style & AxisStyles.HideText) != (AxisStyles)0)
+					if((this.Style & AxisStyles.HideText) != 0)
 						this.Style &= ~AxisStyles.HideText;
 					else
 						this.Style |= AxisStyles.HideText;

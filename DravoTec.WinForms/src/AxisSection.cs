@@ -84,7 +84,7 @@ namespace DravoTec.WinForms
 		[NotifyParentProperty(true)]
 		public Color BackColor
 		{
-			get { return backColor.IsFromAmbient ? Color.Empty : backColor.Get(Ambient as IAmbientDisplay); }
+			get { return backColor.IsFromAmbient ? Color.Empty : backColor.Get(Ambient); }
 			set
 			{
 				backColor.Set(value);
@@ -158,7 +158,7 @@ namespace DravoTec.WinForms
 
 		object IUIObject.GetValue(UIValue key)
 		{
-			return key == UIValue.BackColor ? (object) BackColor : null;
+			return key == UIValue.BackColor ? BackColor : null;
 		}
 
 		bool IUIObject.MouseTrack(int x, int y)

@@ -62,7 +62,7 @@ namespace DravoTec.WinForms
 		[NotifyParentProperty(true)]
 		public Color TextColor
 		{
-			get { return textColor.Get(ambient as IAmbientDisplay); }
+			get { return textColor.Get(ambient); }
 			set
 			{
 				textColor.Set(value);

@@ -261,7 +261,7 @@ namespace DravoTec.WinForms
 			// for the point index.
 			int series = (int)hit.GetValue(SeriesUIValue);
 			int pointIndex = (int)hit.GetValue(PointUIValue);
-			return BuildLabelText(url, ((Internal.IHitTestElement)hit).HitType, series, pointIndex, Internal.GetInfoStringFlag.Url, null);
+			return BuildLabelText(url, hit.HitType, series, pointIndex, Internal.GetInfoStringFlag.Url, null);
 		}
 
 		//! ------------------------------------------------------------------------

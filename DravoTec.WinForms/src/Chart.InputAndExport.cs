@@ -103,7 +103,7 @@ namespace DravoTec.WinForms
 			case LayoutClientState.PreLayoutPaint:
 				Invalidate(RepaintSize);
 				// The Print flag of the layout decides whether this paint is for printing.
-				PaintChart(args.m_gx, (args.m_flags & LayoutFlag.Print) != (LayoutFlag)0, ref args.m_rect);
+				PaintChart(args.m_gx, (args.m_flags & LayoutFlag.Print) != 0, ref args.m_rect);
 				break;
 			case LayoutClientState.LayoutPaint:
 				Invalidate(RepaintSize);
@@ -203,7 +203,7 @@ namespace DravoTec.WinForms
 			// While highlighting, keys drive the highlight and never scroll.
 			if (highlightAttributes.IsHighlighting)
 			{
-				highlightAttributes.HandleHighlightKey(true, e, (IHighlightSource)chartStateTracker);
+				highlightAttributes.HandleHighlightKey(true, e, chartStateTracker);
 				return;
 			}
 			switch (e.KeyCode)
@@ -264,7 +264,7 @@ namespace DravoTec.WinForms
 			base.OnKeyUp(e);
 			if (highlightAttributes.IsHighlighting)
 			{
-				highlightAttributes.HandleHighlightKey(false, e, (IHighlightSource)chartStateTracker);
+				highlightAttributes.HandleHighlightKey(false, e, chartStateTracker);
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace DravoTec.WinForms
 
 		void InitializeCollections()
 		{
-			series = new SeriesAttributesCollection((IAmbient) this);
+			series = new SeriesAttributesCollection(this);
 			extensions = null;
 		}
 

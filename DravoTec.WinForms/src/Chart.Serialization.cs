@@ -173,7 +173,7 @@ namespace DravoTec.WinForms
 					throw new FormatException(GetStringOverride("InvalidFile"));
 
 				persist.Serialize("CodePage", ref codePage, 0);
-				contents = (FileContents)persist.Serialize((string)null, contents, contents);
+				contents = (FileContents)persist.Serialize(null, contents, contents);
 				if (!writing)
 					persist.FileContents = (int)contents;
 
@@ -272,7 +272,7 @@ namespace DravoTec.WinForms
 				// the data loaded above so series attributes line up with the values.
 				if (!writing && series == null && persist.CanSerialize("series"))
 				{
-					series = new SeriesAttributesCollection((IAmbient)this);
+					series = new SeriesAttributesCollection(this);
 					series.SyncWithData(data);
 				}
 				series = (SeriesAttributesCollection)persist.Serialize("Series", series, "SeriesAttributesCollection", CollectionObjectFlags);
@@ -290,7 +290,7 @@ namespace DravoTec.WinForms
 				else
 				{
 					if (!writing && pointAttributes == null && persist.CanSerialize("Points"))
-						pointAttributes = new PointAttributesCollection((IAmbient)this);
+						pointAttributes = new PointAttributesCollection(this);
 					pointAttributes = (PointAttributesCollection)persist.Serialize("Points", pointAttributes, "PointAttributesCollection", CollectionObjectFlags);
 				}
 			}
@@ -316,7 +316,7 @@ namespace DravoTec.WinForms
 			if ((contents & FileContents.Internet) != 0)
 				SerializeInternet(persist, writing);
 
-			((IDisposable)persist).Dispose();
+			persist.Dispose();
 			completed = true;
 			}
 			finally

@@ -64,7 +64,7 @@ namespace DravoTec.WinForms
 			get
 			{
 				if (pointAttributes == null)
-					pointAttributes = new PointAttributesCollection((IAmbient) this);
+					pointAttributes = new PointAttributesCollection(this);
 				return pointAttributes;
 			}
 		}
@@ -191,7 +191,7 @@ namespace DravoTec.WinForms
 			get
 			{
 				if (conditionalAttributes == null)
-					conditionalAttributes = new ConditionalAttributesCollection((IAmbient) this, Points);
+					conditionalAttributes = new ConditionalAttributesCollection(this, Points);
 				return conditionalAttributes;
 			}
 		}

@@ -202,7 +202,7 @@ namespace DravoTec.WinForms
 			scaleInfo = new PlotScaleInfo(this);
 			defaultFileContents = FileContents.Default;
 			fileContentsMask = FileContents.Template;
-			panes = new PaneCollection((IAmbient)this);
+			panes = new PaneCollection(this);
 			axesX = new AxisXCollection(this);
 			globalAttributes = new GlobalAttributes(this);
 			globalAttributes.ActivateGalleryType(DravoTec.WinForms.Gallery.Lines, 1, null, null, true);
@@ -255,7 +255,7 @@ namespace DravoTec.WinForms
 
 			if (adornment != null)
 			{
-				((IDisposable)adornment).Dispose();
+				adornment.Dispose();
 				adornment = null;
 			}
 
@@ -510,7 +510,7 @@ namespace DravoTec.WinForms
 			scaleInfo.PaintScale(gx, printing, ref rc, 0);
 
 			if (dispose)
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 		}
 
 		void RepaintAll()

@@ -337,7 +337,7 @@ namespace DravoTec.WinForms
 
 				if (cea.nID <= 30207)
 				{
-					cuiea = new CommandUIEventArgs(cea.nID, cea.nID2, (DravoTec.WinForms.Internal.IHitTestElement)cea.uiObject);
+					cuiea = new CommandUIEventArgs(cea.nID, cea.nID2, cea.uiObject);
 
 					if (cea.nID < 29440)
 					{
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms
 			IUIObject uiObject = cea.uiObject;
 
 			if (uiObject != null)
-				hit = ((DravoTec.WinForms.Internal.IHitTestElement)uiObject).HitType;
+				hit = uiObject.HitType;
 			else
 				hit = HitType.Undefined;
 

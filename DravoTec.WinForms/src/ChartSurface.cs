@@ -349,7 +349,7 @@ namespace DravoTec.WinForms
             if (chart.ShouldSerializeExtensions())
             {
                 ExtensionCollection extensions = chart.Extensions;
-                if (extensions.Dispatch(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseDown, e))
+                if (extensions.Dispatch(ExtensionId.Mouse, IMouseXMethod.MouseDown, e))
                 {
                     return;
                 }
@@ -408,7 +408,7 @@ namespace DravoTec.WinForms
             if (chart.ShouldSerializeExtensions())
             {
                 ExtensionCollection extensions = chart.Extensions;
-                if (extensions.Dispatch(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseUp, e))
+                if (extensions.Dispatch(ExtensionId.Mouse, IMouseXMethod.MouseUp, e))
                 {
                     return;
                 }
@@ -454,14 +454,14 @@ namespace DravoTec.WinForms
             if (chart.ShouldSerializeExtensions())
             {
                 ExtensionCollection extensions = chart.Extensions;
-                if (extensions.Dispatch(ExtensionId.Mouse, (Enum) IMouseXMethod.MouseMove, e))
+                if (extensions.Dispatch(ExtensionId.Mouse, IMouseXMethod.MouseMove, e))
                 {
                     extensionHandled = true;
                     return;
                 }
             }
             extensionHandled = false;
-            var args = new HitTestEventArgs(e, this, (IHitTestElement) tracker);
+            var args = new HitTestEventArgs(e, this, tracker);
             chart.OnMouseMove(args);
             if (args.Handled)
             {
@@ -517,7 +517,7 @@ namespace DravoTec.WinForms
                 chart.AttachHyperlink(link);
                 return;
             }
-            chart.AttachHyperlink((ILink) null);
+            chart.AttachHyperlink(null);
             RestoreCursor();
         }
 
