@@ -82,7 +82,7 @@ namespace DravoTec.WinForms
 				offsetY = random.Next(host.Height / 2);
 			}
 			fillColor = DrawingHelpers.ColorWithAlpha(170, ambient.GetDefaultSeriesColor(colorIndex));
-			textColor = ((IAmbientDisplay)ambient).GetElementColor(ElementColor.GridLines);
+			textColor = ambient.GetElementColor(ElementColor.GridLines);
 			fontSize = nameIndex == 0 ? 10 : 14;
 			text = names[nameIndex];
 			nameIndex = (nameIndex + 1) % names.Length;
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms
 			}
 
 			using(Brush textBrush = new SolidBrush(textColor))
-			using(Font font = new Font("Arial", (float) fontSize, FontStyle.Bold))
+			using(Font font = new Font("Arial", fontSize, FontStyle.Bold))
 			{
 				StringFormat format = new StringFormat();
 				format.LineAlignment  = StringAlignment.Center;

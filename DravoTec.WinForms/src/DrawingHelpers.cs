@@ -321,8 +321,8 @@ namespace DravoTec.WinForms
 			int red = color.R + 1;
 			int green = color.G + 1;
 			int blue = color.B + 1;
-			shadow = DrawingHelpers.MakeColor((int) color.A, red * 7 / 8, green * 7 / 8, blue * 7 / 8);
-			darkShadow = DrawingHelpers.MakeColor((int) color.A, red * 6 / 8, green * 6 / 8, blue * 6 / 8);
+			shadow = DrawingHelpers.MakeColor(color.A, red * 7 / 8, green * 7 / 8, blue * 7 / 8);
+			darkShadow = DrawingHelpers.MakeColor(color.A, red * 6 / 8, green * 6 / 8, blue * 6 / 8);
 		}
 
 		internal static void GetHighlightColors(Color color, out Color highlight, out Color lightHighlight)
@@ -332,8 +332,8 @@ namespace DravoTec.WinForms
 			int blue = color.B;
 			// Channels scale by 9/8 and 10/8, capped at 255. For example, 200 becomes 225 and 250,
 			// and 240 becomes 255 for both. Black stays black because 0 scales to 0.
-			highlight = DrawingHelpers.MakeColor((int) color.A, Math.Min(255, 9 * red / 8), Math.Min(255, 9 * green / 8), Math.Min(255, 9 * blue / 8));
-			lightHighlight = DrawingHelpers.MakeColor((int) color.A, Math.Min(255, 10 * red / 8), Math.Min(255, 10 * green / 8), Math.Min(255, 10 * blue / 8));
+			highlight = DrawingHelpers.MakeColor(color.A, Math.Min(255, 9 * red / 8), Math.Min(255, 9 * green / 8), Math.Min(255, 9 * blue / 8));
+			lightHighlight = DrawingHelpers.MakeColor(color.A, Math.Min(255, 10 * red / 8), Math.Min(255, 10 * green / 8), Math.Min(255, 10 * blue / 8));
 		}
 
 		internal static void GetBorderColors(Color color, out Color shadow, out Color darkShadow, out Color highlight, out Color lightHighlight)

@@ -34,17 +34,17 @@ namespace DravoTec.WinForms
 			{
 				return x == 0 ? radiusY - Math.Abs(y) : radiusX - Math.Abs(x);
 			}
-			double ratio = (double)y / (double)x;
+			double ratio = (double)y / x;
 			double angle = Math.Atan(ratio);
 			double sin = Math.Sin(angle);
 			double cos = Math.Cos(angle);
-			double radiusXSquared = (double)radiusX * (double)radiusX;
-			double radiusYSquared = (double)radiusY * (double)radiusY;
+			double radiusXSquared = (double)radiusX * radiusX;
+			double radiusYSquared = (double)radiusY * radiusY;
 			// Polar radius of an ellipse at this angle, r = a*b / sqrt(a²sin² + b²cos²). With a=4,
 			// b=2 at 45°, r = 8/sqrt(10) ≈ 2.53. Atan folds the angle into (-90°, 90°), which
 			// changes neither sin² nor cos².
 			double boundary = Math.Sqrt(radiusXSquared * radiusYSquared / (radiusXSquared * sin * sin + radiusYSquared * cos * cos));
-			double distance = Math.Sqrt((double)(x * x + y * y));
+			double distance = Math.Sqrt(x * x + y * y);
 			return boundary - distance;
 		}
 		public static bool TryMoveRectangleClear(ref Rectangle rect, ref Rectangle ellipse, double angle)
@@ -222,7 +222,7 @@ namespace DravoTec.WinForms
 		}
 		public static double PointDistance(Point first, Point second)
 		{
-			return Math.Sqrt((double)((first.X - second.X) * (first.X - second.X) + (first.Y - second.Y) * (first.Y - second.Y)));
+			return Math.Sqrt((first.X - second.X) * (first.X - second.X) + (first.Y - second.Y) * (first.Y - second.Y));
 		}
 		public static double DistanceToSegment(Point point, Point start, Point end)
 		{

@@ -71,7 +71,7 @@ namespace DravoTec.WinForms
 			if (!color.IsEmpty)
 				return color;
 			if (host != null && host.FrameAmbient is IAmbientDisplay)
-				return ((IAmbientDisplay) host.FrameAmbient).GetElementColor(ElementColor.Frame);
+				return host.FrameAmbient.GetElementColor(ElementColor.Frame);
 			return external.IsEmpty ? SystemColors.ControlDark : external;
 		}
 

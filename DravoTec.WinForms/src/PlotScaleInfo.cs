@@ -242,7 +242,7 @@ namespace DravoTec.WinForms
 				}
 
 				if (fDisposeGx)
-					((IDisposable)gx).Dispose();
+					gx.Dispose();
 
 				tx.EndPaint();
 				return false;
@@ -495,19 +495,19 @@ namespace DravoTec.WinForms
 			{
 				m_ySign = 1;
 				m_xSign = -1;
-				m_minYPix = (int)m_rcChart.left;
-				m_maxYPix = (int)m_rcChart.right;
-				m_minXPix = (int)m_rcChart.bottom;
-				m_maxXPix = (int)m_rcChart.top;
+				m_minYPix = m_rcChart.left;
+				m_maxYPix = m_rcChart.right;
+				m_minXPix = m_rcChart.bottom;
+				m_maxXPix = m_rcChart.top;
 			}
 			else
 			{
 				m_ySign = -1;
 				m_xSign = 1;
-				m_minYPix = (int)m_rcChart.bottom;
-				m_maxYPix = (int)m_rcChart.top;
-				m_minXPix = (int)m_rcChart.left;
-				m_maxXPix = (int)m_rcChart.right;
+				m_minYPix = m_rcChart.bottom;
+				m_maxYPix = m_rcChart.top;
+				m_minXPix = m_rcChart.left;
+				m_maxXPix = m_rcChart.right;
 			}
 		} 
 
@@ -922,7 +922,7 @@ namespace DravoTec.WinForms
 			}
 
 			if (fDisposeGx)
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 
 			m_pendingUpdates &= ~(DravoTec.WinForms.Internal.RepaintFlags.PlotAreaLeft | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaTop
 				| DravoTec.WinForms.Internal.RepaintFlags.PlotAreaRight | DravoTec.WinForms.Internal.RepaintFlags.PlotAreaBottom);

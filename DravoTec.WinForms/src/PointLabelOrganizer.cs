@@ -126,7 +126,7 @@ namespace DravoTec.WinForms
             // Arrange starts from a shallow copy of the label list, so it holds the same
             // PointLabel instances as labels; placement changes made below are also seen through
             // labels.
-            arrangedLabels = new System.Collections.ArrayList((System.Collections.ICollection)labels);
+            arrangedLabels = new System.Collections.ArrayList(labels);
             int startTime = Environment.TickCount;
             System.Collections.ArrayList working = arrangedLabels;
             if (followLine)
@@ -347,7 +347,7 @@ namespace DravoTec.WinForms
         private void Repaint()
         {
             if (ambient != null)
-                ((Internal.IAmbientDisplay)ambient).Repaint();
+                ambient.Repaint();
         }
 
         internal void SaveAutoArrange()
@@ -659,7 +659,7 @@ namespace DravoTec.WinForms
                         break;
                     }
                 }
-                return new RectangleF(x, y, (float)this.width, (float)this.height);
+                return new RectangleF(x, y, this.width, this.height);
             }
 
             public Point GetConnectionPoint()
@@ -790,7 +790,7 @@ namespace DravoTec.WinForms
                 count = Placements.Length;
                 // This rebuilds the exclusions from scratch, excluding every placement whose
                 // integer bounds fall outside the area, and keeps the current placement.
-                this.initialExcludedSides = (LabelSide)0;
+                this.initialExcludedSides = 0;
                 this.placement = 0;
                 for (; this.placement < count; this.placement++)
                 {
@@ -804,7 +804,7 @@ namespace DravoTec.WinForms
             public bool MoveAwayFrom(PointLabelOrganizer.PointLabel other)
             {
                 Point from = this.GetAnchor(), to = other.GetAnchor();
-                double radians = Math.Atan2((double)(to.Y - from.Y), (double)(to.X - from.X)),
+                double radians = Math.Atan2(to.Y - from.Y, to.X - from.X),
                     angle = radians*180/Math.PI;
                 // Atan2 gives an angle in -180..180 degrees, which is moved into 0..360. The eight
                 // 45-degree sectors centred on the table angles then exclude the side that faces

@@ -326,11 +326,11 @@ namespace DravoTec.WinForms
 				e.Graphics.PageUnit = GraphicsUnit.Pixel;
 				Rectangle rc = rect;
 
-				rect.X		= DrawingHelpers.MultiplyDivide(rc.X, (int)sm.m_nLogX, 100);
-				rect.Width	= DrawingHelpers.MultiplyDivide(rc.Width, (int)sm.m_nLogX, 100);
+				rect.X		= DrawingHelpers.MultiplyDivide(rc.X, sm.m_nLogX, 100);
+				rect.Width	= DrawingHelpers.MultiplyDivide(rc.Width, sm.m_nLogX, 100);
 
-				rect.Y		= DrawingHelpers.MultiplyDivide(rc.Y, (int)sm.m_nLogY, 100);
-				rect.Height	= DrawingHelpers.MultiplyDivide(rc.Height, (int)sm.m_nLogY, 100);
+				rect.Y		= DrawingHelpers.MultiplyDivide(rc.Y, sm.m_nLogY, 100);
+				rect.Height	= DrawingHelpers.MultiplyDivide(rc.Height, sm.m_nLogY, 100);
 			}
 
 			IGraphicsEx gEx = new GraphicsEx(e.Graphics);

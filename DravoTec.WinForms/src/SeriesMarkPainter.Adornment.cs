@@ -162,14 +162,14 @@ namespace DravoTec.WinForms {
 				// Text alpha follows the watermark opacity, so an opacity of 0.5 gives an alpha of
 				// 127.
 				using (DrawText txt = new DrawText(DrawingHelpers.MakeColor((int)(opacity * 255f), 0, 0, 0), StringAlignment.Far, StringAlignment.Far)) {
-					txt.DrawString( gx, ((IAmbientDisplay)ambient).AmbientFont, framework + " - " + hello, ref r );
+					txt.DrawString( gx, ambient.AmbientFont, framework + " - " + hello, ref r );
 				}
 
         string serial = ambient.GetStringFromTable("Serial");
         serial = string.Format(ambient.Culture, serial, chart.License.ComputeSerial());
 
         using (DrawText txt = new DrawText(DrawingHelpers.MakeColor((int)(opacity * 255f), 0, 0, 0), StringAlignment.Far, StringAlignment.Near)) {
-					txt.DrawString( gx, ((IAmbientDisplay)ambient).AmbientFont, serial, ref r );
+					txt.DrawString( gx, ambient.AmbientFont, serial, ref r );
 				}
 			}
     }
@@ -256,7 +256,7 @@ namespace DravoTec.WinForms {
       if (this.BeginPaint(true)) {
         // Borders are drawn at least 3 pixels wide and all in black so thin outlines are still
         // found by the pixel check.
-        m_penBorder = DrawingHelpers.CreatePen(Color.Black, (float)Math.Max(3, (int)baseAttributes.border.width));
+        m_penBorder = DrawingHelpers.CreatePen(Color.Black, Math.Max(3, (int)baseAttributes.border.width));
         m_brushFill = Brushes.Black;
         m_penMarker = Pens.Black;
         m_penMarkerLeft = Pens.Black;
@@ -332,7 +332,7 @@ namespace DravoTec.WinForms {
         if (m_currentSeries >= seriesCount)
           return null;
 
-        this.ComputeClusterRect(nCols, seriesToDisplay, (int)cloneAttributes.volume);
+        this.ComputeClusterRect(nCols, seriesToDisplay, cloneAttributes.volume);
       }
 
       this.ApplySeriesAttributes(m_currentSeries);

@@ -248,11 +248,11 @@ namespace DravoTec.WinForms {
 		public override Color PrimaryColor { get {
 			// Monochrome charts always use a white background, ignoring ambient colors.
 			if(IsStyle(ChartStyles.Monochrome)) return Color.White;
-			return ((IAmbientDisplay)m_chart).GetElementColor(ElementColor.BackgroundElement);
+			return m_chart.GetElementColor(ElementColor.BackgroundElement);
 		}}
 		public override Color SecondaryColor { get {
 			if(IsStyle(ChartStyles.Monochrome)) return Color.White;
-			return ((IAmbientDisplay)m_chart).GetElementColor(ElementColor.BackgroundOutsideElement);
+			return m_chart.GetElementColor(ElementColor.BackgroundOutsideElement);
 		}}
 	}
 }

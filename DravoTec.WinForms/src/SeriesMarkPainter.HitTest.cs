@@ -120,7 +120,7 @@ if(m_scaleInfo.m_bHorizontal)DrawingHelpers.SwapInts(ref width,ref height);
 }
 rect=new System.Drawing.Rectangle(markerPos.X-width,markerPos.Y-height,width*2,height*2);
 }
-track.SetTrackState(rect,m_dwTypeProp,(int)m_attributesThis.markerSize);
+track.SetTrackState(rect,m_dwTypeProp,m_attributesThis.markerSize);
 return track;}
 public bool HitTestMarker(System.Drawing.Point point,bool getBounds,out System.Drawing.Rectangle bounds,bool useControlRect){
 int distance=m_scaleInfo.m_xyDist;

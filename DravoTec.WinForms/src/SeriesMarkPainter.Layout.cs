@@ -235,7 +235,7 @@ namespace DravoTec.WinForms
 				if (labelBorderPen != null && pointLabelPainter == null)
 					labelBorderPen.Dispose();
 				if (!m_attributesThis.pointLabels.backColor.IsEmpty)
-					labelBorderPen = DrawingHelpers.CreatePen(m_attributesThis.pointLabels.borderColor, (float)m_attributesThis.pointLabels.borderWidth);
+					labelBorderPen = DrawingHelpers.CreatePen(m_attributesThis.pointLabels.borderColor, m_attributesThis.pointLabels.borderWidth);
 			}
 		}
 

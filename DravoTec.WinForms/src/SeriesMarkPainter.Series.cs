@@ -186,7 +186,7 @@ namespace DravoTec.WinForms
 			// Picks a near-square grid for the series cells, weighted by the chart's width/height
 			// ratio. Example: 5 cells in a 400x200 area gives ratio 2, ceil(sqrt(10)) = 4 columns,
 			// 2 rows; 2 rows of 3 columns still hold 5, so 3 columns are returned.
-			aspectRatio = (double)m_scaleInfo.m_rcChart.Width / (double)m_scaleInfo.m_rcChart.Height;
+			aspectRatio = (double)m_scaleInfo.m_rcChart.Width / m_scaleInfo.m_rcChart.Height;
 			// One cell per visible series, less the depth beyond one, so clustered series that
 			// share depth are not counted as separate cells.
 			count = m_scaleInfo.m_visibleSeriesCount - m_scaleInfo.m_nDepth + 1;

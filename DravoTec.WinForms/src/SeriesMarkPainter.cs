@@ -237,7 +237,7 @@ namespace DravoTec.WinForms
 						&& !m_scaleInfo.m_multiStacked
 						&& (m_dwTypeProp & GalleryProp.ClipStraight) == 0
 						&& !m_hiddenLast;
-					ClipSegmentToRect(ref clip, ref clipLine, (int)m_scaleInfo.m_xSign, (int)m_scaleInfo.m_ySign, bConnectLast, m_scaleInfo.m_bUseXData, o, m_clippedFlags, ref p, ref nClipPoints);
+					ClipSegmentToRect(ref clip, ref clipLine, m_scaleInfo.m_xSign, m_scaleInfo.m_ySign, bConnectLast, m_scaleInfo.m_bUseXData, o, m_clippedFlags, ref p, ref nClipPoints);
 				}
 			}
 

@@ -39,7 +39,7 @@ namespace DravoTec.WinForms.Adornments
 			gx.DrawImage(trailing.Image, r, trailing.Bounds.X, trailing.Bounds.Y, trailing.Bounds.Width, trailing.Bounds.Height, GraphicsUnit.Pixel, colorMap);
 
 			if (leading.Image != null)
-				gx.DrawImage(leading.Image, r, leading.Bounds.X, leading.Bounds.Y, leading.Bounds.Width, leading.Bounds.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+				gx.DrawImage(leading.Image, r, leading.Bounds.X, leading.Bounds.Y, leading.Bounds.Width, leading.Bounds.Height, GraphicsUnit.Pixel, null);
 		}
 
 		public override void DrawTiled(IGraphicsEx gx, BorderSection section, ref System.Drawing.Rectangle r, int orientation, bool horizontal)
@@ -79,9 +79,9 @@ namespace DravoTec.WinForms.Adornments
 					return;
 
 				if (!horizontal)
-					gx.DrawImage(leading.Image, r, nLeadX, nLeadY + 1, nLeadW, nLeadH - 2, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, r, nLeadX, nLeadY + 1, nLeadW, nLeadH - 2, GraphicsUnit.Pixel, null);
 				else
-					gx.DrawImage(leading.Image, r, nLeadX + 1, nLeadY, nLeadW - 2, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, r, nLeadX + 1, nLeadY, nLeadW - 2, nLeadH, GraphicsUnit.Pixel, null);
 
 				return;
 			}
@@ -122,14 +122,14 @@ namespace DravoTec.WinForms.Adornments
 				nLimit = r.Right - nLeadW;
 				while (rcDest.X <= nLimit)
 				{
-					gx.DrawImage(leading.Image, rcDest, nLeadX, nLeadY, nLeadW, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, nLeadX, nLeadY, nLeadW, nLeadH, GraphicsUnit.Pixel, null);
 					rcDest.X += nLeadW;
 				}
 
 				if (rcDest.X < r.Right)
 				{
 					rcDest.Width = r.Right - rcDest.X;
-					gx.DrawImage(leading.Image, rcDest, nLeadX, nLeadY, rcDest.Width, nLeadH, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, nLeadX, nLeadY, rcDest.Width, nLeadH, GraphicsUnit.Pixel, null);
 				}
 			}
 			else
@@ -158,14 +158,14 @@ namespace DravoTec.WinForms.Adornments
 				nLimit = r.Bottom - nLeadH;
 				while (rcDest.Y <= nLimit)
 				{
-					gx.DrawImage(leading.Image, rcDest, leadRect.X, leadRect.Y, leadRect.Width, leadRect.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, leadRect.X, leadRect.Y, leadRect.Width, leadRect.Height, GraphicsUnit.Pixel, null);
 					rcDest.Y += nLeadH;
 				}
 
 				if (rcDest.Y < r.Bottom)
 				{
 					rcDest.Height = r.Bottom - rcDest.Y;
-					gx.DrawImage(leading.Image, rcDest, leadRect.X, leadRect.Y, nLeadW, rcDest.Height, GraphicsUnit.Pixel, (ImageAttributes)null);
+					gx.DrawImage(leading.Image, rcDest, leadRect.X, leadRect.Y, nLeadW, rcDest.Height, GraphicsUnit.Pixel, null);
 				}
 			}
 		}
@@ -233,7 +233,7 @@ namespace DravoTec.WinForms.Adornments
 			// instead.
 			ImageLayer layer = this.leadingLayer.IsEmpty() ? this.trailingLayer : this.leadingLayer;
 
-			if ((int)section != 0)
+			if (section != 0)
 			{
 				ImageFrame frame = layer.GetFrame(section);
 				if (frame.Image == null)

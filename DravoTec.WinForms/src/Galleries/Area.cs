@@ -190,12 +190,12 @@ namespace DravoTec.WinForms.Galleries
 				// baseline line; otherwise it is taken from the value line.
 				if((zero1 > zeroPixel && zero2 < zeroPixel) || (zero1 < zeroPixel && zero2 > zeroPixel))
 				{
-					k = (double)(zero2 - zero1) / (double)(x2 - x1);
+					k = (double)(zero2 - zero1) / (x2 - x1);
 					l = zero1 - k * x1;
 				}
 				else
 				{
-					k = (double)(y2 - y1) / (double)(x2 - x1);
+					k = (double)(y2 - y1) / (x2 - x1);
 					l = y1 - k * x1;
 				}
 				// Intersection of the line y = k*x + l with the zero pixel row: x = (zeroPixel -

@@ -544,13 +544,13 @@ namespace DravoTec.WinForms.Galleries
 							paintMark.m_clippedFlags = Outside.Up;
 							// Linear interpolation of where the step crosses the top limit; if
 							// that falls outside the step, the bottom limit is tried next.
-							int nCrossX = (int)((double)((paintMark.m_minYPix - p.y) * (x - p.x)) / (double)(yPix - p.y) + p.x);
+							int nCrossX = (int)((double)((paintMark.m_minYPix - p.y) * (x - p.x)) / (yPix - p.y) + p.x);
 							int nCrossY;
 							if ((nCrossX >= p.x) && (nCrossX <= x))
 								nCrossY = paintMark.m_minYPix;
 							else
 							{
-								nCrossX = (int)((double)((paintMark.m_maxYPix - p.y) * (x - p.x)) / (double)(yPix - p.y) + p.x);
+								nCrossX = (int)((double)((paintMark.m_maxYPix - p.y) * (x - p.x)) / (yPix - p.y) + p.x);
 								if ((nCrossX < p.x) || (nCrossX > x))
 								{
 									bOutside = true;

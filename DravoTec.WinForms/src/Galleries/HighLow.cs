@@ -253,7 +253,7 @@ namespace DravoTec.WinForms.Galleries {
 					// first series of a cluster only records its pixel.
 					if (paint.m_bPaint && paint.m_currentSeries != this.clusterStart) {
 						int left = xyIndex - paint.m_scaleInfo.m_xSign * width / 2;
-						int tickWidth = System.Math.Max(width, (int)paint.m_attributesThis.markerSize);
+						int tickWidth = System.Math.Max(width, paint.m_attributesThis.markerSize);
 
 						if (!this.lastClipped && !thin && paint.m_attributesThis.gallery == Gallery.OpenHighLowClose) {
 							int tickTo = invert ? this.lastPixel : pixel;
