@@ -29,7 +29,7 @@ namespace DravoTec.WinForms
 		public Color Color
 		{
 			get { return (Color) Get(AttributeCode.Border_Color); }
-			set { Set(AttributeCode.Border_Color, value.IsEmpty ? null : (object) value); }
+			set { Set(AttributeCode.Border_Color, value.IsEmpty ? null : value); }
 		}
 
 		/// <summary>Border width in pixels.</summary>

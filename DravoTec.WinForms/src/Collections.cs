@@ -548,14 +548,14 @@ namespace DravoTec.WinForms
 			// An index outside the collection, whether from no match or from a handler, clears the
 			// point's attributes.
 			if ((index >= 0) && (index < Count))
-				points[series, point] = (PointAttributes)this[index];
+				points[series, point] = this[index];
 			else
 				points[series, point] = null;
 		}
 
 		void RepaintLegend()
 		{
-			Repaint((RepaintFlags)(RepaintFlags.Complete & ~RepaintFlags.WholeControl));
+			Repaint(RepaintFlags.Complete & ~RepaintFlags.WholeControl);
 		}
 
 		///	<summary>

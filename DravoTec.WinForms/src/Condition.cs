@@ -47,7 +47,7 @@ namespace DravoTec.WinForms {
             p.Serialize("Active", ref m_active, true);
             // The enum goes through the Enum overload and is cast back, so the stored value has to
             // be a DataElement.
-            m_dataElement = (DataElement)p.Serialize("DataElement", (Enum)m_dataElement, DataElement.YValue);
+            m_dataElement = (DataElement)p.Serialize("DataElement", m_dataElement, DataElement.YValue);
         }
 
         /// <summary>

@@ -105,7 +105,7 @@ namespace DravoTec.WinForms {
                 // The getter creates the condition on first access with this as its owner, so it
                 // never returns null.
                 if (m_condition == null)
-                    m_condition = new Condition((IConditionOwner)this);
+                    m_condition = new Condition(this);
                 return m_condition;
             }
         }

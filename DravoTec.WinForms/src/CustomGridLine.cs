@@ -146,7 +146,7 @@ namespace DravoTec.WinForms
 
 		object IUIObject.GetValue(UIValue key)
 		{
-			return key == UIValue.Color ? (object) Color : null;
+			return key == UIValue.Color ? Color : null;
 		}
 
 		bool IUIObject.MouseTrack(int x, int y)

@@ -103,7 +103,7 @@ namespace DravoTec.WinForms
 					bits = DrawingHelpers.SerializeFlags( persist, "MultipleColors", bits, (uint) AttributesFlags.EachBar, false, true);
 					if (persist.OpenElement( "Border"))
 					{
-						persist.Serialize( "Width", ref attributes.border.width, (short) 1);
+						persist.Serialize( "Width", ref attributes.border.width, 1);
 						persist.Serialize( "Color", ref attributes.border.color);
 						attributes.border.dashStyle = (DashStyle) persist.Serialize( "Style", attributes.border.dashStyle, DashStyle.Solid);
 						attributes.borderEffect = (BorderEffect) persist.Serialize( "Effect", attributes.borderEffect, BorderEffect.Dark);
@@ -114,7 +114,7 @@ namespace DravoTec.WinForms
 					}
 					if (persist.OpenElement( "Line"))
 					{
-						persist.Serialize( "Width", ref attributes.line.width, (short) 2);
+						persist.Serialize( "Width", ref attributes.line.width, 2);
 						attributes.line.dashStyle = (DashStyle) persist.Serialize( "Style", attributes.line.dashStyle, DashStyle.Solid);
 						attributes.line.startCap = (LineCap) persist.Serialize( "StartCap", attributes.line.startCap, LineCap.Flat);
 						attributes.line.endCap = (LineCap) persist.Serialize( "EndCap", attributes.line.endCap, LineCap.Flat);
@@ -148,14 +148,14 @@ namespace DravoTec.WinForms
 			if ((flags & FileContents.General) != 0)
 			{
 				galleryTypes = (IGalleryType[]) persist.Serialize( "GalleryArray", galleryTypes, null, GalleryArrayObjFlags);
-				persist.Serialize( "Volume", ref attributes.volume, (short) 75);
-				persist.Serialize( "MarkerSize", ref attributes.markerSize, (short) 3);
+				persist.Serialize( "Volume", ref attributes.volume, 75);
+				persist.Serialize( "MarkerSize", ref attributes.markerSize, 3);
 				attributes.markerShape = (MarkerShape) persist.Serialize( "MarkerShape", attributes.markerShape, MarkerShape.Marble);
 				attributes.barShape = (BarShape) persist.Serialize( "BarShape", attributes.barShape, BarShape.Rectangle);
 				persist.Serialize( "Picture", ref attributes.image);
 				attributes.link = Link.Deserialize( saving, persist, attributes.link);
 				attributes.stacked = (Stacked) persist.Serialize( "Stacked", attributes.stacked, Stacked.No);
-				persist.Serialize( "MarkerStep", ref attributes.markerStep, (short) 1);
+				persist.Serialize( "MarkerStep", ref attributes.markerStep, 1);
 				gallery = (Gallery) persist.Serialize( "Gallery", attributes.gallery, Gallery.Lines);
 				pointLabelOrganizer = (PointLabelOrganizer) persist.Serialize( "PointLabelOrganizer", pointLabelOrganizer, "PointLabelOrganizer", default(ObjFlags));
 				galleryType = null;

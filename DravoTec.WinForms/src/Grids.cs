@@ -70,7 +70,7 @@ namespace DravoTec.WinForms
 		[NotifyParentProperty(true)]
 		public Color InterlacedColor
 		{
-			get { return interlacedColor.Get(ambient as IAmbientDisplay); }
+			get { return interlacedColor.Get(ambient); }
 			set
 			{
 				interlacedColor.Set(value);

@@ -85,10 +85,10 @@ namespace DravoTec.WinForms
 			// Only the bits in SerializedMask are written; Pending, IgnoreSource and ModesSet stay
 			// runtime-only. Persistent is not in the mask, so after loading it is only set if it
 			// was already set or a later Enabled/Lock change sets it.
-			HighlightFlags loadedFlags = (HighlightFlags)ar.Serialize("Flags", (Enum)(flags & HighlightFlags.SerializedMask), (Enum)HighlightFlags.DefaultFlags);
+			HighlightFlags loadedFlags = (HighlightFlags)ar.Serialize("Flags", flags & HighlightFlags.SerializedMask, HighlightFlags.DefaultFlags);
 			if (!save)
 				flags = loadedFlags;
-			speed = (HighlightSpeed)ar.Serialize("Speed", (Enum)speed, (Enum)HighlightSpeed.Normal);
+			speed = (HighlightSpeed)ar.Serialize("Speed", speed, HighlightSpeed.Normal);
 			pointAttributes = (PointAttributes)ar.Serialize("PointAttributes", pointAttributes, null, 0);
 		}
 
@@ -360,7 +360,7 @@ namespace DravoTec.WinForms
 				{
 					ee = new HighlightingEventArgs(
 						new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0),
-						(IHitTestElement)null);
+						null);
 				}
 				else
 				{

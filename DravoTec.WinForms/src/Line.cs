@@ -45,7 +45,7 @@ namespace DravoTec.WinForms
 			get
 			{
 				if (color.IsEmpty && ambient != null)
-					return ((IAmbientDisplay) ambient).GetElementColor(element);
+					return ambient.GetElementColor(element);
 				return color;
 			}
 			set

@@ -86,7 +86,7 @@ namespace DravoTec.WinForms {
                 UpdateFlags();
             }
             else
-                flags = (LinkFlags)stream.Serialize((string)null, flags, default(LinkFlags));
+                flags = (LinkFlags)stream.Serialize(null, flags, default(LinkFlags));
         }
 
         /// <summary>Returns the URL as a string.</summary>

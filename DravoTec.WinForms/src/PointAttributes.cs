@@ -349,7 +349,7 @@ namespace DravoTec.WinForms
 			get { return (Color) GetAttribute(AttributeCode.Color, true); }
 			set
 			{
-				SetAttribute(AttributeCode.Color, value.IsEmpty ? null : (object) value);
+				SetAttribute(AttributeCode.Color, value.IsEmpty ? null : value);
 				Invalidate(RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation);
 			}
 		}
@@ -361,7 +361,7 @@ namespace DravoTec.WinForms
 			get { return (Color) GetAttribute(AttributeCode.AlternateColor, true); }
 			set
 			{
-				SetAttribute(AttributeCode.AlternateColor, value.IsEmpty ? null : (object) value);
+				SetAttribute(AttributeCode.AlternateColor, value.IsEmpty ? null : value);
 				Invalidate(RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation);
 			}
 		}

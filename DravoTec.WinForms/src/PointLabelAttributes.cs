@@ -36,7 +36,7 @@ namespace DravoTec.WinForms
 		public Color TextColor
 		{
 			get { return (Color) Get(AttributeCode.PointLabels_TextColor); }
-			set { Set(AttributeCode.PointLabels_TextColor, value.IsEmpty ? null : (object) value); }
+			set { Set(AttributeCode.PointLabels_TextColor, value.IsEmpty ? null : value); }
 		}
 
 		/// <summary>Color behind the label text; empty draws no background.</summary>
@@ -44,7 +44,7 @@ namespace DravoTec.WinForms
 		public Color BackColor
 		{
 			get { return (Color) Get(AttributeCode.PointLabels_BackColor); }
-			set { Set(AttributeCode.PointLabels_BackColor, value.IsEmpty ? null : (object) value); }
+			set { Set(AttributeCode.PointLabels_BackColor, value.IsEmpty ? null : value); }
 		}
 
 		/// <summary>Color of the frame around the label; empty draws no frame.</summary>
@@ -52,7 +52,7 @@ namespace DravoTec.WinForms
 		public Color BorderColor
 		{
 			get { return (Color) Get(AttributeCode.PointLabels_BorderColor); }
-			set { Set(AttributeCode.PointLabels_BorderColor, value.IsEmpty ? null : (object) value); }
+			set { Set(AttributeCode.PointLabels_BorderColor, value.IsEmpty ? null : value); }
 		}
 
 		/// <summary>Rotation of the labels in degrees.</summary>

@@ -99,7 +99,7 @@ namespace DravoTec.WinForms
                 }
             }
 
-            return ((PointAttributes)chart.AllSeries).GetInheritedAttribute(attribute, this.nSeriesNum, this.nPointNum, this);
+            return chart.AllSeries.GetInheritedAttribute(attribute, this.nSeriesNum, this.nPointNum, this);
         }
 
         /// <summary>

@@ -377,7 +377,7 @@ namespace DravoTec.WinForms {
 			}
 			// Color.Empty is stored as null, which unsets the attribute instead of storing an
 			// empty color.
-			set { SetAttribute(AttributeCode.Color, value.IsEmpty ? null : (object) value); Invalidate(RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation); }
+			set { SetAttribute(AttributeCode.Color, value.IsEmpty ? null : value); Invalidate(RepaintFlags.RepaintSeriesLegend | RepaintFlags.WithoutAnimation); }
 		}
 
 		/// <summary>Specifies the font used to display series labels.</summary>

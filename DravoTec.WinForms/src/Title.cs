@@ -144,7 +144,7 @@ namespace DravoTec.WinForms
 		[NotifyParentProperty(true)]
 		public Font Font
 		{
-			get { return font.Get(ambient as IAmbientDisplay); }
+			get { return font.Get(ambient); }
 			set
 			{
 				font.Set(value);
@@ -155,7 +155,7 @@ namespace DravoTec.WinForms
 		[NotifyParentProperty(true)]
 		public Color TextColor
 		{
-			get { return textColor.Get(ambient as IAmbientDisplay); }
+			get { return textColor.Get(ambient); }
 			set
 			{
 				textColor.Set(value);
@@ -403,7 +403,7 @@ namespace DravoTec.WinForms
 
 		object IUIObject.GetValue(UIValue key)
 		{
-			return key == UIValue.Color || key == UIValue.ForeColor ? (object) TextColor : null;
+			return key == UIValue.Color || key == UIValue.ForeColor ? TextColor : null;
 		}
 
 		bool IUIObject.MouseTrack(int x, int y)

@@ -27,8 +27,8 @@ namespace DravoTec.WinForms.Internal
 			persist.Serialize("TextColor", ref textColor);
 			persist.Serialize("BackColor", ref backColor);
 			persist.Serialize("BorderColor", ref borderColor);
-			persist.Serialize("BorderWidth", ref borderWidth, (short) 1);
-			persist.Serialize("Angle", ref angle, (short) 0);
+			persist.Serialize("BorderWidth", ref borderWidth, 1);
+			persist.Serialize("Angle", ref angle, 0);
 			alignment = (StringAlignment) persist.Serialize("Alignment", alignment, StringAlignment.Center);
 			lineAlignment = (StringAlignment) persist.Serialize("LineAlignment", lineAlignment, StringAlignment.Far);
 			persist.Serialize("Offset", ref offset);
