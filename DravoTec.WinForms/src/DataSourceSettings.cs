@@ -156,8 +156,8 @@ namespace DravoTec.WinForms
 				case TypeCode.Boolean:
 					b = (bool)value;
 					return (b ? 1 : 0);
-				case TypeCode.Char: return (int)(char)value;
-				case TypeCode.SByte: return (double)(sbyte)value;
+				case TypeCode.Char: return (char)value;
+				case TypeCode.SByte: return (sbyte)value;
 				case TypeCode.Byte: return ((byte)value);
 				case TypeCode.Int16: return ((short)value);
 				case TypeCode.UInt16: return ((ushort)value);
@@ -469,7 +469,7 @@ namespace DravoTec.WinForms
 					}
 				}
 
-				SyncSeriesAttributes((IData)data);
+				SyncSeriesAttributes(data);
 
 				// Builders are reset after each row so combined labels never run across rows.
 				if (labels != null && (labelsPerPoint > 1 || (labelsPerPoint == 1 && transpose)))

@@ -569,7 +569,7 @@ namespace DravoTec.WinForms
 				return;
 
 			ambient.GetSeriesAxes(seriesIndex, out axisX, out axisY);
-			bool scaleChanged = ambient.FitNewValue(isX ? (Axis)axisX : axisY, seriesIndex, pointIndex, value);
+			bool scaleChanged = ambient.FitNewValue(isX ? axisX : axisY, seriesIndex, pointIndex, value);
 
 			if (scaleChanged)
 			{

@@ -645,7 +645,7 @@ namespace DravoTec.WinForms
                         {
                             if( nestedPersist == null )
                                 nestedPersist = new NestedPersist( 0 );
-                            persistable.Serialize( false, ( IPersistBase )nestedPersist );
+                            persistable.Serialize( false, nestedPersist );
                         }
                     }
                     this.objects.Add( value );
@@ -717,7 +717,7 @@ namespace DravoTec.WinForms
                             this.elementText += name;
                     }
 
-                    p.Serialize( false, ( IPersistBase )this );
+                    p.Serialize( false, this );
 
                     if( ( ( int )objFlags & 1 ) != 0 )
                         this.elementText = savedText;

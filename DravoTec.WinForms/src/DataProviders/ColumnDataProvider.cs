@@ -40,7 +40,7 @@ namespace DravoTec.WinForms.DataProviders
 				object[] row = new object[fields.Count];
 				for (int f = 0; f < row.Length; f++)
 					row[f] = fields[f].PropertyType == typeof(double)
-						? (object) Math.Round(10 + random.NextDouble() * 90, 1)
+						? Math.Round(10 + random.NextDouble() * 90, 1)
 						: fields[f].Name + " " + (p + 1).ToString(System.Globalization.CultureInfo.InvariantCulture);
 				rows.Add(row);
 			}
