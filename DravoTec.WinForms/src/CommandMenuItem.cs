@@ -349,7 +349,7 @@ namespace DravoTec.WinForms{
 			OnPaint(e.Graphics, true);
 		}
 		private void SetIt(object senderthis, CommandsEventArgs e){
-			this.m_nSelectedID = (int)e.nID;
+			this.m_nSelectedID = e.nID;
 			Refresh();
 			OnSelectionChanged(EventArgs.Empty);
 		}

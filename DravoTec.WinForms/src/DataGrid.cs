@@ -166,7 +166,7 @@ namespace DravoTec.WinForms
 			p.Serialize("ShowMarkers", ref this.showMarkers, true);
 			p.Serialize("ShowHeader", ref this.showHeader, true);
 			p.Serialize("ShowHiddenSeries", ref this.showHiddenSeries, false);
-			p.Serialize("MaxSizePercentage", ref this.maxSizePercentage, (short)25);
+			p.Serialize("MaxSizePercentage", ref this.maxSizePercentage, 25);
 			p.Serialize("ReadOnly", ref this.readOnly, true);
 			p.Serialize("UseRawData", ref this.useRawData, false);
 			p.Serialize("XValuesAsHeaders", ref this.xValuesAsHeaders, true);
@@ -204,7 +204,7 @@ namespace DravoTec.WinForms
 			}
 			else
 			{
-				((HighlightLegendAttributes)this.highlightAttributes).Target = this;
+				this.highlightAttributes.Target = this;
 			}
 			AmbientUtils.SetAmbient(this.highlightAttributes, this.ambient);
 			this.highlightAttributes.Control = Control;
@@ -1064,7 +1064,7 @@ namespace DravoTec.WinForms
 		{
 			if (activeScrollBar == null && rowAxis.selectedIndex == -1)
 			{
-				((HighlightLegendAttributes)highlightAttributes).OnMouseLeave(this);
+				highlightAttributes.OnMouseLeave(this);
 			}
 		}
 
@@ -1872,7 +1872,7 @@ namespace DravoTec.WinForms
 
 			if (attributes.BorderColor != Color.Empty || attributes.BorderWidth != 1)
 			{
-				pen = new Pen(attributes.BorderColor, (float)attributes.BorderWidth);
+				pen = new Pen(attributes.BorderColor, attributes.BorderWidth);
 			}
 
 			if (attributes.BackColor != Color.Empty)
@@ -2181,7 +2181,7 @@ namespace DravoTec.WinForms
 			// caller.
 			if (ownGraphics)
 			{
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 			}
 
 			ApplyScaleInfo(scaleInfo, ref rect);
@@ -2229,8 +2229,8 @@ namespace DravoTec.WinForms
 			while (true)
 			{
 				int rowCount = showHeader ? rowAxis.totalCount + 1 : rowAxis.totalCount;
-				double hiddenColumns = ((double)(columnAxis.totalCount * cellWidth + rowAxis.labelSize) - (double)width) / cellWidth;
-				double hiddenRows = ((double)(rowCount * cellHeight) - (double)height) / cellHeight;
+				double hiddenColumns = ((double)(columnAxis.totalCount * cellWidth + rowAxis.labelSize) - width) / cellWidth;
+				double hiddenRows = ((double)(rowCount * cellHeight) - height) / cellHeight;
 				hiddenColumns = Math.Max(hiddenColumns, 0d);
 				hiddenRows = Math.Max(hiddenRows, 0d);
 
@@ -3000,7 +3000,7 @@ namespace DravoTec.WinForms
 				this.scrollBar.Position = this.scrollOffset;
 				// Scroll bar range is the number of hidden rows or columns; the thumb ratio is
 				// visible to total.
-				this.scrollBar.Initialize(size, (double)this.visibleCount / (double)totalCount, totalCount - this.visibleCount, flags);
+				this.scrollBar.Initialize(size, (double)this.visibleCount / totalCount, totalCount - this.visibleCount, flags);
 			}
 		}
 

@@ -523,7 +523,7 @@ namespace DravoTec.WinForms {
 				this.titlesInset.right	= r.Width;
 				this.titlesInset.bottom	= r.Height;
 
-				((IDisposable)gr).Dispose();
+				gr.Dispose();
 			} else
 				this.titlesInset = new RECT(0,0,0,0);
 		}
@@ -711,7 +711,7 @@ namespace DravoTec.WinForms {
 
 				// The gap is in logical units and is added to the thickness in pixels; this
 				// dereferences the ambient, so autosizing requires one to be set.
-				int nGap = ((IAmbientDisplay)this.ambient).LogicalToPhysical(this.externalGap);
+				int nGap = this.ambient.LogicalToPhysical(this.externalGap);
 
 				// add the best size and the gap to the bar's thickness
 				if (isHorizontal)
@@ -939,7 +939,7 @@ namespace DravoTec.WinForms {
 				FixAdornmentLayout(dock, ref rClient);
 
 			if (externalGap != 0) {
-				int nGap = ((IAmbientDisplay)ambient).LogicalToPhysical(externalGap);
+				int nGap = ambient.LogicalToPhysical(externalGap);
 				// An external border keeps the whole gap on one side: top bars shift down by it,
 				// bottom bars keep it below. Other borders split it. Example: gap 6 shifts 3 and
 				// shrinks 6, leaving 3 on each side.
@@ -1093,7 +1093,7 @@ namespace DravoTec.WinForms {
 			// Nested setup code raises ignoreLayout so that changes made together cause one
 			// recalculation when it is back to zero.
 			if (this.ambient != null && this.ignoreLayout == 0) {
-				((IAmbientDisplay)this.ambient).RecalcLayout();
+				this.ambient.RecalcLayout();
 			}
 		}
 
@@ -1272,7 +1272,7 @@ namespace DravoTec.WinForms {
 		Font IAmbientDisplay.AmbientFont {
 			get {
 				if (this.ambient != null) {
-					return ((IAmbientDisplay)this.ambient).AmbientFont;
+					return this.ambient.AmbientFont;
 				}
 				return null;
 			}
@@ -1283,11 +1283,11 @@ namespace DravoTec.WinForms {
 		}
 
 		Color IAmbientDisplay.GetElementColor(ElementColor color) {
-			return ((IAmbientDisplay)this.ambient).GetElementColor(color);
+			return this.ambient.GetElementColor(color);
 		}
 
 		int IAmbientDisplay.LogicalToPhysical(int value) {
-			return ((IAmbientDisplay)this.ambient).LogicalToPhysical(value);
+			return this.ambient.LogicalToPhysical(value);
 		}
 
 		void IAmbientDisplay.ShowContextMenu(Point mouse, IUIObject sender, bool element) {
@@ -1318,7 +1318,7 @@ namespace DravoTec.WinForms {
 
 		void IAmbientDisplay.RecalcLayout() {
 			if (ambient != null) {
-				((IAmbientDisplay)ambient).RecalcLayout();
+				ambient.RecalcLayout();
 			}
 		}
 

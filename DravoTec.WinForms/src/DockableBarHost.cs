@@ -58,7 +58,7 @@ namespace DravoTec.WinForms
 
 		internal IHitTest GetHitTestSource()
 		{
-			return bar as IHitTest;
+			return bar;
 		}
 
 		IDockableBarMouse Mouse

@@ -452,7 +452,7 @@ namespace DravoTec.WinForms
 			bool inverted = false;
 			if (m_legendItemAttributesCollection != null)
 			{
-				LegendItemAttributes collectionAttr = m_legendItemAttributesCollection.GetAttributes((ILegendBoxItemCollection)col);
+				LegendItemAttributes collectionAttr = m_legendItemAttributesCollection.GetAttributes(col);
 				if (collectionAttr != null)
 				{
 					ApplyColorOrFont(collectionAttr, ref baseColor, ref font);
@@ -498,7 +498,7 @@ namespace DravoTec.WinForms
 				Color textColor = baseColor;
 				if (m_legendItemAttributesCollection != null)
 				{
-					LegendItemAttributes itemAttr = m_legendItemAttributesCollection.GetAttributes((ILegendBoxItemCollection)col, index);
+					LegendItemAttributes itemAttr = m_legendItemAttributesCollection.GetAttributes(col, index);
 					if (itemAttr != null)
 					{
 						if (!itemAttr.Visible)
@@ -738,7 +738,7 @@ namespace DravoTec.WinForms
 			CalcNewDockingBar(Dock, ref sizLegend, out rows, out columns, true);
 
 			if (bDispose)
-				((IDisposable)gx).Dispose();
+				gx.Dispose();
 		}
 
 		/// <summary>
@@ -842,7 +842,7 @@ namespace DravoTec.WinForms
 				bool show = true;
 				if (m_legendItemAttributesCollection != null)
 				{
-					LegendItemAttributes attr = m_legendItemAttributesCollection.GetAttributes((ILegendBoxItemCollection)item);
+					LegendItemAttributes attr = m_legendItemAttributesCollection.GetAttributes(item);
 					if (attr != null && !attr.Visible)
 						show = false;
 				}
@@ -878,7 +878,7 @@ namespace DravoTec.WinForms
 				if (string.IsNullOrEmpty(labels[i]))
 					continue;
 
-				LegendItemAttributes attr = m_legendItemAttributesCollection.GetAttributes((ILegendBoxItemCollection)legend, i);
+				LegendItemAttributes attr = m_legendItemAttributesCollection.GetAttributes(legend, i);
 				if (attr != null && !attr.Visible)
 					nCount--;
 			}
@@ -940,14 +940,14 @@ namespace DravoTec.WinForms
 			bool inverted = false;
 			if (m_legendItemAttributesCollection != null)
 			{
-				LegendItemAttributes attr = m_legendItemAttributesCollection.GetAttributes((ILegendBoxItemCollection)an_col);
+				LegendItemAttributes attr = m_legendItemAttributesCollection.GetAttributes(an_col);
 				if (attr != null)
 					inverted = attr.Inverted;
 			}
 
 			// A detecting painter with no real Graphics is used only to step the collection's
 			// items in the same order as painting.
-			SeriesMarkPainter aw = new SeriesMarkPainter(ambient as Chart, new GraphicsEx((Graphics)null));
+			SeriesMarkPainter aw = new SeriesMarkPainter(ambient as Chart, new GraphicsEx(null));
 			aw.m_bDetecting = true;
 			aw.Prepare(false);
 			bool hasLines = false;
@@ -963,7 +963,7 @@ namespace DravoTec.WinForms
 
 				if (m_legendItemAttributesCollection != null)
 				{
-					LegendItemAttributes itemAttr = m_legendItemAttributesCollection.GetAttributes((ILegendBoxItemCollection)an_col, itemIndex);
+					LegendItemAttributes itemAttr = m_legendItemAttributesCollection.GetAttributes(an_col, itemIndex);
 					if (itemAttr != null && !itemAttr.Visible)
 						continue;
 				}

@@ -218,7 +218,7 @@ namespace DravoTec.WinForms
 			else
 				Draw2D(paintMarks, background);
 			if (paintSections)
-				((AxisCollection)axes).PrepareAxes(paintMarks);
+				axes.PrepareAxes(paintMarks);
 		}
 		private void Draw2D(PaintMarkBase paintMarks, IAdornment background)
 		{
@@ -394,7 +394,7 @@ namespace DravoTec.WinForms
 					// A transparent plot colour would leave the walls invisible, so the chart
 					// background colour is used instead.
 					if (!paintMarks.IsStyle(ChartStyles.Monochrome) && backColor.A == 0)
-						backColor = ((IAmbientDisplay)Ambient).GetElementColor(ElementColor.Background);
+						backColor = Ambient.GetElementColor(ElementColor.Background);
 
 					penBorder = paintMarks.CreateBorderPen(backColor, BorderEffect.Opposite, out disposePen);
 					brush = new SolidBrush(backColor);

@@ -379,7 +379,7 @@ namespace DravoTec.WinForms
 				// Vertical layout maps the offset from the top of the union rectangle linearly
 				// onto the sum. With sum 2, a height of 200 and y 50 below the top, the result is
 				// 0.5.
-				relative = (double)(y - rcBounds.Y) * sum / rcBounds.Height;
+				relative = (y - rcBounds.Y) * sum / rcBounds.Height;
 			}
 			else
 			{
@@ -390,7 +390,7 @@ namespace DravoTec.WinForms
 				// Horizontal layout tracks along x and measures from the right edge, so the
 				// pointer at the left edge gives the upper pane the whole sum. With sum 2 and a
 				// width of 200, x at 50 past the left edge gives 2 - 50*2/200 = 1.5.
-				relative = sum - (double)(x - rcBounds.X) * sum / rcBounds.Width;
+				relative = sum - (x - rcBounds.X) * sum / rcBounds.Width;
 			}
 			// Clamping to 1%..99% of the sum keeps either pane from collapsing to zero. With sum 2
 			// the upper pane stays within 0.02..1.98.

@@ -349,14 +349,14 @@ namespace DravoTec.WinForms.Internal {
             if (bStoring) {
                 foreach (IDockableBar bar in m_bars) {
                     if (bar == null) continue;
-                    persistBase.Serialize("_Pos", ref sPos, (short)0);
+                    persistBase.Serialize("_Pos", ref sPos, 0);
                     persistBase.Serialize("_Contents", bar, null, ObjFlags.STOREFULLTAGS);
                 }
                 sPos = 0;
-                persistBase.Serialize("_Pos", ref sPos, (short)0);
+                persistBase.Serialize("_Pos", ref sPos, 0);
             }else {
                 while (true) {
-                    persistBase.Serialize("_Pos", ref sPos, (short)0);
+                    persistBase.Serialize("_Pos", ref sPos, 0);
                     if (sPos == 0)
                         break;
                     // Loaded bars go through Add, so they regain their ZOrder position and frame

@@ -495,7 +495,7 @@ public void Paint(ICommandCollection cmds, IGraphicsEx gx, ref System.Drawing.Re
 			}
 
 			if (cmds.Interactive) {
-				gx.RenderCommand(cmd.ID, (IUIObject) null, xClient, yClient);
+				gx.RenderCommand(cmd.ID, null, xClient, yClient);
 			}
 
 			// Fills the image area, widened by the selector box, with a transparent brush while

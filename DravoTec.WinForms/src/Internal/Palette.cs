@@ -188,7 +188,7 @@ namespace DravoTec.WinForms.Internal {
 			// before any sub-palette names.
 			mColors=new Color[Palette.MAX_ELEMENT];
 			for(int i=0 ; i<Palette.MAX_ELEMENT ; i++) {
-				mColors[i]=Color.FromArgb( (int)bufPalette[nBufCur], (int)bufPalette[nBufCur+1], (int)bufPalette[nBufCur+2] );
+				mColors[i]=Color.FromArgb( bufPalette[nBufCur], bufPalette[nBufCur+1], bufPalette[nBufCur+2] );
 				nBufCur+=3;
 			}
 
@@ -276,7 +276,7 @@ namespace DravoTec.WinForms.Internal {
 				return sName;
 			names[0]=AssemblyNames.ToRuntimeName(names[0]);
 			names[1]=AssemblyNames.ToRuntimeName(names[1]);
-			sName=string.Format("{0}|{1}|{2}|{3}", (object[])names);
+			sName=string.Format("{0}|{1}|{2}|{3}", names);
 			return sName;
 		}
 
