@@ -923,12 +923,12 @@ namespace TorriRa.UI.Controls
         {
             _ribbonControl.BringForwardClick += (sender, e) =>
             {
-              ZIndexChange(100);
+              ZIndexChange(1);
             };
 
             _ribbonControl.BringToFrontClick += (sender, e) =>
             {
-                ZIndexChange(1);
+                ZIndexChange(100);
             };
 
             _ribbonControl.SendBackwardClick += (sender, e) =>
