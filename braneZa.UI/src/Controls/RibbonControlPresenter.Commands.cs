@@ -844,7 +844,7 @@ namespace TorriRa.UI.Controls
 		#region ZIndexChange
 		/// <summary>
 		/// Only the sign of movement counts. Any positive value raises ZIndex by one, any negative
-		/// value lowers it by one, and zero does nothing.
+		/// value lowers it by one unless it is already zero, and zero does nothing.
 		/// </summary>
 		public void ZIndexChange(int movement)
 		{
@@ -860,11 +860,11 @@ namespace TorriRa.UI.Controls
 				{
                     rptCtrl.RdlReportItem.ZIndex += 1;
 				}
-				else if(movement == -1)
+				else if(movement == -1 && rptCtrl.RdlReportItem.ZIndex > 0)
 				{
                     rptCtrl.RdlReportItem.ZIndex -= 1;
 				}
-                else if (movement < -1)
+                else if (movement < -1 && rptCtrl.RdlReportItem.ZIndex > 0)
                 {
                     rptCtrl.RdlReportItem.ZIndex -= 1;
                 }
