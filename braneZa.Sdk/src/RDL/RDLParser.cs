@@ -88,11 +88,11 @@ namespace TorriRa.RDL
 		/// </summary>
 		public Report Parse()
 		{
-			if (_RdlDocument == null)
-				return null;
-
 			if (bPassed)
 				return _Report;
+
+			if (_RdlDocument == null)
+				return null;
 
 			// The Report element is taken from the last child of the document
 			XmlNode xNode = _RdlDocument.LastChild;
