@@ -664,22 +664,23 @@ namespace TorriRa.RDL
                     // Cached rows are reused only while the report parameters referenced by the
                     // query give the same values as at the last fetch. A changed value marks the
                     // cache stale, and that disposes the old result.
+                    Dictionary<string, List<object>> newParams = BuildParamValues();
                     if (HasLatestData)
                     {
-                        Dictionary<string, List<object>> newParams = BuildParamValues();
                         if (!ValuesMatch(_paramValues, newParams))
                         {
-                            // The new snapshot is stored before the reload so the next call
-                            // compares against the values this fetch used. If the fetch throws,
-                            // the snapshot is kept anyway and the stale flag stays set, so the
-                            // next call retries.
-                            _paramValues = newParams;
                             HasLatestData = false;
                         }
                     }
 
                     if (!HasLatestData)
                     {
+                        // The new snapshot is stored before every reload so the next call
+                        // compares against the values this fetch used. If the fetch throws,
+                        // the snapshot is kept anyway and the stale flag stays set, so the
+                        // next call retries.
+                        _paramValues = newParams;
+
                         if (_msDataSet != null)
                         {
                             _msDataSet.Dispose();
