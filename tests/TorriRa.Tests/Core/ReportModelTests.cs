@@ -243,6 +243,38 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void SecondParseReturnsTheFirstReport()
+        {
+            RDLParser parser = new RDLParser(File.ReadAllText(SimpleRdl));
+
+            Report first = parser.Parse();
+
+            Assert.NotNull(first);
+            Assert.Same(first, parser.Parse());
+        }
+
+        [Fact]
+        public void RowsAreFetchedAgainWhenParametersReturnToAnEarlierValueAfterAnInvalidation()
+        {
+            Report report = SDK.CreateReport(File.ReadAllText(SimpleRdl).Replace(
+                "<CommandText>SELECT OrderId, Amount FROM Orders</CommandText>",
+                "<CommandText>=\"SELECT OrderId, Amount FROM Orders WHERE Region = '\" &amp; Parameters!Region.Value &amp; \"'\"</CommandText>"), "Simple");
+            TorriRa.RDL.DataSet orders = report.DataSets[0];
+            ReportParameter region = report.ReportParameters[0];
+            orders.SetCustomGettingDataHandler(ds => new System.Data.DataSet((string)region.ChosenValue[0]));
+
+            region.ChosenValue = new System.Collections.Generic.List<object> { "North" };
+            orders.GetData();
+            orders.GetData();
+            orders.HasLatestData = false;
+            region.ChosenValue = new System.Collections.Generic.List<object> { "South" };
+            orders.GetData();
+            region.ChosenValue = new System.Collections.Generic.List<object> { "North" };
+
+            Assert.Equal("North", orders.GetData().DataSetName);
+        }
+
+        [Fact]
         public void FileThatIsNoReportIsRefused()
         {
             string path = Path.GetTempFileName();
