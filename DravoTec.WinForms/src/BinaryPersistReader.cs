@@ -495,7 +495,8 @@ namespace DravoTec.WinForms
 		}
 
 		/// <summary>
-		/// Null gives TypeCode.Empty and writes nothing after the optional type code.
+		/// Null gives TypeCode.Empty and writes nothing after the type code; without a type code it
+		/// is written as a reference with id 0, which reads back as null.
 		/// </summary>
 		private void WriteValue(object value, Type type, string name, bool writeTypeCode)
 		{
@@ -503,6 +504,12 @@ namespace DravoTec.WinForms
 			if (value == null)
 			{
 				typeCode = TypeCode.Empty;
+				if (!writeTypeCode)
+				{
+					this.writer.Write((byte)2);
+					this.Serialize(name, value, null, ObjFlags.None);
+					return;
+				}
 			}
 			else
 			{

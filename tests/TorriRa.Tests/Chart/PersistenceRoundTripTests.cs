@@ -96,6 +96,22 @@ namespace TorriRa.Tests.WinFormsChart
             Assert.Equal(12.345.ToString("f2", format.Culture), format.FormatNumber(12.345));
         }
 
+        [Fact]
+        public void BinaryKeepsWhatFollowsAnEmptyFieldEntry()
+        {
+            DravoTec.WinForms.Chart source = NewChart();
+            source.DataSourceSettings.Fields.Add(new FieldMap("Month", FieldUsage.Label));
+            source.DataSourceSettings.Fields.Add(null);
+            source.DataSourceSettings.Fields.Add(new FieldMap("Sales", FieldUsage.Value));
+
+            DravoTec.WinForms.Chart target = RoundTrip(source, FileFormat.Binary);
+
+            FieldMapCollection fields = target.DataSourceSettings.Fields;
+            Assert.Equal("Month", fields[0].Name);
+            Assert.Equal("Sales", fields[fields.Count - 1].Name);
+            Assert.Equal(FieldUsage.Value, fields[fields.Count - 1].Usage);
+        }
+
         static void Handle(Printer printer, string handler, object args)
         {
             typeof(Printer).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(printer, new object[] { printer.Document, args });
