@@ -328,9 +328,17 @@ namespace DravoTec.WinForms
 		public override void RemoveAt(int index)
 		{
 			// The text is cleared before removal so the non-empty count and cached sizes see the
-			// label leave while its index is still valid.
+			// label leave while its index is still valid. The cached widest and tallest labels
+			// then move up with the labels after the removed one; removing the tallest drops the
+			// size cache as removing the widest does.
 			UpdateText(index, string.Empty);
 			base.RemoveAt(index);
+			if (tallestIndex == index)
+				sizeValid = false;
+			if (widestIndex > index)
+				widestIndex--;
+			if (tallestIndex > index)
+				tallestIndex--;
 		}
 		///	<summary>
 		///	Clears the collection.

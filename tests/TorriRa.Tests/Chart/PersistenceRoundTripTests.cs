@@ -157,6 +157,25 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void APageStillPrintsAfterASeriesBeforeTheWidestLegendEntryIsRemoved()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            chart.Series[0].Text = "A";
+            chart.Series[1].Text = "B";
+            chart.Series[2].Text = "The widest legend entry";
+            ChartSetup.Draw(chart).Dispose();
+            chart.Data.RemoveSeries(0);
+
+            using (Bitmap page = new Bitmap(850, 1100))
+            using (Graphics graphics = Graphics.FromImage(page))
+            {
+                Handle(chart.Printer, "CBeginPrint", new PrintEventArgs());
+                Handle(chart.Printer, "CPrintPage", new PrintPageEventArgs(graphics, new Rectangle(50, 50, 750, 1000), new Rectangle(0, 0, 850, 1100), new PageSettings()));
+                Handle(chart.Printer, "CEndPrint", new PrintEventArgs());
+            }
+        }
+
+        [Fact]
         public void PrinterMarginsKeepEachSide()
         {
             DravoTec.WinForms.Chart chart = NewChart();
