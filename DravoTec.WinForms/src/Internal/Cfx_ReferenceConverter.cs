@@ -287,10 +287,10 @@ namespace DravoTec.WinForms.Internal
       {
       if (destinationType == typeof(InstanceDescriptor))
         {
-        // The array type is recreated through a constructor that takes Color[], and the value
-        // itself is passed as the argument.
-        ConstructorInfo ctr = value.GetType().GetConstructor(new Type[] { typeof(Color[]) });
-        return new InstanceDescriptor(ctr, new object[] { value });
+        // An array type has no constructor that takes its items, so the array is recreated by
+        // the static Enumerable.ToArray, with the value itself passed as the argument.
+        MethodInfo toArray = typeof(System.Linq.Enumerable).GetMethod("ToArray").MakeGenericMethod(typeof(Color));
+        return new InstanceDescriptor(toArray, new object[] { value });
         }
       if (destinationType == typeof(string))
         {

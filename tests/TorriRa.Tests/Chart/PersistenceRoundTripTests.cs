@@ -1,3 +1,4 @@
+using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
@@ -110,6 +111,17 @@ namespace TorriRa.Tests.WinFormsChart
             Assert.Equal("Month", fields[0].Name);
             Assert.Equal("Sales", fields[fields.Count - 1].Name);
             Assert.Equal(FieldUsage.Value, fields[fields.Count - 1].Usage);
+        }
+
+        [Fact]
+        public void TheDesignerDescriptionOfAColorArrayMakesItsColors()
+        {
+            Color[] colors = { Color.Red, Color.FromArgb(128, 0, 0, 255) };
+            DravoTec.WinForms.Internal.ColorArrayConverter converter = new DravoTec.WinForms.Internal.ColorArrayConverter(typeof(Color[]));
+
+            InstanceDescriptor descriptor = (InstanceDescriptor)converter.ConvertTo(null, null, colors, typeof(InstanceDescriptor));
+
+            Assert.Equal(colors, (Color[])descriptor.Invoke());
         }
 
         static void Handle(Printer printer, string handler, object args)
