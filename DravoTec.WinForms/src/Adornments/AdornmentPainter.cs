@@ -69,9 +69,9 @@ namespace DravoTec.WinForms.Adornments
 				int r = int.Parse(comps[0], NumberFormatInfo.InvariantInfo);
 				int g = int.Parse(comps[1], NumberFormatInfo.InvariantInfo);
 				int b = int.Parse(comps[2], NumberFormatInfo.InvariantInfo);
-				// Three components give alpha 0, so "r,g,b" is fully transparent; only the
-				// four-part form "a,r,g,b" carries a visible alpha.
-				return Color.FromArgb(0, r, g, b);
+				// Three components give an opaque colour; the four-part form "a,r,g,b" carries
+				// its own alpha.
+				return Color.FromArgb(r, g, b);
 			}				
 			else if (comps.Length == 4) 
 			{

@@ -38,6 +38,15 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void AStoredRedGreenBlueColourIsOpaque()
+        {
+            System.Type painter = typeof(DravoTec.WinForms.Chart).Assembly.GetType("DravoTec.WinForms.Adornments.AdornmentPainter");
+            object colour = painter.GetMethod("ParseColor", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { "255,128,0" });
+
+            Assert.Equal(Color.FromArgb(255, 255, 128, 0), colour);
+        }
+
+        [Fact]
         public void SolidPlotAreaBackgroundShowsOnScreen()
         {
             // A solid gradient, as the designer makes from an RDL background colour: its Draw says
