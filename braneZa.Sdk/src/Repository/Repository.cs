@@ -540,15 +540,15 @@ namespace TorriRa.Repository
         /// </summary>
         internal static string InjectSQLIntoWhere(string query, string whereClause)
         {
-            int queryIndex = query.IndexOf("where", StringComparison.InvariantCultureIgnoreCase);
+            int queryIndex = IndexOfTopLevel(query, "where", 0);
 
             if (queryIndex == -1)
             {
-                int orderByIndex = query.IndexOf("order by", StringComparison.InvariantCultureIgnoreCase);
+                int orderByIndex = IndexOfTopLevel(query, "order by", 0);
 
                 if (orderByIndex == -1)
                 {
-                    int forXmlIndex = query.IndexOf("for xml auto", StringComparison.InvariantCultureIgnoreCase);
+                    int forXmlIndex = IndexOfTopLevel(query, "for xml auto", 0);
 
                     // Note: never seen this, not sure if its supported
                     if (forXmlIndex == -1)
@@ -569,13 +569,97 @@ namespace TorriRa.Repository
             }
             else
             {
-                // assume there are other arguments
-
-                // Note - not sure if we can create queries in nested paranthesis, make sure we
-                // are not making invalid SQL
-                query = query.Insert(queryIndex + "where".Length, " " + whereClause + " AND ");
+                // The query's own conditions, up to a GROUP BY, ORDER BY or FOR XML AUTO of the
+                // same level, are put in parentheses so an OR among them cannot skip whereClause.
+                int conditionsStart = queryIndex + "where".Length;
+                int conditionsEnd = query.Length;
+                foreach (string keyword in new string[] { "group by", "order by", "for xml auto" })
+                {
+                    int keywordIndex = IndexOfTopLevel(query, keyword, conditionsStart);
+                    if (keywordIndex != -1 && keywordIndex < conditionsEnd)
+                    {
+                        conditionsEnd = keywordIndex;
+                    }
+                }
+                query = query.Insert(conditionsEnd, ") ").Insert(conditionsStart, " " + whereClause + " AND (");
             }
             return query;
+        }
+
+        /// <summary>
+        /// Index of keyword (its words split by any white space) as a whole word in the outermost
+        /// query: outside parentheses, string literals, quoted or bracketed names and comments.
+        /// Returns -1 if there is none.
+        /// </summary>
+        private static int IndexOfTopLevel(string query, string keyword, int startIndex)
+        {
+            Regex keywordRegex = new Regex(@"\G(?<![\w@#$])" + keyword.Replace(" ", @"\s+") + @"(?![\w@#$])", RegexOptions.IgnoreCase);
+            int depth = 0;
+            for (int i = startIndex; i < query.Length; i++)
+            {
+                char c = query[i];
+                char next = i + 1 < query.Length ? query[i + 1] : '\0';
+                if (c == '\'' || c == '"' || c == '[')
+                {
+                    // a doubled closing character stays inside the literal or name
+                    char close = c == '[' ? ']' : c;
+                    i = query.IndexOf(close, i + 1);
+                    while (i != -1 && i + 1 < query.Length && query[i + 1] == close)
+                    {
+                        i = query.IndexOf(close, i + 2);
+                    }
+                    if (i == -1)
+                    {
+                        return -1;
+                    }
+                }
+                else if (c == '-' && next == '-')
+                {
+                    i = query.IndexOf('\n', i);
+                    if (i == -1)
+                    {
+                        return -1;
+                    }
+                }
+                else if (c == '/' && next == '*')
+                {
+                    // block comments nest
+                    int comments = 0;
+                    for (; i + 1 < query.Length; i++)
+                    {
+                        if (query[i] == '/' && query[i + 1] == '*')
+                        {
+                            comments++;
+                            i++;
+                        }
+                        else if (query[i] == '*' && query[i + 1] == '/')
+                        {
+                            i++;
+                            if (--comments == 0)
+                            {
+                                break;
+                            }
+                        }
+                    }
+                    if (comments != 0)
+                    {
+                        return -1;
+                    }
+                }
+                else if (c == '(')
+                {
+                    depth++;
+                }
+                else if (c == ')')
+                {
+                    depth--;
+                }
+                else if (depth == 0 && keywordRegex.IsMatch(query, i))
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         private bool BuildViewQueryFilter(Guid peerId, string query, out string modifiedQueryString)

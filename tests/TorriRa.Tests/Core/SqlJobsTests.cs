@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Reflection;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.Report;
 using TorriRa.RDL;
@@ -108,6 +109,22 @@ namespace TorriRa.Tests.Core
             // the grant went to the login with the BUILTIN\Users SID (S-1-5-32-545)
             using (SqlConnection c = _server.Integrated())
                 Assert.Equal(true, SqlServerStandInFixture.Scalar(c, "SELECT rolcreatedb FROM pg_roles WHERE rolname = 'builtin\\users'"));
+        }
+
+        [Fact]
+        public void RightsFilterHoldsForEveryBranchOfTheQuerysOwnConditions()
+        {
+            MethodInfo inject = typeof(SDK).Assembly.GetType("TorriRa.Repository.Repository").GetMethod("InjectSQLIntoWhere", BindingFlags.NonPublic | BindingFlags.Static);
+            Func<string, int[]> idsOf = query =>
+            {
+                string sql = (string)inject.Invoke(null, new object[] { query, "Price < 1" });
+                using (SqlConnection c = _server.Integrated())
+                using (SqlDataReader reader = new SqlCommand(sql, c).ExecuteReader())
+                    return reader.Cast<System.Data.IDataRecord>().Select(r => r.GetInt32(0)).ToArray();
+            };
+
+            Assert.Equal(new[] { 2, 4 }, idsOf("SELECT Id FROM dbo.[" + _table + "] WHERE Name = 'nut' OR Name = 'gear' ORDER BY Id"));
+            Assert.Equal(new[] { 2, 4 }, idsOf("SELECT Id, (SELECT 1 WHERE 1 = 1) AS One FROM dbo.[" + _table + "] WHERE Name <> 'bolt' ORDER BY Id"));
         }
 
         /// <summary>The core's connection setting names the same server (TORRIRA_SQL_SERVER may name another than its default).</summary>
