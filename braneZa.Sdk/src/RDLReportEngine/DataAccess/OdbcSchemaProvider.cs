@@ -54,10 +54,10 @@ namespace TorriRa.RDLReportEngine.DataAccess
         /// </summary>
         public override DataTable GetProcedures()
         {
-            // Only the third restriction is set, asking for items of type "PROCEDURE"; the others
-            // stay null and do not filter.
-            string[] restrict = new string[3];
-            restrict[2] = "PROCEDURE";
+            // Only the fourth restriction, PROCEDURE_TYPE, is set, asking for procedures; the
+            // others stay null and do not filter.
+            string[] restrict = new string[4];
+            restrict[3] = "SQL_PT_PROCEDURE";
             return schemaHelper(OdbcMetaDataCollectionNames.Procedures, restrict);
         }
 
