@@ -57,6 +57,21 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void OutlineColourGivenToABorderlessChartShowsItsBorderUntilUndone()
+        {
+            Report report = SDK.CreateReport(ChartReport, "Charts");
+            Style style = ((Chart)report.Body.ReportItems[0]).Style;
+            CommandManager commands = new CommandManager();
+
+            commands.DoCommand(BorderChangeWithVisibleBorderStyleCommand.CreateBorderColorChangeWithVisibleBorderStyleCommand(style, "Red"));
+            Assert.Equal("Red", style.BorderColor.Default.Source);
+            Assert.Equal("Solid", style.BorderStyle.Default.Source);
+
+            commands.Undo();
+            Assert.Equal("None", style.BorderStyle.Default.Source);
+        }
+
+        [Fact]
         public void ChartWhoseValueAxisWasOnlyReadIsSaved()
         {
             Report report = SDK.CreateReport(ChartReport, "Charts");

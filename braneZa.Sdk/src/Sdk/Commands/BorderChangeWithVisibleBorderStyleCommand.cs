@@ -6,13 +6,15 @@ using TorriRa.RDL;
 namespace TorriRa.Sdk.Commands
 {
     /// <summary>
-    /// Wraps another border command and tracks whether it is applied. A second Execute without an
-    /// Unexecute in between, or an Unexecute before any Execute, returns false and leaves the
-    /// wrapped command alone.
+    /// Wraps another border command and tracks whether it is applied. When every border of the
+    /// style is None, the changed borders are also made Solid so the change can be seen. A second
+    /// Execute without an Unexecute in between, or an Unexecute before any Execute, returns false
+    /// and leaves the wrapped command alone.
     /// </summary>
     public class BorderChangeWithVisibleBorderStyleCommand : IUndoableCommand
     {
         IUndoableCommand _borderChangeCmd;
+        IUndoableCommand _borderStyleCmd;
         bool _isExecuted = false;
 
         /// <summary>
@@ -22,6 +24,7 @@ namespace TorriRa.Sdk.Commands
         {
             return new BorderChangeWithVisibleBorderStyleCommand(
                 rdlStyle,
+                Border.Outside,
                 new BorderColorChangeCommand(rdlStyle, newBorderColor));
         }
 
@@ -33,6 +36,7 @@ namespace TorriRa.Sdk.Commands
         {
             return new BorderChangeWithVisibleBorderStyleCommand(
                 rdlStyle,
+                border,
                 new BorderColorChangeCommand(rdlStyle, border, newBorderColor));
         }
 
@@ -43,6 +47,7 @@ namespace TorriRa.Sdk.Commands
         {
             return new BorderChangeWithVisibleBorderStyleCommand(
                 rdlStyle,
+                Border.Outside,
                 new BorderWidthChangeCommand(rdlStyle, newBorderWidth));
         }
 
@@ -50,12 +55,15 @@ namespace TorriRa.Sdk.Commands
         {
             return new BorderChangeWithVisibleBorderStyleCommand(
                 rdlStyle,
+                border,
                 new BorderWidthChangeCommand(rdlStyle, border, newBorderWidth));
         }
 
-        protected BorderChangeWithVisibleBorderStyleCommand(Style style, IUndoableCommand borderChangeCmd)
+        protected BorderChangeWithVisibleBorderStyleCommand(Style style, Border border, IUndoableCommand borderChangeCmd)
         {
             _borderChangeCmd = borderChangeCmd;
+            if (border != Border.None && StyleCommandUtils.IsBorderStyleNone(style))
+                _borderStyleCmd = new BorderStyleChangeCommand(style, border, BorderType.Solid);
         }
 
         public bool Unexecute()
@@ -64,6 +72,8 @@ namespace TorriRa.Sdk.Commands
             if (!_isExecuted)
                 return false;
             _borderChangeCmd.Unexecute();
+            if (_borderStyleCmd != null)
+                _borderStyleCmd.Unexecute();
             _isExecuted = false;
 
             return true;
@@ -73,7 +83,9 @@ namespace TorriRa.Sdk.Commands
         {
             if (_isExecuted)
                 return false;
-            // The flag changes whatever the wrapped command returns.
+            // The flag changes whatever the wrapped commands return.
+            if (_borderStyleCmd != null)
+                _borderStyleCmd.Execute();
             _borderChangeCmd.Execute();
             _isExecuted = true;
 
