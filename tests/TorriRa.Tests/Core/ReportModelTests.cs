@@ -237,6 +237,26 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void DynamicGroupingAskedForAfterAColumnOrRowIsInsertedAfterIt()
+        {
+            Report report = SDK.CreateReport();
+            Matrix matrix = (Matrix)ReportItemFactory.CreateReportItem(BusinessLayer.Report.ReportItemType.Matrix);
+            report.Body.ReportItems.Add(matrix);
+            ColumnGrouping firstColumn = matrix.ColumnGroupings[0];
+            RowGrouping firstRow = matrix.RowGroupings[0];
+            Expression group = ExpressionFactory.CreateExpression(string.Empty, BusinessLayer.Report.ExpressionType.Variant);
+            CommandManager commands = new CommandManager();
+
+            commands.DoCommand(new InsertDynamicColumnGroupingCommand(matrix, group, "0.25in", 0, Sdk.Constants.InsertPosition.After));
+            commands.DoCommand(new InsertDynamicRowGroupingCommand(matrix, group, "1in", 0, Sdk.Constants.InsertPosition.After));
+
+            Assert.Equal(2, matrix.ColumnGroupings.Count);
+            Assert.Same(firstColumn, matrix.ColumnGroupings[0]);
+            Assert.Equal(2, matrix.RowGroupings.Count);
+            Assert.Same(firstRow, matrix.RowGroupings[0]);
+        }
+
+        [Fact]
         public void SizeInPicasIsWrittenInPicas()
         {
             Assert.Equal("1pc", new RDLSize(null, "1pc").ToString());

@@ -68,11 +68,10 @@ namespace TorriRa.Sdk.Commands
         private readonly TorriRa.RDL.Expression _GroupExpression;
 
         /// <summary>
-        /// This overload ignores the position argument and always inserts Before. The matrix name
-        /// is used as the base grouping name.
+        /// The matrix name is used as the base grouping name.
         /// </summary>
         public InsertDynamicColumnGroupingCommand(Matrix matrix, TorriRa.RDL.Expression groupExpression, string size, int relativeIndex, Constants.InsertPosition position)
-            : this(matrix, matrix.Name, groupExpression, size, relativeIndex, Constants.InsertPosition.Before)
+            : this(matrix, matrix.Name, groupExpression, size, relativeIndex, position)
         {
         }
 

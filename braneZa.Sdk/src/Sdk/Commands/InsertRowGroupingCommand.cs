@@ -68,11 +68,10 @@ namespace TorriRa.Sdk.Commands
         private Matrix _Matrix;
 
         /// <summary>
-        /// The position argument is ignored, and Before is always used. The matrix name is the base
-        /// grouping name.
+        /// The matrix name is the base grouping name.
         /// </summary>
         public InsertDynamicRowGroupingCommand(Matrix matrix, TorriRa.RDL.Expression groupExpression, string size, int relativeIndex, Constants.InsertPosition pos)
-            : this(matrix, matrix.Name, groupExpression, size, relativeIndex, Constants.InsertPosition.Before)
+            : this(matrix, matrix.Name, groupExpression, size, relativeIndex, pos)
         {
         }
 
