@@ -22,6 +22,7 @@ namespace TorriRa.RDL
 		private CustomProperties _CustomProperties;
 		private Filters _Filters;
 		private Expression _Parent;
+		private string _ParentSource;
 		// extended metadata
 		private string _DataElementName;
 		private string _DataCollectionName;
@@ -164,22 +165,25 @@ namespace TorriRa.RDL
 			if (e.PropertyName == "Source")
             {
                 // A parent-group change is published only when there is exactly one group
-                // expression. Otherwise the sender is reset to the source of the current Parent,
-                // or to empty if there is none.
+                // expression. Otherwise the sender is reset, without raising its events again, to
+                // the last published source of the Parent, or to empty if there is none.
                 if ((GroupExpressions != null) && (GroupExpressions.Count == 1))
                 {
+                    _ParentSource = _Parent.Source;
                     this.OnPropertyChanged("Parent");
                 }
                 else
                 {
+                    ((Expression)sender).IgnorePropertyChanges = true;
                     if (_Parent != null)
                     {
-                        ((Expression)sender).SetSourceAndValidate(_Parent.Source);
+                        ((Expression)sender).SetSourceAndValidate(_ParentSource);
                     }
                     else
                     {
                         ((Expression)sender).SetSourceAndValidate(string.Empty);
                     }
+                    ((Expression)sender).IgnorePropertyChanges = false;
                 }
             }
 
@@ -363,6 +367,7 @@ namespace TorriRa.RDL
 			private set
 			{
 				_Parent = value;
+				_ParentSource = value.Source;
 
 				_Parent.PropertyChanged += new PropertyChangedEventHandler(Parent_PropertyChanged);
 			}

@@ -257,6 +257,19 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void ParentGroupIsNotChangedWhileTheGroupingHasSeveralExpressions()
+        {
+            Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
+            Grouping grouping = new Grouping(report, report.Body, "Group1", new Expression(report, null, "Amount"));
+            grouping.GroupExpressions.Add(new Expression(report, null, "OrderId"));
+            string before = grouping.Parent.Source;
+
+            grouping.Parent.SetSourceAndValidate("Amount");
+
+            Assert.Equal(before, grouping.Parent.Source);
+        }
+
+        [Fact]
         public void SizeInPicasIsWrittenInPicas()
         {
             Assert.Equal("1pc", new RDLSize(null, "1pc").ToString());
