@@ -227,10 +227,11 @@ namespace DravoTec.WinForms
 		public static double DistanceToSegment(Point point, Point start, Point end)
 		{
 			double length = PointDistance(start, end);
-			// The projection ratio is not clamped to [0, 1], so this measures the distance to the
-			// infinite line through start and end. Integer math in the numerator is exact before
-			// it is divided as a double.
+			// The projection ratio is clamped to [0, 1], so a point beyond either end measures to
+			// that end; a zero-length segment (NaN ratio) measures to start. Integer math in the
+			// numerator is exact before it is divided as a double.
 			double ratio = ((point.X - start.X) * (end.X - start.X) + (point.Y - start.Y) * (end.Y - start.Y)) / (length * length);
+			ratio = ratio > 1.0 ? 1.0 : (ratio > 0.0 ? ratio : 0.0);
 			Point projection = new Point((int)(start.X + ratio * (end.X - start.X)), (int)(start.Y + ratio * (end.Y - start.Y)));
 			return PointDistance(point, projection);
 		}
