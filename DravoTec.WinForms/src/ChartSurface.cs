@@ -212,7 +212,9 @@ namespace DravoTec.WinForms
             chart.PaintChartArea(paintBar, graphics, ref bounds);
             if (useCache)
             {
-                e.Graphics.DrawImage(cachedImage, bounds.Location);
+                // The cached bitmap covers the whole client area, so it goes at the client origin,
+                // not at the bounds the frame shrank.
+                e.Graphics.DrawImage(cachedImage, ClientRectangle.Location);
             }
             ScaleInfoBase info = scaleInfo;
             // The image flag is cleared only after a complete draw, so the next paint can use the
