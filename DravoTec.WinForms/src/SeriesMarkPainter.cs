@@ -244,6 +244,10 @@ namespace DravoTec.WinForms
 			m_xyLastValue = m_xyValue;
 			m_xyLastIndex = m_xyIndex;
 			m_clippedFlagsLast = m_clippedFlags;
+			// Connected galleries draw a point's marker while painting the next point, so the
+			// previous point's PrePaintMarker answer is kept for them.
+			m_markerHandledLast = m_markerHandled;
+			m_markerHandled = false;
 			int savedFirstPoint = m_firstPoint;
 
 			if (nClipPoints > 1) {
@@ -302,9 +306,8 @@ namespace DravoTec.WinForms
 				PaintMarkerEventArgs pmEvArg = new PaintMarkerEventArgs(m_gx.Graphics, m_currentSeries, m_currentPoint, ptPre);
 				dataSeries.OnPrePaintMarker(pmEvArg);
 				// A handler that sets Handled stops the default marker from being painted. The
-				// label and the post-paint event still run.
-				if (pmEvArg.Handled)
-					m_bPaint = false;
+				// point's line, area or bar, its label and the post-paint event still run.
+				m_markerHandled = pmEvArg.Handled;
 			}
 
 			PaintGallery(out nSeries, out nPoint);

@@ -98,7 +98,7 @@ namespace DravoTec.WinForms.Galleries {
             scaleY = (int)((scale - min) / (max - min) * (maximumBubbleSize * smallerSide / 200.0));
             // Clipped points are not drawn. The clip region is set only while drawing the marker,
             // then the full region is restored.
-            if (paint.m_bPaint && paint.m_clippedFlags == Outside.None) {
+            if (paint.m_bPaint && paint.m_clippedFlags == Outside.None && !paint.m_markerHandled) {
                 if (paint.m_regionClip != null) {
                     paint.m_gx.Clip = paint.m_regionClip;
                 }

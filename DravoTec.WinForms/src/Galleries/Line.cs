@@ -174,7 +174,7 @@ namespace DravoTec.WinForms.Galleries {
 					paint.CreateGDIObjects(false);
 				}
 				if(!paint.m_hiddenLast && paint.m_clippedFlagsLast == Outside.None) {
-					if(drawMarker && paint.m_nOriginalMarkerShape != MarkerShape.None) {
+					if(drawMarker && paint.m_nOriginalMarkerShape != MarkerShape.None && !paint.m_markerHandledLast) {
 						paint.SelectSeriesPointUIObject(paint.m_currentSeries, paint.m_previousPoint);
 						paint.DrawMarker(lastX, lastY, paint.m_p3DMarker.z);
 					}
@@ -197,7 +197,7 @@ namespace DravoTec.WinForms.Galleries {
 			}
 			if(paint.m_hidden || paint.m_clippedFlags != Outside.None)
 				return;
-			if(drawMarker && paint.m_attributesThis.markerShape != MarkerShape.None) {
+			if(drawMarker && paint.m_attributesThis.markerShape != MarkerShape.None && !paint.m_markerHandled) {
 				paint.SelectSeriesPointUIObject(paint.m_currentSeries, paint.m_lastPoint);
 				paint.DrawMarker(x, y, paint.m_p3DMarker.z);
 			}

@@ -28,7 +28,7 @@ namespace DravoTec.WinForms.Galleries {
 
 		void IGalleryType.Paint(int subGalleryType, PaintMarkBase paint, out int seriesStep, out int pointStep) {
 			// Clipped points are left out; the marker is drawn inside the plot clip only.
-			if (paint.m_bPaint && paint.m_clippedFlags == Outside.None && !paint.m_hidden) {
+			if (paint.m_bPaint && paint.m_clippedFlags == Outside.None && !paint.m_hidden && !paint.m_markerHandled) {
 				if (paint.m_regionClip != null)
 					paint.m_gx.Clip = paint.m_regionClip;
 				paint.DrawMarker(paint.m_p3DMarker.x, paint.m_p3DMarker.y, paint.m_p3DMarker.z + paint.m_zWidth / 2);

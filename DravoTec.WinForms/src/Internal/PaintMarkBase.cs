@@ -98,6 +98,8 @@ namespace DravoTec.WinForms.Internal
 		public bool m_bBorders;
 		public bool m_hidden;
 		public bool m_hiddenLast;
+		public bool m_markerHandled;
+		public bool m_markerHandledLast;
 		public Outside m_clippedFlags;
 		public Outside m_clippedFlagsLast;
 		public int m_xDetect;

@@ -223,5 +223,33 @@ namespace TorriRa.Tests.WinFormsChart
                 Assert.True(near > 0, "no pixels of Gamma just below the plot top at y " + top + " between points 2 and 3");
             }
         }
+
+        [Fact]
+        public void AHandledMarkerLeavesOnlyItsMarkerOutOfTheLine()
+        {
+            // The handler takes over the marker of the third point and draws nothing; the line
+            // through it must look as if that point had no marker, and the second point keeps its.
+            DravoTec.WinForms.Chart handled = NewChart(Gallery.Lines);
+            handled.Data.Series = 1;
+            handled.PrePaintMarker += (sender, e) => e.Handled = e.Point == 2;
+            DravoTec.WinForms.Chart plain = NewChart(Gallery.Lines);
+            plain.Data.Series = 1;
+            plain.AllSeries.MarkerShape = MarkerShape.None;
+            using (Bitmap withHandler = ChartSetup.Draw(handled))
+            using (Bitmap noMarkers = ChartSetup.Draw(plain))
+            {
+                Func<int, int> differences = point =>
+                {
+                    int cx = handled.AxisX.ValueToPixel(point + 1), cy = handled.AxisY.ValueToPixel(handled.Data.Y[0, point]), n = 0;
+                    for (int y = cy - 8; y <= cy + 8; y++)
+                        for (int x = cx - 8; x <= cx + 8; x++)
+                            if (withHandler.GetPixel(x, y).ToArgb() != noMarkers.GetPixel(x, y).ToArgb())
+                                n++;
+                    return n;
+                };
+                Assert.True(differences(2) == 0, differences(2) + " pixels around the handled point differ from the line without markers");
+                Assert.True(differences(1) > 20, "the second point's marker: " + differences(1) + " pixels");
+            }
+        }
     }
 }
