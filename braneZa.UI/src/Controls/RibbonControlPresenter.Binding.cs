@@ -220,7 +220,7 @@ namespace TorriRa.UI.Controls
                     cControl.ActiveSubPartsChanged += new ChartSubPartsChangedEventHandler(HandleChartActiveSubPartsChanged);
                     cControl.SelectedSubPartChanged += new ChartSelectedSubPartChangedEventHandler(HandleChartSelectedSubPartChanged);
 
-                    cControl.ChartTypeChanged += (sender, e) => { UpdateChartQuickLayoutStyleRibonBar(cControl.RdlChart.Type.ToString()); };
+                    cControl.ChartTypeChanged += HandleChartTypeChanged;
 
                     // The sub parts are sorted before the combo box is filled, so the list order
                     // follows the sort.
@@ -678,6 +678,11 @@ namespace TorriRa.UI.Controls
         {
             _ribbonControl.UpdateChartQuickLayoutRibbonBar(chartType);
             _ribbonControl.UpdateChartQuickStyleRibbonBar(chartType);
+        }
+
+        void HandleChartTypeChanged(object sender, EventArgs e)
+        {
+            UpdateChartQuickLayoutStyleRibonBar(((ChartControl)sender).RdlChart.Type.ToString());
         }
 
         /// <summary>

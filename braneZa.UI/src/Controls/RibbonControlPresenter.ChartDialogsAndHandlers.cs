@@ -371,16 +371,12 @@ namespace TorriRa.UI.Controls
         {
             if (_selectedItem != null && _selectedItemStyle != null)
             {
-                EventHandler chartTypeChanged = null;
                 if (_selectedItem is ChartControl)
                 {
                     ChartControl chartControl = (ChartControl)_selectedItem;
                     chartControl.ActiveSubPartsChanged -= HandleChartActiveSubPartsChanged;
                     chartControl.SelectedSubPartChanged -= HandleChartSelectedSubPartChanged;
-                    // A fresh anonymous delegate is never equal to the one added earlier, so this
-                    // removal does not detach any handler added before.
-                    chartControl.ChartTypeChanged -= chartTypeChanged ??
-                        (chartTypeChanged = delegate { UpdateChartQuickLayoutStyleRibonBar(((ChartControl)_selectedItem).RdlChart.Type.ToString()); });
+                    chartControl.ChartTypeChanged -= HandleChartTypeChanged;
                     _ribbonControl.NoOutlineButtonVisible = true;
                     _ribbonControl.DisableTextboxFormatButtons();
                 }
