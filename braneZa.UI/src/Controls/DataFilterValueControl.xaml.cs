@@ -360,8 +360,10 @@ namespace TorriRa.UI.Controls
             NumericUpDown numericUpDown = sender as NumericUpDown;
             if (numericUpDown != null)
             {
-                // The filter's values string must parse as a decimal; anything else throws here.
-                numericUpDown.Value = decimal.Parse(DataFiltersControlPresenter.GetFilterValuesString(GetFilter()));
+                // A values string that does not parse as a decimal leaves the picker's value as it was.
+                decimal value;
+                if (decimal.TryParse(DataFiltersControlPresenter.GetFilterValuesString(GetFilter()), out value))
+                    numericUpDown.Value = value;
                 numericUpDown.Unloaded += HandleValuePickerUnloaded;
                 numericUpDown.ValueChanged += HandleNumericUpDownValueChanged;
               
