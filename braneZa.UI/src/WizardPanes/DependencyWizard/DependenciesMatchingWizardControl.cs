@@ -43,9 +43,11 @@ namespace TorriRa.UI.WizardPanes.DependencyWizard
 			{
 				_datasetTypeDependencyCount = map[ReportElementType.DataSet].Count;
 
-				// Only the first dataset dependency's query parameters are counted at
-				// construction.
-				_parameterTypeDependencyCount += LoadQueryParametersForNextState(map[ReportElementType.DataSet][0].OriginalElement);
+				// Every dataset dependency's query parameters are counted at construction.
+				foreach (Dependency dataSetDependency in map[ReportElementType.DataSet])
+				{
+					_parameterTypeDependencyCount += LoadQueryParametersForNextState(dataSetDependency.OriginalElement, false);
+				}
 			}
 			else
 			{
@@ -120,13 +122,12 @@ namespace TorriRa.UI.WizardPanes.DependencyWizard
 				//3) Otherwise, it should be no op.
 
 				//First retrieving all unprocessed parameter-based dependencies
-				int currentSelParamCount = LoadQueryParametersForNextState(currentSelection.UnderlyingSemanticDependency.OriginalElement);
+				int currentSelParamCount = LoadQueryParametersForNextState(currentSelection.UnderlyingSemanticDependency.OriginalElement, currentSelection.IsUsingAlternateElement);
 				//For all of original matches, check second level of dependencies, if any of the query parameters are using alternative
 				if (currentSelection.IsUsingAlternateElement)
 				{
-					// Choosing an alternate dataset clears the cached query parameters and takes
-					// their count off the pending total.
-					_wizardData.QueryParamsInDataSets = null;
+					// Choosing an alternate dataset has taken its query parameters off the cached
+					// list; their count comes off the pending total.
 					_parameterTypeDependencyCount -= currentSelParamCount;
 				}
 				else
@@ -144,9 +145,10 @@ namespace TorriRa.UI.WizardPanes.DependencyWizard
 
 		/// <summary>
 		/// Returns the number of unresolved report parameter dependencies for the element, or 0. As
-		/// a side effect it stores them in QueryParamsInDataSets when there are any.
+		/// a side effect it adds them to QueryParamsInDataSets when there are any, or takes them off
+		/// it when an alternate is used instead of the element.
 		/// </summary>
-		internal int LoadQueryParametersForNextState(ISemanticElement element)
+		internal int LoadQueryParametersForNextState(ISemanticElement element, bool isUsingAlternateElement)
 		{
 			//Try to find all unprocessed parameter dependencies here
 			IDictionary<ReportElementType, IList<Dependency>> map = null;
@@ -160,8 +162,11 @@ namespace TorriRa.UI.WizardPanes.DependencyWizard
 			}
 			if (map != null && map.ContainsKey(ReportElementType.ReportParameter) && map[ReportElementType.ReportParameter].Count > 0)
 			{
-				// Overwrites any earlier list, so only the latest element's parameters are kept.
-				this.WizardData.QueryParamsInDataSets = map[ReportElementType.ReportParameter];
+				// The other datasets' parameters stay in the list.
+				IList<Dependency> queryParams = this.WizardData.QueryParamsInDataSets ?? new List<Dependency>();
+				this.WizardData.QueryParamsInDataSets = isUsingAlternateElement
+					? queryParams.Except(map[ReportElementType.ReportParameter]).ToList()
+					: queryParams.Union(map[ReportElementType.ReportParameter]).ToList();
 				return map[ReportElementType.ReportParameter].Count;
 			}
 			return 0;
