@@ -59,10 +59,9 @@ namespace TorriRa.RDL
             : this(r, p, null)
         {
             Name = RDLUtil.convertToClsComplaintName(name);
-            if (!string.IsNullOrEmpty(dataSourceName))
-            {
-                _Query = new Query(r, this, dataSourceName, commandText, commandType);
-            }
+            // Query itself leaves a null or empty data source name unset, so a data set made
+            // without one still has the Query that writing, owner updates and reading need.
+            _Query = new Query(r, this, dataSourceName, commandText, commandType);
             DisplayName= string.IsNullOrEmpty(displayname) ? _Name : displayname;
         }
 
@@ -494,8 +493,6 @@ namespace TorriRa.RDL
             if (_Fields != null)
                 _Fields.WriteRdl(rdlWriter);
 
-            // Throws if the data set was created without a data source name, because no Query
-            // exists then.
             _Query.WriteRdl(rdlWriter);
 
             if (_Filters != null)
@@ -532,7 +529,6 @@ namespace TorriRa.RDL
             if (_Filters != null)
                 _Filters.UpdateOwner(ownerReport);
 
-            // Unlike Fields and Filters, Query is not null-checked here.
             _Query.UpdateOwner(ownerReport);
         }
 

@@ -150,6 +150,17 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void DataSetAddedWithoutADataSourceIsSavedAndReadBack()
+        {
+            Report report = SDK.CreateReport();
+            report.DataSets.Add(ReportItemFactory.CreateDataSet(string.Empty, "Orders", string.Empty, "SELECT 1 AS Id", System.Data.CommandType.Text));
+
+            Report reread = SDK.CreateReport(WriteRdl(report), "Orders");
+
+            Assert.Equal("Orders", reread.DataSets[0].Name);
+        }
+
+        [Fact]
         public void ValueGivenToAFieldReplacesItsDataField()
         {
             Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
