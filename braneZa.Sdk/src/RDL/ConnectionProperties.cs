@@ -107,6 +107,7 @@ namespace TorriRa.RDL
                 if (_DataProvider != value)
                 {
                     _DataProvider = value;
+                    _connectionStringHelper = null;
                     DataSource ds = (DataSource)ParentElement;
                     ds.DataSetCacheChanged();
                 }
@@ -115,7 +116,8 @@ namespace TorriRa.RDL
 
         /// <summary>
         /// The helper comes from the parent DataSource's DbDataProvider. While there is no provider
-        /// it stays null and is looked up again on the next read. Once found it is kept.
+        /// it stays null and is looked up again on the next read. Once found it is kept until the
+        /// provider type changes.
         /// </summary>
         public ConnectionStringHelper ConnectionStringHelper
         {

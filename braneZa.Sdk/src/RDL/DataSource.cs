@@ -362,7 +362,7 @@ namespace TorriRa.RDL
             get
             {
                 // The provider is resolved once and cached; it stays null while there is no
-                // current connection and is not reset when the connection later changes.
+                // current connection, and DataSetCacheChanged drops it when the connection changes.
                 if (_dbDataProvider == null && _CurrentConnectionProperties != null)
                     _dbDataProvider =
                         DataAccessEngineImpl.Instance.GetDataProvider(this);
@@ -539,6 +539,7 @@ namespace TorriRa.RDL
 
         internal void DataSetCacheChanged()
         {
+            _dbDataProvider = null;
             foreach (DataSet ds in OwnerReport.DataSets)
             {
                 // Only datasets whose query names this source are marked stale, compared by Name,

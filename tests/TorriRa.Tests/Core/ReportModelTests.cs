@@ -161,6 +161,22 @@ namespace TorriRa.Tests.Core
         }
 
         [Fact]
+        public void DataSourceGivenAnotherProviderUsesThatProvider()
+        {
+            Report report = SDK.CreateReport();
+            CommandManager commands = new CommandManager();
+            commands.DoCommand(new AddDataSourceCommand(report, "Connection1", BusinessLayer.Report.DataProviderType.SQL, "Data Source=localhost;Initial Catalog=master", true, null));
+            DataSource source = report.DataSources[0];
+            Assert.Equal(BusinessLayer.Report.DataProviderType.SQL, source.DbDataProvider.ProviderName);
+            Assert.NotNull(source.ConnectionProperties.ConnectionStringHelper);
+
+            commands.DoCommand(new DataSourceDataProviderChangeCommand(source, BusinessLayer.Report.DataProviderType.ODBC));
+
+            Assert.Equal(BusinessLayer.Report.DataProviderType.ODBC, source.DbDataProvider.ProviderName);
+            Assert.Same(source.DbDataProvider.ConnectionStringHelper, source.ConnectionProperties.ConnectionStringHelper);
+        }
+
+        [Fact]
         public void ValueGivenToAFieldReplacesItsDataField()
         {
             Report report = SDK.CreateReportFromFilename(SimpleRdl, "Simple");
