@@ -387,6 +387,11 @@ namespace TorriRa.RDL
 
                 lock (_gettingDataLock)
                 {
+                    // Checked again, and the flag set, under the lock, so two threads
+                    // invalidating at once do not both reach the else branch.
+                    if (HasLatestData == value)
+                        return;
+
                     if (value)
                     {
                         if (_msDataSet == null)
@@ -406,10 +411,10 @@ namespace TorriRa.RDL
                         _msDataSet.Dispose();
                         _msDataSet = null;
                     }
-                }
 
-                lock (_hasLatestDataLock)
-                    _HasLatestData = value;
+                    lock (_hasLatestDataLock)
+                        _HasLatestData = value;
+                }
             }
         }
 
