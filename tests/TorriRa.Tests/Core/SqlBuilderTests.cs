@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 using TorriRa.RDL.DataAccess;
@@ -70,6 +71,19 @@ namespace TorriRa.Tests.Core
             builder.Clear();
             builder.Tables.AddStoredProcedure("dbo", "Totals");
             Assert.Equal("dbo.Totals", builder.ToString());
+        }
+
+        [Fact]
+        public void TableValuedFunctionAddedTwiceIsAliasedInTheFromClause()
+        {
+            SqlBuilder builder = _provider.GetSqlBuilder();
+            builder.Clear();
+            builder.Tables.AddTableValuedFunction("dbo", "Sales").Fields.Add("Total", typeof(int));
+            TableValuedFunction sales = builder.Tables.AddTableValuedFunction("dbo", "Sales");
+            sales.Fields.Add("Qty", typeof(int));
+            sales.Parameters = new SqlCommand { Parameters = { new SqlParameter("@Year", 2026) } }.Parameters;
+
+            Assert.Equal("SELECT dbo.Sales.Total, Sales_1.Qty FROM dbo.Sales CROSS JOIN dbo.Sales(@Year) AS Sales_1", builder.ToString());
         }
 
         [Fact]

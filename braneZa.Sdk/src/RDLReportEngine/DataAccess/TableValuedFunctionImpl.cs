@@ -1,5 +1,6 @@
 using System.Data;
 using System.Data.Common;
+using System.Data.SqlClient;
 using System.Text;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 
@@ -84,6 +85,9 @@ namespace TorriRa.RDLReportEngine.DataAccess {
                         if (bFirstTime == false) {
                             sb.Append(")");
                         }
+                    }
+                    if (HasAlias) {
+                        sb.Append(((SqlProviderImpl) _table.SqlProvider).Provider.Factory is SqlClientFactory ? " AS " : " ").Append(Alias);
                     }
                     
                     _queryString = sb.ToString();
