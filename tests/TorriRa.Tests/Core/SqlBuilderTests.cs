@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Reflection;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess.Sql;
 using TorriRa.RDL.DataAccess;
@@ -84,6 +85,14 @@ namespace TorriRa.Tests.Core
             sales.Parameters = new SqlCommand { Parameters = { new SqlParameter("@Year", 2026) } }.Parameters;
 
             Assert.Equal("SELECT dbo.Sales.Total, Sales_1.Qty FROM dbo.Sales CROSS JOIN dbo.Sales(@Year) AS Sales_1", builder.ToString());
+        }
+
+        [Fact]
+        public void BinaryParameterValueIsWrittenAsHexLiteral()
+        {
+            MethodInfo escape = typeof(SDK).Assembly.GetType("TorriRa.RDLReportEngine.DataAccess.SqlBuilderImpl").GetMethod("EscapeParameterValue", BindingFlags.NonPublic | BindingFlags.Static);
+
+            Assert.Equal("0x0AFF", escape.Invoke(null, new object[] { new SqlParameter("@Image", new byte[] { 0x0A, 0xFF }) }));
         }
 
         [Fact]

@@ -431,8 +431,8 @@ namespace TorriRa.RDLReportEngine.DataAccess {
 
     /// <summary>
     /// Renders a parameter value as a SQL literal: text-like, date, guid, currency and byte types
-    /// are quoted with single quotes doubled, numeric and boolean types are written as is; unlisted
-    /// DbTypes throw ArgumentException.
+    /// are quoted with single quotes doubled, numeric and boolean types are written as is, binary
+    /// as 0x and hex digits; unlisted DbTypes throw ArgumentException.
     /// </summary>
     internal static string EscapeParameterValue(DbParameter param) {
       string format = "'{0}'";
@@ -440,7 +440,7 @@ namespace TorriRa.RDLReportEngine.DataAccess {
         case System.Data.DbType.AnsiString:
           return string.Format(format, Convert.ToString(param.Value).Replace("'", "''"));
         case System.Data.DbType.Binary:
-          return Convert.ToString(param.Value);
+          return "0x" + TorriRa.Sdk.Utils.ConvertToHexadecimalString((byte[]) param.Value);
         case System.Data.DbType.Byte:
           return string.Format(format, Convert.ToString(param.Value).Replace("'", "''"));
         case System.Data.DbType.Boolean:
