@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Reflection;
 using TorriRa.BusinessLayer;
 using TorriRa.BusinessLayer.DataAccess.Sql;
@@ -93,6 +94,22 @@ namespace TorriRa.Tests.Core
             MethodInfo escape = typeof(SDK).Assembly.GetType("TorriRa.RDLReportEngine.DataAccess.SqlBuilderImpl").GetMethod("EscapeParameterValue", BindingFlags.NonPublic | BindingFlags.Static);
 
             Assert.Equal("0x0AFF", escape.Invoke(null, new object[] { new SqlParameter("@Image", new byte[] { 0x0A, 0xFF }) }));
+        }
+
+        [Fact]
+        public void DecimalParameterValueIsWrittenWithAPointWhateverTheCulture()
+        {
+            MethodInfo escape = typeof(SDK).Assembly.GetType("TorriRa.RDLReportEngine.DataAccess.SqlBuilderImpl").GetMethod("EscapeParameterValue", BindingFlags.NonPublic | BindingFlags.Static);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("1.5", escape.Invoke(null, new object[] { new SqlParameter("@Price", 1.5m) }));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

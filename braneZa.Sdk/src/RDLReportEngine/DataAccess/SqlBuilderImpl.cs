@@ -431,8 +431,9 @@ namespace TorriRa.RDLReportEngine.DataAccess {
 
     /// <summary>
     /// Renders a parameter value as a SQL literal: text-like, date, guid, currency and byte types
-    /// are quoted with single quotes doubled, numeric and boolean types are written as is, binary
-    /// as 0x and hex digits; unlisted DbTypes throw ArgumentException.
+    /// are quoted with single quotes doubled, numeric and boolean types are written as is (with a
+    /// point for decimals in any culture), binary as 0x and hex digits; unlisted DbTypes throw
+    /// ArgumentException.
     /// </summary>
     internal static string EscapeParameterValue(DbParameter param) {
       string format = "'{0}'";
@@ -452,9 +453,9 @@ namespace TorriRa.RDLReportEngine.DataAccess {
         case System.Data.DbType.DateTime:
           return string.Format(format, Convert.ToString(param.Value).Replace("'", "''"));
         case System.Data.DbType.Decimal:
-          return Convert.ToString(param.Value);
+          return Convert.ToString(param.Value, System.Globalization.CultureInfo.InvariantCulture);
         case System.Data.DbType.Double:
-          return Convert.ToString(param.Value);
+          return Convert.ToString(param.Value, System.Globalization.CultureInfo.InvariantCulture);
         case System.Data.DbType.Guid:
           return string.Format(format, Convert.ToString(param.Value).Replace("'", "''"));
         case System.Data.DbType.Int16:
@@ -468,7 +469,7 @@ namespace TorriRa.RDLReportEngine.DataAccess {
         case System.Data.DbType.SByte:
           return string.Format(format, Convert.ToString(param.Value).Replace("'", "''"));
         case System.Data.DbType.Single:
-          return Convert.ToString(param.Value);
+          return Convert.ToString(param.Value, System.Globalization.CultureInfo.InvariantCulture);
         case System.Data.DbType.String:
           return string.Format(format, Convert.ToString(param.Value).Replace("'", "''"));
         case System.Data.DbType.Time:
@@ -480,7 +481,7 @@ namespace TorriRa.RDLReportEngine.DataAccess {
         case System.Data.DbType.UInt64:
           return Convert.ToString(param.Value);
         case System.Data.DbType.VarNumeric:
-          return Convert.ToString(param.Value);
+          return Convert.ToString(param.Value, System.Globalization.CultureInfo.InvariantCulture);
         case System.Data.DbType.AnsiStringFixedLength:
           return string.Format(format, Convert.ToString(param.Value).Replace("'", "''"));
         case System.Data.DbType.StringFixedLength:
