@@ -24,6 +24,7 @@ namespace TorriRa.P2P
         private static readonly TimeSpan _RefreshInterval = TimeSpan.FromSeconds(2);
         private static readonly TimeSpan _InfiniteWait = TimeSpan.FromMilliseconds(-1);
         private string _MeshId;
+        private PeerNodeAddress _NodeAddress;
         private RegisterResponseInfo _RegisterResponseInfo;
         private readonly EndpointAddress _ResolverAddress = new EndpointAddress(Sdk.Properties.Settings.Default.PeerResolver);
 
@@ -84,13 +85,33 @@ namespace TorriRa.P2P
                 refreshInfo.Result = RefreshResult.RegistrationNotFound;
             }
 
-            // Every result is currently ignored; only the rescheduling below has effect.
+            // A registration the resolver lost, or could not be asked about, is registered again
+            // with the last known address.
             switch (refreshInfo.Result)
             {
                 case RefreshResult.Success:
                     break;
 
                 case RefreshResult.RegistrationNotFound:
+                    try
+                    {
+                        using (ChannelFactory<IPeerResolverChannel> myBindingFactory = new ChannelFactory<IPeerResolverChannel>(this._Binding, this._ResolverAddress))
+                        {
+                            using (IPeerResolverChannel twoWayBindingFuncChannel = myBindingFactory.CreateChannel())
+                            {
+                                _RegisterResponseInfo = twoWayBindingFuncChannel.Register(
+                                    new RegisterInfo(_ClientId, _MeshId, _NodeAddress));
+                            }
+                        }
+                    }
+                    catch (CommunicationException ex)
+                    {
+                        Peer.LOGGER.Error("An error occurred while contacting peer resolver", ex);
+                    }
+                    catch (TimeoutException ex)
+                    {
+                        Peer.LOGGER.Error("An error occurred while contacting peer resolver", ex);
+                    }
                     break;
 
                 default:
@@ -105,6 +126,7 @@ namespace TorriRa.P2P
         public override object Register(string meshId, PeerNodeAddress nodeAddress, TimeSpan timeout)
         {
             _MeshId = meshId;
+            _NodeAddress = nodeAddress;
 
             Peer.LOGGER.InfoFormat("Registering on mesh {0} with {1}", meshId, _ResolverAddress);
 
@@ -180,11 +202,14 @@ namespace TorriRa.P2P
         public override void Update(object registrationId, PeerNodeAddress updatedNodeAddress, 
             TimeSpan timeout)
         {
+            _NodeAddress = updatedNodeAddress;
+
             using (ChannelFactory<IPeerResolverChannel> myBindingFactory = new ChannelFactory<IPeerResolverChannel>(_Binding, _ResolverAddress))
             {
                 using (IPeerResolverChannel twoWayBindingFuncChannel = myBindingFactory.CreateChannel())
                 {
-                    twoWayBindingFuncChannel.Update(
+                    // The resolver answers with the registration it now holds, new if it lost the old.
+                    _RegisterResponseInfo = twoWayBindingFuncChannel.Update(
                         new UpdateInfo(_RegisterResponseInfo.RegistrationId,
                             _ClientId, _MeshId, updatedNodeAddress));
                 }
