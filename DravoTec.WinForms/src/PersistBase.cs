@@ -47,10 +47,10 @@ namespace DravoTec.WinForms
                 this.namespacePrefix += ".";
                 this.currentAssembly = t.Assembly;
                 this.ownerAssembly = this.currentAssembly;
-                this.assemblyStack = new Stack();
             }
 
             this.persistFlags = ( PersFlags )3;
+            this.assemblyStack = new Stack();
             this.elementStack = new Stack();
             this.objects = new ArrayList();
         }

@@ -1,8 +1,11 @@
+using System;
 using System.ComponentModel.Design.Serialization;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using DravoTec.WinForms;
 using Xunit;
 
@@ -111,6 +114,18 @@ namespace TorriRa.Tests.WinFormsChart
             Assert.Equal("Month", fields[0].Name);
             Assert.Equal("Sales", fields[fields.Count - 1].Name);
             Assert.Equal(FieldUsage.Value, fields[fields.Count - 1].Usage);
+        }
+
+        [Fact]
+        public void AReaderWithoutAnOwnerReadsAnElementNamingItsTypeAndAssembly()
+        {
+            string xml = "<CHART><TITLE type=\"DravoTec.WinForms.TitleDockable\" assembly=\"DravoTec.WinForms\"><TEXT>Sales</TEXT></TITLE></CHART>";
+            Type readerType = typeof(DravoTec.WinForms.Chart).Assembly.GetType("DravoTec.WinForms.XmlPersistReader");
+            DravoTec.WinForms.Internal.IPersistBase reader = (DravoTec.WinForms.Internal.IPersistBase)Activator.CreateInstance(readerType, new MemoryStream(Encoding.UTF8.GetBytes(xml)), null, CultureInfo.InvariantCulture);
+
+            Title title = (Title)reader.Serialize("Title", null, null, DravoTec.WinForms.Internal.ObjFlags.None);
+
+            Assert.Equal("Sales", title.Text);
         }
 
         [Fact]
