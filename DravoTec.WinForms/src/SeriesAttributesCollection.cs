@@ -130,6 +130,9 @@ namespace DravoTec.WinForms
 		public new void Insert(int index, SeriesAttributes item)
 		{
 			base.Insert(index, item);
+			// The labels from the insertion point on move down one place, and the new one was
+			// recorded at the end, so the cached widest and tallest labels are measured again.
+			ClearCount();
 			base.Repaint(RepaintFlags.SeriesLayout);
 		}
 

@@ -203,6 +203,27 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void APageStillPrintsAfterTheWidestLegendEntryIsInsertedBeforeTheOthers()
+        {
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            SeriesAttributesCollection series = chart.Series;
+            series[0].Text = "A";
+            series[1].Text = "B";
+            series[2].Text = "C";
+            ChartSetup.Draw(chart).Dispose();
+            series.Insert(0, new SeriesAttributes { Text = "The widest legend entry" });
+            series.RemoveAt(3);
+
+            using (Bitmap page = new Bitmap(850, 1100))
+            using (Graphics graphics = Graphics.FromImage(page))
+            {
+                Handle(chart.Printer, "CBeginPrint", new PrintEventArgs());
+                Handle(chart.Printer, "CPrintPage", new PrintPageEventArgs(graphics, new Rectangle(50, 50, 750, 1000), new Rectangle(0, 0, 850, 1100), new PageSettings()));
+                Handle(chart.Printer, "CEndPrint", new PrintEventArgs());
+            }
+        }
+
+        [Fact]
         public void PrinterMarginsKeepEachSide()
         {
             DravoTec.WinForms.Chart chart = NewChart();
