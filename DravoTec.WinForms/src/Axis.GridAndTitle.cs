@@ -343,7 +343,7 @@ namespace DravoTec.WinForms
 			// can be stored as a real limit.
 			if (value != double.MaxValue)
 			{
-				return value != -1.79769313486231E+308;
+				return value != double.MinValue;
 			}
 			return false;
 		}
@@ -401,7 +401,7 @@ namespace DravoTec.WinForms
 				}
 				else
 				{
-					defaultMax = -1.79769313486231E+308;
+					defaultMax = double.MinValue;
 					axisStyles |= AxisStyles.AutoScale;
 				}
 
@@ -531,7 +531,7 @@ namespace DravoTec.WinForms
 			// Both limits go back to their unset markers together, matching what the Min and Max
 			// setters store for an invalid value.
 			baseValue = double.MaxValue;
-			defaultMax = -1.79769313486231E+308;
+			defaultMax = double.MinValue;
 			axisStyles |= AxisStyles.AutoScale;
 			Repaint(RepaintFlags.AxisModified | repaintFlags);
 		}

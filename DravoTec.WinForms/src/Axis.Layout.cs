@@ -373,7 +373,7 @@ namespace DravoTec.WinForms
             bool notHide = ( axisStyles & AxisStyles.Hide ) != AxisStyles.Hide;
             // The range is usable only when neither end still holds its extreme value and the axis
             // is not hidden.
-            return notHide && ( dataMin != double.MaxValue ) && ( dataMax != -1.79769313486231e+308 );
+            return notHide && ( dataMin != double.MaxValue ) && ( dataMax != double.MinValue );
         }
         #endregion bool HasValidMax()
 
@@ -385,7 +385,7 @@ namespace DravoTec.WinForms
             {
                 return true;
             }
-            if ( dataMin == -1.79769313486231e+308 )
+            if ( dataMin == double.MinValue )
             {
                 return true;
             }

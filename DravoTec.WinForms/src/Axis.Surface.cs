@@ -19,7 +19,7 @@ namespace DravoTec.WinForms
 		/// A new axis scales itself, starts at zero, lays its labels out to fit and rounds its
 		/// automatic step to a whole number of tens (1, 2, 5 ...).
 		/// </summary>
-		const double UnsetMax = -1.79769313486231E+308;
+		const double UnsetMax = double.MinValue;
 
 		const AxisStyles DefaultStyles = AxisStyles.AutoScale | AxisStyles.ForceZero | AxisStyles.AutoLabelLayout | AxisStyles.RoundStep;
 

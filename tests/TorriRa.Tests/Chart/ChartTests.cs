@@ -131,6 +131,17 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void TheLowestDoubleAsMaximumLeavesTheAxisScalingItself()
+        {
+            Axis axis = NewChart().AxisY;
+
+            // The unset marker for Max, as the axis settings page and the Max converter take it.
+            axis.Max = double.MinValue;
+
+            Assert.True(axis.AutoScale);
+        }
+
+        [Fact]
         public void BindingATableFillsTheDataAndNamesSeriesAfterItsColumns()
         {
             DravoTec.WinForms.Chart chart = NewChart();
