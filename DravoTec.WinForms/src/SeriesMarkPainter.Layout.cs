@@ -233,8 +233,11 @@ namespace DravoTec.WinForms
 				|| (multiMaskCombined & (MultiFlag.PointLabelBorderColor | MultiFlag.PointLabelBorderWidth)) != 0)
 			{
 				if (labelBorderPen != null && pointLabelPainter == null)
+				{
 					labelBorderPen.Dispose();
-				if (!m_attributesThis.pointLabels.backColor.IsEmpty)
+					labelBorderPen = null;
+				}
+				if (!m_attributesThis.pointLabels.borderColor.IsEmpty)
 					labelBorderPen = DrawingHelpers.CreatePen(m_attributesThis.pointLabels.borderColor, m_attributesThis.pointLabels.borderWidth);
 			}
 		}

@@ -52,6 +52,20 @@ namespace TorriRa.Tests.WinFormsChart
             }
         }
 
+        [Fact]
+        public void LabelsOfASeriesWithoutABorderDrawAfterOnesWithABorder()
+        {
+            // Bars draw their series last to first: the last series gives its labels a red border
+            // and a back, the others neither, so their labels get no pen and must not draw with
+            // the one freed after the last series.
+            DravoTec.WinForms.Chart chart = ChartSetup.Quarters();
+            chart.Gallery = Gallery.Bar;
+            chart.AllSeries.PointLabels.Visible = true;
+            chart.Series[2].PointLabels.BackColor = Color.Yellow;
+            chart.Series[2].PointLabels.BorderColor = Color.Red;
+            Assert.Null(Record.Exception(() => ChartSetup.Draw(chart).Dispose()));
+        }
+
         /// <summary>
         /// A series of <paramref name="points"/> points with a buffer of six, then ten points
         /// added one at a time with the values 0 1 4 ... 81; between BeginAddData and EndAddData
