@@ -237,9 +237,10 @@ namespace DravoTec.WinForms
 				scrollX = -AxisX.ScrollPosition;
 				break;
 			}
-			// On a horizontal chart the X and Y amounts are swapped, so arrow keys move along the
-			// axis as it appears on screen.
-			if (scaleInfo.m_bHorizontal)
+			// On a horizontal chart the X and Y amounts of the arrow keys (Left to Down) are
+			// swapped, so they move along the axis as it appears on screen; the page, Home and End
+			// amounts stay on the X axis they are computed from.
+			if (scaleInfo.m_bHorizontal && e.KeyCode >= Keys.Left && e.KeyCode <= Keys.Down)
 			{
 				DrawingHelpers.SwapInts(ref scrollX, ref scrollY);
 			}

@@ -265,6 +265,28 @@ namespace TorriRa.Tests.WinFormsChart
             Assert.Equal(1d, (double)hours[1]);
         }
 
+        [Fact]
+        public void EndOnAHorizontalChartScrollsItsXAxisToTheEnd()
+        {
+            // Thirty bars at 40 pixels each do not fit: the X axis scrolls, the Y axis does not.
+            DravoTec.WinForms.Chart chart = ChartSetup.New(1, 30);
+            for (int p = 0; p < 30; p++)
+                chart.Data.Y[0, p] = p + 1;
+            chart.AllSeries.Horizontal = true;
+            chart.ExtraStyle |= ChartStyles.AllowScroll;
+            chart.AxisX.AutoScroll = true;
+            int end = 0;
+            ChartSetup.Shown(chart, chart.Size, () =>
+            {
+                end = chart.AxisX.ScrollSize;
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(chart, new object[] { new KeyEventArgs(Keys.End) });
+            });
+
+            Assert.True(end > 0, "X scroll size " + end);
+            Assert.Equal(end, chart.AxisX.ScrollPosition);
+            Assert.Equal(0, chart.AxisY.ScrollPosition);
+        }
+
         /// <summary>
         /// Raises a document's print events the way PrintDocument.Print does on a machine with a
         /// printer (Mono needs an installed one to print).
