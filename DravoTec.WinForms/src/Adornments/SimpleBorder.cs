@@ -105,9 +105,9 @@ namespace DravoTec.WinForms.Adornments
 
 		AdornmentFlags IAdornment.Draw(AdornmentItem item, IGraphicsEx cgxDraw, ref Rectangle r, ref AdornmentInfo info, ref PaintInfo paintInfo)
 		{
-			// SimpleBorderType.Color draws no edge and reserves no room here; only the background
-			// fill below still runs, so a Color border paints nothing of its own in this method.
-			if (type != SimpleBorderType.Color)
+			// SimpleBorderType.None draws no edge and reserves no room here; only the background
+			// fill below still runs, so a None border paints nothing of its own in this method.
+			if (type != SimpleBorderType.None)
 			{
 				DockArea docking = (DockArea)info.nParam;
 				BorderCoreFlag flags = GetFlags(item, docking);
@@ -244,7 +244,7 @@ namespace DravoTec.WinForms.Adornments
 
 		void IAdornment.RecalcLayout(AdornmentItem item, ref Rectangle rcBox, ref Rectangle rcPlot, int nParam)
 		{
-			if (type != SimpleBorderType.Color)
+			if (type != SimpleBorderType.None)
 			{
 				DockArea docking = (DockArea)nParam;
 				BorderCoreFlag flags = GetFlags(item, docking);

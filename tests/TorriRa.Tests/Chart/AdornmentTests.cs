@@ -38,6 +38,21 @@ namespace TorriRa.Tests.WinFormsChart
         }
 
         [Fact]
+        public void AColorBorderDrawsItsFlatEdgeInItsColour()
+        {
+            // The default border type is one flat edge, on the top and left of the rectangle.
+            using (Bitmap bitmap = new Bitmap(20, 20))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                new SimpleBorder(SimpleBorderType.Color, Color.Red).Draw(g, new Rectangle(0, 0, 20, 20), Color.White);
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(0, 10).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(10, 0).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(10, 10).ToArgb());
+            }
+        }
+
+        [Fact]
         public void AStoredRedGreenBlueColourIsOpaque()
         {
             System.Type painter = typeof(DravoTec.WinForms.Chart).Assembly.GetType("DravoTec.WinForms.Adornments.AdornmentPainter");
