@@ -193,13 +193,7 @@ namespace TorriRa.Tests.WinFormsChart
             ChartSetup.Draw(chart).Dispose();
             chart.Data.RemoveSeries(0);
 
-            using (Bitmap page = new Bitmap(850, 1100))
-            using (Graphics graphics = Graphics.FromImage(page))
-            {
-                Handle(chart.Printer, "CBeginPrint", new PrintEventArgs());
-                Handle(chart.Printer, "CPrintPage", new PrintPageEventArgs(graphics, new Rectangle(50, 50, 750, 1000), new Rectangle(0, 0, 850, 1100), new PageSettings()));
-                Handle(chart.Printer, "CEndPrint", new PrintEventArgs());
-            }
+            PrintOnePage(chart);
         }
 
         [Fact]
@@ -214,6 +208,11 @@ namespace TorriRa.Tests.WinFormsChart
             series.Insert(0, new SeriesAttributes { Text = "The widest legend entry" });
             series.RemoveAt(3);
 
+            PrintOnePage(chart);
+        }
+
+        static void PrintOnePage(DravoTec.WinForms.Chart chart)
+        {
             using (Bitmap page = new Bitmap(850, 1100))
             using (Graphics graphics = Graphics.FromImage(page))
             {
